@@ -1,0 +1,40 @@
+#region Using Statements
+
+using Welrotec.Web.Data.ViewModels;
+using System.Collections.Generic;
+
+#endregion Using Statements
+
+namespace Welrotec.Web.Logic.Persistence
+{
+	/// <summary>
+	/// A class that handles roles and their access levels
+	/// </summary>
+	public class HardwareAssetAccessRight : BaseAccessRight
+	{
+		/// <summary>
+		/// Initializes a new instance of the <see cref="HardwareAssetAccessRight"/> class.
+		/// </summary>
+		public HardwareAssetAccessRight()
+			: base("CMAssets")
+		{
+		}
+
+		/// <summary>
+		/// Populates the Default Set
+		/// </summary>
+		/// <returns>A list of access rights</returns>
+		public override List<AccessFeature> PopulateDefaultFeatureSet()
+		{
+			var featureSet = new List<AccessFeature>();
+			featureSet.Add(AccessRightHelper.List(this.Name));
+			featureSet.Add(AccessRightHelper.Read(this.Name));
+			featureSet.Add(AccessRightHelper.Modify(this.Name));
+			featureSet.Add(AccessRightHelper.Create(this.Name));
+			featureSet.Add(AccessRightHelper.Delete(this.Name));
+			featureSet.Add(AccessRightHelper.Configure(this.Name));
+			this.featureSets.Add(PrivilegeType.None, featureSet);
+			return featureSet;
+		}
+	}
+}

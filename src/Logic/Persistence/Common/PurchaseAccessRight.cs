@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using Welrotec.Web.Data.ViewModels;
+
+namespace Welrotec.Web.Logic.Persistence
+{
+    public class PurchaseAccessRight : BaseAccessRight
+    {
+        public PurchaseAccessRight()
+            :
+                base("CMPurchaseOrders")
+        {
+        }
+
+        public override List<AccessFeature> PopulateDefaultFeatureSet()
+        {
+            var featureSet = new List<AccessFeature>();
+            featureSet.Add(AccessRightHelper.List(Name));
+            featureSet.Add(AccessRightHelper.Read(Name));
+            featureSet.Add(AccessRightHelper.Modify(Name));
+            featureSet.Add(AccessRightHelper.Create(Name));
+            featureSet.Add(AccessRightHelper.Delete(Name));
+            featureSet.Add(AccessRightHelper.Configure(Name, PrivilegeType.ServerConfigure));
+            featureSet.Add(AccessRightHelper.Modify("CMPOAssignLic", PrivilegeType.Write));
+            featureSet.Add(AccessRightHelper.Modify("CMPOCreateLic", PrivilegeType.Write));
+            featureSet.Add(AccessRightHelper.Modify("CMPOBatchProc", PrivilegeType.Write));
+            featureSets.Add(PrivilegeType.All, featureSet);
+            return featureSet;
+        }
+    }
+}

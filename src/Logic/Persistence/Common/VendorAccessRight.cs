@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using Welrotec.Web.Data.ViewModels;
+
+namespace Welrotec.Web.Logic.Persistence
+{
+    public class VendorAccessRight : BaseAccessRight
+    {
+        public VendorAccessRight()
+            :
+                base("CMVendors")
+        {
+        }
+
+        public override List<AccessFeature> PopulateDefaultFeatureSet()
+        {
+            var featureSet = new List<AccessFeature>();
+            featureSet.Add(AccessRightHelper.List(Name));
+            featureSet.Add(AccessRightHelper.Read(Name));
+            featureSet.Add(AccessRightHelper.Modify(Name));
+            featureSet.Add(AccessRightHelper.Create(Name));
+            featureSet.Add(AccessRightHelper.Delete(Name));
+            featureSets.Add(PrivilegeType.All, featureSet);
+
+            return featureSet;
+        }
+    }
+}
