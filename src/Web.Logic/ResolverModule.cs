@@ -11,15 +11,9 @@ using Welrotec.Web.Logic.Configuration;
 using Welrotec.Web.Logic.Services;
 using Welrotec.Web.Logic.Services.Applications;
 using Welrotec.Web.Core.Caching;
-using Welrotec.Web.Core.Converters;
-using Welrotec.Web.Core.Helpers;
-using Welrotec.Web.Core.Mappers;
 using Welrotec.Web.Core.Persistence;
-using Welrotec.Web.Core.Persistence.Impl;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Core.Profiling;
-using Welrotec.Web.Core.Utility;
-using Welrotec.Web.Data.Settings;
 
 using Welrotec.Common.Logging.ActivityLogging;
 using Welrotec.Web.Logic.Services.OracleInstance;
@@ -68,8 +62,8 @@ namespace Welrotec.Web.Logic
             // Read the root web configuration section
             // We only have to do this once as it won't change during the lifetime
             // of the application.
-            builder.Register(c => ConfigurationManager.GetSection("welrotec.web"))
-                .As<object>()
+            builder.Register(c => (IWebConfiguration)ConfigurationManager.GetSection("welrotec.web"))
+                .As<IWebConfiguration>()
                 .SingleInstance();
 
             // IoC structure to hold configuration file contents

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Welrotec.Web.Data.ViewModels;
-using GalveTix.Compliance.Security.OAuth;
 
 namespace Welrotec.Web.Logic.Services.Operators
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Welrotec.Web.Data.ViewModels.PaymentSchedules;
-using Welrotec.Web.Logic.Models;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
 

@@ -3,7 +3,6 @@ using Welrotec.Web.Data;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Data.ViewModels.PaymentSchedules;
 using Welrotec.Web.Core;
-using Welrotec.Web.Logic.Models;
 using GalveTix.Compliance.Database.API;
 using System;
 using System.Collections.Generic;

@@ -4,14 +4,8 @@ using Welrotec.Web.Data.ViewModels.Purchases;
 using System.Collections.Generic;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
-using Welrotec.Web.Data.Resources;
-using Welrotec.Web.Logic.Models;
-using Welrotec.Web.Data.Converters;
-using Welrotec.Web.Logic.Common.Models;
 using System.Linq;
 using System.Linq.Expressions;
-using Welrotec.Web.Core.Messages;
-using Welrotec.Web.Core.Validators;
 using GalveTix.Compliance.Database.API;
 
 

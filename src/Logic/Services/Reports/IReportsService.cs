@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Welrotec.Web.Core.Models;
-using Welrotec.Web.Data.Resources;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Data.ViewModels.Reports;
 using GalveTix.Compliance.Database.API;

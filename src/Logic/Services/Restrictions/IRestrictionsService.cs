@@ -1,6 +1,5 @@
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
-using Welrotec.Web.Data.Resources;
 using Welrotec.Web.Data.ViewModels;
 using System.Collections.Generic;
 

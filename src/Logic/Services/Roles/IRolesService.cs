@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Welrotec.Web.Core.Models;
-using Welrotec.Web.Data.Resources;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Data.ViewModels.CognosLicense;
 

@@ -1,4 +1,3 @@
-using Autofac.Extras.DynamicProxy2;
 using Welrotec.Web.Data.ViewModels;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Database.Impl.API;

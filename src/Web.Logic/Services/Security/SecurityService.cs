@@ -1,11 +1,7 @@
-using Autofac.Extras.DynamicProxy2;
 using Welrotec.Beacon.Data;
-using Welrotec.Web.Core.ViewModels.Extensions;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Data.ViewModels.SystemOptions;
 using Welrotec.Web.Logic.Helpers;
-using Welrotec.Web.Logic.Services.Helpers;
-using Welrotec.Web.Logic.Services.Integration;
 using Welrotec.Web.Logic.Services.SystemSettings;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Database.Impl.API;

@@ -1,4 +1,3 @@
-using Autofac.Extras.DynamicProxy2;
 using Welrotec.Web.Data.ViewModels;
 using System.Collections.Generic;
 using System.Web;

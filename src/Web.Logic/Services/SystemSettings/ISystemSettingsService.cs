@@ -1,7 +1,5 @@
-using Autofac.Extras.DynamicProxy2;
 using Welrotec.Web.Core.Configuration;
 using Welrotec.Web.Data.ViewModels;
-using Welrotec.Web.Logic.Services.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;

@@ -1,4 +1,3 @@
-using Autofac.Extras.DynamicProxy2;
 using Welrotec.Beacon.Data;
 using Welrotec.Web.Data.ViewModels;
 using GalveTix.Compliance.Database.Impl.API;

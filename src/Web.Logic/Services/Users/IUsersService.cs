@@ -1,4 +1,3 @@
-using Autofac.Extras.DynamicProxy2;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Data.ViewModels.Users;

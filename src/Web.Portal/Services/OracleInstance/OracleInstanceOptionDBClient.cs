@@ -1,8 +1,8 @@
 using Welrotec.Common.Logging;
 using Welrotec.Web.Core;
 using Welrotec.Web.Data.ViewModels.OracleInstance;
-using ManageSoft.Compliance.Database.API;
-using ManageSoft.Database.API;
+using GalveTix.Compliance.Database.API;
+using GalveTix.Database.API;
 using System;
 using System.Collections.Generic;
 using System.Linq;

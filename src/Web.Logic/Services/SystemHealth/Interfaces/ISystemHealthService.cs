@@ -1,4 +1,3 @@
-using Autofac.Extras.DynamicProxy2;
 using Welrotec.Web.Data.ViewModels.SystemHealth;
 using System.Collections.Generic;
 using System.Web;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Welrotec.Web.Data.ViewModels;
 using System.Web.Mvc;
-using Autofac.Extras.DynamicProxy2;
 using Welrotec.Web.Logic.Auditing;
 
 namespace Welrotec.Web.Logic.Services.OracleInstance

@@ -6,7 +6,6 @@ using System.Linq;
 using Welrotec.Web.Logic.Services.SystemSettings;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Persistence;
-using Autofac.Extras.DynamicProxy2;
 using Welrotec.Web.Core;
 using Welrotec.Web.Logic.Auditing;
 

@@ -67,7 +67,7 @@ namespace Welrotec.Web.Logic.Services.Beacons
         /// </summary>
         /// <param name="beaconUID">Beacon UID</param>
         /// <returns></returns>
-        Beacon GetBeaconByUID(Guid beaconUID);
+        GalveTix.Compliance.Database.API.Beacon GetBeaconByUID(Guid beaconUID);
 
         /// <summary>
         /// Determines whether a given beacon name exists in the context of a given beacon ID

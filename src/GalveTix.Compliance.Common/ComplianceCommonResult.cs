@@ -1,0 +1,6 @@
+namespace GalveTix.Compliance.Common
+{
+    public class ComplianceCommonResult
+    {
+    }
+}

@@ -1,0 +1,29 @@
+using System.Web;
+
+namespace GalveTix.Database
+{
+    /// <summary>
+    /// The tenant that the current multi-tenant web request works on.
+    /// </summary>
+    public static class DatabaseTenantContext
+    {
+        private const string TenantIDKey = "GalveTix.Database.TenantID";
+        private const string TenantUIDKey = "GalveTix.Database.TenantUID";
+
+        /// <summary>
+        /// The tenant's ID, or null outside the scope of a multi-tenant web request.
+        /// </summary>
+        public static short? ContextTenantID
+        {
+            get { return HttpContext.Current == null ? null : HttpContext.Current.Items[TenantIDKey] as short?; }
+        }
+
+        /// <summary>
+        /// The tenant's UID, or null outside the scope of a multi-tenant web request.
+        /// </summary>
+        public static string ContextTenantUID
+        {
+            get { return HttpContext.Current == null ? null : HttpContext.Current.Items[TenantUIDKey] as string; }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using GalveTix.Database.Xpo;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// The compliance database of the active tenant: its tables, its stored procedures and its sessions.
+    /// </summary>
+    public interface IComplianceDatabaseLayer : IDisposable
+    {
+        /// <summary>
+        /// The stored procedures of the compliance database.
+        /// </summary>
+        IComplianceProcedures Procedures { get; }
+
+        ComplianceTenantSettingTable ComplianceTenantSetting { get; }
+
+        /// <summary>
+        /// The session that this layer shares with its callers.
+        /// </summary>
+        XpoSession GetXpoSession();
+
+        /// <summary>
+        /// A new private session.
+        /// </summary>
+        XpoSession CreateXpoSession();
+    }
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// The stored procedures of the compliance database.
+    /// </summary>
+    public interface IComplianceProcedures
+    {
+        /// <summary>
+        /// Removes the shutdown messages whose expiry date has passed and returns the others.
+        /// </summary>
+        IList<SystemShutdownI18N> SystemShutdownI18NRemoveExpiredAndGetAll();
+
+        /// <summary>
+        /// The feature usage evidence of an Oracle option on an Oracle instance, one row per evidence.
+        /// </summary>
+        IList<DatabaseObject> GetOracleFeatureEvidences(int instanceId, int optionSoftwareTitleId);
+    }
+}

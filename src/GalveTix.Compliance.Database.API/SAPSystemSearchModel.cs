@@ -1,0 +1,6 @@
+namespace GalveTix.Compliance.Database.API
+{
+    public class SAPSystemSearchModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace GalveTix.Compliance.Security.Sso
+{
+    public interface ITenantInfo
+    {
+    }
+}

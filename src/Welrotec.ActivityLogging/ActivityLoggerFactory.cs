@@ -1,0 +1,16 @@
+using GalveTix.Compliance.Database.API;
+using Welrotec.Common.Logging.ActivityLogging;
+
+namespace Welrotec.ActivityLogging
+{
+    /// <summary>
+    /// Creates the activity loggers that write to a tenant's activity log.
+    /// </summary>
+    public static class ActivityLoggerFactory
+    {
+        public static IActivityLogger Create(int eventTypeID, IComplianceDatabaseLayer databaseLayer)
+        {
+            return new ActivityLogger(eventTypeID, databaseLayer);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrotec.Beacon.Data
+{
+    public class BeaconUpgradeVersionList
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Welrotec.Common.Logging
+{
+    /// <summary>
+    /// Writes the log messages of one class.
+    /// </summary>
+    public interface ILogger
+    {
+        bool IsDebugEnabled { get; }
+
+        void Debug(string format, params object[] args);
+    }
+}

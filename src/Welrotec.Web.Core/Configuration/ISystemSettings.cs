@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Core.Configuration
+{
+    public interface ISystemSettings
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace Welrotec.Web.Core
+{
+    /// <summary>
+    /// Argument checks.
+    /// </summary>
+    public static class Ensure
+    {
+        /// <exception cref="ArgumentNullException">value is null.</exception>
+        public static void ArgumentNotNull<T>(string name, T value)
+        {
+            if (value == null)
+            {
+                throw new ArgumentNullException(name);
+            }
+        }
+    }
+}

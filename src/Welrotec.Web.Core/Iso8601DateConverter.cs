@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Core
+{
+    public class Iso8601DateConverter
+    {
+    }
+}

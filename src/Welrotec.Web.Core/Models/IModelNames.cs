@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Core.Models
+{
+    public interface IModelNames
+    {
+    }
+}

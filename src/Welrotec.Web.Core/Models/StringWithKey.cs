@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Core.Models
+{
+    public class StringWithKey<T>
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using GalveTix.Compliance.Database.API;
+
+namespace Welrotec.Web.Core.Persistence
+{
+    /// <summary>
+    /// A compliance database layer created without the authentication state of the request.
+    /// </summary>
+    public interface IUncheckedComplianceDatabaseSession : IDisposable
+    {
+        IComplianceDatabaseLayer Layer { get; }
+    }
+}

@@ -1,0 +1,22 @@
+using GalveTix.Compliance.Database.API;
+
+namespace Welrotec.Web.Core.Persistence
+{
+    /// <summary>
+    /// Owns a compliance database layer created without the authentication state of the request.
+    /// </summary>
+    public class UncheckedComplianceDatabaseSession : IUncheckedComplianceDatabaseSession
+    {
+        public UncheckedComplianceDatabaseSession(IComplianceDatabaseLayer layer)
+        {
+            Layer = layer;
+        }
+
+        public IComplianceDatabaseLayer Layer { get; private set; }
+
+        public void Dispose()
+        {
+            Layer.Dispose();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Data.ViewModels.Computers
+{
+    public class VirtualMachinesListModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Data.ViewModels.Contracts
+{
+    public class ContractsWithExpiringTermsConditionsModel
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Welrotec.Web.Data.ViewModels.DataFeeds
+{
+    public enum PurchaseOrderFormatType
+    {
+        Standard,
+        PurchaseOrderFormatOptionalFields
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Data.ViewModels
+{
+    public class DevicePropertiesModel
+    {
+    }
+}

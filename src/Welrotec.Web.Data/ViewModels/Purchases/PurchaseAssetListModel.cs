@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Data.ViewModels.Purchases
+{
+    public class PurchaseAssetListModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Data.ViewModels.Reports
+{
+    public class ReportFolderTreeModel
+    {
+    }
+}

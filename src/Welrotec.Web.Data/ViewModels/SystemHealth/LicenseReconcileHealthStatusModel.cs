@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Data.ViewModels.SystemHealth
+{
+    public class LicenseReconcileHealthStatusModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Data.ViewModels.SystemOptions
+{
+    public class AttachmentOptionsModel
+    {
+    }
+}

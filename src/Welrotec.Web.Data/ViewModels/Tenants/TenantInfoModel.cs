@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Data.ViewModels.Tenants
+{
+    public class TenantInfoModel
+    {
+    }
+}

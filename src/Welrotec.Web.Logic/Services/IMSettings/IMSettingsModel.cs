@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Logic.Services.IMSettings
+{
+    public interface IMSettingsModel
+    {
+    }
+}

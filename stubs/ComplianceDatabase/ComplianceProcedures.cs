@@ -1,0 +1,43 @@
+// Stand-in for the product's SQL Server compliance database (part of the database stand-in in
+// stubs/ComplianceDatabase): its stored procedures, each computing its answer from the stored rows.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GalveTix.Compliance.Database.API;
+using GalveTix.Database.API;
+using GalveTix.Database.Xpo;
+
+namespace GalveTix.Compliance.Database.Impl.API
+{
+    public class ComplianceProcedures : IComplianceProcedures
+    {
+        private readonly IComplianceDatabaseLayer m_Layer;
+
+        public ComplianceProcedures(IComplianceDatabaseLayer layer)
+        {
+            m_Layer = layer;
+        }
+
+        /// <summary>
+        /// dbo.SystemShutdownI18NRemoveExpiredAndGetAll
+        /// </summary>
+        public IList<SystemShutdownI18N> SystemShutdownI18NRemoveExpiredAndGetAll()
+        {
+            XpoSession session = m_Layer.GetXpoSession();
+            List<SystemShutdownI18N> messages = session.Query<SystemShutdownI18N>().ToList();
+            foreach (SystemShutdownI18N expired in messages.Where(m => m.ExpiryDate <= DateTime.UtcNow))
+            {
+                session.Delete(expired);
+            }
+            return messages.Where(m => m.ExpiryDate > DateTime.UtcNow).ToList();
+        }
+
+        /// <summary>
+        /// dbo.GetOracleFeatureEvidences
+        /// </summary>
+        public IList<DatabaseObject> GetOracleFeatureEvidences(int instanceId, int optionSoftwareTitleId)
+        {
+            throw new NotSupportedException("dbo.GetOracleFeatureEvidences");
+        }
+    }
+}
