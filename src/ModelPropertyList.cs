@@ -1,6 +1,5 @@
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Display;
-using Welrotec.Web.Core.Exceptions;
 using Welrotec.Web.Core.Models;
 using GalveTix.Compliance.Database.API;
 using System;

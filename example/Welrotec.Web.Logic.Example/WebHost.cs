@@ -25,6 +25,9 @@ namespace Welrotec.Web.Logic.Example
                 {
                     return;
                 }
+                // The application's paths, as ASP.NET gives them to the application's domain.
+                AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+                AppDomain.CurrentDomain.SetData(".appVPath", "/");
                 var builder = new ContainerBuilder();
                 builder.RegisterModule<ResolverModule>();
                 IContainer container = builder.Build();

@@ -15,6 +15,8 @@ namespace GalveTix.Compliance.Database.API
 
         ComplianceTenantSettingTable ComplianceTenantSetting { get; }
 
+        TimezoneTypeTable TimezoneType { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

@@ -128,6 +128,13 @@ namespace Welrotec.Web.Logic
                 .Where(t => t.IsClass && !t.IsAbstract && t.IsAssignableTo<ILogicService>())
                 .AsImplementedInterfaces()
                 .Except<ILogicService>();
+            builder.RegisterAssemblyTypes(typeof(ILogicService).Assembly)
+                .Where(t => t.IsClass && !t.IsAbstract && t.IsClosedTypeOf(typeof(IPersistenceStrategy<>)))
+                .AsSelf().AsImplementedInterfaces();
+            builder.RegisterAssemblyTypes(typeof(ILogicService).Assembly)
+                .Where(t => t.IsClass && !t.IsAbstract && (t.IsAssignableTo<ICustomValueRangeLookupStrategy>() || t.IsAssignableTo<IStaticValueRangeLookupStrategy>()))
+                .AsSelf().AsImplementedInterfaces();
+            builder.Register(c => HttpRuntime.Cache).As<System.Web.Caching.Cache>();
 
             // Automatically register Oracle Option services
             builder.Register(c => { return new OracleInstanceOptionClient(new ApiClientConfig(c.Resolve<IOracleInstanceApiEndpointConfiguration>()), null, null); })

@@ -8,5 +8,7 @@ namespace Welrotec.Common.Logging
         bool IsDebugEnabled { get; }
 
         void Debug(string format, params object[] args);
+
+        void Warn(string format, params object[] args);
     }
 }

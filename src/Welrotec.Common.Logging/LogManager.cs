@@ -12,7 +12,12 @@ namespace Welrotec.Common.Logging
 
         public static ILogger GetLogger<T>()
         {
-            return new TraceLogger(typeof(T).FullName);
+            return GetLogger(typeof(T).FullName);
+        }
+
+        public static ILogger GetLogger(string name)
+        {
+            return new TraceLogger(name);
         }
 
         private class TraceLogger : ILogger
@@ -31,7 +36,20 @@ namespace Welrotec.Common.Logging
 
             public void Debug(string format, params object[] args)
             {
-                s_Source.TraceEvent(TraceEventType.Verbose, 0, m_Name + ": " + String.Format(format, args));
+                Write(TraceEventType.Verbose, format, args);
+            }
+
+            public void Warn(string format, params object[] args)
+            {
+                Write(TraceEventType.Warning, format, args);
+            }
+
+            private void Write(TraceEventType eventType, string format, object[] args)
+            {
+                if (s_Source.Switch.ShouldTrace(eventType))
+                {
+                    s_Source.TraceEvent(eventType, 0, m_Name + ": " + String.Format(format, args));
+                }
             }
         }
     }

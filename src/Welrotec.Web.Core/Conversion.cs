@@ -1,10 +1,13 @@
 using System;
+using System.ComponentModel;
+using System.Linq.Expressions;
+using System.Web.Mvc;
 using Newtonsoft.Json;
 
 namespace Welrotec.Web.Core
 {
     /// <summary>
-    /// Conversions between values and their text forms.
+    /// Conversions between values, types and their text forms.
     /// </summary>
     public static class Conversion
     {
@@ -27,6 +30,61 @@ namespace Welrotec.Web.Core
                 }
                 return default(T);
             }
+        }
+
+        /// <summary>
+        /// The value converted to the type; null, or an empty text, gives the type's default value.
+        /// </summary>
+        public static object ConvertTo(object value, Type type)
+        {
+            Type targetType = GetPrimitiveType(type);
+            if (value == null || (value is string && ((string)value).Length == 0 && targetType != typeof(string)))
+            {
+                return type.IsValueType && Nullable.GetUnderlyingType(type) == null ? Activator.CreateInstance(type) : null;
+            }
+            if (targetType.IsInstanceOfType(value))
+            {
+                return value;
+            }
+            if (targetType == typeof(string))
+            {
+                return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            return TypeDescriptor.GetConverter(targetType).ConvertFrom(null, System.Globalization.CultureInfo.InvariantCulture, Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// The value converted to the type, as <see cref="ConvertTo(object, Type)"/> does.
+        /// </summary>
+        public static T ConvertTo<T>(this object value)
+        {
+            return (T)ConvertTo(value, typeof(T));
+        }
+
+        /// <summary>
+        /// The type, or the underlying type of a nullable type.
+        /// </summary>
+        public static Type GetPrimitiveType(Type type)
+        {
+            return type == null ? null : Nullable.GetUnderlyingType(type) ?? type;
+        }
+
+        /// <summary>
+        /// Whether the type holds a single value: a primitive, a text, a date, a decimal, a GUID, an enum, or one of these made nullable.
+        /// </summary>
+        public static bool IsPrimitiveType(Type type)
+        {
+            Type primitiveType = GetPrimitiveType(type);
+            return primitiveType.IsPrimitive || primitiveType.IsEnum || primitiveType == typeof(string) || primitiveType == typeof(decimal)
+                || primitiveType == typeof(DateTime) || primitiveType == typeof(DateTimeOffset) || primitiveType == typeof(TimeSpan) || primitiveType == typeof(Guid);
+        }
+
+        /// <summary>
+        /// The property path that a lambda expression reads, such as "Contract.Name" for <c>m => m.Contract.Name</c>.
+        /// </summary>
+        public static string GetExpressionText(LambdaExpression expression)
+        {
+            return ExpressionHelper.GetExpressionText(expression);
         }
     }
 }

@@ -13,11 +13,14 @@ namespace GalveTix.Compliance.Database.Impl.API
         {
             Procedures = new ComplianceProcedures(this);
             ComplianceTenantSetting = new ComplianceTenantSettingTable(m_Session);
+            TimezoneType = new TimezoneTypeTable(m_Session);
         }
 
         public IComplianceProcedures Procedures { get; private set; }
 
         public ComplianceTenantSettingTable ComplianceTenantSetting { get; private set; }
+
+        public TimezoneTypeTable TimezoneType { get; private set; }
 
         public XpoSession GetXpoSession()
         {

@@ -1,11 +1,14 @@
 // Replacement for DevExpress XPO's Session (not served by any registry here). It keeps the data: a
 // process-wide in-memory store of persistent objects by class, which stands in for the product's
 // SQL Server compliance database. Keys are assigned on save, queries are LINQ to Objects over the
-// stored objects, and a transaction commits its changes to the store or rolls them back.
+// stored objects, and a transaction commits its changes to the store or rolls them back. As in the
+// database, a change is seen at once, also by the transaction that made it; a rollback takes back the
+// objects that the transaction stored and deleted, not the changed values of objects stored before it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using DevExpress.Xpo.Metadata;
 
 namespace DevExpress.Xpo
 {
@@ -14,19 +17,18 @@ namespace DevExpress.Xpo
         private static readonly object s_Lock = new object();
         private static readonly Dictionary<Type, List<object>> s_Store = new Dictionary<Type, List<object>>();
 
-        private List<Action> m_Pending;
+        private List<Action> m_Undo;
 
         /// <summary>
         /// Whether a transaction is open on this session.
         /// </summary>
         public bool InTransaction
         {
-            get { return m_Pending != null; }
+            get { return m_Undo != null; }
         }
 
         /// <summary>
-        /// The stored objects of the class T and of its subclasses, with the changes of this
-        /// session's open transaction not yet among them.
+        /// The stored objects of the class T and of its subclasses.
         /// </summary>
         public virtual IQueryable<T> Query<T>()
         {
@@ -35,6 +37,23 @@ namespace DevExpress.Xpo
                 return s_Store.Where(p => typeof(T).IsAssignableFrom(p.Key))
                     .SelectMany(p => p.Value).Cast<T>().ToList().AsQueryable();
             }
+        }
+
+        /// <summary>
+        /// The stored objects of the class and of its subclasses.
+        /// </summary>
+        public virtual IQueryable Query(Type classType)
+        {
+            lock (s_Lock)
+            {
+                return Queryable.AsQueryable((System.Collections.IEnumerable)typeof(Enumerable).GetMethod("Cast").MakeGenericMethod(classType)
+                    .Invoke(null, new object[] { s_Store.Where(p => classType.IsAssignableFrom(p.Key)).SelectMany(p => p.Value).ToList() }));
+            }
+        }
+
+        public XPClassInfo GetClassInfo<T>()
+        {
+            return new XPClassInfo(typeof(T));
         }
 
         public T GetObjectByKey<T>(object key)
@@ -57,7 +76,7 @@ namespace DevExpress.Xpo
         /// </summary>
         public virtual void Save(object obj)
         {
-            Run(() =>
+            lock (s_Lock)
             {
                 List<object> objects;
                 if (!s_Store.TryGetValue(obj.GetType(), out objects))
@@ -75,56 +94,56 @@ namespace DevExpress.Xpo
                     keyProperty.SetValue(obj, Convert.ChangeType(next, keyProperty.PropertyType));
                 }
                 objects.Add(obj);
-            });
+                Undo(() => objects.Remove(obj));
+            }
         }
 
         public virtual void Delete(object obj)
         {
-            Run(() =>
+            lock (s_Lock)
             {
                 List<object> objects;
-                if (s_Store.TryGetValue(obj.GetType(), out objects))
+                if (s_Store.TryGetValue(obj.GetType(), out objects) && objects.Remove(obj))
                 {
-                    objects.Remove(obj);
+                    Undo(() => objects.Add(obj));
                 }
-            });
+            }
         }
 
         public void BeginTransaction()
         {
-            m_Pending = new List<Action>();
+            m_Undo = new List<Action>();
         }
 
         public void CommitTransaction()
         {
-            List<Action> pending = m_Pending;
-            m_Pending = null;
-            lock (s_Lock)
-            {
-                pending.ForEach(a => a());
-            }
+            m_Undo = null;
         }
 
         public void RollbackTransaction()
         {
-            m_Pending = null;
+            List<Action> undo = m_Undo;
+            m_Undo = null;
+            lock (s_Lock)
+            {
+                undo.Reverse();
+                undo.ForEach(a => a());
+            }
         }
 
         public virtual void Dispose()
         {
-            m_Pending = null;
+            if (m_Undo != null)
+            {
+                RollbackTransaction();
+            }
         }
 
-        private void Run(Action change)
+        private void Undo(Action undo)
         {
-            if (m_Pending != null)
+            if (m_Undo != null)
             {
-                m_Pending.Add(change);
-                return;
-            }
-            lock (s_Lock)
-            {
-                change();
+                m_Undo.Add(undo);
             }
         }
 

@@ -1,18 +1,48 @@
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace GalveTix.Database.API
 {
     /// <summary>
-    /// One row of a result set, its values by column name.
+    /// A row of the database: its values by column name, which are the properties of a persistent
+    /// class, or the columns of a result set.
     /// </summary>
     public class DatabaseObject
     {
+        /// <summary>
+        /// What a save does with a row.
+        /// </summary>
+        public enum ModifyStates
+        {
+            Unchanged,
+            Added,
+            Updated,
+            Deleted
+        }
+
         private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
+
+        public ModifyStates ModifyState { get; set; }
 
         public object this[string columnName]
         {
-            get { return m_Values[columnName]; }
-            set { m_Values[columnName] = value; }
+            get
+            {
+                PropertyInfo property = GetType().GetProperty(columnName);
+                return property != null ? property.GetValue(this) : m_Values[columnName];
+            }
+            set
+            {
+                PropertyInfo property = GetType().GetProperty(columnName);
+                if (property != null)
+                {
+                    property.SetValue(this, value);
+                }
+                else
+                {
+                    m_Values[columnName] = value;
+                }
+            }
         }
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Web;
 using System.Web.Mvc;
 using GalveTix.Compliance.Database.API;
@@ -38,6 +40,32 @@ namespace Welrotec.Web.Core.Display
                 context.Items[OperatorIDKey] = operatorID = signedIn == null ? -1 : signedIn.ComplianceOperatorID;
             }
             return (int)operatorID;
+        }
+    
+        /// <summary>
+        /// Gives a request item a value until the returned object is disposed, when its former value comes back.
+        /// </summary>
+        public static IDisposable BeginPushRequestItem<T>(this HttpContextBase context, Expression<Func<RequestItems, T>> item, T value)
+        {
+            string key = typeof(RequestItems).FullName + "." + Conversion.GetExpressionText(item);
+            object former = context.Items[key];
+            context.Items[key] = value;
+            return new PushedRequestItem(() => context.Items[key] = former);
+        }
+
+        private sealed class PushedRequestItem : IDisposable
+        {
+            private readonly Action m_Pop;
+
+            public PushedRequestItem(Action pop)
+            {
+                m_Pop = pop;
+            }
+
+            public void Dispose()
+            {
+                m_Pop();
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 namespace Welrotec.Web.Data.ViewModels
 {
-    public class VendorHistoryListModel
+    public class VendorHistoryListModel : ComplianceHistoryI18N
     {
+        public int VendorID { get; set; }
     }
 }

@@ -2,5 +2,8 @@ namespace Welrotec.Web.Data.ViewModels
 {
     public class VendorListModel
     {
+        public int VendorID { get; set; }
+
+        public string Name { get; set; }
     }
 }

@@ -2,14 +2,10 @@ using GalveTix.Compliance.Logic.Core.API;
 using System;
 using System.Collections.Generic;
 using Welrotec.Web.Core.Models;
-using Welrotec.Web.Core.Platform;
 using Welrotec.Web.Core.Persistence;
-using Welrotec.Web.Core.Validation;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Services.SystemSettings;
-using Welrotec.Web.Logic.Validation.Rules;
 using GalveTix.Compliance.Database.API;
-using GalveTix.Compliance.InstallCount.Logic.API;
 using GalveTix.Compliance.Logic.Core.Impl;
 using DevExpress.Xpo;
 using GalveTix.Database.API;
@@ -17,10 +13,6 @@ using System.Linq;
 using Welrotec.Web.Core;
 using System.Linq.Expressions;
 using Welrotec.Common.Logging;
-using Welrotec.Web.Data.API;
-using Welrotec.Web.Logic.Converters;
-using Welrotec.Web.Data.Import;
-using GalveTix.Compliance.Data.API;
 
 namespace Welrotec.Web.Logic.Persistence
 {

@@ -17,7 +17,6 @@ using GalveTix.Database.Xpo;
 using Welrotec.Web.Logic.Services.CustomProperties;
 using Welrotec.Web.Logic.Properties;
 using Welrotec.Web.Core.Models;
-using Welrotec.Compliance.ComplianceAPIService.Common;
 using Welrotec.Web.Data.ViewModels.CustomProperties;
 using Welrotec.Web.Core.Display;
 using Welrotec.Web.Core.Caching;

@@ -7,7 +7,6 @@ using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services.SystemSettings;
 using GalveTix.Compliance.Database.API;
-using Welrotec.Xpo;
 
 namespace Welrotec.Web.Logic.Services.Vendors
 {

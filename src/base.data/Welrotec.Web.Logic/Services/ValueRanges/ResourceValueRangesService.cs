@@ -18,7 +18,7 @@ namespace Welrotec.Web.Logic.Services.ValueRanges
     /// </summary>
     public class ResourceValueRangesService : LogicServiceBase<IResourceValueRangesService>, IResourceValueRangesService
     {
-        private const string c_DataAssemblyNamespace = "Welrotec.Web.Data";
+        private const string c_DataAssemblyNamespace = "Welrotec.Web.Logic";
         private const string c_DataModelsNamespacePrefix = "Welrotec.Web.Data.ViewModels.";
         private const string c_DataResourceNamespacePrefix = "Welrotec.Web.Data.Resources.";
 

@@ -1,0 +1,37 @@
+using System;
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// One entry of the history of an object: its creation, a change of one of its properties, or its deletion.
+    /// </summary>
+    public class ComplianceHistory : DatabaseObject
+    {
+        [Key(true)]
+        public int ComplianceHistoryID { get; set; }
+
+        /// <summary>
+        /// The kind of object, such as "Vendor".
+        /// </summary>
+        public string ObjectType { get; set; }
+
+        public int ObjectID { get; set; }
+
+        /// <summary>
+        /// "Created", "Updated" or "Deleted".
+        /// </summary>
+        public string Action { get; set; }
+
+        public string PropertyName { get; set; }
+
+        public string OldValue { get; set; }
+
+        public string NewValue { get; set; }
+
+        public DateTime HistoryDate { get; set; }
+
+        public string OperatorLogin { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using GalveTix.Database.Xpo;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// The time zones.
+    /// </summary>
+    public class TimezoneTypeTable : TableBase<TimezoneType>
+    {
+        public TimezoneTypeTable(XpoSession session)
+            : base(session)
+        {
+        }
+
+        public TimezoneType GetByID(int timezoneTypeID)
+        {
+            return Session.GetObjectByKey<TimezoneType>(timezoneTypeID);
+        }
+    }
+}

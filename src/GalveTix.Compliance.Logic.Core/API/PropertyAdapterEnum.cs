@@ -1,0 +1,20 @@
+namespace GalveTix.Compliance.Logic.Core.API
+{
+    /// <summary>
+    /// The kinds of property adapters.
+    /// </summary>
+    public static class PropertyAdapterEnum
+    {
+        public enum AdapterTypes
+        {
+            MLManager,
+            Host,
+            Publisher,
+            User,
+            PolicyBreak,
+            PolicyRule,
+            UploadType,
+            MLOwner
+        }
+    }
+}

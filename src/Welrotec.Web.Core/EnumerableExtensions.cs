@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Welrotec.Web.Core
+{
+    public static class EnumerableExtensions
+    {
+        /// <summary>
+        /// The sequence, or an empty one where it is null.
+        /// </summary>
+        public static IEnumerable<T> EmptyIfNull<T>(this IEnumerable<T> source)
+        {
+            return source ?? Enumerable.Empty<T>();
+        }
+    }
+}

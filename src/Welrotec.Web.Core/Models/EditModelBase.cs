@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Welrotec.Web.Core.Models
+{
+    /// <summary>
+    /// An edit model with custom properties. It remembers the values it was loaded with, so that the
+    /// properties that the edit changed are known.
+    /// </summary>
+    public abstract class EditModelBase : IEditModel, ICustomProperties
+    {
+        private readonly Dictionary<string, object> m_CustomProperties = new Dictionary<string, object>();
+        private Dictionary<string, object> m_OriginalValues;
+
+        public void AddCustomProperty(string displayName, string propertyName, Type propertyType, object value, IEnumerable<Attribute> attributes = null)
+        {
+            m_CustomProperties[propertyName] = value;
+        }
+
+        public IDictionary<string, object> GetCustomProperties()
+        {
+            return m_CustomProperties;
+        }
+
+        public object GetPropertyValue(string propertyName)
+        {
+            object value;
+            if (m_CustomProperties.TryGetValue(propertyName, out value))
+            {
+                return value;
+            }
+            var property = GetType().GetProperty(propertyName);
+            return property == null ? null : property.GetValue(this);
+        }
+
+        /// <summary>
+        /// Sets the value of a property or of a custom property.
+        /// </summary>
+        public void SetPropertyValue(string propertyName, object value)
+        {
+            if (m_CustomProperties.ContainsKey(propertyName))
+            {
+                m_CustomProperties[propertyName] = value;
+            }
+            else
+            {
+                GetType().GetProperty(propertyName).SetValue(this, value);
+            }
+        }
+
+        /// <summary>
+        /// Whether the value differs from the one the model was loaded with (any value, where the model was not loaded).
+        /// </summary>
+        public bool HasPropertyChanged(string propertyName)
+        {
+            object original;
+            return !TryGetOriginalValue(propertyName, out original) || !Equals(original, GetPropertyValue(propertyName));
+        }
+
+        /// <summary>
+        /// Takes the current values as the ones the model was loaded with.
+        /// </summary>
+        public void AcceptChanges()
+        {
+            m_OriginalValues = GetType().GetProperties()
+                .Where(p => p.CanRead && p.GetIndexParameters().Length == 0 && Conversion.IsPrimitiveType(p.PropertyType))
+                .ToDictionary(p => p.Name, p => p.GetValue(this));
+            foreach (var customProperty in m_CustomProperties)
+            {
+                m_OriginalValues[customProperty.Key] = customProperty.Value;
+            }
+        }
+
+        /// <summary>
+        /// The value that the property had when the model was loaded.
+        /// </summary>
+        public bool TryGetOriginalValue(string propertyName, out object value)
+        {
+            value = null;
+            return m_OriginalValues != null && m_OriginalValues.TryGetValue(propertyName, out value);
+        }
+    }
+}

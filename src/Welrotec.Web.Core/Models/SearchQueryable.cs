@@ -1,0 +1,40 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Welrotec.Web.Core.Models
+{
+    /// <summary>
+    /// The rows of a query whose text values contain the search text (all rows where it is empty).
+    /// </summary>
+    public class SearchQueryable<T> : IEnumerable<T>
+    {
+        private readonly IQueryable<T> m_Query;
+        private readonly string m_SearchText;
+
+        public SearchQueryable(IQueryable<T> query, string searchText)
+        {
+            Ensure.ArgumentNotNull("query", query);
+            m_Query = query;
+            m_SearchText = searchText;
+        }
+
+        public IEnumerator<T> GetEnumerator()
+        {
+            if (String.IsNullOrWhiteSpace(m_SearchText))
+            {
+                return m_Query.GetEnumerator();
+            }
+            var textProperties = typeof(T).GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanRead).ToList();
+            return m_Query.AsEnumerable()
+                .Where(row => textProperties.Any(p => ((string)p.GetValue(row) ?? String.Empty).IndexOf(m_SearchText.Trim(), StringComparison.CurrentCultureIgnoreCase) >= 0))
+                .GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}

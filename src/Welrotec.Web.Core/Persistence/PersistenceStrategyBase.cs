@@ -1,0 +1,94 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.Linq;
+using System.Reflection;
+using GalveTix.Compliance.Database.API;
+using GalveTix.Database.Xpo;
+using Welrotec.Web.Core.Models;
+
+namespace Welrotec.Web.Core.Persistence
+{
+    /// <summary>
+    /// Base of the persistence strategies: the model's key (its property marked with
+    /// <see cref="KeyAttribute"/>) tells a new object from an existing one, and loaded edit models
+    /// remember their values so that a later save can be merged with others' changes.
+    /// </summary>
+    public abstract class PersistenceStrategyBase<TModel> : IPersistenceStrategy<TModel> where TModel : class
+    {
+        private static readonly PropertyInfo s_KeyProperty = typeof(TModel).GetProperties().FirstOrDefault(p => p.IsDefined(typeof(KeyAttribute), true));
+
+        protected PersistenceStrategyBase(IComplianceDatabaseLayer databaseLayer)
+            : this(databaseLayer, new MergeConcurrencyStrategy<TModel>())
+        {
+        }
+
+        protected PersistenceStrategyBase(IComplianceDatabaseLayer databaseLayer, IConcurrencyStrategy<TModel> concurrency)
+        {
+            Ensure.ArgumentNotNull("databaseLayer", databaseLayer);
+            Ensure.ArgumentNotNull("concurrency", concurrency);
+
+            DatabaseLayer = databaseLayer;
+            Concurrency = concurrency;
+        }
+
+        protected IComplianceDatabaseLayer DatabaseLayer { get; private set; }
+
+        protected XpoSession Session
+        {
+            get { return DatabaseLayer.GetXpoSession(); }
+        }
+
+        protected IConcurrencyStrategy<TModel> Concurrency { get; private set; }
+
+        public TModel LoadEmpty(int? type = null)
+        {
+            return Loaded(LoadEmptyCore(type));
+        }
+
+        public TModel Load(int key)
+        {
+            return Loaded(LoadCore(key));
+        }
+
+        public void Save(TModel model)
+        {
+            Ensure.ArgumentNotNull("model", model);
+
+            int key = s_KeyProperty == null ? 0 : Convert.ToInt32(s_KeyProperty.GetValue(model) ?? 0);
+            if (key == 0)
+            {
+                CreateCore(model);
+            }
+            else
+            {
+                UpdateCore(key, model);
+            }
+            Loaded(model);
+        }
+
+        public void Delete(int key)
+        {
+            DeleteCore(key);
+        }
+
+        protected abstract TModel LoadEmptyCore(int? type = null);
+
+        protected abstract TModel LoadCore(int key);
+
+        protected abstract void CreateCore(TModel model);
+
+        protected abstract void UpdateCore(int key, TModel model);
+
+        protected abstract void DeleteCore(int key);
+
+        private static TModel Loaded(TModel model)
+        {
+            var editModel = model as EditModelBase;
+            if (editModel != null)
+            {
+                editModel.AcceptChanges();
+            }
+            return model;
+        }
+    }
+}
