@@ -17,6 +17,26 @@ namespace GalveTix.Compliance.Database.API
 
         TimezoneTypeTable TimezoneType { get; }
 
+        OperatorTenantSettingTable OperatorTenantSetting { get; }
+
+        OperatorTaskTypeSettingTable OperatorTaskTypeSetting { get; }
+
+        ComplianceCultureTypeTable ComplianceCultureType { get; }
+
+        CurrentCultureTypeTable CurrentCultureType { get; }
+
+        CurrencyTable Currency { get; }
+
+        CurrencyI18NTable CurrencyI18N { get; }
+
+        CountryTable Country { get; }
+
+        CookieTable Cookie { get; }
+
+        ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; }
+
+        CompliancePredefinedSearchTable CompliancePredefinedSearch { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

@@ -17,5 +17,15 @@ namespace GalveTix.Compliance.Database.API
         /// The feature usage evidence of an Oracle option on an Oracle instance, one row per evidence.
         /// </summary>
         IList<DatabaseObject> GetOracleFeatureEvidences(int instanceId, int optionSoftwareTitleId);
+
+        /// <summary>
+        /// The current rate of the operator's default currency, else of the tenant's; of the given currency where one is given.
+        /// </summary>
+        CurrencyRateInfo CurrencyRateInfoGetUserDefault(int? currencyID);
+
+        /// <summary>
+        /// The log file that a task, or one step of a task, wrote.
+        /// </summary>
+        byte[] GetLogFileByTaskExecutionStep(bool isTask, int taskStepID);
     }
 }

@@ -1,6 +1,11 @@
+using System.Collections.Generic;
+
 namespace GalveTix.Compliance.Database.API
 {
-    public class NameIDInfoI18NCollection
+    /// <summary>
+    /// IDs with their names.
+    /// </summary>
+    public class NameIDInfoI18NCollection : List<NameIDInfoI18N>
     {
     }
 }

@@ -8,7 +8,8 @@ namespace GalveTix.Compliance.Database.API
     /// Access to the rows of one table of the compliance database.
     /// </summary>
     /// <typeparam name="TEntity">The persistent class of the table's rows.</typeparam>
-    public abstract class TableBase<TEntity>
+    /// <typeparam name="TCollection">The collection that holds a set of its rows.</typeparam>
+    public abstract class TableBase<TEntity, TCollection> where TCollection : List<TEntity>, new()
     {
         protected TableBase(XpoSession session)
         {
@@ -17,14 +18,40 @@ namespace GalveTix.Compliance.Database.API
 
         protected XpoSession Session { get; private set; }
 
-        public IList<TEntity> GetAll()
+        public TCollection GetAll()
         {
-            return Session.Query<TEntity>().ToList();
+            return Collect(Session.Query<TEntity>());
         }
 
         public void Save(TEntity entity)
         {
             Session.Save(entity);
+        }
+
+        public void SaveAll(IEnumerable<TEntity> entities)
+        {
+            foreach (TEntity entity in entities)
+            {
+                Session.Save(entity);
+            }
+        }
+
+        protected static TCollection Collect(IEnumerable<TEntity> rows)
+        {
+            var collection = new TCollection();
+            collection.AddRange(rows);
+            return collection;
+        }
+    }
+
+    /// <summary>
+    /// Access to the rows of one table of the compliance database, collected in lists.
+    /// </summary>
+    public abstract class TableBase<TEntity> : TableBase<TEntity, List<TEntity>>
+    {
+        protected TableBase(XpoSession session)
+            : base(session)
+        {
         }
     }
 }

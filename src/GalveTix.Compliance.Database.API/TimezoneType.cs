@@ -10,9 +10,10 @@ namespace GalveTix.Compliance.Database.API
         [Key]
         public int TimezoneTypeID { get; set; }
 
-        /// <summary>
-        /// The system's ID of the time zone, as <see cref="System.TimeZoneInfo.FindSystemTimeZoneById"/> takes it.
-        /// </summary>
         public string TimezoneID { get; set; }
+
+        public string ResourceName { get; set; }
+
+        public string DefaultValue { get; set; }
     }
 }

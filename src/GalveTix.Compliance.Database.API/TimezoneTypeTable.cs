@@ -5,7 +5,7 @@ namespace GalveTix.Compliance.Database.API
     /// <summary>
     /// The time zones.
     /// </summary>
-    public class TimezoneTypeTable : TableBase<TimezoneType>
+    public class TimezoneTypeTable : TableBase<TimezoneType, TimezoneTypeCollection>
     {
         public TimezoneTypeTable(XpoSession session)
             : base(session)

@@ -1,3 +1,5 @@
+using System;
+
 namespace Welrotec.Common.Logging
 {
     /// <summary>
@@ -9,6 +11,10 @@ namespace Welrotec.Common.Logging
 
         void Debug(string format, params object[] args);
 
+        void Trace(string format, params object[] args);
+
         void Warn(string format, params object[] args);
+
+        void Warn(Exception exception, string format, params object[] args);
     }
 }

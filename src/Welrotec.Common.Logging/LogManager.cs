@@ -39,9 +39,19 @@ namespace Welrotec.Common.Logging
                 Write(TraceEventType.Verbose, format, args);
             }
 
+            public void Trace(string format, params object[] args)
+            {
+                Write(TraceEventType.Verbose, format, args);
+            }
+
             public void Warn(string format, params object[] args)
             {
                 Write(TraceEventType.Warning, format, args);
+            }
+
+            public void Warn(Exception exception, string format, params object[] args)
+            {
+                Write(TraceEventType.Warning, format + " " + exception, args);
             }
 
             private void Write(TraceEventType eventType, string format, object[] args)

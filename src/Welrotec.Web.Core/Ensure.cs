@@ -15,5 +15,14 @@ namespace Welrotec.Web.Core
                 throw new ArgumentNullException(name);
             }
         }
+
+        /// <exception cref="ArgumentException">value is null or empty.</exception>
+        public static void ArgumentNotEmpty(string name, string value)
+        {
+            if (String.IsNullOrEmpty(value))
+            {
+                throw new ArgumentException(name + " must not be empty.", name);
+            }
+        }
     }
 }

@@ -9,11 +9,26 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private readonly XpoSession m_Session = new XpoSession();
 
+        static ComplianceDatabaseLayer()
+        {
+            ComplianceDatabase.EnsureCreated();
+        }
+
         public ComplianceDatabaseLayer()
         {
             Procedures = new ComplianceProcedures(this);
             ComplianceTenantSetting = new ComplianceTenantSettingTable(m_Session);
             TimezoneType = new TimezoneTypeTable(m_Session);
+            OperatorTenantSetting = new OperatorTenantSettingTable(m_Session);
+            OperatorTaskTypeSetting = new OperatorTaskTypeSettingTable(m_Session);
+            ComplianceCultureType = new ComplianceCultureTypeTable(m_Session);
+            CurrentCultureType = new CurrentCultureTypeTable(m_Session);
+            Currency = new CurrencyTable(m_Session);
+            CurrencyI18N = new CurrencyI18NTable(m_Session);
+            Country = new CountryTable(m_Session);
+            Cookie = new CookieTable(m_Session);
+            ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
+            CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
         }
 
         public IComplianceProcedures Procedures { get; private set; }
@@ -21,6 +36,26 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceTenantSettingTable ComplianceTenantSetting { get; private set; }
 
         public TimezoneTypeTable TimezoneType { get; private set; }
+
+        public OperatorTenantSettingTable OperatorTenantSetting { get; private set; }
+
+        public OperatorTaskTypeSettingTable OperatorTaskTypeSetting { get; private set; }
+
+        public ComplianceCultureTypeTable ComplianceCultureType { get; private set; }
+
+        public CurrentCultureTypeTable CurrentCultureType { get; private set; }
+
+        public CurrencyTable Currency { get; private set; }
+
+        public CurrencyI18NTable CurrencyI18N { get; private set; }
+
+        public CountryTable Country { get; private set; }
+
+        public CookieTable Cookie { get; private set; }
+
+        public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
+
+        public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
 
         public XpoSession GetXpoSession()
         {

@@ -33,6 +33,22 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
+        /// dbo.CurrencyRateInfoGetUserDefault
+        /// </summary>
+        public CurrencyRateInfo CurrencyRateInfoGetUserDefault(int? currencyID)
+        {
+            return ComplianceDatabase.CurrencyRateInfoGetUserDefault(m_Layer.GetXpoSession(), currencyID);
+        }
+
+        /// <summary>
+        /// dbo.GetLogFileByTaskExecutionStep
+        /// </summary>
+        public byte[] GetLogFileByTaskExecutionStep(bool isTask, int taskStepID)
+        {
+            throw new NotSupportedException("dbo.GetLogFileByTaskExecutionStep");
+        }
+
+        /// <summary>
         /// dbo.GetOracleFeatureEvidences
         /// </summary>
         public IList<DatabaseObject> GetOracleFeatureEvidences(int instanceId, int optionSoftwareTitleId)

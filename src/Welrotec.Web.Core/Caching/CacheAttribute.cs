@@ -9,13 +9,22 @@ namespace Welrotec.Web.Core.Caching
     public sealed class CacheAttribute : Attribute
     {
         public CacheAttribute(CacheScope scope, int durationSeconds)
+            : this(scope, durationSeconds, null)
+        {
+        }
+
+        /// <param name="dependencyKey">The key under which <see cref="CacheExtensions.Invalidate"/> removes the results.</param>
+        public CacheAttribute(CacheScope scope, int durationSeconds, string dependencyKey)
         {
             Scope = scope;
             DurationSeconds = durationSeconds;
+            DependencyKey = dependencyKey;
         }
 
         public CacheScope Scope { get; private set; }
 
         public int DurationSeconds { get; private set; }
+
+        public string DependencyKey { get; private set; }
     }
 }

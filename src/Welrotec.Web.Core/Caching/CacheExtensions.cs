@@ -102,7 +102,12 @@ namespace Welrotec.Web.Core.Caching
                     member = CultureInfo.CurrentUICulture.Name;
                     break;
                 case CacheScope.UserSession:
+                case CacheScope.Operator:
                     member = HttpContext.Current != null && HttpContext.Current.User != null ? HttpContext.Current.User.Identity.Name : String.Empty;
+                    break;
+                case CacheScope.Tenant:
+                case CacheScope.TenantSettings:
+                    member = GalveTix.Database.DatabaseTenantContext.ContextTenantUID;
                     break;
             }
             return c_Prefix + scope + "|" + member + "|";

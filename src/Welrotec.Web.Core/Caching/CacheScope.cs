@@ -23,6 +23,26 @@ namespace Welrotec.Web.Core.Caching
         /// <summary>
         /// The requests of the signed-in user.
         /// </summary>
-        UserSession
+        UserSession,
+
+        /// <summary>
+        /// The requests of the signed-in operator.
+        /// </summary>
+        Operator,
+
+        /// <summary>
+        /// The requests made for the same tenant.
+        /// </summary>
+        Tenant,
+
+        /// <summary>
+        /// The requests made for the same tenant, invalidated when its settings change.
+        /// </summary>
+        TenantSettings,
+
+        /// <summary>
+        /// Reference data, the same for all.
+        /// </summary>
+        Reference
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq.Expressions;
 
 namespace Welrotec.Web.Core.Configuration
 {
@@ -11,5 +12,21 @@ namespace Welrotec.Web.Core.Configuration
         /// The server's local time as a time in the operator's time zone.
         /// </summary>
         DateTime ConvertToOperatorTimeZoneFromLocal(DateTime localTime);
+
+        /// <summary>
+        /// The ID of the operator's time zone, else of the tenant's.
+        /// </summary>
+        string GetOperatorTenantDefaultTimezoneID();
+
+        /// <summary>
+        /// An operator setting by the name of its key in <see cref="ISystemSettingKeys"/>.
+        /// </summary>
+        T GetOperatorSetting<T>(string settingKey, T defaultValue);
+
+        T GetOperatorSetting<T>(Expression<Func<ISystemSettingKeys, T>> settingExpression, T defaultValue);
+
+        void SetOperatorSetting<T>(string settingKey, T settingValue);
+
+        void SetOperatorSetting<T>(Expression<Func<ISystemSettingKeys, T>> settingExpression, T settingValue);
     }
 }

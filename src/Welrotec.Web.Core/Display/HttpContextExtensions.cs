@@ -47,10 +47,24 @@ namespace Welrotec.Web.Core.Display
         /// </summary>
         public static IDisposable BeginPushRequestItem<T>(this HttpContextBase context, Expression<Func<RequestItems, T>> item, T value)
         {
-            string key = typeof(RequestItems).FullName + "." + Conversion.GetExpressionText(item);
+            string key = RequestItemKey(item);
             object former = context.Items[key];
             context.Items[key] = value;
             return new PushedRequestItem(() => context.Items[key] = former);
+        }
+
+        /// <summary>
+        /// The value of a request item, or its default value where the request has none.
+        /// </summary>
+        public static T GetRequestItem<T>(this HttpContextBase context, Expression<Func<RequestItems, T>> item)
+        {
+            object value = context.Items[RequestItemKey(item)];
+            return value is T ? (T)value : default(T);
+        }
+
+        private static string RequestItemKey(LambdaExpression item)
+        {
+            return typeof(RequestItems).FullName + "." + Conversion.GetExpressionText(item);
         }
 
         private sealed class PushedRequestItem : IDisposable

@@ -9,5 +9,10 @@ namespace Welrotec.Web.Core.Display
         /// Whether the request is binding a model's properties.
         /// </summary>
         public bool IsBinding { get; set; }
+
+        /// <summary>
+        /// What the controller that serves the request tells the logic.
+        /// </summary>
+        public IControllerData ControllerData { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using GalveTix.Compliance.Database.API;
 
 namespace Welrotec.Web.Core.Models
 {
@@ -14,6 +15,14 @@ namespace Welrotec.Web.Core.Models
             Key = key;
             ValueRange = valueRange.ToList();
             Value = ValueRange.Where(p => Equals(p.Key, key)).Select(p => p.Value).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// A key chosen from IDs with names, the names' default texts as the display values.
+        /// </summary>
+        public StringWithKey(T key, IEnumerable<NameIDInfoI18N> valueRange)
+            : this(key, valueRange.Select(i => new KeyValuePair<T, string>((T)(object)i.ID, i.DefaultValue)))
+        {
         }
 
         public StringWithKey(T key, string value)

@@ -12,7 +12,6 @@ using Welrotec.Common.Logging;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Caching;
 using Welrotec.Web.Core.Configuration;
-using Welrotec.Web.Core.Conversion;
 using Welrotec.Web.Core.Display;
 using Welrotec.Web.Core.Extensions;
 using Welrotec.Web.Core.Models;
@@ -81,8 +80,8 @@ namespace Welrotec.Web.Logic.Services.SystemSettings
         {
             log = LogManager.GetLogger<SystemSettingsService>();
 
-            var tongaTimeZone = NodaTime.DateTimeZoneProviders.Bcl.GetZoneOrNull("Tonga Standard Time"); // Used because it has the max offset
-            var daetlineTimeZone = NodaTime.DateTimeZoneProviders.Bcl.GetZoneOrNull("Dateline Standard Time");// Used because it has the min offset
+            var tongaTimeZone = NodaTime.DateTimeZoneProviders.Bcl.GetZoneOrNull("Tonga Standard Time") ?? DateTimeZone.ForOffset(Offset.FromHours(14)); // Used because it has the max offset
+            var daetlineTimeZone = NodaTime.DateTimeZoneProviders.Bcl.GetZoneOrNull("Dateline Standard Time") ?? DateTimeZone.ForOffset(Offset.FromHours(-12));// Used because it has the min offset
             var bufferTime = tongaTimeZone.MaxOffset.Ticks - daetlineTimeZone.MinOffset.Ticks;
             _maxTicksForConversion = DateTime.MaxValue.Ticks - bufferTime;
             _minTicksForConversion = DateTime.MinValue.Ticks + bufferTime;

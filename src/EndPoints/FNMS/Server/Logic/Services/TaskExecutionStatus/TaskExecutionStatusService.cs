@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Caching;
-using Welrotec.Web.Core.Threading;
 using Welrotec.Web.Data.ViewModels;
 using GalveTix.Compliance.Database.API;
-using GalveTix.Compliance.Logging;
 using Welrotec.Broker.Connections;
 using Welrotec.LicenseManagement;
 

@@ -1,0 +1,18 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// A hardware asset.
+    /// </summary>
+    public class Asset : DatabaseObject
+    {
+        [Key(true)]
+        public int AssetID { get; set; }
+
+        public string ShortDescription { get; set; }
+
+        public int? VendorID { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// Cookie consents of operators.
+    /// </summary>
+    public class ComplianceOperatorCookieConsentCollection : List<ComplianceOperatorCookieConsent>
+    {
+    }
+}

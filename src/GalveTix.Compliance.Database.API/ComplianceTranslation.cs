@@ -1,0 +1,20 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// The text of a resource string in one culture.
+    /// </summary>
+    public class ComplianceTranslation : DatabaseObject
+    {
+        [Key(true)]
+        public int ComplianceTranslationID { get; set; }
+
+        public string CultureType { get; set; }
+
+        public string ResourceString { get; set; }
+
+        public string ResourceValue { get; set; }
+    }
+}

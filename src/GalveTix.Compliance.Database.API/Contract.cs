@@ -1,0 +1,20 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// A contract with a vendor.
+    /// </summary>
+    public class Contract : DatabaseObject
+    {
+        [Key(true)]
+        public int ContractID { get; set; }
+
+        public string ContractNo { get; set; }
+
+        public string ContractName { get; set; }
+
+        public int? VendorID { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// The exchange rate of a currency from a date on.
+    /// </summary>
+    public class CurrencyRate : DatabaseObject
+    {
+        [Key(true)]
+        public int CurrencyRateID { get; set; }
+
+        public int CurrencyID { get; set; }
+
+        public decimal Rate { get; set; }
+
+        public DateTime EffectiveDate { get; set; }
+    }
+}

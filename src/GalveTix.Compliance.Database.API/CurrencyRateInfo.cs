@@ -1,0 +1,18 @@
+using System;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// The exchange rate of a currency from a date on.
+    /// </summary>
+    public class CurrencyRateInfo
+    {
+        public int CurrencyRateID { get; set; }
+
+        public int CurrencyID { get; set; }
+
+        public decimal Rate { get; set; }
+
+        public DateTime EffectiveDate { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+using System.Linq;
+using GalveTix.Database.Xpo;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// The currencies.
+    /// </summary>
+    public class CurrencyTable : TableBase<Currency>
+    {
+        public CurrencyTable(XpoSession session)
+            : base(session)
+        {
+        }
+
+        /// <summary>
+        /// The currency, or null.
+        /// </summary>
+        public Currency GetByID(int currencyID)
+        {
+            return Session.GetObjectByKey<Currency>(currencyID);
+        }
+    }
+}

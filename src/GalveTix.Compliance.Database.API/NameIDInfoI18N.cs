@@ -1,0 +1,25 @@
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// An ID with a name: the resource that translates it and the name's default text.
+    /// </summary>
+    public class NameIDInfoI18N
+    {
+        public NameIDInfoI18N()
+        {
+        }
+
+        public NameIDInfoI18N(int id, string resourceName, string defaultValue)
+        {
+            ID = id;
+            ResourceName = resourceName;
+            DefaultValue = defaultValue;
+        }
+
+        public int ID { get; set; }
+
+        public string ResourceName { get; set; }
+
+        public string DefaultValue { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// Settings of operators.
+    /// </summary>
+    public class OperatorTenantSettingCollection : List<OperatorTenantSetting>
+    {
+    }
+}

@@ -1,0 +1,68 @@
+// Stand-in for the product's SQL Server compliance database (part of the database stand-in in
+// stubs/ComplianceDatabase): creates the store once, with the reference rows of ComplianceDatabase.json,
+// and registers the database's views, table functions and stored procedures with XpoSession. Each
+// computes its answer from the stored rows. The partial files beside this one hold them by area.
+using System;
+using System.IO;
+using System.Linq;
+using System.Web;
+using GalveTix.Compliance.Database.API;
+using GalveTix.Database.Xpo;
+using Newtonsoft.Json.Linq;
+
+namespace GalveTix.Compliance.Database.Impl.API
+{
+    public static partial class ComplianceDatabase
+    {
+        private static readonly object s_Lock = new object();
+        private static bool s_Created;
+
+        /// <summary>
+        /// Creates the store, once per process.
+        /// </summary>
+        public static void EnsureCreated()
+        {
+            lock (s_Lock)
+            {
+                if (s_Created)
+                {
+                    return;
+                }
+                s_Created = true;
+                RegisterSettings();
+                RegisterVendors();
+                Seed(new XpoSession());
+            }
+        }
+
+        /// <summary>
+        /// The ID of the operator signed in to the current request, as the database takes it from the connection's context; null where none is.
+        /// </summary>
+        internal static int? CurrentOperatorID(XpoSession session)
+        {
+            HttpContext context = HttpContext.Current;
+            if (context == null || context.User == null)
+            {
+                return null;
+            }
+            string login = context.User.Identity.Name;
+            return session.Query<ComplianceOperator>().Where(o => o.OperatorLogin == login).Select(o => (int?)o.ComplianceOperatorID).FirstOrDefault();
+        }
+
+        private static void Seed(XpoSession session)
+        {
+            using (Stream stream = typeof(ComplianceDatabase).Assembly.GetManifestResourceStream("GalveTix.Compliance.Database.Impl.ComplianceDatabase.json"))
+            using (var reader = new StreamReader(stream))
+            {
+                foreach (JProperty table in JObject.Parse(reader.ReadToEnd()).Properties())
+                {
+                    Type entityType = typeof(IComplianceDatabaseLayer).Assembly.GetType("GalveTix.Compliance.Database.API." + table.Name, true);
+                    foreach (JToken row in table.Value)
+                    {
+                        session.Save(row.ToObject(entityType));
+                    }
+                }
+            }
+        }
+    }
+}

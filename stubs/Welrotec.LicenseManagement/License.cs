@@ -1,0 +1,27 @@
+// Stand-in for the product's licence (Welrotec.LicenseManagement): the licence check always refuses.
+// No licence is installed here, so no licence term is present or available; nothing can make one so.
+namespace Welrotec.LicenseManagement
+{
+    public sealed class License
+    {
+        private static readonly License s_Current = new License();
+
+        private License()
+        {
+            FNMSProductFull = new LicenseTerm();
+            FNMSProductAppRat = new LicenseTerm();
+        }
+
+        /// <summary>
+        /// The installed licence: here always one whose terms are all unavailable.
+        /// </summary>
+        public static License CurrentLicense
+        {
+            get { return s_Current; }
+        }
+
+        public LicenseTerm FNMSProductFull { get; private set; }
+
+        public LicenseTerm FNMSProductAppRat { get; private set; }
+    }
+}
