@@ -1,6 +1,11 @@
+using System.Collections.Generic;
+
 namespace GalveTix.Compliance.Database.API
 {
-    public class RightInfoCollection
+    /// <summary>
+    /// Rights.
+    /// </summary>
+    public class RightInfoCollection : List<RightInfo>
     {
     }
 }

@@ -1,4 +1,5 @@
 using System.Web;
+using GalveTix.Compliance.Security.Sso;
 
 namespace GalveTix.Compliance
 {
@@ -16,6 +17,18 @@ namespace GalveTix.Compliance
             {
                 HttpContext context = HttpContext.Current;
                 return context != null && context.User != null && context.User.Identity.IsAuthenticated ? context.User.Identity.Name : null;
+            }
+        }
+
+        /// <summary>
+        /// Whether the operator signed in through single sign-on of the software-as-a-service accounts.
+        /// </summary>
+        public static bool IsSaasUser
+        {
+            get
+            {
+                HttpContext context = HttpContext.Current;
+                return context != null && context.User != null && context.User.Identity is ISsoIdentity;
             }
         }
     }

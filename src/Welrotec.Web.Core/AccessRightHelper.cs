@@ -1,4 +1,5 @@
 using System.Web;
+using Welrotec.LicenseManagement;
 
 namespace Welrotec.Web.Core
 {
@@ -12,6 +13,14 @@ namespace Welrotec.Web.Core
         {
             HttpContext context = HttpContext.Current;
             return context != null && context.User != null && context.User.IsInRole(resourceName + "_" + action);
+        }
+
+        /// <summary>
+        /// Whether the installed licence makes the term, such as "FNMS full product", available.
+        /// </summary>
+        public static bool CheckLicenseTerm(string termName)
+        {
+            return License.CurrentLicense.GetTerm(termName).Available;
         }
     }
 }

@@ -20,6 +20,14 @@ namespace Welrotec.LicenseManagement
             get { return s_Current; }
         }
 
+        /// <summary>
+        /// The term of the name, such as "FNMS full product": never present or available here.
+        /// </summary>
+        public LicenseTerm GetTerm(string termName)
+        {
+            return new LicenseTerm();
+        }
+
         public LicenseTerm FNMSProductFull { get; private set; }
 
         public LicenseTerm FNMSProductAppRat { get; private set; }

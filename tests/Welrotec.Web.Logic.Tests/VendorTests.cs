@@ -3,6 +3,7 @@ using GalveTix.Compliance.Database.API;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Example;
+using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Xunit;
 
@@ -104,6 +105,21 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("sales@merge.example", saved.Email);
                 Assert.Equal("Merge Vendor", vendors.GetAllVendors().Single(v => v.VendorID == vendor.VendorId).Name);
             }
+        }
+
+        [Fact]
+        public void EachVendorPrivilegeGrantsTheVendorFeaturesUpToItsLevel()
+        {
+            AccessRight vendorRight = new VendorAccessRight().GetAccessRight();
+
+            Assert.Equal(new[] { "CMVendors_list", "CMVendors_read" }, Granted(vendorRight, PrivilegeType.ReadOnly));
+            Assert.Equal(new[] { "CMVendors_list", "CMVendors_read", "CMVendors_modify", "CMVendors_create" }, Granted(vendorRight, PrivilegeType.WritePublic));
+            Assert.Equal(5, Granted(vendorRight, PrivilegeType.Private).Length);
+        }
+
+        private static string[] Granted(AccessRight right, PrivilegeType privilege)
+        {
+            return right.FeatureSets[privilege].Where(f => f.AccessLevel == AccessFeatureState.Grant).Select(f => f.Name).ToArray();
         }
     }
 }

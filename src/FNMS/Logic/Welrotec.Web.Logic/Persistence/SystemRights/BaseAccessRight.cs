@@ -3,7 +3,6 @@
 using Welrotec.Web.Core;
 using Welrotec.Web.Data.ViewModels;
 using GalveTix.Compliance.Database.API;
-using GalveTix.Compliance.Logic.License.API;
 using System.Collections.Generic;
 using System.Text;
 

@@ -1,0 +1,15 @@
+namespace Welrotec.Web.Data.ViewModels
+{
+    /// <summary>
+    /// Whether a role may use a feature.
+    /// </summary>
+    public enum AccessFeatureState
+    {
+        Undefined,
+        Grant,
+        Deny,
+        Yes,
+        No,
+        Read_Write_Access_Allowed
+    }
+}
