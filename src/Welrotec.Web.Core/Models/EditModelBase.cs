@@ -35,21 +35,6 @@ namespace Welrotec.Web.Core.Models
         }
 
         /// <summary>
-        /// Sets the value of a property or of a custom property.
-        /// </summary>
-        public void SetPropertyValue(string propertyName, object value)
-        {
-            if (m_CustomProperties.ContainsKey(propertyName))
-            {
-                m_CustomProperties[propertyName] = value;
-            }
-            else
-            {
-                GetType().GetProperty(propertyName).SetValue(this, value);
-            }
-        }
-
-        /// <summary>
         /// Whether the value differs from the one the model was loaded with (any value, where the model was not loaded).
         /// </summary>
         public bool HasPropertyChanged(string propertyName)

@@ -32,22 +32,5 @@ namespace Welrotec.Web.Core.Models
     /// <typeparam name="TModel">The type of the rows.</typeparam>
     public class ListChanges<TKey, TModel>
     {
-        public ListChanges()
-        {
-            Added = new List<TModel>();
-            Updated = new Dictionary<TKey, TModel>();
-            Removed = new List<TKey>();
-        }
-
-        public List<TModel> Added { get; set; }
-
-        public Dictionary<TKey, TModel> Updated { get; set; }
-
-        public List<TKey> Removed { get; set; }
-
-        public bool HasChanges()
-        {
-            return Added.Any() || Updated.Any() || Removed.Any();
-        }
     }
 }
