@@ -24,12 +24,13 @@ namespace GalveTix.Compliance.Database.Impl.API
         public IList<SystemShutdownI18N> SystemShutdownI18NRemoveExpiredAndGetAll()
         {
             XpoSession session = m_Layer.GetXpoSession();
-            List<SystemShutdownI18N> messages = session.Query<SystemShutdownI18N>().ToList();
-            foreach (SystemShutdownI18N expired in messages.Where(m => m.ExpiryDate <= DateTime.UtcNow))
+            DateTime now = DateTime.UtcNow;
+            ILookup<bool, SystemShutdownI18N> messagesByExpiry = session.Query<SystemShutdownI18N>().ToLookup(m => m.ExpiryDate <= now);
+            foreach (SystemShutdownI18N expired in messagesByExpiry[true])
             {
                 session.Delete(expired);
             }
-            return messages.Where(m => m.ExpiryDate > DateTime.UtcNow).ToList();
+            return messagesByExpiry[false].ToList();
         }
 
         /// <summary>

@@ -27,8 +27,9 @@ namespace Welrotec.Web.Core.Models
                 return m_Query.GetEnumerator();
             }
             var textProperties = typeof(T).GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanRead).ToList();
+            string searchText = m_SearchText.Trim();
             return m_Query.AsEnumerable()
-                .Where(row => textProperties.Any(p => ((string)p.GetValue(row) ?? String.Empty).IndexOf(m_SearchText.Trim(), StringComparison.CurrentCultureIgnoreCase) >= 0))
+                .Where(row => textProperties.Any(p => ((string)p.GetValue(row) ?? String.Empty).IndexOf(searchText, StringComparison.CurrentCultureIgnoreCase) >= 0))
                 .GetEnumerator();
         }
 
