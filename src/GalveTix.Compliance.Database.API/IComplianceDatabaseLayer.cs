@@ -43,6 +43,11 @@ namespace GalveTix.Compliance.Database.API
         XpoSession GetXpoSession();
 
         /// <summary>
+        /// The session that this layer shares with its callers.
+        /// </summary>
+        XpoSession Session { get; }
+
+        /// <summary>
         /// A new private session.
         /// </summary>
         XpoSession CreateXpoSession();

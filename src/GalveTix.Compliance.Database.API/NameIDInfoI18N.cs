@@ -21,5 +21,13 @@ namespace GalveTix.Compliance.Database.API
         public string ResourceName { get; set; }
 
         public string DefaultValue { get; set; }
+
+        /// <summary>
+        /// The name as it is shown: its default text, the one language that the database holds.
+        /// </summary>
+        public string DisplayName
+        {
+            get { return DefaultValue; }
+        }
     }
 }

@@ -2,5 +2,10 @@ namespace GalveTix.Compliance.Database.API
 {
     public class SoftwareLicenseType
     {
+        public int SoftwareLicenseTypeID { get; set; }
+
+        public string TypeDefaultValue { get; set; }
+
+        public string TypeResourceName { get; set; }
     }
 }

@@ -62,6 +62,11 @@ namespace GalveTix.Compliance.Database.Impl.API
             return m_Session;
         }
 
+        public XpoSession Session
+        {
+            get { return m_Session; }
+        }
+
         public XpoSession CreateXpoSession()
         {
             return new XpoSession();

@@ -131,6 +131,15 @@ namespace DevExpress.Xpo
             }
         }
 
+        /// <summary>
+        /// Runs a stored procedure; its output parameters take the values that it sets. The in-memory
+        /// store holds no procedures: a session over a database with procedures overrides this.
+        /// </summary>
+        public virtual object ExecuteSprocParametrized(string sprocName, params DevExpress.Xpo.DB.SprocParameter[] parameters)
+        {
+            throw new NotSupportedException(sprocName);
+        }
+
         public virtual void Dispose()
         {
             if (m_Undo != null)

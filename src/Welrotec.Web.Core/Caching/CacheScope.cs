@@ -11,6 +11,11 @@ namespace Welrotec.Web.Core.Caching
         Global,
 
         /// <summary>
+        /// The whole application, as long as it runs.
+        /// </summary>
+        Application,
+
+        /// <summary>
         /// The requests made in the same culture.
         /// </summary>
         CurrentCulture,

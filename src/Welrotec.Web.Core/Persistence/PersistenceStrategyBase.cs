@@ -81,7 +81,7 @@ namespace Welrotec.Web.Core.Persistence
 
         protected abstract void DeleteCore(int key);
 
-        private static TModel Loaded(TModel model)
+        protected static TModel Loaded(TModel model)
         {
             var editModel = model as EditModelBase;
             if (editModel != null)

@@ -2,5 +2,6 @@ namespace Welrotec.Web.Data.ViewModels
 {
     public enum DocumentOwnerObjectType
     {
+        License,
     }
 }

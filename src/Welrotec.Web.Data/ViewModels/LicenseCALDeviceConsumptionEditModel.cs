@@ -2,5 +2,16 @@ namespace Welrotec.Web.Data.ViewModels
 {
     public class LicenseCALDeviceConsumptionEditModel
     {
+        public bool? Assigned { get; set; }
+
+        public int ComplianceComputerID { get; set; }
+
+        public int NumberAllocated { get; set; }
+
+        public string SoftwareLicenseAllocationStatus { get; set; }
+
+        public int SoftwareLicenseExemptionReasonID { get; set; }
+
+        public string UniqueID { get; set; }
     }
 }

@@ -1,6 +1,29 @@
+using Welrotec.Web.Core.Models;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     public class LicenseCreateFromTemplateModel
     {
+        public string ApplicationName { get; set; }
+
+        public string LicenseName { get; set; }
+
+        public StringWithKey<int> LicenseType { get; set; }
+
+        public StringWithKey<int> Maintenance { get; set; }
+
+        public string PublisherName { get; set; }
+
+        public StringWithKey<int> PurchaseType { get; set; }
+
+        public string PurchasingProgram { get; set; }
+
+        public int SelectedLicenseModelID { get; set; }
+
+        public bool SelectedPurchaseIDs { get; set; }
+
+        public int SelectedSoftwareTitleID { get; set; }
+
+        public int TemplateApplicationID { get; set; }
     }
 }

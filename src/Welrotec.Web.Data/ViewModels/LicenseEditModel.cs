@@ -1,6 +1,164 @@
+using System;
+using Welrotec.Web.Core.Models;
+
 namespace Welrotec.Web.Data.ViewModels
 {
-    public class LicenseEditModel
+    public class LicenseEditModel : EditModelBase
     {
+        public string AdditionalExternalUsers { get; set; }
+
+        public string AdditionalInfrequentUsers { get; set; }
+
+        public string AdditionalNormalUsers { get; set; }
+
+        public string AlternateNonInventoriedUsers { get; set; }
+
+        public CurrencyModel Amount { get; set; }
+
+        public bool ApplyUserLimitPerCore { get; set; }
+
+        public string AutoSynchronized { get; set; }
+
+        public LicenseEditModel_CALConsumptionDevice CALConsumptionDevice { get; set; } = new LicenseEditModel_CALConsumptionDevice();
+
+        public LicenseEditModel_CALConsumptionUser CALConsumptionUser { get; set; } = new LicenseEditModel_CALConsumptionUser();
+
+        public string CategoryGroupExID { get; set; }
+
+        public string CategoryPath { get; set; }
+
+        public LicenseEditModel_Compliance Compliance { get; set; } = new LicenseEditModel_Compliance();
+
+        public LicenseEditModel_ComputerConsumption ComputerConsumption { get; set; } = new LicenseEditModel_ComputerConsumption();
+
+        public LicenseEditModel_ConsumptionBySource ConsumptionBySource { get; set; } = new LicenseEditModel_ConsumptionBySource();
+
+        public LicenseEditModel_ContractUseRights ContractUseRights { get; set; } = new LicenseEditModel_ContractUseRights();
+
+        public bool CopyVersionEdition { get; set; }
+
+        public int CoresLimit { get; set; }
+
+        public string CreatedBy { get; set; }
+
+        public DateTime? CreationDate { get; set; }
+
+        public StringWithKey<int> Duration { get; set; }
+
+        public string Edition { get; set; }
+
+        public LicenseEditModel_EnterpriseConsumption EnterpriseConsumption { get; set; } = new LicenseEditModel_EnterpriseConsumption();
+
+        public DateTime? ExpiryDate { get; set; }
+
+        public string ExternalUser { get; set; }
+
+        public int Frequency { get; set; }
+
+        public string Ids { get; set; }
+
+        public string InfrequentUser { get; set; }
+
+        public LicenseEditModel_InstanceConsumption InstanceConsumption { get; set; } = new LicenseEditModel_InstanceConsumption();
+
+        public bool IsDeviceLicenseAllowVirtualApplications { get; set; }
+
+        public bool IsMultiEdit { get; set; }
+
+        public bool IsPvuModeEnabled { get; set; }
+
+        public bool IsReadOnly { get; set; }
+
+        public bool IsUserLicenseAllowVirtualApplications { get; set; }
+
+        public bool IsUserLicenseType { get; set; }
+
+        public string LastUpdatedBy { get; set; }
+
+        public DateTime? LastUpdatedDate { get; set; }
+
+        public string LegacyType { get; set; }
+
+        public string LicenseKey { get; set; }
+
+        public int LicenseType { get; set; }
+
+        public int LicenseTypeID { get; set; }
+
+        public StringWithKey<int> LifeCycle { get; set; }
+
+        public string ManuallySetComplianceStatus { get; set; }
+
+        public int MaximumSockets { get; set; }
+
+        public DateTime? MeasurementDate { get; set; }
+
+        public int MinimumProcessors { get; set; }
+
+        public string MinimumUsers { get; set; }
+
+        public string Name { get; set; }
+
+        public string Notes { get; set; }
+
+        public string Notifications { get; set; }
+
+        public LicenseEditModel_Ownership Ownership { get; set; } = new LicenseEditModel_Ownership();
+
+        public string PointsRuleSet { get; set; }
+
+        public int? PointsRuleSetID { get; set; }
+
+        public int ProcessorsLimit { get; set; }
+
+        public string Publisher { get; set; }
+
+        public int PublisherID { get; set; }
+
+        public CurrencyModel PurchasePrice { get; set; }
+
+        public StringWithKey<int> PurchasedAs { get; set; }
+
+        public string Recipient { get; set; }
+
+        public CurrencyModel ResalePrice { get; set; }
+
+        public string ResourcesConsumed { get; set; }
+
+        public StringWithKey<int> Restrict_OS { get; set; }
+
+        public DateTime? RetirementDate { get; set; }
+
+        public int RetirementReason { get; set; }
+
+        public int RuleType { get; set; }
+
+        public int RuleTypeID { get; set; }
+
+        public string SAPType { get; set; }
+
+        public string SaasManagerLicenseURL { get; set; }
+
+        public string SerialNumber { get; set; }
+
+        public bool ShowAllowMaintenanceToExpire { get; set; }
+
+        public bool ShowBreachReason { get; set; }
+
+        public int SoftwareLicenseID { get; set; }
+
+        public int? SoftwareLicenseMetricID { get; set; }
+
+        public int SoftwareLicenseTypeID { get; set; }
+
+        public string TierCode { get; set; }
+
+        public string TierType { get; set; }
+
+        public LicenseEditModel_UseRights UseRights { get; set; } = new LicenseEditModel_UseRights();
+
+        public LicenseEditModel_UserConsumption UserConsumption { get; set; } = new LicenseEditModel_UserConsumption();
+
+        public string Version { get; set; }
     }
 }

@@ -1,6 +1,42 @@
+using System;
+using Welrotec.Web.Core.Models;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     public class SoftwareLicenseProductEditModel
     {
+        public int CurrentSoftwareTitleID { get; set; }
+
+        public bool DowngradeEnabled { get; set; }
+
+        public int DowngradeToEditionID { get; set; }
+
+        public StringWithKey<int> DowngradeToEditionList { get; set; }
+
+        public int DowngradeToVersionID { get; set; }
+
+        public StringWithKey<int> DowngradeToVersionList { get; set; }
+
+        public bool InheritDowngradeFromContract { get; set; }
+
+        public bool InheritDowngradeFromContractID { get; set; }
+
+        public bool InheritDowngradeFromContractName { get; set; }
+
+        public bool InheritUpgradeFromContract { get; set; }
+
+        public bool InheritUpgradeFromContractID { get; set; }
+
+        public bool InheritUpgradeFromContractName { get; set; }
+
+        public int SoftwareTitleProductID { get; set; }
+
+        public int UpgradeEnabled { get; set; }
+
+        public int UpgradeToVersionID { get; set; }
+
+        public StringWithKey<int> UpgradeToVersionList { get; set; }
+
+        public DateTime? UpgradeUntilDate { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace Welrotec.Web.Data.ViewModels
 {
     public class SoftwareLicenseProductListModel
     {
+        public int SoftwareTitleProductID { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace Welrotec.Web.Data.ViewModels
 {
     public class UnlicensedAccessRelatedLicenseListModel
     {
+        public int SoftwareTitleID { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace Welrotec.Web.Data.ViewModels
 {
     public class UnlicensedInstallsRelatedLicenseListModel
     {
+        public int SoftwareTitleID { get; set; }
     }
 }

@@ -2,5 +2,8 @@ namespace Welrotec.Web.Data.ViewModels.Purchases
 {
     public class LicenseSearchModel
     {
+        public int SoftwareLicenseID { get; set; }
+
+        public string Type { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace Welrotec.Web.Data.ViewModels.Reports
 {
     public class ApplicationSearchModel
     {
+        public int SoftwareTitleID { get; set; }
     }
 }

@@ -12,6 +12,7 @@ using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
 using GalveTix.Compliance.Logic.Core.Impl;
 using GalveTix.Database;
+using GalveTix.Database.API;
 using Newtonsoft.Json;
 using Welrotec.Web.Logic.Properties;
 using Welrotec.Broker.Connections;

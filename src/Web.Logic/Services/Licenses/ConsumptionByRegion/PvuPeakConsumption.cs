@@ -5,7 +5,7 @@ using Welrotec.Web.Data;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Data.ViewModels.Licenses.PVU;
 using Welrotec.Web.Logic.Properties;
-using ManageSoft.Compliance.Database.API;
+using GalveTix.Compliance.Database.API;
 
 // ReSharper disable once CheckNamespace
 namespace Welrotec.Web.Logic.Services.Licenses.ConsumptionByRegion

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// Enterprise groups with their extended details.
+    /// </summary>
+    public class GroupExtendedCollection : List<GroupExtended>
+    {
+    }
+}

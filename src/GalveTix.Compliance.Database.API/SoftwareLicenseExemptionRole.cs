@@ -1,0 +1,18 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// How many devices of one role a licence exempts.
+    /// </summary>
+    public class SoftwareLicenseExemptionRole : DatabaseObject
+    {
+        [Key]
+        public int SoftwareLicenseExemptionRoleID { get; set; }
+
+        public int? ExemptionLimitNullable { get; set; }
+
+        public int ExemptionRoleID { get; set; }
+    }
+}

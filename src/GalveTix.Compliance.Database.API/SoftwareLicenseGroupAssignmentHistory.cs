@@ -1,0 +1,29 @@
+using System;
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// A change to the enterprise groups that a licence is assigned to.
+    /// </summary>
+    public class SoftwareLicenseGroupAssignmentHistory : DatabaseObject
+    {
+        [Key]
+        public int SoftwareLicenseGroupAssignmentHistoryID { get; set; }
+
+        public string Comments { get; set; }
+
+        public int FromGroupExID { get; set; }
+
+        public int GroupExID { get; set; }
+
+        public DateTime HistoryDate { get; set; }
+
+        public int NumberAdded { get; set; }
+
+        public int SoftwareLicenseGroupAssignmentHistoryTypeID { get; set; }
+
+        public int Total { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// A set of points rules by which a licence counts its consumption.
+    /// </summary>
+    public class SoftwareLicensePointsRuleSet : DatabaseObject
+    {
+        [Key]
+        public int SoftwareLicensePointsRuleSetID { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// The value of a custom property of a licence.
+    /// </summary>
+    public class SoftwareLicensePropertyValue : DatabaseObject
+    {
+        [Key]
+        public int SoftwareLicensePropertyValueID { get; set; }
+    }
+}

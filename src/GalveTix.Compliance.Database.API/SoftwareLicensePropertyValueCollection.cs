@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// Custom property values of licences.
+    /// </summary>
+    public class SoftwareLicensePropertyValueCollection : List<SoftwareLicensePropertyValue>
+    {
+    }
+}

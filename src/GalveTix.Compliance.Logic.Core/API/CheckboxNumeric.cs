@@ -1,0 +1,12 @@
+namespace GalveTix.Compliance.Logic.Core.API
+{
+    /// <summary>
+    /// A number that applies only where its box is checked.
+    /// </summary>
+    public class CheckboxNumeric
+    {
+        public bool CheckedValue { get; set; }
+
+        public bool? NumericValue { get; set; }
+    }
+}

@@ -1,0 +1,98 @@
+using System;
+
+namespace Welrotec.Web.Data.ViewModels
+{
+    /// <summary>
+    /// The use rights of a licence, as its edit model shows them.
+    /// </summary>
+    public class LicenseEditModel_UseRights
+    {
+        public bool AccessToComputerLicenseConsumesEntitlements { get; set; }
+
+        public bool AccessToUserLicenseConsumesEntitlements { get; set; }
+
+        public bool AllowIBMPVUSubCapacityFromNonILMT { get; set; }
+
+        public bool AlwaysInstalled_Computer { get; set; }
+
+        public bool AlwaysInstalled_User { get; set; }
+
+        public bool ConsumeOneLicenseForEveryProcessor { get; set; }
+
+        public bool CountIncludeInstallationOnHostOs { get; set; }
+
+        public string CoverInstallsOnVMInheritFromContractName { get; set; }
+
+        public int DowngradeRights { get; set; }
+
+        public string DowngradeToEdition { get; set; }
+
+        public string DowngradeToVersion { get; set; }
+
+        public string EligibleForUseWithCloudServiceProvider { get; set; }
+
+        public int IncludeUsersWith { get; set; }
+
+        public bool InheritDowngradeFromContractName { get; set; }
+
+        public bool InheritLicenseConsumptionFromContractName { get; set; }
+
+        public bool InheritLicenseMobilityFromContractName { get; set; }
+
+        public bool InheritProcessorLimitsFromContractName { get; set; }
+
+        public bool InheritUpgradeFromContractName { get; set; }
+
+        public bool LimitNumberOfVirtualInstalls { get; set; }
+
+        public int MaximumInstallations { get; set; }
+
+        public string MaximumVirtualCoresPerInstance { get; set; }
+
+        public string MaximumVirtualProcessorPerLicense { get; set; }
+
+        public int MaximumVmPerLicense { get; set; }
+
+        public int MinimumCoreLicensePerVm { get; set; }
+
+        public string MinimumDaysBeforeReassignment { get; set; }
+
+        public int MinimumProcessors { get; set; }
+
+        public string MultiUseInheritFromContractName { get; set; }
+
+        public int NumberOfCoresPerSocketLicense { get; set; }
+
+        public int NumberOfProcessors { get; set; }
+
+        public int PVUEntitlementLimit { get; set; }
+
+        public string PVULimitApplies { get; set; }
+
+        public string ReassignedToAnotherDevice { get; set; }
+
+        public string ReassignedToEndUser { get; set; }
+
+        public int ReportedUsagePeriod { get; set; }
+
+        public int RightOfMultipleUse { get; set; }
+
+        public int RightOfSecondUse { get; set; }
+
+        public int RightsOnVirtualMachinesAndHosts { get; set; }
+
+        public int RuleForVirtualApplications { get; set; }
+
+        public string SecondUsageInheritFromContractName { get; set; }
+
+        public bool ThirdPartyUsersMayUseLinkedApplications { get; set; }
+
+        public int UpgradeRights { get; set; }
+
+        public string UpgradeToVersion { get; set; }
+
+        public DateTime? UpgradeUntil { get; set; }
+
+        public string VmPerLicense { get; set; }
+    }
+}

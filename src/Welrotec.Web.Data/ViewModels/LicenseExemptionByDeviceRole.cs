@@ -1,0 +1,20 @@
+namespace Welrotec.Web.Data.ViewModels
+{
+    /// <summary>
+    /// How many devices of one role a licence exempts.
+    /// </summary>
+    public class LicenseExemptionByDeviceRole
+    {
+        public int ComplianceComputerRoleID { get; set; }
+
+        public string DefaultValue { get; set; }
+
+        public string ExemptionLimitOptions { get; set; }
+
+        public int LicenseExemptionRoleID { get; set; }
+
+        public string ManageLicenses { get; set; }
+
+        public bool Selected { get; set; }
+    }
+}

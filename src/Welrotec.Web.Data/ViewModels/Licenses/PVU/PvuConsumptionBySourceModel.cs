@@ -1,0 +1,9 @@
+namespace Welrotec.Web.Data.ViewModels.Licenses.PVU
+{
+    /// <summary>
+    /// PVU consumption of a licence by the source of its inventory.
+    /// </summary>
+    public class PvuConsumptionBySourceModel
+    {
+    }
+}
