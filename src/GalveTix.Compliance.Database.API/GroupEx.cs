@@ -1,7 +1,45 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
 namespace GalveTix.Compliance.Database.API
 {
-    public class GroupEx
+    /// <summary>
+    /// An enterprise group: a location, corporate unit, cost center, category or role, a node in the tree of its type.
+    /// </summary>
+    public class GroupEx : DatabaseObject
     {
-        public int GroupExID { get; set; }
+        [Key(true)]
+        public int GroupID { get; set; }
+
+        /// <summary>
+        /// The key of the node in its tree: its parent's key followed by its number and a dot, such as "1.4.".
+        /// </summary>
+        public string GroupExID { get; set; }
+
+        public string ParentGroupExID { get; set; }
+
+        public int GroupTypeID { get; set; }
+
+        /// <summary>
+        /// The name of the group.
+        /// </summary>
+        public string GroupCN { get; set; }
+
+        public string Comments { get; set; }
+
+        /// <summary>
+        /// The names of the groups from the root down to this one, joined by ":".
+        /// </summary>
+        public string Path { get; set; }
+
+        /// <summary>
+        /// The names of the groups from the root down to this one, joined by "/".
+        /// </summary>
+        public string TreePath { get; set; }
+
+        /// <summary>
+        /// The region of a location.
+        /// </summary>
+        public int? RegionID { get; set; }
     }
 }

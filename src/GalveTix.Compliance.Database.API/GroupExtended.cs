@@ -5,5 +5,11 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class GroupExtended
     {
+        public int GroupID { get; set; }
+
+        /// <summary>
+        /// The name of the group.
+        /// </summary>
+        public string GroupCN { get; set; }
     }
 }

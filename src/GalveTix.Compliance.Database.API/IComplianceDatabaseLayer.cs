@@ -37,6 +37,8 @@ namespace GalveTix.Compliance.Database.API
 
         CompliancePredefinedSearchTable CompliancePredefinedSearch { get; }
 
+        GroupExPathCultureTypeTable GroupExPathCultureType { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

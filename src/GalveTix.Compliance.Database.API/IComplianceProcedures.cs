@@ -27,5 +27,20 @@ namespace GalveTix.Compliance.Database.API
         /// The log file that a task, or one step of a task, wrote.
         /// </summary>
         byte[] GetLogFileByTaskExecutionStep(bool isTask, int taskStepID);
+
+        /// <summary>
+        /// The roles whose enterprise scope holds the group.
+        /// </summary>
+        GroupExtendedCollection GroupGetAllRolesInEnterpriseScopeFilterByGroupID(int groupID);
+
+        /// <summary>
+        /// Sets the region of the locations whose GroupExIDs the comma-separated list holds; returns how many it set.
+        /// </summary>
+        int AssignRegionToLocations(string groupIDs, int regionID);
+
+        /// <summary>
+        /// Clears the region of the locations whose GroupExIDs the comma-separated list holds; returns how many it cleared.
+        /// </summary>
+        int RemoveRegionFromLocations(string groupIDs);
     }
 }

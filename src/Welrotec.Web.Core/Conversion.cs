@@ -12,6 +12,20 @@ namespace Welrotec.Web.Core
     public static class Conversion
     {
         /// <summary>
+        /// The key of the parent of a node of a tree whose key is its parent's key followed by its own part and
+        /// the separator, such as "1.4." for "1.4.2."; null for a root.
+        /// </summary>
+        public static string GetParentKey(string key, char separator)
+        {
+            if (String.IsNullOrEmpty(key))
+            {
+                return null;
+            }
+            int end = key.TrimEnd(separator).LastIndexOf(separator);
+            return end < 0 ? null : key.Substring(0, end + 1);
+        }
+
+        /// <summary>
         /// The object that a JSON text describes.
         /// </summary>
         /// <param name="json">The JSON text.</param>

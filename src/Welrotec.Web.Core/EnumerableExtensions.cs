@@ -12,5 +12,13 @@ namespace Welrotec.Web.Core
         {
             return source ?? Enumerable.Empty<T>();
         }
+
+        /// <summary>
+        /// The rows of the query, run when they are read, as an enumerable of their type.
+        /// </summary>
+        public static IEnumerable<T> AsTypedEnumerable<T>(this IQueryable<T> source)
+        {
+            return source.AsEnumerable();
+        }
     }
 }

@@ -29,6 +29,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            GroupExPathCultureType = new GroupExPathCultureTypeTable(m_Session);
         }
 
         public IComplianceProcedures Procedures { get; private set; }
@@ -56,6 +57,8 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
+
+        public GroupExPathCultureTypeTable GroupExPathCultureType { get; private set; }
 
         public XpoSession GetXpoSession()
         {

@@ -56,5 +56,29 @@ namespace GalveTix.Compliance.Database.Impl.API
         {
             throw new NotSupportedException("dbo.GetOracleFeatureEvidences");
         }
+
+        /// <summary>
+        /// dbo.GroupGetAllRolesInEnterpriseScopeFilterByGroupID
+        /// </summary>
+        public GroupExtendedCollection GroupGetAllRolesInEnterpriseScopeFilterByGroupID(int groupID)
+        {
+            return ComplianceDatabase.GroupGetAllRolesInEnterpriseScopeFilterByGroupID(m_Layer.GetXpoSession(), groupID);
+        }
+
+        /// <summary>
+        /// dbo.AssignRegionToLocations
+        /// </summary>
+        public int AssignRegionToLocations(string groupIDs, int regionID)
+        {
+            return ComplianceDatabase.SetRegionOfLocations(m_Layer.GetXpoSession(), groupIDs, regionID);
+        }
+
+        /// <summary>
+        /// dbo.RemoveRegionFromLocations
+        /// </summary>
+        public int RemoveRegionFromLocations(string groupIDs)
+        {
+            return ComplianceDatabase.SetRegionOfLocations(m_Layer.GetXpoSession(), groupIDs, null);
+        }
     }
 }

@@ -5,9 +5,11 @@
 // database, a change is seen at once, also by the transaction that made it; a rollback takes back the
 // objects that the transaction stored and deleted, not the changed values of objects stored before it.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using DevExpress.Data.Filtering;
 using DevExpress.Xpo.Metadata;
 
 namespace DevExpress.Xpo
@@ -17,7 +19,24 @@ namespace DevExpress.Xpo
         private static readonly object s_Lock = new object();
         private static readonly Dictionary<Type, List<object>> s_Store = new Dictionary<Type, List<object>>();
 
+        private readonly Dictionary<Type, List<object>> m_Store;
         private List<Action> m_Undo;
+
+        /// <summary>
+        /// A session on the process-wide store.
+        /// </summary>
+        public Session()
+            : this(false)
+        {
+        }
+
+        /// <summary>
+        /// A session on the process-wide store, or on a store of its own (another database) that lives as long as the session.
+        /// </summary>
+        protected Session(bool ownStore)
+        {
+            m_Store = ownStore ? new Dictionary<Type, List<object>>() : s_Store;
+        }
 
         /// <summary>
         /// Whether a transaction is open on this session.
@@ -34,7 +53,7 @@ namespace DevExpress.Xpo
         {
             lock (s_Lock)
             {
-                return s_Store.Where(p => typeof(T).IsAssignableFrom(p.Key))
+                return m_Store.Where(p => typeof(T).IsAssignableFrom(p.Key))
                     .SelectMany(p => p.Value).Cast<T>().ToList().AsQueryable();
             }
         }
@@ -47,13 +66,21 @@ namespace DevExpress.Xpo
             lock (s_Lock)
             {
                 return Queryable.AsQueryable((System.Collections.IEnumerable)typeof(Enumerable).GetMethod("Cast").MakeGenericMethod(classType)
-                    .Invoke(null, new object[] { s_Store.Where(p => classType.IsAssignableFrom(p.Key)).SelectMany(p => p.Value).ToList() }));
+                    .Invoke(null, new object[] { m_Store.Where(p => classType.IsAssignableFrom(p.Key)).SelectMany(p => p.Value).ToList() }));
             }
         }
 
         public XPClassInfo GetClassInfo<T>()
         {
             return new XPClassInfo(typeof(T));
+        }
+
+        /// <summary>
+        /// The stored objects of the class, and of its subclasses, that meet the condition.
+        /// </summary>
+        public ICollection GetObjects(XPClassInfo classInfo, CriteriaOperator criteria)
+        {
+            return Query(classInfo.ClassType).Cast<object>().Where(o => criteria == null || criteria.Fit(o)).ToList();
         }
 
         public T GetObjectByKey<T>(object key)
@@ -66,7 +93,7 @@ namespace DevExpress.Xpo
             PropertyInfo keyProperty = GetKeyProperty(classType);
             lock (s_Lock)
             {
-                return s_Store.Where(p => classType.IsAssignableFrom(p.Key)).SelectMany(p => p.Value)
+                return m_Store.Where(p => classType.IsAssignableFrom(p.Key)).SelectMany(p => p.Value)
                     .FirstOrDefault(o => Equals(Convert.ChangeType(keyProperty.GetValue(o), keyProperty.PropertyType), Convert.ChangeType(key, keyProperty.PropertyType)));
             }
         }
@@ -79,9 +106,9 @@ namespace DevExpress.Xpo
             lock (s_Lock)
             {
                 List<object> objects;
-                if (!s_Store.TryGetValue(obj.GetType(), out objects))
+                if (!m_Store.TryGetValue(obj.GetType(), out objects))
                 {
-                    s_Store[obj.GetType()] = objects = new List<object>();
+                    m_Store[obj.GetType()] = objects = new List<object>();
                 }
                 if (objects.Contains(obj))
                 {
@@ -103,11 +130,19 @@ namespace DevExpress.Xpo
             lock (s_Lock)
             {
                 List<object> objects;
-                if (s_Store.TryGetValue(obj.GetType(), out objects) && objects.Remove(obj))
+                if (m_Store.TryGetValue(obj.GetType(), out objects) && objects.Remove(obj))
                 {
                     Undo(() => objects.Add(obj));
                 }
             }
+        }
+
+        /// <summary>
+        /// Drops the objects that the session has loaded. The in-memory store hands out its own objects and the
+        /// session keeps none apart, so there is nothing to drop.
+        /// </summary>
+        public void Clear()
+        {
         }
 
         public void BeginTransaction()

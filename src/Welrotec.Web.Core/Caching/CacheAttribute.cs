@@ -8,6 +8,14 @@ namespace Welrotec.Web.Core.Caching
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class CacheAttribute : Attribute
     {
+        /// <summary>
+        /// Results cached in the scope for as long as the cache keeps them.
+        /// </summary>
+        public CacheAttribute(CacheScope scope)
+            : this(scope, 0, null)
+        {
+        }
+
         public CacheAttribute(CacheScope scope, int durationSeconds)
             : this(scope, durationSeconds, null)
         {

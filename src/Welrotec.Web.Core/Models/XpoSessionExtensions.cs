@@ -1,5 +1,6 @@
 using System.Linq;
 using GalveTix.Database.Xpo;
+using Welrotec.Web.Data.ViewModels;
 
 namespace Welrotec.Web.Core.Models
 {
@@ -12,6 +13,25 @@ namespace Welrotec.Web.Core.Models
         public static void SetChangesTableFunction<T, TKey>(this XpoSession session, string tableFunction, ListChanges<TKey> changes, params object[] args)
         {
             session.OverrideTableName<T>(tableFunction, (args ?? new object[0]).Concat(new object[] { changes ?? new ListChanges<TKey>() }).ToArray());
+        }
+
+        /// <summary>
+        /// Makes <see cref="GroupTreeModel"/> read, in this session, the tree of the enterprise groups of the kinds chosen.
+        /// </summary>
+        public static void SetGroupExTableFunction(this XpoSession session, bool includeRoots, bool includeLocations, bool includeCorporateUnits, bool includeCostCenters, bool includeCategories, bool includeRoles)
+        {
+            session.OverrideTableName<GroupTreeModel>("dbo.Tree_GroupTreeModel({0}, {1}, {2}, {3}, {4}, {5})",
+                includeRoots, includeLocations, includeCorporateUnits, includeCostCenters, includeCategories, includeRoles);
+        }
+
+        /// <summary>
+        /// Makes <see cref="GroupTreeEditModel"/> read, in this session, the tree of the enterprise groups of one type.
+        /// </summary>
+        /// <param name="addingToId">The group being added to, as "GroupType|GroupId"; null for a new entry.</param>
+        /// <param name="includeAllRows">Whether the grid shows all rows, rather than those that it has opened.</param>
+        public static void SetGroupExEditTableFunction(this XpoSession session, int groupTypeId, string addingToId, bool includeAllRows)
+        {
+            session.OverrideTableName<GroupTreeEditModel>("dbo.Tree_GroupTreeEditModel({0}, {1}, {2})", groupTypeId, addingToId, includeAllRows);
         }
     }
 }

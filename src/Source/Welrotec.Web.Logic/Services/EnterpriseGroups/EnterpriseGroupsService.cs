@@ -15,7 +15,6 @@ using GalveTix.Database.Xpo;
 using System.Collections;
 using DevExpress.Data.Filtering;
 using Welrotec.Web.Core.Caching;
-using GalveTix.Compliance.Logic.Core.API.CustomView;
 
 namespace Welrotec.Web.Logic.Services.EnterpriseGroups
 {

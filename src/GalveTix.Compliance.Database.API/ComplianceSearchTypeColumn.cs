@@ -1,0 +1,21 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// A column that searches and reports can show, with the statement that lists the values it can take.
+    /// </summary>
+    public class ComplianceSearchTypeColumn : DatabaseObject
+    {
+        [Key(true)]
+        public int ComplianceSearchTypeColumnID { get; set; }
+
+        public string ColumnName { get; set; }
+
+        /// <summary>
+        /// The T-SQL statement whose rows (ID, DefaultName) are the values that the column can take.
+        /// </summary>
+        public string SelectOptionsSQL { get; set; }
+    }
+}
