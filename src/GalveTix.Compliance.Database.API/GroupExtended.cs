@@ -1,9 +1,19 @@
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
-    /// An enterprise group with its extended details.
+    /// A group with its tree and path; as a change to a member's groups, one to add or to remove.
     /// </summary>
     public class GroupExtended
     {
+        public int GroupID { get; set; }
+
+        public EGroupType GroupType { get; set; }
+
+        public string Path { get; set; }
+
+        /// <summary>
+        /// Whether the member is to be removed from the group, rather than added to it.
+        /// </summary>
+        public bool Remove { get; set; }
     }
 }

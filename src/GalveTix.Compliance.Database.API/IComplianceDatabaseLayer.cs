@@ -37,6 +37,33 @@ namespace GalveTix.Compliance.Database.API
 
         CompliancePredefinedSearchTable CompliancePredefinedSearch { get; }
 
+        ComplianceOperatorTable ComplianceOperator { get; }
+
+        ComplianceOperatorTenantTable ComplianceOperatorTenant { get; }
+
+        GroupExTable GroupEx { get; }
+
+        MemberExTable MemberEx { get; }
+
+        RoleI18NTable RoleI18N { get; }
+
+        SAMLConfigurationTable SAMLConfiguration { get; }
+
+        /// <summary>
+        /// Begins a transaction on the layer's session.
+        /// </summary>
+        void BeginTransaction();
+
+        /// <summary>
+        /// Commits the layer's transaction.
+        /// </summary>
+        void CommitTransaction();
+
+        /// <summary>
+        /// Rolls the layer's transaction back.
+        /// </summary>
+        void RollbackTransaction();
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

@@ -27,5 +27,30 @@ namespace GalveTix.Compliance.Database.API
         /// The log file that a task, or one step of a task, wrote.
         /// </summary>
         byte[] GetLogFileByTaskExecutionStep(bool isTask, int taskStepID);
+
+        /// <summary>
+        /// Enables or disables the operators.
+        /// </summary>
+        void ComplianceOperatorUpdateEnabledStateByOperatorIDs(int[] complianceOperatorIDs, bool isEnabled);
+
+        /// <summary>
+        /// The number of operators in the group whose login or name holds the filter text.
+        /// </summary>
+        int GroupMemberExtendedGetAllOperatorsByGroupIDCount(int groupID, string filter, bool includeDisabled, bool globalOperatorsOnly);
+
+        /// <summary>
+        /// The groups with the given IDs, and the roots of every group tree.
+        /// </summary>
+        GroupExCollection GroupExGetManyByIDWithRoots(string[] groupIDs);
+
+        /// <summary>
+        /// The business views that the operator may use: the roots of the group trees.
+        /// </summary>
+        GroupExtendedCollection GroupExtendedGetAccessibleBusinessView(bool restrictToOperatorScope);
+
+        /// <summary>
+        /// The most recent completed execution of a type of batch process, or null where none has completed.
+        /// </summary>
+        BatchProcessExecution GetMostRecentCompletedBatchProcessExecutionByType(int batchProcessTypeID);
     }
 }

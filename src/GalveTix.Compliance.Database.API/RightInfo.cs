@@ -1,7 +1,7 @@
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
-    /// A right: an action on a resource, such as "CMVendors_modify", which a role is granted or denied.
+    /// A right of a role or an operator: an action on a resource, granted or denied, within the scope of a group.
     /// </summary>
     public class RightInfo
     {
@@ -15,6 +15,21 @@ namespace GalveTix.Compliance.Database.API
             Action = action;
         }
 
+        public RightInfo(int roleID, string resourceName, string action, bool isDenied)
+            : this(resourceName, action)
+        {
+            RoleID = roleID;
+            RoleIDSpecified = true;
+            IsDenied = isDenied;
+        }
+
+        public RightInfo(int roleID, string resourceName, string action, bool isDenied, int scopeGroupID)
+            : this(roleID, resourceName, action, isDenied)
+        {
+            ScopeGroupID = scopeGroupID;
+            ScopeGroupIDSpecified = true;
+        }
+
         public string ResourceName { get; set; }
 
         public string Action { get; set; }
@@ -25,5 +40,19 @@ namespace GalveTix.Compliance.Database.API
         }
 
         public bool IsDenied { get; set; }
+
+        /// <summary>
+        /// The role that holds the right.
+        /// </summary>
+        public int RoleID { get; set; }
+
+        public bool RoleIDSpecified { get; set; }
+
+        /// <summary>
+        /// The group within which the right holds.
+        /// </summary>
+        public int ScopeGroupID { get; set; }
+
+        public bool ScopeGroupIDSpecified { get; set; }
     }
 }

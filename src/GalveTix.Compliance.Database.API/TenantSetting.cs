@@ -10,5 +10,25 @@ namespace GalveTix.Compliance.Database.API
         public const int GalveTix_Tenant_Timezone = 138;
 
         public const int GalveTix_Discovery_WebAPIRequestLimitPerUser = 190;
+
+        /// <summary>
+        /// The tenant's account in FlexNet Operations On Demand.
+        /// </summary>
+        public const int AccountID = 401;
+
+        /// <summary>
+        /// The tenant's Valbevo ID in FlexNet Operations On Demand.
+        /// </summary>
+        public const int FNO_VALBEVO_ID = 402;
+
+        /// <summary>
+        /// Whether the usage of every instance is shown (1) rather than of those in the operator's scope.
+        /// </summary>
+        public const int COMPLETE_USAGE = 403;
+
+        /// <summary>
+        /// Whether the dashboard's access rights have been reset to the whole enterprise (1).
+        /// </summary>
+        public const int ACCESS_RIGHTS_RESET = 404;
     }
 }

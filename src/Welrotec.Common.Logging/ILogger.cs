@@ -16,5 +16,11 @@ namespace Welrotec.Common.Logging
         void Warn(string format, params object[] args);
 
         void Warn(Exception exception, string format, params object[] args);
+
+        void Info(string format, params object[] args);
+
+        void Error(string format, params object[] args);
+
+        void Error(Exception exception, string format, params object[] args);
     }
 }

@@ -54,6 +54,21 @@ namespace Welrotec.Common.Logging
                 Write(TraceEventType.Warning, format + " " + exception, args);
             }
 
+            public void Info(string format, params object[] args)
+            {
+                Write(TraceEventType.Information, format, args);
+            }
+
+            public void Error(string format, params object[] args)
+            {
+                Write(TraceEventType.Error, format, args);
+            }
+
+            public void Error(Exception exception, string format, params object[] args)
+            {
+                Write(TraceEventType.Error, format + " " + exception, args);
+            }
+
             private void Write(TraceEventType eventType, string format, object[] args)
             {
                 if (s_Source.Switch.ShouldTrace(eventType))

@@ -16,6 +16,24 @@ namespace Welrotec.Web.Core
             }
         }
 
+        /// <exception cref="InvalidOperationException">value is null.</exception>
+        public static void NotNull<T>(string name, T value)
+        {
+            if (value == null)
+            {
+                throw new InvalidOperationException(name + " must not be null.");
+            }
+        }
+
+        /// <exception cref="ArgumentOutOfRangeException">value is not greater than zero.</exception>
+        public static void ArgumentPositive(string name, int? value)
+        {
+            if (value == null || value <= 0)
+            {
+                throw new ArgumentOutOfRangeException(name, value, name + " must be positive.");
+            }
+        }
+
         /// <exception cref="ArgumentException">value is null or empty.</exception>
         public static void ArgumentNotEmpty(string name, string value)
         {

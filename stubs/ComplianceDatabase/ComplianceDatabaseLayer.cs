@@ -1,11 +1,12 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
 // stubs/ComplianceDatabase): the database layer over the in-memory store.
 using GalveTix.Compliance.Database.API;
+using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
-    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer
+    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction
     {
         private readonly XpoSession m_Session = new XpoSession();
 
@@ -29,6 +30,12 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            ComplianceOperator = new ComplianceOperatorTable(m_Session);
+            ComplianceOperatorTenant = new ComplianceOperatorTenantTable(m_Session);
+            GroupEx = new GroupExTable(m_Session);
+            MemberEx = new MemberExTable(m_Session);
+            RoleI18N = new RoleI18NTable(m_Session);
+            SAMLConfiguration = new SAMLConfigurationTable(m_Session);
         }
 
         public IComplianceProcedures Procedures { get; private set; }
@@ -56,6 +63,39 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
+
+        public ComplianceOperatorTable ComplianceOperator { get; private set; }
+
+        public ComplianceOperatorTenantTable ComplianceOperatorTenant { get; private set; }
+
+        public GroupExTable GroupEx { get; private set; }
+
+        public MemberExTable MemberEx { get; private set; }
+
+        public RoleI18NTable RoleI18N { get; private set; }
+
+        public SAMLConfigurationTable SAMLConfiguration { get; private set; }
+
+        public void BeginTransaction()
+        {
+            m_Session.BeginTransaction();
+        }
+
+        public void CommitTransaction()
+        {
+            m_Session.CommitTransaction();
+        }
+
+        public void RollbackTransaction()
+        {
+            m_Session.RollbackTransaction();
+        }
+
+        public DatabaseTransactionScope DoTransaction()
+        {
+            m_Session.BeginTransaction();
+            return new DatabaseTransactionScope(m_Session.CommitTransaction, m_Session.RollbackTransaction);
+        }
 
         public XpoSession GetXpoSession()
         {

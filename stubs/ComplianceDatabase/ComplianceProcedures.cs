@@ -50,6 +50,65 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
+        /// dbo.ComplianceOperatorUpdateEnabledStateByOperatorIDs
+        /// </summary>
+        public void ComplianceOperatorUpdateEnabledStateByOperatorIDs(int[] complianceOperatorIDs, bool isEnabled)
+        {
+            XpoSession session = m_Layer.GetXpoSession();
+            foreach (ComplianceOperator complianceOperator in session.Query<ComplianceOperator>().Where(o => complianceOperatorIDs.Contains(o.ComplianceOperatorID)).ToList())
+            {
+                complianceOperator.IsEnabled = isEnabled;
+                session.Save(complianceOperator);
+            }
+        }
+
+        /// <summary>
+        /// dbo.GroupMemberExtendedGetAllOperatorsByGroupIDCount
+        /// </summary>
+        public int GroupMemberExtendedGetAllOperatorsByGroupIDCount(int groupID, string filter, bool includeDisabled, bool globalOperatorsOnly)
+        {
+            XpoSession session = m_Layer.GetXpoSession();
+            var memberIDs = new HashSet<int>(session.Query<MemberEx>().Where(m => m.GroupID == groupID && m.TargetTypeID == ComplianceDatabase.OperatorTargetTypeID).Select(m => m.TargetID));
+            return session.Query<ComplianceOperator>().Count(o => memberIDs.Contains(o.ComplianceOperatorID)
+                && (includeDisabled || o.IsEnabled)
+                && (!globalOperatorsOnly || o.GlobalOperator)
+                && (String.IsNullOrEmpty(filter) || (o.OperatorLogin ?? String.Empty).IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0 || (o.OperatorName ?? String.Empty).IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0));
+        }
+
+        /// <summary>
+        /// dbo.GroupExGetManyByIDWithRoots
+        /// </summary>
+        public GroupExCollection GroupExGetManyByIDWithRoots(string[] groupIDs)
+        {
+            var ids = new HashSet<string>(groupIDs ?? new string[0]);
+            var groups = new GroupExCollection();
+            groups.AddRange(m_Layer.GetXpoSession().Query<GroupEx>().Where(g => ids.Contains(g.GroupID.ToString()) || ComplianceDatabase.IsTreeRoot(g)));
+            return groups;
+        }
+
+        /// <summary>
+        /// dbo.GroupExtendedGetAccessibleBusinessView
+        /// </summary>
+        public GroupExtendedCollection GroupExtendedGetAccessibleBusinessView(bool restrictToOperatorScope)
+        {
+            var views = new GroupExtendedCollection();
+            views.AddRange(m_Layer.GetXpoSession().Query<GroupEx>().Where(ComplianceDatabase.IsTreeRoot)
+                .Select(g => new GroupExtended { GroupID = g.GroupID, GroupType = (EGroupType)g.GroupTypeID, Path = g.Path }));
+            return views;
+        }
+
+        /// <summary>
+        /// dbo.GetMostRecentCompletedBatchProcessExecutionByType
+        /// </summary>
+        public BatchProcessExecution GetMostRecentCompletedBatchProcessExecutionByType(int batchProcessTypeID)
+        {
+            return m_Layer.GetXpoSession().Query<BatchProcessExecution>()
+                .Where(e => e.BatchProcessTypeID == batchProcessTypeID && e.EndDate != null)
+                .OrderByDescending(e => e.EndDate)
+                .FirstOrDefault();
+        }
+
+        /// <summary>
         /// dbo.GetOracleFeatureEvidences
         /// </summary>
         public IList<DatabaseObject> GetOracleFeatureEvidences(int instanceId, int optionSoftwareTitleId)

@@ -35,6 +35,16 @@ namespace GalveTix.Compliance.Database.API
             {
                 get { return s_None; }
             }
+
+            public bool IsUnlimited
+            {
+                get { return false; }
+            }
+
+            public int Limit
+            {
+                get { return 0; }
+            }
         }
     }
 }

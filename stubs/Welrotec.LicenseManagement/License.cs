@@ -28,6 +28,14 @@ namespace Welrotec.LicenseManagement
             return new LicenseTerm();
         }
 
+        /// <summary>
+        /// The name of the licensed product: none here, as no licence is installed.
+        /// </summary>
+        public string GetProductName()
+        {
+            return string.Empty;
+        }
+
         public LicenseTerm FNMSProductFull { get; private set; }
 
         public LicenseTerm FNMSProductAppRat { get; private set; }

@@ -8,5 +8,15 @@ namespace GalveTix.Compliance.Database.API.Cognos
     public interface ICognosRole
     {
         IList<string> Resources { get; }
+
+        /// <summary>
+        /// Whether any number of operators may hold the role.
+        /// </summary>
+        bool IsUnlimited { get; }
+
+        /// <summary>
+        /// How many operators may hold the role.
+        /// </summary>
+        int Limit { get; }
     }
 }

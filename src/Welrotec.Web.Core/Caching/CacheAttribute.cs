@@ -8,6 +8,11 @@ namespace Welrotec.Web.Core.Caching
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class CacheAttribute : Attribute
     {
+        public CacheAttribute(CacheScope scope)
+            : this(scope, 0, null)
+        {
+        }
+
         public CacheAttribute(CacheScope scope, int durationSeconds)
             : this(scope, durationSeconds, null)
         {

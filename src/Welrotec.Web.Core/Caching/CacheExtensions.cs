@@ -102,6 +102,7 @@ namespace Welrotec.Web.Core.Caching
                     member = CultureInfo.CurrentUICulture.Name;
                     break;
                 case CacheScope.UserSession:
+                case CacheScope.Session:
                 case CacheScope.Operator:
                     member = HttpContext.Current != null && HttpContext.Current.User != null ? HttpContext.Current.User.Identity.Name : String.Empty;
                     break;

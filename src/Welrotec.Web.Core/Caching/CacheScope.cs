@@ -48,6 +48,16 @@ namespace Welrotec.Web.Core.Caching
         /// <summary>
         /// Reference data, the same for all.
         /// </summary>
-        Reference
+        Reference,
+
+        /// <summary>
+        /// The requests of the signed-in user's session.
+        /// </summary>
+        Session,
+
+        /// <summary>
+        /// The whole server, for every tenant and user.
+        /// </summary>
+        Server
     }
 }

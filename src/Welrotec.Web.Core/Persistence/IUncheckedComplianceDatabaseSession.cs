@@ -9,5 +9,10 @@ namespace Welrotec.Web.Core.Persistence
     public interface IUncheckedComplianceDatabaseSession : IDisposable
     {
         IComplianceDatabaseLayer Layer { get; }
+
+        /// <summary>
+        /// The session of the layer.
+        /// </summary>
+        GalveTix.Database.Xpo.XpoSession Session { get; }
     }
 }

@@ -14,6 +14,11 @@ namespace Welrotec.Web.Core.Persistence
 
         public IComplianceDatabaseLayer Layer { get; private set; }
 
+        public GalveTix.Database.Xpo.XpoSession Session
+        {
+            get { return Layer.Session; }
+        }
+
         public void Dispose()
         {
             Layer.Dispose();

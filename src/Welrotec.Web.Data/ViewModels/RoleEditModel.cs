@@ -1,6 +1,27 @@
+using System.Collections.Generic;
+
 namespace Welrotec.Web.Data.ViewModels
 {
+    /// <summary>
+    /// A role, as edited.
+    /// </summary>
     public class RoleEditModel
     {
+        public int RoleID { get; set; }
+
+        public string RoleName { get; set; }
+
+        public string Description { get; set; }
+
+        public bool IsBuiltIn { get; set; }
+
+        public int CopiedGroupId { get; set; }
+
+        public List<AccessRight> RoleAccessRights { get; set; }
+
+        /// <summary>
+        /// The groups to whose members the role's rights are limited.
+        /// </summary>
+        public RoleOwnershipModel Ownership { get; set; } = new RoleOwnershipModel();
     }
 }

@@ -9,9 +9,7 @@ using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Data.ViewModels.CognosLicense;
 
 using Welrotec.Web.Logic.Persistence;
-using Welrotec.Web.Resources;
 using Welrotec.Web.Logic.Services.Security;
-using GalveTix.Compliance.ComplianceDatabase.Enums;
 using GalveTix.Compliance.Logic.Core.Impl;
 using GalveTix.Compliance.Logic.Core.API;
 using GalveTix.Compliance.Database.API.Cognos;

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// A set of groups.
+    /// </summary>
+    public class GroupExCollection : List<GroupEx>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+// Part of the stand-in for the beacon broker (Welrotec.Broker): the kinds of connection to it.
+namespace Welrotec.Broker.Connections
+{
+    /// <summary>
+    /// The kind of connection made to the broker.
+    /// </summary>
+    public enum ConnectionType
+    {
+        Admin
+    }
+}

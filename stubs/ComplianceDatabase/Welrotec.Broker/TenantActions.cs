@@ -1,0 +1,45 @@
+// Stand-in for the beacon broker (Welrotec.Broker): its tenant actions, for an installation of one tenant.
+// Compiled into the logic assembly, beside the database stand-in, as it answers in the program's types.
+using GalveTix.Compliance.Security.Sso;
+
+namespace Welrotec.Broker.Connections
+{
+    public sealed class TenantActions
+    {
+        internal TenantActions()
+        {
+        }
+
+        /// <summary>
+        /// Whether the installation serves several tenants: never here.
+        /// </summary>
+        public bool IsMultiTenantSystem()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Whether the installation is the global part of a multi-tenant system: never here.
+        /// </summary>
+        public bool IsMultiTenantGlobal()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Whether the installation runs in the cloud: never here.
+        /// </summary>
+        public bool IsCloudConfiguration()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// The tenant of the UID: none here, as the one tenant of the installation is not registered with a broker.
+        /// </summary>
+        public ITenantInfo LookupTenant(string tenantUID, ConnectionType connectionType)
+        {
+            return null;
+        }
+    }
+}
