@@ -1,7 +1,7 @@
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
-    /// An enterprise group with its extended details.
+    /// A group with its tree and path; as a change to a member's groups, one to add or to remove.
     /// </summary>
     public class GroupExtended
     {
@@ -11,5 +11,14 @@ namespace GalveTix.Compliance.Database.API
         /// The name of the group.
         /// </summary>
         public string GroupCN { get; set; }
+
+        public EGroupType GroupType { get; set; }
+
+        public string Path { get; set; }
+
+        /// <summary>
+        /// Whether the member is to be removed from the group, rather than added to it.
+        /// </summary>
+        public bool Remove { get; set; }
     }
 }

@@ -32,6 +32,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterSettings();
                 RegisterVendors();
                 RegisterEnterpriseGroups();
+                RegisterAccounts();
                 Seed(new XpoSession());
             }
         }
