@@ -10,5 +10,9 @@ namespace GalveTix.Compliance.Database.API
     {
         [Key]
         public int ComplianceUserID { get; set; }
+
+        public string Domain { get; set; }
+
+        public string UserName { get; set; }
     }
 }

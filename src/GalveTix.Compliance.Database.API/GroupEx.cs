@@ -44,17 +44,6 @@ namespace GalveTix.Compliance.Database.API
         /// </summary>
         public int? RegionID { get; set; }
 
-        /// The group's key in its tree, such as <c>5.1.</c>.
-        /// </summary>
-        public string GroupExID { get; set; }
-
-        /// <summary>
-        /// The tree of the group, an <see cref="EGroupType"/>.
-        /// </summary>
-        public int GroupTypeID { get; set; }
-
-        public string Path { get; set; }
-
         public string NameResourceName { get; set; }
 
         /// <summary>

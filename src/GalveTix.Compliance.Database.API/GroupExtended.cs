@@ -19,6 +19,11 @@ namespace GalveTix.Compliance.Database.API
         /// <summary>
         /// Whether the member is to be removed from the group, rather than added to it.
         /// </summary>
+
+        public string GroupExID { get; set; }
+
+        public bool IsBusinessView { get; set; }
+
         public bool Remove { get; set; }
     }
 }

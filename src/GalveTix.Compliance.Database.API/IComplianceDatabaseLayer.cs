@@ -66,6 +66,46 @@ namespace GalveTix.Compliance.Database.API
         /// </summary>
         void RollbackTransaction();
 
+        SoftwareLicenseAllocationTable SoftwareLicenseAllocation { get; }
+
+        BeaconPolicyPropertyValueTable BeaconPolicyPropertyValue { get; }
+
+        DocumentTable Document { get; }
+
+        InstanceUserTable InstanceUser { get; }
+
+        PurchaseProgramTable PurchaseProgram { get; }
+
+        SoftwareLicenseTable SoftwareLicense { get; }
+
+        SoftwareLicenseCloudServiceProviderTable SoftwareLicenseCloudServiceProvider { get; }
+
+        SoftwareLicenseDefinitionTable SoftwareLicenseDefinition { get; }
+
+        SoftwareLicenseExemptionReasonInfoTable SoftwareLicenseExemptionReasonInfo { get; }
+
+        SoftwareLicenseExemptionRoleTable SoftwareLicenseExemptionRole { get; }
+
+        SoftwareLicenseKeyTable SoftwareLicenseKey { get; }
+
+        SoftwareLicenseMetricInfoTable SoftwareLicenseMetricInfo { get; }
+
+        SoftwareLicensePointsRuleSetTable SoftwareLicensePointsRuleSet { get; }
+
+        SoftwareLicensePurchaseTypeTable SoftwareLicensePurchaseType { get; }
+
+        SoftwareLicenseTypeTable SoftwareLicenseType { get; }
+
+        SoftwareLicenseTypeChangeProposalTable SoftwareLicenseTypeChangeProposal { get; }
+
+        SoftwareLicenseUseRightProposalTable SoftwareLicenseUseRightProposal { get; }
+
+        SoftwareTitleLicenseTable SoftwareTitleLicense { get; }
+
+        SoftwareTitleLicenseProposalTable SoftwareTitleLicenseProposal { get; }
+
+        TenantTable Tenant { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

@@ -46,7 +46,7 @@ namespace GalveTix.Compliance.Database.API
 
         public int? NumberOfAllowedProcessorsPerHost { get; set; }
 
-        public int? NumberOfAllowedVirtualInstalls { get; set; }
+        public string NumberOfAllowedVirtualInstalls { get; set; }
 
         public int? NumberOfApplicationInstallsAllowedPerLicensePoint { get; set; }
 
@@ -54,7 +54,7 @@ namespace GalveTix.Compliance.Database.API
 
         public int? NumberOfCoresPerSocket { get; set; }
 
-        public int? NumberOfProcessorsPerOSE { get; set; }
+        public string NumberOfProcessorsPerOSE { get; set; }
 
         public int? PVULimit { get; set; }
 
@@ -64,7 +64,7 @@ namespace GalveTix.Compliance.Database.API
 
         public string ReassignmentTimeLimitAppliesDevice { get; set; }
 
-        public string ReassignmentTimeLimitAppliesUser { get; set; }
+        public bool ReassignmentTimeLimitAppliesUser { get; set; }
 
         public string ReassignmentTimeLimitDevice { get; set; }
 
@@ -78,7 +78,7 @@ namespace GalveTix.Compliance.Database.API
 
         public bool ThirdPartyAccessAllowed { get; set; }
 
-        public int? TotalNumberOfCoresPerVMPerLicense { get; set; }
+        public string TotalNumberOfCoresPerVMPerLicense { get; set; }
 
         public bool UpgradeContractName { get; set; }
 

@@ -1,10 +1,12 @@
 using System;
+using GalveTix.Database.API;
+
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
     /// A change to the entitlements that a purchase order line gives a licence.
     /// </summary>
-    public class LicensePODetailTransactionInfo
+    public class LicensePODetailTransactionInfo : DatabaseObject
     {
         public bool AllowMaintenanceGap { get; set; }
 
@@ -20,7 +22,6 @@ namespace GalveTix.Compliance.Database.API
 
         public string LocationPath { get; set; }
 
-        public string ModifyState { get; set; }
 
         public DateTime? PurchaseOrderDate { get; set; }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 namespace GalveTix.Compliance.Database.API
 {
     public class LicenseSoftwareTargets
@@ -10,8 +11,8 @@ namespace GalveTix.Compliance.Database.API
 
         public int NumberOfProducts { get; set; }
 
-        public string SoftwareTargets { get; set; }
+        public IEnumerable<LicenseSoftwareTarget> SoftwareTargets { get; set; }
 
-        public string TooMany { get; set; }
+        public bool TooMany { get; set; }
     }
 }

@@ -10,7 +10,7 @@ namespace GalveTix.Compliance.Database.API
 
         public string CostCenterPath { get; set; }
 
-        public bool EffectiveQuantity { get; set; }
+        public int EffectiveQuantity { get; set; }
 
         public string ItemDescription { get; set; }
 

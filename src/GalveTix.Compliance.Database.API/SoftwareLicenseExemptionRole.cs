@@ -14,5 +14,11 @@ namespace GalveTix.Compliance.Database.API
         public int? ExemptionLimitNullable { get; set; }
 
         public int ExemptionRoleID { get; set; }
+
+        public int ExemptionLimit { get; set; }
+
+        public bool IsExemptionLimitNull { get; set; }
+
+        public int SoftwareLicenseID { get; set; }
     }
 }

@@ -10,5 +10,9 @@ namespace GalveTix.Compliance.Database.API
     {
         [Key]
         public int SoftwareLicensePointsRuleSetID { get; set; }
+
+        public string Description { get; set; }
+
+        public int SoftwareLicenseTypeID { get; set; }
     }
 }

@@ -10,5 +10,9 @@ namespace GalveTix.Compliance.Database.API
     {
         [Key]
         public int SoftwareLicensePropertyValueID { get; set; }
+
+        public string PropertyValue { get; set; }
+
+        public int SoftwareLicenseTypePropertyID { get; set; }
     }
 }

@@ -7,5 +7,9 @@ namespace GalveTix.Compliance.Database.API
         public string TypeDefaultValue { get; set; }
 
         public string TypeResourceName { get; set; }
+
+        public bool DoesLicenseAllowUserAllocations { get; set; }
+
+        public bool DoesLicenseAllowVirtualApplications { get; set; }
     }
 }

@@ -10,5 +10,9 @@ namespace GalveTix.Compliance.Database.API
     {
         [Key]
         public int SoftwareLicenseUseRightIBMID { get; set; }
+
+        public int PVULimit { get; set; }
+
+        public string PVULimitApplies { get; set; }
     }
 }

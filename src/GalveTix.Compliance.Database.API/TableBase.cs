@@ -36,6 +36,17 @@ namespace GalveTix.Compliance.Database.API
             }
         }
 
+        /// <summary>
+        /// Deletes the rows.
+        /// </summary>
+        protected void Remove(IEnumerable<TEntity> rows)
+        {
+            foreach (TEntity row in rows.ToList())
+            {
+                Session.Delete(row);
+            }
+        }
+
         protected static TCollection Collect(IEnumerable<TEntity> rows)
         {
             var collection = new TCollection();

@@ -6,7 +6,7 @@ using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
-    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction
+    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction, ILicensingTables
     {
         private readonly XpoSession m_Session = new XpoSession();
 
@@ -30,6 +30,27 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            Tenant = new TenantTable(m_Session);
+            SoftwareLicenseProduct = new SoftwareLicenseProductTable(m_Session);
+            SoftwareTitleLicenseProposal = new SoftwareTitleLicenseProposalTable(m_Session);
+            SoftwareTitleLicense = new SoftwareTitleLicenseTable(m_Session);
+            SoftwareLicenseUseRightProposal = new SoftwareLicenseUseRightProposalTable(m_Session);
+            SoftwareLicenseTypeChangeProposal = new SoftwareLicenseTypeChangeProposalTable(m_Session);
+            SoftwareLicenseType = new SoftwareLicenseTypeTable(m_Session);
+            SoftwareLicensePurchaseType = new SoftwareLicensePurchaseTypeTable(m_Session);
+            SoftwareLicensePointsRuleSet = new SoftwareLicensePointsRuleSetTable(m_Session);
+            SoftwareLicenseMetricInfo = new SoftwareLicenseMetricInfoTable(m_Session);
+            SoftwareLicenseKey = new SoftwareLicenseKeyTable(m_Session);
+            SoftwareLicenseExemptionRole = new SoftwareLicenseExemptionRoleTable(m_Session);
+            SoftwareLicenseExemptionReasonInfo = new SoftwareLicenseExemptionReasonInfoTable(m_Session);
+            SoftwareLicenseDefinition = new SoftwareLicenseDefinitionTable(m_Session);
+            SoftwareLicenseCloudServiceProvider = new SoftwareLicenseCloudServiceProviderTable(m_Session);
+            SoftwareLicense = new SoftwareLicenseTable(m_Session);
+            PurchaseProgram = new PurchaseProgramTable(m_Session);
+            InstanceUser = new InstanceUserTable(m_Session);
+            Document = new DocumentTable(m_Session);
+            BeaconPolicyPropertyValue = new BeaconPolicyPropertyValueTable(m_Session);
+            SoftwareLicenseAllocation = new SoftwareLicenseAllocationTable(m_Session);
             GroupExPathCultureType = new GroupExPathCultureTypeTable(m_Session);
             ComplianceOperator = new ComplianceOperatorTable(m_Session);
             ComplianceOperatorTenant = new ComplianceOperatorTenantTable(m_Session);
@@ -64,6 +85,48 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
+
+        public TenantTable Tenant { get; private set; }
+
+        public SoftwareLicenseProductTable SoftwareLicenseProduct { get; private set; }
+
+        public SoftwareTitleLicenseProposalTable SoftwareTitleLicenseProposal { get; private set; }
+
+        public SoftwareTitleLicenseTable SoftwareTitleLicense { get; private set; }
+
+        public SoftwareLicenseUseRightProposalTable SoftwareLicenseUseRightProposal { get; private set; }
+
+        public SoftwareLicenseTypeChangeProposalTable SoftwareLicenseTypeChangeProposal { get; private set; }
+
+        public SoftwareLicenseTypeTable SoftwareLicenseType { get; private set; }
+
+        public SoftwareLicensePurchaseTypeTable SoftwareLicensePurchaseType { get; private set; }
+
+        public SoftwareLicensePointsRuleSetTable SoftwareLicensePointsRuleSet { get; private set; }
+
+        public SoftwareLicenseMetricInfoTable SoftwareLicenseMetricInfo { get; private set; }
+
+        public SoftwareLicenseKeyTable SoftwareLicenseKey { get; private set; }
+
+        public SoftwareLicenseExemptionRoleTable SoftwareLicenseExemptionRole { get; private set; }
+
+        public SoftwareLicenseExemptionReasonInfoTable SoftwareLicenseExemptionReasonInfo { get; private set; }
+
+        public SoftwareLicenseDefinitionTable SoftwareLicenseDefinition { get; private set; }
+
+        public SoftwareLicenseCloudServiceProviderTable SoftwareLicenseCloudServiceProvider { get; private set; }
+
+        public SoftwareLicenseTable SoftwareLicense { get; private set; }
+
+        public PurchaseProgramTable PurchaseProgram { get; private set; }
+
+        public InstanceUserTable InstanceUser { get; private set; }
+
+        public DocumentTable Document { get; private set; }
+
+        public BeaconPolicyPropertyValueTable BeaconPolicyPropertyValue { get; private set; }
+
+        public SoftwareLicenseAllocationTable SoftwareLicenseAllocation { get; private set; }
 
         public GroupExPathCultureTypeTable GroupExPathCultureType { get; private set; }
 

@@ -7,6 +7,6 @@ namespace GalveTix.Compliance.Logic.Core.API
     {
         public bool CheckedValue { get; set; }
 
-        public bool? NumericValue { get; set; }
+        public int? NumericValue { get; set; }
     }
 }

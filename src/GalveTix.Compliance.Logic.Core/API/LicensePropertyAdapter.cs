@@ -1,5 +1,6 @@
 using System;
 using GalveTix.Compliance.Database.API;
+using Welrotec.Web.Data.ViewModels;
 
 namespace GalveTix.Compliance.Logic.Core.API
 {
@@ -10,7 +11,7 @@ namespace GalveTix.Compliance.Logic.Core.API
     {
         public bool AccessAllowed { get; set; }
 
-        public int? ActiveMaintenanceCount { get; set; }
+        public string ActiveMaintenanceCount { get; set; }
 
         public string AdditionalBulkUsersExternal { get; set; }
 
@@ -32,7 +33,7 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public string AutoSynchronized { get; set; }
 
-        public string Availablity { get; set; }
+        public int Availablity { get; set; }
 
         public string BreachReason { get; set; }
 
@@ -68,7 +69,7 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public int GroupAllocationPurchaseRollupTypeID { get; set; }
 
-        public int GroupAllocationReportingTypeID { get; set; }
+        public string GroupAllocationReportingTypeID { get; set; }
 
         public int GroupAllocationTypeID { get; set; }
 
@@ -124,9 +125,9 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public int? LicensesUsed { get; set; }
 
-        public bool LimitDeviceInstallation { get; set; }
+        public CheckboxNumeric LimitDeviceInstallation { get; set; }
 
-        public bool LimitUserInstallation { get; set; }
+        public CheckboxNumeric LimitUserInstallation { get; set; }
 
         public CheckboxNumeric LimitVirtualizationInstallation { get; set; }
 
@@ -140,7 +141,7 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public int? MinimumNumberOfLicensesPerVM { get; set; }
 
-        public int OverridedConsumption { get; set; }
+        public bool OverridedConsumption { get; set; }
 
         public string PURLComment { get; set; }
 
@@ -154,7 +155,7 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public decimal PurchasePrice { get; set; }
 
-        public int RawInstallations { get; set; }
+        public string RawInstallations { get; set; }
 
         public int RawUserCount { get; set; }
 
@@ -178,7 +179,7 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public int SoftwareLicenseComplianceStatusID { get; set; }
 
-        public string SoftwareLicenseMetric { get; set; }
+        public SoftwareLicenseMetricInfo SoftwareLicenseMetric { get; set; }
 
         public SoftwareLicensePointsRuleSet SoftwareLicensePointsRuleSet { get; set; }
 

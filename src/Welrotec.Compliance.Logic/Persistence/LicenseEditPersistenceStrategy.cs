@@ -9,7 +9,7 @@ using GalveTix.Database.API;
 
 using GalveTix.Compliance.Database.API;
 
-using DevExpress.Data.Linq;
+//TMPUSING using DevExpress.Data.Linq;
 
 using Welrotec.Web.Data.ViewModels;
 

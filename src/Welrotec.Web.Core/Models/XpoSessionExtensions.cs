@@ -16,6 +16,24 @@ namespace Welrotec.Web.Core.Models
         }
 
         /// <summary>
+        /// Makes the next query in this session read a table function that takes the unsaved changes of a
+        /// related list of keys as its last argument (<c>@Changes</c>), after the arguments for its placeholders.
+        /// </summary>
+        public static void SetChangesTableFunction<TKey>(this XpoSession session, string tableFunction, ListChanges<TKey> changes, params object[] args)
+        {
+            session.OverrideNextTableName(tableFunction, (args ?? new object[0]).Concat(new object[] { changes ?? new ListChanges<TKey>() }).ToArray());
+        }
+
+        /// <summary>
+        /// Makes the next query in this session read a table function that takes the unsaved changes of a
+        /// related list of rows as its last argument (<c>@Changes</c>), after the arguments for its placeholders.
+        /// </summary>
+        public static void SetChangesTableFunction<TKey, TModel>(this XpoSession session, string tableFunction, ListChanges<TKey, TModel> changes, params object[] args)
+        {
+            session.OverrideNextTableName(tableFunction, (args ?? new object[0]).Concat(new object[] { changes ?? new ListChanges<TKey, TModel>() }).ToArray());
+        }
+
+        /// <summary>
         /// Makes <see cref="GroupTreeModel"/> read, in this session, the tree of the enterprise groups of the kinds chosen.
         /// </summary>
         public static void SetGroupExTableFunction(this XpoSession session, bool includeRoots, bool includeLocations, bool includeCorporateUnits, bool includeCostCenters, bool includeCategories, bool includeRoles)

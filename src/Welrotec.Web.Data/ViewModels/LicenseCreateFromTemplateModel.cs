@@ -16,7 +16,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public StringWithKey<int> PurchaseType { get; set; }
 
-        public string PurchasingProgram { get; set; }
+        public Welrotec.Web.Core.Models.StringWithKey<int?> PurchasingProgram { get; set; }
 
         public int SelectedLicenseModelID { get; set; }
 

@@ -1,5 +1,6 @@
 using System;
 using Welrotec.Web.Core.Models;
+using Welrotec.Web.Data.ViewModels.Licenses.PVU;
 
 namespace Welrotec.Web.Data.ViewModels
 {
@@ -15,7 +16,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public CurrencyModel Amount { get; set; }
 
-        public bool ApplyUserLimitPerCore { get; set; }
+        public int ApplyUserLimitPerCore { get; set; }
 
         public string AutoSynchronized { get; set; }
 
@@ -31,9 +32,9 @@ namespace Welrotec.Web.Data.ViewModels
 
         public LicenseEditModel_ComputerConsumption ComputerConsumption { get; set; } = new LicenseEditModel_ComputerConsumption();
 
-        public LicenseEditModel_ConsumptionBySource ConsumptionBySource { get; set; } = new LicenseEditModel_ConsumptionBySource();
+        public PvuConsumptionBySourceModel ConsumptionBySource { get; set; }
 
-        public LicenseEditModel_ContractUseRights ContractUseRights { get; set; } = new LicenseEditModel_ContractUseRights();
+        public LicenseEditModel_UseRights ContractUseRights { get; set; }
 
         public bool CopyVersionEdition { get; set; }
 
@@ -41,7 +42,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string CreatedBy { get; set; }
 
-        public DateTime? CreationDate { get; set; }
+        public int? CreationDate { get; set; }
 
         public StringWithKey<int> Duration { get; set; }
 
@@ -55,7 +56,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int Frequency { get; set; }
 
-        public string Ids { get; set; }
+        public int[] Ids { get; set; }
 
         public string InfrequentUser { get; set; }
 
@@ -77,7 +78,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public DateTime? LastUpdatedDate { get; set; }
 
-        public string LegacyType { get; set; }
+        public Welrotec.Web.Core.Models.StringWithKey<int> LegacyType { get; set; }
 
         public string LicenseKey { get; set; }
 
@@ -95,7 +96,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int MinimumProcessors { get; set; }
 
-        public string MinimumUsers { get; set; }
+        public int MinimumUsers { get; set; }
 
         public string Name { get; set; }
 
@@ -153,7 +154,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string TierCode { get; set; }
 
-        public string TierType { get; set; }
+        public Welrotec.Web.Core.Models.StringWithKey<int> TierType { get; set; }
 
         public LicenseEditModel_UseRights UseRights { get; set; } = new LicenseEditModel_UseRights();
 

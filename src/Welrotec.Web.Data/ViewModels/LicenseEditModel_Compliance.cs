@@ -1,3 +1,5 @@
+using System;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
@@ -6,5 +8,11 @@ namespace Welrotec.Web.Data.ViewModels
     public class LicenseEditModel_Compliance
     {
         public LicenseEditModel_EntitlementConsumptionSection EntitlementConsumptionSection { get; set; } = new LicenseEditModel_EntitlementConsumptionSection();
+
+        public LicenseEditModel_ComplianceSection ComplianceSection { get; set; } = new LicenseEditModel_ComplianceSection();
+
+        public DateTime? ConsumedDate { get; set; }
+
+        public LicenseEditModel_ConsumptionDetailSection ConsumptionDetailSection { get; set; } = new LicenseEditModel_ConsumptionDetailSection();
     }
 }

@@ -5,5 +5,6 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class LicenseEditModel_ComputerConsumption
     {
+        public bool ShowArchivedComputers { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using Welrotec.Web.Core.Models;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
@@ -5,5 +7,10 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class LicenseEditModel_ContractUseRights
     {
+        public StringWithKey<int> DowngradeToEdition { get; set; }
+
+        public StringWithKey<int> DowngradeToVersion { get; set; }
+
+        public StringWithKey<int> UpgradeToVersion { get; set; }
     }
 }

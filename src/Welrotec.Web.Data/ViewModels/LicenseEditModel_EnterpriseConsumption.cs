@@ -5,5 +5,12 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class LicenseEditModel_EnterpriseConsumption
     {
+        public int AssignmentCountType { get; set; }
+
+        public int BreachWhen { get; set; }
+
+        public EnterpriseGroupType EnterpriseGroup { get; set; }
+
+        public int LevelValue { get; set; }
     }
 }

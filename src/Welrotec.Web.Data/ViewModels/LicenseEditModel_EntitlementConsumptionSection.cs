@@ -12,5 +12,29 @@ namespace Welrotec.Web.Data.ViewModels
         public LicenseEditModel_ConsumptionBySources ConsumptionBySources { get; set; } = new LicenseEditModel_ConsumptionBySources();
 
         public DateTime? ReportingPeriodStartDate { get; set; }
+
+        public int AdjustedConsumption { get; set; }
+
+        public int Available { get; set; }
+
+        public string ExtraEntitlements { get; set; }
+
+        public int GroupAssignments { get; set; }
+
+        public bool IsUnscopedUser { get; set; }
+
+        public string PurchasedFromPO { get; set; }
+
+        public bool ShouldRenderConsumptionByRegion { get; set; }
+
+        public bool ShouldRenderConsumptionBySources { get; set; }
+
+        public bool ShouldShowGroupAssignment { get; set; }
+
+        public string SubjectToTrueUp { get; set; }
+
+        public string TotalPurchased { get; set; }
+
+        public int UnlimitedConsumption { get; set; }
     }
 }

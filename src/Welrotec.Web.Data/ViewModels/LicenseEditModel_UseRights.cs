@@ -25,9 +25,9 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int DowngradeRights { get; set; }
 
-        public string DowngradeToEdition { get; set; }
+        public Welrotec.Web.Core.Models.StringWithKey<int> DowngradeToEdition { get; set; }
 
-        public string DowngradeToVersion { get; set; }
+        public Welrotec.Web.Core.Models.StringWithKey<int> DowngradeToVersion { get; set; }
 
         public string EligibleForUseWithCloudServiceProvider { get; set; }
 
@@ -71,7 +71,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string ReassignedToAnotherDevice { get; set; }
 
-        public string ReassignedToEndUser { get; set; }
+        public bool ReassignedToEndUser { get; set; }
 
         public int ReportedUsagePeriod { get; set; }
 
@@ -89,10 +89,60 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int UpgradeRights { get; set; }
 
-        public string UpgradeToVersion { get; set; }
+        public Welrotec.Web.Core.Models.StringWithKey<int> UpgradeToVersion { get; set; }
 
         public DateTime? UpgradeUntil { get; set; }
 
-        public string VmPerLicense { get; set; }
+        public int VmPerLicense { get; set; }
+
+        public bool CoverInstallsOnVMInheritFromContract { get; set; }
+
+        public int CoverInstallsOnVMInheritFromContractID { get; set; }
+
+        public string ExemptCALs { get; set; }
+
+        public bool HasUpgradeAndDowngradeRights { get; set; }
+
+        public HostedLocationOptionsModel HostedLocationOptions { get; set; }
+
+        public bool InheritDowngradeFromContract { get; set; }
+
+        public bool InheritDowngradeFromContractID { get; set; }
+
+        public bool InheritLicenseConsumptionFromContract { get; set; }
+
+        public bool InheritLicenseConsumptionFromContractID { get; set; }
+
+        public bool InheritLicenseMobilityFromContract { get; set; }
+
+        public bool InheritLicenseMobilityFromContractID { get; set; }
+
+        public bool InheritProcessorLimitsFromContract { get; set; }
+
+        public bool InheritProcessorLimitsFromContractID { get; set; }
+
+        public bool InheritUpgradeFromContract { get; set; }
+
+        public bool InheritUpgradeFromContractID { get; set; }
+
+        public string MinimumCoresPerHost { get; set; }
+
+        public string MinimumCoresPerProcessor { get; set; }
+
+        public bool MultiUseInheritFromContract { get; set; }
+
+        public int MultiUseInheritFromContractID { get; set; }
+
+        public bool OnlyProductID { get; set; }
+
+        public string ProductUseRightsNotes { get; set; }
+
+        public bool SecondUsageInheritFromContract { get; set; }
+
+        public int SecondUsageInheritFromContractID { get; set; }
+
+        public string SoftwareTitleProductIDs { get; set; }
+
+        public bool UseRightsAutoUpdated { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string DefaultValue { get; set; }
 
-        public string ExemptionLimitOptions { get; set; }
+        public ExemptionLimitOption ExemptionLimitOptions { get; set; }
 
         public int LicenseExemptionRoleID { get; set; }
 

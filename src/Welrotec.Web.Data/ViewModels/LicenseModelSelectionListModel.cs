@@ -1,10 +1,12 @@
+using GalveTix.Compliance.Logic.Core.API;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     public class LicenseModelSelectionListModel
     {
         public string BundleName { get; set; }
 
-        public string BundleType { get; set; }
+        public BundleType BundleType { get; set; }
 
         public int LicenseModelID { get; set; }
 

@@ -7,7 +7,7 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class LicensePartialRenewalPurchaseListModel
     {
-        public bool EffectiveDate { get; set; }
+        public DateTime EffectiveDate { get; set; }
 
         public bool? ExpiryDate { get; set; }
 

@@ -10,6 +10,6 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool IsMaintenanceOnly { get; set; }
 
-        public bool PurchaseOrderDetailID { get; set; }
+        public int? PurchaseOrderDetailID { get; set; }
     }
 }

@@ -6,7 +6,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string AllocationMode { get; set; }
 
-        public string AllocationType { get; set; }
+        public int AllocationType { get; set; }
 
         public ProcessLicenseAllocationInstallationModel_ProcessAction ProcessAction { get; set; } = new ProcessLicenseAllocationInstallationModel_ProcessAction();
 

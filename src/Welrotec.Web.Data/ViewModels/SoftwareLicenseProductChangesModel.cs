@@ -6,7 +6,7 @@ namespace Welrotec.Web.Data.ViewModels
     {
         public string AddedSoftwareTitleIDs { get; set; }
 
-        public bool DowngradeEnabled { get; set; }
+        public int DowngradeEnabled { get; set; }
 
         public int DowngradeToEditionID { get; set; }
 
@@ -16,15 +16,15 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool InheritUpgradeFromContract { get; set; }
 
-        public string MeasuredForCompliance { get; set; }
+        public bool MeasuredForCompliance { get; set; }
 
-        public string ParentProductRatio { get; set; }
+        public int ParentProductRatio { get; set; }
 
         public bool PrimaryApp { get; set; }
 
-        public string ProductRatio { get; set; }
+        public int ProductRatio { get; set; }
 
-        public int SoftwareTitleProductID { get; set; }
+        public bool SoftwareTitleProductID { get; set; }
 
         public bool UpgradeEnabled { get; set; }
 
@@ -32,6 +32,6 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int UpgradeToVersionID { get; set; }
 
-        public DateTime? UpgradeUntilDate { get; set; }
+        public int? UpgradeUntilDate { get; set; }
     }
 }

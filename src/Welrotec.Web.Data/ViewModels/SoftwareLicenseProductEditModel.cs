@@ -7,7 +7,7 @@ namespace Welrotec.Web.Data.ViewModels
     {
         public int CurrentSoftwareTitleID { get; set; }
 
-        public bool DowngradeEnabled { get; set; }
+        public int DowngradeEnabled { get; set; }
 
         public int DowngradeToEditionID { get; set; }
 
@@ -29,7 +29,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool InheritUpgradeFromContractName { get; set; }
 
-        public int SoftwareTitleProductID { get; set; }
+        public bool SoftwareTitleProductID { get; set; }
 
         public int UpgradeEnabled { get; set; }
 

@@ -7,26 +7,26 @@ using Welrotec.Web.Core.Configuration;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Core.Persistence;
 using Welrotec.Web.Data.ViewModels;
-using Welrotec.Web.Logic.Mapping;
-using Welrotec.Web.Logic.Services.Attributions;
+//TMPUSING using Welrotec.Web.Logic.Mapping;
+//TMPUSING using Welrotec.Web.Logic.Services.Attributions;
 using Welrotec.Web.Logic.Services.EnterpriseGroups;
-using Welrotec.Web.Logic.Services.Finances;
+//TMPUSING using Welrotec.Web.Logic.Services.Finances;
 using Welrotec.Web.Logic.Services.Licenses.ConsumptionByRegion;
 using Welrotec.Web.Logic.Services.Licenses.ConsumptionBySources;
-using Welrotec.Web.Logic.Services.Licenses.LicenseKey;
-using Welrotec.Web.Logic.Services.Notifications;
+//TMPUSING using Welrotec.Web.Logic.Services.Licenses.LicenseKey;
+//TMPUSING using Welrotec.Web.Logic.Services.Notifications;
 using Welrotec.Web.Logic.Services.Operators;
-using Welrotec.Web.Logic.Services.Platform;
-using Welrotec.Web.Logic.Services.RolesRightsSecurity;
+//TMPUSING using Welrotec.Web.Logic.Services.Platform;
+//TMPUSING using Welrotec.Web.Logic.Services.RolesRightsSecurity;
 using Welrotec.Web.Logic.Services.SystemSettings;
 using GalveTix.Compliance.Database.API;
-using GalveTix.Compliance.Database.API.SqlBuilder;
+//TMPUSING using GalveTix.Compliance.Database.API.SqlBuilder;
 using GalveTix.Compliance.Logic.Core.API;
 using GalveTix.Compliance.Logic.Core.Impl;
-using GalveTix.Compliance.Logic.Core.Server.Licensing;
+//TMPUSING using GalveTix.Compliance.Logic.Core.Server.Licensing;
 using GalveTix.Database.API;
-using GalveTix.Database.API.SqlBuilder;
-using GalveTix.Compliance.Logic.Core.Impl.query;
+//TMPUSING using GalveTix.Database.API.SqlBuilder;
+//TMPUSING using GalveTix.Compliance.Logic.Core.Impl.query;
 
 namespace Welrotec.Web.Logic.Persistence
 {

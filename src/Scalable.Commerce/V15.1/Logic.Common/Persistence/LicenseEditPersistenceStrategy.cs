@@ -1,23 +1,23 @@
 using System.Web;
-using GalveTix.Compliance.Data.Impl;
-using GalveTix.Compliance.Data.API;
-using Welrotec.Web.Data.Context;
+//TMPUSING using GalveTix.Compliance.Data.Impl;
+//TMPUSING using GalveTix.Compliance.Data.API;
+//TMPUSING using Welrotec.Web.Data.Context;
 using Welrotec.Web.Data.ViewModels;
-using Welrotec.Web.Data.Services;
+//TMPUSING using Welrotec.Web.Data.Services;
 using GalveTix.Compliance.Logic.Core.API;
-using Welrotec.Common.Logic;
+//TMPUSING using Welrotec.Common.Logic;
 using Welrotec.Web.Data;
 using GalveTix.Compliance.Common;
-using Welrotec.Web.Data.Converters;
+//TMPUSING using Welrotec.Web.Data.Converters;
 using Polly;
 using GalveTix.Compliance.Logic.Core.Impl;
 using Welrotec.Web.Core.Persistence;
 using System.Data.SqlClient;
 using System.Linq.Expressions;
-using GalveTix.Compliance.Data.Impl.Query;
-using GalveTix.Compliance.Logic.Core.Impl.LicenseRights;
+//TMPUSING using GalveTix.Compliance.Data.Impl.Query;
+//TMPUSING using GalveTix.Compliance.Logic.Core.Impl.LicenseRights;
 using GalveTix.Compliance.Security.Common;
-using GalveTix.Compliance.Data.API.Query;
+//TMPUSING using GalveTix.Compliance.Data.API.Query;
 
 namespace Welrotec.Web.Logic.Persistence
 {

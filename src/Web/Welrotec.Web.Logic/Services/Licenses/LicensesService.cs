@@ -19,14 +19,14 @@ using Welrotec.Web.Core.Persistence;
 using Welrotec.Web.Data;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Persistence;
-using Welrotec.Web.Logic.Services.Exceptions;
+//TMPUSING using Welrotec.Web.Logic.Services.Exceptions;
 using Welrotec.Web.Logic.Services.SystemSettings;
 using Welrotec.Web.Core.Properties;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo.DB;
 using Welrotec.Web.Data.ViewModels.Reports;
 using Welrotec.Web.Data.ViewModels.Purchases;
-using Welrotec.Xpo;
+//TMPUSING using Welrotec.Xpo;
 
 namespace Welrotec.Web.Logic.Services.Licenses
 {

@@ -5,5 +5,8 @@ namespace Welrotec.Web.Data.ViewModels.Licenses.PVU
     /// </summary>
     public class PvuConsumptionBySourceModel
     {
+        public int ConsumedFromILMT { get; set; }
+
+        public int ConsumedFromOther { get; set; }
     }
 }

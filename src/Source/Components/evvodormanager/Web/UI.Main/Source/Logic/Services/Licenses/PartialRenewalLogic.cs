@@ -1,5 +1,5 @@
 using Autofac;
-using Welrotec.Web.Models;
+//TMPUSING using Welrotec.Web.Models;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
 using System;

@@ -1,0 +1,18 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// A purchasing program of a publisher.
+    /// </summary>
+    public class PurchaseProgram : DatabaseObject
+    {
+        [Key]
+        public int PurchaseProgramID { get; set; }
+
+        public string PublisherName { get; set; }
+
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// How long a licence lasts.
+    /// </summary>
+    public enum SoftwareLicenseDuration
+    {
+    }
+}

@@ -1,0 +1,26 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// A proposed change to the use rights of a licence.
+    /// </summary>
+    public class SoftwareLicenseUseRightProposal : DatabaseObject
+    {
+        [Key]
+        public int SoftwareLicenseUseRightProposalID { get; set; }
+
+        public int SoftwareLicenseID { get; set; }
+
+        public bool Conflicted { get; set; }
+
+        public bool IsSoftwareTitleProductIDNull { get; set; }
+
+        public int SoftwareLicenseProposalStatusID { get; set; }
+
+        public int SoftwareLicenseUseRightNameID { get; set; }
+
+        public int SoftwareTitleProductID { get; set; }
+    }
+}

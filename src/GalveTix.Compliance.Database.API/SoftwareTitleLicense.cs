@@ -1,0 +1,20 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// The link between an application and a licence that covers it.
+    /// </summary>
+    public class SoftwareTitleLicense : DatabaseObject
+    {
+        [Key]
+        public int SoftwareTitleLicenseID { get; set; }
+
+        public int SoftwareLicenseID { get; set; }
+
+        public int SoftwareTitleID { get; set; }
+
+        public int? LicenseKeyValueNullable { get; set; }
+    }
+}

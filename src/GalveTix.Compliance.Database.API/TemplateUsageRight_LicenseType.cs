@@ -1,0 +1,9 @@
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// Part of TemplateUsageRight: license type.
+    /// </summary>
+    public class TemplateUsageRight_LicenseType
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace GalveTix.Compliance.Logic.Core.API
+{
+    /// <summary>
+    /// What the signed-in operator may do with an object.
+    /// </summary>
+    public enum PropertyAdapterAccess
+    {
+        None,
+
+        ReadOnly,
+
+        ReadWrite
+    }
+}

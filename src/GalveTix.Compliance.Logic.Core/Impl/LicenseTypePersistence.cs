@@ -1,0 +1,9 @@
+namespace GalveTix.Compliance.Logic.Core.Impl
+{
+    /// <summary>
+    /// Reads the licence types.
+    /// </summary>
+    public class LicenseTypePersistence
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalveTix.Compliance.Logic.Core.Impl.Licensing
+{
+    /// <summary>
+    /// Proposes, accepts, ignores and recalculates updates to licences.
+    /// </summary>
+    public class LicenseUpdateEngine
+    {
+    }
+}

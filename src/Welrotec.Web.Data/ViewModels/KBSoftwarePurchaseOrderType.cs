@@ -1,0 +1,12 @@
+namespace Welrotec.Web.Data.ViewModels
+{
+    /// <summary>
+    /// Types of purchase order lines.
+    /// </summary>
+    public enum KBSoftwarePurchaseOrderType
+    {
+        MaintenanceOnly = 1,
+
+        SpecialClassicCAL
+    }
+}

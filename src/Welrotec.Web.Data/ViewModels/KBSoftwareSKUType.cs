@@ -1,0 +1,10 @@
+namespace Welrotec.Web.Data.ViewModels
+{
+    /// <summary>
+    /// Types of software SKUs.
+    /// </summary>
+    public enum KBSoftwareSKUType
+    {
+        ClassicCAL = 1
+    }
+}

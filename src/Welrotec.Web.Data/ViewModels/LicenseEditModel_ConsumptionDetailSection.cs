@@ -1,0 +1,34 @@
+namespace Welrotec.Web.Data.ViewModels
+{
+    /// <summary>
+    /// Part of LicenseEditModel_Compliance: consumption detail section.
+    /// </summary>
+    public class LicenseEditModel_ConsumptionDetailSection
+    {
+        public bool AllowMaintenanceToExpire { get; set; }
+
+        public int CalculatedConsumption { get; set; }
+
+        public string GroupAssigned { get; set; }
+
+        public string MaintenancePurchased { get; set; }
+
+        public string NUPMinimum { get; set; }
+
+        public int NumberAllocated { get; set; }
+
+        public bool OverrideConsumption { get; set; }
+
+        public string PURSavings { get; set; }
+
+        public string PeakConsumption { get; set; }
+
+        public int RawConsumption { get; set; }
+
+        public string RawInstallation { get; set; }
+
+        public int RawUserCount { get; set; }
+
+        public int Used { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Welrotec.Web.Data.ViewModels
+{
+    /// <summary>
+    /// Licence types that the web application treats apart, by their IDs.
+    /// </summary>
+    public enum LicenseType
+    {
+        TVOnlyLicense = 1,
+
+        SubscriptionforLicenseOnly,
+
+        OracleApplicationPackage
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+
+namespace Welrotec.Web.Data.ViewModels
+{
+    /// <summary>
+    /// -
+    /// </summary>
+    public class OracleInstanceUserModel
+    {
+        public string OracleUser { get; set; }
+
+        public int? AccountStatus { get; set; }
+
+        public int? CreationDate { get; set; }
+
+        public bool IsManualUser { get; set; }
+
+        public int? LastLogonDate { get; set; }
+
+        public OracleInstanceUserModel_PrimaryKey PrimaryKey { get; set; } = new OracleInstanceUserModel_PrimaryKey();
+
+        public int? TempTablespace { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Welrotec.Web.Data.ViewModels
+{
+    /// <summary>
+    /// -
+    /// </summary>
+    public class ProcessLicenseAllocationChanges
+    {
+    }
+}
