@@ -66,5 +66,109 @@ namespace GalveTix.Compliance.Database.API
         /// The most recent completed execution of a type of batch process, or null where none has completed.
         /// </summary>
         BatchProcessExecution GetMostRecentCompletedBatchProcessExecutionByType(int batchProcessTypeID);
+
+        /// <summary>
+        /// The roles that computers can play, with their names in the operator's language.
+        /// </summary>
+        ComplianceComputerRoleCollection ComplianceComputerRoleGetAllI18N();
+
+        /// <summary>
+        /// The alerts about the licences, with their types' names and messages.
+        /// </summary>
+        AlertInfoCollection GetAlertsBySoftwareLicenseIDs(int[] softwareLicenseIDs);
+
+        /// <summary>
+        /// The licence's allocation to the user, or to the user's access from elsewhere (both as given, either
+        /// may be null), or null where the licence has none.
+        /// </summary>
+        SoftwareLicenseAllocation GetSoftwareLicenseAllocationByComplianceUserIDOrAccessingUserID(int softwareLicenseID, int? complianceUserID, int? accessingUserID);
+
+        /// <summary>
+        /// Raises or clears the alert on each purchase order line that no remaining licence takes entitlements from.
+        /// </summary>
+        void ProcessAlertsForPurchaseOrderDetailsRelatedToLicense(int[] purchaseOrderDetailIDs);
+
+        /// <summary>
+        /// Raises or clears the alert on each licence that is allocated to computers of cloud service providers
+        /// that its use rights do not cover.
+        /// </summary>
+        void ProcessAlertsForSoftwareLicensesCloudServiceProviders(int[] softwareLicenseIDs);
+
+        /// <summary>
+        /// Raises or clears the alert on each licence whose maintenance purchases have all expired, unless the
+        /// licence allows its maintenance to expire.
+        /// </summary>
+        void ProcessAlertsForSoftwareLicensesRelatedToMaintenancePurchases(int[] softwareLicenseIDs);
+
+        /// <summary>
+        /// Recomputes the applications that the licence covers through the upgrade and downgrade rights of its
+        /// products, beside those it covers by name.
+        /// </summary>
+        void ReApplySoftwareTitlesByUpDownGradeRights(IComplianceDatabaseLayer databaseLayer, int softwareLicenseID);
+
+        /// <summary>
+        /// Deletes the exemption reason.
+        /// </summary>
+        void SoftwareLicenseExemptionReasonDelete(int softwareLicenseExemptionReasonID);
+
+        /// <summary>
+        /// The exemption reason of the name, created where there is none.
+        /// </summary>
+        SoftwareLicenseExemptionReasonInfo SoftwareLicenseExemptionReasonEnsureExists(string exemptionReason);
+
+        /// <summary>
+        /// Whether any licence allocation gives the exemption reason.
+        /// </summary>
+        bool SoftwareLicenseExemptionReasonIsUsed(int softwareLicenseExemptionReasonID);
+
+        /// <summary>
+        /// Renames the exemption reason and returns it, or null where there is none with the ID.
+        /// </summary>
+        SoftwareLicenseExemptionReasonInfo SoftwareLicenseExemptionReasonRename(int softwareLicenseExemptionReasonID, string exemptionReason);
+
+        /// <summary>
+        /// Whether any purchase that the licence takes entitlements from buys maintenance.
+        /// </summary>
+        bool SoftwareLicenseHasMaintenance(int softwareLicenseID);
+
+        /// <summary>
+        /// The ID of the licence type's metric of the name, created where there is none; null for an empty name.
+        /// </summary>
+        int? SoftwareLicenseMetricEnsureExists(string name, int softwareLicenseTypeID);
+
+        /// <summary>
+        /// Renames the metric and sets the licence type it belongs to.
+        /// </summary>
+        void SoftwareLicenseMetricRename(int softwareLicenseMetricID, int softwareLicenseTypeID, string name);
+
+        /// <summary>
+        /// Removes the licence's values of custom properties that its new licence type does not have.
+        /// </summary>
+        void SoftwareLicensePropertiesSynchronizeOnLicenseTypeChange(int softwareLicenseID, int softwareLicenseTypeID);
+
+        /// <summary>
+        /// The editions of the application's product that weigh less than the application's edition.
+        /// </summary>
+        SoftwareTitleEditionCollection SoftwareTitleEditionGetAllByFullNameAndLesserThanWeight(int softwareTitleID);
+
+        /// <summary>
+        /// The application that the Application Recognition Library knows by the ID, or null.
+        /// </summary>
+        SoftwareTitle SoftwareTitleGetBySoftwareRecognitionID(string softwareRecognitionID);
+
+        /// <summary>
+        /// The application with its publisher, product, version and edition names, or null.
+        /// </summary>
+        SoftwareTitleInfo SoftwareTitleInfoRetrieveBySoftwareTitleID(int softwareTitleID);
+
+        /// <summary>
+        /// The versions of the application's product that weigh more than the application's version.
+        /// </summary>
+        SoftwareTitleVersionCollection SoftwareTitleVersionGetAllByFullNameAndGreaterThanWeight(int softwareTitleID);
+
+        /// <summary>
+        /// The versions of the application's product that weigh less than the application's version.
+        /// </summary>
+        SoftwareTitleVersionCollection SoftwareTitleVersionGetAllByFullNameAndLesserThanWeight(int softwareTitleID);
     }
 }

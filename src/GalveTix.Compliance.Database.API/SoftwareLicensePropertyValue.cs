@@ -11,6 +11,8 @@ namespace GalveTix.Compliance.Database.API
         [Key]
         public int SoftwareLicensePropertyValueID { get; set; }
 
+        public int SoftwareLicenseID { get; set; }
+
         public string PropertyValue { get; set; }
 
         public int SoftwareLicenseTypePropertyID { get; set; }

@@ -10,5 +10,7 @@ namespace GalveTix.Compliance.Database.API
     {
         [Key]
         public int SoftwareLicenseTypePropertyID { get; set; }
+
+        public int SoftwareLicenseTypeID { get; set; }
     }
 }

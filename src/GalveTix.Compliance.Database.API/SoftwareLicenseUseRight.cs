@@ -11,6 +11,8 @@ namespace GalveTix.Compliance.Database.API
         [Key]
         public int SoftwareLicenseUseRightID { get; set; }
 
+        public int SoftwareLicenseID { get; set; }
+
         public bool CoverAllCloudProviders { get; set; }
 
         public string CoverOnPremise { get; set; }

@@ -5,6 +5,10 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareTitleInfo
     {
+        public int SoftwareTitleID { get; set; }
+
+        public string FullName { get; set; }
+
         public string EditionName { get; set; }
 
         public string ProductName { get; set; }

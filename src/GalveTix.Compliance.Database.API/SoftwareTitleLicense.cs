@@ -16,5 +16,11 @@ namespace GalveTix.Compliance.Database.API
         public int SoftwareTitleID { get; set; }
 
         public int? LicenseKeyValueNullable { get; set; }
+
+        /// <summary>
+        /// Whether the licence covers the application through its upgrade or downgrade rights, rather than
+        /// by name.
+        /// </summary>
+        public bool AddedByUpDownGradeRights { get; set; }
     }
 }

@@ -12,5 +12,10 @@ namespace GalveTix.Compliance.Database.API
         public int TemplateApplicationID { get; set; }
 
         public string Publisher { get; set; }
+
+        /// <summary>
+        /// The application that the template is for.
+        /// </summary>
+        public int SoftwareTitleID { get; set; }
     }
 }

@@ -11,6 +11,8 @@ namespace GalveTix.Compliance.Database.API
         [Key]
         public int TemplateUsageRightID { get; set; }
 
+        public int TemplateApplicationID { get; set; }
+
         public string BundleName { get; set; }
 
         public bool IsBundle { get; set; }
@@ -23,7 +25,7 @@ namespace GalveTix.Compliance.Database.API
 
         public string ProductUsageRights { get; set; }
 
-        public TemplateUsageRight_PurchaseProgram PurchaseProgram { get; set; } = new TemplateUsageRight_PurchaseProgram();
+        public string PurchaseProgram { get; set; }
 
         public int? PurchaseProgramIDNullable { get; set; }
 

@@ -9,7 +9,7 @@ using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
-    public class ComplianceProcedures : IComplianceProcedures
+    public partial class ComplianceProcedures : IComplianceProcedures
     {
         private readonly IComplianceDatabaseLayer m_Layer;
 

@@ -31,5 +31,22 @@ namespace GalveTix.Compliance.Logic.Core.API
         /// Deletes the group (or role) with its memberships.
         /// </summary>
         void GroupDelete(int groupID);
+
+        /// <summary>
+        /// Accepts the proposed use-right and application changes to licences, and rejects the proposed licence
+        /// type changes.
+        /// </summary>
+        void SoftwareLicenseUpdateProposalAcceptByManyIDs(int[] useRightProposalIDs, int[] titleProposalIDs, int[] typeChangeProposalIDs);
+
+        /// <summary>
+        /// The template application for the application, or null where it has none.
+        /// </summary>
+        TemplateApplication TemplateApplicationGetBySoftwareTitleID(int softwareTitleID);
+
+        /// <summary>
+        /// The licence templates of the template application whose use-right names hold the filter text; only the
+        /// recommended ones where asked.
+        /// </summary>
+        TemplateUsageRightList TemplateUsageRightGetAll(TemplateApplication templateApplication, string filter, bool recommendedOnly);
     }
 }

@@ -1,6 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
+using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Logic.Core.Impl
 {
@@ -45,6 +48,94 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         public void GroupDelete(int groupID)
         {
             DatabaseLayer.Session.ExecuteProcedure("dbo.GroupDelete", groupID);
+        }
+
+        public void SoftwareLicenseUpdateProposalAcceptByManyIDs(int[] useRightProposalIDs, int[] titleProposalIDs, int[] typeChangeProposalIDs)
+        {
+            XpoSession session = DatabaseLayer.Session;
+            var useRightIDs = new HashSet<int>(useRightProposalIDs ?? new int[0]);
+            var titleIDs = new HashSet<int>(titleProposalIDs ?? new int[0]);
+            var typeChangeIDs = new HashSet<int>(typeChangeProposalIDs ?? new int[0]);
+            // The changes are one transaction, the caller's where it has begun one.
+            bool ownTransaction = !session.InTransaction;
+            using (ownTransaction ? session.DoTransaction() : null)
+            {
+                // An accepted application proposal makes the licence cover the application by name.
+                foreach (SoftwareTitleLicenseProposal proposal in session.Query<SoftwareTitleLicenseProposal>().Where(p => titleIDs.Contains(p.SoftwareTitleLicenseProposalID)).ToList())
+                {
+                    SoftwareTitleLicense link = session.Query<SoftwareTitleLicense>()
+                        .FirstOrDefault(l => l.SoftwareLicenseID == proposal.SoftwareLicenseID && l.SoftwareTitleID == proposal.SoftwareTitleID);
+                    if (link == null)
+                    {
+                        link = new SoftwareTitleLicense
+                        {
+                            SoftwareTitleLicenseID = session.Query<SoftwareTitleLicense>().Select(l => l.SoftwareTitleLicenseID).DefaultIfEmpty(0).Max() + 1,
+                            SoftwareLicenseID = proposal.SoftwareLicenseID,
+                            SoftwareTitleID = proposal.SoftwareTitleID
+                        };
+                    }
+                    link.AddedByUpDownGradeRights = false;
+                    session.Save(link);
+                    session.Delete(proposal);
+                }
+
+                // An accepted use-right proposal marks the licence's use rights as updated from the library.
+                foreach (SoftwareLicenseUseRightProposal proposal in session.Query<SoftwareLicenseUseRightProposal>().Where(p => useRightIDs.Contains(p.SoftwareLicenseUseRightProposalID)).ToList())
+                {
+                    SoftwareLicense license = session.Query<SoftwareLicense>().FirstOrDefault(l => l.SoftwareLicenseID == proposal.SoftwareLicenseID);
+                    if (license != null)
+                    {
+                        license.UseRightsAutoUpdated = true;
+                        license.UpdatedDate = DateTime.UtcNow;
+                        session.Save(license);
+                    }
+                    session.Delete(proposal);
+                }
+
+                // A rejected licence type change is dropped.
+                foreach (SoftwareLicenseTypeChangeProposal proposal in session.Query<SoftwareLicenseTypeChangeProposal>().Where(p => typeChangeIDs.Contains(p.SoftwareLicenseTypeChangeProposalID)).ToList())
+                {
+                    session.Delete(proposal);
+                }
+                if (ownTransaction)
+                {
+                    session.ExplicitCommitTransaction();
+                }
+            }
+        }
+
+        public TemplateApplication TemplateApplicationGetBySoftwareTitleID(int softwareTitleID)
+        {
+            return DatabaseLayer.Session.Query<TemplateApplication>()
+                .Where(t => t.SoftwareTitleID == softwareTitleID)
+                .OrderBy(t => t.TemplateApplicationID)
+                .FirstOrDefault();
+        }
+
+        public TemplateUsageRightList TemplateUsageRightGetAll(TemplateApplication templateApplication, string filter, bool recommendedOnly)
+        {
+            var result = new TemplateUsageRightList();
+            if (templateApplication == null)
+            {
+                return result;
+            }
+            XpoSession session = DatabaseLayer.Session;
+            Dictionary<int, string> programs = session.Query<PurchaseProgram>().ToDictionary(p => p.PurchaseProgramID, p => p.Name);
+            IEnumerable<TemplateUsageRight> templates = session.Query<TemplateUsageRight>()
+                .Where(t => t.TemplateApplicationID == templateApplication.TemplateApplicationID
+                    && (!recommendedOnly || t.Recommended)
+                    && (String.IsNullOrEmpty(filter) || (t.ProductUsageRights ?? String.Empty).IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0))
+                .OrderBy(t => t.ProductUsageRights)
+                .ThenBy(t => t.TemplateUsageRightID);
+            foreach (TemplateUsageRight template in templates)
+            {
+                if (String.IsNullOrEmpty(template.PurchaseProgram) && template.PurchaseProgramIDNullable != null && programs.ContainsKey(template.PurchaseProgramIDNullable.Value))
+                {
+                    template.PurchaseProgram = programs[template.PurchaseProgramIDNullable.Value];
+                }
+                result.Items.Add(template);
+            }
+            return result;
         }
     }
 }
