@@ -16,7 +16,7 @@ namespace GalveTix.Compliance.Database.API
 
         public bool DowngradeContractName { get; set; }
 
-        public DateTime? EndDate { get; set; }
+        public int? EndDate { get; set; }
 
         public bool LicenseDowngradeToEdition { get; set; }
 
@@ -46,7 +46,7 @@ namespace GalveTix.Compliance.Database.API
 
         public int? NumberOfAllowedProcessorsPerHost { get; set; }
 
-        public string NumberOfAllowedVirtualInstalls { get; set; }
+        public int? NumberOfAllowedVirtualInstalls { get; set; }
 
         public int? NumberOfApplicationInstallsAllowedPerLicensePoint { get; set; }
 
@@ -54,7 +54,7 @@ namespace GalveTix.Compliance.Database.API
 
         public int? NumberOfCoresPerSocket { get; set; }
 
-        public string NumberOfProcessorsPerOSE { get; set; }
+        public int? NumberOfProcessorsPerOSE { get; set; }
 
         public int? PVULimit { get; set; }
 
@@ -62,13 +62,13 @@ namespace GalveTix.Compliance.Database.API
 
         public bool ProcessorContractName { get; set; }
 
-        public string ReassignmentTimeLimitAppliesDevice { get; set; }
+        public bool ReassignmentTimeLimitAppliesDevice { get; set; }
 
         public bool ReassignmentTimeLimitAppliesUser { get; set; }
 
-        public string ReassignmentTimeLimitDevice { get; set; }
+        public int? ReassignmentTimeLimitDevice { get; set; }
 
-        public bool? ReassignmentTimeLimitUser { get; set; }
+        public int? ReassignmentTimeLimitUser { get; set; }
 
         public bool SecondUsageAtHome { get; set; }
 
@@ -78,7 +78,7 @@ namespace GalveTix.Compliance.Database.API
 
         public bool ThirdPartyAccessAllowed { get; set; }
 
-        public string TotalNumberOfCoresPerVMPerLicense { get; set; }
+        public int? TotalNumberOfCoresPerVMPerLicense { get; set; }
 
         public bool UpgradeContractName { get; set; }
 

@@ -2,7 +2,7 @@ namespace GalveTix.Compliance.Database.API
 {
     public class LicenseEnterpriseEntitlementHistory
     {
-        public int GroupExID { get; set; }
+        public string GroupExID { get; set; }
 
         public int SoftwareLicenseID { get; set; }
     }

@@ -18,7 +18,7 @@ namespace GalveTix.Compliance.Database.API
 
         public int EntitlementTransactionID { get; set; }
 
-        public bool EntitlementTransactionStateID { get; set; }
+        public int EntitlementTransactionStateID { get; set; }
 
         public string LocationPath { get; set; }
 
@@ -47,8 +47,16 @@ namespace GalveTix.Compliance.Database.API
 
         public int TotalUpgradedCount { get; set; }
 
-        public string TransactionAdjustment { get; set; }
+        public int TransactionAdjustment { get; set; }
 
         public int? TransactionAdjustmentDefaultNullable { get; set; }
+
+        /// <summary>
+        /// The states of an entitlement transaction.
+        /// </summary>
+        public enum EntitlementTransactionStates
+        {
+            Select = 1
+        }
     }
 }

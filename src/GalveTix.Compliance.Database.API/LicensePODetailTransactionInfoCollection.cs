@@ -7,5 +7,13 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class LicensePODetailTransactionInfoCollection : List<LicensePODetailTransactionInfo>
     {
+        public LicensePODetailTransactionInfoCollection()
+        {
+        }
+
+        public LicensePODetailTransactionInfoCollection(IEnumerable<LicensePODetailTransactionInfo> rows)
+            : base(rows)
+        {
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace GalveTix.Compliance.Database.API
@@ -7,5 +8,12 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class NameIDInfoI18NCollection : List<NameIDInfoI18N>
     {
+        /// <summary>
+        /// Sorts the items by their display names, in the current culture's order.
+        /// </summary>
+        public void SortByDisplayName()
+        {
+            Sort((x, y) => string.Compare(x.DisplayName, y.DisplayName, StringComparison.CurrentCulture));
+        }
     }
 }

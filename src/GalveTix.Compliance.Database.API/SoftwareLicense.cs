@@ -52,7 +52,7 @@ namespace GalveTix.Compliance.Database.API
 
         public int? NumberOfAllowedProcessorsPerHostNullable { get; set; }
 
-        public string NumberOfAllowedVirtualInstalls { get; set; }
+        public int? NumberOfAllowedVirtualInstalls { get; set; }
 
         public int NumberOfSockets { get; set; }
 

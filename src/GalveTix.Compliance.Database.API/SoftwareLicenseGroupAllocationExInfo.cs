@@ -8,11 +8,25 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareLicenseGroupAllocationExInfo : DatabaseObject
     {
+        public SoftwareLicenseGroupAllocationExInfo()
+        {
+        }
+
+        /// <summary>
+        /// The assignment to the group that the tree key names.
+        /// </summary>
+        public SoftwareLicenseGroupAllocationExInfo(string groupExID)
+        {
+            GroupExID = groupExID;
+        }
+
         [Key]
         public int SoftwareLicenseGroupAllocationExInfoID { get; set; }
 
         public int Allocated { get; set; }
 
         public int SoftwareLicenseID { get; set; }
+
+        public string GroupExID { get; set; }
     }
 }

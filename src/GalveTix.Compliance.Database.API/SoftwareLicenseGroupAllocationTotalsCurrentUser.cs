@@ -13,6 +13,6 @@ namespace GalveTix.Compliance.Database.API
 
         public int SoftwareLicenseID { get; set; }
 
-        public int NumberAllocated { get; set; }
+        public int? NumberAllocated { get; set; }
     }
 }

@@ -8,6 +8,16 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareLicenseKey : DatabaseObject
     {
+        public SoftwareLicenseKey()
+        {
+        }
+
+        public SoftwareLicenseKey(int softwareLicenseKeyID, string keyValue)
+        {
+            SoftwareLicenseKeyID = softwareLicenseKeyID;
+            KeyValue = keyValue;
+        }
+
         [Key]
         public int SoftwareLicenseKeyID { get; set; }
 

@@ -11,5 +11,7 @@ namespace GalveTix.Compliance.Database.API
         public bool DoesLicenseAllowUserAllocations { get; set; }
 
         public bool DoesLicenseAllowVirtualApplications { get; set; }
+
+        public bool DoesLicenseAllowComputerAllocations { get; set; }
     }
 }

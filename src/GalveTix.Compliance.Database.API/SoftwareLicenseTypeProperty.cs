@@ -12,5 +12,7 @@ namespace GalveTix.Compliance.Database.API
         public int SoftwareLicenseTypePropertyID { get; set; }
 
         public int SoftwareLicenseTypeID { get; set; }
+
+        public string PropertyName { get; set; }
     }
 }

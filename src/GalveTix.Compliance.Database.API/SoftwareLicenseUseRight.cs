@@ -19,22 +19,22 @@ namespace GalveTix.Compliance.Database.API
 
         public string LicenseMobilityApplies { get; set; }
 
-        public string MinimumCoresPerHost { get; set; }
+        public int? MinimumCoresPerHost { get; set; }
 
         public int? MinimumCoresPerHostNullable { get; set; }
 
-        public string MinimumCoresPerProcessor { get; set; }
+        public int? MinimumCoresPerProcessor { get; set; }
 
         public int NumberOfCoresPerSocket { get; set; }
 
-        public string NumberOfProcessorsPerOSE { get; set; }
+        public int? NumberOfProcessorsPerOSE { get; set; }
 
-        public string ReassignmentTimeLimit { get; set; }
+        public int? ReassignmentTimeLimit { get; set; }
 
         public string ReassignmentTimeLimitApplies { get; set; }
 
         public bool ThirdPartyAccessAllowed { get; set; }
 
-        public string TotalNumberOfCoresPerVMPerLicense { get; set; }
+        public int? TotalNumberOfCoresPerVMPerLicense { get; set; }
     }
 }

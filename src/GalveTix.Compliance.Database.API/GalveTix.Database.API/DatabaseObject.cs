@@ -12,12 +12,23 @@ namespace GalveTix.Database.API
         /// <summary>
         /// What a save does with a row.
         /// </summary>
+        /// <summary>
+        /// What a save does with the row. The code names the states in several ways; the names of one state have its value.
+        /// </summary>
         public enum ModifyStates
         {
             Unchanged,
             Added,
             Updated,
-            Deleted
+            Deleted,
+            None = Unchanged,
+            New = Added,
+            Add = Added,
+            Modified = Updated,
+            Modify = Updated,
+            Update = Updated,
+            ModifiedNotProcessed = Updated,
+            Delete = Deleted
         }
 
         private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();

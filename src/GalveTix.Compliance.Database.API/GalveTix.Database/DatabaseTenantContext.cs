@@ -9,6 +9,7 @@ namespace GalveTix.Database
     {
         private const string TenantIDKey = "GalveTix.Database.TenantID";
         private const string TenantUIDKey = "GalveTix.Database.TenantUID";
+        private const string OrganizationIDKey = "GalveTix.Database.OrganizationID";
 
         /// <summary>
         /// The tenant's ID, or null outside the scope of a multi-tenant web request.
@@ -16,6 +17,14 @@ namespace GalveTix.Database
         public static short? ContextTenantID
         {
             get { return HttpContext.Current == null ? null : HttpContext.Current.Items[TenantIDKey] as short?; }
+        }
+
+        /// <summary>
+        /// The organization of the tenant, or null outside the scope of a multi-tenant web request.
+        /// </summary>
+        public static int? ContextOrganizationID
+        {
+            get { return HttpContext.Current == null ? null : HttpContext.Current.Items[OrganizationIDKey] as int?; }
         }
 
         /// <summary>

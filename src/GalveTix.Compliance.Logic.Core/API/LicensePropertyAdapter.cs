@@ -13,11 +13,11 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public string ActiveMaintenanceCount { get; set; }
 
-        public string AdditionalBulkUsersExternal { get; set; }
+        public int? AdditionalBulkUsersExternal { get; set; }
 
-        public string AdditionalBulkUsersInfrequent { get; set; }
+        public int? AdditionalBulkUsersInfrequent { get; set; }
 
-        public string AdditionalBulkUsersRegular { get; set; }
+        public int? AdditionalBulkUsersRegular { get; set; }
 
         public int AdjustedConsumption { get; set; }
 
@@ -69,7 +69,7 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public int GroupAllocationPurchaseRollupTypeID { get; set; }
 
-        public string GroupAllocationReportingTypeID { get; set; }
+        public int GroupAllocationReportingTypeID { get; set; }
 
         public int GroupAllocationTypeID { get; set; }
 
@@ -119,7 +119,7 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public string LicensesGroupAssigned { get; set; }
 
-        public string LicensesInstalled { get; set; }
+        public int? LicensesInstalled { get; set; }
 
         public string LicensesPurchased { get; set; }
 
@@ -147,7 +147,7 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public string PURSavings { get; set; }
 
-        public string PeakConsumed { get; set; }
+        public int? PeakConsumed { get; set; }
 
         public int? Processors { get; set; }
 
@@ -195,7 +195,7 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public int TierTypeID { get; set; }
 
-        public string TotalLicenses { get; set; }
+        public int? TotalLicenses { get; set; }
 
         public string TrueUp { get; set; }
 
@@ -207,9 +207,9 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public bool UseRightsAutoUpdated { get; set; }
 
-        public string UserMultiplierExternal { get; set; }
+        public decimal? UserMultiplierExternal { get; set; }
 
-        public string UserMultiplierInfrequent { get; set; }
+        public decimal? UserMultiplierInfrequent { get; set; }
 
         public int? VirtualApplicationAccessMaximumUsagePeriod { get; set; }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 
 namespace Welrotec.Web.Core.Models
 {
@@ -41,6 +42,14 @@ namespace Welrotec.Web.Core.Models
         {
             object original;
             return !TryGetOriginalValue(propertyName, out original) || !Equals(original, GetPropertyValue(propertyName));
+        }
+
+        /// <summary>
+        /// Whether the value of the property that the expression reads differs from the one the model was loaded with.
+        /// </summary>
+        public bool HasPropertyChanged<T>(Expression<Func<T>> property)
+        {
+            return HasPropertyChanged(((MemberExpression)property.Body).Member.Name);
         }
 
         /// <summary>

@@ -32,6 +32,13 @@ namespace Welrotec.Web.Core.Models
 
         /// <param name="source">The rows.</param>
         /// <param name="query">Prepares the session and narrows the rows; run each time the rows are read.</param>
+        public GridQueryable(IQueryable<T> source, Func<GridQueryable<T>, IQueryable<T>, IQueryable<T>> query)
+            : this(source, null, query, null)
+        {
+        }
+
+        /// <param name="source">The rows.</param>
+        /// <param name="query">Prepares the session and narrows the rows; run each time the rows are read.</param>
         /// <param name="gridAction">Applies the grid's action to the rows of the snapshot session.</param>
         public GridQueryable(IQueryable<T> source, Func<GridQueryable<T>, IQueryable<T>, IQueryable<T>> query, Action<GridQueryable<T>, IQueryable<T>, XpoSession, string> gridAction)
             : this(source, null, query, gridAction)
@@ -52,6 +59,16 @@ namespace Welrotec.Web.Core.Models
         /// The action that the grid sends on some of its rows, such as "adding", "add", "update" or "delete"; null for none.
         /// </summary>
         public object GridAction { get; set; }
+
+        /// <summary>
+        /// Whether the grid shows its rows as a tree.
+        /// </summary>
+        public bool IsTree { get; set; }
+
+        /// <summary>
+        /// The keys of the rows that the grid has expanded, or null where it has expanded none.
+        /// </summary>
+        public IList ExpandedIds { get; set; }
 
         /// <summary>
         /// The keys of the rows that <see cref="GridAction"/> is on.

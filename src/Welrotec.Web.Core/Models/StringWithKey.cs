@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
+using GalveTix.Database.API;
 
 namespace Welrotec.Web.Core.Models
 {
@@ -25,6 +27,27 @@ namespace Welrotec.Web.Core.Models
         {
         }
 
+        /// <summary>
+        /// A key chosen from a value range whose keys are of another type, such as enum values.
+        /// </summary>
+        public StringWithKey(T key, IEnumerable<KeyValuePair<object, string>> valueRange)
+            : this(key, valueRange.Select(p => new KeyValuePair<T, string>(ConvertKey(p.Key), p.Value)))
+        {
+        }
+
+        /// <summary>
+        /// A key chosen from rows, the key and the display value read from the named columns.
+        /// </summary>
+        public StringWithKey(T key, IEnumerable<DatabaseObject> rows, string keyField, string valueField)
+            : this(key, rows.Select(r => new KeyValuePair<T, string>(ConvertKey(r[keyField]), Convert.ToString(r[valueField]))))
+        {
+        }
+
+        public StringWithKey(T key)
+            : this(key, (string)null)
+        {
+        }
+
         public StringWithKey(T key, string value)
         {
             Key = key;
@@ -35,5 +58,15 @@ namespace Welrotec.Web.Core.Models
         public T Key { get; set; }
 
         public IList<KeyValuePair<T, string>> ValueRange { get; private set; }
+
+        private static T ConvertKey(object key)
+        {
+            if (key == null || key is T)
+            {
+                return (T)key;
+            }
+            Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            return (T)Convert.ChangeType(key is Enum ? Convert.ToInt64(key) : key, type);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Data.ViewModels;
@@ -31,6 +32,15 @@ namespace Welrotec.Web.Core.Models
         public static void SetChangesTableFunction<TKey, TModel>(this XpoSession session, string tableFunction, ListChanges<TKey, TModel> changes, params object[] args)
         {
             session.OverrideNextTableName(tableFunction, (args ?? new object[0]).Concat(new object[] { changes ?? new ListChanges<TKey, TModel>() }).ToArray());
+        }
+
+        /// <summary>
+        /// Makes the class read, in this session, a table function that takes the level of the enterprise
+        /// groups by which it groups its rows, and the groups that it is limited to as its last argument (<c>@Groups</c>).
+        /// </summary>
+        public static void SetGroupFilterTableFunction<T>(this XpoSession session, string tableFunction, IEnumerable<string> groups, int groupLevel)
+        {
+            session.OverrideTableName<T>(tableFunction, groupLevel, (groups ?? Enumerable.Empty<string>()).ToList());
         }
 
         /// <summary>

@@ -17,6 +17,6 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool SupportsCollapsible { get; set; }
 
-        public string TotalConsumptionValue { get; set; }
+        public int TotalConsumptionValue { get; set; }
     }
 }

@@ -6,9 +6,9 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int ComplianceComputerID { get; set; }
 
-        public int NumberAllocated { get; set; }
+        public int? NumberAllocated { get; set; }
 
-        public string SoftwareLicenseAllocationStatus { get; set; }
+        public int? SoftwareLicenseAllocationStatus { get; set; }
 
         public int SoftwareLicenseExemptionReasonID { get; set; }
 

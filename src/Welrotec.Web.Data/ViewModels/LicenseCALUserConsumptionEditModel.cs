@@ -6,7 +6,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int ComplianceUserID { get; set; }
 
-        public int NumberAllocated { get; set; }
+        public int? NumberAllocated { get; set; }
 
         public int? SoftwareLicenseAllocationStatus { get; set; }
 

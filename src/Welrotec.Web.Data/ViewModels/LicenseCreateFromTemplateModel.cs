@@ -14,16 +14,18 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string PublisherName { get; set; }
 
-        public StringWithKey<int> PurchaseType { get; set; }
+        public StringWithKey<int?> PurchaseType { get; set; }
 
         public Welrotec.Web.Core.Models.StringWithKey<int?> PurchasingProgram { get; set; }
 
         public int SelectedLicenseModelID { get; set; }
 
-        public bool SelectedPurchaseIDs { get; set; }
+        public string SelectedPurchaseIDs { get; set; }
 
         public int SelectedSoftwareTitleID { get; set; }
 
         public int TemplateApplicationID { get; set; }
+
+        public ListChanges<string, LicensePurchaseEditModel> Purchases { get; set; } = new ListChanges<string, LicensePurchaseEditModel>();
     }
 }

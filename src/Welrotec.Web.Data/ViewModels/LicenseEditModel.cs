@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels.Licenses.PVU;
 
@@ -6,17 +8,42 @@ namespace Welrotec.Web.Data.ViewModels
 {
     public class LicenseEditModel : EditModelBase
     {
-        public string AdditionalExternalUsers { get; set; }
+        public LicenseEditModel()
+        {
+            Applications = new ListChanges<int, ApplicationListModel>();
+            Contracts = new ListChanges<string, ContractPaymentTreeListModel>();
+            DocumentChanges = new ListChanges<int, DocumentModel>();
+            OracleUserConsumption = new ListChanges<int, OracleUserConsumptionEditModel>();
+            Purchases = new ListChanges<string, LicensePurchaseEditModel>();
+            RelatedGroups = new ListChanges<string, LicenseEnterpriseAssignmentEditModel>();
+            Restrictions = new ListChanges<string>();
+        }
 
-        public string AdditionalInfrequentUsers { get; set; }
+        public ListChanges<int, ApplicationListModel> Applications { get; set; }
 
-        public string AdditionalNormalUsers { get; set; }
+        public ListChanges<string, ContractPaymentTreeListModel> Contracts { get; set; }
+
+        public ListChanges<int, DocumentModel> DocumentChanges { get; set; }
+
+        public ListChanges<int, OracleUserConsumptionEditModel> OracleUserConsumption { get; set; }
+
+        public ListChanges<string, LicensePurchaseEditModel> Purchases { get; set; }
+
+        public ListChanges<string, LicenseEnterpriseAssignmentEditModel> RelatedGroups { get; set; }
+
+        public ListChanges<string> Restrictions { get; set; }
+
+        public int? AdditionalExternalUsers { get; set; }
+
+        public int? AdditionalInfrequentUsers { get; set; }
+
+        public int? AdditionalNormalUsers { get; set; }
 
         public string AlternateNonInventoriedUsers { get; set; }
 
         public CurrencyModel Amount { get; set; }
 
-        public int ApplyUserLimitPerCore { get; set; }
+        public bool ApplyUserLimitPerCore { get; set; }
 
         public string AutoSynchronized { get; set; }
 
@@ -42,7 +69,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string CreatedBy { get; set; }
 
-        public int? CreationDate { get; set; }
+        public DateTime? CreationDate { get; set; }
 
         public StringWithKey<int> Duration { get; set; }
 
@@ -52,13 +79,13 @@ namespace Welrotec.Web.Data.ViewModels
 
         public DateTime? ExpiryDate { get; set; }
 
-        public string ExternalUser { get; set; }
+        public decimal? ExternalUser { get; set; }
 
         public int Frequency { get; set; }
 
         public int[] Ids { get; set; }
 
-        public string InfrequentUser { get; set; }
+        public decimal? InfrequentUser { get; set; }
 
         public LicenseEditModel_InstanceConsumption InstanceConsumption { get; set; } = new LicenseEditModel_InstanceConsumption();
 
@@ -78,7 +105,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public DateTime? LastUpdatedDate { get; set; }
 
-        public Welrotec.Web.Core.Models.StringWithKey<int> LegacyType { get; set; }
+        public StringWithKey<int> LegacyType { get; set; }
 
         public string LicenseKey { get; set; }
 
@@ -96,13 +123,13 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int MinimumProcessors { get; set; }
 
-        public int MinimumUsers { get; set; }
+        public string MinimumUsers { get; set; }
 
         public string Name { get; set; }
 
         public string Notes { get; set; }
 
-        public string Notifications { get; set; }
+        public List<NotificationModel> Notifications { get; set; } = new List<NotificationModel>();
 
         public LicenseEditModel_Ownership Ownership { get; set; } = new LicenseEditModel_Ownership();
 
@@ -124,7 +151,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public CurrencyModel ResalePrice { get; set; }
 
-        public string ResourcesConsumed { get; set; }
+        public int? ResourcesConsumed { get; set; }
 
         public StringWithKey<int> Restrict_OS { get; set; }
 
@@ -146,6 +173,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool ShowBreachReason { get; set; }
 
+        [Key]
         public int SoftwareLicenseID { get; set; }
 
         public int? SoftwareLicenseMetricID { get; set; }
@@ -154,12 +182,45 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string TierCode { get; set; }
 
-        public Welrotec.Web.Core.Models.StringWithKey<int> TierType { get; set; }
+        public StringWithKey<int> TierType { get; set; }
 
         public LicenseEditModel_UseRights UseRights { get; set; } = new LicenseEditModel_UseRights();
 
         public LicenseEditModel_UserConsumption UserConsumption { get; set; } = new LicenseEditModel_UserConsumption();
 
         public string Version { get; set; }
+
+        /// <summary>
+        /// Whether the licence's edit page shows the section that the tag names: "UserConsumption" for
+        /// licences of user types, "DeviceConsumption" for the others.
+        /// </summary>
+        public bool HasTag(string tag)
+        {
+            switch (tag)
+            {
+                case "UserConsumption":
+                    return ShowUserLicenseDetailReport();
+                case "DeviceConsumption":
+                    return ShowDeviceLicenseReport();
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// Whether the licence counts users, so that its page reports consumption by user.
+        /// </summary>
+        public bool ShowUserLicenseDetailReport()
+        {
+            return IsUserLicenseType;
+        }
+
+        /// <summary>
+        /// Whether the licence counts devices, so that its page reports consumption by device.
+        /// </summary>
+        public bool ShowDeviceLicenseReport()
+        {
+            return !IsUserLicenseType;
+        }
     }
 }

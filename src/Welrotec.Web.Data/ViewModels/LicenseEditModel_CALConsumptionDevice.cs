@@ -1,9 +1,12 @@
+using Welrotec.Web.Core.Models;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// Part of LicenseEditModel: c a l consumption device.
+    /// The licence's consumption by devices of client access licences, with the unsaved changes to it.
     /// </summary>
     public class LicenseEditModel_CALConsumptionDevice
     {
+        public ListChanges<string, LicenseCALDeviceConsumptionEditModel> Consumption_Device { get; set; } = new ListChanges<string, LicenseCALDeviceConsumptionEditModel>();
     }
 }

@@ -1,9 +1,12 @@
+using Welrotec.Web.Core.Models;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// Part of LicenseEditModel: c a l consumption user.
+    /// The licence's consumption by users of client access licences, with the unsaved changes to it.
     /// </summary>
     public class LicenseEditModel_CALConsumptionUser
     {
+        public ListChanges<string, LicenseCALUserConsumptionEditModel> Consumption_Users { get; set; } = new ListChanges<string, LicenseCALUserConsumptionEditModel>();
     }
 }

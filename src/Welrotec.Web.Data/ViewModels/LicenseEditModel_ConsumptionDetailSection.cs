@@ -15,13 +15,13 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string NUPMinimum { get; set; }
 
-        public int NumberAllocated { get; set; }
+        public int? NumberAllocated { get; set; }
 
         public bool OverrideConsumption { get; set; }
 
         public string PURSavings { get; set; }
 
-        public string PeakConsumption { get; set; }
+        public int? PeakConsumption { get; set; }
 
         public int RawConsumption { get; set; }
 

@@ -15,11 +15,11 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int AdjustedConsumption { get; set; }
 
-        public int Available { get; set; }
+        public int? Available { get; set; }
 
-        public string ExtraEntitlements { get; set; }
+        public int ExtraEntitlements { get; set; }
 
-        public int GroupAssignments { get; set; }
+        public int? GroupAssignments { get; set; }
 
         public bool IsUnscopedUser { get; set; }
 
@@ -33,7 +33,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string SubjectToTrueUp { get; set; }
 
-        public string TotalPurchased { get; set; }
+        public int? TotalPurchased { get; set; }
 
         public int UnlimitedConsumption { get; set; }
     }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Welrotec.Web.Core.Models;
 
 namespace Welrotec.Web.Data.ViewModels
 {
@@ -23,7 +25,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string CoverInstallsOnVMInheritFromContractName { get; set; }
 
-        public int DowngradeRights { get; set; }
+        public int? DowngradeRights { get; set; }
 
         public Welrotec.Web.Core.Models.StringWithKey<int> DowngradeToEdition { get; set; }
 
@@ -47,29 +49,29 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int MaximumInstallations { get; set; }
 
-        public string MaximumVirtualCoresPerInstance { get; set; }
+        public int? MaximumVirtualCoresPerInstance { get; set; }
 
-        public string MaximumVirtualProcessorPerLicense { get; set; }
+        public int? MaximumVirtualProcessorPerLicense { get; set; }
 
         public int MaximumVmPerLicense { get; set; }
 
-        public int MinimumCoreLicensePerVm { get; set; }
+        public int? MinimumCoreLicensePerVm { get; set; }
 
-        public string MinimumDaysBeforeReassignment { get; set; }
+        public int? MinimumDaysBeforeReassignment { get; set; }
 
-        public int MinimumProcessors { get; set; }
+        public int? MinimumProcessors { get; set; }
 
         public string MultiUseInheritFromContractName { get; set; }
 
-        public int NumberOfCoresPerSocketLicense { get; set; }
+        public int? NumberOfCoresPerSocketLicense { get; set; }
 
-        public int NumberOfProcessors { get; set; }
+        public int? NumberOfProcessors { get; set; }
 
-        public int PVUEntitlementLimit { get; set; }
+        public int? PVUEntitlementLimit { get; set; }
 
         public string PVULimitApplies { get; set; }
 
-        public string ReassignedToAnotherDevice { get; set; }
+        public bool ReassignedToAnotherDevice { get; set; }
 
         public bool ReassignedToEndUser { get; set; }
 
@@ -79,7 +81,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int RightOfSecondUse { get; set; }
 
-        public int RightsOnVirtualMachinesAndHosts { get; set; }
+        public int? RightsOnVirtualMachinesAndHosts { get; set; }
 
         public int RuleForVirtualApplications { get; set; }
 
@@ -87,13 +89,13 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool ThirdPartyUsersMayUseLinkedApplications { get; set; }
 
-        public int UpgradeRights { get; set; }
+        public int? UpgradeRights { get; set; }
 
         public Welrotec.Web.Core.Models.StringWithKey<int> UpgradeToVersion { get; set; }
 
-        public DateTime? UpgradeUntil { get; set; }
+        public int? UpgradeUntil { get; set; }
 
-        public int VmPerLicense { get; set; }
+        public int? VmPerLicense { get; set; }
 
         public bool CoverInstallsOnVMInheritFromContract { get; set; }
 
@@ -125,9 +127,9 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool InheritUpgradeFromContractID { get; set; }
 
-        public string MinimumCoresPerHost { get; set; }
+        public int? MinimumCoresPerHost { get; set; }
 
-        public string MinimumCoresPerProcessor { get; set; }
+        public int? MinimumCoresPerProcessor { get; set; }
 
         public bool MultiUseInheritFromContract { get; set; }
 
@@ -144,5 +146,9 @@ namespace Welrotec.Web.Data.ViewModels
         public string SoftwareTitleProductIDs { get; set; }
 
         public bool UseRightsAutoUpdated { get; set; }
+
+        public List<LicenseExemptionByDeviceRole> ExemptionRoles { get; set; } = new List<LicenseExemptionByDeviceRole>();
+
+        public ListChanges<int, SoftwareLicenseProductChangesModel> SoftwareLicenseProducts { get; set; } = new ListChanges<int, SoftwareLicenseProductChangesModel>();
     }
 }

@@ -1,9 +1,12 @@
+using Welrotec.Web.Core.Models;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// Part of LicenseEditModel: user consumption.
+    /// The licence's consumption by users, with the unsaved changes to it.
     /// </summary>
     public class LicenseEditModel_UserConsumption
     {
+        public ListChanges<int, LicenseUserConsumptionEditModel> Consumption_Users { get; set; } = new ListChanges<int, LicenseUserConsumptionEditModel>();
     }
 }

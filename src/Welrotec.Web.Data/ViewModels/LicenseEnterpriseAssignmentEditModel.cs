@@ -2,7 +2,7 @@ namespace Welrotec.Web.Data.ViewModels
 {
     public class LicenseEnterpriseAssignmentEditModel
     {
-        public string AssignmentMethod { get; set; }
+        public int AssignmentMethod { get; set; }
 
         public int CurrentEntitlementCount { get; set; }
 

@@ -15,6 +15,8 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string ManageLicenses { get; set; }
 
+        public int ExemptionLimit { get; set; }
+
         public bool Selected { get; set; }
     }
 }

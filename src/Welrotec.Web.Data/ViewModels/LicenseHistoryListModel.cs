@@ -1,6 +1,6 @@
 namespace Welrotec.Web.Data.ViewModels
 {
-    public class LicenseHistoryListModel
+    public class LicenseHistoryListModel : ComplianceHistoryI18N
     {
         public int SoftwareLicenseID { get; set; }
     }

@@ -1,3 +1,5 @@
+using System;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>

@@ -4,7 +4,7 @@ namespace Welrotec.Web.Data.ViewModels
     {
         public bool? Assigned { get; set; }
 
-        public int NumberAllocated { get; set; }
+        public int? NumberAllocated { get; set; }
 
         public int? SoftwareLicenseAllocationStatus { get; set; }
 

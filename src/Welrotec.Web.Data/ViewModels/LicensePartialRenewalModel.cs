@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     public class LicensePartialRenewalModel
@@ -17,5 +19,11 @@ namespace Welrotec.Web.Data.ViewModels
         public int TransferToLicenseId { get; set; }
 
         public string TransferToNewLicenseName { get; set; }
+
+        public List<string> AffectedExpiryGridKeysAfterRenewal { get; set; }
+
+        public int[] AffectedSoftwareLicenseIdsAfterRenewal { get; set; }
+
+        public List<LicensePartialRenewalPurchaseListModel> Purchases { get; set; } = new List<LicensePartialRenewalPurchaseListModel>();
     }
 }

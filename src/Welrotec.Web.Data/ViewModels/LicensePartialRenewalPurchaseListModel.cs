@@ -7,9 +7,9 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class LicensePartialRenewalPurchaseListModel
     {
-        public DateTime EffectiveDate { get; set; }
+        public DateTime? EffectiveDate { get; set; }
 
-        public bool? ExpiryDate { get; set; }
+        public DateTime? ExpiryDate { get; set; }
 
         public int IsExpiring { get; set; }
 

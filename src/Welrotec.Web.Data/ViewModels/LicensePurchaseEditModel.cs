@@ -2,9 +2,9 @@ namespace Welrotec.Web.Data.ViewModels
 {
     public class LicensePurchaseEditModel
     {
-        public string AdjustmentCountMaintenance { get; set; }
+        public int? AdjustmentCountMaintenance { get; set; }
 
-        public string AdjustmentCountNonMaintenance { get; set; }
+        public int? AdjustmentCountNonMaintenance { get; set; }
 
         public int? AdjustmentDefault { get; set; }
 
@@ -17,5 +17,16 @@ namespace Welrotec.Web.Data.ViewModels
         public bool IsMaintenanceOnly { get; set; }
 
         public int? PurchaseOrderDetailID { get; set; }
+
+        public bool EntitlementTransactionIDSpecified { get; set; }
+
+        /// <summary>
+        /// The number of entitlements that the edit adjusts the purchase's quantity to, for the
+        /// licence's maintenance or its software, or else the default adjustment; null where none is set.
+        /// </summary>
+        public int? GetAdjustmentCount()
+        {
+            return (IsMaintenanceOnly ? AdjustmentCountMaintenance : AdjustmentCountNonMaintenance) ?? AdjustmentDefault;
+        }
     }
 }

@@ -5,5 +5,13 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class ProcessLicenseAllocationChanges
     {
+
+        public int SoftwareLicenseID { get; set; }
+
+        public string LicenseName { get; set; }
+
+        public int AllocationsAdded { get; set; }
+
+        public int ExemptionsAdded { get; set; }
     }
 }

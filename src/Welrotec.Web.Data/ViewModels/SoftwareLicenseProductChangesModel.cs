@@ -4,7 +4,7 @@ namespace Welrotec.Web.Data.ViewModels
 {
     public class SoftwareLicenseProductChangesModel
     {
-        public string AddedSoftwareTitleIDs { get; set; }
+        public int[] AddedSoftwareTitleIDs { get; set; }
 
         public int DowngradeEnabled { get; set; }
 
@@ -24,14 +24,16 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int ProductRatio { get; set; }
 
-        public bool SoftwareTitleProductID { get; set; }
+        public int SoftwareTitleProductID { get; set; }
 
-        public bool UpgradeEnabled { get; set; }
+        public int UpgradeEnabled { get; set; }
 
-        public string UpgradeEnabledSelection { get; set; }
+        public int? UpgradeEnabledSelection { get; set; }
 
         public int UpgradeToVersionID { get; set; }
 
         public int? UpgradeUntilDate { get; set; }
+
+        public bool OverrideUseRights { get; set; }
     }
 }

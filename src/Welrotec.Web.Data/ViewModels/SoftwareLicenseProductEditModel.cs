@@ -37,6 +37,6 @@ namespace Welrotec.Web.Data.ViewModels
 
         public StringWithKey<int> UpgradeToVersionList { get; set; }
 
-        public DateTime? UpgradeUntilDate { get; set; }
+        public int? UpgradeUntilDate { get; set; }
     }
 }

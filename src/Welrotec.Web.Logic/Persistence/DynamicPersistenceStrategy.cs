@@ -1,6 +1,12 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.ComponentModel.DataAnnotations;
+using System.Reflection;
 using GalveTix.Compliance.Database.API;
 using Welrotec.Web.Core;
+using Welrotec.Web.Core.Models;
 using Welrotec.Web.Core.Persistence;
 
 namespace Welrotec.Web.Logic.Persistence
@@ -11,6 +17,8 @@ namespace Welrotec.Web.Logic.Persistence
     /// </summary>
     public abstract class DynamicPersistenceStrategy<TModel> : PersistenceStrategyBase<TModel> where TModel : class
     {
+        private const int c_MaxPartDepth = 4;
+
         protected DynamicPersistenceStrategy(IComplianceDatabaseLayer databaseLayer)
             : base(databaseLayer)
         {
@@ -42,6 +50,70 @@ namespace Welrotec.Web.Logic.Persistence
 
         protected virtual void RefreshModelCore(TModel model)
         {
+        }
+
+        /// <summary>
+        /// Throws where the signed-in operator may not change the object.
+        /// </summary>
+        protected static void EnsureAllowed(bool allowed)
+        {
+            if (!allowed)
+            {
+                throw new UnauthorizedAccessException("You do not have the rights to change this item.");
+            }
+        }
+
+        /// <summary>
+        /// Resets the properties of the new model that the edit left as they were in the old model to
+        /// their value in the empty model (a new object of the kind the edit changed the object to),
+        /// descending into the models' parts; the keys stay.
+        /// </summary>
+        /// <param name="path">The path of the parts from the root models, null at the roots.</param>
+        protected void ResetModelProperties(object oldModel, object newModel, object emptyModel, string path, object newRoot, object oldRoot, int depth)
+        {
+            if (oldModel == null || newModel == null || emptyModel == null || depth > c_MaxPartDepth)
+            {
+                return;
+            }
+            foreach (PropertyInfo property in newModel.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0 || property.IsDefined(typeof(KeyAttribute), true))
+                {
+                    continue;
+                }
+                object oldValue = property.GetValue(oldModel);
+                object newValue = property.GetValue(newModel);
+                object emptyValue = property.GetValue(emptyModel);
+                if (Conversion.IsPrimitiveType(property.PropertyType))
+                {
+                    if (Equals(oldValue, newValue))
+                    {
+                        property.SetValue(newModel, emptyValue);
+                    }
+                }
+                else if (property.PropertyType.Namespace == newModel.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
+                {
+                    ResetModelProperties(oldValue, newValue, emptyValue, path == null ? property.Name : path + "." + property.Name, newRoot, oldRoot, depth + 1);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Saves whether the operator ignores each alert that the model's notifications show.
+        /// </summary>
+        protected void UpdateNotifications(TModel model)
+        {
+            PropertyInfo property = typeof(TModel).GetProperty("Notifications");
+            var notifications = property == null ? null : property.GetValue(model) as IEnumerable<NotificationModel>;
+            foreach (NotificationModel notification in notifications ?? Enumerable.Empty<NotificationModel>())
+            {
+                Alert alert = Session.GetObjectByKey<Alert>(notification.AlertID);
+                if (alert != null && alert.Ignored != notification.Ignored)
+                {
+                    alert.Ignored = notification.Ignored;
+                    Session.Save(alert);
+                }
+            }
         }
 
         protected override void DeleteCore(int key)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 namespace GalveTix.Compliance.Logic.Core.API.InfosAndCollections
 {
     /// <summary>
@@ -17,7 +18,7 @@ namespace GalveTix.Compliance.Logic.Core.API.InfosAndCollections
 
         public string Publisher { get; set; }
 
-        public int PurchaseOrderDetailsIDWithEntitlements { get; set; }
+        public Dictionary<int, int> PurchaseOrderDetailsIDWithEntitlements { get; set; }
 
         public int? SoftwareLicensePurchaseTypeID { get; set; }
 

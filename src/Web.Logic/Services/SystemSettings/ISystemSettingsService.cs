@@ -54,5 +54,7 @@ namespace Welrotec.Web.Logic.Services.SystemSettings
         bool IsNewOptionalCookieAdded();
 
         void SaveNewOptionalCookiesAdded();
+
+        Func<int> GetDefaultCurrencyRateThunk();
     }
 }

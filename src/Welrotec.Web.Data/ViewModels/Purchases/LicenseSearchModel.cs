@@ -4,6 +4,6 @@ namespace Welrotec.Web.Data.ViewModels.Purchases
     {
         public int SoftwareLicenseID { get; set; }
 
-        public string Type { get; set; }
+        public int Type { get; set; }
     }
 }

@@ -1,9 +1,0 @@
-namespace GalveTix.Compliance.Database.API
-{
-    /// <summary>
-    /// Part of TemplateUsageRight: purchase program.
-    /// </summary>
-    public class TemplateUsageRight_PurchaseProgram
-    {
-    }
-}
