@@ -8,7 +8,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class Document : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int DocumentID { get; set; }
 
         public int AssetID { get; set; }

@@ -8,7 +8,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class EntitlementTransaction : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int EntitlementTransactionID { get; set; }
 
         public int EntitlementRecommendationStateID { get; set; }
@@ -16,5 +16,10 @@ namespace GalveTix.Compliance.Database.API
         public int SoftwareLicenseID { get; set; }
 
         public int PurchaseOrderDetailID { get; set; }
+
+        /// <summary>
+        /// The number of entitlements that the purchase order line gives the licence.
+        /// </summary>
+        public int Quantity { get; set; }
     }
 }

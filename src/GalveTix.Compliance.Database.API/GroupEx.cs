@@ -10,6 +10,18 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class GroupEx : DatabaseObject
     {
+        public GroupEx()
+        {
+        }
+
+        /// <summary>
+        /// A group given by its ID; -1 stands for no group.
+        /// </summary>
+        public GroupEx(int groupID)
+        {
+            GroupID = groupID;
+        }
+
         [Key(true)]
         public int GroupID { get; set; }
 

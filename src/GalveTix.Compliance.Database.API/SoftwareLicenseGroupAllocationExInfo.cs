@@ -8,11 +8,22 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareLicenseGroupAllocationExInfo : DatabaseObject
     {
-        [Key]
+        public SoftwareLicenseGroupAllocationExInfo()
+        {
+        }
+
+        public SoftwareLicenseGroupAllocationExInfo(string groupExID)
+        {
+            GroupExID = groupExID;
+        }
+
+        [Key(true)]
         public int SoftwareLicenseGroupAllocationExInfoID { get; set; }
 
         public int Allocated { get; set; }
 
         public int SoftwareLicenseID { get; set; }
+
+        public string GroupExID { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareLicenseGroupAssignmentHistory : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int SoftwareLicenseGroupAssignmentHistoryID { get; set; }
 
         public string Comments { get; set; }
@@ -25,5 +25,7 @@ namespace GalveTix.Compliance.Database.API
         public int SoftwareLicenseGroupAssignmentHistoryTypeID { get; set; }
 
         public int Total { get; set; }
+
+        public int SoftwareLicenseID { get; set; }
     }
 }

@@ -8,7 +8,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareLicenseKey : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int SoftwareLicenseKeyID { get; set; }
 
         public string KeyValue { get; set; }

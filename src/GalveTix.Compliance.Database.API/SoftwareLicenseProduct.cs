@@ -8,7 +8,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareLicenseProduct : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int SoftwareLicenseProductID { get; set; }
 
         public bool DowngradeEnabled { get; set; }

@@ -8,11 +8,13 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareLicensePropertyValue : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int SoftwareLicensePropertyValueID { get; set; }
 
         public string PropertyValue { get; set; }
 
         public int SoftwareLicenseTypePropertyID { get; set; }
+
+        public int SoftwareLicenseID { get; set; }
     }
 }

@@ -8,11 +8,13 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareLicenseTypeChangeProposal : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int SoftwareLicenseTypeChangeProposalID { get; set; }
 
         public int SoftwareLicenseID { get; set; }
 
         public int SoftwareLicenseProposalStatusID { get; set; }
+
+        public int ProposedSoftwareLicenseTypeID { get; set; }
     }
 }

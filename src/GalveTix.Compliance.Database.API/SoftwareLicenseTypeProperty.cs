@@ -10,5 +10,9 @@ namespace GalveTix.Compliance.Database.API
     {
         [Key]
         public int SoftwareLicenseTypePropertyID { get; set; }
+
+        public int SoftwareLicenseTypeID { get; set; }
+
+        public string PropertyName { get; set; }
     }
 }

@@ -8,11 +8,13 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareLicenseUseRightIBM : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int SoftwareLicenseUseRightIBMID { get; set; }
 
         public int PVULimit { get; set; }
 
-        public string PVULimitApplies { get; set; }
+        public bool PVULimitApplies { get; set; }
+
+        public int SoftwareLicenseID { get; set; }
     }
 }

@@ -8,7 +8,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareLicenseUseRightProposal : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int SoftwareLicenseUseRightProposalID { get; set; }
 
         public int SoftwareLicenseID { get; set; }
@@ -22,5 +22,10 @@ namespace GalveTix.Compliance.Database.API
         public int SoftwareLicenseUseRightNameID { get; set; }
 
         public int SoftwareTitleProductID { get; set; }
+
+        /// <summary>
+        /// The value that the licence template gives the use right.
+        /// </summary>
+        public string ProposedValue { get; set; }
     }
 }

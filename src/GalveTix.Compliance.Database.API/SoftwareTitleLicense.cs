@@ -8,7 +8,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareTitleLicense : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int SoftwareTitleLicenseID { get; set; }
 
         public int SoftwareLicenseID { get; set; }

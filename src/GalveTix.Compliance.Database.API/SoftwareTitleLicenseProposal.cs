@@ -8,7 +8,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareTitleLicenseProposal : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int SoftwareTitleLicenseProposalID { get; set; }
 
         public int SoftwareLicenseID { get; set; }

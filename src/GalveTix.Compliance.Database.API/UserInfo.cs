@@ -15,5 +15,9 @@ namespace GalveTix.Compliance.Database.API
         }
 
         public int? UserID { get; set; }
+
+        public string Domain { get; set; }
+
+        public string UserName { get; set; }
     }
 }

@@ -14,7 +14,11 @@ namespace GalveTix.Compliance.Logic.Core.API
             PolicyBreak,
             PolicyRule,
             UploadType,
-            MLOwner
+            MLOwner,
+            License,
+            LicenseRelatedApplications,
+            LicenseRelatedDocuments,
+            LicenseRelatedGroupAllocations
         }
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using GalveTix.Compliance.Logic.Core.API;
+
 namespace Welrotec.Web.Core.Models
 {
     /// <summary>
@@ -5,5 +8,44 @@ namespace Welrotec.Web.Core.Models
     /// </summary>
     public class CurrencyModel
     {
+        public CurrencyModel()
+        {
+        }
+
+        public CurrencyModel(decimal? value, int? rateID)
+        {
+            Value = value;
+            RateID = rateID;
+        }
+
+        /// <summary>
+        /// The amount, or null where none is given.
+        /// </summary>
+        public decimal? Value { get; set; }
+
+        /// <summary>
+        /// The currency rate of the amount, or null where none is given.
+        /// </summary>
+        public int? RateID { get; set; }
+
+        /// <summary>
+        /// Takes the amount and the currency rate of the core logic's value.
+        /// </summary>
+        public void FromCurrencyValue(CurrencyValue value)
+        {
+            Value = value == null ? null : value.Value;
+            RateID = value == null ? null : value.CurrencyRateID;
+        }
+
+        /// <summary>
+        /// Writes the amount into the core logic's value, in the model's currency rate, or in the default rate where
+        /// an amount is given without a rate; no amount leaves no rate.
+        /// </summary>
+        public void SetCurrencyValue(CurrencyValue target, Func<int> defaultRate)
+        {
+            Ensure.ArgumentNotNull("target", target);
+            target.Value = Value;
+            target.CurrencyRateID = !Value.HasValue ? null : RateID ?? (defaultRate == null ? (int?)null : defaultRate());
+        }
     }
 }

@@ -1,9 +1,0 @@
-namespace GalveTix.Compliance.Logic.Core.API.InfosAndCollections
-{
-    /// <summary>
-    /// Part of LicenseCreation: license template.
-    /// </summary>
-    public class LicenseCreation_LicenseTemplate
-    {
-    }
-}
