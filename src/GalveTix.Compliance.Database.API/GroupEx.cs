@@ -15,7 +15,7 @@ namespace GalveTix.Compliance.Database.API
         }
 
         /// <summary>
-        /// The group with the ID; -1 stands for no group.
+        /// A group given by its ID; -1 stands for no group.
         /// </summary>
         public GroupEx(int groupID)
         {

@@ -12,15 +12,12 @@ namespace GalveTix.Compliance.Database.API
         {
         }
 
-        /// <summary>
-        /// The assignment to the group that the tree key names.
-        /// </summary>
         public SoftwareLicenseGroupAllocationExInfo(string groupExID)
         {
             GroupExID = groupExID;
         }
 
-        [Key]
+        [Key(true)]
         public int SoftwareLicenseGroupAllocationExInfoID { get; set; }
 
         public int Allocated { get; set; }

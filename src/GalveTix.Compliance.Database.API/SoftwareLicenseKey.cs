@@ -18,7 +18,7 @@ namespace GalveTix.Compliance.Database.API
             KeyValue = keyValue;
         }
 
-        [Key]
+                [Key(true)]
         public int SoftwareLicenseKeyID { get; set; }
 
         public string KeyValue { get; set; }

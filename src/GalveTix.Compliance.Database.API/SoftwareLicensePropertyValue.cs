@@ -8,7 +8,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareLicensePropertyValue : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int SoftwareLicensePropertyValueID { get; set; }
 
         public int SoftwareLicenseID { get; set; }
@@ -16,5 +16,7 @@ namespace GalveTix.Compliance.Database.API
         public string PropertyValue { get; set; }
 
         public int SoftwareLicenseTypePropertyID { get; set; }
+
+        public int SoftwareLicenseID { get; set; }
     }
 }
