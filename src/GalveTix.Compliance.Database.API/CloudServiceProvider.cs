@@ -12,5 +12,7 @@ namespace GalveTix.Compliance.Database.API
         public int CloudServiceProviderID { get; set; }
 
         public string Name { get; set; }
+
+        public bool Selected { get; set; }
     }
 }

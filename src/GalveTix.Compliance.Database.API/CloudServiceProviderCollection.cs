@@ -1,6 +1,11 @@
+using System.Collections.Generic;
+
 namespace GalveTix.Compliance.Database.API
 {
-    public class CloudServiceProviderCollection
+    /// <summary>
+    /// Cloud service providers.
+    /// </summary>
+    public class CloudServiceProviderCollection : List<CloudServiceProvider>
     {
     }
 }

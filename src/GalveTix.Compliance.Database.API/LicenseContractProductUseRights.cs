@@ -22,7 +22,7 @@ namespace GalveTix.Compliance.Database.API
 
         public bool LicenseDowngradeToVersion { get; set; }
 
-        public string LicenseMobilityApplies { get; set; }
+        public bool LicenseMobilityApplies { get; set; }
 
         public bool LicenseUpgradeToVersion { get; set; }
 
@@ -58,7 +58,7 @@ namespace GalveTix.Compliance.Database.API
 
         public int? PVULimit { get; set; }
 
-        public string PVULimitApplies { get; set; }
+        public bool PVULimitApplies { get; set; }
 
         public bool ProcessorContractName { get; set; }
 

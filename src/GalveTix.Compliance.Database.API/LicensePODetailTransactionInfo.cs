@@ -47,7 +47,7 @@ namespace GalveTix.Compliance.Database.API
 
         public int TotalUpgradedCount { get; set; }
 
-        public int TransactionAdjustment { get; set; }
+        public int? TransactionAdjustment { get; set; }
 
         public int? TransactionAdjustmentDefaultNullable { get; set; }
 

@@ -16,7 +16,7 @@ namespace GalveTix.Compliance.Database.API
 
         public int FromGroupExID { get; set; }
 
-        public int GroupExID { get; set; }
+        public string GroupExID { get; set; }
 
         public DateTime HistoryDate { get; set; }
 

@@ -16,7 +16,5 @@ namespace GalveTix.Compliance.Database.API
         public string PropertyValue { get; set; }
 
         public int SoftwareLicenseTypePropertyID { get; set; }
-
-        public int SoftwareLicenseID { get; set; }
     }
 }

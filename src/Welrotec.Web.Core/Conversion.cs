@@ -1,4 +1,8 @@
 using System;
+using System.Xml.Linq;
+using System.Linq;
+using System.Globalization;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Web.Mvc;
@@ -30,6 +34,14 @@ namespace Welrotec.Web.Core
         /// </summary>
         /// <param name="json">The JSON text.</param>
         /// <param name="ignoreErrors">Whether a text that can't be read gives the default value rather than an exception.</param>
+        /// <summary>
+        /// The values as an XML document for a table function: an <c>id</c> element for each value.
+        /// </summary>
+        public static string ToXml<T>(IEnumerable<T> values)
+        {
+            return new XElement("ids", values.Select(v => new XElement("id", Convert.ToString(v, CultureInfo.InvariantCulture)))).ToString(SaveOptions.DisableFormatting);
+        }
+
         public static T FromJSON<T>(string json, bool ignoreErrors)
         {
             try

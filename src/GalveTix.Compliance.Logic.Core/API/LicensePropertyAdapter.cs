@@ -250,7 +250,10 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public string AlternateNonInventoriedUsers { get; set; }
 
-        public string CloudProviders { get; set; }
+        /// <summary>
+        /// The cloud service providers, those on which the licence may be used selected.
+        /// </summary>
+        public CloudServiceProviderCollection CloudProviders { get; set; }
 
         public string SelectedCloudServiceProviders { get; set; }
 

@@ -170,6 +170,14 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             adapter.CostCenter = GetGroup(license.CostCenterID);
             adapter.Category = GetGroup(license.CategoryID);
             adapter.Manager = GetManager(license.ManagerID);
+            var cloudProviderIDs = new HashSet<int>(m_Session.Query<SoftwareLicenseCloudServiceProvider>()
+                .Where(p => p.SoftwareLicenseID == license.SoftwareLicenseID).Select(p => p.CloudServiceProviderID));
+            adapter.CloudProviders = new CloudServiceProviderCollection();
+            foreach (CloudServiceProvider provider in m_Session.Query<CloudServiceProvider>().OrderBy(p => p.Name))
+            {
+                provider.Selected = cloudProviderIDs.Contains(provider.CloudServiceProviderID);
+                adapter.CloudProviders.Add(provider);
+            }
             adapter.ScopeGroups = GetScopeGroups(license.ScopeGroupExIDs);
             foreach (string price in s_Prices)
             {

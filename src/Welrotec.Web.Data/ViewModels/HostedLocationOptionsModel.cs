@@ -1,3 +1,4 @@
+using GalveTix.Compliance.Database.API;
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
@@ -7,9 +8,9 @@ namespace Welrotec.Web.Data.ViewModels
     {
         public bool AnyCloudServiceProviders { get; set; }
 
-        public string CloudHostingProviders { get; set; }
+        public CloudServiceProviderCollection CloudHostingProviders { get; set; }
 
-        public string OnPremises { get; set; }
+        public bool OnPremises { get; set; }
 
         public string SelectedCloudServiceProviders { get; set; }
     }

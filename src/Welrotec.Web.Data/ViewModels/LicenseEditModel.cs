@@ -19,6 +19,16 @@ namespace Welrotec.Web.Data.ViewModels
             Restrictions = new ListChanges<string>();
         }
 
+        /// <summary>
+        /// A model for editing the licences with the keys together.
+        /// </summary>
+        public LicenseEditModel(int[] keys)
+            : this()
+        {
+            Ids = keys;
+            IsMultiEdit = keys.Length > 1;
+        }
+
         public ListChanges<int, ApplicationListModel> Applications { get; set; }
 
         public ListChanges<string, ContractPaymentTreeListModel> Contracts { get; set; }
@@ -123,7 +133,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int MinimumProcessors { get; set; }
 
-        public string MinimumUsers { get; set; }
+        public int MinimumUsers { get; set; }
 
         public string Name { get; set; }
 
@@ -141,7 +151,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string Publisher { get; set; }
 
-        public int PublisherID { get; set; }
+        public int? PublisherID { get; set; }
 
         public CurrencyModel PurchasePrice { get; set; }
 

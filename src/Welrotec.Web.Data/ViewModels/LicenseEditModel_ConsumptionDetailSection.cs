@@ -9,9 +9,9 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int CalculatedConsumption { get; set; }
 
-        public string GroupAssigned { get; set; }
+        public int GroupAssigned { get; set; }
 
-        public string MaintenancePurchased { get; set; }
+        public int MaintenancePurchased { get; set; }
 
         public string NUPMinimum { get; set; }
 

@@ -23,7 +23,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool IsUnscopedUser { get; set; }
 
-        public string PurchasedFromPO { get; set; }
+        public int PurchasedFromPO { get; set; }
 
         public bool ShouldRenderConsumptionByRegion { get; set; }
 

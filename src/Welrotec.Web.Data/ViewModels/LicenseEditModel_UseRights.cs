@@ -31,7 +31,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public Welrotec.Web.Core.Models.StringWithKey<int> DowngradeToVersion { get; set; }
 
-        public string EligibleForUseWithCloudServiceProvider { get; set; }
+        public bool EligibleForUseWithCloudServiceProvider { get; set; }
 
         public int IncludeUsersWith { get; set; }
 
@@ -69,7 +69,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int? PVUEntitlementLimit { get; set; }
 
-        public string PVULimitApplies { get; set; }
+        public bool PVULimitApplies { get; set; }
 
         public bool ReassignedToAnotherDevice { get; set; }
 
@@ -99,7 +99,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool CoverInstallsOnVMInheritFromContract { get; set; }
 
-        public int CoverInstallsOnVMInheritFromContractID { get; set; }
+        public int? CoverInstallsOnVMInheritFromContractID { get; set; }
 
         public string ExemptCALs { get; set; }
 
@@ -109,23 +109,23 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool InheritDowngradeFromContract { get; set; }
 
-        public bool InheritDowngradeFromContractID { get; set; }
+        public int? InheritDowngradeFromContractID { get; set; }
 
         public bool InheritLicenseConsumptionFromContract { get; set; }
 
-        public bool InheritLicenseConsumptionFromContractID { get; set; }
+        public int? InheritLicenseConsumptionFromContractID { get; set; }
 
         public bool InheritLicenseMobilityFromContract { get; set; }
 
-        public bool InheritLicenseMobilityFromContractID { get; set; }
+        public int? InheritLicenseMobilityFromContractID { get; set; }
 
         public bool InheritProcessorLimitsFromContract { get; set; }
 
-        public bool InheritProcessorLimitsFromContractID { get; set; }
+        public int? InheritProcessorLimitsFromContractID { get; set; }
 
         public bool InheritUpgradeFromContract { get; set; }
 
-        public bool InheritUpgradeFromContractID { get; set; }
+        public int? InheritUpgradeFromContractID { get; set; }
 
         public int? MinimumCoresPerHost { get; set; }
 
@@ -133,7 +133,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool MultiUseInheritFromContract { get; set; }
 
-        public int MultiUseInheritFromContractID { get; set; }
+        public int? MultiUseInheritFromContractID { get; set; }
 
         public bool OnlyProductID { get; set; }
 
@@ -141,9 +141,9 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool SecondUsageInheritFromContract { get; set; }
 
-        public int SecondUsageInheritFromContractID { get; set; }
+        public int? SecondUsageInheritFromContractID { get; set; }
 
-        public string SoftwareTitleProductIDs { get; set; }
+        public int[] SoftwareTitleProductIDs { get; set; }
 
         public bool UseRightsAutoUpdated { get; set; }
 

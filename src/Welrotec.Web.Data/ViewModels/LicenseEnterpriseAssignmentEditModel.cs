@@ -14,6 +14,6 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int TransferredToGroup { get; set; }
 
-        public int TreeKey { get; set; }
+        public string TreeKey { get; set; }
     }
 }

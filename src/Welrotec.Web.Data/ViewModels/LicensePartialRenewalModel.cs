@@ -24,6 +24,6 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int[] AffectedSoftwareLicenseIdsAfterRenewal { get; set; }
 
-        public List<LicensePartialRenewalPurchaseListModel> Purchases { get; set; } = new List<LicensePartialRenewalPurchaseListModel>();
+        public IList<LicensePartialRenewalPurchaseListModel> Purchases { get; set; } = new List<LicensePartialRenewalPurchaseListModel>();
     }
 }

@@ -19,13 +19,13 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool InheritDowngradeFromContract { get; set; }
 
-        public bool InheritDowngradeFromContractID { get; set; }
+        public int? InheritDowngradeFromContractID { get; set; }
 
         public bool InheritDowngradeFromContractName { get; set; }
 
         public bool InheritUpgradeFromContract { get; set; }
 
-        public bool InheritUpgradeFromContractID { get; set; }
+        public int? InheritUpgradeFromContractID { get; set; }
 
         public bool InheritUpgradeFromContractName { get; set; }
 

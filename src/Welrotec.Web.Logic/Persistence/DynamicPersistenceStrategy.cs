@@ -99,6 +99,43 @@ namespace Welrotec.Web.Logic.Persistence
         }
 
         /// <summary>
+        /// Takes another object's model into a model for editing several objects: the properties whose
+        /// values differ between them lose their value, descending into the models' parts.
+        /// </summary>
+        protected void ConsolidateModels(object model, object other)
+        {
+            ConsolidateModels(model, other, 0);
+        }
+
+        private static void ConsolidateModels(object model, object other, int depth)
+        {
+            if (model == null || other == null || depth > c_MaxPartDepth)
+            {
+                return;
+            }
+            foreach (PropertyInfo property in model.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0 || property.IsDefined(typeof(KeyAttribute), true))
+                {
+                    continue;
+                }
+                object value = property.GetValue(model);
+                object otherValue = property.GetValue(other);
+                if (Conversion.IsPrimitiveType(property.PropertyType))
+                {
+                    if (!Equals(value, otherValue))
+                    {
+                        property.SetValue(model, property.PropertyType.IsValueType && Nullable.GetUnderlyingType(property.PropertyType) == null ? Activator.CreateInstance(property.PropertyType) : null);
+                    }
+                }
+                else if (property.PropertyType.Namespace == model.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
+                {
+                    ConsolidateModels(value, otherValue, depth + 1);
+                }
+            }
+        }
+
+        /// <summary>
         /// Saves whether the operator ignores each alert that the model's notifications show.
         /// </summary>
         protected void UpdateNotifications(TModel model)

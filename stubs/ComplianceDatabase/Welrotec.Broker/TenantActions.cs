@@ -35,6 +35,14 @@ namespace Welrotec.Broker.Connections
         }
 
         /// <summary>
+        /// Whether the installation is on the customer's premises and serves several tenants: never here.
+        /// </summary>
+        public bool IsOnPremisesMultiTenantConfiguration()
+        {
+            return false;
+        }
+
+        /// <summary>
         /// The tenant of the UID: none here, as the one tenant of the installation is not registered with a broker.
         /// </summary>
         public ITenantInfo LookupTenant(string tenantUID, ConnectionType connectionType)
