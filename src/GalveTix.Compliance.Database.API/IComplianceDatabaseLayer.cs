@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using GalveTix.Database;
 using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Database.API
@@ -50,6 +52,25 @@ namespace GalveTix.Compliance.Database.API
         RoleI18NTable RoleI18N { get; }
 
         SAMLConfigurationTable SAMLConfiguration { get; }
+
+        UIItemTargetSubTypeTable UIItemTargetSubType { get; }
+
+        ResourceStringCultureTypeTable ResourceStringCultureType { get; }
+
+        /// <summary>
+        /// A parameter, with its value, for <see cref="Execute"/>.
+        /// </summary>
+        DatabaseParameter CreateParameter(string name, object value, DbType dbType, ParameterDirection direction);
+
+        /// <summary>
+        /// A parameter without a value, such as an output parameter, for <see cref="Execute"/>.
+        /// </summary>
+        DatabaseParameter CreateParameter(string name, DbType dbType, ParameterDirection direction);
+
+        /// <summary>
+        /// Runs a stored procedure with the parameters; its output parameters take the values that it sets.
+        /// </summary>
+        void Execute(string procedureName, params DatabaseParameter[] parameters);
 
         /// <summary>
         /// Begins a transaction on the layer's session.

@@ -1,6 +1,6 @@
 namespace GalveTix.Compliance.Database.API
 {
-    public class SoftwareLicenseType
+    public class SoftwareLicenseType : INameIDInfoI18N
     {
         public int SoftwareLicenseTypeID { get; set; }
 
@@ -13,5 +13,20 @@ namespace GalveTix.Compliance.Database.API
         public bool DoesLicenseAllowVirtualApplications { get; set; }
 
         public bool DoesLicenseAllowComputerAllocations { get; set; }
+
+        int INameIDInfoI18N.ID
+        {
+            get { return SoftwareLicenseTypeID; }
+        }
+
+        string INameIDInfoI18N.ResourceName
+        {
+            get { return TypeResourceName; }
+        }
+
+        string INameIDInfoI18N.DefaultValue
+        {
+            get { return TypeDefaultValue; }
+        }
     }
 }

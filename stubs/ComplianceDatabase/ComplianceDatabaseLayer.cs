@@ -1,6 +1,8 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
 // stubs/ComplianceDatabase): the database layer over the in-memory store.
+using System.Data;
 using GalveTix.Compliance.Database.API;
+using GalveTix.Database;
 using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
 
@@ -58,6 +60,8 @@ namespace GalveTix.Compliance.Database.Impl.API
             MemberEx = new MemberExTable(m_Session);
             RoleI18N = new RoleI18NTable(m_Session);
             SAMLConfiguration = new SAMLConfigurationTable(m_Session);
+            UIItemTargetSubType = new UIItemTargetSubTypeTable(m_Session);
+            ResourceStringCultureType = new ResourceStringCultureTypeTable(m_Session);
         }
 
         public IComplianceProcedures Procedures { get; private set; }
@@ -141,6 +145,28 @@ namespace GalveTix.Compliance.Database.Impl.API
         public RoleI18NTable RoleI18N { get; private set; }
 
         public SAMLConfigurationTable SAMLConfiguration { get; private set; }
+
+        public UIItemTargetSubTypeTable UIItemTargetSubType { get; private set; }
+
+        public ResourceStringCultureTypeTable ResourceStringCultureType { get; private set; }
+
+        public DatabaseParameter CreateParameter(string name, object value, DbType dbType, ParameterDirection direction)
+        {
+            return new DatabaseParameter(name, value, dbType, direction);
+        }
+
+        public DatabaseParameter CreateParameter(string name, DbType dbType, ParameterDirection direction)
+        {
+            return new DatabaseParameter(name, null, dbType, direction);
+        }
+
+        /// <summary>
+        /// Runs the registered procedure on the layer's session; it is given the parameters, and sets the values of the output ones.
+        /// </summary>
+        public void Execute(string procedureName, params DatabaseParameter[] parameters)
+        {
+            m_Session.ExecuteProcedure(procedureName, parameters);
+        }
 
         public void BeginTransaction()
         {

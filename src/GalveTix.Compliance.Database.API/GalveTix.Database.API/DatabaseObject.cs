@@ -35,6 +35,22 @@ namespace GalveTix.Database.API
 
         public ModifyStates ModifyState { get; set; }
 
+        /// <summary>
+        /// Marks the row to be deleted by its next save.
+        /// </summary>
+        public void DeleteFromDB()
+        {
+            ModifyState = ModifyStates.Deleted;
+        }
+
+        /// <summary>
+        /// Marks the row to be deleted by its next save, as <see cref="DeleteFromDB"/>.
+        /// </summary>
+        public void Delete()
+        {
+            DeleteFromDB();
+        }
+
         public object this[string columnName]
         {
             get

@@ -29,10 +29,20 @@ namespace Welrotec.Web.Core.Caching
             DependencyKey = dependencyKey;
         }
 
+        /// <param name="dependencyKey">The key under which <see cref="CacheExtensions.Invalidate"/> removes the results.</param>
+        /// <param name="flags">Options of the caching.</param>
+        public CacheAttribute(CacheScope scope, int durationInSeconds, string dependencyKey, CacheFlags flags)
+            : this(scope, durationInSeconds, dependencyKey)
+        {
+            Flags = flags;
+        }
+
         public CacheScope Scope { get; private set; }
 
         public int DurationSeconds { get; private set; }
 
         public string DependencyKey { get; private set; }
+
+        public CacheFlags Flags { get; private set; }
     }
 }

@@ -59,6 +59,14 @@ namespace Welrotec.Web.Core.Models
 
         public IList<KeyValuePair<T, string>> ValueRange { get; private set; }
 
+        /// <summary>
+        /// The keys that may be chosen, with their display values.
+        /// </summary>
+        public IEnumerable<KeyValuePair<object, string>> PossibleValues
+        {
+            get { return ValueRange.Select(p => new KeyValuePair<object, string>(p.Key, p.Value)); }
+        }
+
         private static T ConvertKey(object key)
         {
             if (key == null || key is T)

@@ -121,6 +121,11 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int LicenseType { get; set; }
 
+        /// <summary>
+        /// The licence types whose custom properties the model shows, where the custom property wizard lays them out.
+        /// </summary>
+        public int[] SelectedLicenseTypeIDsForCPW { get; set; }
+
         public int LicenseTypeID { get; set; }
 
         public StringWithKey<int> LifeCycle { get; set; }

@@ -2,6 +2,7 @@ using DevExpress.Xpo;
 using Welrotec.Web.Core.Caching;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Data.ViewModels.Users;
 using GalveTix.Compliance.Data.API;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database;

@@ -1,9 +1,42 @@
 // Replacement for DevExpress' CriteriaOperator (not served by any registry here): a condition on the
 // properties of persistent objects, evaluated over the objects of the in-memory store.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+
 namespace DevExpress.Data.Filtering
 {
     public abstract class CriteriaOperator
     {
+        /// <summary>
+        /// The condition that the text states: comparisons of a property with a value,
+        /// <c>Name = ?</c> or <c>Name &lt;&gt; ?</c>, joined by AND or by OR, each <c>?</c> taking the next of the
+        /// parameters. Other criteria language is not known here and throws, naming the text.
+        /// </summary>
+        public static CriteriaOperator Parse(string criteria, params object[] parameters)
+        {
+            string[] orParts = Regex.Split(criteria.Trim(), @"\s+OR\s+", RegexOptions.IgnoreCase);
+            string[] andParts = Regex.Split(criteria.Trim(), @"\s+AND\s+", RegexOptions.IgnoreCase);
+            if (orParts.Length > 1 && andParts.Length > 1)
+            {
+                throw new NotSupportedException(criteria);
+            }
+            bool isOr = orParts.Length > 1;
+            var operands = new List<CriteriaOperator>();
+            int next = 0;
+            foreach (string part in isOr ? orParts : andParts)
+            {
+                Match comparison = Regex.Match(part.Trim(), @"^\[?(\w+)\]?\s*(=|<>|!=)\s*\?$");
+                if (!comparison.Success || parameters == null || next >= parameters.Length)
+                {
+                    throw new NotSupportedException(criteria);
+                }
+                operands.Add(new BinaryOperator(comparison.Groups[1].Value, parameters[next++], comparison.Groups[2].Value == "=" ? BinaryOperatorType.Equal : BinaryOperatorType.NotEqual));
+            }
+            return operands.Count == 1 ? operands[0] : new GroupOperator(isOr ? GroupOperatorType.Or : GroupOperatorType.And, operands.ToArray());
+        }
+
         /// <summary>
         /// Whether the object meets the condition.
         /// </summary>

@@ -1,0 +1,151 @@
+// Stand-in for the product's SQL Server compliance database (part of the database stand-in in
+// stubs/ComplianceDatabase): the table functions and stored procedures of custom properties and of the
+// UI items that place them on the objects' edit pages.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GalveTix.Compliance.Data.API;
+using GalveTix.Compliance.Database.API;
+using GalveTix.Database;
+using GalveTix.Database.Xpo;
+using Welrotec.Web.Data.ViewModels.CustomProperties;
+
+namespace GalveTix.Compliance.Database.Impl.API
+{
+    public static partial class ComplianceDatabase
+    {
+        /// <summary>
+        /// Where the custom properties of each object type are stored: the property table's class, and the
+        /// names of the tables and columns that a list of the objects reads their values from.
+        /// </summary>
+        private static readonly Dictionary<int, CustomPropertyTables> s_CustomPropertyTables = new Dictionary<int, CustomPropertyTables>
+        {
+            { (int)DatabaseTargetType.SoftwareLicense, new CustomPropertyTables(typeof(SoftwareLicenseTypeProperty), "SoftwareLicenseTypeProperty", "SoftwareLicensePropertyValue", "SoftwareLicenseID", "SoftwareLicenseTypePropertyID") },
+            { (int)DatabaseTargetType.ComputerProperties, new CustomPropertyTables(typeof(ComplianceComputerTypeProperty), "ComplianceComputerTypeProperty", "ComplianceComputerPropertyValue", "ComplianceComputerID", "ComplianceComputerTypePropertyID") },
+            { (int)DatabaseTargetType.SoftwareTitle, new CustomPropertyTables(typeof(SoftwareTitleProperty), "SoftwareTitleProperty", "SoftwareTitlePropertyValue", "SoftwareTitleID", "SoftwareTitlePropertyID") },
+            { (int)DatabaseTargetType.Asset, new CustomPropertyTables(typeof(AssetTypeProperty), "AssetTypeProperty", "AssetPropertyValue", "AssetID", "AssetTypePropertyID") },
+            { (int)DatabaseTargetType.Contract, new CustomPropertyTables(typeof(ContractProperty), "ContractProperty", "ContractPropertyValue", "ContractID", "ContractPropertyID") },
+            { (int)DatabaseTargetType.Vendor, new CustomPropertyTables(typeof(VendorProperty), "VendorProperty", "VendorPropertyValue", "VendorID", "VendorPropertyID") },
+            { (int)DatabaseTargetType.PurchaseOrderDetail, new CustomPropertyTables(typeof(PurchaseOrderDetailProperty), "PurchaseOrderDetailProperty", "PurchaseOrderDetailPropertyValue", "PurchaseOrderDetailID", "PurchaseOrderDetailPropertyID") },
+            { (int)DatabaseTargetType.User, new CustomPropertyTables(typeof(ComplianceUserTypeProperty), "ComplianceUserTypeProperty", "ComplianceUserPropertyValue", "ComplianceUserID", "ComplianceUserTypePropertyID") }
+        };
+
+        private static void RegisterCustomProperties()
+        {
+            XpoSession.RegisterTableFunction("dbo.GetAllCustomPropertiesForObject", (session, args) =>
+                CustomPropertiesOfObject(Convert.ToInt32(args[0]), Convert.ToBoolean(args[1])));
+            XpoSession.RegisterTableFunction("dbo.UIItemGetBySameTargetSubTypeIDs", (session, args) =>
+                UIItemsBySameSubTypes(Convert.ToInt32(args[0]), (string)args[1]));
+            XpoSession.RegisterTableFunction("dbo.UIItemGetAllByTargetTypeAndTargetSubType", (session, args) =>
+                UIItemsOfSubType(Convert.ToInt32(args[0]), Convert.ToInt32(args[1])));
+            XpoSession.RegisterProcedure("dbo.UIItemGetNextSequenceNumberByTargetTypeID", (session, args) =>
+            {
+                int targetTypeID = Convert.ToInt32(Parameter(args, "@TargetTypeID").Value);
+                Parameter(args, "@NextSequenceNumber").Value = Tables<UIItem>().Where(i => i.TargetTypeID == targetTypeID)
+                    .Select(i => i.SequenceNumber).DefaultIfEmpty(0).Max() + 1;
+                return null;
+            });
+        }
+
+        /// <summary>
+        /// dbo.GetAllCustomPropertiesForObject: the custom properties of the object type, one row for each row
+        /// of its property table (one for each subtype that has the property, where the type has subtypes),
+        /// named as their UI item, else their en-US text, else their resource name. The stand-in lists the
+        /// properties restricted to subtypes whether or not <paramref name="allowSubTypes"/> asks for them:
+        /// a list of the objects reads their values for the objects that have them.
+        /// </summary>
+        private static IEnumerable<CustomPropertiesMetadataByTargetType> CustomPropertiesOfObject(int targetTypeID, bool allowSubTypes)
+        {
+            CustomPropertyTables tables;
+            if (!s_CustomPropertyTables.TryGetValue(targetTypeID, out tables))
+            {
+                return Enumerable.Empty<CustomPropertiesMetadataByTargetType>();
+            }
+            var uiItems = Tables<UIItem>().Where(i => i.TargetTypeID == targetTypeID).ToList();
+            var texts = Tables<ResourceStringCultureType>().Where(t => t.CultureType == "en-US").ToList();
+            return new XpoSession().Query(tables.PropertyClass).Cast<ICustomProperty>().ToList()
+                .Select(p => new { Property = p, Item = uiItems.FirstOrDefault(i => String.Equals(i.ItemResourceName, p.Name, StringComparison.OrdinalIgnoreCase)) })
+                .Select(p => new CustomPropertiesMetadataByTargetType
+                {
+                    PropertyID = p.Property.ID,
+                    PropertyName = p.Property.Name,
+                    DisplayName = p.Item != null ? p.Item.ItemName : texts.Where(t => t.ResourceString == p.Property.Name).Select(t => t.ResourceValue).FirstOrDefault() ?? p.Property.Name,
+                    propertyTypeID = p.Item != null ? p.Item.UIFieldTypeID : (int)UIFieldType.String,
+                    PropertyTable = tables.PropertyTable,
+                    PropertyValueTable = tables.PropertyValueTable,
+                    ObjectIDName = tables.ObjectIDName,
+                    PropertyIDName = tables.PropertyIDName,
+                    DataSource = p.Item != null ? p.Item.DataSource : null
+                })
+                .OrderBy(p => p.DisplayName)
+                .ToList();
+        }
+
+        /// <summary>
+        /// dbo.UIItemGetBySameTargetSubTypeIDs: the UI items, other than the given one, that are shown for
+        /// any of the subtypes whose IDs the text lists, separated by spaces.
+        /// </summary>
+        private static IEnumerable<UIItem> UIItemsBySameSubTypes(int uiItemID, string subTypeIDs)
+        {
+            var subTypes = new HashSet<int>((subTypeIDs ?? String.Empty).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Int32.Parse));
+            var itemIDs = new HashSet<int>(Tables<UIItemTargetSubType>().Where(s => subTypes.Contains(s.TargetSubTypeID)).Select(s => s.UIItemID));
+            return Tables<UIItem>().Where(i => i.UIItemID != uiItemID && itemIDs.Contains(i.UIItemID)).ToList();
+        }
+
+        /// <summary>
+        /// dbo.UIItemGetAllByTargetTypeAndTargetSubType: the UI items of the object type that are shown for the
+        /// subtype, and those shown for every object of the type (that name no subtype).
+        /// </summary>
+        private static IEnumerable<UIItem> UIItemsOfSubType(int targetTypeID, int subTypeID)
+        {
+            var subTypes = Tables<UIItemTargetSubType>().ToList();
+            return Tables<UIItem>().Where(i => i.TargetTypeID == targetTypeID)
+                .Where(i => !subTypes.Any(s => s.UIItemID == i.UIItemID) || subTypes.Any(s => s.UIItemID == i.UIItemID && s.TargetSubTypeID == subTypeID))
+                .ToList();
+        }
+
+        /// <summary>
+        /// The stored rows of the table. They are read on a session of their own, which no table function
+        /// that the caller's session reads in the class's place (OverrideTableName) stands in for.
+        /// </summary>
+        private static IEnumerable<T> Tables<T>()
+        {
+            return new XpoSession().Query<T>().ToList();
+        }
+
+        private static DatabaseParameter Parameter(object[] args, string name)
+        {
+            DatabaseParameter parameter = args.OfType<DatabaseParameter>().FirstOrDefault(p => String.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
+            if (parameter == null)
+            {
+                throw new ArgumentException("The procedure takes the parameter " + name + ".", "args");
+            }
+            return parameter;
+        }
+
+        /// <summary>
+        /// Where the custom properties of an object type are stored.
+        /// </summary>
+        private sealed class CustomPropertyTables
+        {
+            public CustomPropertyTables(Type propertyClass, string propertyTable, string propertyValueTable, string objectIDName, string propertyIDName)
+            {
+                PropertyClass = propertyClass;
+                PropertyTable = propertyTable;
+                PropertyValueTable = propertyValueTable;
+                ObjectIDName = objectIDName;
+                PropertyIDName = propertyIDName;
+            }
+
+            public Type PropertyClass { get; private set; }
+
+            public string PropertyTable { get; private set; }
+
+            public string PropertyValueTable { get; private set; }
+
+            public string ObjectIDName { get; private set; }
+
+            public string PropertyIDName { get; private set; }
+        }
+    }
+}
