@@ -38,15 +38,16 @@ namespace Welrotec.Web.Logic.Example
         }
 
         /// <summary>
-        /// Begins a request in which the operator with the login is signed in; disposing it ends the request.
+        /// Begins a request in which the operator with the login is signed in, with the access rights
+        /// (such as "CMLicenses_modify") that the operator's roles grant; disposing it ends the request.
         /// </summary>
-        public static IDisposable BeginRequest(string login)
+        public static IDisposable BeginRequest(string login, params string[] rights)
         {
             Start();
             var request = new HttpRequest("", "http://localhost/", "");
             HttpContext.Current = new HttpContext(request, new HttpResponse(TextWriter.Null))
             {
-                User = new GenericPrincipal(new GenericIdentity(login), new string[0])
+                User = new GenericPrincipal(new GenericIdentity(login), rights)
             };
             return new Request();
         }

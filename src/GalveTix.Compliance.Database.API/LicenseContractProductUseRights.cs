@@ -12,11 +12,11 @@ namespace GalveTix.Compliance.Database.API
 
         public bool AlwaysInstalled { get; set; }
 
-        public bool ConsumptionContractName { get; set; }
+        public string ConsumptionContractName { get; set; }
 
-        public bool DowngradeContractName { get; set; }
+        public string DowngradeContractName { get; set; }
 
-        public int? EndDate { get; set; }
+        public DateTime? EndDate { get; set; }
 
         public bool LicenseDowngradeToEdition { get; set; }
 
@@ -40,7 +40,7 @@ namespace GalveTix.Compliance.Database.API
 
         public int? MinimumNumberOfProcessors { get; set; }
 
-        public bool MobilityContractName { get; set; }
+        public string MobilityContractName { get; set; }
 
         public string MultiUseContractName { get; set; }
 
@@ -60,7 +60,7 @@ namespace GalveTix.Compliance.Database.API
 
         public bool PVULimitApplies { get; set; }
 
-        public bool ProcessorContractName { get; set; }
+        public string ProcessorContractName { get; set; }
 
         public bool ReassignmentTimeLimitAppliesDevice { get; set; }
 
@@ -80,7 +80,7 @@ namespace GalveTix.Compliance.Database.API
 
         public int? TotalNumberOfCoresPerVMPerLicense { get; set; }
 
-        public bool UpgradeContractName { get; set; }
+        public string UpgradeContractName { get; set; }
 
         public bool UseHostProcessorInformation { get; set; }
 

@@ -1,3 +1,4 @@
+using System;
 using DevExpress.Xpo;
 using GalveTix.Database.API;
 
@@ -43,7 +44,7 @@ namespace GalveTix.Compliance.Database.API
 
         public bool UpgradeUntil { get; set; }
 
-        public int? UpgradeUntilDateNullable { get; set; }
+        public DateTime? UpgradeUntilDateNullable { get; set; }
 
         public int SoftwareLicenseID { get; set; }
 

@@ -1,7 +1,14 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
 namespace GalveTix.Compliance.Database.API
 {
-    public class SoftwareLicenseType : INameIDInfoI18N
+    /// <summary>
+    /// A licence type: how licences of the type count their consumption.
+    /// </summary>
+    public class SoftwareLicenseType : DatabaseObject, INameIDInfoI18N
     {
+        [Key]
         public int SoftwareLicenseTypeID { get; set; }
 
         public string TypeDefaultValue { get; set; }

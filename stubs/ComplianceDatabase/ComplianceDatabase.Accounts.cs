@@ -19,6 +19,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         private static void RegisterAccounts()
         {
             XpoSession.RegisterView(session => AccountRows(session));
+            XpoSession.RegisterView(session => DashboardAccessRows(session));
 
             XpoSession.RegisterSqlFunction("dbo.ComplianceOperatorLoginTenantExistenceCheck", (session, args) =>
             {
@@ -50,6 +51,21 @@ namespace GalveTix.Compliance.Database.Impl.API
                 Interactive = o.Interactive,
                 GlobalOperator = o.GlobalOperator,
                 RoleIDs = roles[o.ComplianceOperatorID].Any() ? String.Join(",", roles[o.ComplianceOperatorID].OrderBy(id => id).Select(id => "[" + id + "]")) : null
+            });
+        }
+
+        /// <summary>
+        /// The view dbo.ComplianceOperatorDashboardAccess: an operator sees the whole enterprise where none
+        /// of the operator's roles limits its enterprise scope.
+        /// </summary>
+        private static IEnumerable<ComplianceOperatorDashboardAccess> DashboardAccessRows(XpoSession session)
+        {
+            var scopedRoles = new HashSet<int>(session.Query<RoleEnterpriseScope>().Select(s => s.RoleGroupID));
+            ILookup<int, int> rolesByOperator = session.Query<MemberEx>().Where(m => m.TargetTypeID == OperatorTargetTypeID).ToLookup(m => m.TargetID, m => m.GroupID);
+            return session.Query<ComplianceOperator>().ToList().Select(o => new ComplianceOperatorDashboardAccess
+            {
+                ComplianceOperatorID = o.ComplianceOperatorID,
+                HasFullAccess = !rolesByOperator[o.ComplianceOperatorID].Any(scopedRoles.Contains)
             });
         }
     }

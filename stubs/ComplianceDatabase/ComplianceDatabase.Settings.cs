@@ -1,6 +1,7 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
 // stubs/ComplianceDatabase): the stored procedures of the tenant's and the operators' settings.
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
@@ -19,6 +20,9 @@ namespace GalveTix.Compliance.Database.Impl.API
                 Row("TimezoneID", DefaultTimezone(session).TimezoneID));
             XpoSession.RegisterProcedure("dbo.GetOperatorTenantDefaultTimezoneTypeID", (session, args) =>
                 Row("TimezoneTypeID", DefaultTimezone(session).TimezoneTypeID));
+            // The view dbo.CurrentCultureType: the language of the connection, which the web application
+            // sets from the signed-in operator's choice.
+            XpoSession.RegisterView(session => new[] { new CurrentCultureType { CultureType = CultureInfo.CurrentUICulture.Name } });
         }
 
         /// <summary>

@@ -34,6 +34,8 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterEnterpriseGroups();
                 RegisterAccounts();
                 RegisterCustomProperties();
+                RegisterLicenses();
+                RegisterLicenseEdit();
                 Seed(new XpoSession());
             }
         }

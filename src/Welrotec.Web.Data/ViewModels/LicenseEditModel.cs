@@ -51,7 +51,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string AlternateNonInventoriedUsers { get; set; }
 
-        public CurrencyModel Amount { get; set; }
+        public CurrencyModel Amount { get; set; } = new CurrencyModel();
 
         public bool ApplyUserLimitPerCore { get; set; }
 
@@ -158,13 +158,13 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int? PublisherID { get; set; }
 
-        public CurrencyModel PurchasePrice { get; set; }
+        public CurrencyModel PurchasePrice { get; set; } = new CurrencyModel();
 
         public StringWithKey<int> PurchasedAs { get; set; }
 
         public string Recipient { get; set; }
 
-        public CurrencyModel ResalePrice { get; set; }
+        public CurrencyModel ResalePrice { get; set; } = new CurrencyModel();
 
         public int? ResourcesConsumed { get; set; }
 

@@ -35,15 +35,15 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int IncludeUsersWith { get; set; }
 
-        public bool InheritDowngradeFromContractName { get; set; }
+        public string InheritDowngradeFromContractName { get; set; }
 
-        public bool InheritLicenseConsumptionFromContractName { get; set; }
+        public string InheritLicenseConsumptionFromContractName { get; set; }
 
-        public bool InheritLicenseMobilityFromContractName { get; set; }
+        public string InheritLicenseMobilityFromContractName { get; set; }
 
-        public bool InheritProcessorLimitsFromContractName { get; set; }
+        public string InheritProcessorLimitsFromContractName { get; set; }
 
-        public bool InheritUpgradeFromContractName { get; set; }
+        public string InheritUpgradeFromContractName { get; set; }
 
         public bool LimitNumberOfVirtualInstalls { get; set; }
 
@@ -93,7 +93,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public Welrotec.Web.Core.Models.StringWithKey<int> UpgradeToVersion { get; set; }
 
-        public int? UpgradeUntil { get; set; }
+        public DateTime? UpgradeUntil { get; set; }
 
         public int? VmPerLicense { get; set; }
 
@@ -135,7 +135,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int? MultiUseInheritFromContractID { get; set; }
 
-        public bool OnlyProductID { get; set; }
+        public int OnlyProductID { get; set; }
 
         public string ProductUseRightsNotes { get; set; }
 

@@ -5,7 +5,7 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public enum LicenseType
     {
-        TVOnlyLicense = 1,
+        TVOnlyLicense = 6,
 
         SubscriptionforLicenseOnly,
 

@@ -32,7 +32,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int UpgradeToVersionID { get; set; }
 
-        public int? UpgradeUntilDate { get; set; }
+        public DateTime? UpgradeUntilDate { get; set; }
 
         public bool OverrideUseRights { get; set; }
     }

@@ -21,15 +21,15 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int? InheritDowngradeFromContractID { get; set; }
 
-        public bool InheritDowngradeFromContractName { get; set; }
+        public string InheritDowngradeFromContractName { get; set; }
 
         public bool InheritUpgradeFromContract { get; set; }
 
         public int? InheritUpgradeFromContractID { get; set; }
 
-        public bool InheritUpgradeFromContractName { get; set; }
+        public string InheritUpgradeFromContractName { get; set; }
 
-        public bool SoftwareTitleProductID { get; set; }
+        public int SoftwareTitleProductID { get; set; }
 
         public int UpgradeEnabled { get; set; }
 
@@ -37,6 +37,6 @@ namespace Welrotec.Web.Data.ViewModels
 
         public StringWithKey<int> UpgradeToVersionList { get; set; }
 
-        public int? UpgradeUntilDate { get; set; }
+        public DateTime? UpgradeUntilDate { get; set; }
     }
 }
