@@ -1,40 +1,23 @@
-using System;
 using DevExpress.Xpo;
-using GalveTix.Database.API;
 
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
-    /// A custom property that the tenant defined for users, which have no subtypes.
+    /// A custom property that the tenant defined for users.
     /// </summary>
-    public class ComplianceUserTypeProperty : DatabaseObject, ICustomProperty
+    public class ComplianceUserTypeProperty : CustomPropertyWithoutSubtypes
     {
+        public ComplianceUserTypeProperty()
+            : base("users")
+        {
+        }
+
         [Key(true)]
         public int ComplianceUserTypePropertyID { get; set; }
 
-        public string PropertyName { get; set; }
-
-        int ICustomProperty.ID
+        protected override int PropertyID
         {
             get { return ComplianceUserTypePropertyID; }
-        }
-
-        string ICustomProperty.Name
-        {
-            get { return PropertyName; }
-            set { PropertyName = value; }
-        }
-
-        int ICustomProperty.ObjectTypeID
-        {
-            get { return 0; }
-            set
-            {
-                if (value != 0)
-                {
-                    throw new NotSupportedException("The custom properties of users have no subtypes.");
-                }
-            }
         }
     }
 }

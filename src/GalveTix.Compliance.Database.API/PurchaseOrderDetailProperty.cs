@@ -1,40 +1,23 @@
-using System;
 using DevExpress.Xpo;
-using GalveTix.Database.API;
 
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
-    /// A custom property that the tenant defined for purchase order lines, which have no subtypes.
+    /// A custom property that the tenant defined for purchase order lines.
     /// </summary>
-    public class PurchaseOrderDetailProperty : DatabaseObject, ICustomProperty
+    public class PurchaseOrderDetailProperty : CustomPropertyWithoutSubtypes
     {
+        public PurchaseOrderDetailProperty()
+            : base("purchase order lines")
+        {
+        }
+
         [Key(true)]
         public int PurchaseOrderDetailPropertyID { get; set; }
 
-        public string PropertyName { get; set; }
-
-        int ICustomProperty.ID
+        protected override int PropertyID
         {
             get { return PurchaseOrderDetailPropertyID; }
-        }
-
-        string ICustomProperty.Name
-        {
-            get { return PropertyName; }
-            set { PropertyName = value; }
-        }
-
-        int ICustomProperty.ObjectTypeID
-        {
-            get { return 0; }
-            set
-            {
-                if (value != 0)
-                {
-                    throw new NotSupportedException("The custom properties of purchase order lines have no subtypes.");
-                }
-            }
         }
     }
 }

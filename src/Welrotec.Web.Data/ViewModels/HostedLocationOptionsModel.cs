@@ -2,7 +2,7 @@ using GalveTix.Compliance.Database.API;
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// -
+    /// Where licensed software may run: on the premises or with cloud service providers.
     /// </summary>
     public class HostedLocationOptionsModel
     {

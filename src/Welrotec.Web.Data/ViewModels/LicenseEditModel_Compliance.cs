@@ -3,7 +3,7 @@ using System;
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// Part of LicenseEditModel: compliance.
+    /// The compliance of the licence, as its edit page shows it.
     /// </summary>
     public class LicenseEditModel_Compliance
     {

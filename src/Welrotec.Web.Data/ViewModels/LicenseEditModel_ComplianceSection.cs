@@ -3,7 +3,7 @@ using Welrotec.Web.Core.Models;
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// Part of LicenseEditModel_Compliance: compliance section.
+    /// The compliance status of the licence.
     /// </summary>
     public class LicenseEditModel_ComplianceSection
     {

@@ -1,7 +1,7 @@
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// Part of LicenseEditModel_EntitlementConsumptionSection: consumption by region.
+    /// The licence's current and peak PVU consumption by region.
     /// </summary>
     public class LicenseEditModel_ConsumptionByRegion
     {

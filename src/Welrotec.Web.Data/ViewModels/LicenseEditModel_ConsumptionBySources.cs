@@ -1,7 +1,7 @@
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// Part of LicenseEditModel_EntitlementConsumptionSection: consumption by sources.
+    /// The licence's consumption by the source of its inventory.
     /// </summary>
     public class LicenseEditModel_ConsumptionBySources
     {

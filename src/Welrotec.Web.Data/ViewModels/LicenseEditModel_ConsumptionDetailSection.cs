@@ -1,7 +1,7 @@
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// Part of LicenseEditModel_Compliance: consumption detail section.
+    /// The details of the licence's consumption: allocated, used, maintained.
     /// </summary>
     public class LicenseEditModel_ConsumptionDetailSection
     {

@@ -1,7 +1,7 @@
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// Part of LicenseEditModel: enterprise consumption.
+    /// How the licence counts consumption across enterprise groups.
     /// </summary>
     public class LicenseEditModel_EnterpriseConsumption
     {

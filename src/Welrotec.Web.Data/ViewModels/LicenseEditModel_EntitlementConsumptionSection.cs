@@ -3,7 +3,7 @@ using System;
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// Part of LicenseEditModel_Compliance: entitlement consumption section.
+    /// The licence's entitlements and their consumption.
     /// </summary>
     public class LicenseEditModel_EntitlementConsumptionSection
     {

@@ -1,7 +1,7 @@
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// Part of LicenseEditModel: ownership.
+    /// Who owns the licence: its location, corporate unit, cost center and manager.
     /// </summary>
     public class LicenseEditModel_Ownership
     {

@@ -3,7 +3,7 @@ using System;
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// -
+    /// A licence key to choose for an allocation.
     /// </summary>
     public class LicenseKeySelectionModel
     {

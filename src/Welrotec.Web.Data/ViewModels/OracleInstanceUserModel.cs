@@ -3,7 +3,7 @@ using System;
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// -
+    /// A user of an Oracle instance that a licence covers.
     /// </summary>
     public class OracleInstanceUserModel
     {

@@ -1,7 +1,7 @@
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// Part of OracleInstanceUserModel: primary key.
+    /// The key of an Oracle instance user: the user and the instance.
     /// </summary>
     public class OracleInstanceUserModel_PrimaryKey
     {

@@ -1,7 +1,7 @@
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
-    /// -
+    /// How a licence allocation calculation changes one licence.
     /// </summary>
     public class ProcessLicenseAllocationChanges
     {
