@@ -1,3 +1,4 @@
+using System;
 using DevExpress.Xpo;
 using GalveTix.Database.API;
 
@@ -14,5 +15,7 @@ namespace GalveTix.Compliance.Database.API
         public string PurchaseOrderNo { get; set; }
 
         public int? VendorID { get; set; }
+
+        public DateTime? PurchaseOrderDate { get; set; }
     }
 }

@@ -26,11 +26,74 @@ namespace GalveTix.Compliance.Database.Impl.API
                 LicenseProducts(session, (int?)args[0], (ListChanges<int, SoftwareLicenseProductChangesModel>)args[2])
                     .Where(p => p.SoftwareTitleProductID == (int)args[1]).Take(1));
             XpoSession.RegisterTableFunction("dbo.ContractUseRightsGetByLicenseID", (session, args) => ContractUseRights(session, Convert.ToInt32(args[0])));
+            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "SoftwareLicense").Select(h => new LicenseHistoryListModel
+            {
+                SoftwareLicenseID = h.ObjectID,
+                ComplianceHistoryID = h.ComplianceHistoryID,
+                HistoryDate = h.HistoryDate,
+                OperatorLogin = h.OperatorLogin,
+                Action = h.Action,
+                PropertyName = h.PropertyName,
+                OldValue = h.OldValue,
+                NewValue = h.NewValue
+            }));
+            XpoSession.RegisterView(PartialRenewalPurchases);
+            XpoSession.RegisterTableFunction("dbo.Grid_ApplicationListModelByLicense", (session, args) =>
+                LicenseApplications(session, (int?)args[0], (ListChanges<int, ApplicationListModel>)args[1]));
+            // No table links contracts to licences in this database: a licence has no contracts.
+            XpoSession.RegisterTableFunction("dbo.Grid_ContractPaymentListModelbyLicense", (session, args) =>
+                Enumerable.Empty<ContractPaymentTreeListModel>());
             XpoSession.RegisterProcedure("dbo.UpdateLicenseWithInheritanceRulesBySoftwareLicenseID", (session, args) =>
             {
                 UpdateLicenseInheritance(session, Convert.ToInt32(args[0]));
                 return null;
             });
+        }
+
+        /// <summary>
+        /// The purchase order lines whose entitlements each licence holds, as the partial renewal reads them: a
+        /// line licenses its quantity unless it is maintenance only, and maintains it where it is maintenance or a
+        /// service agreement.
+        /// </summary>
+        private static IEnumerable<LicensePartialRenewalPurchaseListModel> PartialRenewalPurchases(XpoSession session)
+        {
+            Dictionary<int, PurchaseOrderDetail> details = session.Query<PurchaseOrderDetail>().ToDictionary(d => d.PurchaseOrderDetailID);
+            Dictionary<int, PurchaseOrder> orders = session.Query<PurchaseOrder>().ToDictionary(o => o.PurchaseOrderID);
+            return session.Query<EntitlementTransaction>().Where(t => details.ContainsKey(t.PurchaseOrderDetailID)).ToList().Select(t =>
+            {
+                PurchaseOrderDetail detail = details[t.PurchaseOrderDetailID];
+                PurchaseOrder order;
+                orders.TryGetValue(detail.PurchaseOrderID, out order);
+                bool maintenanceOnly = detail.PurchaseOrderDetailTypeID == (int)KBSoftwarePurchaseOrderType.MaintenanceOnly;
+                return new LicensePartialRenewalPurchaseListModel
+                {
+                    SoftwareLicenseID = t.SoftwareLicenseID,
+                    PurchaseOrderDetailID = detail.PurchaseOrderDetailID,
+                    PurchaseOrderDetailTypeID = detail.PurchaseOrderDetailTypeID,
+                    PurchaseOrderDate = (order == null ? null : order.PurchaseOrderDate) ?? detail.EffectiveDateNullable ?? DateTime.MinValue,
+                    EffectiveDate = detail.EffectiveDateNullable,
+                    ExpiryDate = detail.ExpiryDateNullable,
+                    IsMaintenanceOnly = maintenanceOnly,
+                    Licensed = maintenanceOnly ? 0 : t.Quantity,
+                    Maintained = detail.MaintenanceOrServiceAgreement ? t.Quantity : 0
+                };
+            }).ToList();
+        }
+
+        /// <summary>
+        /// The applications that the licence covers itself (not through its upgrade and downgrade rights), with the
+        /// unsaved changes applied.
+        /// </summary>
+        private static IEnumerable<ApplicationListModel> LicenseApplications(XpoSession session, int? licenseID, ListChanges<int, ApplicationListModel> changes)
+        {
+            changes = changes ?? new ListChanges<int, ApplicationListModel>();
+            var removed = new HashSet<int>(changes.Removed.Select(a => a.SoftwareTitleID));
+            List<ApplicationListModel> applications = session.Query<SoftwareTitleLicense>()
+                .Where(t => licenseID.HasValue && t.SoftwareLicenseID == licenseID.Value && !t.AddedByUpDownGradeRights)
+                .Select(t => new ApplicationListModel { SoftwareTitleID = t.SoftwareTitleID, ApplicationLicenseKey = t.LicenseKeyValueNullable })
+                .ToList();
+            applications.AddRange(changes.Added.Where(a => applications.All(b => b.SoftwareTitleID != a.SoftwareTitleID)));
+            return applications.Where(a => !removed.Contains(a.SoftwareTitleID)).ToList();
         }
 
         /// <summary>

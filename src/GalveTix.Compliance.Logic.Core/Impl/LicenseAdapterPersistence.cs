@@ -434,7 +434,28 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 SoftwareTitleLicense link = stored.FirstOrDefault() ?? new SoftwareTitleLicense { SoftwareLicenseID = licenseID, SoftwareTitleID = application.SoftwareTitleID };
                 link.LicenseKeyValueNullable = application.LicenseKeyValueNullable;
                 m_Session.Save(link);
+                SaveApplicationProduct(licenseID, application.SoftwareTitleID);
             }
+        }
+
+        /// <summary>
+        /// Gives the licence a product for the application's product where it has none: its primary product takes it
+        /// while that names no product, else a supplementary product is added.
+        /// </summary>
+        private void SaveApplicationProduct(int licenseID, int softwareTitleID)
+        {
+            SoftwareTitle title = m_Session.GetObjectByKey<SoftwareTitle>(softwareTitleID);
+            List<SoftwareLicenseProduct> products = m_Session.Query<SoftwareLicenseProduct>().Where(p => p.SoftwareLicenseID == licenseID).ToList();
+            if (title == null || title.SoftwareTitleProductID == 0
+                || products.Any(p => !p.IsSoftwareTitleProductIDNull && p.SoftwareTitleProductID == title.SoftwareTitleProductID))
+            {
+                return;
+            }
+            SoftwareLicenseProduct product = products.FirstOrDefault(p => p.IsSoftwareTitleProductIDNull)
+                ?? new SoftwareLicenseProduct { SoftwareLicenseID = licenseID, Supplementary = true, ProductRatio = 1, ParentProductRatio = 1 };
+            product.SoftwareTitleProductID = title.SoftwareTitleProductID;
+            product.IsSoftwareTitleProductIDNull = false;
+            m_Session.Save(product);
         }
 
         /// <summary>

@@ -1,0 +1,274 @@
+using System;
+using System.Linq;
+using GalveTix.Compliance.Database.API;
+using GalveTix.Compliance.Logic.Core.API;
+using GalveTix.Database.Xpo;
+using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Logic.Example;
+using Welrotec.Web.Logic.Persistence;
+using Welrotec.Web.Logic.Services;
+using Xunit;
+
+namespace Welrotec.Web.Logic.Tests
+{
+    public class LicenseEditTests
+    {
+        private static readonly string[] s_Rights = { "CMLicenses_create", "CMLicenses_modify", "CMLicenses_delete" };
+
+        [Fact]
+        public void AnEmptyLicenceIsLoadedForEachLicenceType()
+        {
+            using (WebHost.BeginRequest("admin", s_Rights))
+            {
+                var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
+                int[] types = { 1, 2, 3, 4, 5, 6, 7, 8, 12, 13, 16, 17, 22, 24, 25, 41 };
+
+                foreach (int type in types)
+                {
+                    LicenseEditModel empty = strategy.LoadEmpty(type);
+                    Assert.Equal(0, empty.SoftwareLicenseID);
+                    Assert.Equal(type, empty.LicenseType);
+                    Assert.False(empty.IsReadOnly);
+                }
+                Assert.Equal((int)SoftwareLicenseModeEnum.Standard, WebHost.Resolve<ILogic>().Licenses.GetEmptyLicenseForEdit(5).LicenseType);
+            }
+        }
+
+        [Fact]
+        public void ALicenceIsCreatedWithItsApplicationsAllocationsExemptionsAndRights()
+        {
+            using (WebHost.BeginRequest("admin", s_Rights))
+            {
+                XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                SoftwareTitle office2019 = Title(session, 7001, "Create Office", "2019", 19);
+                SoftwareTitle office2016 = Title(session, 7001, "Create Office", "2016", 16);
+                var pc1 = new ComplianceComputer { ComputerName = "CREATE-PC1" };
+                var pc2 = new ComplianceComputer { ComputerName = "CREATE-PC2" };
+                var role = new ComplianceComputerRole { DefaultValue = "Test server" };
+                session.Save(pc1);
+                session.Save(pc2);
+                session.Save(role);
+                var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
+
+                LicenseEditModel license = strategy.LoadEmpty(1);
+                license.Name = "Create Office 2019";
+                license.Applications.Added.Add(new ApplicationListModel { SoftwareTitleID = office2019.SoftwareTitleID });
+                license.UseRights.DowngradeRights = 1;
+                license.ComputerConsumption.Consumption_Computers.Added.Add(new LicenseComputerConsumptionEditModel { TreeKey = pc1.ComplianceComputerID.ToString(), Assigned = true, NumberAllocated = 1 });
+                license.ComputerConsumption.Consumption_Computers.Added.Add(new LicenseComputerConsumptionEditModel { TreeKey = pc2.ComplianceComputerID.ToString(), Assigned = true, NumberAllocated = 2 });
+                license.UseRights.ExemptionRoles.Add(new LicenseExemptionByDeviceRole { ComplianceComputerRoleID = role.ComplianceComputerRoleID, Selected = true, ExemptionLimitOptions = ExemptionLimitOption.Custom, ExemptionLimit = 3 });
+                strategy.Save(license);
+
+                var licenses = WebHost.Resolve<ILogic>().Licenses;
+                int id = license.SoftwareLicenseID;
+                Assert.Equal(new[] { office2019.SoftwareTitleID, office2016.SoftwareTitleID }, session.Query<SoftwareTitleLicense>().Where(t => t.SoftwareLicenseID == id).Select(t => t.SoftwareTitleID).ToArray());
+                Assert.Equal(new[] { 1, 2 }, session.Query<SoftwareLicenseAllocation>().Where(a => a.SoftwareLicenseID == id).Select(a => a.NumberAllocated).ToArray());
+                Assert.Equal(3, session.Query<SoftwareLicenseExemptionRole>().Single(r => r.SoftwareLicenseID == id).ExemptionLimitNullable);
+                Assert.Equal(1, licenses.GetLicenseForEdit(id).UseRights.DowngradeRights);
+
+                var fromTemplate = new LicenseCreateFromTemplateModel { SelectedSoftwareTitleID = office2016.SoftwareTitleID };
+                licenses.SetupCreateLicenseModel(fromTemplate, null);
+                int templateID = licenses.SaveNewLicense(fromTemplate);
+
+                Assert.Equal(fromTemplate.LicenseName, licenses.GetLicenseForEdit(templateID).Name);
+                Assert.Equal(office2016.SoftwareTitleID, session.Query<SoftwareTitleLicense>().Single(t => t.SoftwareLicenseID == templateID).SoftwareTitleID);
+            }
+        }
+
+        [Fact]
+        public void ALicenceIsLoadedChangedAndSavedWithItsHistory()
+        {
+            using (WebHost.BeginRequest("admin", s_Rights))
+            {
+                var licenses = WebHost.Resolve<ILogic>().Licenses;
+                int id = NewLicense("History licence");
+                NewLicense("Other history licence");
+
+                LicenseEditModel loaded = licenses.GetLicenseForEdit(id);
+                loaded.Notes = "Bought in bulk";
+                loaded.SerialNumber = "SN-42";
+                licenses.SaveLicense(loaded);
+
+                LicenseEditModel saved = licenses.GetLicenseForEdit(id);
+                Assert.Equal("Bought in bulk", saved.Notes);
+                Assert.Equal("SN-42", saved.SerialNumber);
+                Assert.Equal(new[] { "Created", "Updated", "Updated" }, licenses.GetHistory(id).Select(h => h.Action));
+                Assert.Contains(licenses.GetHistory(id), h => h.PropertyName == "SerialNumber" && h.NewValue == "SN-42" && h.OperatorLogin == "admin");
+            }
+        }
+
+        [Fact]
+        public void LicencesAreDeleted()
+        {
+            using (WebHost.BeginRequest("admin", s_Rights))
+            {
+                var licenses = WebHost.Resolve<ILogic>().Licenses;
+                int first = NewLicense("Delete me 1");
+                int second = NewLicense("Delete me 2");
+                int kept = NewLicense("Keep me");
+
+                Assert.Equal(2, licenses.DeleteLicenses(new[] { first, second }));
+
+                XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                Assert.Null(session.GetObjectByKey<SoftwareLicense>(first));
+                Assert.Null(session.GetObjectByKey<SoftwareLicense>(second));
+                Assert.Equal("Keep me", licenses.GetLicenseForEdit(kept).Name);
+            }
+        }
+
+        [Fact]
+        public void ExpiringMaintenanceIsRenewedOnANewLicence()
+        {
+            using (WebHost.BeginRequest("admin", s_Rights))
+            {
+                var licenses = WebHost.Resolve<ILogic>().Licenses;
+                XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                int id = NewLicense("Renewal licence");
+                int sameName = NewLicense("Renewal licence");
+                DateTime start = DateTime.Today.AddYears(-1);
+                int software = Purchase(session, id, 0, start, null, 10, false);
+                int maintenance = Purchase(session, id, (int)KBSoftwarePurchaseOrderType.SpecialClassicCAL, start, DateTime.Today.AddDays(10), 10, true);
+
+                LicensePartialRenewalModel renewal = licenses.GetLicenseForRenewal(id, new[] { maintenance });
+                Assert.Equal(10, renewal.ExpiringMaintenanceCount);
+                Assert.Equal(10, renewal.Purchases.Single(p => p.PurchaseOrderDetailID == software).TransferQuantity);
+
+                renewal.Purchases.Single(p => p.PurchaseOrderDetailID == maintenance).TransferQuantity = 4;
+                licenses.RecalculateTransferQuantities(renewal);
+                Assert.Equal(4, renewal.Purchases.Single(p => p.PurchaseOrderDetailID == software).TransferQuantity);
+                Assert.Equal(sameName, licenses.GetLicenseRecommendationsToMoveMaintenance(id, new[] { maintenance }).First().SoftwareLicenseID);
+
+                renewal.TransferToNewLicenseName = "Renewal licence (renewed)";
+                Assert.True(licenses.ProcessLicensePartialRenewal(renewal));
+
+                Assert.Equal("Renewal licence (renewed)", licenses.GetLicenseForEdit(renewal.TransferToLicenseId).Name);
+                Assert.Equal(new[] { 6, 6 }, session.Query<EntitlementTransaction>().Where(t => t.SoftwareLicenseID == id).Select(t => t.Quantity).ToArray());
+                Assert.Equal(new[] { 4, 4 }, session.Query<EntitlementTransaction>().Where(t => t.SoftwareLicenseID == renewal.TransferToLicenseId).Select(t => t.Quantity).ToArray());
+            }
+        }
+
+        [Fact]
+        public void EachPrivilegeGrantsTheLicenceFeaturesUpToItsLevel()
+        {
+            Assert.Equal(new[] { "CMLicenses_list", "CMLicenses_read", "CMGroupAlloc_list" }, Granted(PrivilegeType.ReadOnly));
+            Assert.Equal(new[] { "CMLicenses_list", "CMLicenses_read", "CMLicenses_modify", "CMLicenses_create", "CMLicenseUpgrade_execute", "CMGroupAlloc_list", "CMLicenseAlloc_modify" }, Granted(PrivilegeType.WritePublic));
+            Assert.Equal(12, Granted(PrivilegeType.Private).Length);
+        }
+
+        [Fact]
+        public void AnUpdateKeepsOthersChangesToPropertiesItLeftAlone()
+        {
+            using (WebHost.BeginRequest("admin", s_Rights))
+            {
+                var licenses = WebHost.Resolve<ILogic>().Licenses;
+                int id = NewLicense("Merge licence");
+                LicenseEditModel mine = licenses.GetLicenseForEdit(id);
+                LicenseEditModel theirs = licenses.GetLicenseForEdit(id);
+
+                theirs.SerialNumber = "THEIRS-1";
+                licenses.SaveLicense(theirs);
+                mine.Notes = "Mine";
+                licenses.SaveLicense(mine);
+
+                LicenseEditModel saved = licenses.GetLicenseForEdit(id);
+                Assert.Equal("Mine", saved.Notes);
+                Assert.Equal("THEIRS-1", saved.SerialNumber);
+            }
+        }
+
+        [Fact]
+        public void EachCheckOnSaveRefusesItsBadInput()
+        {
+            int id;
+            using (WebHost.BeginRequest("admin", s_Rights))
+            {
+                var licenses = WebHost.Resolve<ILogic>().Licenses;
+                id = NewLicense("Checked licence");
+                LicenseEditModel mine = licenses.GetLicenseForEdit(id);
+                LicenseEditModel theirs = licenses.GetLicenseForEdit(id);
+                theirs.Notes = "Theirs";
+                licenses.SaveLicense(theirs);
+                mine.Notes = "Mine";
+
+                Assert.Equal("Handling of concurrency conflicts is not supported.", Assert.Throws<NotSupportedException>(() => licenses.SaveLicense(mine)).Message);
+            }
+            using (WebHost.BeginRequest("admin"))
+            {
+                var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
+                LicenseEditModel readOnly = strategy.Load(id);
+                readOnly.Notes = "Not mine to change";
+
+                Assert.Equal("You do not have the rights to change this item.", Assert.Throws<UnauthorizedAccessException>(() => strategy.Save(readOnly)).Message);
+            }
+        }
+
+        [Fact]
+        public void PartialRenewalSplitsTheQuantitiesBetweenTheOldAndTheNewLicence()
+        {
+            using (WebHost.BeginRequest("admin", s_Rights))
+            {
+                var licenses = WebHost.Resolve<ILogic>().Licenses;
+                XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                int id = NewLicense("Split licence");
+                DateTime start = DateTime.Today.AddYears(-1);
+                int small = Purchase(session, id, 0, start, null, 3, false);
+                int large = Purchase(session, id, 0, start, null, 8, false);
+                int maintenance = Purchase(session, id, (int)KBSoftwarePurchaseOrderType.SpecialClassicCAL, start, DateTime.Today.AddDays(5), 9, true);
+                Purchase(session, id, (int)KBSoftwarePurchaseOrderType.MaintenanceOnly, DateTime.Today.AddDays(6), DateTime.Today.AddYears(1), 2, true);
+
+                LicensePartialRenewalModel renewal = licenses.GetLicenseForRenewal(id, new[] { maintenance });
+                renewal.TransferToNewLicenseName = "Split licence (renewed)";
+                licenses.ProcessLicensePartialRenewal(renewal);
+
+                Func<int, int, int> held = (license, detail) => session.Query<EntitlementTransaction>().Where(t => t.SoftwareLicenseID == license && t.PurchaseOrderDetailID == detail).Sum(t => t.Quantity);
+                Assert.Equal(9, renewal.ExpiringMaintenanceCount);
+                Assert.Equal(new[] { 3, 1, 2 }, new[] { small, large, maintenance }.Select(d => held(id, d)));
+                Assert.Equal(new[] { 0, 7, 7 }, new[] { small, large, maintenance }.Select(d => held(renewal.TransferToLicenseId, d)));
+            }
+        }
+
+        private static int NewLicense(string name)
+        {
+            var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
+            LicenseEditModel license = strategy.LoadEmpty(1);
+            license.Name = name;
+            strategy.Save(license);
+            return license.SoftwareLicenseID;
+        }
+
+        private static SoftwareTitle Title(XpoSession session, int productID, string name, string version, int weight)
+        {
+            var titleVersion = new SoftwareTitleVersion { SoftwareTitleProductID = productID, VersionName = version, VersionWeight = weight };
+            session.Save(titleVersion);
+            var title = new SoftwareTitle { FullName = name + " " + version, SoftwareTitleProductID = productID, SoftwareTitleVersionIDNullable = titleVersion.SoftwareTitleVersionID };
+            session.Save(title);
+            return title;
+        }
+
+        /// <summary>
+        /// A purchase order line whose entitlements the licence holds.
+        /// </summary>
+        private static int Purchase(XpoSession session, int licenseID, int type, DateTime effective, DateTime? expiry, int quantity, bool maintained)
+        {
+            var order = new PurchaseOrder { PurchaseOrderNo = "PO-" + licenseID + "-" + type + "-" + quantity };
+            session.Save(order);
+            var detail = new PurchaseOrderDetail
+            {
+                PurchaseOrderID = order.PurchaseOrderID,
+                PurchaseOrderDetailTypeID = type,
+                Quantity = quantity,
+                MaintenanceOrServiceAgreement = maintained,
+                EffectiveDateNullable = effective,
+                ExpiryDateNullable = expiry
+            };
+            session.Save(detail);
+            session.Save(new EntitlementTransaction { SoftwareLicenseID = licenseID, PurchaseOrderDetailID = detail.PurchaseOrderDetailID, Quantity = quantity });
+            return detail.PurchaseOrderDetailID;
+        }
+
+        private static string[] Granted(PrivilegeType privilege)
+        {
+            return new LicenseAccessRight().GetAccessRight(privilege).FeatureSets[privilege].Where(f => f.AccessLevel == AccessFeatureState.Grant).Select(f => f.Name).ToArray();
+        }
+    }
+}
