@@ -30,7 +30,7 @@ namespace Welrotec.Web.Logic.Tests
                     Assert.Equal(type, empty.LicenseType);
                     Assert.False(empty.IsReadOnly);
                 }
-                Assert.Equal((int)SoftwareLicenseModeEnum.Standard, WebHost.Resolve<ILogic>().Licenses.GetEmptyLicenseForEdit(5).LicenseType);
+                Assert.Equal(5, WebHost.Resolve<ILogic>().Licenses.GetEmptyLicenseForEdit(5).LicenseType);
             }
         }
 

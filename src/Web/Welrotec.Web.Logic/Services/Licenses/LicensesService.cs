@@ -79,7 +79,7 @@ namespace Welrotec.Web.Logic.Services.Licenses
         /// </summary>
         public LicenseEditModel GetEmptyLicenseForEdit(int licenseTypeId)
         {
-            return m_persistence.LoadEmpty();
+            return m_persistence.LoadEmpty(licenseTypeId);
         }
 
         /// <summary>
