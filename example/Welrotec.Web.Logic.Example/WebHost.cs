@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Security.Principal;
 using System.Web;
+using System.Web.Hosting;
 using System.Web.Mvc;
 using Autofac;
 using Autofac.Integration.Mvc;
@@ -44,8 +45,10 @@ namespace Welrotec.Web.Logic.Example
         public static IDisposable BeginRequest(string login, params string[] rights)
         {
             Start();
-            var request = new HttpRequest("", "http://localhost/", "");
-            HttpContext.Current = new HttpContext(request, new HttpResponse(TextWriter.Null))
+            // The request comes through a worker request on the application's paths, as ASP.NET's
+            // host gives it, so that Server.MapPath maps the application's virtual paths.
+            var request = new SimpleWorkerRequest("", "", TextWriter.Null);
+            HttpContext.Current = new HttpContext(request)
             {
                 User = new GenericPrincipal(new GenericIdentity(login), rights)
             };

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using DevExpress.Xpo;
+using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Database.API
@@ -23,8 +26,22 @@ namespace GalveTix.Compliance.Database.API
             return Collect(Session.Query<TEntity>());
         }
 
+        /// <summary>
+        /// Stores the row. A row marked as updated takes the place of the stored row with its key, as an UPDATE
+        /// of that row does.
+        /// </summary>
         public void Save(TEntity entity)
         {
+            var row = entity as DatabaseObject;
+            if (row != null && row.ModifyState == DatabaseObject.ModifyStates.Updated)
+            {
+                PropertyInfo keyProperty = typeof(TEntity).GetProperties().First(p => p.IsDefined(typeof(KeyAttribute), true));
+                object stored = Session.GetObjectByKey<TEntity>(keyProperty.GetValue(entity));
+                if (stored != null && !ReferenceEquals(stored, entity))
+                {
+                    Session.Delete(stored);
+                }
+            }
             Session.Save(entity);
         }
 

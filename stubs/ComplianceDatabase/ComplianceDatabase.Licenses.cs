@@ -32,6 +32,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 ((SprocParameter)args[1]).Value = now;
                 return null;
             });
+            RegisterLicenseKeys();
         }
 
         private static IEnumerable<PvuConsumptionByRegionModel> PvuConsumptionByRegion(XpoSession session, int licenseID)

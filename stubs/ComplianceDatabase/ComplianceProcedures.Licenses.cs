@@ -210,6 +210,10 @@ namespace GalveTix.Compliance.Database.Impl.API
         public void SoftwareLicenseExemptionReasonDelete(int softwareLicenseExemptionReasonID)
         {
             XpoSession session = m_Layer.GetXpoSession();
+            if (SoftwareLicenseExemptionReasonIsUsed(softwareLicenseExemptionReasonID))
+            {
+                return;
+            }
             foreach (SoftwareLicenseExemptionReasonInfo reason in session.Query<SoftwareLicenseExemptionReasonInfo>().Where(r => r.SoftwareLicenseExemptionReasonID == softwareLicenseExemptionReasonID).ToList())
             {
                 session.Delete(reason);
