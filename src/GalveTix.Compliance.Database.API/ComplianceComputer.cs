@@ -14,5 +14,15 @@ namespace GalveTix.Compliance.Database.API
         public string ComputerName { get; set; }
 
         public int? CloudServiceProviderIDNullable { get; set; }
+
+        /// <summary>
+        /// The location (enterprise group) of the computer, whose region its PVU consumption counts in; null where unknown.
+        /// </summary>
+        public int? LocationID { get; set; }
+
+        /// <summary>
+        /// The inventory source that reported the computer, such as "ILMT" for IBM License Metric Tool.
+        /// </summary>
+        public string InventorySource { get; set; }
     }
 }

@@ -8,7 +8,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class ComplianceUser : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int ComplianceUserID { get; set; }
 
         public string Domain { get; set; }

@@ -8,7 +8,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class InstanceUser : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int InstanceUserID { get; set; }
 
         public int? AccountStatusNullable { get; set; }
