@@ -14,5 +14,13 @@ namespace DevExpress.Data.Filtering
         }
 
         public object Value { get; set; }
+
+        /// <summary>
+        /// The value as criteria text writes it, as DevExpress' OperandValue does (a number as its digits).
+        /// </summary>
+        public override string ToString()
+        {
+            return System.Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
+        }
     }
 }

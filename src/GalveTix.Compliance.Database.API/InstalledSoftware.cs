@@ -1,0 +1,18 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// An installation of an application on a computer, as inventory found it.
+    /// </summary>
+    public class InstalledSoftware : DatabaseObject
+    {
+        [Key(true)]
+        public int InstalledSoftwareID { get; set; }
+
+        public int ComplianceComputerID { get; set; }
+
+        public int SoftwareTitleID { get; set; }
+    }
+}
