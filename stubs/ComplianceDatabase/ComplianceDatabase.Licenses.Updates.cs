@@ -84,6 +84,9 @@ namespace GalveTix.Compliance.Database.Impl.API
                     .ToList();
             });
 
+            XpoSession.RegisterTableFunction("dbo.Grid_RestrictionListModelByLicense", (session, args) =>
+                LicenseRestrictions(session, (int?)args[0], (ListChanges<string>)args[1]));
+
             // The purchases whose entitlements a licence takes, with the unsaved changes of the edit form.
             XpoSession.RegisterTableFunction("dbo.Grid_PurchaseListModelByLicense", (session, args) =>
             {
@@ -115,6 +118,21 @@ namespace GalveTix.Compliance.Database.Impl.API
                     .Select(d => PurchaseRow(d, d.Quantity - (taken.ContainsKey(d.PurchaseOrderDetailID) ? taken[d.PurchaseOrderDetailID] : 0)))
                     .ToList();
             });
+        }
+
+        /// <summary>
+        /// The enterprise groups that the licence is restricted to (its scope groups), with the changes of the edit form.
+        /// </summary>
+        private static List<RestrictionListModel> LicenseRestrictions(XpoSession session, int? licenseID, ListChanges<string> changes)
+        {
+            SoftwareLicense license = licenseID.HasValue ? session.Query<SoftwareLicense>().FirstOrDefault(l => l.SoftwareLicenseID == licenseID.Value) : null;
+            var groupExIDs = new HashSet<string>(((license == null ? null : license.ScopeGroupExIDs) ?? String.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+            groupExIDs.UnionWith(changes.Added);
+            groupExIDs.ExceptWith(changes.Removed);
+            return session.Query<GroupEx>().ToList()
+                .Where(g => groupExIDs.Contains(g.GroupExID))
+                .Select(g => new RestrictionListModel { GroupExID = g.GroupExID, GroupTypeID = g.GroupTypeID, Name = g.GroupCN, Path = g.Path })
+                .ToList();
         }
 
         private static LicensePurchaseListModel PurchaseRow(PurchaseOrderDetail detail, int quantity)

@@ -110,6 +110,9 @@ namespace Welrotec.Web.Logic.Tests
                 int[] productIDs;
                 Assert.NotNull(licenses.GetOnlySoftwareLicenseProductByLicenseID(licenseID, null, out productIDs));
                 Assert.Contains(licenses.GetHistory(licenseID), h => h.Action == "Created");
+                var restrictions = new ListChanges<string>();
+                restrictions.Added.AddRange(new[] { "1.", "2." });
+                Assert.Equal(new[] { "Locations", "Corporate Units" }, licenses.GetRestriction(licenseID, restrictions).Select(r => r.Name));
             }
         }
 
