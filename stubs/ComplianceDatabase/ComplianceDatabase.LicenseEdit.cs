@@ -38,8 +38,6 @@ namespace GalveTix.Compliance.Database.Impl.API
                 NewValue = h.NewValue
             }));
             XpoSession.RegisterView(PartialRenewalPurchases);
-            XpoSession.RegisterTableFunction("dbo.Grid_ApplicationListModelByLicense", (session, args) =>
-                LicenseApplications(session, (int?)args[0], (ListChanges<int, ApplicationListModel>)args[1]));
             // No table links contracts to licences in this database: a licence has no contracts.
             XpoSession.RegisterTableFunction("dbo.Grid_ContractPaymentListModelbyLicense", (session, args) =>
                 Enumerable.Empty<ContractPaymentTreeListModel>());
@@ -78,22 +76,6 @@ namespace GalveTix.Compliance.Database.Impl.API
                     Maintained = detail.MaintenanceOrServiceAgreement ? t.Quantity : 0
                 };
             }).ToList();
-        }
-
-        /// <summary>
-        /// The applications that the licence covers itself (not through its upgrade and downgrade rights), with the
-        /// unsaved changes applied.
-        /// </summary>
-        private static IEnumerable<ApplicationListModel> LicenseApplications(XpoSession session, int? licenseID, ListChanges<int, ApplicationListModel> changes)
-        {
-            changes = changes ?? new ListChanges<int, ApplicationListModel>();
-            var removed = new HashSet<int>(changes.Removed.Select(a => a.SoftwareTitleID));
-            List<ApplicationListModel> applications = session.Query<SoftwareTitleLicense>()
-                .Where(t => licenseID.HasValue && t.SoftwareLicenseID == licenseID.Value && !t.AddedByUpDownGradeRights)
-                .Select(t => new ApplicationListModel { SoftwareTitleID = t.SoftwareTitleID, ApplicationLicenseKey = t.LicenseKeyValueNullable })
-                .ToList();
-            applications.AddRange(changes.Added.Where(a => applications.All(b => b.SoftwareTitleID != a.SoftwareTitleID)));
-            return applications.Where(a => !removed.Contains(a.SoftwareTitleID)).ToList();
         }
 
         /// <summary>

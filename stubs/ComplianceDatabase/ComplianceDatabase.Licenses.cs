@@ -8,6 +8,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         {
             RegisterLicenseConsumption();
             RegisterLicenseKeys();
+            RegisterLicenseUpdates();
         }
     }
 }

@@ -151,7 +151,7 @@ namespace Welrotec.Web.Logic.Persistence
                   .Added.Where(al => al.Assigned == null
                      || al.SoftwareLicenseAllocationStatus != 4
                      || al.SoftwareLicenseExemptionReasonID > 0)
-                  .Select(al => Convert.ToInt32(al.TreeKey)));
+                  .Select(al => Convert.ToInt32(al.TreeKey.TrimStart('L', 'D'))));
 
                foreach (LicenseComputerConsumptionEditModel entry in computerAllocations)
                {
@@ -291,7 +291,7 @@ namespace Welrotec.Web.Logic.Persistence
                HashSet<int> rudeAssignments = new HashSet<int>(model.InstanceConsumption.Consumption_Instances
                   .Added.Where(al => al.Assigned == null
                      || al.SoftwareLicenseAllocationStatus != 4)
-                  .Select(al => Convert.ToInt32(al.TreeKey)));
+                  .Select(al => Convert.ToInt32(al.TreeKey.TrimStart('I', 'N', 'L', 'D'))));
 
                foreach (LicenseOracleInstanceConsumptionEditModel entry in instanceAllocations)
                {
