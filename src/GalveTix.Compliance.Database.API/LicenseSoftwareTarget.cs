@@ -5,5 +5,13 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class LicenseSoftwareTarget
     {
+        /// <summary>
+        /// What the target is: "Application", "Product" or "License".
+        /// </summary>
+        public string TargetType { get; set; }
+
+        public int TargetID { get; set; }
+
+        public string Name { get; set; }
     }
 }

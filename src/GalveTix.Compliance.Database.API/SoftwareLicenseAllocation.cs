@@ -26,7 +26,7 @@ namespace GalveTix.Compliance.Database.API
             AccessingUserIDNullable = accessingUserID;
         }
 
-        [Key]
+        [Key(true)]
         public int SoftwareLicenseAllocationID { get; set; }
 
         public int SoftwareLicenseID { get; set; }

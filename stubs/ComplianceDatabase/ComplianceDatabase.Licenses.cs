@@ -16,6 +16,7 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private static void RegisterLicenses()
         {
+            RegisterLicenseLists();
             // PVU consumption: the PVU points that a licence's allocations to computers consume, by
             // the region of the computers' locations (0 where unknown); all of it from inventory other than ILMT.
             XpoSession.RegisterTableFunction("dbo.TableSoftwareLicensePVUPointsConsumedPerHostSCDTotalsCurrentUser", (session, args) =>

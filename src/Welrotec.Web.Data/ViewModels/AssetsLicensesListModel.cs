@@ -2,5 +2,10 @@ namespace Welrotec.Web.Data.ViewModels
 {
     public class AssetsLicensesListModel
     {
+        public int SoftwareLicenseID { get; set; }
+
+        public string Name { get; set; }
+
+        public string Publisher { get; set; }
     }
 }

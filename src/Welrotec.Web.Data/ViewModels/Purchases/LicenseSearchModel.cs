@@ -5,5 +5,13 @@ namespace Welrotec.Web.Data.ViewModels.Purchases
         public int SoftwareLicenseID { get; set; }
 
         public int Type { get; set; }
+
+        public string Name { get; set; }
+
+        public string Publisher { get; set; }
+
+        public string Version { get; set; }
+
+        public string Edition { get; set; }
     }
 }
