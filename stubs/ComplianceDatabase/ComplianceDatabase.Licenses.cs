@@ -6,6 +6,7 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private static void RegisterLicenses()
         {
+            RegisterLicenseLists();
             RegisterLicenseConsumption();
             RegisterLicenseKeys();
             RegisterLicenseUpdates();
