@@ -281,17 +281,15 @@ namespace GalveTix.Compliance.Database.Impl.API
         private static IEnumerable<LicenseUserConsumptionListModel> UserConsumption(XpoSession session, int? licenseID, ListChanges<int, LicenseUserConsumptionEditModel> changes)
         {
             changes = changes ?? new ListChanges<int, LicenseUserConsumptionEditModel>();
-            var allocationChanges = changes.Added.Select(c => new { Change = "added", Row = c })
-                .Concat(changes.Updated.Select(c => new { Change = "updated", Row = c }))
-                .Concat(changes.Removed.Select(c => new { Change = "removed", Row = c }))
+            var allocationChanges = TaggedChanges(changes)
                 .Select(c => new AllocationChange
                 {
-                    Change = c.Change,
-                    UserID = c.Row.ComplianceUserID,
-                    Assigned = c.Row.Assigned,
-                    Status = c.Row.SoftwareLicenseAllocationStatus.HasValue ? (int?)c.Row.SoftwareLicenseAllocationStatusDefault : null,
-                    ExemptionReasonID = c.Row.SoftwareLicenseExemptionReasonID,
-                    KeyID = c.Row.SoftwareLicenseKeyID > 0 ? (int?)c.Row.SoftwareLicenseKeyID : null
+                    Change = c.Key,
+                    UserID = c.Value.ComplianceUserID,
+                    Assigned = c.Value.Assigned,
+                    Status = c.Value.SoftwareLicenseAllocationStatus.HasValue ? (int?)c.Value.SoftwareLicenseAllocationStatusDefault : null,
+                    ExemptionReasonID = c.Value.SoftwareLicenseExemptionReasonID,
+                    KeyID = c.Value.SoftwareLicenseKeyID > 0 ? (int?)c.Value.SoftwareLicenseKeyID : null
                 });
             return AllocationsWithChanges(session, licenseID, a => a.ComplianceUserIDNullable.HasValue && a.ComplianceComputerIDNullable == null && a.AccessingUserIDNullable == null, allocationChanges)
                 .Select(a =>
@@ -330,18 +328,16 @@ namespace GalveTix.Compliance.Database.Impl.API
         private static IEnumerable<LicenseCALUserConsumptionListModel> CalUserConsumption(XpoSession session, int? licenseID, ListChanges<string, LicenseCALUserConsumptionEditModel> changes)
         {
             changes = changes ?? new ListChanges<string, LicenseCALUserConsumptionEditModel>();
-            var allocationChanges = changes.Added.Select(c => new { Change = "added", Row = c })
-                .Concat(changes.Updated.Select(c => new { Change = "updated", Row = c }))
-                .Concat(changes.Removed.Select(c => new { Change = "removed", Row = c }))
+            var allocationChanges = TaggedChanges(changes)
                 .Select(c => new AllocationChange
                 {
-                    Change = c.Change,
-                    UserID = String.IsNullOrEmpty(c.Row.UniqueID) ? (c.Row.ComplianceUserID != 0 ? (int?)c.Row.ComplianceUserID : null) : UniqueIDPart(c.Row.UniqueID, 1),
-                    AccessingUserID = String.IsNullOrEmpty(c.Row.UniqueID) ? null : UniqueIDPart(c.Row.UniqueID, 0),
-                    Assigned = c.Row.Assigned,
-                    NumberAllocated = c.Row.NumberAllocated ?? 1,
-                    Status = c.Row.SoftwareLicenseAllocationStatus,
-                    ExemptionReasonID = c.Row.SoftwareLicenseExemptionReasonID
+                    Change = c.Key,
+                    UserID = String.IsNullOrEmpty(c.Value.UniqueID) ? (c.Value.ComplianceUserID != 0 ? (int?)c.Value.ComplianceUserID : null) : UniqueIDPart(c.Value.UniqueID, 1),
+                    AccessingUserID = String.IsNullOrEmpty(c.Value.UniqueID) ? null : UniqueIDPart(c.Value.UniqueID, 0),
+                    Assigned = c.Value.Assigned,
+                    NumberAllocated = c.Value.NumberAllocated ?? 1,
+                    Status = c.Value.SoftwareLicenseAllocationStatus,
+                    ExemptionReasonID = c.Value.SoftwareLicenseExemptionReasonID
                 });
             return AllocationsWithChanges(session, licenseID, a => a.ComplianceComputerIDNullable == null && (a.ComplianceUserIDNullable.HasValue || a.AccessingUserIDNullable.HasValue), allocationChanges)
                 .Select(a => new LicenseCALUserConsumptionListModel
@@ -365,17 +361,15 @@ namespace GalveTix.Compliance.Database.Impl.API
         private static IEnumerable<LicenseCALDeviceConsumptionListModel> CalDeviceConsumption(XpoSession session, int? licenseID, ListChanges<string, LicenseCALDeviceConsumptionEditModel> changes)
         {
             changes = changes ?? new ListChanges<string, LicenseCALDeviceConsumptionEditModel>();
-            var allocationChanges = changes.Added.Select(c => new { Change = "added", Row = c })
-                .Concat(changes.Updated.Select(c => new { Change = "updated", Row = c }))
-                .Concat(changes.Removed.Select(c => new { Change = "removed", Row = c }))
+            var allocationChanges = TaggedChanges(changes)
                 .Select(c => new AllocationChange
                 {
-                    Change = c.Change,
-                    ComputerID = String.IsNullOrEmpty(c.Row.UniqueID) ? (c.Row.ComplianceComputerID != 0 ? (int?)c.Row.ComplianceComputerID : null) : UniqueIDPart(c.Row.UniqueID, 1),
-                    Assigned = c.Row.Assigned,
-                    NumberAllocated = c.Row.NumberAllocated ?? 1,
-                    Status = c.Row.SoftwareLicenseAllocationStatus,
-                    ExemptionReasonID = c.Row.SoftwareLicenseExemptionReasonID
+                    Change = c.Key,
+                    ComputerID = String.IsNullOrEmpty(c.Value.UniqueID) ? (c.Value.ComplianceComputerID != 0 ? (int?)c.Value.ComplianceComputerID : null) : UniqueIDPart(c.Value.UniqueID, 1),
+                    Assigned = c.Value.Assigned,
+                    NumberAllocated = c.Value.NumberAllocated ?? 1,
+                    Status = c.Value.SoftwareLicenseAllocationStatus,
+                    ExemptionReasonID = c.Value.SoftwareLicenseExemptionReasonID
                 }).Where(c => c.ComputerID.HasValue);
             return AllocationsWithChanges(session, licenseID, a => a.ComplianceComputerIDNullable.HasValue && a.DatabaseInstanceIDNullable == null, allocationChanges)
                 .Select(a => new LicenseCALDeviceConsumptionListModel
@@ -540,6 +534,16 @@ namespace GalveTix.Compliance.Database.Impl.API
                 })
                 .Select(g => new PvuConsumptionByRegionModel { RegionID = g.Key.RegionID, IsEligibleInventory = g.Key.Eligible, Consumed = g.Sum(p => p.Key.NumberAllocated) })
                 .ToList();
+        }
+
+        /// <summary>
+        /// The rows of the unsaved changes, each with how it changed: "added", "updated" or "removed".
+        /// </summary>
+        private static IEnumerable<KeyValuePair<string, T>> TaggedChanges<TKey, T>(ListChanges<TKey, T> changes)
+        {
+            return changes.Added.Select(r => new KeyValuePair<string, T>("added", r))
+                .Concat(changes.Updated.Select(r => new KeyValuePair<string, T>("updated", r)))
+                .Concat(changes.Removed.Select(r => new KeyValuePair<string, T>("removed", r)));
         }
     }
 }
