@@ -1,3 +1,4 @@
+using System;
 using DevExpress.Xpo;
 using GalveTix.Database.API;
 
@@ -16,5 +17,10 @@ namespace GalveTix.Compliance.Database.API
         public string ContractName { get; set; }
 
         public int? VendorID { get; set; }
+
+        /// <summary>
+        /// The day the contract ends, or null where it has no end.
+        /// </summary>
+        public DateTime? EndDate { get; set; }
     }
 }

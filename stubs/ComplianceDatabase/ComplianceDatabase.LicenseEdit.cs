@@ -38,9 +38,6 @@ namespace GalveTix.Compliance.Database.Impl.API
                 NewValue = h.NewValue
             }));
             XpoSession.RegisterView(PartialRenewalPurchases);
-            // No table links contracts to licences in this database: a licence has no contracts.
-            XpoSession.RegisterTableFunction("dbo.Grid_ContractPaymentListModelbyLicense", (session, args) =>
-                Enumerable.Empty<ContractPaymentTreeListModel>());
             XpoSession.RegisterProcedure("dbo.UpdateLicenseWithInheritanceRulesBySoftwareLicenseID", (session, args) =>
             {
                 UpdateLicenseInheritance(session, Convert.ToInt32(args[0]));

@@ -10,6 +10,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             RegisterLicenseConsumption();
             RegisterLicenseKeys();
             RegisterLicenseUpdates();
+            RegisterLicenseRelations();
         }
     }
 }
