@@ -18,6 +18,8 @@ namespace DevExpress.Xpo
     {
         private static readonly object s_Lock = new object();
         private static readonly Dictionary<Type, List<object>> s_Store = new Dictionary<Type, List<object>>();
+        // The last key generated for the objects of each class, as an identity column keeps it: a key is not reused.
+        private static readonly Dictionary<List<object>, long> s_LastKeys = new Dictionary<List<object>, long>();
 
         private readonly Dictionary<Type, List<object>> m_Store;
         private List<Action> m_Undo;
@@ -117,7 +119,10 @@ namespace DevExpress.Xpo
                 PropertyInfo keyProperty = GetKeyProperty(obj.GetType());
                 if (keyProperty.GetCustomAttribute<KeyAttribute>().AutoGenerate && Convert.ToInt64(keyProperty.GetValue(obj)) == 0)
                 {
-                    long next = objects.Select(o => Convert.ToInt64(keyProperty.GetValue(o))).DefaultIfEmpty(0).Max() + 1;
+                    long last;
+                    s_LastKeys.TryGetValue(objects, out last);
+                    long next = Math.Max(last, objects.Select(o => Convert.ToInt64(keyProperty.GetValue(o))).DefaultIfEmpty(0).Max()) + 1;
+                    s_LastKeys[objects] = next;
                     keyProperty.SetValue(obj, Convert.ChangeType(next, keyProperty.PropertyType));
                 }
                 objects.Add(obj);

@@ -155,9 +155,10 @@ namespace Welrotec.Web.Logic.Tests
         {
             using (WebHost.BeginRequest("admin", "CMLicenses_create", "CMLicenses_modify"))
             {
-                NewLicense("Expiry Far", 1, m => m.ExpiryDate = DateTime.Today.AddDays(400));
+                int far = NewLicense("Expiry Far", 1, m => m.ExpiryDate = DateTime.Today.AddDays(400));
 
-                Assert.Empty(WebHost.Resolve<ILogic>().Licenses.GetLicensesAndMaintenanceExpiry(7));
+                // Other tests' licences share the store: the period lists nothing of this licence, which expires after it.
+                Assert.DoesNotContain(WebHost.Resolve<ILogic>().Licenses.GetLicensesAndMaintenanceExpiry(7), e => e.SoftwareLicenseID == far);
             }
         }
 
