@@ -1,6 +1,16 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
 namespace GalveTix.Compliance.Database.API
 {
-    public class AvailabilityZone
+    /// <summary>
+    /// An availability zone of a cloud service region.
+    /// </summary>
+    public class AvailabilityZone : DatabaseObject
     {
+        [Key(true)]
+        public int AvailabilityZoneID { get; set; }
+
+        public string Name { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using DevExpress.Xpo;
 using GalveTix.Database.API;
 
@@ -6,7 +7,7 @@ namespace GalveTix.Compliance.Database.API
     /// <summary>
     /// A provider of cloud services on whose computers licences may be used.
     /// </summary>
-    public class CloudServiceProvider : DatabaseObject
+    public class CloudServiceProvider : DatabaseObject, IComparable<CloudServiceProvider>
     {
         [Key]
         public int CloudServiceProviderID { get; set; }
@@ -14,5 +15,13 @@ namespace GalveTix.Compliance.Database.API
         public string Name { get; set; }
 
         public bool Selected { get; set; }
+
+        /// <summary>
+        /// Orders the providers by name.
+        /// </summary>
+        public int CompareTo(CloudServiceProvider other)
+        {
+            return other == null ? 1 : String.Compare(Name, other.Name, StringComparison.CurrentCultureIgnoreCase);
+        }
     }
 }

@@ -113,6 +113,12 @@ namespace GalveTix.Compliance.Database.API
 
         SoftwareLicensePointsRuleSetTable SoftwareLicensePointsRuleSet { get; }
 
+        SoftwareLicensePointsRuleTable SoftwareLicensePointsRule { get; }
+
+        SoftwareLicensePointsRuleCloudServiceProviderTable SoftwareLicensePointsRuleCloudServiceProvider { get; }
+
+        CloudServiceProviderTable CloudServiceProvider { get; }
+
         SoftwareLicensePurchaseTypeTable SoftwareLicensePurchaseType { get; }
 
         SoftwareLicenseTypeTable SoftwareLicenseType { get; }

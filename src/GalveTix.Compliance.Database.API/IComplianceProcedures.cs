@@ -170,5 +170,10 @@ namespace GalveTix.Compliance.Database.API
         /// The versions of the application's product that weigh less than the application's version.
         /// </summary>
         SoftwareTitleVersionCollection SoftwareTitleVersionGetAllByFullNameAndLesserThanWeight(int softwareTitleID);
+
+        /// <summary>
+        /// Deletes the points rule sets with the IDs; fails, deleting none, where a licence uses one of them.
+        /// </summary>
+        void SoftwareLicensePointsRuleSetDeleteByManySoftwareLicensePointsRuleSetIDs(IEnumerable<int> softwareLicensePointsRuleSetIDs);
     }
 }

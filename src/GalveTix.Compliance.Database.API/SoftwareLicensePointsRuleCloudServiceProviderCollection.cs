@@ -1,6 +1,11 @@
+using System.Collections.Generic;
+
 namespace GalveTix.Compliance.Database.API
 {
-    public class SoftwareLicensePointsRuleCloudServiceProviderCollection
+    /// <summary>
+    /// A list of rows of SoftwareLicensePointsRuleCloudServiceProvider.
+    /// </summary>
+    public class SoftwareLicensePointsRuleCloudServiceProviderCollection : List<SoftwareLicensePointsRuleCloudServiceProvider>
     {
     }
 }

@@ -8,11 +8,16 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareLicensePointsRuleSet : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int SoftwareLicensePointsRuleSetID { get; set; }
 
         public string Description { get; set; }
 
         public int SoftwareLicenseTypeID { get; set; }
+
+        /// <summary>
+        /// Whether the set is managed by the Application Recognition Library rather than made here.
+        /// </summary>
+        public bool IsShared { get; set; }
     }
 }

@@ -45,11 +45,14 @@ namespace GalveTix.Compliance.Database.API
             Session.Save(entity);
         }
 
+        /// <summary>
+        /// Stores the rows, each as <see cref="Save"/> does.
+        /// </summary>
         public void SaveAll(IEnumerable<TEntity> entities)
         {
             foreach (TEntity entity in entities)
             {
-                Session.Save(entity);
+                Save(entity);
             }
         }
 

@@ -41,6 +41,9 @@ namespace GalveTix.Compliance.Database.Impl.API
             SoftwareLicenseType = new SoftwareLicenseTypeTable(m_Session);
             SoftwareLicensePurchaseType = new SoftwareLicensePurchaseTypeTable(m_Session);
             SoftwareLicensePointsRuleSet = new SoftwareLicensePointsRuleSetTable(m_Session);
+            SoftwareLicensePointsRule = new SoftwareLicensePointsRuleTable(m_Session);
+            SoftwareLicensePointsRuleCloudServiceProvider = new SoftwareLicensePointsRuleCloudServiceProviderTable(m_Session);
+            CloudServiceProvider = new CloudServiceProviderTable(m_Session);
             SoftwareLicenseMetricInfo = new SoftwareLicenseMetricInfoTable(m_Session);
             SoftwareLicenseKey = new SoftwareLicenseKeyTable(m_Session);
             SoftwareLicenseExemptionRole = new SoftwareLicenseExemptionRoleTable(m_Session);
@@ -107,6 +110,12 @@ namespace GalveTix.Compliance.Database.Impl.API
         public SoftwareLicensePurchaseTypeTable SoftwareLicensePurchaseType { get; private set; }
 
         public SoftwareLicensePointsRuleSetTable SoftwareLicensePointsRuleSet { get; private set; }
+
+        public SoftwareLicensePointsRuleTable SoftwareLicensePointsRule { get; private set; }
+
+        public SoftwareLicensePointsRuleCloudServiceProviderTable SoftwareLicensePointsRuleCloudServiceProvider { get; private set; }
+
+        public CloudServiceProviderTable CloudServiceProvider { get; private set; }
 
         public SoftwareLicenseMetricInfoTable SoftwareLicenseMetricInfo { get; private set; }
 

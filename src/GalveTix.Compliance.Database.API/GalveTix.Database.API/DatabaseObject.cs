@@ -24,6 +24,7 @@ namespace GalveTix.Database.API
             None = Unchanged,
             New = Added,
             Add = Added,
+            Inserted = Added,
             Modified = Updated,
             Modify = Updated,
             Update = Updated,

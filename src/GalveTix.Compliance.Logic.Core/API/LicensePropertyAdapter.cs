@@ -255,7 +255,7 @@ namespace GalveTix.Compliance.Logic.Core.API
         /// </summary>
         public CloudServiceProviderCollection CloudProviders { get; set; }
 
-        public string SelectedCloudServiceProviders { get; set; }
+        public bool SelectedCloudServiceProviders { get; set; }
 
         public InheritFromContract InheritRightsOfSecondUseFromContract { get; set; }
 

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Reflection;
 using GalveTix.Compliance.Database.API;
+using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Core.Models;
 
@@ -66,6 +68,17 @@ namespace Welrotec.Web.Core.Persistence
             Loaded(model);
         }
 
+        /// <summary>
+        /// Creates the model as a new object.
+        /// </summary>
+        public void Create(TModel model)
+        {
+            Ensure.ArgumentNotNull("model", model);
+
+            CreateCore(model);
+            Loaded(model);
+        }
+
         public void Delete(int key)
         {
             DeleteCore(key);
@@ -80,6 +93,23 @@ namespace Welrotec.Web.Core.Persistence
         protected abstract void UpdateCore(int key, TModel model);
 
         protected abstract void DeleteCore(int key);
+
+        /// <summary>
+        /// Adds to the collection the persistent rows of a list's changes, each marked with its change: the added
+        /// rows as inserted, the updated ones as updated and the removed ones as deleted. A row both updated and
+        /// removed is only deleted; a removed row that was never stored (its key being the default) is left out.
+        /// </summary>
+        protected void MapChangesToPersistentCollection<TKey, TRowModel, TEntity>(
+            ListChanges<TKey, TRowModel> changes,
+            Func<TRowModel, TKey> key,
+            Func<TRowModel, DatabaseObject.ModifyStates, TEntity> map,
+            List<TEntity> collection)
+        {
+            var removed = new HashSet<TKey>(changes.Removed.Select(key));
+            collection.AddRange(changes.Added.Select(m => map(m, DatabaseObject.ModifyStates.Inserted)));
+            collection.AddRange(changes.Updated.Where(m => !removed.Contains(key(m))).Select(m => map(m, DatabaseObject.ModifyStates.Updated)));
+            collection.AddRange(changes.Removed.Where(m => !EqualityComparer<TKey>.Default.Equals(key(m), default(TKey))).Select(m => map(m, DatabaseObject.ModifyStates.Deleted)));
+        }
 
         protected static TModel Loaded(TModel model)
         {

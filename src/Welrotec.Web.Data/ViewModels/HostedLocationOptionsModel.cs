@@ -12,6 +12,11 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool OnPremises { get; set; }
 
-        public string SelectedCloudServiceProviders { get; set; }
+        /// <summary>
+        /// Whether the rights are shared, as those of a points rule of the Application Recognition Library.
+        /// </summary>
+        public bool IsShared { get; set; }
+
+        public bool SelectedCloudServiceProviders { get; set; }
     }
 }

@@ -1,11 +1,9 @@
 using Welrotec.Common.Logging;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Persistence;
-using Welrotec.Web.Core.Validation;
 using Welrotec.Web.Data.ViewModels.PointsRuleSets;
 using Welrotec.Web.Logic.Services.SystemSettings;
 using GalveTix.Compliance.Database.API;
-using GalveTix.Compliance.InstallCount.Logic.API;
 using GalveTix.Database.API;
 using DevExpress.Xpo;
 using System;
