@@ -18,6 +18,8 @@ namespace GalveTix.Compliance.Database.API
 
         public int? PurchaseOrderDetailIDNullable { get; set; }
 
+        public int? SoftwareTitleIDNullable { get; set; }
+
         /// <summary>
         /// The value that the placeholder of the alert type's message stands for, where it has one.
         /// </summary>

@@ -127,6 +127,16 @@ namespace GalveTix.Compliance.Database.API
 
         TenantTable Tenant { get; }
 
+        SoftwareTitleVersionTable SoftwareTitleVersion { get; }
+
+        SoftwareTitleEditionTable SoftwareTitleEdition { get; }
+
+        SoftwareTitleInstallerEvidenceTable SoftwareTitleInstallerEvidence { get; }
+
+        SoftwareTitleHierarchyTable SoftwareTitleHierarchy { get; }
+
+        SoftwareTitleActionInfoTable SoftwareTitleAction { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

@@ -159,6 +159,28 @@ namespace GalveTix.Compliance.Database.API
         /// <summary>
         /// The application with its publisher, product, version and edition names, or null.
         /// </summary>
+        void ProcessAlertsForSoftwareTitles(int[] softwareTitleIDs);
+
+        void SoftwareTitleDeleteByManySoftwareTitleIDs(int[] softwareTitleIDs);
+
+        void SoftwareTitleRemoveOrphanedProperties();
+
+        void SoftwareLicenseProductRepairMissingCurrentSoftwareTitles();
+
+        SoftwareTitle SoftwareTitleGetByPublisherNameProductNameVersionNameEditionName(string publisher, string product, string version, string edition, int operatorManageStateID);
+
+        SoftwareTitleHierarchyCollection SoftwareTitleHierarchyGetManyByChildSoftwareTitleID(int[] childSoftwareTitleIDs);
+
+        SoftwareTitleHierarchyCollection SoftwareTitleHierarchyGetManyByParentSoftwareTitleID(int[] parentSoftwareTitleIDs);
+
+        void SoftwareTitleRecalculateOperatorManageState(int[] softwareTitleIDs);
+
+        void SoftwareTitleSuiteRecalculateMinNumberApps(int[] softwareTitleIDs);
+
+        SoftwareTitleInstallerEvidenceCollection InstallerEvidenceInfoGetManyBySoftwareTitle(SoftwareTitleInstallerEvidenceTable table, int[] softwareTitleIDs);
+
+        void InstallerEvidenceRecalculateOperatorManageState(int[] installerEvidenceIDs);
+
         SoftwareTitleInfo SoftwareTitleInfoRetrieveBySoftwareTitleID(int softwareTitleID);
 
         /// <summary>

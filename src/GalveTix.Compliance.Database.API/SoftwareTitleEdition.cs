@@ -15,7 +15,7 @@ namespace GalveTix.Compliance.Database.API
 
         public string EditionName { get; set; }
 
-        public int EditionWeight { get; set; }
+        public double EditionWeight { get; set; }
 
         public bool IsLocal { get; set; }
     }

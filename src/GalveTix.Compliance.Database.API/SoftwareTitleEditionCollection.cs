@@ -7,5 +7,13 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareTitleEditionCollection : List<SoftwareTitleEdition>
     {
+        public SoftwareTitleEditionCollection()
+        {
+        }
+
+        public SoftwareTitleEditionCollection(IEnumerable<SoftwareTitleEdition> rows)
+            : base(rows)
+        {
+        }
     }
 }

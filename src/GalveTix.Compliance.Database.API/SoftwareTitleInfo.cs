@@ -16,5 +16,18 @@ namespace GalveTix.Compliance.Database.API
         public string Publisher { get; set; }
 
         public string SoftwareTitleVersion { get; set; }
-    }
+    
+
+        public bool UpdatedByARL { get; set; }
+
+        public bool Extended { get; set; }
+
+        public bool IsLocked { get; set; }
+
+        public string Category { get; set; }
+
+        public string WelrotecID { get; set; }
+
+        public int Installed { get; set; }
+}
 }

@@ -22,5 +22,16 @@ namespace GalveTix.Compliance.Database.API
         /// by name.
         /// </summary>
         public bool AddedByUpDownGradeRights { get; set; }
-    }
+    
+
+        public int? LicenseKeyValue
+        {
+            get { return LicenseKeyValueNullable; }
+            set { LicenseKeyValueNullable = value; }
+        }
+
+        public int? CompliancePriority { get; set; }
+
+        public int SoftwareTitleLicenseReasonID { get; set; }
+}
 }

@@ -17,5 +17,13 @@ namespace GalveTix.Compliance.Database.API
         {
             return Collect(Session.Query<SoftwareTitleLicense>().Where(r => r.SoftwareLicenseID == softwareLicenseID));
         }
+
+        /// <summary>
+        /// The link of the application to the licence, or null.
+        /// </summary>
+        public SoftwareTitleLicense GetBySoftwareTitleIDSoftwareLicenseID(int softwareTitleID, int softwareLicenseID)
+        {
+            return Session.Query<SoftwareTitleLicense>().FirstOrDefault(r => r.SoftwareTitleID == softwareTitleID && r.SoftwareLicenseID == softwareLicenseID);
+        }
     }
 }

@@ -12,5 +12,17 @@ namespace GalveTix.Compliance.Database.API
         public int SoftwareTitlePublisherID { get; set; }
 
         public string PublisherName { get; set; }
-    }
+    
+
+        public SoftwareTitlePublisher()
+        {
+        }
+
+        public SoftwareTitlePublisher(string publisherName)
+        {
+            PublisherName = publisherName;
+        }
+
+        public bool IsLocal { get; set; }
+}
 }

@@ -15,7 +15,7 @@ namespace GalveTix.Compliance.Database.API
 
         public string VersionName { get; set; }
 
-        public int VersionWeight { get; set; }
+        public double VersionWeight { get; set; }
 
         public bool IsLocal { get; set; }
     }

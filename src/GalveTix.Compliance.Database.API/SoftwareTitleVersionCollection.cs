@@ -7,5 +7,13 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareTitleVersionCollection : List<SoftwareTitleVersion>
     {
+        public SoftwareTitleVersionCollection()
+        {
+        }
+
+        public SoftwareTitleVersionCollection(IEnumerable<SoftwareTitleVersion> rows)
+            : base(rows)
+        {
+        }
     }
 }

@@ -49,7 +49,15 @@ namespace GalveTix.Compliance.Database.API
         {
             foreach (TEntity entity in entities)
             {
-                Session.Save(entity);
+                var row = entity as DatabaseObject;
+                if (row != null && row.ModifyState == DatabaseObject.ModifyStates.Deleted)
+                {
+                    Session.Delete(entity);
+                }
+                else
+                {
+                    Save(entity);
+                }
             }
         }
 

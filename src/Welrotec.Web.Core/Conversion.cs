@@ -16,6 +16,23 @@ namespace Welrotec.Web.Core
     public static class Conversion
     {
         /// <summary>
+        /// A query over the items that the function gives, which calls the function only when the query is run.
+        /// </summary>
+        public static IQueryable<T> Defer<T>(Func<IEnumerable<T>> items)
+        {
+            Ensure.ArgumentNotNull("items", items);
+            return Deferred(items).AsQueryable();
+        }
+
+        private static IEnumerable<T> Deferred<T>(Func<IEnumerable<T>> items)
+        {
+            foreach (T item in items())
+            {
+                yield return item;
+            }
+        }
+
+        /// <summary>
         /// The key of the parent of a node of a tree whose key is its parent's key followed by its own part and
         /// the separator, such as "1.4." for "1.4.2."; null for a root.
         /// </summary>

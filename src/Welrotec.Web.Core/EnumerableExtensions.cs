@@ -16,6 +16,17 @@ namespace Welrotec.Web.Core
         /// <summary>
         /// The rows of the query, run when they are read, as an enumerable of their type.
         /// </summary>
+        /// <summary>
+        /// Adds the items, where there are any.
+        /// </summary>
+        public static void AddRangeIfNotNull<T>(this List<T> list, IEnumerable<T> items)
+        {
+            if (items != null)
+            {
+                list.AddRange(items);
+            }
+        }
+
         public static IEnumerable<T> AsTypedEnumerable<T>(this IQueryable<T> source)
         {
             return source.AsEnumerable();

@@ -32,6 +32,11 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            SoftwareTitleAction = new SoftwareTitleActionInfoTable(m_Session);
+            SoftwareTitleHierarchy = new SoftwareTitleHierarchyTable(m_Session);
+            SoftwareTitleInstallerEvidence = new SoftwareTitleInstallerEvidenceTable(m_Session);
+            SoftwareTitleEdition = new SoftwareTitleEditionTable(m_Session);
+            SoftwareTitleVersion = new SoftwareTitleVersionTable(m_Session);
             Tenant = new TenantTable(m_Session);
             SoftwareLicenseProduct = new SoftwareLicenseProductTable(m_Session);
             SoftwareTitleLicenseProposal = new SoftwareTitleLicenseProposalTable(m_Session);
@@ -89,6 +94,16 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
+
+        public SoftwareTitleActionInfoTable SoftwareTitleAction { get; private set; }
+
+        public SoftwareTitleHierarchyTable SoftwareTitleHierarchy { get; private set; }
+
+        public SoftwareTitleInstallerEvidenceTable SoftwareTitleInstallerEvidence { get; private set; }
+
+        public SoftwareTitleEditionTable SoftwareTitleEdition { get; private set; }
+
+        public SoftwareTitleVersionTable SoftwareTitleVersion { get; private set; }
 
         public TenantTable Tenant { get; private set; }
 

@@ -155,10 +155,10 @@ namespace GalveTix.Compliance.Database.Impl.API
             }
             var covered = new HashSet<int>(links.Where(l => !l.AddedByUpDownGradeRights).Select(l => l.SoftwareTitleID));
             List<SoftwareTitle> titles = session.Query<SoftwareTitle>().ToList();
-            Dictionary<int, int> versionWeights = session.Query<SoftwareTitleVersion>().ToDictionary(v => v.SoftwareTitleVersionID, v => v.VersionWeight);
-            Dictionary<int, int> editionWeights = session.Query<SoftwareTitleEdition>().ToDictionary(e => e.SoftwareTitleEditionID, e => e.EditionWeight);
-            Func<int?, int?> versionWeight = id => id != null && versionWeights.ContainsKey(id.Value) ? versionWeights[id.Value] : (int?)null;
-            Func<int?, int?> editionWeight = id => id != null && editionWeights.ContainsKey(id.Value) ? editionWeights[id.Value] : (int?)null;
+            Dictionary<int, double> versionWeights = session.Query<SoftwareTitleVersion>().ToDictionary(v => v.SoftwareTitleVersionID, v => v.VersionWeight);
+            Dictionary<int, double> editionWeights = session.Query<SoftwareTitleEdition>().ToDictionary(e => e.SoftwareTitleEditionID, e => e.EditionWeight);
+            Func<int?, double?> versionWeight = id => id != null && versionWeights.ContainsKey(id.Value) ? versionWeights[id.Value] : (double?)null;
+            Func<int?, double?> editionWeight = id => id != null && editionWeights.ContainsKey(id.Value) ? editionWeights[id.Value] : (double?)null;
 
             var added = new HashSet<int>();
             foreach (SoftwareLicenseProduct product in session.Query<SoftwareLicenseProduct>().Where(p => p.SoftwareLicenseID == softwareLicenseID && !p.IsSoftwareTitleProductIDNull && (p.UpgradeEnabled || p.DowngradeEnabled)).ToList())
@@ -166,12 +166,12 @@ namespace GalveTix.Compliance.Database.Impl.API
                 List<SoftwareTitle> productTitles = titles.Where(t => t.SoftwareTitleProductID == product.SoftwareTitleProductID).ToList();
                 foreach (SoftwareTitle primary in productTitles.Where(t => covered.Contains(t.SoftwareTitleID)).ToList())
                 {
-                    int? primaryVersion = versionWeight(primary.SoftwareTitleVersionIDNullable);
-                    int? primaryEdition = editionWeight(primary.SoftwareTitleEditionIDNullable);
+                    double? primaryVersion = versionWeight(primary.SoftwareTitleVersionIDNullable);
+                    double? primaryEdition = editionWeight(primary.SoftwareTitleEditionIDNullable);
                     foreach (SoftwareTitle candidate in productTitles.Where(t => !covered.Contains(t.SoftwareTitleID)))
                     {
-                        int? version = versionWeight(candidate.SoftwareTitleVersionIDNullable);
-                        int? edition = editionWeight(candidate.SoftwareTitleEditionIDNullable);
+                        double? version = versionWeight(candidate.SoftwareTitleVersionIDNullable);
+                        double? edition = editionWeight(candidate.SoftwareTitleEditionIDNullable);
                         bool sameEdition = edition == primaryEdition;
                         bool sameVersion = version == primaryVersion;
                         bool upgrade = product.UpgradeEnabled && product.UpgradeToVersion && sameEdition
@@ -411,7 +411,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// <summary>
         /// The versions of the application's product whose weights compare as asked with the application's version's.
         /// </summary>
-        private SoftwareTitleVersionCollection VersionsOfTitleProduct(int softwareTitleID, Func<int, int, bool> compare)
+        private SoftwareTitleVersionCollection VersionsOfTitleProduct(int softwareTitleID, Func<double, double, bool> compare)
         {
             XpoSession session = m_Layer.GetXpoSession();
             var versions = new SoftwareTitleVersionCollection();

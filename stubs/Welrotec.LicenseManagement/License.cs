@@ -10,6 +10,7 @@ namespace Welrotec.LicenseManagement
         {
             FNMSProductFull = new LicenseTerm();
             FNMSProductAppRat = new LicenseTerm();
+            EOSLData = new LicenseTerm();
         }
 
         /// <summary>
@@ -39,5 +40,19 @@ namespace Welrotec.LicenseManagement
         public LicenseTerm FNMSProductFull { get; private set; }
 
         public LicenseTerm FNMSProductAppRat { get; private set; }
+
+        /// <summary>
+        /// The term for the end-of-support-life data of the application library: never available here.
+        /// </summary>
+        public LicenseTerm EOSLData { get; private set; }
+
+        /// <summary>
+        /// Whether the licence is for application recognition only (its AppRat term available without the full
+        /// product's): computed from the terms, so never here.
+        /// </summary>
+        public bool HasFNMSProductAppRatLicenseOnly()
+        {
+            return FNMSProductAppRat.Available && !FNMSProductFull.Available;
+        }
     }
 }

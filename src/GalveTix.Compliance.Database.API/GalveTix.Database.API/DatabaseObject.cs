@@ -28,7 +28,8 @@ namespace GalveTix.Database.API
             Modify = Updated,
             Update = Updated,
             ModifiedNotProcessed = Updated,
-            Delete = Deleted
+            Delete = Deleted,
+            Create = Added
         }
 
         private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();

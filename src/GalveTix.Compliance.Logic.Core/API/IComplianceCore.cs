@@ -47,6 +47,10 @@ namespace GalveTix.Compliance.Logic.Core.API
         /// The licence templates of the template application whose use-right names hold the filter text; only the
         /// recommended ones where asked.
         /// </summary>
+        GalveTix.Database.API.GenericDataSource<TemplateApplicationCollection> TemplateApplicationGetAll(string searchText);
+
+        void SoftwareTitleSetActionOnManySoftwareTitleIDs(int[] softwareTitleIDs, int softwareTitleActionID);
+
         TemplateUsageRightList TemplateUsageRightGetAll(TemplateApplication templateApplication, string filter, bool recommendedOnly);
     }
 }

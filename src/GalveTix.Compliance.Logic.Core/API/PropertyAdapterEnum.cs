@@ -18,7 +18,9 @@ namespace GalveTix.Compliance.Logic.Core.API
             License,
             LicenseRelatedApplications,
             LicenseRelatedDocuments,
-            LicenseRelatedGroupAllocations
+            LicenseRelatedGroupAllocations,
+            Application,
+            ApplicationRelatedLicenses
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
+using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Logic.Core.Impl
@@ -110,6 +111,33 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 .Where(t => t.SoftwareTitleID == softwareTitleID)
                 .OrderBy(t => t.TemplateApplicationID)
                 .FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The templates of the application library whose names, publisher, product, version or edition hold the text.
+        /// </summary>
+        public GenericDataSource<TemplateApplicationCollection> TemplateApplicationGetAll(string searchText)
+        {
+            string text = (searchText ?? string.Empty).Trim();
+            Func<string, bool> found = value => text.Length == 0 || (value ?? string.Empty).IndexOf(text, StringComparison.CurrentCultureIgnoreCase) >= 0;
+            var templates = new TemplateApplicationCollection();
+            templates.AddRange(DatabaseLayer.Session.Query<TemplateApplication>().ToList()
+                .Where(t => found(t.FullName) || found(t.Publisher) || found(t.Product) || found(t.Version) || found(t.Edition))
+                .OrderBy(t => t.FullName));
+            return new GenericDataSource<TemplateApplicationCollection>(templates);
+        }
+
+        /// <summary>
+        /// Gives the applications the status, and the operator manage state that goes with it.
+        /// </summary>
+        public void SoftwareTitleSetActionOnManySoftwareTitleIDs(int[] softwareTitleIDs, int softwareTitleActionID)
+        {
+            XpoSession session = DatabaseLayer.Session;
+            foreach (SoftwareTitle title in session.Query<SoftwareTitle>().Where(t => softwareTitleIDs.Contains(t.SoftwareTitleID)).ToList())
+            {
+                title.SoftwareTitleActionID = softwareTitleActionID;
+                title.OperatorManageStateID = softwareTitleActionID;
+            }
         }
 
         public TemplateUsageRightList TemplateUsageRightGetAll(TemplateApplication templateApplication, string filter, bool recommendedOnly)

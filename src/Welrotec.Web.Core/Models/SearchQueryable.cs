@@ -20,6 +20,15 @@ namespace Welrotec.Web.Core.Models
             m_SearchText = searchText;
         }
 
+        /// <summary>
+        /// The rows of a query that is searched already (such as by the database's own search), as they are.
+        /// </summary>
+        /// <param name="searched">Whether the query has been searched: its rows are taken as they are either way.</param>
+        public SearchQueryable(IQueryable<T> query, bool searched)
+            : this(query, (string)null)
+        {
+        }
+
         public IEnumerator<T> GetEnumerator()
         {
             if (String.IsNullOrWhiteSpace(m_SearchText))

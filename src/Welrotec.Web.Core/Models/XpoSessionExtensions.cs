@@ -47,6 +47,14 @@ namespace Welrotec.Web.Core.Models
         /// Makes the class read, in this session, a table function that takes the level of the enterprise
         /// groups by which it groups its rows, and the groups that it is limited to as its last argument (<c>@Groups</c>).
         /// </summary>
+        /// <summary>
+        /// Names the table function, with the changes made on the client since the last request, that the next query of T reads.
+        /// </summary>
+        public static void SetChangesTableFunction<T, TKey, TModel>(this XpoSession session, string tableFunction, ListChanges<TKey, TModel> changes, params object[] args)
+        {
+            session.OverrideTableName<T>(tableFunction, (args ?? new object[0]).Concat(new object[] { changes ?? new ListChanges<TKey, TModel>() }).ToArray());
+        }
+
         public static void SetGroupFilterTableFunction<T>(this XpoSession session, string tableFunction, IEnumerable<string> groups, int groupLevel)
         {
             session.OverrideTableName<T>(tableFunction, groupLevel, (groups ?? Enumerable.Empty<string>()).ToList());

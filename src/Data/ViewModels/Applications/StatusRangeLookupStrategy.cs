@@ -4,8 +4,6 @@ using System.Linq;
 using System.Web.Mvc;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
-using Welrotec.Web.Data.Resources;
-using Welrotec.Web.Data.Resources.Applications;
 using Welrotec.Web.Data.ViewModels;
 using GalveTix.Compliance.Database.API;
 

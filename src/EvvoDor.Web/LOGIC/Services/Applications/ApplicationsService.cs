@@ -15,14 +15,10 @@ using System.Linq.Expressions;
 using System.Data;
 using DevExpress.Data.Filtering;
 using Welrotec.Web.Data.ViewModels.Applications;
-using Welrotec.Common.Logic;
 using Welrotec.Web.Core.Persistence;
 using GalveTix.Compliance.Common;
 using GalveTix.Compliance.Data.API;
 using System.Runtime.CompilerServices;
-using Welrotec.Web.Data.Core.Persistence;
-using Welrotec.Web.Core.Persistence.HistoryTracking;
-using Welrotec.Web.Data.ViewModels.Optimization;
 using Welrotec.Web.Data.ViewModels.Reports;
 
 namespace Welrotec.Web.Logic.Services.Applications
