@@ -22,7 +22,11 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         public void ProcessAlertsForSoftwareTitles(int[] softwareTitleIDs)
         {
-            XpoSession session = m_Layer.GetXpoSession();
+            ProcessAlertsForSoftwareTitles(m_Layer.GetXpoSession(), softwareTitleIDs);
+        }
+
+        internal static void ProcessAlertsForSoftwareTitles(XpoSession session, int[] softwareTitleIDs)
+        {
             List<SoftwareTitleInstallerEvidence> links = session.Query<SoftwareTitleInstallerEvidence>().ToList();
             Dictionary<int, string> names = session.Query<SoftwareTitle>().ToList().ToDictionary(t => t.SoftwareTitleID, t => t.FullName);
             foreach (int softwareTitleID in (softwareTitleIDs ?? new int[0]).Distinct())

@@ -1,0 +1,90 @@
+// Stand-in for the product's SQL Server compliance database (part of the database stand-in in
+// stubs/ComplianceDatabase): the views, table functions and stored procedures that editing an application
+// reads and runs, each computing its answer from the stored rows.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DevExpress.Data.Filtering;
+using GalveTix.Compliance.Database.API;
+using GalveTix.Database.Xpo;
+using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Data.ViewModels.Applications;
+
+namespace GalveTix.Compliance.Database.Impl.API
+{
+    public static partial class ComplianceDatabase
+    {
+        private static void RegisterApplicationEdit()
+        {
+            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "SoftwareTitle").Select(h => new ApplicationHistoryListModel
+            {
+                SoftwareTitleID = h.ObjectID,
+                ComplianceHistoryID = h.ComplianceHistoryID,
+                HistoryDate = h.HistoryDate,
+                OperatorLogin = h.OperatorLogin,
+                Action = h.Action,
+                PropertyName = h.PropertyName,
+                OldValue = h.OldValue,
+                NewValue = h.NewValue
+            }));
+            XpoSession.RegisterView(session =>
+            {
+                Dictionary<int, SoftwareTitlePublisher> publishers = session.Query<SoftwareTitlePublisher>().ToDictionary(p => p.SoftwareTitlePublisherID);
+                return session.Query<SoftwareTitleProduct>().ToList().Select(p => new SoftwareTitleProductInfo
+                {
+                    SoftwareTitleProductID = p.SoftwareTitleProductID,
+                    ProductName = p.ProductName,
+                    SoftwareTitlePublisherID = p.SoftwareTitlePublisherID,
+                    PublisherName = publishers.ContainsKey(p.SoftwareTitlePublisherID) ? publishers[p.SoftwareTitlePublisherID].PublisherName : null,
+                    IsLocal = p.IsLocal
+                });
+            });
+            XpoSession.RegisterView(session => Enumerable.Empty<ApplicationServicePackListModel>());
+            XpoSession.RegisterTableFunction("dbo.SimpleTable_ApplicationEndOfSupportLifeListModel", (session, args) =>
+            {
+                int id = Convert.ToInt32(args[0]);
+                return session.Query<SoftwareTitle>().Where(t => t.SoftwareTitleID == id && (t.EndOfLifeDate != null || t.CustomEndOfSupportLifeDate != null)).ToList()
+                    .Select(t => new ApplicationEndOfSupportLifeListModel
+                    {
+                        SoftwareTitleID = id,
+                        Name = t.FullName,
+                        EndDate = t.HasCustomEndOfSupportLife ? t.CustomEndOfSupportLifeDate : t.EndOfLifeDate
+                    });
+            });
+            XpoSession.RegisterProcedure("dbo.GetAlertsByApplicationIds", (session, args) =>
+            {
+                var ids = new HashSet<int>(args.Select(a => Convert.ToInt32(a is OperandValue ? ((OperandValue)a).Value : a)));
+                Dictionary<int, AlertType> types = session.Query<AlertType>().ToDictionary(t => t.AlertTypeID);
+                return session.Query<Alert>().Where(a => a.SoftwareTitleIDNullable != null && ids.Contains(a.SoftwareTitleIDNullable.Value)).OrderBy(a => a.AlertID).ToList()
+                    .Select(a => (IDictionary<string, object>)new Dictionary<string, object>
+                    {
+                        { "AlertID", a.AlertID },
+                        { "AlertTypeID", a.AlertTypeID },
+                        { "AlertTypeName", types.ContainsKey(a.AlertTypeID) ? types[a.AlertTypeID].Name : null },
+                        { "AlertMessage", types.ContainsKey(a.AlertTypeID) && a.MessageArgument != null ? String.Format(types[a.AlertTypeID].Message, a.MessageArgument) : null },
+                        { "Ignored", a.Ignored },
+                        { "CreationDate", a.CreationDate }
+                    }).ToList();
+            });
+            XpoSession.RegisterProcedure("dbo.ProcessAlertsForSoftwareTitleEvidence", (session, args) =>
+            {
+                var evidenceIDs = new HashSet<int>(Convert.ToString(args[0]).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => Convert.ToInt32(s.Trim())));
+                int[] titleIDs = session.Query<SoftwareTitleInstallerEvidence>().Where(l => evidenceIDs.Contains(l.InstallerEvidenceID)).Select(l => l.SoftwareTitleID).Distinct().ToArray();
+                ComplianceProcedures.ProcessAlertsForSoftwareTitles(session, titleIDs);
+                return null;
+            });
+            XpoSession.RegisterProcedure("dbo.SoftwareTitleCheckUpDowngradeVersionAndEditionAfterWeightChangeByProductID", (session, args) =>
+            {
+                int productID = Convert.ToInt32(args[0]);
+                // The licences of the product take the applications that their upgrade and downgrade rights now cover.
+                var layer = new ComplianceDatabaseLayer();
+                int[] licenseIDs = session.Query<SoftwareLicenseProduct>().Where(p => p.SoftwareTitleProductID == productID).Select(p => p.SoftwareLicenseID).Distinct().ToArray();
+                foreach (int licenseID in licenseIDs)
+                {
+                    layer.Procedures.ReApplySoftwareTitlesByUpDownGradeRights(layer, licenseID);
+                }
+                return null;
+            });
+        }
+    }
+}
