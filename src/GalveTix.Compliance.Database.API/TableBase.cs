@@ -28,18 +28,22 @@ namespace GalveTix.Compliance.Database.API
 
         /// <summary>
         /// Stores the row. A row marked as updated takes the place of the stored row with its key, as an UPDATE
-        /// of that row does.
+        /// of that row does; a row marked as deleted deletes the stored row with its key.
         /// </summary>
         public void Save(TEntity entity)
         {
             var row = entity as DatabaseObject;
-            if (row != null && row.ModifyState == DatabaseObject.ModifyStates.Updated)
+            if (row != null && (row.ModifyState == DatabaseObject.ModifyStates.Updated || row.ModifyState == DatabaseObject.ModifyStates.Deleted))
             {
                 PropertyInfo keyProperty = typeof(TEntity).GetProperties().First(p => p.IsDefined(typeof(KeyAttribute), true));
                 object stored = Session.GetObjectByKey<TEntity>(keyProperty.GetValue(entity));
-                if (stored != null && !ReferenceEquals(stored, entity))
+                if (stored != null && (row.ModifyState == DatabaseObject.ModifyStates.Deleted || !ReferenceEquals(stored, entity)))
                 {
                     Session.Delete(stored);
+                }
+                if (row.ModifyState == DatabaseObject.ModifyStates.Deleted)
+                {
+                    return;
                 }
             }
             Session.Save(entity);

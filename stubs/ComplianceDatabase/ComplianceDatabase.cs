@@ -37,6 +37,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterLicenses();
                 RegisterLicenseEdit();
                 RegisterPointsRules();
+                RegisterApplicationEdit();
                 Seed(new XpoSession());
             }
         }
