@@ -89,6 +89,8 @@ namespace GalveTix.Compliance.Database.API
 
         SoftwareLicenseAllocationTable SoftwareLicenseAllocation { get; }
 
+        ClusterComputerTable ClusterComputer { get; }
+
         BeaconPolicyPropertyValueTable BeaconPolicyPropertyValue { get; }
 
         DocumentTable Document { get; }

@@ -78,6 +78,46 @@ namespace GalveTix.Compliance.Database.API
         AlertInfoCollection GetAlertsBySoftwareLicenseIDs(int[] softwareLicenseIDs);
 
         /// <summary>
+        /// The alerts about the discovered devices, with their types' names and messages.
+        /// </summary>
+        AlertInfoCollection GetAlertsByDeviceIDs(int[] deviceIDs);
+
+        /// <summary>
+        /// Stores a device that an operator entered; returns its key.
+        /// </summary>
+        int DiscoveredDeviceAddManual(int complianceComputerID, string deviceName, string ntDomainName, string dnsFullName, string ipAddress, string operatingSystem, string physicalAddress, bool isAgentInstalled, int virtualizationProductNameID, int virtualizationPort, bool isSqlServer, bool isVdiBroker, string brokerProduct, bool isVdi);
+
+        /// <summary>
+        /// Stores an operator's changes to a device; a virtualization host, SQL server flag of 1 sets it.
+        /// </summary>
+        void DiscoveredDeviceUpdateManual(int deviceID, string deviceName, string ntDomainName, string dnsFullName, string ipAddress, string operatingSystem, string physicalAddress, bool isAgentInstalled, int isVirtualizationHost, int virtualizationProductNameID, int virtualizationPort, int isSqlServer, bool isVdiBroker, string brokerProduct, bool isVdi);
+
+        /// <summary>
+        /// Works out the groups that the device is a member of: the site whose subnet holds its address.
+        /// </summary>
+        void DiscoveredDeviceCalculateMembers(int deviceID);
+
+        /// <summary>
+        /// Deletes the device, with the Oracle listeners and services known on it and its task statuses.
+        /// </summary>
+        void RemoveDiscoveredDevice(int deviceID, bool removeRelated);
+
+        /// <summary>
+        /// The devices that have any of the names or the physical address.
+        /// </summary>
+        System.Collections.Generic.List<NetworkDeviceInfo> NetworkDeviceGetByAnyUniqueFields(string deviceName, string ntDomainName, string dnsFullName, string physicalAddress);
+
+        /// <summary>
+        /// The devices that a device with these values duplicates: the same name in the same domain, the same DNS name, or the same physical and IP address.
+        /// </summary>
+        System.Collections.Generic.List<NetworkDeviceInfo> NetworkDeviceFindDuplicateToMergeWith(string deviceName, string ntDomainName, string dnsFullName, string physicalAddress, string ipAddress);
+
+        /// <summary>
+        /// The connection of the type with the connection string, or null where there is none.
+        /// </summary>
+        ComplianceConnection GetComplianceConnectionByConnectionTypeAndConnectionString(string connectionType, string connectionString);
+
+        /// <summary>
         /// The licence's allocation to the user, or to the user's access from elsewhere (both as given, either
         /// may be null), or null where the licence has none.
         /// </summary>

@@ -45,11 +45,22 @@ namespace GalveTix.Compliance.Database.API
             Session.Save(entity);
         }
 
+        /// <summary>
+        /// Stores the rows, and deletes those marked to be deleted.
+        /// </summary>
         public void SaveAll(IEnumerable<TEntity> entities)
         {
             foreach (TEntity entity in entities)
             {
-                Session.Save(entity);
+                var row = entity as DatabaseObject;
+                if (row != null && row.ModifyState == DatabaseObject.ModifyStates.Deleted)
+                {
+                    Session.Delete(entity);
+                }
+                else
+                {
+                    Session.Save(entity);
+                }
             }
         }
 

@@ -8,7 +8,7 @@ using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
-    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction, ILicensingTables
+    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction, ILicensingTables, IDiscoveryTables
     {
         private readonly XpoSession m_Session = new XpoSession();
 
@@ -53,6 +53,10 @@ namespace GalveTix.Compliance.Database.Impl.API
             Document = new DocumentTable(m_Session);
             BeaconPolicyPropertyValue = new BeaconPolicyPropertyValueTable(m_Session);
             SoftwareLicenseAllocation = new SoftwareLicenseAllocationTable(m_Session);
+            ClusterComputer = new ClusterComputerTable(m_Session);
+            VirtualizationProductName = new VirtualizationProductNameTable(m_Session);
+            KnownOracleListener = new KnownOracleListenerTable(m_Session);
+            KnownOracleService = new KnownOracleServiceTable(m_Session);
             GroupExPathCultureType = new GroupExPathCultureTypeTable(m_Session);
             ComplianceOperator = new ComplianceOperatorTable(m_Session);
             ComplianceOperatorTenant = new ComplianceOperatorTenantTable(m_Session);
@@ -131,6 +135,14 @@ namespace GalveTix.Compliance.Database.Impl.API
         public BeaconPolicyPropertyValueTable BeaconPolicyPropertyValue { get; private set; }
 
         public SoftwareLicenseAllocationTable SoftwareLicenseAllocation { get; private set; }
+
+        public ClusterComputerTable ClusterComputer { get; private set; }
+
+        public VirtualizationProductNameTable VirtualizationProductName { get; private set; }
+
+        public KnownOracleListenerTable KnownOracleListener { get; private set; }
+
+        public KnownOracleServiceTable KnownOracleService { get; private set; }
 
         public GroupExPathCultureTypeTable GroupExPathCultureType { get; private set; }
 

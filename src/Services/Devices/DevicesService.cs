@@ -74,8 +74,8 @@ namespace Welrotec.Web.Logic.Services.Devices
                                              Session.OverrideTableName<DeviceTreeModel>(
                                                  "dbo.Tree_DeviceTreeModel({0}, {1}, {2}, {3})",
                                                  deviceID,
-                                                 new GalveTix.Database.Xpo.XpoXmlValue(expandedIdsXml),
-                                                 changesXml != null ? new GalveTix.Database.Xpo.XpoXmlValue(changesXml) : null,
+                                                 new XpoXmlValue(expandedIdsXml),
+                                                 changesXml != null ? new XpoXmlValue(changesXml) : null,
                                                  expandAll || !wrapper.IsTree
                                              );
 

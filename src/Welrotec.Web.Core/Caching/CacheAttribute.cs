@@ -31,7 +31,7 @@ namespace Welrotec.Web.Core.Caching
 
         /// <param name="dependencyKey">The key under which <see cref="CacheExtensions.Invalidate"/> removes the results.</param>
         /// <param name="flags">Options of the caching.</param>
-        public CacheAttribute(CacheScope scope, int durationInSeconds, string dependencyKey, CacheFlags flags)
+        public CacheAttribute(CacheScope scope, int durationInSeconds = 0, string dependencyKey = null, CacheFlags flags = CacheFlags.None)
             : this(scope, durationInSeconds, dependencyKey)
         {
             Flags = flags;

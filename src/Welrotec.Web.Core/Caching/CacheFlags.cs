@@ -8,6 +8,11 @@ namespace Welrotec.Web.Core.Caching
     [Flags]
     public enum CacheFlags
     {
-        None = 0
+        None = 0,
+
+        /// <summary>
+        /// The results are cached apart for each set of arguments.
+        /// </summary>
+        Filtered = 1
     }
 }

@@ -1,16 +1,13 @@
-using Welrotec.Common.Logging.LogMessages;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Web;
 using Welrotec.Web.Core.Persistence;
 using GalveTix.Compliance.Database.API;
 
 using Welrotec.Web.Data.ViewModels.Cluster;
-using Welrotec.Web.Data.ViewModels.Cluster.BulkAddHosts;
-using Welrotec.Web.Data.ViewModels.ProductRights;
 using GalveTix.Database.API;
 using model = Welrotec.Web.Data.ViewModels.Cluster.ClusterEditModel;
 using Welrotec.Web.Core.Models;

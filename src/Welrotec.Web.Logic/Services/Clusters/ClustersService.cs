@@ -9,7 +9,6 @@ using Welrotec.Web.Core.Persistence;
 using Welrotec.Web.Data.ViewModels.Cluster;
 using Welrotec.Web.Logic.Persistence;
 using GalveTix.Compliance.Database.API;
-using GalveTix.Compliance.Database.API.BulkOperations;
 using GalveTix.Database.Xpo;
 
 namespace Welrotec.Web.Logic.Services.Clusters

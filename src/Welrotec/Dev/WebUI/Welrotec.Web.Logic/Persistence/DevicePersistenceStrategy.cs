@@ -8,7 +8,6 @@ using Welrotec.Beacon.Data.PolicyModel;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Core.Persistence;
-using Welrotec.Web.Core.Security;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Properties;
 using Welrotec.Web.Logic.Services.DataInputs;
@@ -16,7 +15,6 @@ using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.Impl;
 using Kent.Boogaart.KBCsv;
 using GalveTix.Database.API;
-using Welrotec.SaaS.Rules;
 using System.Xml.Serialization;
 using GalveTix.Compliance.Common;
 
@@ -474,7 +472,7 @@ namespace Welrotec.Web.Logic.Persistence
 
         public List<DeviceDiscoveredByDetails> GetDiscoveredByDetails(int DeviceID)
         {
-            Session.OverrideTableName<DiscoveredDeviceDiscoveredBy>("dbo.DeviceDiscoveredByDetails({0})", DeviceID);
+            Session.OverrideTableName<DeviceDiscoveredByDetails>("dbo.DeviceDiscoveredByDetails({0})", DeviceID);
 
             var deviceDiscoveredByDetails = Session.Query<DeviceDiscoveredByDetails>().ToList();
             return deviceDiscoveredByDetails;

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Welrotec.Beacon.Data.PolicyModel
+{
+    /// <summary>
+    /// The targets of the beacon policy.
+    /// </summary>
+    public class TargetCollection : List<Target>
+    {
+    }
+}
