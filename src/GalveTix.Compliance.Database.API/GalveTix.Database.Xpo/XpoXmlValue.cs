@@ -1,4 +1,4 @@
-namespace GalveTix.Compliance.Database.API
+namespace GalveTix.Database.Xpo
 {
     /// <summary>
     /// An XML document handed to a table function or stored procedure as one value.
