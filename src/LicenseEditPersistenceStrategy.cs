@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using DevExpress.Xpo;
 using Welrotec.Web.Core;
-//TMPUSING using Welrotec.Web.Core.Adapters;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data;
 using Welrotec.Web.Data.ViewModels;

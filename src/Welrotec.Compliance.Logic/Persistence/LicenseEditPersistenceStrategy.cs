@@ -9,7 +9,6 @@ using GalveTix.Database.API;
 
 using GalveTix.Compliance.Database.API;
 
-//TMPUSING using DevExpress.Data.Linq;
 
 using Welrotec.Web.Data.ViewModels;
 

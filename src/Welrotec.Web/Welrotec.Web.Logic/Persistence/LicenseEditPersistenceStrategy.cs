@@ -6,8 +6,6 @@ using Welrotec.Web.Core.Configuration;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Core.Persistence;
 using Welrotec.Web.Data.ViewModels;
-//TMPUSING using Welrotec.Web.Data.ViewModels.Common;
-//TMPUSING using Welrotec.Web.Data.ViewModels.LicenseConsumptionDetail;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
 using GalveTix.Compliance.Logic.Core.Impl;

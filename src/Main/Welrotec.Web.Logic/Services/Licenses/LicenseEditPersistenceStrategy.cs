@@ -7,26 +7,15 @@ using Welrotec.Web.Core.Configuration;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Core.Persistence;
 using Welrotec.Web.Data.ViewModels;
-//TMPUSING using Welrotec.Web.Logic.Mapping;
-//TMPUSING using Welrotec.Web.Logic.Services.Attributions;
 using Welrotec.Web.Logic.Services.EnterpriseGroups;
-//TMPUSING using Welrotec.Web.Logic.Services.Finances;
 using Welrotec.Web.Logic.Services.Licenses.ConsumptionByRegion;
 using Welrotec.Web.Logic.Services.Licenses.ConsumptionBySources;
-//TMPUSING using Welrotec.Web.Logic.Services.Licenses.LicenseKey;
-//TMPUSING using Welrotec.Web.Logic.Services.Notifications;
 using Welrotec.Web.Logic.Services.Operators;
-//TMPUSING using Welrotec.Web.Logic.Services.Platform;
-//TMPUSING using Welrotec.Web.Logic.Services.RolesRightsSecurity;
 using Welrotec.Web.Logic.Services.SystemSettings;
 using GalveTix.Compliance.Database.API;
-//TMPUSING using GalveTix.Compliance.Database.API.SqlBuilder;
 using GalveTix.Compliance.Logic.Core.API;
 using GalveTix.Compliance.Logic.Core.Impl;
-//TMPUSING using GalveTix.Compliance.Logic.Core.Server.Licensing;
 using GalveTix.Database.API;
-//TMPUSING using GalveTix.Database.API.SqlBuilder;
-//TMPUSING using GalveTix.Compliance.Logic.Core.Impl.query;
 
 namespace Welrotec.Web.Logic.Persistence
 {

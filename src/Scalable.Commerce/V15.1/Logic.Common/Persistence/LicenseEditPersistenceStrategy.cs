@@ -1,23 +1,15 @@
 using System.Web;
-//TMPUSING using GalveTix.Compliance.Data.Impl;
-//TMPUSING using GalveTix.Compliance.Data.API;
-//TMPUSING using Welrotec.Web.Data.Context;
+using GalveTix.Compliance.Data.API;
 using Welrotec.Web.Data.ViewModels;
-//TMPUSING using Welrotec.Web.Data.Services;
 using GalveTix.Compliance.Logic.Core.API;
-//TMPUSING using Welrotec.Common.Logic;
 using Welrotec.Web.Data;
 using GalveTix.Compliance.Common;
-//TMPUSING using Welrotec.Web.Data.Converters;
 using Polly;
 using GalveTix.Compliance.Logic.Core.Impl;
 using Welrotec.Web.Core.Persistence;
 using System.Data.SqlClient;
 using System.Linq.Expressions;
-//TMPUSING using GalveTix.Compliance.Data.Impl.Query;
-//TMPUSING using GalveTix.Compliance.Logic.Core.Impl.LicenseRights;
 using GalveTix.Compliance.Security.Common;
-//TMPUSING using GalveTix.Compliance.Data.API.Query;
 
 namespace Welrotec.Web.Logic.Persistence
 {

@@ -19,14 +19,12 @@ using Welrotec.Web.Core.Persistence;
 using Welrotec.Web.Data;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Persistence;
-//TMPUSING using Welrotec.Web.Logic.Services.Exceptions;
 using Welrotec.Web.Logic.Services.SystemSettings;
 using Welrotec.Web.Core.Properties;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo.DB;
 using Welrotec.Web.Data.ViewModels.Reports;
 using Welrotec.Web.Data.ViewModels.Purchases;
-//TMPUSING using Welrotec.Xpo;
 
 namespace Welrotec.Web.Logic.Services.Licenses
 {

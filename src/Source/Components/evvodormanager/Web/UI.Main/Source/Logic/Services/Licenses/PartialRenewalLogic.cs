@@ -1,5 +1,4 @@
 using Autofac;
-//TMPUSING using Welrotec.Web.Models;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
 using System;
