@@ -19,6 +19,11 @@ namespace GalveTix.Compliance.Database.API
         public int? PurchaseOrderDetailIDNullable { get; set; }
 
         /// <summary>
+        /// The computer that the alert is about, where it is about one.
+        /// </summary>
+        public int? ComplianceComputerIDNullable { get; set; }
+
+        /// <summary>
         /// The value that the placeholder of the alert type's message stands for, where it has one.
         /// </summary>
         public string MessageArgument { get; set; }

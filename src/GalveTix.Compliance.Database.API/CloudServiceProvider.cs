@@ -8,7 +8,19 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class CloudServiceProvider : DatabaseObject
     {
-        [Key]
+        public CloudServiceProvider()
+        {
+        }
+
+        /// <summary>
+        /// A new provider with the name.
+        /// </summary>
+        public CloudServiceProvider(string name)
+        {
+            Name = name;
+        }
+
+        [Key(true)]
         public int CloudServiceProviderID { get; set; }
 
         public string Name { get; set; }

@@ -8,6 +8,11 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class ComplianceComputerType : DatabaseObject, INameIDInfoI18N
     {
+        /// <summary>
+        /// The type of computers that are virtual machines.
+        /// </summary>
+        public const int VirtualMachine = 3;
+
         [Key(true)]
         public int ComplianceComputerTypeID { get; set; }
 

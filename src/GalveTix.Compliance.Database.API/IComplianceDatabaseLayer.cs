@@ -47,6 +47,14 @@ namespace GalveTix.Compliance.Database.API
 
         GroupExTable GroupEx { get; }
 
+        ComplianceComputerTable ComplianceComputer { get; }
+
+        ComplianceComputerTypeTable ComplianceComputerType { get; }
+
+        CloudServiceProviderTable CloudServiceProvider { get; }
+
+        CloudServiceInstanceTable CloudServiceInstance { get; }
+
         MemberExTable MemberEx { get; }
 
         RoleI18NTable RoleI18N { get; }

@@ -170,5 +170,36 @@ namespace GalveTix.Compliance.Database.API
         /// The versions of the application's product that weigh less than the application's version.
         /// </summary>
         SoftwareTitleVersionCollection SoftwareTitleVersionGetAllByFullNameAndLesserThanWeight(int softwareTitleID);
+            /// <summary>
+        /// Makes the host the host of the virtual machines (no host where it is null).
+        /// </summary>
+        void VirtualMachineUpdateHostForAll(int[] virtualMachineIDs, int? hostComplianceComputerID, string createdBy, string updatedBy, System.DateTime updated);
+
+        void RemoveCloudServiceInstancesByComplianceComputerIDs(int[] complianceComputerIDs);
+
+        void RemoveCloudServiceHostDataByComplianceComputerIDs(int[] complianceComputerIDs);
+
+        /// <summary>
+        /// The virtual machine rows of the computers that are virtual machines, by computer ID.
+        /// </summary>
+        System.Collections.Generic.Dictionary<int, VirtualMachineInfo> VirtualMachineInfoGetAllByManyComputerID(int[] complianceComputerIDs);
+
+        void StoreCloudServiceInstance(CloudServiceInstance instance);
+
+        void StoreCloudServiceHostInstance(VMHostProperty host);
+
+        int ComputerGetActiveCount();
+
+        int ServerGetActiveCount();
+
+        bool IsServerOperatingSystemProcedure(string operatingSystem);
+
+        VirtualMachineInfoCollection GetVirtualMachineInfoCollectionByHostComputerId(int hostComplianceComputerID);
+
+        AlertInfoCollection GetAlertsByComputerIDs(int[] complianceComputerIDs);
+
+        void ComplianceComputerChangeComputerTypeByComputerIDList(int[] complianceComputerIDs, int complianceComputerTypeID);
+
+        VDICatalogCollection AccessedVDICatalogsGetByComplianceComputerID(int complianceComputerID);
     }
 }

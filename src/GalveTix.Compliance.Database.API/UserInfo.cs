@@ -16,6 +16,14 @@ namespace GalveTix.Compliance.Database.API
 
         public int? UserID { get; set; }
 
+        /// <summary>
+        /// The ID of the user (the ComplianceUser row).
+        /// </summary>
+        public int? ComplianceUserID
+        {
+            get { return UserID; }
+        }
+
         public string Domain { get; set; }
 
         public string UserName { get; set; }

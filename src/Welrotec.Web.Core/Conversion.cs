@@ -15,6 +15,32 @@ namespace Welrotec.Web.Core
     /// </summary>
     public static class Conversion
     {
+        private const double c_BytesPerGigabyte = 1024d * 1024d * 1024d;
+
+        /// <summary>
+        /// A number of bytes in gigabytes; null stays null.
+        /// </summary>
+        public static double? BytesToGigabytes(long? bytes)
+        {
+            return bytes.HasValue ? bytes.Value / c_BytesPerGigabyte : (double?)null;
+        }
+
+        /// <summary>
+        /// A number of gigabytes in bytes.
+        /// </summary>
+        public static long GigabytesToBytes(double gigabytes)
+        {
+            return (long)Math.Round(gigabytes * c_BytesPerGigabyte);
+        }
+
+        /// <summary>
+        /// A number of gigabytes in bytes; null stays null.
+        /// </summary>
+        public static long? GigabytesToBytes(double? gigabytes)
+        {
+            return gigabytes.HasValue ? GigabytesToBytes(gigabytes.Value) : (long?)null;
+        }
+
         /// <summary>
         /// The key of the parent of a node of a tree whose key is its parent's key followed by its own part and
         /// the separator, such as "1.4." for "1.4.2."; null for a root.

@@ -8,7 +8,7 @@ using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
-    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction, ILicensingTables
+    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction, ILicensingTables, ICoreTables
     {
         private readonly XpoSession m_Session = new XpoSession();
 
@@ -57,6 +57,11 @@ namespace GalveTix.Compliance.Database.Impl.API
             ComplianceOperator = new ComplianceOperatorTable(m_Session);
             ComplianceOperatorTenant = new ComplianceOperatorTenantTable(m_Session);
             GroupEx = new GroupExTable(m_Session);
+            ComplianceComputer = new ComplianceComputerTable(m_Session);
+            ComplianceComputerType = new ComplianceComputerTypeTable(m_Session);
+            CloudServiceProvider = new CloudServiceProviderTable(m_Session);
+            CloudServiceInstance = new CloudServiceInstanceTable(m_Session);
+            ContainerImage = new ContainerImageTable(m_Session);
             MemberEx = new MemberExTable(m_Session);
             RoleI18N = new RoleI18NTable(m_Session);
             SAMLConfiguration = new SAMLConfigurationTable(m_Session);
@@ -139,6 +144,16 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorTenantTable ComplianceOperatorTenant { get; private set; }
 
         public GroupExTable GroupEx { get; private set; }
+
+        public ComplianceComputerTable ComplianceComputer { get; private set; }
+
+        public ComplianceComputerTypeTable ComplianceComputerType { get; private set; }
+
+        public CloudServiceProviderTable CloudServiceProvider { get; private set; }
+
+        public CloudServiceInstanceTable CloudServiceInstance { get; private set; }
+
+        public ContainerImageTable ContainerImage { get; private set; }
 
         public MemberExTable MemberEx { get; private set; }
 

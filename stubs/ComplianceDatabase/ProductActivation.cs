@@ -27,6 +27,22 @@ namespace GalveTix.Compliance.Database.API
         /// </summary>
         public IDictionary<CognosRoleType, ICognosRole> CognosRoleActivation { get; private set; }
 
+        /// <summary>
+        /// How many devices may be managed (active): none, as nothing is activated.
+        /// </summary>
+        public int GetMaxManagedDevices()
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// How many servers may be managed (active): none, as nothing is activated.
+        /// </summary>
+        public int GetMaxManagedServers()
+        {
+            return 0;
+        }
+
         private sealed class NotActivatedRole : ICognosRole
         {
             private static readonly IList<string> s_None = new string[0];

@@ -160,6 +160,30 @@ namespace DevExpress.Xpo
             m_Undo = null;
         }
 
+        /// <summary>
+        /// Begins a transaction that <see cref="ExplicitCommitTransaction"/> commits.
+        /// </summary>
+        public void ExplicitBeginTransaction()
+        {
+            BeginTransaction();
+        }
+
+        public void ExplicitCommitTransaction()
+        {
+            CommitTransaction();
+        }
+
+        /// <summary>
+        /// Rolls back the open transaction, where one is open.
+        /// </summary>
+        public void ExplicitRollbackTransaction()
+        {
+            if (InTransaction)
+            {
+                RollbackTransaction();
+            }
+        }
+
         public void RollbackTransaction()
         {
             List<Action> undo = m_Undo;

@@ -9,6 +9,11 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         ReadOnly,
 
-        ReadWrite
+        ReadWrite,
+
+        /// <summary>
+        /// The object may be changed: the same as <see cref="ReadWrite"/>.
+        /// </summary>
+        Write = ReadWrite
     }
 }

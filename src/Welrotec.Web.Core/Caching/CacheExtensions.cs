@@ -104,6 +104,7 @@ namespace Welrotec.Web.Core.Caching
                 case CacheScope.UserSession:
                 case CacheScope.Session:
                 case CacheScope.Operator:
+                case CacheScope.User:
                     member = HttpContext.Current != null && HttpContext.Current.User != null ? HttpContext.Current.User.Identity.Name : String.Empty;
                     break;
                 case CacheScope.Tenant:

@@ -58,6 +58,11 @@ namespace Welrotec.Web.Core.Caching
         /// <summary>
         /// The whole server, for every tenant and user.
         /// </summary>
-        Server
+        Server,
+
+        /// <summary>
+        /// The requests of the signed-in user.
+        /// </summary>
+        User
     }
 }

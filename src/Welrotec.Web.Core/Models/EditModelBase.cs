@@ -13,6 +13,7 @@ namespace Welrotec.Web.Core.Models
     {
         private readonly Dictionary<string, object> m_CustomProperties = new Dictionary<string, object>();
         private Dictionary<string, object> m_OriginalValues;
+        private readonly HashSet<string> m_MultiValuedProperties = new HashSet<string>();
 
         public void AddCustomProperty(string displayName, string propertyName, Type propertyType, object value, IEnumerable<Attribute> attributes = null)
         {
@@ -50,6 +51,22 @@ namespace Welrotec.Web.Core.Models
         public bool HasPropertyChanged<T>(Expression<Func<T>> property)
         {
             return HasPropertyChanged(((MemberExpression)property.Body).Member.Name);
+        }
+
+        /// <summary>
+        /// Whether the property had different values in the objects that the model edits together.
+        /// </summary>
+        public bool IsPropertyMultiValued(string propertyName)
+        {
+            return m_MultiValuedProperties.Contains(propertyName);
+        }
+
+        /// <summary>
+        /// Records that the property had different values in the objects that the model edits together.
+        /// </summary>
+        public void SetPropertyMultiValued(string propertyName)
+        {
+            m_MultiValuedProperties.Add(propertyName);
         }
 
         /// <summary>

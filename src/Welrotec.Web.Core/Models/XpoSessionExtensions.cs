@@ -44,6 +44,15 @@ namespace Welrotec.Web.Core.Models
         }
 
         /// <summary>
+        /// Makes the class read, in this session, a table function that takes the unsaved changes of a
+        /// related list of rows as its last argument (<c>@Changes</c>), after the arguments for its placeholders.
+        /// </summary>
+        public static void SetChangesTableFunction<T, TKey, TModel>(this XpoSession session, string tableFunction, ListChanges<TKey, TModel> changes, params object[] args)
+        {
+            session.OverrideTableName<T>(tableFunction, (args ?? new object[0]).Concat(new object[] { changes ?? new ListChanges<TKey, TModel>() }).ToArray());
+        }
+
+        /// <summary>
         /// Makes the class read, in this session, a table function that takes the level of the enterprise
         /// groups by which it groups its rows, and the groups that it is limited to as its last argument (<c>@Groups</c>).
         /// </summary>

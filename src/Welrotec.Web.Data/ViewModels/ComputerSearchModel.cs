@@ -1,6 +1,9 @@
 namespace Welrotec.Web.Data.ViewModels
 {
-    public class ComputerSearchModel
+    /// <summary>
+    /// A computer that is not archived, as the computer search finds it.
+    /// </summary>
+    public class ComputerSearchModel : ComputerSearchModelBase
     {
     }
 }

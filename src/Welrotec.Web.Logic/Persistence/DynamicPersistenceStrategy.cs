@@ -125,12 +125,53 @@ namespace Welrotec.Web.Logic.Persistence
                 {
                     if (!Equals(value, otherValue))
                     {
+                        var editModel = model as EditModelBase;
+                        if (editModel != null)
+                        {
+                            editModel.SetPropertyMultiValued(property.Name);
+                        }
                         property.SetValue(model, property.PropertyType.IsValueType && Nullable.GetUnderlyingType(property.PropertyType) == null ? Activator.CreateInstance(property.PropertyType) : null);
                     }
                 }
                 else if (property.PropertyType.Namespace == model.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
                 {
                     ConsolidateModels(value, otherValue, depth + 1);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Takes into the model of one of the objects edited together the values that the edit of the
+        /// consolidated model changed, descending into the models' parts.
+        /// </summary>
+        protected void UpdateFromConsolidatedModel(object consolidated, object single)
+        {
+            UpdateFromConsolidatedModel(consolidated, single, 0);
+        }
+
+        private static void UpdateFromConsolidatedModel(object consolidated, object single, int depth)
+        {
+            if (consolidated == null || single == null || depth > c_MaxPartDepth)
+            {
+                return;
+            }
+            var editModel = consolidated as EditModelBase;
+            foreach (PropertyInfo property in consolidated.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0 || property.IsDefined(typeof(KeyAttribute), true))
+                {
+                    continue;
+                }
+                if (Conversion.IsPrimitiveType(property.PropertyType))
+                {
+                    if (editModel == null || editModel.HasPropertyChanged(property.Name))
+                    {
+                        property.SetValue(single, property.GetValue(consolidated));
+                    }
+                }
+                else if (property.PropertyType.Namespace == consolidated.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
+                {
+                    UpdateFromConsolidatedModel(property.GetValue(consolidated), property.GetValue(single), depth + 1);
                 }
             }
         }

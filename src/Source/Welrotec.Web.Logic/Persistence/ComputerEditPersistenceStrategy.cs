@@ -14,19 +14,12 @@ using System.Collections.Generic;
 using Welrotec.Web.Logic.Helpers;
 using Welrotec.Web.Logic.Services.EnterpriseGroups;
 using GalveTix.Database;
-using Welrotec.Web.Logic.Services.ContainerImages;
 using Welrotec.Web.Logic.Services.Applications;
 using Welrotec.Web.Logic.Services.Licenses;
 using Welrotec.Web.Logic.Services.SystemSettings;
-using Welrotec.Web.Data.MultiEdit;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Core.Persistence;
-using GalveTix.Compliance.Logic.Core.Licenses;
-using Welrotec.SaaS.Rules;
 using Welrotec.Web.Logic.Services.Computers;
-using Welrotec.Web.Logic.Persistence.Licenses;
-using Consolidators = Welrotec.Web.Logic.Persistence.Consolidators;
-using Welrotec.Web.Logic.Services.ArtifactStaging;
 
 namespace Welrotec.Web.Logic.Persistence {
     public class ComputerEditPersistenceStrategy : DynamicPersistenceStrategy<ComputerPropertiesModel> {
@@ -678,7 +671,7 @@ namespace Welrotec.Web.Logic.Persistence {
                     result = ChangeToActiveStatusResult.ServerLimitExceeded;
                 }
                 if (allObjsCount > GetAvailableActiveDeviceInventory()) {
-                    result = result == ChangeToActiveStatusResult.ServerLimitExceeded ? ChangeToActiveStatusResult.BothLimitsExceeded : ChangeToActiveStatusResult.DeviceLimitExceeded ;
+                    result = result == ChangeToActiveStatusResult.ServerLimitExceeded ? ChangeToActiveStatusResult.DeviceAndServerLimitExceeded : ChangeToActiveStatusResult.DeviceLimitExceeded ;
                 }
             }
             return result;

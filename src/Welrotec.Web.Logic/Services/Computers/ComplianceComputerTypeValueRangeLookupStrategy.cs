@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
 using Welrotec.Web.Core.Models;
-using Welrotec.Web.Data.Resources;
 using Welrotec.Web.Core;
 using GalveTix.Compliance.Database.API;
 

@@ -142,5 +142,14 @@ namespace Welrotec.Web.Logic.Services
 
             DatabaseLayer.ComplianceTenantSetting.Save(complianceTenantSetting);
         }
+
+        /// <summary>
+        /// The history rows that meet the condition, from the history view of the list model.
+        /// </summary>
+        protected System.Linq.IQueryable<THistoryListModel> GetHistoryModel<THistoryListModel>(System.Linq.Expressions.Expression<Func<THistoryListModel, bool>> predicate)
+            where THistoryListModel : Welrotec.Web.Data.ViewModels.ComplianceHistoryI18N, new()
+        {
+            return HistoryExtensions.GetHistoryModel(Session, predicate);
+        }
     }
 }

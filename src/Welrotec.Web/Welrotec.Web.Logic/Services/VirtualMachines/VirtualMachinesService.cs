@@ -3,7 +3,6 @@ using System.Linq;
 using Welrotec.Web.Data.ViewModels;
 using GalveTix.Compliance.Database.API;
 using Welrotec.Web.Core.Models;
-using Welrotec.Xpo;
 
 namespace Welrotec.Web.Logic.Services.VirtualMachines
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Welrotec.Web.Data.ViewModels;
 using GalveTix.Compliance.Database.API;
-using Welrotec.Xpo;
 
 namespace Welrotec.Web.Logic.Services.VirtualMachines
 {
