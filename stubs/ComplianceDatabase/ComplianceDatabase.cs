@@ -36,6 +36,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterCustomProperties();
                 RegisterLicenses();
                 RegisterLicenseEdit();
+                RegisterComputers();
                 Seed(new XpoSession());
             }
         }

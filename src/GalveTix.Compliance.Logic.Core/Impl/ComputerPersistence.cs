@@ -197,7 +197,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         private static ComplianceComputer Copy(ComplianceComputer computer)
         {
             var copy = new ComplianceComputer();
-            foreach (var property in typeof(ComplianceComputer).GetProperties().Where(p => p.CanRead && p.CanWrite))
+            foreach (var property in typeof(ComplianceComputer).GetProperties().Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
             {
                 property.SetValue(copy, property.GetValue(computer));
             }

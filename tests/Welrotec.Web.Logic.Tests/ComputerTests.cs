@@ -1,0 +1,88 @@
+using System.Linq;
+using GalveTix.Compliance.Database.API;
+using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Logic.Example;
+using Welrotec.Web.Logic.Persistence;
+using Welrotec.Web.Logic.Services;
+using Xunit;
+
+namespace Welrotec.Web.Logic.Tests
+{
+    public class ComputerTests
+    {
+        [Fact]
+        public void ComputersAreCreatedLoadedUpdatedAndDeletedWithTheirHistory()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var strategy = WebHost.Resolve<ComputerEditPersistenceStrategy>();
+                ComputerPropertiesModel first = strategy.LoadEmpty(1);
+                first.Name = "EDIT-PC1";
+                first.OperatingSystem = "Windows 10";
+                strategy.Save(first);
+                ComputerPropertiesModel second = strategy.LoadEmpty(1);
+                second.Name = "EDIT-PC2";
+                strategy.Save(second);
+
+                ComputerPropertiesModel loaded = strategy.Load(first.ComplianceComputerID);
+                Assert.Equal("EDIT-PC1", loaded.Name);
+                loaded.OperatingSystem = "Windows Server 2019";
+                strategy.Save(loaded);
+
+                var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                Assert.Equal("Windows Server 2019", strategy.Load(first.ComplianceComputerID).OperatingSystem);
+                Assert.Equal(new[] { "Created", "Updated" }, session.Query<ComplianceHistory>()
+                    .Where(h => h.ObjectType == "ComplianceComputer" && h.ObjectID == first.ComplianceComputerID).Select(h => h.Action));
+
+                strategy.Delete(second.ComplianceComputerID);
+                Assert.Null(session.GetObjectByKey<ComplianceComputer>(second.ComplianceComputerID));
+            }
+        }
+
+        [Fact]
+        public void VirtualMachinesAndTheirHostsAreSearched()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var strategy = WebHost.Resolve<ComputerEditPersistenceStrategy>();
+                ComputerPropertiesModel host = strategy.LoadEmpty(2);
+                host.Name = "SEARCH-HOST1";
+                strategy.Save(host);
+                foreach (string name in new[] { "SEARCH-VM1", "SEARCH-VM2" })
+                {
+                    ComputerPropertiesModel vm = strategy.LoadEmpty(ComplianceComputerType.VirtualMachine);
+                    vm.Name = name;
+                    vm.ComputerOrVmHostId = host.ComplianceComputerID;
+                    strategy.Save(vm);
+                }
+
+                var logic = WebHost.Resolve<ILogic>();
+                Assert.Equal(new[] { "SEARCH-VM1", "SEARCH-VM2" }, logic.VirtualMachines.SearchForVirtualMachines("SEARCH-VM").Select(v => v.Name).OrderBy(n => n));
+                Assert.Equal(new[] { "SEARCH-HOST1" }, logic.VmProperties.SearchForVmHosts("search-host").Select(h => h.Name));
+            }
+        }
+
+        [Fact]
+        public void AnUpdateKeepsAnotherOperatorsChangesToPropertiesItLeftAlone()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var strategy = WebHost.Resolve<ComputerEditPersistenceStrategy>();
+                ComputerPropertiesModel computer = strategy.LoadEmpty(1);
+                computer.Name = "MERGE-PC";
+                strategy.Save(computer);
+
+                ComputerPropertiesModel mine = strategy.Load(computer.ComplianceComputerID);
+                ComputerPropertiesModel theirs = strategy.Load(computer.ComplianceComputerID);
+                theirs.OperatingSystem = "Linux";
+                strategy.Save(theirs);
+                mine.Domain = "CORP";
+                strategy.Save(mine);
+
+                ComputerPropertiesModel saved = strategy.Load(computer.ComplianceComputerID);
+                Assert.Equal("Linux", saved.OperatingSystem);
+                Assert.Equal("CORP", saved.Domain);
+            }
+        }
+    }
+}
