@@ -15,6 +15,32 @@ namespace Welrotec.Web.Core
     /// </summary>
     public static class Conversion
     {
+        private const double c_BytesPerGigabyte = 1024d * 1024d * 1024d;
+
+        /// <summary>
+        /// A number of bytes in gigabytes; null stays null.
+        /// </summary>
+        public static double? BytesToGigabytes(long? bytes)
+        {
+            return bytes.HasValue ? bytes.Value / c_BytesPerGigabyte : (double?)null;
+        }
+
+        /// <summary>
+        /// A number of gigabytes in bytes.
+        /// </summary>
+        public static long GigabytesToBytes(double gigabytes)
+        {
+            return (long)Math.Round(gigabytes * c_BytesPerGigabyte);
+        }
+
+        /// <summary>
+        /// A number of gigabytes in bytes; null stays null.
+        /// </summary>
+        public static long? GigabytesToBytes(double? gigabytes)
+        {
+            return gigabytes.HasValue ? GigabytesToBytes(gigabytes.Value) : (long?)null;
+        }
+
         /// <summary>
         /// A query over the items that the function gives, which calls the function only when the query is run.
         /// </summary>

@@ -8,7 +8,7 @@ using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
-    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction, ILicensingTables, IDiscoveryTables
+    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction, ILicensingTables, IDiscoveryTables, ICoreTables
     {
         private readonly XpoSession m_Session = new XpoSession();
 
@@ -69,6 +69,10 @@ namespace GalveTix.Compliance.Database.Impl.API
             ComplianceOperator = new ComplianceOperatorTable(m_Session);
             ComplianceOperatorTenant = new ComplianceOperatorTenantTable(m_Session);
             GroupEx = new GroupExTable(m_Session);
+            ComplianceComputer = new ComplianceComputerTable(m_Session);
+            ComplianceComputerType = new ComplianceComputerTypeTable(m_Session);
+            CloudServiceInstance = new CloudServiceInstanceTable(m_Session);
+            ContainerImage = new ContainerImageTable(m_Session);
             MemberEx = new MemberExTable(m_Session);
             RoleI18N = new RoleI18NTable(m_Session);
             SAMLConfiguration = new SAMLConfigurationTable(m_Session);
@@ -175,6 +179,14 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorTenantTable ComplianceOperatorTenant { get; private set; }
 
         public GroupExTable GroupEx { get; private set; }
+
+        public ComplianceComputerTable ComplianceComputer { get; private set; }
+
+        public ComplianceComputerTypeTable ComplianceComputerType { get; private set; }
+
+        public CloudServiceInstanceTable CloudServiceInstance { get; private set; }
+
+        public ContainerImageTable ContainerImage { get; private set; }
 
         public MemberExTable MemberEx { get; private set; }
 

@@ -63,6 +63,11 @@ namespace Welrotec.Web.Core.Caching
         /// <summary>
         /// The whole site, for every tenant and user.
         /// </summary>
-        SiteWide
+        SiteWide,
+
+        /// <summary>
+        /// The requests of the signed-in user.
+        /// </summary>
+        User
     }
 }
