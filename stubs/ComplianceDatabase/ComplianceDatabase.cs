@@ -38,6 +38,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterLicenseEdit();
                 RegisterPointsRules();
                 RegisterApplicationEdit();
+                RegisterApplications();
                 Seed(new XpoSession());
             }
         }
