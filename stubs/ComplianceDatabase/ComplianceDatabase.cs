@@ -39,6 +39,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterPointsRules();
                 RegisterApplicationEdit();
                 RegisterComputers();
+                RegisterApplications();
                 Seed(new XpoSession());
             }
         }
