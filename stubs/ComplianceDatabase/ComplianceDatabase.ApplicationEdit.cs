@@ -39,7 +39,38 @@ namespace GalveTix.Compliance.Database.Impl.API
                     IsLocal = p.IsLocal
                 });
             });
-            XpoSession.RegisterView(session => Enumerable.Empty<ApplicationServicePackListModel>());
+            XpoSession.RegisterView(session => session.Query<SoftwareTitleServicePack>().OrderBy(p => p.SoftwareTitleServicePackID).ToList().Select(p => new ApplicationServicePackListModel
+            {
+                SoftwareTitleVersionID = p.SoftwareTitleVersionID,
+                Name = p.ServicePackName,
+                EndOfSupportDate = p.EndOfSupportDate
+            }));
+            XpoSession.RegisterView(session =>
+            {
+                Dictionary<int, string> types = session.Query<SoftwareLicenseType>().ToList().ToDictionary(t => t.SoftwareLicenseTypeID, t => t.TypeDefaultValue);
+                return session.Query<SoftwareLicense>().OrderBy(l => l.SoftwareLicenseID).ToList().Select(l => new ApplicationLicenseConsumptionListModel
+                {
+                    LicenseId = l.SoftwareLicenseID,
+                    Name = l.Name,
+                    LicenseType = types.ContainsKey(l.LicenseTypeID) ? types[l.LicenseTypeID] : null
+                });
+            });
+            XpoSession.RegisterTableFunction("dbo.List_OverlappingApplications", (session, args) =>
+            {
+                // The other applications that share installer evidence with the application, one row per shared evidence.
+                int id = Convert.ToInt32(args[0]);
+                List<SoftwareTitleInstallerEvidence> links = session.Query<SoftwareTitleInstallerEvidence>().ToList();
+                Dictionary<int, string> names = session.Query<SoftwareTitle>().ToList().ToDictionary(t => t.SoftwareTitleID, t => t.FullName);
+                var evidence = new HashSet<int>(links.Where(l => l.SoftwareTitleID == id).Select(l => l.InstallerEvidenceID));
+                return links.Where(l => l.SoftwareTitleID != id && evidence.Contains(l.InstallerEvidenceID)).OrderBy(l => l.SoftwareTitleID).ThenBy(l => l.InstallerEvidenceID)
+                    .Select(l => new OverlappingApplicationsListModel
+                    {
+                        SoftwareTitleID = id,
+                        OverlappingSoftwareTitleID = l.SoftwareTitleID,
+                        OverlappingSoftwareTitleName = names.ContainsKey(l.SoftwareTitleID) ? names[l.SoftwareTitleID] : null,
+                        InstallerEvidenceID = l.InstallerEvidenceID
+                    }).ToList();
+            });
             XpoSession.RegisterTableFunction("dbo.SimpleTable_ApplicationEndOfSupportLifeListModel", (session, args) =>
             {
                 int id = Convert.ToInt32(args[0]);

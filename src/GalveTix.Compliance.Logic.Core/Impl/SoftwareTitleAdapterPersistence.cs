@@ -47,7 +47,8 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         }
 
         /// <summary>
-        /// Creates the application where no key is given, else writes the adapter's values to each application.
+        /// Creates the application where no key is given, else writes the adapter's values to each application; the
+        /// adapter comes back as the (first) application now stands, with the keys of its product, version and edition.
         /// </summary>
         /// <returns>The ID of the (first) application saved.</returns>
         public int Save(ref SoftwareTitlePropertyAdapter adapter, params int[] keys)
@@ -55,14 +56,16 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             Ensure.ArgumentNotNull("adapter", adapter);
             if (keys == null || keys.Length == 0)
             {
-                adapter.SoftwareTitleID = Save(adapter, null);
-                return adapter.SoftwareTitleID;
+                keys = new[] { Save(adapter, null) };
             }
-            foreach (int key in keys)
+            else
             {
-                Save(adapter, m_Session.GetObjectByKey<SoftwareTitle>(key));
+                foreach (int key in keys)
+                {
+                    Save(adapter, m_Session.GetObjectByKey<SoftwareTitle>(key));
+                }
             }
-            adapter.SoftwareTitleID = keys[0];
+            adapter = GetPropertyAdapter(keys);
             return keys[0];
         }
 
