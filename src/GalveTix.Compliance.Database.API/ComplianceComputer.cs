@@ -24,5 +24,10 @@ namespace GalveTix.Compliance.Database.API
         /// The inventory source that reported the computer, such as "ILMT" for IBM License Metric Tool.
         /// </summary>
         public string InventorySource { get; set; }
+
+        /// <summary>
+        /// The computer that hosts this one, where this one is a container; null otherwise.
+        /// </summary>
+        public int? HostComplianceComputerIDNullable { get; set; }
     }
 }

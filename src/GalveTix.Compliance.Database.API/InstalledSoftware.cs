@@ -1,3 +1,4 @@
+using System;
 using DevExpress.Xpo;
 using GalveTix.Database.API;
 
@@ -14,5 +15,10 @@ namespace GalveTix.Compliance.Database.API
         public int ComplianceComputerID { get; set; }
 
         public int SoftwareTitleID { get; set; }
+
+        /// <summary>
+        /// When the application was installed, where inventory reports it.
+        /// </summary>
+        public DateTime? InstallDate { get; set; }
     }
 }

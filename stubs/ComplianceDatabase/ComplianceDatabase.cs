@@ -38,6 +38,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterLicenseEdit();
                 RegisterPointsRules();
                 RegisterApplicationEdit();
+                RegisterApplicationRelations();
                 Seed(new XpoSession());
             }
         }

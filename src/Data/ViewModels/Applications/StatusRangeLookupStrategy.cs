@@ -42,7 +42,7 @@ namespace Welrotec.Web.Logic.Services.Applications
             if (appModel.Installed > 0)
             {
                 list =
-                    list.Where( p => !Object.Equals(p.Key, (int)SoftwareTitleAction.Canceled)).ToList();
+                    list.Where( p => !Object.Equals(p.Key, SoftwareTitleAction.Canceled)).ToList();
             }
 
             return list;
