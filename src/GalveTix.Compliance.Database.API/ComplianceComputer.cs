@@ -161,5 +161,10 @@ namespace GalveTix.Compliance.Database.API
         public string UpdatedUser { get; set; }
 
         public DateTime UpdatedDate { get; set; }
+
+        /// <summary>
+        /// The computer that hosts this one, where this one is a container; null otherwise.
+        /// </summary>
+        public int? HostComplianceComputerIDNullable { get; set; }
     }
 }

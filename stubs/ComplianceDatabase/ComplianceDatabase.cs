@@ -40,6 +40,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterApplicationEdit();
                 RegisterComputers();
                 RegisterApplications();
+                RegisterApplicationRelations();
                 Seed(new XpoSession());
             }
         }

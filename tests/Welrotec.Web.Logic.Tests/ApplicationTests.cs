@@ -87,8 +87,8 @@ namespace Welrotec.Web.Logic.Tests
             using (WebHost.BeginRequest("admin", s_Rights))
             {
                 var applications = WebHost.Resolve<ILogic>().Applications;
-                int first = NewApplication("Status Corp", "Changer", "1", OperatorManageStates.Discovered);
-                int second = NewApplication("Status Corp", "Changer", "2", OperatorManageStates.Discovered);
+                int first = NewApplication("Status Change Corp", "Changer", "1", OperatorManageStates.Discovered);
+                int second = NewApplication("Status Change Corp", "Changer", "2", OperatorManageStates.Discovered);
 
                 applications.ChangeStatus((int)OperatorManageStates.Deferred, new[] { first, second });
                 Assert.Equal((int)OperatorManageStates.Deferred, applications.SearchApplicationForId(first).Status);
@@ -97,7 +97,7 @@ namespace Welrotec.Web.Logic.Tests
 
                 applications.DeleteApplication(new[] { first });
 
-                Assert.Equal(new[] { second }, applications.GetAllApplications().Where(a => a.Publisher == "Status Corp").Select(a => a.SoftwareTitleID));
+                Assert.Equal(new[] { second }, applications.GetAllApplications().Where(a => a.Publisher == "Status Change Corp").Select(a => a.SoftwareTitleID));
             }
         }
 
