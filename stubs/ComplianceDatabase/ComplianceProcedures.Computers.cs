@@ -135,26 +135,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         public AlertInfoCollection GetAlertsByComputerIDs(int[] complianceComputerIDs)
         {
-            XpoSession session = m_Layer.GetXpoSession();
-            var ids = new HashSet<int>(complianceComputerIDs ?? new int[0]);
-            Dictionary<int, AlertType> types = session.Query<AlertType>().ToDictionary(t => t.AlertTypeID);
-            var alerts = new AlertInfoCollection();
-            foreach (Alert alert in session.Query<Alert>().Where(a => a.ComplianceComputerIDNullable != null && ids.Contains(a.ComplianceComputerIDNullable.Value)).OrderBy(a => a.AlertID))
-            {
-                AlertType type;
-                types.TryGetValue(alert.AlertTypeID, out type);
-                string message = type != null ? type.Message : null;
-                alerts.Add(new AlertInfo
-                {
-                    AlertID = alert.AlertID,
-                    AlertTypeID = alert.AlertTypeID,
-                    AlertTypeName = type != null ? type.Name : null,
-                    AlertMessage = message != null && alert.MessageArgument != null ? String.Format(message, alert.MessageArgument) : message,
-                    Ignored = alert.Ignored,
-                    CreationDate = alert.CreationDate
-                });
-            }
-            return alerts;
+            return AlertsAbout(m_Layer.GetXpoSession(), a => a.ComplianceComputerIDNullable, complianceComputerIDs);
         }
 
         /// <summary>

@@ -17,26 +17,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         public AlertInfoCollection GetAlertsByDeviceIDs(int[] deviceIDs)
         {
-            XpoSession session = m_Layer.GetXpoSession();
-            var ids = new HashSet<int>(deviceIDs ?? new int[0]);
-            Dictionary<int, AlertType> types = session.Query<AlertType>().ToDictionary(t => t.AlertTypeID);
-            var alerts = new AlertInfoCollection();
-            foreach (Alert alert in session.Query<Alert>().Where(a => a.DeviceIDNullable != null && ids.Contains(a.DeviceIDNullable.Value)).OrderBy(a => a.AlertID))
-            {
-                AlertType type;
-                types.TryGetValue(alert.AlertTypeID, out type);
-                string message = type != null ? type.Message : null;
-                alerts.Add(new AlertInfo
-                {
-                    AlertID = alert.AlertID,
-                    AlertTypeID = alert.AlertTypeID,
-                    AlertTypeName = type != null ? type.Name : null,
-                    AlertMessage = message != null && alert.MessageArgument != null ? String.Format(message, alert.MessageArgument) : message,
-                    Ignored = alert.Ignored,
-                    CreationDate = alert.CreationDate
-                });
-            }
-            return alerts;
+            return AlertsAbout(m_Layer.GetXpoSession(), a => a.DeviceIDNullable, deviceIDs);
         }
 
         /// <summary>

@@ -40,11 +40,18 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         public AlertInfoCollection GetAlertsBySoftwareLicenseIDs(int[] softwareLicenseIDs)
         {
-            XpoSession session = m_Layer.GetXpoSession();
-            var ids = new HashSet<int>(softwareLicenseIDs ?? new int[0]);
+            return AlertsAbout(m_Layer.GetXpoSession(), a => a.SoftwareLicenseIDNullable, softwareLicenseIDs);
+        }
+
+        /// <summary>
+        /// The alerts about the rows with the IDs, as the dbo.GetAlertsBy... procedures list them: oldest first, with their type's name and message.
+        /// </summary>
+        private static AlertInfoCollection AlertsAbout(XpoSession session, Func<Alert, int?> about, int[] ids)
+        {
+            var keys = new HashSet<int>(ids ?? new int[0]);
             Dictionary<int, AlertType> types = session.Query<AlertType>().ToDictionary(t => t.AlertTypeID);
             var alerts = new AlertInfoCollection();
-            foreach (Alert alert in session.Query<Alert>().Where(a => a.SoftwareLicenseIDNullable != null && ids.Contains(a.SoftwareLicenseIDNullable.Value)).OrderBy(a => a.AlertID))
+            foreach (Alert alert in session.Query<Alert>().Where(a => about(a) != null && keys.Contains(about(a).Value)).OrderBy(a => a.AlertID))
             {
                 AlertType type;
                 types.TryGetValue(alert.AlertTypeID, out type);
