@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DevExpress.Data.Filtering;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Data.ViewModels;
@@ -86,6 +87,23 @@ namespace GalveTix.Compliance.Database.Impl.API
                     SuiteMember = members.Contains(a.Title.SoftwareTitleID)
                 });
             });
+
+            // The applications that an application removes, and those that remove it.
+            XpoSession.RegisterProcedure("dbo.SoftwareTitleRemovesInfoGetManyBySoftwareTitleID",
+                (session, args) => RemovalsOf(session, args[0], r => r.SoftwareTitleID, r => r.RemovedSoftwareTitleID));
+            XpoSession.RegisterProcedure("dbo.SoftwareTitleRemovedByInfoGetManyBySoftwareTitleID",
+                (session, args) => RemovalsOf(session, args[0], r => r.RemovedSoftwareTitleID, r => r.SoftwareTitleID));
+        }
+
+        /// <summary>
+        /// The applications on the other side of the removals whose one side is the application (an <see cref="OperandValue"/>), by name.
+        /// </summary>
+        private static List<IDictionary<string, object>> RemovalsOf(XpoSession session, object application, Func<SoftwareTitleRemoves, int> side, Func<SoftwareTitleRemoves, int> other)
+        {
+            int id = Convert.ToInt32(((OperandValue)application).Value);
+            Dictionary<int, string> names = session.Query<SoftwareTitle>().ToDictionary(t => t.SoftwareTitleID, t => t.FullName);
+            return session.Query<SoftwareTitleRemoves>().ToList().Where(r => side(r) == id).Select(other).Where(names.ContainsKey).OrderBy(t => names[t])
+                .Select(t => (IDictionary<string, object>)new Dictionary<string, object> { { "SoftwareTitleID", t }, { "FullName", names[t] } }).ToList();
         }
 
         /// <summary>

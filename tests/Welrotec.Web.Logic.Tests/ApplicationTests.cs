@@ -123,6 +123,25 @@ namespace Welrotec.Web.Logic.Tests
             }
         }
 
+        [Fact]
+        public void TheApplicationsThatAnApplicationRemovesAndThatRemoveItAreListed()
+        {
+            using (WebHost.BeginRequest("admin", s_Rights))
+            {
+                var applications = WebHost.Resolve<ILogic>().Applications;
+                int upgrade = NewApplication("Removal Corp", "Remover", "3", OperatorManageStates.UserManaged);
+                int first = NewApplication("Removal Corp", "Remover", "1", OperatorManageStates.UserManaged);
+                int second = NewApplication("Removal Corp", "Remover", "2", OperatorManageStates.UserManaged);
+                XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                session.Save(new SoftwareTitleRemoves { SoftwareTitleID = upgrade, RemovedSoftwareTitleID = second });
+                session.Save(new SoftwareTitleRemoves { SoftwareTitleID = upgrade, RemovedSoftwareTitleID = first });
+
+                Assert.Equal(new[] { first, second }, applications.GetSoftwareTitleRemoves(upgrade).Select(a => a.SoftwareTitleID));
+                Assert.Equal(new[] { upgrade }, applications.GetSoftwareTitleRemovedby(first).Select(a => a.SoftwareTitleID));
+                Assert.Empty(applications.GetSoftwareTitleRemoves(first));
+            }
+        }
+
         private static int NewApplication(string publisher, string product, string version, OperatorManageStates state, DateTime? endOfLife = null)
         {
             var strategy = WebHost.Resolve<ApplicationEditPersistenceStrategy>();
