@@ -151,6 +151,12 @@ namespace GalveTix.Compliance.Database.API
 
         SoftwareTitleActionInfoTable SoftwareTitleAction { get; }
 
+        BeaconSiteSubnetMappingTable BeaconSiteSubnetMapping { get; }
+
+        BeaconPolicyTable BeaconPolicy { get; }
+
+        SiteTable Site { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

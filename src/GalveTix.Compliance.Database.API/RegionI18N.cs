@@ -1,16 +1,9 @@
-using DevExpress.Xpo;
-using GalveTix.Database.API;
-
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
     /// A region of the world, by which PVU consumption is counted, with its name in the current language.
     /// </summary>
-    public class RegionI18N : DatabaseObject
+    public class RegionI18N : Region
     {
-        [Key]
-        public int RegionID { get; set; }
-
-        public string DefaultValue { get; set; }
     }
 }

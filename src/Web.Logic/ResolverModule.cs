@@ -132,8 +132,10 @@ namespace Welrotec.Web.Logic
                 .Where(t => t.IsClass && !t.IsAbstract && t.IsClosedTypeOf(typeof(IPersistenceStrategy<>)))
                 .AsSelf().AsImplementedInterfaces();
             builder.RegisterAssemblyTypes(typeof(ILogicService).Assembly)
-                .Where(t => t.IsClass && !t.IsAbstract && (t.IsAssignableTo<ICustomValueRangeLookupStrategy>() || t.IsAssignableTo<IStaticValueRangeLookupStrategy>()))
+                .Where(t => t.IsClass && !t.IsAbstract && (t.IsAssignableTo<ICustomValueRangeLookupStrategy>() || t.IsAssignableTo<IStaticValueRangeLookupStrategy>() || t.IsAssignableTo<ICallbackControlLookupStrategy>()))
                 .AsSelf().AsImplementedInterfaces();
+            builder.RegisterGeneric(typeof(Persistence.EnterpriseGroupPersistenceStrategy<>)).AsSelf();
+            builder.RegisterType<GalveTix.Compliance.Logic.Core.Impl.BeaconPolicyLogic>().As<GalveTix.Compliance.Logic.Core.Impl.IBeaconPolicyLogic>();
             builder.Register(c => HttpRuntime.Cache).As<System.Web.Caching.Cache>();
 
             // Automatically register Oracle Option services

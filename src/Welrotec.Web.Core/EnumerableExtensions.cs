@@ -14,9 +14,6 @@ namespace Welrotec.Web.Core
         }
 
         /// <summary>
-        /// The rows of the query, run when they are read, as an enumerable of their type.
-        /// </summary>
-        /// <summary>
         /// Adds the items, where there are any.
         /// </summary>
         public static void AddRangeIfNotNull<T>(this List<T> list, IEnumerable<T> items)
@@ -27,9 +24,20 @@ namespace Welrotec.Web.Core
             }
         }
 
+        /// <summary>
+        /// The rows of the query, run when they are read, as an enumerable of their type.
+        /// </summary>
         public static IEnumerable<T> AsTypedEnumerable<T>(this IQueryable<T> source)
         {
             return source.AsEnumerable();
+        }
+
+        /// <summary>
+        /// Adds an entry of a value range: its key with its display name.
+        /// </summary>
+        public static void Add(this IList<KeyValuePair<object, string>> list, object key, string name)
+        {
+            list.Add(new KeyValuePair<object, string>(key, name));
         }
     }
 }

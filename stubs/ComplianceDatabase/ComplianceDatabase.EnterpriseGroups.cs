@@ -2,6 +2,7 @@
 // stubs/ComplianceDatabase): the table functions and stored procedures of the enterprise groups.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
@@ -67,6 +68,25 @@ namespace GalveTix.Compliance.Database.Impl.API
                 }).ToList();
             });
 
+            XpoSession.RegisterView(session =>
+            {
+                List<GroupEx> groups = session.Query<GroupEx>().ToList();
+                Dictionary<string, int> groupIDs = groups.ToDictionary(g => g.GroupExID, g => g.GroupID);
+                return groups.Select(g => new EnterpriseGroupModel
+                {
+                    GroupID = g.GroupID,
+                    ParentGroupID = g.ParentGroupExID != null && groupIDs.ContainsKey(g.ParentGroupExID) ? groupIDs[g.ParentGroupExID] : 0,
+                    Name = g.GroupCN,
+                    Description = g.Comments
+                }).ToList();
+            });
+            // The groups of a type (argument 0) as a callback drop-down offers them: their key with their path.
+            XpoSession.RegisterTableFunction("dbo.EnterpriseGroupOptions", (session, args) =>
+            {
+                int groupTypeID = Convert.ToInt32(args[0]);
+                return session.Query<GroupEx>().Where(g => g.GroupTypeID == groupTypeID && g.ParentGroupExID != null).ToList()
+                    .Select(g => new KeyValuePair<string, string>(g.GroupExID, g.Path)).ToList();
+            });
             XpoSession.RegisterProcedure("dbo.GroupExInsertChild", (session, args) => Row("GroupID", GroupExInsertChild(session, (int)args[0], (string)args[1]).GroupID));
             XpoSession.RegisterProcedure("dbo.GroupExUpdateComments", (session, args) =>
             {
@@ -157,7 +177,21 @@ namespace GalveTix.Compliance.Database.Impl.API
                 TreePath = parent.TreePath + "/" + name
             };
             session.Save(group);
+            SavePathsInCurrentCulture(session, group);
             return group;
+        }
+
+        /// <summary>
+        /// Keeps the group's paths in the language of the connection, as the group's paths are named.
+        /// </summary>
+        private static void SavePathsInCurrentCulture(XpoSession session, GroupEx group)
+        {
+            string culture = CultureInfo.CurrentUICulture.Name;
+            GroupExPathCultureType paths = session.Query<GroupExPathCultureType>().FirstOrDefault(p => p.GroupID == group.GroupID && p.CultureType == culture)
+                ?? new GroupExPathCultureType { GroupID = group.GroupID, CultureType = culture };
+            paths.Path = group.Path;
+            paths.TreePath = group.TreePath;
+            session.Save(paths);
         }
 
         /// <summary>
@@ -172,6 +206,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 changed.Path = parent == null ? changed.GroupCN : parent.Path + ":" + changed.GroupCN;
                 changed.TreePath = parent == null ? changed.GroupCN : parent.TreePath + "/" + changed.GroupCN;
                 session.Save(changed);
+                SavePathsInCurrentCulture(session, changed);
             }
         }
 

@@ -32,6 +32,9 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            Site = new SiteTable(m_Session);
+            BeaconPolicy = new BeaconPolicyTable(m_Session);
+            BeaconSiteSubnetMapping = new BeaconSiteSubnetMappingTable(m_Session);
             SoftwareTitleAction = new SoftwareTitleActionInfoTable(m_Session);
             SoftwareTitleHierarchy = new SoftwareTitleHierarchyTable(m_Session);
             SoftwareTitleInstallerEvidence = new SoftwareTitleInstallerEvidenceTable(m_Session);
@@ -105,6 +108,12 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
+
+        public SiteTable Site { get; private set; }
+
+        public BeaconPolicyTable BeaconPolicy { get; private set; }
+
+        public BeaconSiteSubnetMappingTable BeaconSiteSubnetMapping { get; private set; }
 
         public SoftwareTitleActionInfoTable SoftwareTitleAction { get; private set; }
 

@@ -28,5 +28,12 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             }));
             return targets;
         }
+
+        public void IncrementRevision()
+        {
+            BeaconPolicy policy = m_DatabaseLayer.BeaconPolicy.GetAll().OrderByDescending(p => p.BeaconPolicyID).First();
+            policy.RevisionNumber++;
+            m_DatabaseLayer.BeaconPolicy.Save(policy);
+        }
     }
 }

@@ -3,7 +3,7 @@ using Welrotec.Beacon.Data.PolicyModel;
 namespace GalveTix.Compliance.Logic.Core.Impl
 {
     /// <summary>
-    /// The policy that the inventory beacons follow: its targets.
+    /// The policy that the inventory beacons follow: its targets and its revision.
     /// </summary>
     public interface IBeaconPolicyLogic
     {
@@ -11,5 +11,10 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         /// The targets of the policy, as stored.
         /// </summary>
         TargetCollection GetAllTargets();
+
+        /// <summary>
+        /// Raises the policy's revision, so that the beacons download the changed policy.
+        /// </summary>
+        void IncrementRevision();
     }
 }

@@ -15,7 +15,7 @@ namespace Welrotec.Web.Core.Persistence
     /// <see cref="KeyAttribute"/>) tells a new object from an existing one, and loaded edit models
     /// remember their values so that a later save can be merged with others' changes.
     /// </summary>
-    public abstract class PersistenceStrategyBase<TModel> : IPersistenceStrategy<TModel> where TModel : class
+    public abstract class PersistenceStrategyBase<TModel> : IPersistenceStrategy<TModel>
     {
         private static readonly PropertyInfo s_KeyProperty = typeof(TModel).GetProperties().FirstOrDefault(p => p.IsDefined(typeof(KeyAttribute), true));
 

@@ -13,7 +13,7 @@ namespace Welrotec.Web.Core.Persistence
     /// <typeparam name="TModel">The edit model.</typeparam>
     /// <typeparam name="TTable">The persistent class of the row.</typeparam>
     public abstract class SimplePersistenceStrategy<TModel, TTable> : PersistenceStrategyBase<TModel>
-        where TModel : class, new()
+        where TModel : new()
         where TTable : new()
     {
         private static readonly PropertyInfo s_ModelKey = typeof(TModel).GetProperties().FirstOrDefault(p => p.IsDefined(typeof(KeyAttribute), true));

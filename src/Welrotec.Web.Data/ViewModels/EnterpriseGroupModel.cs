@@ -1,3 +1,5 @@
+using System.ComponentModel.DataAnnotations;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
@@ -5,6 +7,13 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class EnterpriseGroupModel
     {
+        [Key]
+        public int GroupID { get; set; }
+
+        public int ParentGroupID { get; set; }
+
         public string Name { get; set; }
+
+        public string Description { get; set; }
     }
 }

@@ -1,0 +1,18 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// The inventory beacon that serves a subnet.
+    /// </summary>
+    public class BeaconSiteSubnetMapping : DatabaseObject
+    {
+        [Key(true)]
+        public int BeaconSiteSubnetMappingID { get; set; }
+
+        public int BeaconID { get; set; }
+
+        public int SubnetID { get; set; }
+    }
+}
