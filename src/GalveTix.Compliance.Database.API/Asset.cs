@@ -14,5 +14,10 @@ namespace GalveTix.Compliance.Database.API
         public string ShortDescription { get; set; }
 
         public int? VendorID { get; set; }
+
+        /// <summary>
+        /// The asset's status (such as discarded), where it has one.
+        /// </summary>
+        public int? AssetStatusID { get; set; }
     }
 }

@@ -12,6 +12,11 @@ namespace GalveTix.Compliance.Database.API
         public const int GalveTix_Discovery_WebAPIRequestLimitPerUser = 190;
 
         /// <summary>
+        /// Whether the assets of virtual machines are linked to their hosts' (1).
+        /// </summary>
+        public const int VM_LinkAssetsToVMHost = 152;
+
+        /// <summary>
         /// The tenant's account in FlexNet Operations On Demand.
         /// </summary>
         public const int AccountID = 401;

@@ -90,7 +90,7 @@ namespace Welrotec.Web.Logic.Tests
 
                 Assert.True(points.IsPointsRuleSetNameInUse(0, "Used points"));
                 Assert.Equal(new[] { first, second }, points.GetLicensesByPointsRuleSetID(id).Select(l => l.LicenseID).OrderBy(l => l));
-                Assert.Equal(new[] { "Amazon Web Services", "Google Cloud Platform", "Microsoft Azure" }, points.GetAllCloudServiceProviders().Select(p => p.Name));
+                Assert.Equal(new[] { "Amazon Web Services", "Google Cloud Platform", "Microsoft Azure" }, points.GetAllCloudServiceProviders().Select(p => p.Name).Where(n => !n.StartsWith("Tests Cloud")));
                 // The product's licence makes no term available, so the IBM licence types are unlicensed
                 // and their rule sets are neither listed nor loaded.
                 Assert.Equal(new[] { 24, 25, 41 }, points.GetUnlicensedSoftwareLicenseTypes().OrderBy(t => t));
@@ -111,6 +111,29 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "Processor Points", "Oracle Processor Core Factor" }, types.Select(t => t.Value));
                 Assert.Equal(new object[] { PointsRuleSetState.Custom, PointsRuleSetState.Shared }, sources.Select(s => s.Key));
                 Assert.Equal("Application Recognition Library", sources[1].Value);
+            }
+        }
+
+        [Fact]
+        public void TheCloudDropDownsOfferTheProvidersRegionsZonesAndInstanceTypes()
+        {
+            using (WebHost.BeginRequest("admin", s_Rights))
+            {
+                // Regions, zones and instance types come with the cloud inventory; no job of this program makes them.
+                var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                session.Save(new CloudServiceRegion { Name = "Tests region west" });
+                session.Save(new CloudServiceRegion { Name = "Tests region east" });
+                session.Save(new AvailabilityZone { Name = "Tests zone b" });
+                session.Save(new AvailabilityZone { Name = "Tests zone a" });
+                session.Save(new CloudServiceInstanceType { Name = "Tests type large" });
+                session.Save(new CloudServiceInstanceType { Name = "Tests type small" });
+
+                Assert.Equal(new[] { "On-premises", "Amazon Web Services", "Google Cloud Platform", "Microsoft Azure" },
+                    CloudLookup("PointsRules.CloudServiceProviderValueRangeLookupStrategy").Select(v => v.Value).Where(n => !n.StartsWith("Tests Cloud")));
+                Assert.Equal(new object[] { 1, 3, 2 }, CloudLookup("PointsRules.CloudServiceProviderGridValueRangeLookupStrategy").Select(v => v.Key).Where(k => (int)k <= 3));
+                Assert.Equal(new[] { "Tests region east", "Tests region west" }, TestsValues(CloudLookup("Computers.CloudServiceRegionLookupStrategy")));
+                Assert.Equal(new[] { "Tests zone a", "Tests zone b" }, TestsValues(CloudLookup("Computers.CloudServiceAvailabilityZoneLookupStrategy")));
+                Assert.Equal(new[] { "Tests type large", "Tests type small" }, TestsValues(CloudLookup("Computers.CloudServiceInstanceTypeLookupStrategy")));
             }
         }
 
@@ -174,6 +197,17 @@ namespace Welrotec.Web.Logic.Tests
                 MaxCores = 64,
                 HostedLocationOptions = new HostedLocationOptionsModel { OnPremises = true, CloudHostingProviders = providers }
             };
+        }
+
+        private static IList<KeyValuePair<object, string>> CloudLookup(string name)
+        {
+            Type type = typeof(ILogicService).Assembly.GetType("Welrotec.Web.Logic.Services." + name, true);
+            return ((ICustomValueRangeLookupStrategy)System.Web.Mvc.DependencyResolver.Current.GetService(type)).Lookup();
+        }
+
+        private static IEnumerable<string> TestsValues(IList<KeyValuePair<object, string>> values)
+        {
+            return values.Select(v => v.Value).Where(v => v.StartsWith("Tests "));
         }
 
         private static int NewLicense(string name, int? pointsRuleSetID)
