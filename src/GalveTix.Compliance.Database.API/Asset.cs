@@ -19,5 +19,10 @@ namespace GalveTix.Compliance.Database.API
         /// The asset's status (such as discarded), where it has one.
         /// </summary>
         public int? AssetStatusID { get; set; }
+
+        /// <summary>
+        /// The asset's type, where it has one.
+        /// </summary>
+        public int? AssetTypeID { get; set; }
     }
 }

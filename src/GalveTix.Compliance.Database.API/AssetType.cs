@@ -15,6 +15,11 @@ namespace GalveTix.Compliance.Database.API
 
         public string DefaultValue { get; set; }
 
+        /// <summary>
+        /// Whether assets of the type are managed: linked to the inventory of computers.
+        /// </summary>
+        public bool ManagedType { get; set; }
+
         int INameIDInfoI18N.ID
         {
             get { return AssetTypeID; }

@@ -79,6 +79,47 @@ namespace GalveTix.Compliance.Database.Impl.API
                     HostName = r.VM == null ? null : r.VM.HostName,
                     StatusID = r.Computer.ComplianceComputerStatusID
                 }));
+            // dbo.LinkedAssetsListModel: the assets, with whether their type is managed.
+            XpoSession.RegisterView(session => session.Query<Asset>().ToList().Select(a =>
+            {
+                AssetType type = a.AssetTypeID.HasValue ? session.GetObjectByKey<AssetType>(a.AssetTypeID.Value) : null;
+                return new LinkedAssetsListModel { AssetID = a.AssetID, ShortDescription = a.ShortDescription, ManagedType = type != null && type.ManagedType };
+            }));
+            // dbo.VmwareInstallationsListModel: the installations of VMware ESX or vCenter Server.
+            XpoSession.RegisterView(session => session.Query<InstalledSoftware>().ToList()
+                .Select(i => new { Installation = i, Title = session.GetObjectByKey<SoftwareTitle>(i.SoftwareTitleID), Computer = session.GetObjectByKey<ComplianceComputer>(i.ComplianceComputerID) })
+                .Where(r => r.Title != null && r.Computer != null && IsVmwareServer(r.Title.FullName))
+                .Select(r => new VmwareInstallationsListModel
+                {
+                    ComplianceComputerID = r.Computer.ComplianceComputerID,
+                    ComputerName = r.Computer.ComputerName,
+                    SoftwareTitleID = r.Title.SoftwareTitleID,
+                    ApplicationName = r.Title.FullName
+                }));
+            // dbo.CloudServiceInstanceListModel: the cloud service instances, with their computers and providers.
+            XpoSession.RegisterView(session => session.Query<CloudServiceInstance>().ToList().Select(i =>
+            {
+                ComplianceComputer computer = i.ComplianceComputerIDNullable.HasValue ? session.GetObjectByKey<ComplianceComputer>(i.ComplianceComputerIDNullable.Value) : null;
+                CloudServiceProvider provider = session.GetObjectByKey<CloudServiceProvider>(i.CloudServiceProviderID);
+                return new CloudServiceInstanceListModel
+                {
+                    CloudServiceInstanceID = i.CloudServiceInstanceID,
+                    InstanceCloudID = i.InstanceCloudID,
+                    ComplianceComputerID = i.ComplianceComputerIDNullable,
+                    ComputerName = computer == null ? null : computer.ComputerName,
+                    CloudServiceProviderID = i.CloudServiceProviderID,
+                    ServiceProvider = provider == null ? null : provider.Name
+                };
+            }));
+        }
+
+        /// <summary>
+        /// Whether the application is VMware ESX (ESXi) or VMware vCenter Server.
+        /// </summary>
+        private static bool IsVmwareServer(string name)
+        {
+            return name != null && name.StartsWith("VMware", StringComparison.OrdinalIgnoreCase)
+                && (name.IndexOf("ESX", StringComparison.OrdinalIgnoreCase) >= 0 || name.IndexOf("vCenter", StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
         /// <summary>

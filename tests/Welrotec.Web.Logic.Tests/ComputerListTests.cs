@@ -5,6 +5,7 @@ using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Welrotec.Web.Logic.Services.Computers;
+using Welrotec.Web.Logic.Services.SystemOptions;
 using Xunit;
 
 namespace Welrotec.Web.Logic.Tests
@@ -95,6 +96,30 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.True(computers.CloudServiceProviderDelete(first));
                 Assert.True(computers.CloudServiceProviderDelete(second));
                 Assert.DoesNotContain(computers.CloudServiceProviderGetAll(), p => p.Name.StartsWith("Tests Cloud"));
+            }
+        }
+
+        [Fact]
+        public void TheInventoryOptionsDecideWhetherVirtualMachinesFollowTheirHosts()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                int host = NewComputer("FOLLOW-HOST", 2, (int)ComplianceComputerStatus.Active);
+                int vm = NewComputer("FOLLOW-VM", ComplianceComputerType.VirtualMachine, (int)ComplianceComputerStatus.Active, host);
+                ISystemOptionsService options = WebHost.Resolve<ISystemOptionsService>();
+                IComputersService computers = WebHost.Resolve<ILogic>().Computers;
+                try
+                {
+                    options.SaveInventoryOptions(new InventoryOptionsModel { LinkVMAssetsToVMHost = true, UpdateVMLocationToHost = true });
+                    Assert.True(computers.ShouldVirtualMachineFollowHost());
+                    Assert.True(computers.GetComputerForEdit(vm, null).SyncLocationwithVMHost);
+                }
+                finally
+                {
+                    options.SaveInventoryOptions(new InventoryOptionsModel { LinkVMAssetsToVMHost = false, UpdateVMLocationToHost = false });
+                }
+                Assert.False(options.GetInventoryOptions().LinkVMAssetsToVMHost);
+                Assert.False(computers.GetComputerForEdit(vm, null).SyncLocationwithVMHost);
             }
         }
 
