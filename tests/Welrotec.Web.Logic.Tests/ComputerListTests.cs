@@ -156,8 +156,14 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.True(computers.CloudServiceProviderRename(provider, "Tests Cloud Unique"));
                 Assert.Equal("Tests Cloud Other", computers.CloudServiceProviderGetByID(other).Name);
 
-                computers.CloudServiceProviderDelete(provider);
-                computers.CloudServiceProviderDelete(other);
+                var strategy = WebHost.Resolve<ComputerEditPersistenceStrategy>();
+                ComputerPropertiesModel instance = strategy.LoadEmpty(4);
+                instance.Name = "CLOUD-INSTANCE";
+                instance.CloudServiceProviderID = provider;
+                strategy.Save(instance);
+                Assert.False(computers.CloudServiceProviderDelete(provider));
+                Assert.True(computers.CloudServiceProviderDelete(other));
+                Assert.NotNull(computers.CloudServiceProviderGetByID(provider));
             }
         }
 
