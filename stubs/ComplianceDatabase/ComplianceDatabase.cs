@@ -33,6 +33,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterVendors();
                 RegisterEnterpriseGroups();
                 RegisterAccounts();
+                RegisterRoles();
                 RegisterCustomProperties();
                 RegisterLicenses();
                 RegisterLicenseEdit();

@@ -26,15 +26,19 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             {
                 throw new ArgumentException("No group has the ID " + parentGroupID, "parentGroupID");
             }
-            int children = m_DatabaseLayer.Session.Query<GroupEx>().AsEnumerable()
-                .Count(g => g.GroupExID != null && g.GroupExID.StartsWith(parent.GroupExID, StringComparison.Ordinal)
-                    && g.GroupExID.Length > parent.GroupExID.Length
-                    && g.GroupExID.Substring(parent.GroupExID.Length).TrimEnd('.').IndexOf('.') < 0);
+            // The new group is numbered after the highest-numbered child, so that no key is given twice after a deletion.
+            int lastChild = m_DatabaseLayer.Session.Query<GroupEx>().AsEnumerable()
+                .Where(g => g.ParentGroupExID == parent.GroupExID && g.GroupExID != null)
+                .Select(g => Int32.Parse(g.GroupExID.Substring(parent.GroupExID.Length).TrimEnd('.')))
+                .DefaultIfEmpty(0).Max();
             var group = new GroupEx
             {
-                GroupExID = parent.GroupExID + (children + 1) + ".",
+                GroupExID = parent.GroupExID + (lastChild + 1) + ".",
+                ParentGroupExID = parent.GroupExID,
                 GroupTypeID = parent.GroupTypeID,
-                Path = name
+                GroupCN = name,
+                Path = name,
+                TreePath = parent.TreePath + "/" + name
             };
             m_DatabaseLayer.Session.Save(group);
             return ToGroupExtended(group);
@@ -52,7 +56,9 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         public void Rename(int groupID, string name)
         {
             GroupEx group = m_DatabaseLayer.GroupEx.GetByGroupID(groupID);
+            group.GroupCN = name;
             group.Path = name;
+            group.TreePath = group.TreePath.Substring(0, group.TreePath.LastIndexOf('/') + 1) + name;
             m_DatabaseLayer.Session.Save(group);
         }
 

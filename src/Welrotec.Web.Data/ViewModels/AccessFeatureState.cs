@@ -8,8 +8,8 @@ namespace Welrotec.Web.Data.ViewModels
         Undefined,
         Grant,
         Deny,
-        Yes,
-        No,
+        Yes = Grant,
+        No = Deny,
         Read_Write_Access_Allowed
     }
 }

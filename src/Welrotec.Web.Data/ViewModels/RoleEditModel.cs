@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
 
 namespace Welrotec.Web.Data.ViewModels
 {
@@ -7,6 +8,7 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class RoleEditModel
     {
+        [Key]
         public int RoleID { get; set; }
 
         public string RoleName { get; set; }

@@ -16,5 +16,13 @@ namespace Welrotec.Web.Data.ViewModels.CognosLicense
         public int AnalyticsExplorerUsage { get; set; }
 
         public int AnalyticsUserUsage { get; set; }
+
+        /// <summary>
+        /// The limit as it is shown beside a privilege: its number, or "unlimited" where it is null.
+        /// </summary>
+        public static string ToLimitString(int? limit)
+        {
+            return limit.HasValue ? limit.Value.ToString(System.Globalization.CultureInfo.CurrentCulture) : "unlimited";
+        }
     }
 }

@@ -4,7 +4,6 @@ using Welrotec.Web.Data.ViewModels;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
-using Welrotec.Web.Data.ViewModels.Roles;
 using Welrotec.Web.Data.ViewModels.CognosLicense;
 using Welrotec.Web.Logic.Persistence;
 using System;

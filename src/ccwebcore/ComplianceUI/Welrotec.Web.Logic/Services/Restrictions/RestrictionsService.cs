@@ -2,7 +2,6 @@ using Welrotec.Web.Data.ViewModels;
 using GalveTix.Compliance.Database.API;
 using System.Collections.Generic;
 using GalveTix.Database.API;
-using Welrotec.Web.Configuration;
 using Welrotec.Web.Data;
 
 namespace Welrotec.Web.Logic.Services.Restrictions {
