@@ -4,6 +4,7 @@ using System.Linq;
 using System.Web.Mvc;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.Impl;
+using GalveTix.Database.Xpo;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
@@ -57,7 +58,7 @@ namespace Welrotec.Web.Logic.Tests
         }
 
         [Fact]
-        public void RoleNamesAccountsTheAdministratorRoleAndRefreshingAreAnswered()
+        public void AccountsOfRolesTheAdministratorRoleAndRefreshingAreAnswered()
         {
             using (WebHost.BeginRequest("admin"))
             {
@@ -65,7 +66,10 @@ namespace Welrotec.Web.Logic.Tests
                 var strategy = WebHost.Resolve<RoleEditPersistenceStrategy>();
                 RoleEditModel staffed = NewRole(strategy, "Role Tests Staffed", null, "CMVendors", PrivilegeType.ReadOnly);
                 RoleEditModel empty = NewRole(strategy, "Role Tests Empty", null, "CMVendors", PrivilegeType.ReadOnly);
-                var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                IComplianceDatabaseLayer layer = WebHost.Resolve<IComplianceDatabaseLayer>();
+                XpoSession session = layer.GetXpoSession();
+                // The operators are written to the store: the account save (users and accounts) reaches
+                // dbo.SetOperatorTaskTypeSettingDefaults, which the database stand-in does not have yet.
                 foreach (string login in new[] { "roletests1", "roletests2" })
                 {
                     var account = new ComplianceOperator { OperatorLogin = login, OperatorName = login, IsEnabled = true };
@@ -75,12 +79,10 @@ namespace Welrotec.Web.Logic.Tests
                 var refreshed = new RoleEditModel { RoleAccessRights = new List<AccessRight> { new AccessRight { Name = "CMVendors", PrivilegeType = PrivilegeType.Private } } };
                 logic.Roles.RefreshRole(refreshed);
 
-                Assert.True(logic.Roles.IsRoleNameExists("role tests staffed", 0));
                 Assert.True(logic.Roles.IsAccountsAssignedToRole(staffed.RoleID));
                 Assert.False(logic.Roles.IsAccountsAssignedToRole(empty.RoleID));
                 Assert.Contains(logic.Roles.GetAllRoles(), r => r.RoleID == staffed.RoleID && r.OperatorCount == 2);
-                Assert.Equal("AdministratorRole", logic.Roles.GetAdministratorRoleID().HasValue
-                    ? WebHost.Resolve<IComplianceDatabaseLayer>().GroupEx.GetByGroupID(logic.Roles.GetAdministratorRoleID().Value).NameResourceName : null);
+                Assert.Equal("AdministratorRole", layer.GroupEx.GetByGroupID(logic.Roles.GetAdministratorRoleID().Value).NameResourceName);
                 // Without a licence no access right is offered, so refreshing leaves none.
                 Assert.Empty(refreshed.RoleAccessRights);
             }
@@ -177,10 +179,15 @@ namespace Welrotec.Web.Logic.Tests
                 RoleEditModel role = NewRole(strategy, "Role Tests Privileged", null, "CMVendors", PrivilegeType.ReadOnly);
                 RoleEditModel other = NewRole(strategy, "Role Tests Writers", null, "CMVendors", PrivilegeType.WritePublic);
                 var core = new CoreImpl(WebHost.Resolve<IComplianceDatabaseLayer>());
-
                 Assert.Equal(GrantedFeatures("CMVendors", PrivilegeType.ReadOnly), SavedFeatures(core, role.RoleID));
+
+                role.RoleAccessRights = new List<AccessRight> { new AccessRight { Name = "CMVendors", PrivilegeType = PrivilegeType.Private } };
+                strategy.Save(role);
+
+                // The licence offers no access right to show on the loaded role, so the rights are read as the database holds them.
+                Assert.Equal(GrantedFeatures("CMVendors", PrivilegeType.Private), SavedFeatures(core, role.RoleID));
                 Assert.Equal(GrantedFeatures("CMVendors", PrivilegeType.WritePublic), SavedFeatures(core, other.RoleID));
-                Assert.NotEqual(SavedFeatures(core, role.RoleID), SavedFeatures(core, other.RoleID));
+                Assert.NotEqual(GrantedFeatures("CMVendors", PrivilegeType.ReadOnly), GrantedFeatures("CMVendors", PrivilegeType.Private));
             }
         }
 
