@@ -8,11 +8,14 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class ComplianceTranslation : DatabaseObject
     {
-        [Key(true)]
         public int ComplianceTranslationID { get; set; }
 
         public string CultureType { get; set; }
 
+        /// <summary>
+        /// The resource's name, by which the text is found.
+        /// </summary>
+        [Key]
         public string ResourceString { get; set; }
 
         public string ResourceValue { get; set; }

@@ -18,6 +18,10 @@ namespace GalveTix.Compliance.Database.API
 
         public int? VendorID { get; set; }
 
+        public int ContractTypeID { get; set; }
+
+        public int ContractStatusID { get; set; }
+
         /// <summary>
         /// The day the contract ends, or null where it has no end.
         /// </summary>

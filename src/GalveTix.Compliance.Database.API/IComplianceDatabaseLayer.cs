@@ -151,6 +151,12 @@ namespace GalveTix.Compliance.Database.API
 
         SoftwareTitleActionInfoTable SoftwareTitleAction { get; }
 
+        PaymentScheduleDetailTable PaymentScheduleDetail { get; }
+
+        AssetContractPaymentScheduleTable AssetContractPaymentSchedule { get; }
+
+        SoftwareLicenseContractPaymentScheduleTable SoftwareLicenseContractPaymentSchedule { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

@@ -32,6 +32,9 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            SoftwareLicenseContractPaymentSchedule = new SoftwareLicenseContractPaymentScheduleTable(m_Session);
+            AssetContractPaymentSchedule = new AssetContractPaymentScheduleTable(m_Session);
+            PaymentScheduleDetail = new PaymentScheduleDetailTable(m_Session);
             SoftwareTitleAction = new SoftwareTitleActionInfoTable(m_Session);
             SoftwareTitleHierarchy = new SoftwareTitleHierarchyTable(m_Session);
             SoftwareTitleInstallerEvidence = new SoftwareTitleInstallerEvidenceTable(m_Session);
@@ -105,6 +108,12 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
+
+        public SoftwareLicenseContractPaymentScheduleTable SoftwareLicenseContractPaymentSchedule { get; private set; }
+
+        public AssetContractPaymentScheduleTable AssetContractPaymentSchedule { get; private set; }
+
+        public PaymentScheduleDetailTable PaymentScheduleDetail { get; private set; }
 
         public SoftwareTitleActionInfoTable SoftwareTitleAction { get; private set; }
 

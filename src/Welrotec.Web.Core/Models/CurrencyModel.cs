@@ -47,5 +47,27 @@ namespace Welrotec.Web.Core.Models
             target.Value = Value;
             target.CurrencyRateID = !Value.HasValue ? null : RateID ?? (defaultRate == null ? (int?)null : defaultRate());
         }
+
+        /// <summary>
+        /// Gives an amount without a currency rate the default rate.
+        /// </summary>
+        public void SetRateIDWithDefault(Func<int> defaultRate)
+        {
+            if (Value.HasValue && !RateID.HasValue && defaultRate != null)
+            {
+                RateID = defaultRate();
+            }
+        }
+
+        /// <summary>
+        /// Copies an amount and its currency rate to a row: an amount without a rate takes the default rate, and no
+        /// amount leaves no rate.
+        /// </summary>
+        public static void TransferCurrencyValues(Func<decimal?> getAmount, Func<int?> getRate, Action<decimal?> setAmount, Action<int?> setRate, Func<int> getDefaultRate)
+        {
+            decimal? amount = getAmount();
+            setAmount(amount);
+            setRate(!amount.HasValue ? null : getRate() ?? (getDefaultRate == null ? (int?)null : getDefaultRate()));
+        }
     }
 }

@@ -7,7 +7,6 @@ using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Core.Persistence;
 using Welrotec.Web.Data.ViewModels.PaymentSchedules;
-using Welrotec.Web.Data.ViewModels.PaymentSchedules.BusinessLogic;
 using Welrotec.Web.Logic.Services.SystemSettings;
 
 using GalveTix.Compliance.Database.API;

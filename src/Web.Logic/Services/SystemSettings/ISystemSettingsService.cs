@@ -56,5 +56,9 @@ namespace Welrotec.Web.Logic.Services.SystemSettings
         void SaveNewOptionalCookiesAdded();
 
         Func<int> GetDefaultCurrencyRateThunk();
+
+        DateTime ConvertToOperatorTimeZoneFromUTC(DateTime utcTime);
+
+        DateTime ConvertToServerTimeZoneFromLocal(DateTime localTime);
     }
 }

@@ -1,6 +1,10 @@
 namespace Welrotec.Web.Data.ViewModels.PaymentSchedules
 {
-    public class InstallmentDueListModel
+    /// <summary>
+    /// An installment as the list of installments due shows it.
+    /// </summary>
+    public class InstallmentDueListModel : InstallmentListModel
     {
+
     }
 }

@@ -1,6 +1,10 @@
 namespace Welrotec.Web.Data.ViewModels.PaymentSchedules
 {
-    public class PaymentScheduleHistoryListModel
+    /// <summary>
+    /// A change of a payment schedule, as its history lists it.
+    /// </summary>
+    public class PaymentScheduleHistoryListModel : ComplianceHistoryI18N
     {
+        public int PaymentScheduleID { get; set; }
     }
 }

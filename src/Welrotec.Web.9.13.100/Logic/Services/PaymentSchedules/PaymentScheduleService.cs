@@ -1,4 +1,3 @@
-using Welrotec.Web.Core.Data.Mappers;
 using Welrotec.Web.Data.ViewModels.PaymentSchedules;
 using GalveTix.Compliance.Database.API;
 using System.Collections.Generic;

@@ -7,9 +7,6 @@ using GalveTix.Compliance.Logic.Core.API;
 using GalveTix.Database.API;
 using Welrotec.Web.Core.Persistence;
 using Welrotec.Common.Logging;
-using Welrotec.Web.Data.ViewModels.SaasAssets;
-using Welrotec.Web.Core.Entities;
-using Welrotec.Web.Data.ViewModels.SaasLicenses;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels.PaymentSchedules;
@@ -112,7 +109,7 @@ namespace Welrotec.Web.Logic.Persistence
                 StartDate = paymentScheduleInfo.StartDate,
                 EndDate = paymentScheduleInfo.EndDate,
                 PeriodTypeID = paymentScheduleInfo.PeriodTypeID,
-                BuyoutCost = new Models.CurrencyModel(paymentScheduleInfo.BuyoutCost, paymentScheduleInfo.BuyoutCostRateID)
+                BuyoutCost = new CurrencyModel(paymentScheduleInfo.BuyoutCost, paymentScheduleInfo.BuyoutCostRateID)
             };
         }
 
