@@ -168,8 +168,8 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// The history of the payment schedules: their creation and last update, as their rows record them, and the
-        /// changes written to the history table.
+        /// The history of the payment schedules: their creation and last update, as their rows record them (an update
+        /// date within milliseconds of the creation date being the creation's own, the create taking the two one after the other), and the changes written to the history table.
         /// </summary>
         private static IEnumerable<PaymentScheduleHistoryListModel> PaymentScheduleHistory(XpoSession session)
         {
@@ -180,7 +180,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 {
                     rows.Add(new PaymentScheduleHistoryListModel { PaymentScheduleID = schedule.PaymentScheduleID, HistoryDate = schedule.CreationDate.Value, OperatorLogin = schedule.CreationUser, Action = "Created" });
                 }
-                if (schedule.UpdatedDate.HasValue && schedule.UpdatedDate > schedule.CreationDate)
+                if (schedule.UpdatedDate.HasValue && (!schedule.CreationDate.HasValue || schedule.UpdatedDate.Value - schedule.CreationDate.Value >= TimeSpan.FromMilliseconds(10)))
                 {
                     rows.Add(new PaymentScheduleHistoryListModel { PaymentScheduleID = schedule.PaymentScheduleID, HistoryDate = schedule.UpdatedDate.Value, OperatorLogin = schedule.UpdatedUser, Action = "Updated" });
                 }

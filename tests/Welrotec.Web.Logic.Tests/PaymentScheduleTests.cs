@@ -16,6 +16,72 @@ namespace Welrotec.Web.Logic.Tests
 {
     public class PaymentScheduleTests
     {
+        /// <summary>
+        /// The payment schedules service takes the contract service (issue 16), which is not in the build yet, so the
+        /// container cannot make it until the contracts are in.
+        /// </summary>
+        private const string c_NeedsContractService = "PaymentSchedulesService takes IContractService, which comes with the contracts (issue 16)";
+
+        [Fact(Skip = c_NeedsContractService)]
+        public void APaymentScheduleIsCreatedForItsContractAndEditedWithItsInstallmentsHistoryLicencesAndAssets()
+        {
+            using (WebHost.BeginRequest("admin", "CMLicenses_create", "CMLicenses_modify"))
+            {
+                var schedules = WebHost.Resolve<ILogic>().PaymentSchedules;
+                Contract contract = NewContract("Created schedule contract");
+                int[] licenseContracts = LicenseContracts(contract, "Created schedule licence A", "Created schedule licence B");
+                int[] assetContracts = AssetContracts(contract, "Created schedule asset A", "Created schedule asset B");
+                var create = new CreatePaymentScheduleModel();
+                schedules.SetupCreatePaymentScheduleModel(create, contract.ContractID);
+                create.PaymentScheduleName = "Created schedule";
+                create.NoOfInstallments = 4;
+                create.StartDate = new DateTime(2026, 1, 1);
+                int id = schedules.CreatePaymentSchedule(create);
+
+                PaymentScheduleEditModel schedule = schedules.GetPaymentScheduleForEdit(id);
+                schedule.Notes = "Renewed";
+                schedule.Licenses.Added.AddRange(licenseContracts);
+                schedule.Assets.Added.AddRange(assetContracts.Select(a => new PaymentScheduleAssetEditModel { AssetContractId = a }));
+                schedule.Installments = schedules.DeletePaymentScheduleLastInstallment(id, schedule.Installments);
+                Assert.Equal(3, schedules.GetPaymentScheduleInstallments(id, schedule.Installments).Count());
+                schedules.SavePaymentSchedule(schedule);
+
+                var noChanges = new ListChanges<int, PaymentScheduleInstallmentModel>();
+                Assert.Equal(new DateTime(2026, 9, 30), schedules.GetPaymentScheduleInstallments(id, noChanges).Max(i => i.PeriodEndDate));
+                Assert.Equal("Renewed", schedules.GetPaymentScheduleForEdit(id).Notes);
+                Assert.Equal(new DateTime(2026, 9, 30), schedules.GetPaymentScheduleForEdit(id).EndDate);
+                Assert.Equal(new[] { "Created schedule licence A", "Created schedule licence B" }, schedules.GetLicensesForPaymentSchedule(id, new ListChanges<int>()).Select(l => l.LicenseName).OrderBy(n => n));
+                Assert.Equal(new[] { "Created schedule asset A", "Created schedule asset B" }, schedules.GetAssetsForPaymentSchedule(id, new ListChanges<int, PaymentScheduleAssetEditModel>()).Select(a => a.Description).OrderBy(n => n));
+                Assert.Equal(new[] { "Created", "Updated" }, schedules.GetPaymentScheduleHistory(id).Select(h => h.Action));
+            }
+        }
+
+        [Fact(Skip = c_NeedsContractService)]
+        public void AnInstallmentIsSetUpAfterTheLastAndTheContractsLicencesAndAssetsAreFound()
+        {
+            using (WebHost.BeginRequest("admin", "CMLicenses_create", "CMLicenses_modify"))
+            {
+                var schedules = WebHost.Resolve<ILogic>().PaymentSchedules;
+                Contract contract = NewContract("Set up installment contract");
+                LicenseContracts(contract, "Found licence A", "Found licence B");
+                int[] assetContracts = AssetContracts(contract, "Found asset A", "Found asset B");
+                int id = ScheduleWithInstallments(contract, new DateTime(2027, 1, 1), 2);
+                var changes = new ListChanges<int, PaymentScheduleInstallmentModel>();
+                var assetChanges = new ListChanges<int, PaymentScheduleAssetEditModel>();
+                assetChanges.Added.Add(new PaymentScheduleAssetEditModel { AssetContractId = assetContracts[1], CoverageStartDate = new DateTime(2027, 2, 1) });
+
+                PaymentScheduleInstallmentEditModel next = schedules.SetupInstallmentEditModelForCreation(id, (int)PaymentScheduleFrequency.Every3Months, new DateTime(2027, 1, 1), changes);
+                PaymentScheduleAssetSearchModel[] assets = schedules.SearchForContractRelatedAssets("found asset", contract.ContractID).ToArray();
+
+                Assert.Equal(new DateTime(2027, 7, 1), next.InstallmentPeriodStartDate);
+                Assert.Equal(100m, next.BudgetedAmount.Value);
+                Assert.Equal(100m, schedules.GetPaymentScheduleInstallmentForEdit(InstallmentIDs(id).First(), id, changes).BudgetedAmount.Value);
+                Assert.Equal(new[] { "Found licence A" }, schedules.SearchForContractRelatedLicenses("licence a", contract.ContractID).Select(l => l.LicenseName));
+                Assert.Equal(new[] { "Found asset A", "Found asset B" }, assets.Select(a => a.Description));
+                Assert.Equal(new DateTime(2027, 2, 1), schedules.SetUpPaymentScheduleAssetEditModel(id, assets[1].AssetID, assetChanges).CoverageStartDate);
+            }
+        }
+
         [Fact]
         public void APaymentScheduleIsUpdatedWithItsInstallmentsLicencesAndAssetsAndLosesItsLastInstallment()
         {
@@ -97,6 +163,36 @@ namespace Welrotec.Web.Logic.Tests
             }
         }
 
+        [Fact(Skip = c_NeedsContractService)]
+        public void AScheduleIsLaidOutInInstallmentsOfItsFrequencyOverItsPeriod()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var schedules = WebHost.Resolve<ILogic>().PaymentSchedules;
+                Contract contract = NewContract("Laid out contract");
+                var quarterly = new CreatePaymentScheduleModel();
+                schedules.SetupCreatePaymentScheduleModel(quarterly, contract.ContractID);
+                quarterly.StartDate = new DateTime(2028, 1, 1);
+                quarterly.NoOfInstallments = 4;
+                var maintenance = new CreatePaymentScheduleModel();
+                schedules.SetupCreatePaymentScheduleModel(maintenance, contract.ContractID);
+                maintenance.PaymentScheduleTypeId = (int)PaymentScheduleType.MaintenanceAgreement;
+                maintenance.StartDate = new DateTime(2028, 1, 1);
+                maintenance.NoOfInstallments = 2;
+
+                var changes = new ListChanges<int, PaymentScheduleInstallmentModel>();
+                var quarters = schedules.GetPaymentScheduleInstallments(schedules.CreatePaymentSchedule(quarterly), changes).ToList();
+                int maintenanceID = schedules.CreatePaymentSchedule(maintenance);
+                var years = schedules.GetPaymentScheduleInstallments(maintenanceID, changes).ToList();
+
+                Assert.Equal(new DateTime?[] { new DateTime(2028, 1, 1), new DateTime(2028, 4, 1), new DateTime(2028, 7, 1), new DateTime(2028, 10, 1) }, quarters.Select(i => i.PeriodStartDate));
+                Assert.Equal(new DateTime?[] { new DateTime(2028, 3, 31), new DateTime(2028, 6, 30), new DateTime(2028, 9, 30), new DateTime(2028, 12, 31) }, quarters.Select(i => i.PeriodEndDate));
+                Assert.Equal(quarters.Select(i => i.PeriodStartDate), quarters.Select(i => i.DueDate));
+                Assert.Equal(new DateTime?[] { new DateTime(2028, 12, 31), new DateTime(2029, 12, 31) }, years.Select(i => i.DueDate));
+                Assert.Equal(new DateTime(2029, 12, 31), schedules.GetPaymentScheduleForEdit(maintenanceID).EndDate);
+            }
+        }
+
         [Fact]
         public void CompletingOrCancellingAnInstallmentTakesItOffTheInstallmentsDue()
         {
@@ -120,8 +216,13 @@ namespace Welrotec.Web.Logic.Tests
         /// </summary>
         private static int ScheduleWithInstallments(string contractName, DateTime start, int count)
         {
+            return ScheduleWithInstallments(NewContract(contractName), start, count);
+        }
+
+        private static int ScheduleWithInstallments(Contract contract, DateTime start, int count)
+        {
             var strategy = WebHost.Resolve<PaymentSchedulePersistenceStrategy>();
-            int id = NewSchedule(NewContract(contractName), contractName + " schedule");
+            int id = NewSchedule(contract, contract.ContractName + " schedule");
             PaymentScheduleEditModel schedule = strategy.Load(id);
             schedule.Installments.Added.AddRange(Quarters(id, start, count));
             strategy.Save(schedule);
