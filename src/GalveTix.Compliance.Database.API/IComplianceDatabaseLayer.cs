@@ -157,6 +157,12 @@ namespace GalveTix.Compliance.Database.API
 
         SiteTable Site { get; }
 
+        PaymentScheduleDetailTable PaymentScheduleDetail { get; }
+
+        AssetContractPaymentScheduleTable AssetContractPaymentSchedule { get; }
+
+        SoftwareLicenseContractPaymentScheduleTable SoftwareLicenseContractPaymentSchedule { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

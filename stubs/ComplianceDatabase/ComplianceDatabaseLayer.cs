@@ -35,6 +35,9 @@ namespace GalveTix.Compliance.Database.Impl.API
             Site = new SiteTable(m_Session);
             BeaconPolicy = new BeaconPolicyTable(m_Session);
             BeaconSiteSubnetMapping = new BeaconSiteSubnetMappingTable(m_Session);
+            SoftwareLicenseContractPaymentSchedule = new SoftwareLicenseContractPaymentScheduleTable(m_Session);
+            AssetContractPaymentSchedule = new AssetContractPaymentScheduleTable(m_Session);
+            PaymentScheduleDetail = new PaymentScheduleDetailTable(m_Session);
             SoftwareTitleAction = new SoftwareTitleActionInfoTable(m_Session);
             SoftwareTitleHierarchy = new SoftwareTitleHierarchyTable(m_Session);
             SoftwareTitleInstallerEvidence = new SoftwareTitleInstallerEvidenceTable(m_Session);
@@ -114,6 +117,12 @@ namespace GalveTix.Compliance.Database.Impl.API
         public BeaconPolicyTable BeaconPolicy { get; private set; }
 
         public BeaconSiteSubnetMappingTable BeaconSiteSubnetMapping { get; private set; }
+
+        public SoftwareLicenseContractPaymentScheduleTable SoftwareLicenseContractPaymentSchedule { get; private set; }
+
+        public AssetContractPaymentScheduleTable AssetContractPaymentSchedule { get; private set; }
+
+        public PaymentScheduleDetailTable PaymentScheduleDetail { get; private set; }
 
         public SoftwareTitleActionInfoTable SoftwareTitleAction { get; private set; }
 
