@@ -39,6 +39,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterPointsRules();
                 RegisterApplicationEdit();
                 RegisterComputers();
+                RegisterComputerRelations();
                 RegisterApplications();
                 RegisterApplicationRelations();
                 Seed(new XpoSession());

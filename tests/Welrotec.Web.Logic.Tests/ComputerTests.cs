@@ -84,5 +84,30 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("CORP", saved.Domain);
             }
         }
+
+        [Fact]
+        public void SeveralComputersAreUpdatedTogetherEachKeepingWhatTheEditLeftAlone()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var strategy = WebHost.Resolve<ComputerEditPersistenceStrategy>();
+                var ids = new[] { "Windows 10", "Linux" }.Select((os, i) =>
+                {
+                    ComputerPropertiesModel computer = strategy.LoadEmpty(1);
+                    computer.Name = "MULTI-PC" + i;
+                    computer.OperatingSystem = os;
+                    strategy.Save(computer);
+                    return computer.ComplianceComputerID;
+                }).ToArray();
+
+                ComputerPropertiesModel both = strategy.LoadMultiple(ids);
+                Assert.True(both.IsMultiEdit);
+                Assert.Null(both.OperatingSystem);
+                both.Domain = "BRANCH";
+                strategy.Save(both);
+
+                Assert.Equal(new[] { "MULTI-PC0:Windows 10:BRANCH", "MULTI-PC1:Linux:BRANCH" }, ids.Select(strategy.Load).Select(c => c.Name + ":" + c.OperatingSystem + ":" + c.Domain));
+            }
+        }
     }
 }
