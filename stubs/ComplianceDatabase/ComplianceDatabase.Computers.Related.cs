@@ -1,7 +1,8 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
 // stubs/ComplianceDatabase): the table functions of a computer's related lists (applications, applications
-// in its containers, containers, installer, file and WMI evidence, licences, virtual machines) and the
-// procedure that allocates a licence to a computer, each computing its answer from the stored rows.
+// in its containers, containers, the containers started from an image, installer, file and WMI evidence,
+// licences, virtual machines) and the procedure that allocates a licence to a computer, each computing its
+// answer from the stored rows.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,6 +59,22 @@ namespace GalveTix.Compliance.Database.Impl.API
                     ContainerName = c.ComputerName,
                     OperatingSystem = c.OperatingSystem,
                     ComplianceComputerStatusID = c.ComplianceComputerStatusID
+                }).ToList();
+            });
+
+            // The containers started from the image (argument 0), with the computers that host them.
+            XpoSession.RegisterTableFunction("dbo.Grid_ImageComputerContainersListModelByComputer", (session, args) =>
+            {
+                int id = ComputerID(args);
+                HashSet<int> ids = new HashSet<int>(session.Query<ComplianceComputerContainer>().Where(c => c.ImageComplianceComputerID == id).Select(c => c.ContainerComplianceComputerID));
+                Dictionary<int, string> names = session.Query<ComplianceComputer>().ToDictionary(c => c.ComplianceComputerID, c => c.ComputerName);
+                return session.Query<ComplianceComputer>().Where(c => ids.Contains(c.ComplianceComputerID)).OrderBy(c => c.ComputerName).ToList().Select(c => new ComputerImageContainersListModel
+                {
+                    ComplianceComputerID = c.ComplianceComputerID,
+                    ImageComplianceComputerID = id,
+                    ContainerName = c.ComputerName,
+                    HostComplianceComputerID = c.HostComplianceComputerIDNullable,
+                    HostName = c.HostComplianceComputerIDNullable.HasValue && names.ContainsKey(c.HostComplianceComputerIDNullable.Value) ? names[c.HostComplianceComputerIDNullable.Value] : null
                 }).ToList();
             });
 

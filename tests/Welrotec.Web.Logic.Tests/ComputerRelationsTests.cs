@@ -20,7 +20,7 @@ namespace Welrotec.Web.Logic.Tests
         private static readonly string[] s_Rights = { "CMApplications_create", "CMApplications_modify", "CMLicenses_create", "CMLicenses_modify" };
 
         [Fact]
-        public void AComputersApplicationsContainersAndTheirApplicationsAreListed()
+        public void AComputersApplicationsContainersAndTheirApplicationsAndAnImagesContainersAreListed()
         {
             using (WebHost.BeginRequest("admin", s_Rights))
             {
@@ -28,6 +28,8 @@ namespace Welrotec.Web.Logic.Tests
                 int host = NewComputer("APPS-HOST", 2);
                 ComplianceComputer[] containers = { new ComplianceComputer { ComputerName = "apps-box2", HostComplianceComputerIDNullable = host }, new ComplianceComputer { ComputerName = "apps-box1", HostComplianceComputerIDNullable = host } };
                 Store(containers);
+                int image = NewComputer("sha256:0123456789abcdef", 8);
+                Store(containers.Select(c => new ComplianceComputerContainer { ContainerComplianceComputerID = c.ComplianceComputerID, ImageComplianceComputerID = image }).ToArray());
                 int writer = NewApplication("Hosted Corp", "Hosted Writer", "1");
                 int sheet = NewApplication("Hosted Corp", "Hosted Sheet", "1");
                 Store(new InstalledSoftware { SoftwareTitleID = writer, ComplianceComputerID = host }, new InstalledSoftware { SoftwareTitleID = sheet, ComplianceComputerID = host },
@@ -35,6 +37,7 @@ namespace Welrotec.Web.Logic.Tests
 
                 Assert.Equal(new[] { "Hosted Corp Hosted Sheet 1", "Hosted Corp Hosted Writer 1" }, computers.GetApplications(host).Select(a => a.FullName));
                 Assert.Equal(new[] { "apps-box1", "apps-box2" }, computers.GetContainers(host).Select(c => c.ContainerName));
+                Assert.Equal(new[] { "apps-box1@APPS-HOST", "apps-box2@APPS-HOST" }, computers.GetImageContainers(image).Select(c => c.ContainerName + "@" + c.HostName));
                 Assert.Equal(new[] { "apps-box1:Hosted Corp Hosted Sheet 1" }, computers.GetContainerApplications(host).Select(a => a.ContainerName + ":" + a.FullName));
             }
         }
