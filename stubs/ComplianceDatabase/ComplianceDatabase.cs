@@ -40,6 +40,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterPointsRules();
                 RegisterApplicationEdit();
                 RegisterComputers();
+                RegisterComputerRelations();
                 RegisterApplications();
                 RegisterApplicationRelations();
                 RegisterSites();
