@@ -16,6 +16,8 @@ namespace GalveTix.Compliance.Database.API
 
         public int? SoftwareLicenseIDNullable { get; set; }
 
+        public int? ContractIDNullable { get; set; }
+
         public int? PurchaseOrderDetailIDNullable { get; set; }
 
         public int? SoftwareTitleIDNullable { get; set; }

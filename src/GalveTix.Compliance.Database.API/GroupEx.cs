@@ -22,6 +22,14 @@ namespace GalveTix.Compliance.Database.API
             GroupID = groupID;
         }
 
+        /// <summary>
+        /// A group given by its GroupExID.
+        /// </summary>
+        public GroupEx(string groupExID)
+        {
+            GroupExID = groupExID;
+        }
+
         [Key(true)]
         public int GroupID { get; set; }
 

@@ -151,6 +151,18 @@ namespace GalveTix.Compliance.Database.API
 
         SoftwareTitleActionInfoTable SoftwareTitleAction { get; }
 
+        ContractVendorTable ContractVendor { get; }
+
+        ContractUseRightTable ContractUseRight { get; }
+
+        ContractUseRightIBMTable ContractUseRightIBM { get; }
+
+        ContractStatusTable ContractStatus { get; }
+
+        ContractTypeInfoTable ContractTypeInfo { get; }
+
+        ComplianceResponsibilityTable ComplianceResponsibility { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

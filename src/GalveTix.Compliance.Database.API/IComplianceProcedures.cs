@@ -269,5 +269,40 @@ namespace GalveTix.Compliance.Database.API
         void ComplianceComputerChangeComputerTypeByComputerIDList(int[] complianceComputerIDs, int complianceComputerTypeID);
 
         VDICatalogCollection AccessedVDICatalogsGetByComplianceComputerID(int complianceComputerID);
+
+        /// <summary>
+        /// The assets covered by the contracts.
+        /// </summary>
+        AssetContractCollection AssetContractGetAllByManyContractID(int[] contractIDs);
+
+        /// <summary>
+        /// The payment schedules of the contracts that cover the assets.
+        /// </summary>
+        AssetContractPaymentScheduleCollection AssetContractPaymentScheduleGetAllByManyAssetID(int[] assetIDs);
+
+        /// <summary>
+        /// Takes the asset off the payment schedules of the contract.
+        /// </summary>
+        void AssetContractPaymentScheduleRemoveByAssetIDContractID(int assetID, int contractID);
+
+        /// <summary>
+        /// Takes the licence off the payment schedules of the contract.
+        /// </summary>
+        void SoftwareLicenseContractPaymentScheduleRemoveBySoftwareLicenseIDContractID(int softwareLicenseID, int contractID);
+
+        /// <summary>
+        /// Deletes the payment schedules with what is linked to them.
+        /// </summary>
+        void PaymentScheduleDeleteByManyPaymentScheduleID(int[] paymentScheduleIDs);
+
+        /// <summary>
+        /// Relates each purchase order line (the key) to the contract (the value).
+        /// </summary>
+        void PurchaseOrderDetailUpdateContract(Dictionary<int, int> contractIDsByPurchaseOrderDetailID);
+
+        /// <summary>
+        /// Unrelates each purchase order line (the key) from the contract (the value).
+        /// </summary>
+        void PurchaseOrderDetailRemoveContract(Dictionary<int, int> contractIDsByPurchaseOrderDetailID);
     }
 }

@@ -14,6 +14,11 @@ namespace GalveTix.Compliance.Database.API
 
         public int PurchaseOrderID { get; set; }
 
+        /// <summary>
+        /// The contract that the line is related to, if any.
+        /// </summary>
+        public int? ContractID { get; set; }
+
         public int PurchaseOrderDetailTypeID { get; set; }
 
         public string ItemDescription { get; set; }

@@ -8,6 +8,11 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class PurchaseProgram : DatabaseObject
     {
+        /// <summary>
+        /// The key that stands for the standard way of buying: no purchasing program.
+        /// </summary>
+        public const int Standard = 0;
+
         [Key]
         public int PurchaseProgramID { get; set; }
 

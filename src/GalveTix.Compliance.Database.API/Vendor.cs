@@ -9,6 +9,18 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class Vendor : DatabaseObject
     {
+        public Vendor()
+        {
+        }
+
+        /// <summary>
+        /// A vendor given by its ID.
+        /// </summary>
+        public Vendor(int vendorID)
+        {
+            VendorID = vendorID;
+        }
+
         [Key(true)]
         public int VendorID { get; set; }
 

@@ -31,6 +31,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 s_Created = true;
                 RegisterSettings();
                 RegisterVendors();
+                RegisterContracts();
                 RegisterEnterpriseGroups();
                 RegisterAccounts();
                 RegisterCustomProperties();

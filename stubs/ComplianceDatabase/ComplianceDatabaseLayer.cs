@@ -32,6 +32,12 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            ComplianceResponsibility = new ComplianceResponsibilityTable(m_Session);
+            ContractTypeInfo = new ContractTypeInfoTable(m_Session);
+            ContractStatus = new ContractStatusTable(m_Session);
+            ContractUseRightIBM = new ContractUseRightIBMTable(m_Session);
+            ContractUseRight = new ContractUseRightTable(m_Session);
+            ContractVendor = new ContractVendorTable(m_Session);
             SoftwareTitleAction = new SoftwareTitleActionInfoTable(m_Session);
             SoftwareTitleHierarchy = new SoftwareTitleHierarchyTable(m_Session);
             SoftwareTitleInstallerEvidence = new SoftwareTitleInstallerEvidenceTable(m_Session);
@@ -105,6 +111,18 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
+
+        public ComplianceResponsibilityTable ComplianceResponsibility { get; private set; }
+
+        public ContractTypeInfoTable ContractTypeInfo { get; private set; }
+
+        public ContractStatusTable ContractStatus { get; private set; }
+
+        public ContractUseRightIBMTable ContractUseRightIBM { get; private set; }
+
+        public ContractUseRightTable ContractUseRight { get; private set; }
+
+        public ContractVendorTable ContractVendor { get; private set; }
 
         public SoftwareTitleActionInfoTable SoftwareTitleAction { get; private set; }
 

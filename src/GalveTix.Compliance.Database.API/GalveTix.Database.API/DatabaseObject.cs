@@ -30,7 +30,9 @@ namespace GalveTix.Database.API
             Update = Updated,
             ModifiedNotProcessed = Updated,
             Delete = Deleted,
-            Create = Added
+            Create = Added,
+            Changed = Updated,
+            Removed = Deleted
         }
 
         private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();

@@ -52,5 +52,10 @@ namespace GalveTix.Compliance.Logic.Core.API
         void SoftwareTitleSetActionOnManySoftwareTitleIDs(int[] softwareTitleIDs, int softwareTitleActionID);
 
         TemplateUsageRightList TemplateUsageRightGetAll(TemplateApplication templateApplication, string filter, bool recommendedOnly);
+
+        /// <summary>
+        /// The types of contracts.
+        /// </summary>
+        ContractTypeInfoCollection ContractTypeGetAll();
     }
 }

@@ -14,6 +14,8 @@ namespace GalveTix.Compliance.Logic.Core.API
         /// <summary>
         /// The object may be changed: the same as <see cref="ReadWrite"/>.
         /// </summary>
-        Write = ReadWrite
+        Write = ReadWrite,
+
+        Manage = ReadWrite
     }
 }

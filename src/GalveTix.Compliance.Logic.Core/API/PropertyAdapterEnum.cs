@@ -20,7 +20,14 @@ namespace GalveTix.Compliance.Logic.Core.API
             LicenseRelatedDocuments,
             LicenseRelatedGroupAllocations,
             Application,
-            ApplicationRelatedLicenses
+            ApplicationRelatedLicenses,
+            Contract,
+            ContractRelatedAssets,
+            ContractRelatedDocuments,
+            ContractRelatedSoftwareLicenses,
+            ContractRelatedTermsAndConditions,
+            ContractRelatedUserResponsibility,
+            TermAndCondition
         }
     }
 }

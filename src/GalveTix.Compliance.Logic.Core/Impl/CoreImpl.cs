@@ -165,5 +165,10 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             }
             return result;
         }
+
+        public ContractTypeInfoCollection ContractTypeGetAll()
+        {
+            return DatabaseLayer.ContractTypeInfo.GetAll();
+        }
     }
 }

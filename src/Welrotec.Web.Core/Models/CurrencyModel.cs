@@ -47,5 +47,14 @@ namespace Welrotec.Web.Core.Models
             target.Value = Value;
             target.CurrencyRateID = !Value.HasValue ? null : RateID ?? (defaultRate == null ? (int?)null : defaultRate());
         }
+
+        /// <summary>
+        /// The currency rate of the amount: the model's, or the default rate where an amount is given without one;
+        /// none where there is no amount.
+        /// </summary>
+        public int? GetRateID(Func<int> defaultRate)
+        {
+            return !Value.HasValue ? null : RateID ?? (defaultRate == null ? (int?)null : defaultRate());
+        }
     }
 }

@@ -45,7 +45,7 @@ namespace Welrotec.Web.Core.Models
         {
         }
 
-        private GridQueryable(IQueryable<T> source, string searchText, Func<GridQueryable<T>, IQueryable<T>, IQueryable<T>> query, Action<GridQueryable<T>, IQueryable<T>, XpoSession, string> gridAction)
+        public GridQueryable(IQueryable<T> source, string searchText, Func<GridQueryable<T>, IQueryable<T>, IQueryable<T>> query, Action<GridQueryable<T>, IQueryable<T>, XpoSession, string> gridAction)
         {
             Ensure.ArgumentNotNull("source", source);
             Ensure.ArgumentNotNull("query", query);

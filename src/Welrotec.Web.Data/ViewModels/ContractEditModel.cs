@@ -1,10 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using Welrotec.Web.Core.Models;
+
 namespace Welrotec.Web.Data.ViewModels
 {
-    public class ContractEditModel
+    public class ContractEditModel : EditModelBase
     {
+        public ContractEditModel()
+        {
+            Assets = new ListChanges<int>();
+            Contract3rdPartyVendors = new ListChanges<int>();
+            DocumentChanges = new ListChanges<int, DocumentModel>();
+            Licenses = new ListChanges<int>();
+            PaymentSchedules = new ListChanges<int>();
+            Purchases = new ListChanges<int>();
+            Responsibilities = new ListChanges<int, ContractResponsibilitesEditModel>();
+            TermsConditions = new ListChanges<int, TermsConditionEditModel>();
+            Vendors = new ListChanges<int>();
+        }
+
+        /// <summary>
+        /// A model for editing the contracts with the keys together.
+        /// </summary>
+        public ContractEditModel(int[] keys)
+            : this()
+        {
+            Ids = keys;
+            IsMultiEdit = keys.Length > 1;
+        }
+
+        public ListChanges<int> Assets { get; set; }
+
+        public ListChanges<int> Contract3rdPartyVendors { get; set; }
+
+        public ListChanges<int, DocumentModel> DocumentChanges { get; set; }
+
+        public ListChanges<int> Licenses { get; set; }
+
+        public ListChanges<int> PaymentSchedules { get; set; }
+
+        public ListChanges<int> Purchases { get; set; }
+
+        public ListChanges<int, ContractResponsibilitesEditModel> Responsibilities { get; set; }
+
+        public ListChanges<int, TermsConditionEditModel> TermsConditions { get; set; }
+
+        /// <summary>
+        /// The additional vendors of the contract.
+        /// </summary>
+        public ListChanges<int> Vendors { get; set; }
+
+        [Key]
+        public int ContractId { get; set; }
+
+        public int[] Ids { get; set; }
+
+        public bool IsMultiEdit { get; set; }
+
+        public bool IsReadOnly { get; set; }
+
+        public StringWithKey<int> ContractType { get; set; }
+
+        public string ContractNo { get; set; }
+
+        public string Description { get; set; }
+
+        public StringWithKey<int> Status { get; set; }
+
+        public StringWithKey<int> PurchaseProgram { get; set; }
+
+        public int? InitialPlatformQuantity { get; set; }
+
+        public int? SystemsLevel { get; set; }
+
+        public int? ServersLevel { get; set; }
+
+        public int? ApplicationLevel { get; set; }
+
+        public ContractEditModel_General General { get; set; } = new ContractEditModel_General();
+
+        public string ReplacedContractBy { get; set; }
+
+        public bool NeverExpires { get; set; }
+
+        /// <summary>
+        /// Whether the contract is evergreen: it runs on without an expiry date.
+        /// </summary>
+        public bool Evergreen { get; set; }
+
+        public DateTime? StartDate { get; set; }
+
+        public DateTime? NextRenewalDate { get; set; }
+
+        public DateTime? ExpiryDate { get; set; }
+
+        public DateTime? ReviewDate { get; set; }
+
+        public DateTime? LastRenewedDate { get; set; }
+
+        public CurrencyModel GlobalAmount { get; set; } = new CurrencyModel();
+
+        public CurrencyModel MonthlyAmount { get; set; } = new CurrencyModel();
+
+        public string Comments { get; set; }
+
+        public ContractEditModel_Ownership Ownership { get; set; } = new ContractEditModel_Ownership();
+
+        public string CategoryGroupExID { get; set; }
+
+        public string CategoryPath { get; set; }
+
+        public string CreatedBy { get; set; }
+
+        public DateTime? CreationDate { get; set; }
+
+        public string LastUpdatedBy { get; set; }
+
+        public DateTime? LastUpdatedDate { get; set; }
+
+        public ContractEditModel_UseRights UseRights { get; set; } = new ContractEditModel_UseRights();
+
+        public List<NotificationModel> Notifications { get; set; } = new List<NotificationModel>();
+
+        /// <summary>
+        /// The parts of the contract (such as "Licenses", "Assets", "PurchaseProgram") that the edit page shows for
+        /// the contract's type; null where it shows all.
+        /// </summary>
+        public IList<string> AvailableTags { get; set; }
+
         /// <summary>
         /// The contract types whose custom properties the model shows, where the custom property wizard lays them out.
         /// </summary>
         public int[] SelectedContractTypeIDsForCPW { get; set; }
+
+        /// <summary>
+        /// Whether the edit page shows the part of the contract.
+        /// </summary>
+        public bool IsTagAvailable(string tag)
+        {
+            return AvailableTags == null || AvailableTags.Contains(tag);
+        }
+
+        /// <summary>
+        /// Shows a contract that never expires as evergreen.
+        /// </summary>
+        public void SetEvergreen()
+        {
+            Evergreen = NeverExpires;
+        }
+
+        /// <summary>
+        /// Whether the contract never expires, as the edit set it either way.
+        /// </summary>
+        public bool GetNeverExpires()
+        {
+            return HasPropertyChanged("Evergreen") ? Evergreen : NeverExpires;
+        }
     }
 }

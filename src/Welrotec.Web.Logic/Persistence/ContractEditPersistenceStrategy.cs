@@ -8,8 +8,6 @@ using DevExpress.Xpo;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Core.Persistence;
-using Welrotec.Web.Data.Entities;
-using Welrotec.Web.Data.Entities.Persistent;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Services.Contracts;
 using Welrotec.Web.Logic.Services.EnterpriseGroups;

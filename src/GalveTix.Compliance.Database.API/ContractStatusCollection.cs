@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// Statuses of contracts.
+    /// </summary>
+    public class ContractStatusCollection : List<ContractStatus>
+    {
+    }
+}
