@@ -27,7 +27,6 @@ namespace Welrotec.Web.Data.ViewModels
             : this()
         {
             Ids = keys;
-            IsMultiEdit = keys.Length > 1;
         }
 
         public ListChanges<int> Assets { get; set; }
@@ -56,7 +55,14 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int[] Ids { get; set; }
 
-        public bool IsMultiEdit { get; set; }
+        /// <summary>
+        /// Whether the model edits several contracts together; it follows the keys, so that a consolidation of the
+        /// contracts' models leaves it as it is.
+        /// </summary>
+        public bool IsMultiEdit
+        {
+            get { return Ids != null && Ids.Length > 1; }
+        }
 
         public bool IsReadOnly { get; set; }
 
