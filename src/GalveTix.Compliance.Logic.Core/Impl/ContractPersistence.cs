@@ -146,8 +146,13 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 }
                 DeleteAll(m_Session.Query<ContractVendor>().Where(r => r.ContractID == contractID));
                 DeleteAll(m_Session.Query<ContractPropertyValue>().Where(r => r.ContractID == contractID));
+                DeleteAll(m_Session.Query<ContractUseRight>().Where(r => r.ContractID == contractID));
                 DeleteAll(m_Session.Query<ContractUseRightIBM>().Where(r => r.ContractID == contractID));
+                var licenseLinkIDs = new HashSet<int>(m_Session.Query<SoftwareLicenseContract>().Where(r => r.ContractID == contractID).Select(r => r.SoftwareLicenseContractID));
+                DeleteAll(m_Session.Query<SoftwareLicenseContractPaymentSchedule>().Where(r => licenseLinkIDs.Contains(r.SoftwareLicenseContractID)));
                 DeleteAll(m_Session.Query<SoftwareLicenseContract>().Where(r => r.ContractID == contractID));
+                var assetLinkIDs = new HashSet<int>(m_Session.Query<AssetContract>().Where(r => r.ContractID == contractID).Select(r => r.AssetContractID));
+                DeleteAll(m_Session.Query<AssetContractPaymentSchedule>().Where(r => assetLinkIDs.Contains(r.AssetContractID)));
                 DeleteAll(m_Session.Query<AssetContract>().Where(r => r.ContractID == contractID));
                 DeleteAll(m_Session.Query<ComplianceResponsibility>().Where(r => r.ContractID == contractID));
                 DeleteAll(m_Session.Query<TermAndCondition>().Where(r => r.ContractID == contractID));
@@ -333,6 +338,8 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                     List<AssetContract> stored = m_Session.Query<AssetContract>().Where(r => r.ContractID == contractID && r.AssetID == info.AssetID).ToList();
                     if (info.ModifyState == DatabaseObject.ModifyStates.Deleted)
                     {
+                        var linkIDs = new HashSet<int>(stored.Select(r => r.AssetContractID));
+                        DeleteAll(m_Session.Query<AssetContractPaymentSchedule>().Where(r => linkIDs.Contains(r.AssetContractID)));
                         DeleteAll(stored);
                     }
                     else if (info.ModifyState == DatabaseObject.ModifyStates.Added && !stored.Any())
