@@ -26,7 +26,7 @@ namespace Welrotec.Web.Logic.Tests
                 contracts.SaveContract(support);
                 contracts.SaveContract(lease);
 
-                Assert.Equal(new[] { "Listed Support", "Listed Lease" }, contracts.GetAllContracts().Where(c => c.ContractNo.StartsWith("LS-")).Select(c => c.ContractName));
+                Assert.Equal(new[] { "Listed Support", "Listed Lease" }, contracts.GetAllContracts().Where(c => c.ContractID == support.ContractId || c.ContractID == lease.ContractId).Select(c => c.ContractName));
                 Assert.Equal("General", contracts.GetAllContracts().Single(c => c.ContractID == lease.ContractId).ContractType);
                 Assert.Contains(contracts.GetAllContractsWithExpiringTermsConditions(30), c => c.ContractID == support.ContractId && c.TermsConditionDescription == "Notice period");
                 Assert.Equal(new[] { "Notice period" }, contracts.GetExpiringTermsConditionsForContract(support.ContractId, 30).Select(t => t.TermsConditionDescription));
