@@ -95,7 +95,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                     ContractId = p.ContractID,
                     ContractName = contract == null ? null : contract.ContractName,
                     ContractTypeID = contract == null ? 0 : contract.ContractTypeID,
-                    ContractStatusID = contract == null ? 0 : contract.ContractStatusID,
+                    ContractStatusID = contract == null ? 0 : contract.ContractStatusID ?? 0,
                     IncludeNewAssetsAndLicenses = p.IncludeNewAssetsAndLicenses,
                     Comment = p.Comment,
                     CreationUser = p.CreationUser,

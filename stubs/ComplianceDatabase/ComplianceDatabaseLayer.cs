@@ -38,6 +38,12 @@ namespace GalveTix.Compliance.Database.Impl.API
             SoftwareLicenseContractPaymentSchedule = new SoftwareLicenseContractPaymentScheduleTable(m_Session);
             AssetContractPaymentSchedule = new AssetContractPaymentScheduleTable(m_Session);
             PaymentScheduleDetail = new PaymentScheduleDetailTable(m_Session);
+            ComplianceResponsibility = new ComplianceResponsibilityTable(m_Session);
+            ContractTypeInfo = new ContractTypeInfoTable(m_Session);
+            ContractStatus = new ContractStatusTable(m_Session);
+            ContractUseRightIBM = new ContractUseRightIBMTable(m_Session);
+            ContractUseRight = new ContractUseRightTable(m_Session);
+            ContractVendor = new ContractVendorTable(m_Session);
             SoftwareTitleAction = new SoftwareTitleActionInfoTable(m_Session);
             SoftwareTitleHierarchy = new SoftwareTitleHierarchyTable(m_Session);
             SoftwareTitleInstallerEvidence = new SoftwareTitleInstallerEvidenceTable(m_Session);
@@ -123,6 +129,18 @@ namespace GalveTix.Compliance.Database.Impl.API
         public AssetContractPaymentScheduleTable AssetContractPaymentSchedule { get; private set; }
 
         public PaymentScheduleDetailTable PaymentScheduleDetail { get; private set; }
+
+        public ComplianceResponsibilityTable ComplianceResponsibility { get; private set; }
+
+        public ContractTypeInfoTable ContractTypeInfo { get; private set; }
+
+        public ContractStatusTable ContractStatus { get; private set; }
+
+        public ContractUseRightIBMTable ContractUseRightIBM { get; private set; }
+
+        public ContractUseRightTable ContractUseRight { get; private set; }
+
+        public ContractVendorTable ContractVendor { get; private set; }
 
         public SoftwareTitleActionInfoTable SoftwareTitleAction { get; private set; }
 

@@ -16,13 +16,7 @@ namespace Welrotec.Web.Logic.Tests
 {
     public class PaymentScheduleTests
     {
-        /// <summary>
-        /// The payment schedules service takes the contract service (issue 16), which is not in the build yet, so the
-        /// container cannot make it until the contracts are in.
-        /// </summary>
-        private const string c_NeedsContractService = "PaymentSchedulesService takes IContractService, which comes with the contracts (issue 16)";
-
-        [Fact(Skip = c_NeedsContractService)]
+        [Fact]
         public void APaymentScheduleIsCreatedForItsContractAndEditedWithItsInstallmentsHistoryLicencesAndAssets()
         {
             using (WebHost.BeginRequest("admin", "CMLicenses_create", "CMLicenses_modify"))
@@ -56,7 +50,7 @@ namespace Welrotec.Web.Logic.Tests
             }
         }
 
-        [Fact(Skip = c_NeedsContractService)]
+        [Fact]
         public void AnInstallmentIsSetUpAfterTheLastAndTheContractsLicencesAndAssetsAreFound()
         {
             using (WebHost.BeginRequest("admin", "CMLicenses_create", "CMLicenses_modify"))
@@ -163,7 +157,7 @@ namespace Welrotec.Web.Logic.Tests
             }
         }
 
-        [Fact(Skip = c_NeedsContractService)]
+        [Fact]
         public void AScheduleIsLaidOutInInstallmentsOfItsFrequencyOverItsPeriod()
         {
             using (WebHost.BeginRequest("admin"))

@@ -69,5 +69,14 @@ namespace Welrotec.Web.Core.Models
             setAmount(amount);
             setRate(!amount.HasValue ? null : getRate() ?? (getDefaultRate == null ? (int?)null : getDefaultRate()));
         }
+
+        /// <summary>
+        /// The currency rate of the amount: the model's, or the default rate where an amount is given without one;
+        /// none where there is no amount.
+        /// </summary>
+        public int? GetRateID(Func<int> defaultRate)
+        {
+            return !Value.HasValue ? null : RateID ?? (defaultRate == null ? (int?)null : defaultRate());
+        }
     }
 }
