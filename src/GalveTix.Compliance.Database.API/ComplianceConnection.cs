@@ -1,3 +1,4 @@
+using System;
 using DevExpress.Xpo;
 using GalveTix.Database.API;
 
@@ -17,5 +18,21 @@ namespace GalveTix.Compliance.Database.API
         public string ConnectionType { get; set; }
 
         public string ConnectionString { get; set; }
+
+        /// <summary>
+        /// The inventory source that the connection reads, such as "Welrotec SaaS Manager".
+        /// </summary>
+        public string SourceType { get; set; }
+
+        public bool Enabled { get; set; }
+
+        /// <summary>
+        /// Whether a connection is the inventory manager's own: the local connection to its database, which the
+        /// product creates and keeps itself.
+        /// </summary>
+        public static bool IsIMConnection(bool isRemote, string connectionName, string sourceType)
+        {
+            return !isRemote && String.Equals(sourceType, "GalveTix", StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

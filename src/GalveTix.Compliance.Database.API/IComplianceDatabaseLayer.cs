@@ -81,6 +81,11 @@ namespace GalveTix.Compliance.Database.API
         void Execute(string procedureName, params DatabaseParameter[] parameters);
 
         /// <summary>
+        /// Stores a row of any table.
+        /// </summary>
+        void Save(object row);
+
+        /// <summary>
         /// Begins a transaction on the layer's session.
         /// </summary>
         void BeginTransaction();
@@ -150,6 +155,16 @@ namespace GalveTix.Compliance.Database.API
         SoftwareTitleHierarchyTable SoftwareTitleHierarchy { get; }
 
         SoftwareTitleActionInfoTable SoftwareTitleAction { get; }
+
+        TaskExecutionStatusTable TaskExecutionStatus { get; }
+
+        ComplianceSettingTable ComplianceSetting { get; }
+
+        ComplianceConnectionTable ComplianceConnection { get; }
+
+        BatchProcessExecutionDataTable BatchProcessExecutionData { get; }
+
+        ComplianceConnectionParameterTable ComplianceConnectionParameter { get; }
 
         /// <summary>
         /// The session that this layer shares with its callers.

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using GalveTix.Database.API;
 
@@ -8,6 +9,21 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public interface IComplianceProcedures
     {
+        /// <summary>
+        /// The beacon that ran a business import task execution.
+        /// </summary>
+        Beacon BeaconGetByBusinessImportExecutionStatusID(int taskExecutionStatusID);
+
+        /// <summary>
+        /// The latest execution of a batch process type that the operator requested; null where there is none.
+        /// </summary>
+        BatchProcessExecution GetMostRecentBatchProcessExecutionForOperatorLogin(string operatorLogin, int batchProcessTypeID);
+
+        /// <summary>
+        /// What a purchase order import that the operator ran in the period changed, and the alerts that it raised.
+        /// </summary>
+        PurchaseOrderImportSummary GetPurchaseOrderImportSummary(DateTime importStartTime, DateTime importEndTime, string operatorLogin);
+
         /// <summary>
         /// Removes the shutdown messages whose expiry date has passed and returns the others.
         /// </summary>

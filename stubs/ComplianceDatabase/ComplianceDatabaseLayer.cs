@@ -32,6 +32,11 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            ComplianceConnectionParameter = new ComplianceConnectionParameterTable(m_Session);
+            BatchProcessExecutionData = new BatchProcessExecutionDataTable(m_Session);
+            ComplianceConnection = new ComplianceConnectionTable(m_Session);
+            ComplianceSetting = new ComplianceSettingTable(m_Session);
+            TaskExecutionStatus = new TaskExecutionStatusTable(m_Session);
             SoftwareTitleAction = new SoftwareTitleActionInfoTable(m_Session);
             SoftwareTitleHierarchy = new SoftwareTitleHierarchyTable(m_Session);
             SoftwareTitleInstallerEvidence = new SoftwareTitleInstallerEvidenceTable(m_Session);
@@ -105,6 +110,16 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
+
+        public ComplianceConnectionParameterTable ComplianceConnectionParameter { get; private set; }
+
+        public BatchProcessExecutionDataTable BatchProcessExecutionData { get; private set; }
+
+        public ComplianceConnectionTable ComplianceConnection { get; private set; }
+
+        public ComplianceSettingTable ComplianceSetting { get; private set; }
+
+        public TaskExecutionStatusTable TaskExecutionStatus { get; private set; }
 
         public SoftwareTitleActionInfoTable SoftwareTitleAction { get; private set; }
 
@@ -219,6 +234,11 @@ namespace GalveTix.Compliance.Database.Impl.API
         public void BeginTransaction()
         {
             m_Session.BeginTransaction();
+        }
+
+        public void Save(object row)
+        {
+            m_Session.Save(row);
         }
 
         public void CommitTransaction()

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using DevExpress.Data.Filtering;
+using DevExpress.Xpo.DB;
 using DevExpress.Xpo.Metadata;
 
 namespace DevExpress.Xpo
@@ -200,6 +201,15 @@ namespace DevExpress.Xpo
         /// store holds no procedures: a session over a database with procedures overrides this.
         /// </summary>
         public virtual object ExecuteSprocParametrized(string sprocName, params DevExpress.Xpo.DB.SprocParameter[] parameters)
+        {
+            throw new NotSupportedException(sprocName);
+        }
+
+        /// <summary>
+        /// Runs a stored procedure with the parameters' values. The in-memory store holds no procedures: a
+        /// session over a database with procedures overrides this.
+        /// </summary>
+        public virtual SelectedData ExecuteSproc(string sprocName, params OperandValue[] parameters)
         {
             throw new NotSupportedException(sprocName);
         }

@@ -14,6 +14,11 @@ namespace Welrotec.Web.Core.Configuration
         DateTime ConvertToOperatorTimeZoneFromLocal(DateTime localTime);
 
         /// <summary>
+        /// A UTC time as a time in the operator's time zone.
+        /// </summary>
+        DateTime ConvertToOperatorTimeZoneFromUTC(DateTime utcTime);
+
+        /// <summary>
         /// The ID of the operator's time zone, else of the tenant's.
         /// </summary>
         string GetOperatorTenantDefaultTimezoneID();

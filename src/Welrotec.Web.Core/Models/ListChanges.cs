@@ -7,33 +7,11 @@ using System.Xml.Linq;
 namespace Welrotec.Web.Core.Models
 {
     /// <summary>
-    /// The keys that an edit added to a related list and removed from it.
+    /// The keys that an edit added to a related list and removed from it: a list of changes whose rows are the keys.
     /// </summary>
     /// <typeparam name="T">The type of the keys.</typeparam>
-    public class ListChanges<T>
+    public class ListChanges<T> : ListChanges<T, T>
     {
-        public ListChanges()
-        {
-            Added = new List<T>();
-            Removed = new List<T>();
-        }
-
-        public List<T> Added { get; set; }
-
-        public List<T> Removed { get; set; }
-
-        public bool HasChanges()
-        {
-            return Added.Any() || Removed.Any();
-        }
-
-        /// <summary>
-        /// The keys added and removed.
-        /// </summary>
-        public List<T> GetAll()
-        {
-            return Added.Concat(Removed).ToList();
-        }
     }
 
     /// <summary>
@@ -71,7 +49,8 @@ namespace Welrotec.Web.Core.Models
 
         /// <summary>
         /// The changes as an XML document, for a table function that shows the rows with them: the
-        /// public properties of each row as attributes of an <c>added</c>, <c>updated</c> or <c>removed</c> element.
+        /// public properties of each row as attributes of an <c>added</c>, <c>updated</c> or <c>removed</c> element
+        /// (a key row as the element's text).
         /// </summary>
         public string ToXml()
         {
@@ -84,6 +63,10 @@ namespace Welrotec.Web.Core.Models
 
         private static XElement ToXml(string change, TModel row)
         {
+            if (Conversion.IsPrimitiveType(typeof(TModel)))
+            {
+                return new XElement(change, Convert.ToString(row, CultureInfo.InvariantCulture));
+            }
             return new XElement(change, typeof(TModel).GetProperties()
                 .Select(p => new { p.Name, Value = p.GetValue(row) })
                 .Where(p => p.Value != null && (p.Value is string || p.Value.GetType().IsValueType))

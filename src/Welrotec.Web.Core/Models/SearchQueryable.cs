@@ -12,12 +12,23 @@ namespace Welrotec.Web.Core.Models
     {
         private readonly IQueryable<T> m_Query;
         private readonly string m_SearchText;
+        private readonly string[] m_SearchProperties;
 
         public SearchQueryable(IQueryable<T> query, string searchText)
         {
             Ensure.ArgumentNotNull("query", query);
             m_Query = query;
             m_SearchText = searchText;
+        }
+
+        /// <summary>
+        /// The rows of a query whose named text values contain the search text (all rows where it is empty).
+        /// </summary>
+        /// <param name="searchProperties">The names of the properties searched.</param>
+        public SearchQueryable(IQueryable<T> query, string searchText, params string[] searchProperties)
+            : this(query, searchText)
+        {
+            m_SearchProperties = searchProperties;
         }
 
         /// <summary>
@@ -35,7 +46,9 @@ namespace Welrotec.Web.Core.Models
             {
                 return m_Query.GetEnumerator();
             }
-            var textProperties = typeof(T).GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanRead).ToList();
+            var textProperties = typeof(T).GetProperties()
+                .Where(p => p.PropertyType == typeof(string) && p.CanRead && (m_SearchProperties == null || m_SearchProperties.Contains(p.Name)))
+                .ToList();
             string searchText = m_SearchText.Trim();
             return m_Query.AsEnumerable()
                 .Where(row => textProperties.Any(p => ((string)p.GetValue(row) ?? String.Empty).IndexOf(searchText, StringComparison.CurrentCultureIgnoreCase) >= 0))

@@ -3,6 +3,7 @@ namespace Welrotec.Web.Data.ViewModels.DataFeeds
     public enum PurchaseOrderFormatType
     {
         Standard,
-        PurchaseOrderFormatOptionalFields
+        PurchaseOrderFormatOptionalFields,
+        IBM
     }
 }

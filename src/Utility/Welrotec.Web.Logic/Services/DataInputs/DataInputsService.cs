@@ -1,14 +1,12 @@
 namespace Welrotec.Web.Logic.Services.DataInputs
 {
     using Welrotec.Broker.Connections;
-    using Welrotec.Common.Logic.AccessControl;
     using Welrotec.Web.Core;
     using Welrotec.Web.Core.Caching;
     using Welrotec.Web.Data.ViewModels;
     using Welrotec.Web.Data.ViewModels.DataFeeds;
     using Welrotec.Web.Data.ViewModels.LicensingSettings;
     using Welrotec.Web.Logic.Services.BatchProcesses;
-    using Welrotec.Web.Logic.Services.DbMetadata;
     using Welrotec.Web.Logic.Services.SystemSettings;
     using GalveTix.Compliance.Database.API;
     using GalveTix.Compliance.Database.Impl;
