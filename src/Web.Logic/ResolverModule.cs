@@ -94,6 +94,8 @@ namespace Welrotec.Web.Logic
                 .InstancePerDependency()
                 .OnRelease(l => l.Dispose());
 
+            builder.Register(c => GalveTix.Compliance.Database.Impl.InventoryDatabaseFactory.Create()).As<IInventoryDatabaseSession>().InstancePerLifetimeScope();
+            builder.RegisterType<GalveTix.Compliance.Logic.Core.Impl.BeaconPolicyLogic>().As<GalveTix.Compliance.Logic.Core.Impl.IBeaconPolicyLogic>();
             builder.Register(c => Welrotec.BatchProcessing.Database.BatchProcessingDatabaseLayerFactory.Create())
                 .As<Welrotec.BatchProcessing.Database.API.IBatchProcessingDatabaseLayer>()
                 .InstancePerLifetimeScope()

@@ -61,6 +61,14 @@ namespace Welrotec.Web.Core.Models
             return changes.ToString(SaveOptions.DisableFormatting);
         }
 
+        /// <summary>
+        /// The changes as an XML document, as <see cref="ToXml()"/> gives them.
+        /// </summary>
+        public override string ToString()
+        {
+            return ToXml();
+        }
+
         private static XElement ToXml(string change, TModel row)
         {
             if (Conversion.IsPrimitiveType(typeof(TModel)))
