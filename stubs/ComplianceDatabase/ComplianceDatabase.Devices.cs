@@ -9,6 +9,7 @@ using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using GalveTix.Compliance.Database.API;
+using GalveTix.Compliance.Database.Impl.Inventory;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
@@ -40,18 +41,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterTableFunction("dbo.Tree_DeviceTreeModel", (session, args) => DeviceTree(session, Convert.ToInt32(args[0]),
                 args.Length > 1 ? XmlText(args[1]) : null, args.Length > 2 ? XmlText(args[2]) : null, args.Length > 3 ? (bool)args[3] : true));
 
-            XpoSession.RegisterProcedure("dbo.DeleteComputerByIds", (session, args) =>
-            {
-                var ids = new HashSet<int>(((string)args[0] ?? String.Empty).Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(id => Int32.Parse(id, CultureInfo.InvariantCulture)));
-                var rows = session.Query<DeviceEvidenceHardwareListModel>().Where(r => ids.Contains(r.ComputerId)).Cast<object>()
-                    .Concat(session.Query<DeviceEvidenceSoftwareListModel>().Where(r => ids.Contains(r.ComputerId)))
-                    .Concat(session.Query<DeviceEvidenceFileListModel>().Where(r => ids.Contains(r.ComputerId)))
-                    .Concat(session.Query<DeviceEvidenceOracleListModel>().Where(r => ids.Contains(r.ComputerId)))
-                    .Concat(session.Query<DeviceEvidenceReportedOnModel>().Where(r => ids.Contains(r.ComputerID)))
-                    .ToList();
-                rows.ForEach(session.Delete);
-                return null;
-            });
+            RegisterInventoryEvidence();
 
             XpoSession.RegisterTableFunction("dbo.List_ClusterHosts", (session, args) =>
                 HostRows(session, ClusterHostIDs(session, Convert.ToInt32(args[0]), (ListChanges<int>)args[1])));
@@ -80,6 +70,68 @@ namespace GalveTix.Compliance.Database.Impl.API
                 ClusterAffinity(session, XmlText(args[0]), XmlText(args[1]), Convert.ToInt32(args[2]), (bool)args[3]));
             XpoSession.RegisterTableFunction("dbo.Tree_VirtualComputers", (session, args) =>
                 VirtualComputers(session, XmlText(args[0]), (bool)args[1], (bool)args[2], (bool)args[3], (bool)args[4]));
+        }
+
+        /// <summary>
+        /// The views of the inventory manager's database over the inventory that its computers report, and its
+        /// procedure that deletes computers with their inventory.
+        /// </summary>
+        private static void RegisterInventoryEvidence()
+        {
+            XpoSession.RegisterView(session => session.Query<InventoryComputer>().Select(c => new DeviceEvidenceReportedOnModel
+            {
+                ComputerID = c.ComputerID,
+                HardwareReportDate = c.HardwareReportDate,
+                SoftwareReportDate = c.SoftwareReportDate
+            }));
+            XpoSession.RegisterView(session => session.Query<InventoryHardwareObject>().Select(h => new DeviceEvidenceHardwareListModel
+            {
+                ComputerId = h.ComputerID,
+                HardwareObjectID = h.HardwareObjectID,
+                ClassName = h.ClassName,
+                Name = h.Name
+            }));
+            XpoSession.RegisterView(session => session.Query<InventoryHardwareProperty>().Select(p => new DeviceEvidenceHardwareClassDetails
+            {
+                HardwareObjectID = p.HardwareObjectID,
+                PropertyName = p.PropertyName,
+                PropertyValue = p.PropertyValue
+            }));
+            XpoSession.RegisterView(session => session.Query<InventoryInstalledSoftware>().Select(i => new DeviceEvidenceSoftwareListModel
+            {
+                ComputerId = i.ComputerID,
+                Publisher = i.Publisher,
+                Name = i.Name,
+                Version = i.Version
+            }));
+            XpoSession.RegisterView(session => session.Query<InventoryFileEvidence>().Select(f => new DeviceEvidenceFileListModel
+            {
+                ComputerId = f.ComputerID,
+                FileName = f.FileName,
+                Path = f.Path,
+                Version = f.Version
+            }));
+            XpoSession.RegisterView(session => session.Query<InventoryOracleInstance>().Select(o => new DeviceEvidenceOracleListModel
+            {
+                ComputerId = o.ComputerID,
+                InstanceName = o.InstanceName,
+                Version = o.Version,
+                Edition = o.Edition
+            }));
+            XpoSession.RegisterProcedure("dbo.DeleteComputerByIds", (session, args) =>
+            {
+                var ids = new HashSet<int>(((string)args[0] ?? String.Empty).Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(id => Int32.Parse(id, CultureInfo.InvariantCulture)));
+                var hardwareObjects = new HashSet<int>(session.Query<InventoryHardwareObject>().Where(h => ids.Contains(h.ComputerID)).Select(h => h.HardwareObjectID));
+                var rows = session.Query<InventoryComputer>().Where(c => ids.Contains(c.ComputerID)).Cast<object>()
+                    .Concat(session.Query<InventoryHardwareObject>().Where(h => ids.Contains(h.ComputerID)))
+                    .Concat(session.Query<InventoryHardwareProperty>().Where(p => hardwareObjects.Contains(p.HardwareObjectID)))
+                    .Concat(session.Query<InventoryInstalledSoftware>().Where(i => ids.Contains(i.ComputerID)))
+                    .Concat(session.Query<InventoryFileEvidence>().Where(f => ids.Contains(f.ComputerID)))
+                    .Concat(session.Query<InventoryOracleInstance>().Where(o => ids.Contains(o.ComputerID)))
+                    .ToList();
+                rows.ForEach(session.Delete);
+                return null;
+            });
         }
 
         private static IEnumerable<DeviceListModel> DeviceRows(XpoSession session)

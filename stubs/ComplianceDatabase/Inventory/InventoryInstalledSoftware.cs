@@ -1,0 +1,25 @@
+// Stand-in for the inventory manager's SQL Server database (beside the compliance database stand-in in
+// stubs/ComplianceDatabase): one of its tables, whose rows the inventory agents and beacons report. The
+// program reads it only through the database's views (see ComplianceDatabase.Devices.cs).
+using System;
+using DevExpress.Xpo;
+
+namespace GalveTix.Compliance.Database.Impl.Inventory
+{
+    /// <summary>
+    /// A software package that a computer's inventory reports installed.
+    /// </summary>
+    public class InventoryInstalledSoftware
+    {
+        [Key(true)]
+        public int InstalledSoftwareID { get; set; }
+
+        public int ComputerID { get; set; }
+
+        public string Publisher { get; set; }
+
+        public string Name { get; set; }
+
+        public string Version { get; set; }
+    }
+}
