@@ -46,6 +46,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterApplicationRelations();
                 RegisterSites();
                 RegisterPaymentSchedules();
+                RegisterDevices();
                 Seed(new XpoSession());
             }
         }

@@ -44,6 +44,11 @@ namespace GalveTix.Compliance.Database.Impl.API
             ContractUseRightIBM = new ContractUseRightIBMTable(m_Session);
             ContractUseRight = new ContractUseRightTable(m_Session);
             ContractVendor = new ContractVendorTable(m_Session);
+            ComplianceConnectionParameter = new ComplianceConnectionParameterTable(m_Session);
+            BatchProcessExecutionData = new BatchProcessExecutionDataTable(m_Session);
+            ComplianceConnection = new ComplianceConnectionTable(m_Session);
+            ComplianceSetting = new ComplianceSettingTable(m_Session);
+            TaskExecutionStatus = new TaskExecutionStatusTable(m_Session);
             SoftwareTitleAction = new SoftwareTitleActionInfoTable(m_Session);
             SoftwareTitleHierarchy = new SoftwareTitleHierarchyTable(m_Session);
             SoftwareTitleInstallerEvidence = new SoftwareTitleInstallerEvidenceTable(m_Session);
@@ -141,6 +146,16 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ContractUseRightTable ContractUseRight { get; private set; }
 
         public ContractVendorTable ContractVendor { get; private set; }
+
+        public ComplianceConnectionParameterTable ComplianceConnectionParameter { get; private set; }
+
+        public BatchProcessExecutionDataTable BatchProcessExecutionData { get; private set; }
+
+        public ComplianceConnectionTable ComplianceConnection { get; private set; }
+
+        public ComplianceSettingTable ComplianceSetting { get; private set; }
+
+        public TaskExecutionStatusTable TaskExecutionStatus { get; private set; }
 
         public SoftwareTitleActionInfoTable SoftwareTitleAction { get; private set; }
 
@@ -255,6 +270,11 @@ namespace GalveTix.Compliance.Database.Impl.API
         public void BeginTransaction()
         {
             m_Session.BeginTransaction();
+        }
+
+        public void Save(object row)
+        {
+            m_Session.Save(row);
         }
 
         public void CommitTransaction()
