@@ -14,5 +14,10 @@ namespace GalveTix.Compliance.Database.API
         public string ShortDescription { get; set; }
 
         public int? VendorID { get; set; }
+
+        /// <summary>
+        /// The purchase order line that bought the asset.
+        /// </summary>
+        public int? PurchaseOrderDetailID { get; set; }
     }
 }

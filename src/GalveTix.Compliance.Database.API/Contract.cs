@@ -22,5 +22,16 @@ namespace GalveTix.Compliance.Database.API
         /// The day the contract ends, or null where it has no end.
         /// </summary>
         public DateTime? EndDate { get; set; }
+
+        public DateTime? StartDateNullable { get; set; }
+
+        /// <summary>
+        /// The end date, as the product's generated row class also names it.
+        /// </summary>
+        public DateTime? EndDateNullable
+        {
+            get { return EndDate; }
+            set { EndDate = value; }
+        }
     }
 }

@@ -5,6 +5,9 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public enum EntitlementRecommendationState
     {
-        SoftwareLicenseDelete = 1
+        SoftwareLicenseDelete = 1,
+        Recommended = 2,
+        RolledBack = 3,
+        Accepted = 4
     }
 }

@@ -156,6 +156,31 @@ namespace GalveTix.Compliance.Database.API
         /// </summary>
         XpoSession GetXpoSession();
 
+        PurchaseOrderTable PurchaseOrder { get; }
+
+        PurchaseOrderDetailTable PurchaseOrderDetail { get; }
+
+        PurchaseOrderDetailStatusTable PurchaseOrderDetailStatus { get; }
+
+        PurchaseOrderDetailTypeTable PurchaseOrderDetailType { get; }
+
+        EntitlementTransactionTable EntitlementTransaction { get; }
+
+        EntitlementTransactionOtherCandidateTable EntitlementTransactionOtherCandidate { get; }
+
+        EntitlementRecommendationTable EntitlementRecommendation { get; }
+
+        SoftwareSkuTable SoftwareSku { get; }
+
+        SoftwareLicenseTypeI18NTable SoftwareLicenseTypeI18N { get; }
+
+        ContractTable Contract { get; }
+
+        /// <summary>
+        /// The administration tables, such as the tenant settings.
+        /// </summary>
+        AdministrationTables Administration { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

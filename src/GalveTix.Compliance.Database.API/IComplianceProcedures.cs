@@ -269,5 +269,83 @@ namespace GalveTix.Compliance.Database.API
         void ComplianceComputerChangeComputerTypeByComputerIDList(int[] complianceComputerIDs, int complianceComputerTypeID);
 
         VDICatalogCollection AccessedVDICatalogsGetByComplianceComputerID(int complianceComputerID);
+    
+
+        /// <summary>
+        /// dbo.PurchaseOrderDetailGetMany: the purchase order lines of the IDs.
+        /// </summary>
+        PurchaseOrderDetailCollection PurchaseOrderDetailGetMany(int[] purchaseOrderDetailIDs);
+
+        /// <summary>
+        /// dbo.PurchaseOrderGetMany: the purchase orders of the IDs.
+        /// </summary>
+        PurchaseOrderCollection PurchaseOrderGetMany(int[] purchaseOrderIDs);
+
+        /// <summary>
+        /// dbo.PurchaseOrderDetailDeleteMany: deletes the purchase order lines with their custom property values, alerts,
+        /// entitlement transactions and recommendations, and unlinks their assets; with <paramref name="deleteEmptyPurchaseOrders"/>
+        /// also the purchase orders left without lines.
+        /// </summary>
+        void PurchaseOrderDetailDeleteMany(int[] purchaseOrderDetailIDs, bool deleteEmptyPurchaseOrders);
+
+        /// <summary>
+        /// dbo.GetNextSequenceNumberForPurchaseOrderLine: the sequence number after the highest one of the order's lines.
+        /// </summary>
+        int GetNextSequenceNumberForPurchaseOrderLine(int purchaseOrderID);
+
+        /// <summary>
+        /// dbo.PurchaseOrderDetailAvailableEffectiveQuantity: the entitlements of the line (quantity times quantity per
+        /// unit) that no accepted transaction has given a licence yet.
+        /// </summary>
+        int PurchaseOrderDetailAvailableEffectiveQuantity(int purchaseOrderDetailID);
+
+        /// <summary>
+        /// dbo.GetAlertsByPurchaseOrderDetailIDs: the alerts about the purchase order lines.
+        /// </summary>
+        AlertInfoCollection GetAlertsByPurchaseOrderDetailIDs(int[] purchaseOrderDetailIDs);
+
+        /// <summary>
+        /// dbo.EntitlementTransactionGetManyByPurchaseOrderDetailID: the entitlement transactions of the lines; with
+        /// <paramref name="acceptedOnly"/> only the accepted ones.
+        /// </summary>
+        EntitlementTransactionCollection EntitlementTransactionGetManyByPurchaseOrderDetailID(int[] purchaseOrderDetailIDs, bool acceptedOnly);
+
+        /// <summary>
+        /// dbo.EntitlementTransactionGetAllByManyIDs: the entitlement transactions of the IDs.
+        /// </summary>
+        EntitlementTransactionCollection EntitlementTransactionGetAllByManyIDs(int[] entitlementTransactionIDs);
+
+        /// <summary>
+        /// dbo.SoftwareSkuGetAllByManyIDs: the SKUs of the IDs.
+        /// </summary>
+        SoftwareSkuCollection SoftwareSkuGetAllByManyIDs(int[] softwareSkuIDs);
+
+        /// <summary>
+        /// dbo.SoftwareLicenseGetAllByManySoftwareLicenseID: the licences of the IDs.
+        /// </summary>
+        SoftwareLicenseCollection SoftwareLicenseGetAllByManySoftwareLicenseID(int[] softwareLicenseIDs);
+
+        /// <summary>
+        /// dbo.SoftwareTitleLicenseGetByManySoftwareTitleIDs: the links of the titles to the licences that cover them.
+        /// </summary>
+        SoftwareTitleLicenseCollection SoftwareTitleLicenseGetByManySoftwareTitleIDs(int[] softwareTitleIDs);
+
+        /// <summary>
+        /// dbo.MSSelectPoolGetAllI18N: the Microsoft Select product pools.
+        /// </summary>
+        MSSelectPoolI18NCollection MSSelectPoolGetAllI18N();
+
+        /// <summary>
+        /// dbo.CurrencyRateInfoGetMany: the currency rates of the IDs.
+        /// </summary>
+        CurrencyRateInfoCollection CurrencyRateInfoGetMany(int[] currencyRateIDs, bool includeCurrency, bool includeInactive);
+
+        /// <summary>
+        /// dbo.ReCalculateSoftwareTitlesByUpDownGradeRights: the titles that the up- and downgrade rights of the licence
+        /// (the last argument) reach, with the reason.
+        /// </summary>
+        SoftwareTitleInfoWithReasonCollection ReCalculateSoftwareTitlesByUpDownGradeRights(int softwareTitleID, bool downgradeOnly, int? softwareTitleProductID,
+            bool includeVersions, bool includeEditions, int? versionID, bool greaterThanEqual, int? editionID, bool appTitle, string appVersion,
+            bool upgrade, bool downgrade, System.DateTime? maintenanceEndDate, bool maintenanceNotProvided, int? tenantID, int softwareLicenseID);
     }
 }

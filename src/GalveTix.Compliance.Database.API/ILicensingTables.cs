@@ -6,5 +6,7 @@ namespace GalveTix.Compliance.Database.API
     public interface ILicensingTables
     {
         SoftwareLicenseProductTable SoftwareLicenseProduct { get; }
+
+        EntitlementTransactionOtherCandidateTable EntitlementTransactionOtherCandidate { get; }
     }
 }

@@ -16,6 +16,19 @@ namespace GalveTix.Compliance.Database.API
 
         public int? VendorID { get; set; }
 
-        public DateTime? PurchaseOrderDate { get; set; }
+        /// <summary>
+        /// The vendor, as the product's generated row class names it.
+        /// </summary>
+        public int? VendorIDNullable
+        {
+            get { return VendorID; }
+            set { VendorID = value; }
+        }
+
+        public DateTime PurchaseOrderDate { get; set; }
+
+        public string CreationUser { get; set; }
+
+        public DateTime? CreationDate { get; set; }
     }
 }

@@ -19,5 +19,7 @@ namespace GalveTix.Compliance.Database.API
         {
             get { return PurchaseOrderDetailPropertyID; }
         }
+
+        public string DisplayName { get; set; }
     }
 }

@@ -10,5 +10,7 @@ namespace GalveTix.Compliance.Database.API
     {
         [Key(true)]
         public int SoftwareLicenseDefinitionID { get; set; }
+
+        public string LicenseDefinition { get; set; }
     }
 }

@@ -30,5 +30,10 @@ namespace GalveTix.Compliance.Database.API
         /// Whether the dashboard's access rights have been reset to the whole enterprise (1).
         /// </summary>
         public const int ACCESS_RIGHTS_RESET = 404;
+
+        /// <summary>
+        /// The time (UTC) from which the scheduler is to recalculate the entitlement recommendations of purchases; empty where none is due.
+        /// </summary>
+        public const int RecommendationsRecalculationDeadlineTime = 405;
     }
 }

@@ -7,7 +7,6 @@ using Welrotec.Web.Data.Resources;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Data.ViewModels.Purchases;
 using System.Web.Mvc;
-using Welrotec.Web.Core.Models.ViewMetadata;
 using GalveTix.Compliance.Database.API;
 
 namespace Welrotec.Web.Logic.Services.Purchases

@@ -9,6 +9,8 @@ namespace Welrotec.Common.Logging
     {
         bool IsDebugEnabled { get; }
 
+        bool IsWarnEnabled { get; }
+
         void Debug(string format, params object[] args);
 
         void Trace(string format, params object[] args);

@@ -34,6 +34,11 @@ namespace Welrotec.Common.Logging
                 get { return s_Source.Switch.ShouldTrace(TraceEventType.Verbose); }
             }
 
+            public bool IsWarnEnabled
+            {
+                get { return s_Source.Switch.ShouldTrace(TraceEventType.Warning); }
+            }
+
             public void Debug(string format, params object[] args)
             {
                 Write(TraceEventType.Verbose, format, args);

@@ -65,7 +65,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                     SoftwareLicenseID = t.SoftwareLicenseID,
                     PurchaseOrderDetailID = detail.PurchaseOrderDetailID,
                     PurchaseOrderDetailTypeID = detail.PurchaseOrderDetailTypeID,
-                    PurchaseOrderDate = (order == null ? null : order.PurchaseOrderDate) ?? detail.EffectiveDateNullable ?? DateTime.MinValue,
+                    PurchaseOrderDate = (order == null || order.PurchaseOrderDate == DateTime.MinValue ? (DateTime?)null : order.PurchaseOrderDate) ?? detail.EffectiveDateNullable ?? DateTime.MinValue,
                     EffectiveDate = detail.EffectiveDateNullable,
                     ExpiryDate = detail.ExpiryDateNullable,
                     IsMaintenanceOnly = maintenanceOnly,

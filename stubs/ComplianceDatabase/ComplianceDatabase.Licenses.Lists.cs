@@ -25,7 +25,8 @@ namespace GalveTix.Compliance.Database.Impl.API
                 Name = c.License.Name,
                 Publisher = c.Publisher,
                 Version = c.License.Version,
-                Edition = c.License.Edition
+                Edition = c.License.Edition,
+                Purchased = c.Entitlements
             }));
             XpoSession.RegisterView(session => LicenseCompliance(session).Select(c => new AssetsLicensesListModel
             {

@@ -30,7 +30,6 @@ namespace GalveTix.Compliance.Database.Impl.API
                 NewValue = h.NewValue
             }));
 
-            XpoSession.RegisterTableFunction("dbo.Grid_PurchaseListModel", (session, args) => PurchaseRows(session, session.Query<PurchaseOrder>(), null));
             XpoSession.RegisterTableFunction("dbo.Grid_PurchaseListModelByVendor", (session, args) =>
                 PurchaseRows(session, session.Query<PurchaseOrder>().Where(p => p.VendorID == (int?)args[0]), (int?)args[0]));
             XpoSession.RegisterTableFunction("dbo.Grid_AssetsListModelByVendor", (session, args) =>

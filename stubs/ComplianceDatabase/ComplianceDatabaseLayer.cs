@@ -78,6 +78,17 @@ namespace GalveTix.Compliance.Database.Impl.API
             SAMLConfiguration = new SAMLConfigurationTable(m_Session);
             UIItemTargetSubType = new UIItemTargetSubTypeTable(m_Session);
             ResourceStringCultureType = new ResourceStringCultureTypeTable(m_Session);
+            PurchaseOrder = new PurchaseOrderTable(m_Session);
+            PurchaseOrderDetail = new PurchaseOrderDetailTable(m_Session);
+            PurchaseOrderDetailStatus = new PurchaseOrderDetailStatusTable(m_Session);
+            PurchaseOrderDetailType = new PurchaseOrderDetailTypeTable(m_Session);
+            EntitlementTransaction = new EntitlementTransactionTable(m_Session);
+            EntitlementTransactionOtherCandidate = new EntitlementTransactionOtherCandidateTable(m_Session);
+            EntitlementRecommendation = new EntitlementRecommendationTable(m_Session);
+            SoftwareSku = new SoftwareSkuTable(m_Session);
+            SoftwareLicenseTypeI18N = new SoftwareLicenseTypeI18NTable(m_Session);
+            Contract = new ContractTable(m_Session);
+            Administration = new AdministrationTables(m_Session);
         }
 
         public IComplianceProcedures Procedures { get; private set; }
@@ -153,6 +164,28 @@ namespace GalveTix.Compliance.Database.Impl.API
         public SoftwareLicenseCloudServiceProviderTable SoftwareLicenseCloudServiceProvider { get; private set; }
 
         public SoftwareLicenseTable SoftwareLicense { get; private set; }
+
+        public PurchaseOrderTable PurchaseOrder { get; private set; }
+
+        public PurchaseOrderDetailTable PurchaseOrderDetail { get; private set; }
+
+        public PurchaseOrderDetailStatusTable PurchaseOrderDetailStatus { get; private set; }
+
+        public PurchaseOrderDetailTypeTable PurchaseOrderDetailType { get; private set; }
+
+        public EntitlementTransactionTable EntitlementTransaction { get; private set; }
+
+        public EntitlementTransactionOtherCandidateTable EntitlementTransactionOtherCandidate { get; private set; }
+
+        public EntitlementRecommendationTable EntitlementRecommendation { get; private set; }
+
+        public SoftwareSkuTable SoftwareSku { get; private set; }
+
+        public SoftwareLicenseTypeI18NTable SoftwareLicenseTypeI18N { get; private set; }
+
+        public ContractTable Contract { get; private set; }
+
+        public AdministrationTables Administration { get; private set; }
 
         public PurchaseProgramTable PurchaseProgram { get; private set; }
 

@@ -30,6 +30,7 @@ namespace GalveTix.Database.API
             Update = Updated,
             ModifiedNotProcessed = Updated,
             Delete = Deleted,
+            Removed = Deleted,
             Create = Added
         }
 

@@ -52,5 +52,10 @@ namespace GalveTix.Compliance.Logic.Core.API
         void SoftwareTitleSetActionOnManySoftwareTitleIDs(int[] softwareTitleIDs, int softwareTitleActionID);
 
         TemplateUsageRightList TemplateUsageRightGetAll(TemplateApplication templateApplication, string filter, bool recommendedOnly);
+    
+        /// <summary>
+        /// The SKUs of the part number, with the properties of their definitions.
+        /// </summary>
+        GalveTix.Compliance.Logic.Core.API.InfosAndCollections.SoftwareSkuInfoCollection FindSKUs(string sku);
     }
 }

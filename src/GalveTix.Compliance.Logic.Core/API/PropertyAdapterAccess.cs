@@ -9,6 +9,11 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         ReadOnly,
 
+        /// <summary>
+        /// The object may be read: the same as <see cref="ReadOnly"/>.
+        /// </summary>
+        Read = ReadOnly,
+
         ReadWrite,
 
         /// <summary>

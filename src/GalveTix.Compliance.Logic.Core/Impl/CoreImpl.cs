@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
+using GalveTix.Compliance.Database.API.Properties;
 using GalveTix.Compliance.Logic.Core.API;
 using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
@@ -164,6 +165,42 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 result.Items.Add(template);
             }
             return result;
+        }
+    
+        public GalveTix.Compliance.Logic.Core.API.InfosAndCollections.SoftwareSkuInfoCollection FindSKUs(string sku)
+        {
+            var found = new GalveTix.Compliance.Logic.Core.API.InfosAndCollections.SoftwareSkuInfoCollection();
+            string partNo = (sku ?? String.Empty).Trim();
+            XpoSession session = DatabaseLayer.GetXpoSession();
+            foreach (SoftwareSku row in session.Query<SoftwareSku>().Where(s => s.SKU == partNo).ToList())
+            {
+                var detail = GalveTix.Compliance.Common.XmlDefinitionHelper.PrimaryDefinitionToDetail<GalveTix.Compliance.Logic.Core.API.InfosAndCollections.SoftwareSkuDetail>(row.SKUDefinition);
+                var info = new GalveTix.Compliance.Logic.Core.API.InfosAndCollections.SoftwareSkuInfo
+                {
+                    SoftwareSkuID = row.SoftwareSkuID,
+                    SoftwareSkuTypeID = row.SoftwareSkuTypeID,
+                    MaintenanceTypeID = row.MaintenanceTypeID,
+                    LicenseTypeI18N = detail.LicenseType
+                };
+                foreach (var pair in new[]
+                {
+                    new KeyValuePair<string, string>(PartialsResource.SoftwareSkuDetail_SKU, row.SKU),
+                    new KeyValuePair<string, string>(PartialsResource.SoftwareSkuDetail_Description, detail.Description),
+                    new KeyValuePair<string, string>(PartialsResource.SoftwareSkuDetail_Manufacturer, detail.Manufacturer),
+                    new KeyValuePair<string, string>(PartialsResource.SoftwareSkuDetail_LicenseType, detail.LicenseType),
+                    new KeyValuePair<string, string>(PartialsResource.SoftwareSkuDetail_LicenseCount, detail.LicenseCount),
+                    new KeyValuePair<string, string>(PartialsResource.SoftwareSkuDetail_MaintenanceType, detail.MaintenanceType),
+                    new KeyValuePair<string, string>(PartialsResource.SoftwareSkuDetail_LanguageCode, detail.LanguageCode),
+                    new KeyValuePair<string, string>(PartialsResource.SoftwareSkuDetail_LicenseGroup, detail.LicenseGroup),
+                    new KeyValuePair<string, string>(PartialsResource.SoftwareSkuDetail_Pool, detail.Pool),
+                    new KeyValuePair<string, string>(PartialsResource.SoftwareSkuDetail_PurchaseLevel, detail.PurchaseLevel)
+                }.Where(p => p.Value != null))
+                {
+                    info.PropertyValuePair.Add(new GalveTix.Compliance.Logic.Core.API.InfosAndCollections.SoftwareSkuPropertyValue { Property = pair.Key, Value = pair.Value });
+                }
+                found.Add(info);
+            }
+            return found;
         }
     }
 }

@@ -15,24 +15,30 @@ namespace Welrotec.Web.Core.Models
         public ListChanges()
         {
             Added = new List<T>();
+            Updated = new List<T>();
             Removed = new List<T>();
         }
 
         public List<T> Added { get; set; }
 
+        /// <summary>
+        /// The keys of the rows whose details the edit changed.
+        /// </summary>
+        public List<T> Updated { get; set; }
+
         public List<T> Removed { get; set; }
 
         public bool HasChanges()
         {
-            return Added.Any() || Removed.Any();
+            return Added.Any() || Updated.Any() || Removed.Any();
         }
 
         /// <summary>
-        /// The keys added and removed.
+        /// The keys added, updated and removed.
         /// </summary>
         public List<T> GetAll()
         {
-            return Added.Concat(Removed).ToList();
+            return Added.Concat(Updated).Concat(Removed).ToList();
         }
     }
 

@@ -34,5 +34,13 @@ namespace Welrotec.Web.Core.Models
             var dictionary = viewData as ViewDataDictionary;
             return dictionary == null ? null : dictionary.Model;
         }
+
+        /// <summary>
+        /// The model that holds the property, where it is of the type; null otherwise.
+        /// </summary>
+        public static T GetParentModel<T>(this ModelMetadata metadata) where T : class
+        {
+            return GetParentModel(metadata) as T;
+        }
     }
 }

@@ -5,5 +5,13 @@ namespace Welrotec.Web.Data.ViewModels
         public int VendorID { get; set; }
 
         public string Name { get; set; }
+
+        /// <summary>
+        /// The publisher's ID: its vendor's.
+        /// </summary>
+        public int PublisherID
+        {
+            get { return VendorID; }
+        }
     }
 }

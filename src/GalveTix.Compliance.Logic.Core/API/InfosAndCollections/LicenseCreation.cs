@@ -15,7 +15,7 @@ namespace GalveTix.Compliance.Logic.Core.API.InfosAndCollections
 
         public string LicenseName { get; set; }
 
-        public int LicenseTypeID { get; set; }
+        public int? LicenseTypeID { get; set; }
 
         /// <summary>
         /// The publisher's name.

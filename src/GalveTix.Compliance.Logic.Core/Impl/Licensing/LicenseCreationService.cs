@@ -28,7 +28,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Licensing
         {
             Ensure.ArgumentNotNull("creation", creation);
             var persistence = new LicenseAdapterPersistence(m_DatabaseLayer);
-            LicensePropertyAdapter adapter = persistence.GetPropertyAdapter(creation.LicenseTypeID);
+            LicensePropertyAdapter adapter = persistence.GetPropertyAdapter(creation.LicenseTypeID.GetValueOrDefault());
             adapter.LicenseName = creation.LicenseName ?? String.Empty;
             adapter.LicenseVersion = creation.Version;
             adapter.LicenseEdition = creation.Edition;
@@ -51,7 +51,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Licensing
                 }
             }
 
-            var applications = new LicenseRelatedApplicationsPropertyAdapter(0, creation.LicenseTypeID, false);
+            var applications = new LicenseRelatedApplicationsPropertyAdapter(0, creation.LicenseTypeID.GetValueOrDefault(), false);
             var titleIDs = creation.PrimarySoftwareTitleIDs
                 .Concat(template != null && template.TemplateApplicationID.HasValue ? new[] { template.TemplateApplicationID.Value } : new int[0])
                 .Distinct();

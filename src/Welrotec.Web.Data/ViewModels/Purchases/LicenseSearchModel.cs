@@ -13,5 +13,7 @@ namespace Welrotec.Web.Data.ViewModels.Purchases
         public string Version { get; set; }
 
         public string Edition { get; set; }
+
+        public int Purchased { get; set; }
     }
 }

@@ -1,6 +1,10 @@
 namespace Welrotec.Web.Data.ViewModels.Purchases
 {
-    public class PurchaseHistoryListModel
+    /// <summary>
+    /// A change recorded in the history of a purchase order line.
+    /// </summary>
+    public class PurchaseHistoryListModel : ComplianceHistoryI18N
     {
+        public int PurchaseOrderDetailID { get; set; }
     }
 }

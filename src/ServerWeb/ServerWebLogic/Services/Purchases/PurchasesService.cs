@@ -10,14 +10,12 @@ using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Core.Persistence;
 using Welrotec.Web.Data;
-using Welrotec.Web.Data.Code;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Data.ViewModels.Purchases;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Properties;
 using Welrotec.Web.Logic.Services.BatchProcesses;
 using Welrotec.Web.Logic.Services.SystemSettings;
-using Welrotec.Xpo;
 using GalveTix.Compliance.Common;
 using GalveTix.Compliance.Database.API.Properties;
 using GalveTix.Compliance.Logic.Core.API;
@@ -27,10 +25,7 @@ using GalveTix.Compliance.Logic.Core.Impl;
 using GalveTix.Compliance.Logic.Core.Impl.Licensing;
 using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
-using Welrotec.Web.Data.ViewModels.Configuration;
-using Welrotec.SaaS.Transport;
 using Welrotec.Web.Logic.Services.Licenses;
-using Welrotec.Web.Logic.Services.PredefinedList;
 
 namespace Welrotec.Web.Logic.Services.Purchases
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 
-namespace GalveTix.Compliance.Logic.Core.Impl.ProcessingEngines
+namespace GalveTix.Compliance.Logic.Core.Impl
 {
     /// <summary>
     /// Processes purchases: transfers entitlements between licences.
@@ -62,6 +62,50 @@ namespace GalveTix.Compliance.Logic.Core.Impl.ProcessingEngines
                 m_Session.Save(target);
                 m_History.Write(fromLicenseID, "Updated", "PurchaseOrderDetail " + transfer.PurchaseOrderDetailID, source.Quantity + transfer.TransferQuantity, source.Quantity);
                 m_History.Write(toLicenseID, "Updated", "PurchaseOrderDetail " + transfer.PurchaseOrderDetailID, target.Quantity - transfer.TransferQuantity, target.Quantity);
+            }
+        }
+    
+        /// <summary>
+        /// Defers the purchases: they are left out of processing until they are moved back to pending; their open
+        /// (not accepted) transactions and recommendations are dropped.
+        /// </summary>
+        public void DeferPurchases(int[] purchaseOrderDetailIDs)
+        {
+            var ids = new HashSet<int>(purchaseOrderDetailIDs ?? new int[0]);
+            foreach (PurchaseOrderDetail detail in m_Session.Query<PurchaseOrderDetail>().Where(d => ids.Contains(d.PurchaseOrderDetailID)).ToList())
+            {
+                detail.Deferred = true;
+                m_Session.Save(detail);
+            }
+            foreach (EntitlementTransaction open in m_Session.Query<EntitlementTransaction>()
+                .Where(t => ids.Contains(t.PurchaseOrderDetailID) && t.EntitlementRecommendationStateID != (int)EntitlementRecommendationState.Accepted).ToList())
+            {
+                foreach (EntitlementTransactionOtherCandidate candidate in m_Session.Query<EntitlementTransactionOtherCandidate>().Where(c => c.EntitlementTransactionID == open.EntitlementTransactionID).ToList())
+                {
+                    m_Session.Delete(candidate);
+                }
+                m_Session.Delete(open);
+                int? recommendationID = open.EntitlementRecommendationIDNullable;
+                if (recommendationID != null && !m_Session.Query<EntitlementTransaction>().Any(t => t.EntitlementRecommendationIDNullable == recommendationID))
+                {
+                    foreach (EntitlementRecommendation recommendation in m_Session.Query<EntitlementRecommendation>().Where(r => r.EntitlementRecommendationID == recommendationID).ToList())
+                    {
+                        m_Session.Delete(recommendation);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Moves the deferred purchases back to pending.
+        /// </summary>
+        public void UndoDeferPurchases(int[] purchaseOrderDetailIDs)
+        {
+            var ids = new HashSet<int>(purchaseOrderDetailIDs ?? new int[0]);
+            foreach (PurchaseOrderDetail detail in m_Session.Query<PurchaseOrderDetail>().Where(d => ids.Contains(d.PurchaseOrderDetailID) && d.Deferred).ToList())
+            {
+                detail.Deferred = false;
+                m_Session.Save(detail);
             }
         }
     }

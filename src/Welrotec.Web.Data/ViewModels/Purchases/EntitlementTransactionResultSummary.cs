@@ -1,6 +1,0 @@
-namespace Welrotec.Web.Data.ViewModels.Purchases
-{
-    public class EntitlementTransactionResultSummary
-    {
-    }
-}
