@@ -88,7 +88,8 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         }
 
         /// <summary>
-        /// Creates the line where the key is 0, else writes the adapter's row over the stored one; writes the changed
+        /// Creates the line where the key is 0, else writes the adapter's row over the stored one, identifying the SKU
+        /// whose part number the line names; writes the changed
         /// custom property values, linked licences and linked assets, and records the changes in the line's history.
         /// Runs in the caller's transaction.
         /// </summary>
@@ -102,6 +103,8 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             Dictionary<string, object> oldValues = s_Columns.ToDictionary(c => c, c => stored == null ? null : ColumnValue(stored, c));
 
             detail.PurchaseOrderID = adapter.PurchaseOrder.PurchaseOrderID;
+            SoftwareSku sku = String.IsNullOrEmpty(detail.LicensePartNo) ? null : m_Session.Query<SoftwareSku>().FirstOrDefault(s => s.SKU == detail.LicensePartNo.Trim());
+            detail.SoftwareSkuIDNullable = sku == null ? (int?)null : sku.SoftwareSkuID;
             detail.UnitPrice = adapter.UnitPrice.Value;
             detail.UnitPriceRateID = adapter.UnitPrice.CurrencyRateID;
             detail.SalesTax = adapter.SalesTax.Value;
