@@ -53,7 +53,7 @@ namespace Welrotec.Web.Logic.Services.Purchases
             bool createNotSupported = model.HasSku ? model.SoftwareSkuType == SoftwareSkuType.Tier : model.PurchaseTypeID == PurchaseOrderDetailType.SAMInvoicePurchase;
             if (noCreatePermission || createNotSupported)
             {
-                keyValuePairs = keyValuePairs.Where(p => !(Equals(p.Key, m_CreateLicenseDropdownID))).ToList();
+                keyValuePairs = keyValuePairs.Where(p => !(Equals(Convert.ToInt32(p.Key), m_CreateLicenseDropdownID))).ToList();
             }
             return keyValuePairs;
         }
