@@ -1,4 +1,7 @@
 using System.Linq;
+using GalveTix.Compliance.Common;
+using GalveTix.Compliance.Database.API;
+using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Data.ViewModels.Purchases;
 using Welrotec.Web.Logic.Example;
@@ -33,6 +36,46 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { 3, 2 }, purchases.GetProcessedPurchases().Where(p => ids.Contains(p.PurchaseOrderDetailID)).OrderBy(p => p.PurchaseOrderDetailID).Select(p => p.Quantity));
                 Assert.Equal(5, purchases.SearchForLicenses("Processed Into Licence").Single().Purchased);
                 Assert.Equal(ids, purchases.GetPurchaseOrderDetailIDsFromEntitlementTransactionIDs(transactionIds).OrderBy(i => i));
+            }
+        }
+
+        [Fact]
+        public void ASkuPurchaseOfALicenceTypeThatTheProductsLicenceRefusesMakesAnInstallationLicence()
+        {
+            using (WebHost.BeginRequest("admin", "CMLicenses_create", "CMLicenses_modify", "CMPurchaseOrders_modify"))
+            {
+                var purchases = WebHost.Resolve<ILogic>().Purchases;
+                var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                var definition = new SoftwareLicenseDefinition
+                {
+                    LicenseDefinition = XmlDefinitionHelper.Encrypt("<definitions><license name=\"Refused PVU Licence\" publisher=\"IBM\" licenseType=\"24\" /></definitions>")
+                };
+                session.Save(definition);
+                var sku = new SoftwareSku { SKU = "SKU-PVU-1", SoftwareSkuTypeID = SoftwareSkuType.Install, SoftwareLicenseDefinitionID = definition.SoftwareLicenseDefinitionID };
+                session.Save(sku);
+                PurchaseEditModel first = PurchaseTestData.NewPurchase("PO-PVU-1", "PVU Item One", 2);
+                PurchaseEditModel second = PurchaseTestData.NewPurchase("PO-PVU-1", "PVU Item Two", 1);
+                foreach (PurchaseEditModel purchase in new[] { first, second })
+                {
+                    PurchaseEditModel loaded = purchases.GetPurchaseForEdit(purchase.PurchaseOrderDetailID);
+                    loaded.SKUDetails.SKU = "SKU-PVU-1";
+                    purchases.SavePurchase(loaded);
+                }
+                int[] ids = { first.PurchaseOrderDetailID, second.PurchaseOrderDetailID };
+
+                EntitlementTransactionBuilderModel builder = purchases.GetEntitlementDetails(ids, PurchaseOrderDetailType.Software, null);
+                Assert.True(builder.skuLicenseFailoverMessages.ContainsKey(sku.SoftwareSkuID));
+                builder.DestLicenseSelectOptions = EntitlementTransactionBuilderModel.PredefinedDestLicenseSelectOptions.CreateNew;
+                builder.SKUs = new StringWithKey<int>(sku.SoftwareSkuID, "SKU-PVU-1");
+
+                int[] recommendationIds, transactionIds;
+                int createdLicenseId;
+                purchases.ProcessEntitlementTransactions(builder, out recommendationIds, out transactionIds, out createdLicenseId);
+
+                LicenseSearchModel created = purchases.SearchForLicenses("Refused PVU Licence").Single();
+                Assert.Equal(createdLicenseId, created.SoftwareLicenseID);
+                Assert.Equal(1, created.Type);
+                Assert.Equal(3, created.Purchased);
             }
         }
     }
