@@ -15,16 +15,14 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         private readonly IComplianceDatabaseLayer m_DatabaseLayer;
         private readonly XpoSession m_Session;
         private readonly ComplianceHistoryWriter m_History;
-        private readonly bool m_Scheduled;
 
         /// <param name="databaseLayer">The tenant's database layer.</param>
-        /// <param name="scheduled">Whether the engine runs as the scheduled processing job rather than for an operator.</param>
+        /// <param name="scheduled">Whether the engine runs as the scheduled processing job rather than for an operator; it works the same way for both.</param>
         public AutomationEngine(IComplianceDatabaseLayer databaseLayer, bool scheduled)
         {
             m_DatabaseLayer = databaseLayer;
             m_Session = databaseLayer.GetXpoSession();
             m_History = new ComplianceHistoryWriter(m_Session, "SoftwareLicense");
-            m_Scheduled = scheduled;
         }
 
         /// <summary>

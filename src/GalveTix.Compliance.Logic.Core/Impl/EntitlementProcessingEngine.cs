@@ -16,15 +16,13 @@ namespace GalveTix.Compliance.Logic.Core.Impl
     {
         private readonly IComplianceDatabaseLayer m_DatabaseLayer;
         private readonly XpoSession m_Session;
-        private readonly bool m_Scheduled;
 
         /// <param name="databaseLayer">The tenant's database layer.</param>
-        /// <param name="scheduled">Whether the engine runs as the scheduled recalculation job rather than for an operator.</param>
+        /// <param name="scheduled">Whether the engine runs as the scheduled recalculation job rather than for an operator; it works the same way for both.</param>
         public EntitlementProcessingEngine(IComplianceDatabaseLayer databaseLayer, bool scheduled)
         {
             m_DatabaseLayer = databaseLayer;
             m_Session = databaseLayer.GetXpoSession();
-            m_Scheduled = scheduled;
         }
 
         /// <summary>
