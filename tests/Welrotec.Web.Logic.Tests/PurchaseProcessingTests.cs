@@ -34,8 +34,31 @@ namespace Welrotec.Web.Logic.Tests
 
                 Assert.Equal(2, transactionIds.Length);
                 Assert.Equal(new[] { 3, 2 }, purchases.GetProcessedPurchases().Where(p => ids.Contains(p.PurchaseOrderDetailID)).OrderBy(p => p.PurchaseOrderDetailID).Select(p => p.Quantity));
-                Assert.Equal(5, purchases.SearchForLicenses("Processed Into Licence").Single().Purchased);
                 Assert.Equal(ids, purchases.GetPurchaseOrderDetailIDsFromEntitlementTransactionIDs(transactionIds).OrderBy(i => i));
+            }
+        }
+
+        [Fact]
+        public void ProcessingAPurchaseAddsItsQuantityToTheLicenceItIsProcessedInto()
+        {
+            using (WebHost.BeginRequest("admin", "CMLicenses_create", "CMLicenses_modify", "CMPurchaseOrders_modify"))
+            {
+                var purchases = WebHost.Resolve<ILogic>().Purchases;
+                int licenseId = PurchaseTestData.NewLicense("Adding Licence");
+                PurchaseEditModel earlier = PurchaseTestData.NewPurchase("PO-ADD-1", "Adding Earlier", 4);
+                PurchaseEditModel linked = purchases.GetPurchaseForEdit(earlier.PurchaseOrderDetailID);
+                linked.Licenses.Added.Add(new PurchaseLicenseEditModel { LicenseID = licenseId, Entitlement = 4 });
+                purchases.SavePurchase(linked);
+                PurchaseEditModel later = PurchaseTestData.NewPurchase("PO-ADD-2", "Adding Later", 3);
+                Assert.Equal(4, purchases.SearchForLicenses("Adding Licence").Single().Purchased);
+
+                EntitlementTransactionBuilderModel builder = purchases.GetEntitlementDetails(new[] { later.PurchaseOrderDetailID }, PurchaseOrderDetailType.Software, new[] { licenseId });
+                builder.LicensesToId = licenseId;
+                int[] recommendationIds, transactionIds;
+                int createdLicenseId;
+                purchases.ProcessEntitlementTransactions(builder, out recommendationIds, out transactionIds, out createdLicenseId);
+
+                Assert.Equal(7, purchases.SearchForLicenses("Adding Licence").Single().Purchased);
             }
         }
 
