@@ -24,5 +24,10 @@ namespace GalveTix.Compliance.Database.API
         /// The asset's type, where it has one.
         /// </summary>
         public int? AssetTypeID { get; set; }
+
+        /// <summary>
+        /// The purchase order line that bought the asset.
+        /// </summary>
+        public int? PurchaseOrderDetailID { get; set; }
     }
 }

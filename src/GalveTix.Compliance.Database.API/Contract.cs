@@ -158,5 +158,23 @@ namespace GalveTix.Compliance.Database.API
                 }
             }
         }
+
+        /// <summary>
+        /// The start date, as the product's generated row class also names it.
+        /// </summary>
+        public DateTime? StartDateNullable
+        {
+            get { return StartDate; }
+            set { StartDate = value; }
+        }
+
+        /// <summary>
+        /// The end date, as the product's generated row class also names it.
+        /// </summary>
+        public DateTime? EndDateNullable
+        {
+            get { return EndDate; }
+            set { EndDate = value; }
+        }
     }
 }

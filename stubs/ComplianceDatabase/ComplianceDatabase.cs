@@ -47,6 +47,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterSites();
                 RegisterPaymentSchedules();
                 RegisterDevices();
+                RegisterPurchases();
                 Seed(new XpoSession());
             }
         }

@@ -94,7 +94,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 PurchaseOrderDetail detail = session.GetObjectByKey<PurchaseOrderDetail>(link.Key);
                 if (detail != null && detail.ContractID == link.Value)
                 {
-                    detail.ContractID = null;
+                    detail.ContractIDNullable = null;
                     session.Save(detail);
                 }
             }

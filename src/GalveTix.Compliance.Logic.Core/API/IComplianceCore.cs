@@ -57,5 +57,10 @@ namespace GalveTix.Compliance.Logic.Core.API
         /// The types of contracts.
         /// </summary>
         ContractTypeInfoCollection ContractTypeGetAll();
+
+        /// <summary>
+        /// The SKUs of the part number, with the properties of their definitions.
+        /// </summary>
+        GalveTix.Compliance.Logic.Core.API.InfosAndCollections.SoftwareSkuInfoCollection FindSKUs(string sku);
     }
 }

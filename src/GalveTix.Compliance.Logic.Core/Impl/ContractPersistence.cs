@@ -159,7 +159,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 DeleteAll(m_Session.Query<Document>().Where(r => r.ContractID == contractID));
                 foreach (PurchaseOrderDetail detail in m_Session.Query<PurchaseOrderDetail>().Where(d => d.ContractID == contractID).ToList())
                 {
-                    detail.ContractID = null;
+                    detail.ContractIDNullable = null;
                     m_Session.Save(detail);
                 }
                 m_Session.Delete(contract);
