@@ -190,6 +190,8 @@ namespace GalveTix.Compliance.Database.API
 
         ComplianceConnectionParameterTable ComplianceConnectionParameter { get; }
 
+        DocumentHistoryTable DocumentHistory { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

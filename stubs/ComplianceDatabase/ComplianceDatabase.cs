@@ -45,6 +45,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterApplications();
                 RegisterApplicationRelations();
                 RegisterSites();
+                RegisterDocuments();
                 RegisterPaymentSchedules();
                 RegisterDevices();
                 RegisterPurchases();

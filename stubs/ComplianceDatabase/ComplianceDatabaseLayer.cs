@@ -32,6 +32,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            DocumentHistory = new DocumentHistoryTable(m_Session);
             Site = new SiteTable(m_Session);
             BeaconPolicy = new BeaconPolicyTable(m_Session);
             BeaconSiteSubnetMapping = new BeaconSiteSubnetMappingTable(m_Session);
@@ -133,6 +134,8 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
+
+        public DocumentHistoryTable DocumentHistory { get; private set; }
 
         public SiteTable Site { get; private set; }
 

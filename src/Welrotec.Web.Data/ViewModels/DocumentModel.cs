@@ -1,3 +1,5 @@
+using System;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     public class DocumentModel
@@ -13,5 +15,16 @@ namespace Welrotec.Web.Data.ViewModels
         public string Name { get; set; }
 
         public int OldDocumentId { get; set; }
+
+        public int? DocumentSize { get; set; }
+
+        public DateTime? DocumentDate { get; set; }
+
+        public byte[] DocumentFile { get; set; }
+
+        /// <summary>
+        /// The operator who attached the document.
+        /// </summary>
+        public string User { get; set; }
     }
 }
