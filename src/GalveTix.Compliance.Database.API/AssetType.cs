@@ -8,12 +8,31 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class AssetType : DatabaseObject, INameIDInfoI18N
     {
+        public AssetType()
+        {
+        }
+
+        public AssetType(int assetTypeID)
+        {
+            AssetTypeID = assetTypeID;
+        }
+
         [Key(true)]
         public int AssetTypeID { get; set; }
 
         public string ResourceName { get; set; }
 
         public string DefaultValue { get; set; }
+
+        /// <summary>
+        /// Whether assets of the type are managed: inventoried computers that are linked to their inventory.
+        /// </summary>
+        public bool ManagedType { get; set; }
+
+        /// <summary>
+        /// The type's bit, where managed types are combined into one value.
+        /// </summary>
+        public int BitwiseValue { get; set; }
 
         int INameIDInfoI18N.ID
         {

@@ -17,5 +17,13 @@ namespace GalveTix.Compliance.Database.API
         {
             return Session.Query<ComplianceComputer>().FirstOrDefault(c => c.ComplianceComputerID == complianceComputerID);
         }
+
+        /// <summary>
+        /// The computers that are the inventory of the asset.
+        /// </summary>
+        public ComplianceComputerCollection GetAllByAssetID(int assetID)
+        {
+            return Collect(Session.Query<ComplianceComputer>().Where(c => c.AssetID == assetID));
+        }
     }
 }

@@ -33,5 +33,15 @@ namespace GalveTix.Compliance.Database.API
         public DateTime HistoryDate { get; set; }
 
         public string OperatorLogin { get; set; }
+
+        /// <summary>
+        /// The computer whose inventory made the change, where an inventory made it.
+        /// </summary>
+        public int? ComplianceComputerID { get; set; }
+
+        /// <summary>
+        /// Whether the change that an inventory made to an asset waits for an operator to accept it.
+        /// </summary>
+        public bool NeedsApproval { get; set; }
     }
 }

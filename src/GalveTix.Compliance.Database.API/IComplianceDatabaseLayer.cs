@@ -49,6 +49,10 @@ namespace GalveTix.Compliance.Database.API
 
         ComplianceComputerTable ComplianceComputer { get; }
 
+        AssetTable Asset { get; }
+
+        ComplianceHistoryTable ComplianceHistory { get; }
+
         ComplianceComputerTypeTable ComplianceComputerType { get; }
 
         CloudServiceProviderTable CloudServiceProvider { get; }
@@ -89,6 +93,11 @@ namespace GalveTix.Compliance.Database.API
         /// Commits the layer's transaction.
         /// </summary>
         void CommitTransaction();
+
+        /// <summary>
+        /// Begins a transaction that is rolled back at the end of the scope unless it was committed.
+        /// </summary>
+        GalveTix.Database.API.DatabaseTransactionScope DoTransaction();
 
         /// <summary>
         /// Rolls the layer's transaction back.

@@ -269,5 +269,35 @@ namespace GalveTix.Compliance.Database.API
         void ComplianceComputerChangeComputerTypeByComputerIDList(int[] complianceComputerIDs, int complianceComputerTypeID);
 
         VDICatalogCollection AccessedVDICatalogsGetByComplianceComputerID(int complianceComputerID);
+
+        /// <summary>
+        /// Creates an asset of the type for each of the computers that is no asset's inventory yet, linked to it.
+        /// </summary>
+        void ComplianceComputerCreateAssetByComputerIDs(int[] complianceComputerIDs, int assetTypeID, string createdBy, string updatedBy);
+
+        /// <summary>
+        /// The asset rows with the IDs.
+        /// </summary>
+        AssetCollection AssetGetMany(int[] assetIDs);
+
+        /// <summary>
+        /// Links the asset to the purchase order lines.
+        /// </summary>
+        void AssetPurchaseOrderLinkAnAssetToManyPOLines(int assetID, int[] purchaseOrderDetailIDs);
+
+        /// <summary>
+        /// Unlinks the asset from the purchase order lines.
+        /// </summary>
+        void AssetPurchaseOrderUnlinkAnAssetFromManyPOLines(int assetID, int[] purchaseOrderDetailIDs);
+
+        /// <summary>
+        /// Sets the asset compliance status of the computer from the changes of its inventory that wait for approval.
+        /// </summary>
+        void AssetUpdateComplianceStatusForComputerID(int complianceComputerID);
+
+        /// <summary>
+        /// Accepts all the changes of the computer's inventory that wait for approval.
+        /// </summary>
+        void AssetAcceptAllChangesByComputerID(int complianceComputerID);
     }
 }

@@ -27,5 +27,10 @@ namespace GalveTix.Compliance.Database.API
         public string Domain { get; set; }
 
         public string UserName { get; set; }
+
+        /// <summary>
+        /// The manager of the user.
+        /// </summary>
+        public string Manager { get; set; }
     }
 }

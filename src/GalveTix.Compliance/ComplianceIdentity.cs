@@ -23,6 +23,18 @@ namespace GalveTix.Compliance
         /// <summary>
         /// Whether the operator signed in through single sign-on of the software-as-a-service accounts.
         /// </summary>
+        /// <summary>
+        /// The identity of the signed-in operator; an anonymous one where none is signed in.
+        /// </summary>
+        public static System.Security.Principal.IIdentity Current
+        {
+            get
+            {
+                HttpContext context = HttpContext.Current;
+                return context != null && context.User != null ? context.User.Identity : new System.Security.Principal.GenericIdentity(string.Empty);
+            }
+        }
+
         public static bool IsSaasUser
         {
             get

@@ -41,6 +41,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterComputers();
                 RegisterApplications();
                 RegisterApplicationRelations();
+                RegisterAssets();
                 Seed(new XpoSession());
             }
         }

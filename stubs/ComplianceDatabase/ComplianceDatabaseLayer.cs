@@ -70,6 +70,8 @@ namespace GalveTix.Compliance.Database.Impl.API
             ComplianceOperatorTenant = new ComplianceOperatorTenantTable(m_Session);
             GroupEx = new GroupExTable(m_Session);
             ComplianceComputer = new ComplianceComputerTable(m_Session);
+            Asset = new AssetTable(m_Session);
+            ComplianceHistory = new ComplianceHistoryTable(m_Session);
             ComplianceComputerType = new ComplianceComputerTypeTable(m_Session);
             CloudServiceInstance = new CloudServiceInstanceTable(m_Session);
             ContainerImage = new ContainerImageTable(m_Session);
@@ -182,6 +184,10 @@ namespace GalveTix.Compliance.Database.Impl.API
 
         public ComplianceComputerTable ComplianceComputer { get; private set; }
 
+        public AssetTable Asset { get; private set; }
+
+        public ComplianceHistoryTable ComplianceHistory { get; private set; }
+
         public ComplianceComputerTypeTable ComplianceComputerType { get; private set; }
 
         public CloudServiceInstanceTable CloudServiceInstance { get; private set; }
@@ -234,7 +240,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         public DatabaseTransactionScope DoTransaction()
         {
             m_Session.BeginTransaction();
-            return new DatabaseTransactionScope(m_Session.CommitTransaction, m_Session.RollbackTransaction);
+            return new DatabaseTransactionScope(m_Session.CommitTransaction, () => { if (m_Session.InTransaction) { m_Session.RollbackTransaction(); } });
         }
 
         public XpoSession GetXpoSession()

@@ -133,6 +133,16 @@ namespace GalveTix.Compliance.Logic.Core.API
             set { ComplianceComputer.ComputerName = value; }
         }
 
+        public string ModelNo
+        {
+            get { return ComplianceComputer.ModelNo; }
+        }
+
+        public string CreationUser
+        {
+            get { return ComplianceComputer.CreationUser; }
+        }
+
         public string DomainName
         {
             get { return ComplianceComputer.DomainName; }

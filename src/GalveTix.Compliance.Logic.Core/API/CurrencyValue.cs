@@ -24,5 +24,14 @@ namespace GalveTix.Compliance.Logic.Core.API
         /// The currency rate of the amount, or null where none is given.
         /// </summary>
         public int? CurrencyRateID { get; set; }
+
+        /// <summary>
+        /// Takes the amount in the default currency (no currency rate of its own).
+        /// </summary>
+        public void SetValueFromDefaultCurrency(decimal? value)
+        {
+            Value = value;
+            CurrencyRateID = null;
+        }
     }
 }

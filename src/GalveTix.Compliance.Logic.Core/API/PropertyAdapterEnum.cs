@@ -20,7 +20,9 @@ namespace GalveTix.Compliance.Logic.Core.API
             LicenseRelatedDocuments,
             LicenseRelatedGroupAllocations,
             Application,
-            ApplicationRelatedLicenses
+            ApplicationRelatedLicenses,
+            Asset,
+            AssetRelatedDocuments
         }
     }
 }

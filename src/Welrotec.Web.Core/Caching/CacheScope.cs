@@ -11,6 +11,16 @@ namespace Welrotec.Web.Core.Caching
         Global,
 
         /// <summary>
+        /// A list shared by the whole application.
+        /// </summary>
+        GlobalList,
+
+        /// <summary>
+        /// A list kept for each culture.
+        /// </summary>
+        CultureList,
+
+        /// <summary>
         /// The whole application, as long as it runs.
         /// </summary>
         Application,

@@ -1,6 +1,9 @@
 namespace Welrotec.Web.Data.ViewModels
 {
-    public class AssetAwaitingInventory
+    /// <summary>
+    /// A managed asset that no computer is the inventory of yet.
+    /// </summary>
+    public class AssetAwaitingInventory : AssetsListModel
     {
     }
 }

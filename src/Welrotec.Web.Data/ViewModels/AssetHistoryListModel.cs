@@ -1,6 +1,10 @@
 namespace Welrotec.Web.Data.ViewModels
 {
-    public class AssetHistoryListModel
+    /// <summary>
+    /// A change in the history of an asset.
+    /// </summary>
+    public class AssetHistoryListModel : ComplianceHistoryI18N
     {
+        public int AssetID { get; set; }
     }
 }

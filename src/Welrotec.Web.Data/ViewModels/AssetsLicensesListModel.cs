@@ -7,5 +7,9 @@ namespace Welrotec.Web.Data.ViewModels
         public string Name { get; set; }
 
         public string Publisher { get; set; }
+
+        public int Type { get; set; }
+
+        public string Version { get; set; }
     }
 }

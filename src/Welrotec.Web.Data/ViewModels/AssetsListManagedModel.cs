@@ -1,6 +1,9 @@
 namespace Welrotec.Web.Data.ViewModels
 {
-    public class AssetsListManagedModel
+    /// <summary>
+    /// An asset in the list of managed assets.
+    /// </summary>
+    public class AssetsListManagedModel : AssetsListModel
     {
     }
 }

@@ -1,6 +1,11 @@
+using System.Collections.Generic;
+
 namespace Welrotec.Web.Data.ViewModels
 {
-    public class ComputerAssetMatchCollection
+    /// <summary>
+    /// The matches of computers to the assets that they are to be the inventory of.
+    /// </summary>
+    public class ComputerAssetMatchCollection : List<ComputerAssetMatch>
     {
     }
 }

@@ -53,6 +53,15 @@ namespace Welrotec.Web.Logic.Persistence
         }
 
         /// <summary>
+        /// A text of the model as the adapter takes it: in a single edit an empty text is no value; in a multi-edit
+        /// the text is taken as the consolidated model gives it.
+        /// </summary>
+        protected static string ProcessStringForMapping(bool isMultiEdit, string value)
+        {
+            return !isMultiEdit && String.IsNullOrEmpty(value) ? null : value;
+        }
+
+        /// <summary>
         /// Throws where the signed-in operator may not change the object.
         /// </summary>
         protected static void EnsureAllowed(bool allowed)

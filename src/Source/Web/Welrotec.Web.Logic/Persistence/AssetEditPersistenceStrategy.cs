@@ -9,7 +9,6 @@ using Welrotec.Web.Core.Persistence;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Services.EnterpriseGroups;
 using Welrotec.Web.Logic.Services.SystemSettings;
-using Welrotec.Web.Logic.Settings;
 using GalveTix.Compliance;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
@@ -266,7 +265,7 @@ namespace Welrotec.Web.Logic.Persistence
             assetPersitence.UnlinkComputer(computerIDs);
         }
 
-        public void CreateAssetFromInventory(int[] computerIDs, int? assetType, AssetsEditModel model)
+        public void CreateAssetFromInventory(int[] computerIDs, int? assetType, AssetsEditModel model = null)
         {
             var userName = string.Empty;
 

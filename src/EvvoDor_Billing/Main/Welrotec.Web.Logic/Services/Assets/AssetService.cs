@@ -12,8 +12,6 @@ using Welrotec.Web.Core.Models;
 using Welrotec.Web.Core.Persistence;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Persistence;
-using Welrotec.Web.Logic.Internal;
-using Welrotec.Web.Logic.Providers.Private;
 using Welrotec.Web.Logic.Services.SystemSettings;
 using Newtonsoft.Json;
 using GalveTix.Database.API;

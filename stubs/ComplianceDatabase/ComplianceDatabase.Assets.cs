@@ -1,0 +1,170 @@
+// Stand-in for the product's SQL Server compliance database (part of the database stand-in in
+// stubs/ComplianceDatabase): the views, table functions and stored procedures of hardware assets, each
+// computing its answer from the stored rows.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GalveTix.Compliance.Database.API;
+using GalveTix.Database.Xpo;
+using Welrotec.Web.Core.Models;
+using Welrotec.Web.Data.ViewModels;
+
+namespace GalveTix.Compliance.Database.Impl.API
+{
+    public static partial class ComplianceDatabase
+    {
+        private static void RegisterAssets()
+        {
+            XpoSession.RegisterView(session => session.Query<AssetType>().Select(t => new AssetTypeI18N
+            {
+                AssetTypeID = t.AssetTypeID,
+                AssetTypeName = t.DefaultValue,
+                ManagedType = t.ManagedType,
+                BitwiseValue = t.BitwiseValue
+            }));
+            XpoSession.RegisterView(session => AssetRows<AssetsListModel>(session));
+            XpoSession.RegisterView(session => AssetRows<AssetsListManagedModel>(session));
+            XpoSession.RegisterView(session => AssetRows<AssetAwaitingInventory>(session)
+                .Where(a => a.ManagedType && !session.Query<ComplianceComputer>().Any(c => c.AssetID == a.AssetID)));
+            XpoSession.RegisterView(session => session.Query<Asset>().Select(a => new AssetSearchModel { AssetID = a.AssetID, ShortDescription = a.ShortDescription }));
+            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "Asset").Select(h => new AssetHistoryListModel
+            {
+                AssetID = h.ObjectID,
+                ComplianceHistoryID = h.ComplianceHistoryID,
+                HistoryDate = h.HistoryDate,
+                OperatorLogin = h.OperatorLogin,
+                Action = h.Action,
+                PropertyName = h.PropertyName,
+                OldValue = h.OldValue,
+                NewValue = h.NewValue
+            }));
+            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ComplianceComputerID.HasValue).Select(h => new AssetChangesListModel
+            {
+                ComplianceComputerID = h.ComplianceComputerID,
+                NeedsApproval = h.NeedsApproval,
+                ComplianceHistoryID = h.ComplianceHistoryID,
+                HistoryDate = h.HistoryDate,
+                OperatorLogin = h.OperatorLogin,
+                Action = h.Action,
+                PropertyName = h.PropertyName,
+                OldValue = h.OldValue,
+                NewValue = h.NewValue
+            }));
+            XpoSession.RegisterView(session => session.Query<ComplianceComputer>().Select(c => new ComputerSearchModel
+            {
+                ComplianceComputerID = c.ComplianceComputerID,
+                ComputerName = c.ComputerName,
+                DomainName = c.DomainName,
+                OperatingSystem = c.OperatingSystem,
+                SerialNo = c.SerialNoNullable,
+                Manufacturer = c.ManufacturerNullable,
+                ModelNo = c.ModelNo,
+                ComplianceComputerStatusID = c.ComplianceComputerStatusID
+            }));
+            XpoSession.RegisterView(session => session.Query<PurchaseOrderDetail>().Select(d => new PurchaseSearchModel
+            {
+                PurchaseOrderDetailID = d.PurchaseOrderDetailID,
+                ItemDescription = d.ItemDescription
+            }));
+            XpoSession.RegisterTableFunction("dbo.Grid_SubassetListModelbyAsset", (session, args) =>
+            {
+                HashSet<int> ids = WithChanges(session.Query<Asset>().Where(a => args[0] != null && a.ParentAssetID == Convert.ToInt32(args[0])).Select(a => a.AssetID), (ListChanges<int>)args[1]);
+                return session.Query<Asset>().Where(a => ids.Contains(a.AssetID)).OrderBy(a => a.AssetID)
+                    .Select(a => new SubAssetsListModel { AssetID = a.AssetID, ShortDescription = a.ShortDescription }).ToList();
+            });
+            XpoSession.RegisterTableFunction("dbo.Grid_PuchaseListModelbyAsset", (session, args) =>
+            {
+                HashSet<int> ids = WithChanges(session.Query<AssetPurchaseOrderDetail>().Where(l => args[0] != null && l.AssetID == Convert.ToInt32(args[0])).Select(l => l.PurchaseOrderDetailID), (ListChanges<int>)args[1]);
+                return session.Query<PurchaseOrderDetail>().Where(d => ids.Contains(d.PurchaseOrderDetailID)).OrderBy(d => d.PurchaseOrderDetailID)
+                    .Select(d => new ContractPurchaseListModel { PurchaseOrderDetailID = d.PurchaseOrderDetailID }).ToList();
+            });
+            XpoSession.RegisterTableFunction("dbo.Grid_ContractPaymentListModelbyAsset", (session, args) =>
+                AssetContracts(session, args[0] == null ? (int?)null : Convert.ToInt32(args[0]), Convert.ToString(args[2])));
+            XpoSession.RegisterProcedure("dbo.AssetContractPaymentScheduleUpdateByTreeGrid", (session, args) =>
+            {
+                UpdateAssetContracts(session, Convert.ToInt32(args[0]), Convert.ToString(args[1]));
+                return null;
+            });
+            XpoSession.RegisterTableFunction("dbo.Grid_DuplicateAssetListModel", (session, args) => DuplicateAssets(session, Convert.ToString(args[0])));
+        }
+
+        /// <summary>
+        /// The assets with their type's managed state and the asset compliance status of the computer that is their inventory.
+        /// </summary>
+        private static IEnumerable<T> AssetRows<T>(XpoSession session) where T : AssetsListModel, new()
+        {
+            Dictionary<int, bool> managed = session.Query<AssetType>().ToDictionary(t => t.AssetTypeID, t => t.ManagedType);
+            Dictionary<int, int?> status = session.Query<ComplianceComputer>().Where(c => c.AssetID != 0).ToList()
+                .GroupBy(c => c.AssetID).ToDictionary(g => g.Key, g => g.First().AssetComplianceStatusIDNullable);
+            return session.Query<Asset>().ToList().Select(a => new T
+            {
+                AssetID = a.AssetID,
+                ShortDescription = a.ShortDescription,
+                ManagedType = managed.ContainsKey(a.AssetTypeID) && managed[a.AssetTypeID],
+                AssetComplianceStatusID = status.ContainsKey(a.AssetID) ? status[a.AssetID] : null
+            }).ToList();
+        }
+
+        private static List<Tuple<int, int?>> StoredAssetContracts(XpoSession session, int? assetID)
+        {
+            return session.Query<AssetContractPaymentSchedule>().Where(l => assetID.HasValue && l.AssetID == assetID.Value)
+                .Select(l => Tuple.Create(l.ContractID, l.PaymentScheduleID)).ToList();
+        }
+
+        /// <summary>
+        /// dbo.Grid_ContractPaymentListModelbyAsset: the contracts linked to the asset, each followed by its payment
+        /// schedules linked to the asset, with the unsaved changes applied.
+        /// </summary>
+        private static List<ContractPaymentTreeListModel> AssetContracts(XpoSession session, int? assetID, string changesXml)
+        {
+            Dictionary<int, Contract> contracts = session.Query<Contract>().ToDictionary(c => c.ContractID);
+            return ApplyContractChanges(StoredAssetContracts(session, assetID), changesXml)
+                .Where(l => contracts.ContainsKey(l.Item1))
+                .OrderBy(l => l.Item1).ThenBy(l => l.Item2)
+                .Select(l => new ContractPaymentTreeListModel
+                {
+                    TreeKey = "C" + l.Item1 + (l.Item2.HasValue ? "P" + l.Item2 : String.Empty),
+                    TreeParentKey = l.Item2.HasValue ? "C" + l.Item1 : null,
+                    TreeLevel = l.Item2.HasValue ? 2 : 1,
+                    ContractID = l.Item1,
+                    PaymentScheduleID = l.Item2,
+                    ContractNo = contracts[l.Item1].ContractNo,
+                    ContractName = contracts[l.Item1].ContractName
+                })
+                .ToList();
+        }
+
+        /// <summary>
+        /// dbo.AssetContractPaymentScheduleUpdateByTreeGrid: stores the asset's links to contracts and payment schedules
+        /// with the tree grid's changes applied.
+        /// </summary>
+        private static void UpdateAssetContracts(XpoSession session, int assetID, string changesXml)
+        {
+            List<Tuple<int, int?>> links = ApplyContractChanges(StoredAssetContracts(session, assetID), changesXml);
+            foreach (AssetContractPaymentSchedule link in session.Query<AssetContractPaymentSchedule>().Where(l => l.AssetID == assetID).ToList())
+            {
+                session.Delete(link);
+            }
+            foreach (Tuple<int, int?> link in links)
+            {
+                session.Save(new AssetContractPaymentSchedule { AssetID = assetID, ContractID = link.Item1, PaymentScheduleID = link.Item2 });
+            }
+        }
+
+        /// <summary>
+        /// dbo.Grid_DuplicateAssetListModel: the assets that share a serial number with one of the listed assets and
+        /// with at least one other asset.
+        /// </summary>
+        private static List<AssetSerialNumListModel> DuplicateAssets(XpoSession session, string assetIDs)
+        {
+            var ids = new HashSet<int>((assetIDs ?? String.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(id => Int32.Parse(id.Trim())));
+            List<Asset> assets = session.Query<Asset>().Where(a => !String.IsNullOrEmpty(a.SerialNumber)).ToList();
+            var serials = new HashSet<string>(assets.Where(a => ids.Contains(a.AssetID)).Select(a => a.SerialNumber), StringComparer.OrdinalIgnoreCase);
+            return assets.Where(a => serials.Contains(a.SerialNumber))
+                .GroupBy(a => a.SerialNumber, StringComparer.OrdinalIgnoreCase).Where(g => g.Count() > 1).SelectMany(g => g)
+                .OrderBy(a => a.SerialNumber).ThenBy(a => a.AssetID)
+                .Select(a => new AssetSerialNumListModel { AssetID = a.AssetID, ShortDescription = a.ShortDescription, SerialNumber = a.SerialNumber })
+                .ToList();
+        }
+    }
+}
