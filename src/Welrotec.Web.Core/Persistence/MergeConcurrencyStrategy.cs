@@ -7,7 +7,8 @@ namespace Welrotec.Web.Core.Persistence
     /// <summary>
     /// Merges an edit with the changes that others saved since the edit model was loaded: a property
     /// that only the edit changed takes the edited value, one that only others changed keeps the
-    /// current value, and one that both changed to different values is a conflict.
+    /// current value, and one that both changed to different values is a conflict; one that showed no
+    /// single value (in objects edited together) takes the edited value.
     /// </summary>
     public class MergeConcurrencyStrategy<TModel> : IConcurrencyStrategy<TModel>
     {
@@ -22,7 +23,7 @@ namespace Welrotec.Web.Core.Persistence
                 object editedValue = property.GetValue(edited);
                 object currentValue = property.GetValue(current);
                 object original;
-                if (editModel == null || !editModel.TryGetOriginalValue(property.Name, out original) || Equals(editedValue, currentValue))
+                if (editModel == null || !editModel.TryGetOriginalValue(property.Name, out original) || Equals(editedValue, currentValue) || editModel.IsPropertyMultiValued(property.Name))
                 {
                     property.SetValue(target, editedValue);
                 }

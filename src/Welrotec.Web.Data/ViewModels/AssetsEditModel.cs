@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 using Welrotec.Web.Core.Models;
 
 namespace Welrotec.Web.Data.ViewModels
@@ -23,7 +24,6 @@ namespace Welrotec.Web.Data.ViewModels
             : this()
         {
             Ids = keys;
-            IsMultiEdit = keys.Length > 1;
         }
 
         /// <summary>
@@ -33,7 +33,14 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int[] Ids { get; set; }
 
-        public bool IsMultiEdit { get; set; }
+        /// <summary>
+        /// Whether the model edits several assets together: it follows from the keys, so that neither consolidating
+        /// the assets' models nor merging the edit with a stored asset's model changes it.
+        /// </summary>
+        public bool IsMultiEdit
+        {
+            get { return Ids != null && Ids.Length > 1; }
+        }
 
         public bool IsReadOnly { get; set; }
 
@@ -42,6 +49,7 @@ namespace Welrotec.Web.Data.ViewModels
         /// </summary>
         public string[] ModifiedProperties { get; set; }
 
+        [Key]
         public int AssetId { get; set; }
 
         public int AssetTypeId { get; set; }

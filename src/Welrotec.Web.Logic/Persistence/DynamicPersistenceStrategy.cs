@@ -178,6 +178,11 @@ namespace Welrotec.Web.Logic.Persistence
                         property.SetValue(single, property.GetValue(consolidated));
                     }
                 }
+                else if (property.PropertyType.IsGenericType && (property.PropertyType.GetGenericTypeDefinition() == typeof(ListChanges<>) || property.PropertyType.GetGenericTypeDefinition() == typeof(ListChanges<,>)))
+                {
+                    // The changes that the edit made to a related list apply to each of the objects edited together.
+                    property.SetValue(single, property.GetValue(consolidated));
+                }
                 else if (property.PropertyType.Namespace == consolidated.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
                 {
                     UpdateFromConsolidatedModel(property.GetValue(consolidated), property.GetValue(single), depth + 1);
