@@ -63,6 +63,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             bool isNew = adapter.AssetID == 0;
             Asset stored = isNew ? new Asset() : GetAsset(adapter.AssetID);
             Asset asset = adapter.Asset;
+
             asset.WrittenOffValue = adapter.WrittenOffValue.Value;
             asset.WrittenOffValueCurrencyRateID = adapter.WrittenOffValue.CurrencyRateID;
             asset.DepreciationCurrentValue = adapter.DepreciationCurrentValue.Value;
@@ -79,6 +80,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             asset.LeasePeriodicPaymentCurrencyRateID = adapter.LeasePeriodicPayment.CurrencyRateID;
             asset.ResalePrice = adapter.ResalePrice.Value;
             asset.ResalePriceCurrencyRateID = adapter.ResalePrice.CurrencyRateID;
+
             var changes = new List<KeyValuePair<string, object[]>>();
             foreach (var property in Columns())
             {
