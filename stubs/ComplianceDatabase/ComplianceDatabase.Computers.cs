@@ -82,7 +82,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             // dbo.LinkedAssetsListModel: the assets, with whether their type is managed.
             XpoSession.RegisterView(session => session.Query<Asset>().ToList().Select(a =>
             {
-                AssetType type = a.AssetTypeID.HasValue ? session.GetObjectByKey<AssetType>(a.AssetTypeID.Value) : null;
+                AssetType type = session.GetObjectByKey<AssetType>(a.AssetTypeID);
                 return new LinkedAssetsListModel { AssetID = a.AssetID, ShortDescription = a.ShortDescription, ManagedType = type != null && type.ManagedType };
             }));
             // dbo.VmwareInstallationsListModel: the installations of VMware ESX or vCenter Server.

@@ -316,7 +316,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 .Where(a => assets.ContainsKey(a.AssetContractID))
                 .Select(a => new PaymentScheduleAssetListModel
                 {
-                    PaymentScheduleID = a.PaymentScheduleID,
+                    PaymentScheduleID = a.PaymentScheduleID.Value,
                     AssetContractPaymentScheduleId = a.AssetContractPaymentScheduleID,
                     AssetContractId = a.AssetContractID,
                     AssetID = assets[a.AssetContractID].Item1.AssetID,

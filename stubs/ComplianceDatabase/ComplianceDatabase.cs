@@ -49,6 +49,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterPaymentSchedules();
                 RegisterDevices();
                 RegisterPurchases();
+                RegisterAssets();
                 Seed(new XpoSession());
             }
         }

@@ -61,7 +61,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         {
             XpoSession session = m_Layer.GetXpoSession();
             var ids = new HashSet<int>(paymentScheduleIDs ?? new int[0]);
-            DeleteRows(session, session.Query<AssetContractPaymentSchedule>().Where(r => ids.Contains(r.PaymentScheduleID)));
+            DeleteRows(session, session.Query<AssetContractPaymentSchedule>().Where(r => r.PaymentScheduleID.HasValue && ids.Contains(r.PaymentScheduleID.Value)));
             DeleteRows(session, session.Query<SoftwareLicenseContractPaymentSchedule>().Where(r => ids.Contains(r.PaymentScheduleID)));
             DeleteRows(session, session.Query<PaymentSchedule>().Where(r => ids.Contains(r.PaymentScheduleID)));
         }

@@ -90,5 +90,14 @@ namespace GalveTix.Compliance.Logic.Core.API
             CurrencyRateInfo rate = currencyRateID == null ? null : Rates.LookupByID(currencyRateID.Value);
             return rate == null || rate.Rate == 0m ? 1m : rate.Rate;
         }
+
+        /// <summary>
+        /// Takes the amount in the default currency (no currency rate of its own).
+        /// </summary>
+        public void SetValueFromDefaultCurrency(decimal? value)
+        {
+            Value = value;
+            CurrencyRateID = null;
+        }
     }
 }

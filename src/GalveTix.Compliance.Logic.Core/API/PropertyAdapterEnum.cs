@@ -27,7 +27,9 @@ namespace GalveTix.Compliance.Logic.Core.API
             ContractRelatedSoftwareLicenses,
             ContractRelatedTermsAndConditions,
             ContractRelatedUserResponsibility,
-            TermAndCondition
+            TermAndCondition,
+            Asset,
+            AssetRelatedDocuments
         }
     }
 }

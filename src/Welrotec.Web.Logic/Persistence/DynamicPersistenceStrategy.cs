@@ -59,6 +59,15 @@ namespace Welrotec.Web.Logic.Persistence
         }
 
         /// <summary>
+        /// A text of the model as the adapter takes it: in a single edit an empty text is no value; in a multi-edit
+        /// the text is taken as the consolidated model gives it.
+        /// </summary>
+        protected static string ProcessStringForMapping(bool isMultiEdit, string value)
+        {
+            return !isMultiEdit && String.IsNullOrEmpty(value) ? null : value;
+        }
+
+        /// <summary>
         /// Throws where the signed-in operator may not change the object.
         /// </summary>
         protected static void EnsureAllowed(bool allowed)
@@ -174,6 +183,11 @@ namespace Welrotec.Web.Logic.Persistence
                     {
                         property.SetValue(single, property.GetValue(consolidated));
                     }
+                }
+                else if (property.PropertyType.IsGenericType && (property.PropertyType.GetGenericTypeDefinition() == typeof(ListChanges<>) || property.PropertyType.GetGenericTypeDefinition() == typeof(ListChanges<,>)))
+                {
+                    // The changes that the edit made to a related list apply to each of the objects edited together.
+                    property.SetValue(single, property.GetValue(consolidated));
                 }
                 else if (property.PropertyType.Namespace == consolidated.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
                 {
