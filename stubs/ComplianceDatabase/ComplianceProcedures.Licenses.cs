@@ -300,7 +300,9 @@ namespace GalveTix.Compliance.Database.Impl.API
             {
                 metric = new SoftwareLicenseMetricInfo
                 {
-                    SoftwareLicenseMetricID = NextID(session.Query<SoftwareLicenseMetricInfo>().Select(m => m.SoftwareLicenseMetricID)),
+                    // an identity: never a key that a metric or a licence holds
+                    SoftwareLicenseMetricID = NextID(session.Query<SoftwareLicenseMetricInfo>().Select(m => m.SoftwareLicenseMetricID)
+                        .Concat(session.Query<SoftwareLicense>().Select(l => l.SoftwareLicenseMetricIDNullable ?? 0))),
                     SoftwareLicenseTypeID = softwareLicenseTypeID,
                     Name = metricName
                 };
