@@ -110,6 +110,10 @@ namespace GalveTix.Compliance.Database.API
 
         InstanceUserTable InstanceUser { get; }
 
+        InstanceTable Instance { get; }
+
+        LicenseUserTable LicenseUser { get; }
+
         PurchaseProgramTable PurchaseProgram { get; }
 
         SoftwareLicenseTable SoftwareLicense { get; }

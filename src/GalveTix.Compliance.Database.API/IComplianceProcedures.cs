@@ -35,6 +35,11 @@ namespace GalveTix.Compliance.Database.API
         IList<DatabaseObject> GetOracleFeatureEvidences(int instanceId, int optionSoftwareTitleId);
 
         /// <summary>
+        /// The names and values that inventory reported for an instance.
+        /// </summary>
+        IList<AttributeInfo> InstanceAttributeGetAllByInstanceID(int instanceID);
+
+        /// <summary>
         /// The current rate of the operator's default currency, else of the tenant's; of the given currency where one is given.
         /// </summary>
         CurrencyRateInfo CurrencyRateInfoGetUserDefault(int? currencyID);

@@ -12,5 +12,9 @@ namespace GalveTix.Compliance.Database.API
         public int LicenseUserID { get; set; }
 
         public string UserName { get; set; }
+
+        public string LicenseUserLogin { get; set; }
+
+        public string Description { get; set; }
     }
 }

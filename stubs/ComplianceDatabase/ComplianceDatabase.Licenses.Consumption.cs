@@ -410,7 +410,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             return AllocationsWithChanges(session, licenseID, a => a.DatabaseInstanceIDNullable.HasValue || a.ComplianceComputerIDNullable.HasValue && a.ComplianceUserIDNullable == null, changes)
                 .Select(a =>
                 {
-                    DatabaseInstance instance = a.DatabaseInstanceIDNullable.HasValue ? session.GetObjectByKey<DatabaseInstance>(a.DatabaseInstanceIDNullable.Value) : null;
+                    Instance instance = a.DatabaseInstanceIDNullable.HasValue ? session.GetObjectByKey<Instance>(a.DatabaseInstanceIDNullable.Value) : null;
                     return new LicenseOracleInstanceConsumptionListModel
                     {
                         TreeKey = a.DatabaseInstanceIDNullable.HasValue
@@ -436,9 +436,9 @@ namespace GalveTix.Compliance.Database.Impl.API
         private static IEnumerable<OracleInstanceUserModel> OracleInstanceUsers(XpoSession session, int licenseID)
         {
             var allocations = session.Query<SoftwareLicenseAllocation>().Where(a => a.SoftwareLicenseID == licenseID && a.SoftwareLicenseExemptionReasonIDNullable == null).ToList();
-            var instanceIDs = new HashSet<int>(session.Query<DatabaseInstance>().ToList()
-                .Where(i => allocations.Any(a => a.DatabaseInstanceIDNullable == i.DatabaseInstanceID || a.DatabaseInstanceIDNullable == null && a.ComplianceComputerIDNullable.HasValue && a.ComplianceComputerIDNullable == i.ComplianceComputerID))
-                .Select(i => i.DatabaseInstanceID));
+            var instanceIDs = new HashSet<int>(session.Query<Instance>().ToList()
+                .Where(i => allocations.Any(a => a.DatabaseInstanceIDNullable == i.InstanceID || a.DatabaseInstanceIDNullable == null && a.ComplianceComputerIDNullable.HasValue && a.ComplianceComputerIDNullable == i.ComplianceComputerID))
+                .Select(i => i.InstanceID));
             return session.Query<InstanceUser>().Where(u => instanceIDs.Contains(u.InstanceID)).ToList().Select(u =>
             {
                 LicenseUser user = session.GetObjectByKey<LicenseUser>(u.LicenseUserID);
@@ -487,7 +487,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             {
                 string objectType = a.DatabaseInstanceIDNullable.HasValue ? "Instance" : a.ComplianceComputerIDNullable.HasValue ? "Device" : "User";
                 int objectID = a.DatabaseInstanceIDNullable ?? a.ComplianceComputerIDNullable ?? a.ComplianceUserIDNullable ?? a.AccessingUserIDNullable ?? 0;
-                DatabaseInstance instance = a.DatabaseInstanceIDNullable.HasValue ? session.GetObjectByKey<DatabaseInstance>(objectID) : null;
+                Instance instance = a.DatabaseInstanceIDNullable.HasValue ? session.GetObjectByKey<Instance>(objectID) : null;
                 return new LicenseAssignmentReasonModel
                 {
                     SoftwareLicenseID = a.SoftwareLicenseID,

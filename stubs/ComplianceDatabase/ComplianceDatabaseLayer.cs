@@ -75,6 +75,8 @@ namespace GalveTix.Compliance.Database.Impl.API
             SoftwareLicense = new SoftwareLicenseTable(m_Session);
             PurchaseProgram = new PurchaseProgramTable(m_Session);
             InstanceUser = new InstanceUserTable(m_Session);
+            Instance = new InstanceTable(m_Session);
+            LicenseUser = new LicenseUserTable(m_Session);
             Document = new DocumentTable(m_Session);
             BeaconPolicyPropertyValue = new BeaconPolicyPropertyValueTable(m_Session);
             SoftwareLicenseAllocation = new SoftwareLicenseAllocationTable(m_Session);
@@ -241,6 +243,10 @@ namespace GalveTix.Compliance.Database.Impl.API
         public PurchaseProgramTable PurchaseProgram { get; private set; }
 
         public InstanceUserTable InstanceUser { get; private set; }
+
+        public InstanceTable Instance { get; private set; }
+
+        public LicenseUserTable LicenseUser { get; private set; }
 
         public DocumentTable Document { get; private set; }
 

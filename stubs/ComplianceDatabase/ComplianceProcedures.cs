@@ -113,7 +113,15 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         public IList<DatabaseObject> GetOracleFeatureEvidences(int instanceId, int optionSoftwareTitleId)
         {
-            throw new NotSupportedException("dbo.GetOracleFeatureEvidences");
+            return ComplianceDatabase.GetOracleFeatureEvidences(m_Layer.GetXpoSession(), instanceId, optionSoftwareTitleId);
+        }
+
+        /// <summary>
+        /// dbo.InstanceAttributeGetAllByInstanceID
+        /// </summary>
+        public IList<AttributeInfo> InstanceAttributeGetAllByInstanceID(int instanceID)
+        {
+            return ComplianceDatabase.InstanceAttributeGetAllByInstanceID(m_Layer.GetXpoSession(), instanceID);
         }
 
         /// <summary>

@@ -73,17 +73,17 @@ namespace Welrotec.Web.Logic.Tests
             {
                 var licenses = WebHost.Resolve<ILogic>().Licenses;
                 XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
-                var orcl = new DatabaseInstance { InstanceName = "ORCL" };
-                var test = new DatabaseInstance { InstanceName = "TEST" };
+                var orcl = new Instance { InstanceName = "ORCL" };
+                var test = new Instance { InstanceName = "TEST" };
                 var scott = new LicenseUser { UserName = "SCOTT" };
                 var hr = new LicenseUser { UserName = "HR" };
                 session.Save(new object[] { orcl, test, scott, hr });
-                session.Save(new InstanceUser { InstanceID = orcl.DatabaseInstanceID, LicenseUserID = scott.LicenseUserID, Quantity = 2 });
-                session.Save(new InstanceUser { InstanceID = test.DatabaseInstanceID, LicenseUserID = scott.LicenseUserID });
-                session.Save(new InstanceUser { InstanceID = test.DatabaseInstanceID, LicenseUserID = hr.LicenseUserID });
+                session.Save(new InstanceUser { InstanceID = orcl.InstanceID, LicenseUserID = scott.LicenseUserID, Quantity = 2 });
+                session.Save(new InstanceUser { InstanceID = test.InstanceID, LicenseUserID = scott.LicenseUserID });
+                session.Save(new InstanceUser { InstanceID = test.InstanceID, LicenseUserID = hr.LicenseUserID });
                 LicenseEditModel license = NewLicense(licenses, 17, "Oracle Named User Plus Licence");
-                license.InstanceConsumption.Consumption_Instances.Updated.Add(new LicenseOracleInstanceConsumptionEditModel { TreeKey = "IN" + orcl.DatabaseInstanceID, Assigned = true });
-                license.InstanceConsumption.Consumption_Instances.Updated.Add(new LicenseOracleInstanceConsumptionEditModel { TreeKey = "IN" + test.DatabaseInstanceID, Assigned = true });
+                license.InstanceConsumption.Consumption_Instances.Updated.Add(new LicenseOracleInstanceConsumptionEditModel { TreeKey = "IN" + orcl.InstanceID, Assigned = true });
+                license.InstanceConsumption.Consumption_Instances.Updated.Add(new LicenseOracleInstanceConsumptionEditModel { TreeKey = "IN" + test.InstanceID, Assigned = true });
                 licenses.SaveLicense(license);
 
                 var pendingUsers = new ListChanges<int, OracleUserConsumptionEditModel>();

@@ -204,5 +204,18 @@ namespace Welrotec.Web.Logic.Persistence
         {
             throw new NotSupportedException(GetType().Name + " does not delete: its service does.");
         }
+
+        /// <summary>
+        /// An empty model; the strategies of objects that the operator creates load theirs with their defaults.
+        /// </summary>
+        protected override TModel LoadEmptyCore(int? type = null)
+        {
+            return Activator.CreateInstance<TModel>();
+        }
+
+        protected override void CreateCore(TModel model)
+        {
+            throw new NotSupportedException(GetType().Name + " does not create: its objects come from inventory.");
+        }
     }
 }

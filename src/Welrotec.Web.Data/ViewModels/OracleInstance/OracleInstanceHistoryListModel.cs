@@ -1,6 +1,10 @@
 namespace Welrotec.Web.Data.ViewModels.OracleInstance
 {
-    public class OracleInstanceHistoryListModel
+    /// <summary>
+    /// A history entry of an Oracle instance.
+    /// </summary>
+    public class OracleInstanceHistoryListModel : ComplianceHistoryI18N
     {
+        public int InstanceID { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
-using Welrotec.Web.Core.Models.ValueRange;
 using System.Collections.Generic;
 using System.Linq;
 using Welrotec.Web.Data.ViewModels;
