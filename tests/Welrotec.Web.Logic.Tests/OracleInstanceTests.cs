@@ -32,9 +32,12 @@ namespace Welrotec.Web.Logic.Tests
                 int database = NewApplication("Database Edit");
                 Instance orcl = NewInstance("EDITORCL", "ora-edit1", database, 1);
                 Instance test = NewInstance("EDITTEST", "ora-edit2", database, 1);
+                orcl.EnterpriseManagerInstanceID = NewInstance("EDITAGENT", "oem-edit", database, 1).InstanceID;
+                Session().Save(orcl);
 
                 OracleInstanceEditModel model = strategy.Load(orcl.InstanceID);
                 Assert.Equal("ora-edit1", model.Computer);
+                Assert.Equal("oem-edit", model.EnterpriseManagerHostName);
                 Assert.Equal("Oracle Database Edit", model.Application);
                 model.BusinessApplication = "Payroll";
                 model.Environment.Key = 1;
@@ -76,10 +79,14 @@ namespace Welrotec.Web.Logic.Tests
                 });
 
                 Assert.Equal(new[] { "CPU_COUNT=8", "DB_NAME=USAGE" }, instances.GetOracleInstanceAttributes(orcl.InstanceID).Select(a => a.Id + "=" + a.AttributeValue));
+                OracleInstanceEditModel model = instances.GetOracleInstance(orcl.InstanceID);
+                model.Options.Updated.Add(new OracleInstanceOptionsEditModel { SoftwareTitleId = compression, Usage = 1 });
+                instances.SaveOracleInstance(model);
                 var options = new ListChanges<int, OracleInstanceOptionsEditModel>();
-                options.Updated.Add(new OracleInstanceOptionsEditModel { SoftwareTitleId = compression, Usage = 1 });
-                Assert.Equal(new[] { "Oracle Usage Advanced Compression:False:True", "Oracle Usage Partitioning:True:True" },
+                options.Updated.Add(new OracleInstanceOptionsEditModel { SoftwareTitleId = partitioning, Usage = 0 });
+                Assert.Equal(new[] { "Oracle Usage Advanced Compression:False:True", "Oracle Usage Partitioning:True:False" },
                     instances.GetOracleInstanceOptions(orcl.InstanceID, options).Select(o => o.Name + ":" + o.UsedInInventory + ":" + o.IsUsed));
+                Assert.Contains(instances.GetOracleInstanceHistory(orcl.InstanceID), h => h.PropertyName == "OptionUsed" && h.NewValue == "1");
 
                 OracleInstanceOptionFeatureUsageModel onPrem = instances.GetFeatureUsageOnPrem(orcl.InstanceID, partitioning, true);
                 Assert.Equal("Partitioning (user)", onPrem.FeatureName);
