@@ -50,6 +50,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterDevices();
                 RegisterPurchases();
                 RegisterAssets();
+                RegisterOracleInstances();
                 Seed(new XpoSession());
             }
         }
