@@ -1,3 +1,4 @@
+using System;
 using DevExpress.Xpo;
 using GalveTix.Database.API;
 
@@ -19,7 +20,7 @@ namespace GalveTix.Compliance.Database.API
 
         public string DocumentDescription { get; set; }
 
-        public string DocumentFile { get; set; }
+        public byte[] DocumentFile { get; set; }
 
         public string DocumentName { get; set; }
 
@@ -36,5 +37,17 @@ namespace GalveTix.Compliance.Database.API
         public int SoftwareLicenseID { get; set; }
 
         public string UserName { get; set; }
+
+        /// <summary>
+        /// The operator whose Oracle LMS audit evidence archive the document is.
+        /// </summary>
+        public int ComplianceOperatorID { get; set; }
+
+        /// <summary>
+        /// Whether the document is an Oracle LMS audit evidence archive.
+        /// </summary>
+        public bool IsOracleLMS { get; set; }
+
+        public DateTime AttachDate { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using GalveTix.Database;
 using GalveTix.Database.Xpo;
@@ -69,6 +70,17 @@ namespace GalveTix.Compliance.Database.API
         /// A parameter, with its value, for <see cref="Execute"/>.
         /// </summary>
         DatabaseParameter CreateParameter(string name, object value, DbType dbType, ParameterDirection direction);
+
+        /// <summary>
+        /// An input parameter with its value, for <see cref="GetResults{TCollection, TEntity}"/>.
+        /// </summary>
+        DatabaseParameter CreateParameter(string name, object value);
+
+        /// <summary>
+        /// The rows of the table that a stored procedure selects for the parameters.
+        /// </summary>
+        TCollection GetResults<TCollection, TEntity>(TableBase<TEntity, TCollection> table, string procedureName, params DatabaseParameter[] parameters)
+            where TCollection : List<TEntity>, new();
 
         /// <summary>
         /// A parameter without a value, such as an output parameter, for <see cref="Execute"/>.
@@ -151,6 +163,16 @@ namespace GalveTix.Compliance.Database.API
         SoftwareTitleEditionTable SoftwareTitleEdition { get; }
 
         SoftwareTitleInstallerEvidenceTable SoftwareTitleInstallerEvidence { get; }
+
+        SoftwareTitleAccessEvidenceTable SoftwareTitleAccessEvidence { get; }
+
+        SoftwareTitleFileEvidenceTable SoftwareTitleFileEvidence { get; }
+
+        InstallerEvidenceTable InstallerEvidence { get; }
+
+        AccessEvidenceTable AccessEvidence { get; }
+
+        FileEvidenceTable FileEvidence { get; }
 
         SoftwareTitleHierarchyTable SoftwareTitleHierarchy { get; }
 

@@ -237,6 +237,32 @@ namespace GalveTix.Compliance.Database.API
 
         void InstallerEvidenceRecalculateOperatorManageState(int[] installerEvidenceIDs);
 
+        SoftwareTitleInstallerEvidenceCollection SoftwareTitleInfoGetManyByInstallerEvidence(SoftwareTitleInstallerEvidenceTable table, int installerEvidenceID);
+
+        SoftwareTitleInstallerEvidenceCollection SoftwareTitleInstallerEvidenceGetAllByManyInstallerEvidenceIDs(int[] installerEvidenceIDs);
+
+        void SoftwareTitleInstallerEvidenceRemoveAllLocalByManyInstallerEvidenceIDs(int[] installerEvidenceIDs);
+
+        void InstallerEvidenceSetIgnoredColumnOnMany(int[] installerEvidenceIDs, bool ignored);
+
+        SoftwareTitleAccessEvidenceCollection SoftwareTitleInfoGetManyByAccessEvidence(SoftwareTitleAccessEvidenceTable table, int[] accessEvidenceIDs);
+
+        SoftwareTitleAccessEvidenceCollection SoftwareTitleAccessEvidenceGetAllByManyAccessEvidenceIDs(int[] accessEvidenceIDs);
+
+        void SoftwareTitleAccessEvidenceRemoveAllLocalByManyAccessEvidenceIDs(int[] accessEvidenceIDs);
+
+        void AccessEvidenceRecalculateOperatorManageState(int[] accessEvidenceIDs);
+
+        void AccessEvidenceSetIgnoredColumnOnMany(int[] accessEvidenceIDs, bool ignored);
+
+        SoftwareTitleFileEvidenceCollection SoftwareTitleFileEvidenceGetAllByManyFileEvidenceIDs(int[] fileEvidenceIDs);
+
+        void SoftwareTitleFileEvidenceRemoveAllLocalByManyFileEvidenceIDs(int[] fileEvidenceIDs);
+
+        void FileEvidenceRecalculateOperatorManageState(int[] fileEvidenceIDs);
+
+        void FileEvidenceSetIgnoredColumnOnMany(int[] fileEvidenceIDs, bool ignored);
+
         SoftwareTitleInfo SoftwareTitleInfoRetrieveBySoftwareTitleID(int softwareTitleID);
 
         /// <summary>

@@ -16,5 +16,25 @@ namespace GalveTix.Compliance.Database.API
         public string Version { get; set; }
 
         public string Publisher { get; set; }
+
+        /// <summary>
+        /// The kind of installer (dbo.InstallerEvidenceType).
+        /// </summary>
+        public int InstallerEvidenceTypeID { get; set; }
+
+        /// <summary>
+        /// Where the evidence comes from: made here (0), the application library (1), or the library extended here (2).
+        /// </summary>
+        public int CustomSourceID { get; set; }
+
+        /// <summary>
+        /// Whether the operator has set the evidence aside, so that it leaves the evidence lists.
+        /// </summary>
+        public bool Ignored { get; set; }
+
+        /// <summary>
+        /// Whether the application library has updated the evidence; such evidence is not deleted.
+        /// </summary>
+        public bool UpdatedByARL { get; set; }
     }
 }

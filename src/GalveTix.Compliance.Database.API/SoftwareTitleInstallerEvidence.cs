@@ -8,11 +8,29 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareTitleInstallerEvidence : DatabaseObject
     {
+        public SoftwareTitleInstallerEvidence()
+        {
+        }
+
+        /// <summary>
+        /// A new link made by the operator.
+        /// </summary>
+        public SoftwareTitleInstallerEvidence(int softwareTitleID, int installerEvidenceID)
+        {
+            SoftwareTitleID = softwareTitleID;
+            InstallerEvidenceID = installerEvidenceID;
+        }
+
         [Key(true)]
         public int SoftwareTitleInstallerEvidenceID { get; set; }
 
         public int SoftwareTitleID { get; set; }
 
         public int InstallerEvidenceID { get; set; }
+
+        /// <summary>
+        /// Whether the link comes from the application library rather than from the operator.
+        /// </summary>
+        public bool UpdatedByARL { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
 // stubs/ComplianceDatabase): the database layer over the in-memory store.
+using System.Collections.Generic;
 using System.Data;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database;
@@ -52,6 +53,11 @@ namespace GalveTix.Compliance.Database.Impl.API
             SoftwareTitleAction = new SoftwareTitleActionInfoTable(m_Session);
             SoftwareTitleHierarchy = new SoftwareTitleHierarchyTable(m_Session);
             SoftwareTitleInstallerEvidence = new SoftwareTitleInstallerEvidenceTable(m_Session);
+            SoftwareTitleAccessEvidence = new SoftwareTitleAccessEvidenceTable(m_Session);
+            SoftwareTitleFileEvidence = new SoftwareTitleFileEvidenceTable(m_Session);
+            InstallerEvidence = new InstallerEvidenceTable(m_Session);
+            AccessEvidence = new AccessEvidenceTable(m_Session);
+            FileEvidence = new FileEvidenceTable(m_Session);
             SoftwareTitleEdition = new SoftwareTitleEditionTable(m_Session);
             SoftwareTitleVersion = new SoftwareTitleVersionTable(m_Session);
             Tenant = new TenantTable(m_Session);
@@ -174,6 +180,16 @@ namespace GalveTix.Compliance.Database.Impl.API
 
         public SoftwareTitleInstallerEvidenceTable SoftwareTitleInstallerEvidence { get; private set; }
 
+        public SoftwareTitleAccessEvidenceTable SoftwareTitleAccessEvidence { get; private set; }
+
+        public SoftwareTitleFileEvidenceTable SoftwareTitleFileEvidence { get; private set; }
+
+        public InstallerEvidenceTable InstallerEvidence { get; private set; }
+
+        public AccessEvidenceTable AccessEvidence { get; private set; }
+
+        public FileEvidenceTable FileEvidence { get; private set; }
+
         public SoftwareTitleEditionTable SoftwareTitleEdition { get; private set; }
 
         public SoftwareTitleVersionTable SoftwareTitleVersion { get; private set; }
@@ -285,6 +301,23 @@ namespace GalveTix.Compliance.Database.Impl.API
         public DatabaseParameter CreateParameter(string name, object value, DbType dbType, ParameterDirection direction)
         {
             return new DatabaseParameter(name, value, dbType, direction);
+        }
+
+        public DatabaseParameter CreateParameter(string name, object value)
+        {
+            return new DatabaseParameter(name, value, DbType.Object, ParameterDirection.Input);
+        }
+
+        /// <summary>
+        /// Runs the registered procedure on the layer's session with the parameters; the rows that it returns, each
+        /// column set to the property of the same name.
+        /// </summary>
+        public TCollection GetResults<TCollection, TEntity>(TableBase<TEntity, TCollection> table, string procedureName, params DatabaseParameter[] parameters)
+            where TCollection : List<TEntity>, new()
+        {
+            var result = new TCollection();
+            result.AddRange(m_Session.GetObjectsFromSproc<TEntity>(procedureName, parameters));
+            return result;
         }
 
         public DatabaseParameter CreateParameter(string name, DbType dbType, ParameterDirection direction)

@@ -1,6 +1,11 @@
+using System.Collections.Generic;
+
 namespace Welrotec.Web.Core.Models
 {
-    public class StringKeyValueSetCollection
+    /// <summary>
+    /// A list of text keys with text values.
+    /// </summary>
+    public class StringKeyValueSetCollection : List<StringKeyValueSet>
     {
     }
 }

@@ -9,8 +9,8 @@ namespace Welrotec.Web.Data.ViewModels
         Welrotec = 1,
         WelrotecExtended = 2,
         Extended = 2,
-        csdsCustomStandard = 0,
-        csdsNonCustom = 1,
+        csdsCustomStandard = 1,
+        csdsNonCustom = 0,
         csdsCustomExtended = 2
     }
 }

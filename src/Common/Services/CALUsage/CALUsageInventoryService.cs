@@ -7,7 +7,7 @@ using Welrotec.Web.Data.ViewModels.Reports;
 
 namespace Welrotec.Web.Logic.Services.CALUsageInventory
 {
-    public class CALUsageInventoryService : LogicServiceBase<ICALUsageInventoryService>, ICALUsageInventoryService
+    public partial class CALUsageInventoryService : LogicServiceBase<ICALUsageInventoryService>, ICALUsageInventoryService
     {
         public CALUsageInventoryService(IComplianceDatabaseLayer databaseLayer) : base(databaseLayer) { }
 

@@ -4,15 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using GalveTix.Compliance.Database.API;
-using GalveTix.Compliance.Database.API.Evidence;
 using Welrotec.Web.Core;
 using Welrotec.Web.Logic.Persistence;
 using GalveTix.Compliance.Logic.Core.API;
-using GalveTix.Compliance.Database.API.Messages;
-using GalveTix.Compliance.Database.API.Messages.Strategies;
 using Welrotec.Web.Core.Models;
-using GalveTix.Compliance.Logic.Core.Impl.Events;
-using Welrotec.Compliance.Security;
 
 namespace Welrotec.Web.Logic.Services.InstallerEvidence
 {
