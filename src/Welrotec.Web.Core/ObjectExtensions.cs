@@ -9,10 +9,15 @@ namespace Welrotec.Web.Core
     public static class ObjectExtensions
     {
         /// <summary>
-        /// The values of the object's public properties, by name.
+        /// The values of the object's public properties, by name; of a dictionary, its entries.
         /// </summary>
         public static IDictionary<string, object> GetObjectValues(this object value)
         {
+            var dictionary = value as IDictionary<string, object>;
+            if (dictionary != null)
+            {
+                return new Dictionary<string, object>(dictionary);
+            }
             return value.GetType().GetProperties()
                 .Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
                 .ToDictionary(p => p.Name, p => p.GetValue(value));
