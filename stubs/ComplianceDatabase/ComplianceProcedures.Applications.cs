@@ -179,6 +179,9 @@ namespace GalveTix.Compliance.Database.Impl.API
             {
                 int id = title.SoftwareTitleID;
                 bool recognised = session.Query<SoftwareTitleInstallerEvidence>().Any(l => l.SoftwareTitleID == id)
+                    || session.Query<SoftwareTitleAccessEvidence>().Any(l => l.SoftwareTitleID == id)
+                    || session.Query<SoftwareTitleFileEvidence>().Any(l => l.SoftwareTitleID == id)
+                    || session.Query<SoftwareTitleWMIEvidence>().Any(l => l.SoftwareTitleID == id)
                     || session.Query<SoftwareTitleHierarchy>().Any(h => h.ParentSoftwareTitleID == id || h.ChildSoftwareTitleID == id)
                     || session.Query<InstalledSoftware>().Any(i => i.SoftwareTitleID == id);
                 if (!recognised && title.OperatorManageStateID == (int)OperatorManageStates.Deployed)

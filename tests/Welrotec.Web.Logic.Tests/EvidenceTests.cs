@@ -209,7 +209,7 @@ namespace Welrotec.Web.Logic.Tests
         [Fact]
         public void CALUsageInventoryListsServersUsersDevicesAndEvidence()
         {
-            using (WebHost.BeginRequest("admin"))
+            using (WebHost.BeginRequest("admin", s_Rights))
             {
                 ICALUsageInventoryService cal = WebHost.Resolve<ILogic>().CALUsageInventory;
                 var evidence = WebHost.Resolve<ILogic>().AccessEvidence;
@@ -228,6 +228,9 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("CAL-SRV:1:1", cal.GetCALUsageInventoryServerList("cal-srv").Select(s => s.ServerName + ":" + s.AccessingUsers + ":" + s.AccessingDevices).Single());
                 Assert.Equal("caluser@CAL-SRV:CAL File Access, CAL Mail Access", cal.GetCALUsageInventoryAccessingUserList("caluser").Select(u => u.UserName + "@" + u.ServerName + ":" + u.AccessEvidence).Single());
                 Assert.Equal("CAL-LAPTOP@CAL-SRV:CAL Mail Access", cal.GetCALUsageInventoryAccessingDeviceList("cal-laptop").Select(d => d.DeviceName + "@" + d.ServerName + ":" + d.AccessEvidence).Single());
+                ApplicationEditModel app = NewApplication("CAL Corp", "CAL Mail", "1");
+                evidence.AssignAccessEvidenceToApplication(new[] { mail.AccessEvidenceId }, new[] { app.SoftwareTitleID });
+                Assert.Equal(mail.AccessEvidenceId + ":CAL Mail Access", cal.GetAccessEvindecesLinkedToSoftwareTitle(app.SoftwareTitleID).Select(e => e.Key + ":" + e.Value).Single());
                 Assert.Equal(new[] { "CAL File Access:1:1:0", "CAL Mail Access:1:1:1" }, cal.GetCALUsageInventoryAccessingEvidenceList("cal").Where(e => e.Name.StartsWith("CAL ")).Select(e => e.Name + ":" + e.Servers + ":" + e.AccessingUsers + ":" + e.AccessingDevices));
             }
         }
