@@ -39,6 +39,16 @@ namespace GalveTix.Compliance.Database.API
         public string UserName { get; set; }
 
         /// <summary>
+        /// The operator whose Oracle LMS audit evidence archive the document is.
+        /// </summary>
+        public int ComplianceOperatorID { get; set; }
+
+        /// <summary>
+        /// Whether the document is an Oracle LMS audit evidence archive.
+        /// </summary>
+        public bool IsOracleLMS { get; set; }
+
+        /// <summary>
         /// When the document was attached, or last replaced.
         /// </summary>
         public DateTime AttachDate { get; set; }

@@ -51,6 +51,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterPurchases();
                 RegisterAssets();
                 RegisterOracleInstances();
+                RegisterEvidence();
                 Seed(new XpoSession());
             }
         }
