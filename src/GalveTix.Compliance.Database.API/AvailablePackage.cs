@@ -12,5 +12,14 @@ namespace GalveTix.Compliance.Database.API
         /// The package's address relative to the web UI's root.
         /// </summary>
         public string WebUIRelativeURL { get; set; }
+
+        /// <summary>
+        /// The package's path in the package store, ending in its file name.
+        /// </summary>
+        public string FullName { get; set; }
+
+        public string Version { get; set; }
+
+        public string Build { get; set; }
     }
 }

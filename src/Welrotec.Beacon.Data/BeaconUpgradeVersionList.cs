@@ -1,6 +1,11 @@
+using System.Collections.Generic;
+
 namespace Welrotec.Beacon.Data
 {
-    public class BeaconUpgradeVersionList
+    /// <summary>
+    /// The beacon versions that beacons can be upgraded to, the latest first.
+    /// </summary>
+    public class BeaconUpgradeVersionList : List<BeaconUpgradeVersion>
     {
     }
 }

@@ -1,0 +1,6 @@
+namespace Welrotec.Web.Data.ViewModels.Beacons.IMSettings
+{
+    public interface IMSettingsModel
+    {
+    }
+}
