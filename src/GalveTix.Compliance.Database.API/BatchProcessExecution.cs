@@ -1,12 +1,15 @@
 using System;
+using DevExpress.Xpo;
+using GalveTix.Database.API;
 
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
     /// An execution of a batch process.
     /// </summary>
-    public class BatchProcessExecution
+    public class BatchProcessExecution : DatabaseObject
     {
+        [Key(true)]
         public int BatchProcessExecutionID { get; set; }
 
         public int BatchProcessTypeID { get; set; }

@@ -27,6 +27,33 @@ namespace GalveTix.Compliance.Database.API
         public bool Enabled { get; set; }
 
         /// <summary>
+        /// The name that the data inputs page shows for the connection.
+        /// </summary>
+        public string Name { get; set; }
+
+        public int ComplianceConnectionTypeID { get; set; }
+
+        /// <summary>
+        /// Whether the connection is the primary one of its source type.
+        /// </summary>
+        public bool IsPrimary { get; set; }
+
+        /// <summary>
+        /// Whether the connection was made only to test a connection's settings.
+        /// </summary>
+        public bool TestConnection { get; set; }
+
+        /// <summary>
+        /// The inventory beacon that runs the connection's imports; null for a connection that the application server runs.
+        /// </summary>
+        public int? BeaconID { get; set; }
+
+        /// <summary>
+        /// When the connection's last import ended; null where none has.
+        /// </summary>
+        public DateTime? LastImportEnded { get; set; }
+
+        /// <summary>
         /// Whether a connection is the inventory manager's own: the local connection to its database, which the
         /// product creates and keeps itself.
         /// </summary>

@@ -20,5 +20,20 @@ namespace GalveTix.Compliance.Database.API
         /// The login of the operator who started the task; null where it was scheduled.
         /// </summary>
         public string OperatorLoginNullable { get; set; }
+
+        /// <summary>
+        /// When the execution ended; null while it runs.
+        /// </summary>
+        public DateTime? DateEnded { get; set; }
+
+        /// <summary>
+        /// The kind of task, such as "BusinessImport".
+        /// </summary>
+        public string TaskType { get; set; }
+
+        /// <summary>
+        /// The inventory beacon that ran the task; null where the application server ran it.
+        /// </summary>
+        public int? BeaconID { get; set; }
     }
 }

@@ -8,6 +8,8 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class BusinessImportDataFeedModel
     {
+        public string Name { get; set; }
+
         public int? LastCompletedTaskID { get; set; }
 
         public IEnumerable<BusinessImportObjectResult> LastCompletedResultSummary { get; set; }
