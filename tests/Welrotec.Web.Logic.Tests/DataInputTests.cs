@@ -125,7 +125,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("https://docs.welrotec.example/beacon/release-notes", dataInputs.GetBeaconReleaseNotesUrl());
                 Assert.Equal(new[] { "Download/Agents/managesoft.msi", "Download/Agents/managesoft.rpm" }, new[] { dataInputs.GetManualAgentDownloadPath(windows.AvailablePackageID), dataInputs.GetManualAgentDownloadPath(linux.AvailablePackageID) });
                 IList<KeyValuePair<object, string>> entries = formats.Lookup();
-                Assert.Equal(SpreadsheetFileFormat.CSV, entries.First().Key);
+                Assert.Equal(new KeyValuePair<object, string>(SpreadsheetFileFormat.CSV, "Comma-separated values (.csv)"), entries.First());
                 Assert.Equal(entries.Select(e => e.Value).OrderBy(v => v, StringComparer.CurrentCulture), entries.Select(e => e.Value));
                 Assert.DoesNotContain(entries, e => (SpreadsheetFileFormat)e.Key == SpreadsheetFileFormat.Unknown);
             }
