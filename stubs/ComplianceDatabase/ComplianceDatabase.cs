@@ -52,6 +52,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterAssets();
                 RegisterOracleInstances();
                 RegisterEvidence();
+                RegisterDataInputs();
                 Seed(new XpoSession());
             }
         }
