@@ -42,5 +42,17 @@ namespace GalveTix.Compliance.Database.API
         /// The process's exit code: 0 where it succeeded.
         /// </summary>
         public int ReturnCode { get; set; }
+
+        /// <summary>
+        /// The key of the message that asked for the execution (the task's ID).
+        /// </summary>
+        public Guid GUID { get; set; }
+
+        public int BatchProcessStatusID { get; set; }
+
+        /// <summary>
+        /// The message that asked for the execution, as it was queued.
+        /// </summary>
+        public string RawMessage { get; set; }
     }
 }

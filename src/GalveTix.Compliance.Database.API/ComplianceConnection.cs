@@ -27,6 +27,23 @@ namespace GalveTix.Compliance.Database.API
         public bool Enabled { get; set; }
 
         /// <summary>
+        /// The connection's external key; a one-off upload keeps its files in a folder named after it.
+        /// </summary>
+        public Guid ConnectionExID { get; set; }
+
+        public string ConnectionName { get; set; }
+
+        public string ConnectionNameDisplayName { get; set; }
+
+        public int ConnectionTypeID { get; set; }
+
+        public string SourceTypeDisplayName { get; set; }
+
+        public int ExpiryPeriod { get; set; }
+
+        public bool PrimaryConnection { get; set; }
+
+        /// <summary>
         /// Whether a connection is the inventory manager's own: the local connection to its database, which the
         /// product creates and keeps itself.
         /// </summary>

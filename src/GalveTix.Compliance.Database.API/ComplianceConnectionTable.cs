@@ -17,5 +17,10 @@ namespace GalveTix.Compliance.Database.API
         {
             return Session.GetObjectByKey<ComplianceConnection>(id);
         }
+
+        public ComplianceConnectionCollection GetAllByConnectionTypeID(int connectionTypeID)
+        {
+            return Collect(Session.Query<ComplianceConnection>().Where(c => c.ConnectionTypeID == connectionTypeID));
+        }
     }
 }

@@ -19,7 +19,7 @@ namespace GalveTix.Compliance.Database.API
 
         public string DocumentDescription { get; set; }
 
-        public string DocumentFile { get; set; }
+        public byte[] DocumentFile { get; set; }
 
         public string DocumentName { get; set; }
 
@@ -36,5 +36,7 @@ namespace GalveTix.Compliance.Database.API
         public int SoftwareLicenseID { get; set; }
 
         public string UserName { get; set; }
+
+        public System.DateTime AttachDate { get; set; }
     }
 }

@@ -18,6 +18,15 @@ namespace GalveTix.Compliance.Database.API
             return Session.GetObjectByKey<Document>(id);
         }
 
+        /// <summary>
+        /// Saves the document; answers its key.
+        /// </summary>
+        public new int Save(Document document)
+        {
+            base.Save(document);
+            return document.DocumentID;
+        }
+
         public void RemoveByID(int id)
         {
             Remove(Session.Query<Document>().Where(r => r.DocumentID == id));

@@ -5,6 +5,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public enum DocumentType
     {
-        File = 1
+        File = 1,
+        DocumentMicrosoftLicensingStatement = 2
     }
 }

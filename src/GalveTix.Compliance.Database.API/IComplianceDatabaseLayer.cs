@@ -108,6 +108,8 @@ namespace GalveTix.Compliance.Database.API
 
         DocumentTable Document { get; }
 
+        DocumentHistoryTable DocumentHistory { get; }
+
         InstanceUserTable InstanceUser { get; }
 
         PurchaseProgramTable PurchaseProgram { get; }
@@ -181,6 +183,10 @@ namespace GalveTix.Compliance.Database.API
         ComplianceResponsibilityTable ComplianceResponsibility { get; }
 
         TaskExecutionStatusTable TaskExecutionStatus { get; }
+
+        TaskExecutionStatusStepTable TaskExecutionStatusStep { get; }
+
+        BatchProcessExecutionTable BatchProcessExecution { get; }
 
         ComplianceSettingTable ComplianceSetting { get; }
 

@@ -10,6 +10,12 @@ namespace GalveTix.Compliance.Database.API
     public interface IComplianceProcedures
     {
         /// <summary>
+        /// Creates a purchase order of baseline purchases from a licence statement's rows (XML, the
+        /// BaselineData of MicrosoftPivotData); answers the new purchase order's ID.
+        /// </summary>
+        int PurchaseOrderProcessBaseline(string source, System.DateTime baselineDate, string recordSet, int operatorID);
+
+        /// <summary>
         /// The beacon that ran a business import task execution.
         /// </summary>
         Beacon BeaconGetByBusinessImportExecutionStatusID(int taskExecutionStatusID);

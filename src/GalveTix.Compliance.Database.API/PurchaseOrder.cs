@@ -30,5 +30,7 @@ namespace GalveTix.Compliance.Database.API
         public string CreationUser { get; set; }
 
         public DateTime? CreationDate { get; set; }
+
+        public string ShortDescription { get; set; }
     }
 }

@@ -20,6 +20,9 @@ namespace GalveTix.Compliance.Database.API
         public const int SAMInvoicePurchase = 7;
         public const int Baseline = 10;
         public const int Subscription = 11;
+        public const int BaselineSoftware = Baseline;
+        public const int SoftwareMaintenance = Maintenance;
+        public const int SoftwareUpdate = Upgrade;
 
         [Key]
         public int PurchaseOrderDetailTypeID { get; set; }

@@ -20,5 +20,11 @@ namespace GalveTix.Compliance.Database.API
         /// The login of the operator who started the task; null where it was scheduled.
         /// </summary>
         public string OperatorLoginNullable { get; set; }
+
+        public Guid SessionUID { get; set; }
+
+        public int EventTypeStatusID { get; set; }
+
+        public DateTime? DateCompleted { get; set; }
     }
 }

@@ -17,5 +17,10 @@ namespace GalveTix.Compliance.Database.API
         {
             return Session.GetObjectByKey<TaskExecutionStatus>(id);
         }
+
+        public TaskExecutionStatus GetBySessionUID(System.Guid sessionUID)
+        {
+            return Session.Query<TaskExecutionStatus>().FirstOrDefault(t => t.SessionUID == sessionUID);
+        }
     }
 }

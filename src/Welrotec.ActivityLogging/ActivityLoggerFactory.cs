@@ -12,5 +12,10 @@ namespace Welrotec.ActivityLogging
         {
             return new ActivityLogger(eventTypeID, databaseLayer);
         }
+
+        public static IActivityLogger Create(ActivityLoggerType loggerType, IComplianceDatabaseLayer databaseLayer)
+        {
+            return Create((int)loggerType, databaseLayer);
+        }
     }
 }

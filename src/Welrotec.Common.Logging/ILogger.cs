@@ -21,6 +21,8 @@ namespace Welrotec.Common.Logging
 
         void Info(string format, params object[] args);
 
+        void Info(Exception exception, string format, params object[] args);
+
         void Error(string format, params object[] args);
 
         void Error(Exception exception, string format, params object[] args);

@@ -64,6 +64,11 @@ namespace Welrotec.Common.Logging
                 Write(TraceEventType.Information, format, args);
             }
 
+            public void Info(Exception exception, string format, params object[] args)
+            {
+                Write(TraceEventType.Information, format + " " + exception, args);
+            }
+
             public void Error(string format, params object[] args)
             {
                 Write(TraceEventType.Error, format, args);

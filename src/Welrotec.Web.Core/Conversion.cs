@@ -18,6 +18,22 @@ namespace Welrotec.Web.Core
         private const double c_BytesPerGigabyte = 1024d * 1024d * 1024d;
 
         /// <summary>
+        /// A number of bytes as a person reads it, such as "1.5 MB".
+        /// </summary>
+        public static string ConvertFileSizeIntoRedableFormat(long bytes)
+        {
+            string[] units = { "bytes", "KB", "MB", "GB", "TB" };
+            double size = bytes;
+            int unit = 0;
+            while (size >= 1024d && unit < units.Length - 1)
+            {
+                size /= 1024d;
+                unit++;
+            }
+            return unit == 0 ? String.Format("{0} {1}", bytes, units[0]) : String.Format("{0:0.##} {1}", size, units[unit]);
+        }
+
+        /// <summary>
         /// A number of bytes in gigabytes; null stays null.
         /// </summary>
         public static double? BytesToGigabytes(long? bytes)

@@ -49,6 +49,8 @@ namespace GalveTix.Compliance.Database.Impl.API
             ComplianceConnection = new ComplianceConnectionTable(m_Session);
             ComplianceSetting = new ComplianceSettingTable(m_Session);
             TaskExecutionStatus = new TaskExecutionStatusTable(m_Session);
+            TaskExecutionStatusStep = new TaskExecutionStatusStepTable(m_Session);
+            BatchProcessExecution = new BatchProcessExecutionTable(m_Session);
             SoftwareTitleAction = new SoftwareTitleActionInfoTable(m_Session);
             SoftwareTitleHierarchy = new SoftwareTitleHierarchyTable(m_Session);
             SoftwareTitleInstallerEvidence = new SoftwareTitleInstallerEvidenceTable(m_Session);
@@ -76,6 +78,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             PurchaseProgram = new PurchaseProgramTable(m_Session);
             InstanceUser = new InstanceUserTable(m_Session);
             Document = new DocumentTable(m_Session);
+            DocumentHistory = new DocumentHistoryTable(m_Session);
             BeaconPolicyPropertyValue = new BeaconPolicyPropertyValueTable(m_Session);
             SoftwareLicenseAllocation = new SoftwareLicenseAllocationTable(m_Session);
             ClusterComputer = new ClusterComputerTable(m_Session);
@@ -168,6 +171,10 @@ namespace GalveTix.Compliance.Database.Impl.API
 
         public TaskExecutionStatusTable TaskExecutionStatus { get; private set; }
 
+        public TaskExecutionStatusStepTable TaskExecutionStatusStep { get; private set; }
+
+        public BatchProcessExecutionTable BatchProcessExecution { get; private set; }
+
         public SoftwareTitleActionInfoTable SoftwareTitleAction { get; private set; }
 
         public SoftwareTitleHierarchyTable SoftwareTitleHierarchy { get; private set; }
@@ -243,6 +250,8 @@ namespace GalveTix.Compliance.Database.Impl.API
         public InstanceUserTable InstanceUser { get; private set; }
 
         public DocumentTable Document { get; private set; }
+
+        public DocumentHistoryTable DocumentHistory { get; private set; }
 
         public BeaconPolicyPropertyValueTable BeaconPolicyPropertyValue { get; private set; }
 

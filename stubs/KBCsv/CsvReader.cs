@@ -46,6 +46,14 @@ namespace Kent.Boogaart.KBCsv
             return values == null ? null : new DataRecord(values);
         }
 
+        /// <summary>
+        /// Reads past the next record; false where there was none.
+        /// </summary>
+        public bool SkipRecord()
+        {
+            return ReadValues() != null;
+        }
+
         public void Dispose()
         {
             m_Reader.Dispose();

@@ -22,6 +22,7 @@ namespace GalveTix.Database.API
             Updated,
             Deleted,
             None = Unchanged,
+            Unmodified = Unchanged,
             New = Added,
             Add = Added,
             Inserted = Added,

@@ -1,18 +1,12 @@
 extern alias GalveTixDatabaseAPI;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
-using Welrotec.Web.Data.Resources.Badge;
-using Welrotec.Web.Data.Resources.Documents;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Configuration;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services.SystemSettings;
-using GalveTix.Compliance.ComplianceAPIService;
-using GalveTix.Compliance.Data.API.Source;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Security.Common;
-using GalveTix.Compliance.Security.Membership.API;
-using GalveTix.Compliance.Services.Documents;
 using System;
 using System.Collections.Generic;
 using System.Configuration;

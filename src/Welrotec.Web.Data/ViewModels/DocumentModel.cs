@@ -13,5 +13,15 @@ namespace Welrotec.Web.Data.ViewModels
         public string Name { get; set; }
 
         public int OldDocumentId { get; set; }
+
+        public byte[] DocumentFile { get; set; }
+
+        public int? DocumentSize { get; set; }
+
+        public int OwnerObjectId { get; set; }
+
+        public System.DateTime? DocumentDate { get; set; }
+
+        public string User { get; set; }
     }
 }

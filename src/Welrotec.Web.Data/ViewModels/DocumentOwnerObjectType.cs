@@ -15,5 +15,7 @@ namespace Welrotec.Web.Data.ViewModels
         PurchaseOrderDetail,
 
         SoftwareLicense,
+
+        Purchase,
     }
 }

@@ -1,8 +1,6 @@
 using Welrotec.Web.Core.Persistence;
 using Welrotec.Web.Data.ViewModels.DataFeeds;
 using GalveTix.Compliance.Database.API;
-using GalveTix.Compliance.Database.API.Contract;
-using GalveTix.Compliance.Database.API.Entitlement;
 
 namespace Welrotec.Web.Logic.Persistence
 {

@@ -4,6 +4,7 @@ namespace Welrotec.Web.Data.ViewModels.DataFeeds
     {
         Standard,
         PurchaseOrderFormatOptionalFields,
-        IBM
+        IBM,
+        IBMPassportAdvantage
     }
 }
