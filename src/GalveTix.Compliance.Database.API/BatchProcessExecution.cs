@@ -1,4 +1,5 @@
 using System;
+using DevExpress.Xpo;
 
 namespace GalveTix.Compliance.Database.API
 {
@@ -7,6 +8,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class BatchProcessExecution
     {
+        [Key(true)]
         public int BatchProcessExecutionID { get; set; }
 
         public int BatchProcessTypeID { get; set; }

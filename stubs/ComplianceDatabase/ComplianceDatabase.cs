@@ -48,6 +48,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterPaymentSchedules();
                 RegisterDevices();
                 RegisterPurchases();
+                RegisterDataImport();
                 Seed(new XpoSession());
             }
         }

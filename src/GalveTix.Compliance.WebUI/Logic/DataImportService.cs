@@ -340,7 +340,7 @@ namespace Welrotec.Web.Logic
                             document.FileType = "";
                             document.OwnerObjectId = purchaseOrderId;
 
-                            m_documentsService.AddDocument(document, DocumentOwnerObjectType.Purchase, purchaseOrderId);
+                            m_documentsService.AddDocument(document, DocumentOwnerObjectType.PurchaseOrder, purchaseOrderId);
                         }
                     }
 

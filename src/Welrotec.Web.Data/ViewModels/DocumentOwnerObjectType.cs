@@ -15,7 +15,5 @@ namespace Welrotec.Web.Data.ViewModels
         PurchaseOrderDetail,
 
         SoftwareLicense,
-
-        Purchase,
     }
 }

@@ -1,0 +1,299 @@
+// Stand-in for the product's SQL Server compliance database (part of the database stand-in in
+// stubs/ComplianceDatabase): the data imports. The batch process engine's business importer (MGSBI), which
+// runs the imports that the web logic queues, is not among the program's files: BusinessImportEngine stands in
+// for it. It reads the files that an upload left in its working directory (the source file, the schema.ini
+// that types its columns and the mgsbi.xml that configures the import), writes the rows to the store as the
+// importer's SQL does, and records the execution with what it imported and rejected.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Xml.Linq;
+using GalveTix.Compliance.Database.API;
+using GalveTix.Database.Xpo;
+using GalveTix.Implementation.Configuring.ConfApi;
+using Kent.Boogaart.KBCsv;
+using Welrotec.BatchProcessing.Data;
+using Welrotec.MessageQueue;
+using Welrotec.Web.Logic.Services.BatchProcesses;
+
+namespace GalveTix.Compliance.Database.Impl.API
+{
+    public static partial class ComplianceDatabase
+    {
+        private const string c_BatchProcessIncomingQueue = "fnmsBatchProcessIncoming";
+
+        private static readonly string[] s_MessageFieldNames = { "FileName", "ExecuteProcessing", "DeploymentTest", "GroupTypeID", "Spreadsheet" };
+
+        /// <summary>
+        /// The data imports' objects: the purchase orders' baseline procedure is a method of ComplianceProcedures
+        /// (ComplianceProcedures.DataImport.cs); the imports' views are those of the areas they import into.
+        /// </summary>
+        private static void RegisterDataImport()
+        {
+        }
+
+        /// <summary>
+        /// Runs the business imports (purchase order lines, enterprise groups, user assignments) that are queued
+        /// and not yet run, as the batch process engine would: each gets a BatchProcessExecution keyed by its
+        /// task, completed with the count of rows imported and the reason of each row rejected, or failed with
+        /// the error that stopped it.
+        /// </summary>
+        public static void RunQueuedBusinessImports(XpoSession session)
+        {
+            var importTypes = new[]
+            {
+                (int)BatchProcessExecutionType.PurchaseOrderLineImport,
+                (int)BatchProcessExecutionType.EnterpriseGroupImport,
+                (int)BatchProcessExecutionType.UserAssignmentImport
+            };
+            var run = new HashSet<Guid>(session.Query<BatchProcessExecution>().Select(e => e.GUID));
+            foreach (BatchProcessMessage message in QueueFactory.Instance.GetMessages<BatchProcessMessage>(c_BatchProcessIncomingQueue)
+                                                                     .Where(m => importTypes.Contains(m.TaskTypeID) && !run.Contains(m.TaskID)))
+            {
+                var execution = new BatchProcessExecution
+                {
+                    BatchProcessTypeID = message.TaskTypeID,
+                    GUID = message.TaskID,
+                    OperatorLogin = message.OperatorLogin,
+                    StartTime = DateTime.Now,
+                    RawMessage = RawMessage(message)
+                };
+                try
+                {
+                    execution.Output = RunBusinessImport(session, BusinessImportDirectory(message.TaskID), message.OperatorLogin);
+                    execution.BatchProcessStatusID = (int)BatchProcessStatus.Completed;
+                }
+                catch (Exception ex)
+                {
+                    execution.Output = ex.Message;
+                    execution.BatchProcessStatusID = (int)BatchProcessStatus.Failed;
+                    execution.ReturnCode = 1;
+                }
+                execution.EndDate = DateTime.Now;
+                session.Save(execution);
+            }
+        }
+
+        /// <summary>
+        /// The message as the engine keeps it with the execution: an element per field.
+        /// </summary>
+        private static string RawMessage(BatchProcessMessage message)
+        {
+            var element = new XElement("BatchProcessMessage",
+                new XElement("TaskID", message.TaskID),
+                new XElement("TaskTypeID", message.TaskTypeID),
+                new XElement("TenantUID", message.TenantUID),
+                new XElement("OperatorLogin", message.OperatorLogin));
+            element.Add(s_MessageFieldNames.Where(n => message[n] != null).Select(n => new XElement(n, message[n])));
+            return element.ToString();
+        }
+
+        /// <summary>
+        /// The working directory of an upload, where the importer finds it: under the configured data import
+        /// directory, as the web logic wrote it.
+        /// </summary>
+        private static string BusinessImportDirectory(Guid taskID)
+        {
+            string directory = (string)ComplianceConf.ComplianceDataImportDirectory;
+            if (directory.StartsWith("/"))
+            {
+                directory = HttpContext.Current.Server.MapPath("~/App_Data" + directory);
+            }
+            return Path.Combine(directory, taskID.ToString());
+        }
+
+        /// <summary>
+        /// Runs the import that mgsbi.xml configures over its CSV source; answers the execution's output.
+        /// </summary>
+        private static string RunBusinessImport(XpoSession session, string workingDirectory, string operatorLogin)
+        {
+            XElement import = XDocument.Load(Path.Combine(workingDirectory, "mgsbi.xml")).Root.Element("Imports").Element("Import");
+            if ((string)import.Attribute("Type") != "CSV")
+            {
+                throw new NotSupportedException("Business import of type " + (string)import.Attribute("Type"));
+            }
+            string fileName = Regex.Match((string)import.Attribute("Query"), @"\[(?<file>[^\]]+)\]").Groups["file"].Value;
+            string schemaPath = Path.Combine(workingDirectory, "schema.ini");
+            string dateFormat = (File.Exists(schemaPath) ? File.ReadAllLines(schemaPath) : new string[0])
+                                    .Where(l => l.StartsWith("DateTimeFormat=", StringComparison.Ordinal))
+                                    .Select(l => l.Substring("DateTimeFormat=".Length))
+                                    .FirstOrDefault();
+            string[] required = import.Elements("Object").Where(o => (string)o.Attribute("Type") == "Required")
+                                      .SelectMany(o => ((string)o.Attribute("Columns")).Split(';')).ToArray();
+
+            var rows = new List<Dictionary<string, string>>();
+            var rejections = new List<string>();
+            using (var reader = new CsvReader(Path.Combine(workingDirectory, fileName)))
+            {
+                HeaderRecord header = reader.ReadHeaderRecord();
+                int rowNumber = 1;
+                while (reader.HasMoreRecords)
+                {
+                    DataRecord record = reader.ReadDataRecord();
+                    rowNumber++;
+                    var row = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    for (int i = 0; i < header.Count; i++)
+                    {
+                        row[header[i].Trim()] = i < record.Count ? record[i].Trim() : String.Empty;
+                    }
+                    if (row.Values.All(String.IsNullOrEmpty))
+                    {
+                        continue;
+                    }
+                    string missing = required.FirstOrDefault(c => !row.ContainsKey(c) || String.IsNullOrEmpty(row[c]));
+                    if (missing != null)
+                    {
+                        rejections.Add(String.Format("Row {0} rejected: the required field '{1}' is empty.", rowNumber, missing));
+                        continue;
+                    }
+                    rows.Add(row);
+                }
+            }
+
+            string target = (string)import.Attribute("Target");
+            switch (target)
+            {
+                case "PurchaseOrderLine":
+                    ImportPurchaseOrderLines(session, rows, dateFormat, operatorLogin);
+                    break;
+                case "EnterpriseGroup":
+                    string groupTypeQuery = import.Elements("Object").Where(o => (string)o.Attribute("Name") == "Set GroupType").Select(o => (string)o.Attribute("Query")).Single();
+                    ImportEnterpriseGroups(session, rows, Int32.Parse(Regex.Match(groupTypeQuery, @"SELECT\s+(\d+)\s+AS GroupTypeID").Groups[1].Value, CultureInfo.InvariantCulture));
+                    break;
+                case "UserAssignment":
+                    ImportUserAssignments(session, rows);
+                    break;
+                default:
+                    throw new NotSupportedException("Business import target " + target);
+            }
+            return String.Join(Environment.NewLine, new[] { String.Format("{0} rows imported, {1} rows rejected.", rows.Count, rejections.Count) }.Concat(rejections));
+        }
+
+        /// <summary>
+        /// A purchase order for each PO Number (the one stored, else a new one dated at its first line's date),
+        /// and a purchase order line for each row.
+        /// </summary>
+        private static void ImportPurchaseOrderLines(XpoSession session, List<Dictionary<string, string>> rows, string dateFormat, string operatorLogin)
+        {
+            Func<Dictionary<string, string>, string, DateTime?> date = (row, column) =>
+            {
+                DateTime value;
+                string text;
+                return row.TryGetValue(column, out text) && DateTime.TryParseExact(text, dateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out value) ? value : (DateTime?)null;
+            };
+            Func<Dictionary<string, string>, string, string> field = (row, column) =>
+            {
+                string text;
+                return row.TryGetValue(column, out text) && text.Length > 0 ? text : null;
+            };
+            foreach (var order in rows.GroupBy(r => r["PO Number"]))
+            {
+                PurchaseOrder purchaseOrder = session.Query<PurchaseOrder>().FirstOrDefault(p => p.PurchaseOrderNo == order.Key);
+                if (purchaseOrder == null)
+                {
+                    purchaseOrder = new PurchaseOrder
+                    {
+                        PurchaseOrderNo = order.Key,
+                        PurchaseOrderDate = date(order.First(), "Date") ?? DateTime.Today,
+                        CreationUser = operatorLogin,
+                        CreationDate = DateTime.UtcNow
+                    };
+                    session.Save(purchaseOrder);
+                }
+                int sequenceNumber = session.Query<PurchaseOrderDetail>().Where(d => d.PurchaseOrderID == purchaseOrder.PurchaseOrderID)
+                                            .Select(d => d.SequenceNumber).DefaultIfEmpty(0).Max();
+                foreach (Dictionary<string, string> row in order)
+                {
+                    bool maintenance = String.Equals(field(row, "Maintenance"), "Yes", StringComparison.OrdinalIgnoreCase);
+                    string lineNumber = field(row, "PO Line Number");
+                    string unitPrice = field(row, "Unit Price");
+                    string quantityPerUnit = field(row, "Qty Per Unit");
+                    session.Save(new PurchaseOrderDetail
+                    {
+                        PurchaseOrderID = purchaseOrder.PurchaseOrderID,
+                        SequenceNumber = lineNumber != null ? Int32.Parse(lineNumber, CultureInfo.InvariantCulture) : ++sequenceNumber,
+                        PurchaseOrderDetailTypeID = maintenance ? PurchaseOrderDetailType.Maintenance : PurchaseOrderDetailType.Software,
+                        PurchaseOrderDetailStatusID = 1,
+                        ItemDescription = row["Description"],
+                        LicensePartNo = field(row, "SKU"),
+                        Quantity = Int32.Parse(row["Qty"], CultureInfo.InvariantCulture),
+                        QuantityPerUnit = quantityPerUnit != null ? Int32.Parse(quantityPerUnit, CultureInfo.InvariantCulture) : (int?)null,
+                        UnitPrice = unitPrice != null ? Decimal.Parse(unitPrice, CultureInfo.InvariantCulture) : (decimal?)null,
+                        MaintenanceOrServiceAgreement = maintenance,
+                        InvoiceNo = field(row, "Invoice Number"),
+                        InvoiceDateNullable = date(row, "Invoice Date"),
+                        EffectiveDateNullable = date(row, "Effective Date"),
+                        ExpiryDateNullable = date(row, "Expiry Date"),
+                        CreationUser = operatorLogin,
+                        CreationDate = DateTime.UtcNow
+                    });
+                }
+            }
+        }
+
+        /// <summary>
+        /// A group for each row, under the groups of its Parent Path (names separated by backslashes, below the
+        /// tree's root; those missing are made); a group that is there already takes the row's description.
+        /// </summary>
+        private static void ImportEnterpriseGroups(XpoSession session, List<Dictionary<string, string>> rows, int groupTypeID)
+        {
+            foreach (Dictionary<string, string> row in rows)
+            {
+                string parentPath;
+                row.TryGetValue("Parent Path", out parentPath);
+                GroupEx parent = session.Query<GroupEx>().Single(g => g.GroupTypeID == groupTypeID && g.ParentGroupExID == null);
+                foreach (string name in (parentPath ?? String.Empty).Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries).Concat(new[] { row["Name"] }))
+                {
+                    GroupEx child = session.Query<GroupEx>().FirstOrDefault(g => g.ParentGroupExID == parent.GroupExID && g.GroupCN == name.Trim());
+                    parent = child ?? GroupExInsertChild(session, parent.GroupID, name.Trim());
+                }
+                string description;
+                if (row.TryGetValue("Description", out description) && description.Length > 0)
+                {
+                    parent.Comments = description;
+                    session.Save(parent);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The user of each row (by domain and name; made where it is not known), with its employee number,
+        /// e-mail and the location, cost center and corporate unit groups whose paths the row names.
+        /// </summary>
+        private static void ImportUserAssignments(XpoSession session, List<Dictionary<string, string>> rows)
+        {
+            Func<Dictionary<string, string>, string, int, int?> group = (row, column, groupTypeID) =>
+            {
+                string path;
+                if (!row.TryGetValue(column, out path) || path.Length == 0)
+                {
+                    return null;
+                }
+                GroupEx root = session.Query<GroupEx>().Single(g => g.GroupTypeID == groupTypeID && g.ParentGroupExID == null);
+                string fullPath = root.Path + ":" + path.Replace('\\', ':');
+                GroupEx found = session.Query<GroupEx>().FirstOrDefault(g => g.GroupTypeID == groupTypeID && String.Equals(g.Path, fullPath, StringComparison.OrdinalIgnoreCase));
+                return found == null ? (int?)null : found.GroupID;
+            };
+            foreach (Dictionary<string, string> row in rows)
+            {
+                string domain;
+                row.TryGetValue("Domain", out domain);
+                domain = String.IsNullOrEmpty(domain) ? null : domain;
+                string userName = row["User Name"];
+                ComplianceUser user = session.Query<ComplianceUser>().FirstOrDefault(u => u.UserName == userName && u.Domain == domain)
+                                      ?? new ComplianceUser { UserName = userName, Domain = domain };
+                string text;
+                user.EmployeeNumber = row.TryGetValue("Employee number", out text) && text.Length > 0 ? text : user.EmployeeNumber;
+                user.Email = row.TryGetValue("Email", out text) && text.Length > 0 ? text : user.Email;
+                user.LocationID = group(row, "Location", (int)EGroupType.Location) ?? user.LocationID;
+                user.CostCenterID = group(row, "Cost Center", (int)EGroupType.CostCenter) ?? user.CostCenterID;
+                user.BusinessUnitID = group(row, "Corporate Unit", (int)EGroupType.CorporateUnit) ?? user.BusinessUnitID;
+                session.Save(user);
+            }
+        }
+    }
+}

@@ -1,0 +1,276 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
+using GalveTix.Compliance.Database.API;
+using GalveTix.Compliance.Database.Impl.API;
+using Ionic.Zip;
+using Welrotec.BatchProcessing.Data;
+using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Data.ViewModels.DataFeeds;
+using Welrotec.Web.Logic.Example;
+using Welrotec.Web.Logic.Persistence;
+using Welrotec.Web.Logic.Services;
+using Welrotec.Web.Logic.Services.BatchProcesses;
+using Xunit;
+
+namespace Welrotec.Web.Logic.Tests
+{
+    public class DataImportTests
+    {
+        private const int c_LocationsRootID = 1;
+
+        [Fact]
+        public void PurchaseOrdersAreImportedFromACsvFile()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var logic = WebHost.Resolve<ILogic>();
+                logic.DataImport.ImportPurchaseOrders(Csv(
+                    "PO Number,PO Line Number,Description,Date,Qty,Unit Price,SKU,Maintenance",
+                    "PO-IMPORT-1,1,Office Professional,31/01/2026,10,120.50,SKU-OFF-1,No",
+                    "PO-IMPORT-1,2,Office Maintenance,31/01/2026,10,20,SKU-OFF-M,Yes",
+                    "PO-IMPORT-2,1,Visio Standard,28/02/2026,3,80,SKU-VIS-1,No"), "orders.csv");
+                RunQueuedImports();
+
+                var lines = logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo.StartsWith("PO-IMPORT-")).OrderBy(p => p.ItemDescription).ToList();
+                Assert.Equal(new[] { "Office Maintenance", "Office Professional", "Visio Standard" }, lines.Select(p => p.ItemDescription));
+                Assert.Equal(new[] { 10, 10, 3 }, lines.Select(p => p.Quantity));
+                Assert.Equal(new DateTime(2026, 2, 28), lines.Single(p => p.PurchaseOrderNo == "PO-IMPORT-2").PurchaseOrderDate);
+            }
+        }
+
+        [Fact]
+        public void EnterpriseGroupsAreImportedUnderTheirParentPaths()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var logic = WebHost.Resolve<ILogic>();
+                logic.DataImport.ImportEnterpriseGroups(Csv(
+                    "Name,Parent Path,Description",
+                    "Import Europe,,The European offices",
+                    "Import Paris,Import Europe,Head office"), "groups.csv", (int)EGroupType.Location);
+                RunQueuedImports();
+
+                var groups = logic.EnterpriseGroups.GetAllGroups((int)EGroupType.Location).ToList();
+                var europe = groups.Single(g => g.TreeName == "Import Europe");
+                var paris = groups.Single(g => g.TreeName == "Import Paris");
+                Assert.Equal(europe.GroupID, paris.ParentGroupID);
+                Assert.Equal("Head office", paris.Description);
+            }
+        }
+
+        [Fact]
+        public void UserAssignmentsAreImportedToTheirLocations()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var logic = WebHost.Resolve<ILogic>();
+                var leeds = new GroupTreeEditModel { ParentGroupID = c_LocationsRootID, TreeName = "Assignment Leeds" };
+                logic.EnterpriseGroups.AddGroup(leeds);
+                logic.DataImport.ImportUserAssignment(Csv(
+                    "User Name,Employee number,Email,Domain,Location",
+                    "assign.one,E100,one@example.com,CORP,Assignment Leeds",
+                    "assign.two,E200,two@example.com,CORP,Assignment Leeds"), "users.csv");
+                RunQueuedImports();
+
+                var users = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession().Query<ComplianceUser>()
+                                   .Where(u => u.UserName.StartsWith("assign.")).OrderBy(u => u.UserName).ToList();
+                Assert.Equal(new[] { "E100", "E200" }, users.Select(u => u.EmployeeNumber));
+                Assert.All(users, u => Assert.Equal(leeds.GroupID, u.LocationID));
+            }
+        }
+
+        [Fact]
+        public void AMicrosoftLicenseStatementMakesBaselinePurchases()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var logic = WebHost.Resolve<ILogic>();
+                BaselineImportResult result = logic.DataImport.ImportMicrosoftLicenseStatement(LicenseStatement(new DateTime(2025, 6, 30),
+                    new object[] { "Applications", "Office Professional Plus", "2019", 20, 5, 0, 15, "All Countries" },
+                    new object[] { "Servers", "SQL Server Standard", "2017", 4, 0, 0, 0, "All Countries" },
+                    new object[] { "Servers", "SQL Server Standard", "2017", 9, 0, 0, 0, "France" }), "statement.xlsx", true);
+
+                Assert.True(result.BaselineDataParsedSuccessfully);
+                Assert.True(result.BaselinePurchasesCreatedSuccessfully);
+                Assert.True(result.BaselinePurchasesProcessedSuccessfully);
+                Assert.StartsWith("4 purchases were created: 2 software baseline, 1 software maintenance and 1 software upgrade", result.BaselineResultMessage);
+                var lines = logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo == "MLS 2025-06-30").ToList();
+                Assert.Equal(new[] { 4, 5, 15, 20 }, lines.Select(p => p.Quantity).OrderBy(q => q));
+                var document = WebHost.Resolve<IComplianceDatabaseLayer>().Document.GetAll().Single(d => d.PurchaseOrderID == lines[0].PurchaseOrderID);
+                Assert.Equal("statement.xlsx", document.DocumentName);
+            }
+        }
+
+        [Fact]
+        public void AOneOffInventoryUploadKeepsItsConnectionAndFiles()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var dataImport = WebHost.Resolve<ILogic>().DataImport;
+                var model = new InventoryOneOffImportModel { ConnectionExID = Guid.NewGuid(), ConnectionName = "Audit upload", SpreadsheetType = SpreadsheetFileFormat.CSV };
+                Assert.True(dataImport.SaveUploadConnection(model));
+                string extension = dataImport.GetFileExtensionFromType(model);
+                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain", "PC-1,CORP", "PC-2,CORP"), extension, model.ConnectionExID, InventoryOneOffUploadType.Computer);
+                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,Display Name", "PC-1,CORP,Visio"), extension, model.ConnectionExID, InventoryOneOffUploadType.InstallerEvidence);
+                dataImport.StartOneOffInventoryBatchProcess(model.ConnectionExID, model.ConnectionName);
+                dataImport.ActivityCompletedInventoryOneOffFiles(model.ConnectionName, model.ConnectionExID);
+
+                var connection = WebHost.Resolve<IComplianceDatabaseLayer>().ComplianceConnection.GetAllByConnectionTypeID((int)ConnectionType.CustomerDataSchedule)
+                                        .Single(c => c.ConnectionExID == model.ConnectionExID);
+                Assert.Equal("Audit upload_" + model.ConnectionExID, connection.ConnectionName);
+                Assert.Equal(new[] { "Computer.csv", "InstallerEvidence.csv" }, Directory.GetFiles(model.ConnectionFolder).Select(Path.GetFileName).OrderBy(f => f));
+                Assert.Contains(model.ConnectionFolder, connection.ConnectionString);
+                Assert.Contains(Queued(), m => m.TaskID == model.ConnectionExID && m.TaskTypeID == (int)BatchProcessExecutionType.InventoryImportSpreadsheet && m["Spreadsheet"] == "Audit upload");
+            }
+        }
+
+        [Fact]
+        public void ATestImportRunsAndReportsAndTheTemplatesAreCopied()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var dataImport = WebHost.Resolve<ILogic>().DataImport;
+                Guid messageID = dataImport.TestEnterpriseGroupsImport();
+                Assert.Equal(-1, dataImport.GetTestImportTaskStatus(messageID));
+                RunQueuedImports();
+
+                Assert.Equal((int)BatchProcessStatus.Completed, dataImport.GetTestImportTaskStatus(messageID));
+                Assert.True(dataImport.GetTestImportTaskResult(messageID).Success);
+                Guid templatesID = Guid.NewGuid();
+                string directory = dataImport.CreateWorkingDirectory(templatesID);
+                dataImport.CopyEmptyTemplateToDisk(templatesID, "csv");
+                Assert.Equal(11, Directory.GetFiles(directory, "*.csv").Length);
+                Assert.StartsWith("Computer Name,Domain,Display Name", File.ReadAllLines(Path.Combine(directory, "InstallerEvidence.csv"))[0]);
+            }
+        }
+
+        [Fact]
+        public void LicenseKeyFilesAreReadIntoImportRecords()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                ImportRecordCollection records = new ImportHelper(ImportTypeEnum.ImportType.LicenseKey)
+                    .RunImport(Csv("LicenseKeyValue,Comments", "AAAA-1111,first", "BBBB-2222,second"), "keys.csv");
+
+                Assert.Equal(new[] { "Record 1", "Record 2" }, records.Select(r => r.Name));
+                Assert.Equal(new[] { "AAAA-1111", "BBBB-2222" }, records.Select(r => r.Properties["LicenseKeyValue"].Value));
+            }
+        }
+
+        [Fact]
+        public void TheLicenseStatementsAllCountriesRowsArePivotedWithTheirBaselineDate()
+        {
+            string path = Path.GetTempFileName();
+            using (var statement = LicenseStatement(new DateTime(2025, 12, 31),
+                new object[] { "Applications", "Project Professional", "2021", 7, 0, 0, 7, "All Countries" },
+                new object[] { "Applications", "Project Professional", "2021", 2, 0, 0, 0, "Germany" }))
+            {
+                File.WriteAllBytes(path, statement.ToArray());
+            }
+
+            var result = new MicrosoftLicenseStatementPreProcessor().ImportMLS(path);
+
+            Assert.True(result.Success);
+            XElement data = XElement.Parse((string)result.Data);
+            Assert.Equal("2025/12/31", (string)data.Attribute("BaselineDate"));
+            Assert.Equal(new[] { "7" }, data.Descendants("LicenseEffectiveQuantity").Select(e => e.Value));
+        }
+
+        [Fact]
+        public void ARowWithAnEmptyRequiredFieldIsRejectedWithItsReasonWhileTheOtherRowsImport()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var logic = WebHost.Resolve<ILogic>();
+                RunQueuedImports();
+                logic.DataImport.ImportPurchaseOrders(Csv(
+                    "PO Number,Description,Date,Qty",
+                    "PO-REJECT-1,Project Standard,15/03/2026,2",
+                    "PO-REJECT-1,Project Server,15/03/2026,",
+                    "PO-REJECT-2,Project Online,15/03/2026,5"), "rejects.csv");
+                RunQueuedImports();
+
+                var execution = WebHost.Resolve<IBatchProcessService>().GetMostRecentCompletedBatchProcessExecution((int)BatchProcessExecutionType.PurchaseOrderLineImport);
+                Assert.Equal(new[] { "2 rows imported, 1 rows rejected.", "Row 3 rejected: the required field 'Qty' is empty." }, execution.Output.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
+                Assert.Equal(new[] { "Project Online", "Project Standard" }, logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo.StartsWith("PO-REJECT-")).Select(p => p.ItemDescription).OrderBy(d => d));
+            }
+        }
+
+        [Fact]
+        public void AQuotedFieldWithACommaIsReadAsOneField()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                ImportRecordCollection records = new ImportHelper(ImportTypeEnum.ImportType.LicenseKey)
+                    .RunImport(Csv("LicenseKeyValue,Comments", "CCCC-3333,\"Site A, Site B\"", "DDDD-4444,plain"), "quoted.csv");
+
+                Assert.Equal(new[] { "Site A, Site B", "plain" }, records.Select(r => r.Properties["Comments"].Value));
+            }
+        }
+
+        private static MemoryStream Csv(params string[] lines)
+        {
+            return new MemoryStream(Encoding.UTF8.GetBytes(String.Join("\r\n", lines) + "\r\n"));
+        }
+
+        /// <summary>
+        /// Runs the imports queued so far, as the batch process engine would.
+        /// </summary>
+        private static void RunQueuedImports()
+        {
+            ComplianceDatabase.RunQueuedBusinessImports(WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession());
+        }
+
+        private static System.Collections.Generic.IList<BatchProcessMessage> Queued()
+        {
+            return Welrotec.MessageQueue.QueueFactory.Instance.GetMessages<BatchProcessMessage>("fnmsBatchProcessIncoming");
+        }
+
+        /// <summary>
+        /// A Microsoft License Statement workbook: its "Pivot Data" sheet with the baseline date (a date serial, as
+        /// Excel keeps it) in K3 and the licence rows below the headers of row 10.
+        /// </summary>
+        private static MemoryStream LicenseStatement(DateTime baselineDate, params object[][] rows)
+        {
+            XNamespace main = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
+            XNamespace relationships = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
+            XNamespace packageRelationships = "http://schemas.openxmlformats.org/package/2006/relationships";
+            string[] headers = { "Product Pool", "License Product Family", "License Version", "Effective License Quantity", "Upgrade License Quantity", "Upgrade License Quantity (w/ Maintenance)", "Active SA Quantity", "Country of Usage" };
+            Func<int, object, int, XElement> cell = (column, value, row) =>
+            {
+                string reference = (char)('A' + column) + row.ToString(CultureInfo.InvariantCulture);
+                return value is string
+                    ? new XElement(main + "c", new XAttribute("r", reference), new XAttribute("t", "inlineStr"), new XElement(main + "is", new XElement(main + "t", value)))
+                    : new XElement(main + "c", new XAttribute("r", reference), new XElement(main + "v", Convert.ToString(value, CultureInfo.InvariantCulture)));
+            };
+            var sheetRows = new[] { new XElement(main + "row", new XAttribute("r", 3), cell(10, baselineDate.ToOADate(), 3)),
+                                    new XElement(main + "row", new XAttribute("r", 10), headers.Select((h, i) => cell(i, h, 10))) }
+                .Concat(rows.Select((r, n) => new XElement(main + "row", new XAttribute("r", 11 + n), r.Select((v, i) => cell(i, v, 11 + n)))));
+            var parts = new[]
+            {
+                Tuple.Create("[Content_Types].xml", new XElement(XNamespace.Get("http://schemas.openxmlformats.org/package/2006/content-types") + "Types")),
+                Tuple.Create("xl/workbook.xml", new XElement(main + "workbook", new XAttribute(XNamespace.Xmlns + "r", relationships),
+                    new XElement(main + "sheets", new XElement(main + "sheet", new XAttribute("name", "Pivot Data"), new XAttribute("sheetId", 1), new XAttribute(relationships + "id", "rId1"))))),
+                Tuple.Create("xl/_rels/workbook.xml.rels", new XElement(packageRelationships + "Relationships",
+                    new XElement(packageRelationships + "Relationship", new XAttribute("Id", "rId1"), new XAttribute("Target", "worksheets/sheet1.xml"),
+                        new XAttribute("Type", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet")))),
+                Tuple.Create("xl/worksheets/sheet1.xml", new XElement(main + "worksheet", new XElement(main + "sheetData", sheetRows)))
+            };
+            var workbook = new MemoryStream();
+            using (var zip = new ZipFile())
+            {
+                foreach (var part in parts)
+                {
+                    zip.AddEntry(part.Item1, part.Item2.ToString());
+                }
+                zip.Save(workbook);
+            }
+            workbook.Position = 0;
+            return workbook;
+        }
+    }
+}
