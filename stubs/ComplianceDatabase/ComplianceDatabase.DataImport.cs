@@ -1,9 +1,10 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
-// stubs/ComplianceDatabase): the data imports. The batch process engine's business importer (MGSBI), which
-// runs the imports that the web logic queues, is not among the program's files: BusinessImportEngine stands in
-// for it. It reads the files that an upload left in its working directory (the source file, the schema.ini
-// that types its columns and the mgsbi.xml that configures the import), writes the rows to the store as the
-// importer's SQL does, and records the execution with what it imported and rejected.
+// stubs/ComplianceDatabase): the data imports. The batch process engine's business importer (MGSBI) and its
+// inventory spreadsheet import, which run the imports that the web logic queues, are not among the program's
+// files: RunQueuedBusinessImports stands in for them. It reads the files that an upload left in its working
+// directory (the source file, the schema.ini that types its columns and the mgsbi.xml that configures the
+// import), writes the rows to the store as the importer's SQL does, and records the execution with what it
+// imported and rejected.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -37,8 +38,8 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// Runs the business imports (purchase order lines, enterprise groups, user assignments) that are queued
-        /// and not yet run, as the batch process engine would: each gets a BatchProcessExecution keyed by its
+        /// Runs the business imports (purchase order lines, enterprise groups, user assignments) and one-off
+        /// inventory spreadsheet imports that are queued and not yet run, as the batch process engine would: each gets a BatchProcessExecution keyed by its
         /// task, completed with the count of rows imported and the reason of each row rejected, or failed with
         /// the error that stopped it.
         /// </summary>
@@ -48,7 +49,8 @@ namespace GalveTix.Compliance.Database.Impl.API
             {
                 (int)BatchProcessExecutionType.PurchaseOrderLineImport,
                 (int)BatchProcessExecutionType.EnterpriseGroupImport,
-                (int)BatchProcessExecutionType.UserAssignmentImport
+                (int)BatchProcessExecutionType.UserAssignmentImport,
+                (int)BatchProcessExecutionType.InventoryImportSpreadsheet
             };
             var run = new HashSet<Guid>(session.Query<BatchProcessExecution>().Select(e => e.GUID));
             foreach (BatchProcessMessage message in QueueFactory.Instance.GetMessages<BatchProcessMessage>(c_BatchProcessIncomingQueue)
@@ -64,7 +66,9 @@ namespace GalveTix.Compliance.Database.Impl.API
                 };
                 try
                 {
-                    execution.Output = RunBusinessImport(session, BusinessImportDirectory(message.TaskID), message.OperatorLogin);
+                    execution.Output = message.TaskTypeID == (int)BatchProcessExecutionType.InventoryImportSpreadsheet
+                        ? RunInventorySpreadsheetImport(session, message.TaskID)
+                        : RunBusinessImport(session, BusinessImportDirectory(message.TaskID), message.OperatorLogin);
                     execution.BatchProcessStatusID = (int)BatchProcessStatus.Completed;
                 }
                 catch (Exception ex)
@@ -90,6 +94,53 @@ namespace GalveTix.Compliance.Database.Impl.API
                 new XElement("OperatorLogin", message.OperatorLogin));
             element.Add(s_MessageFieldNames.Where(n => message[n] != null).Select(n => new XElement(n, message[n])));
             return element.ToString();
+        }
+
+        /// <summary>
+        /// Imports a one-off inventory upload (the task is its connection's ConnectionExID) from the CSV files of
+        /// the connection's folder: each row of Computer.csv is an active computer of the upload, found by name and
+        /// domain or made. The other inventory files of the upload are not read by this stand-in.
+        /// </summary>
+        private static string RunInventorySpreadsheetImport(XpoSession session, Guid connectionExID)
+        {
+            ComplianceConnection connection = session.Query<ComplianceConnection>().Single(c => c.ConnectionExID == connectionExID);
+            string computerFile = Path.Combine(BusinessImportDirectory(connectionExID) + ".oneoff", "Computer.csv");
+            int count = 0;
+            if (File.Exists(computerFile))
+            {
+                using (var reader = new CsvReader(computerFile))
+                {
+                    HeaderRecord header = reader.ReadHeaderRecord();
+                    while (reader.HasMoreRecords)
+                    {
+                        DataRecord record = reader.ReadDataRecord();
+                        var row = Enumerable.Range(0, header.Count).ToDictionary(i => header[i].Trim(), i => i < record.Count ? record[i].Trim() : String.Empty, StringComparer.OrdinalIgnoreCase);
+                        Func<string, string> field = column =>
+                        {
+                            string text;
+                            return row.TryGetValue(column, out text) && text.Length > 0 ? text : null;
+                        };
+                        string name = field("Computer Name");
+                        if (name == null)
+                        {
+                            continue;
+                        }
+                        string domain = field("Domain");
+                        ComplianceComputer computer = session.Query<ComplianceComputer>().FirstOrDefault(c => c.ComputerName == name && c.DomainName == domain)
+                                                      ?? new ComplianceComputer { ComputerName = name, DomainName = domain, ComplianceComputerTypeID = 1 };
+                        computer.ComplianceComputerStatusID = (int)ComplianceComputerStatus.Active;
+                        computer.OperatingSystem = field("Operating System") ?? computer.OperatingSystem;
+                        computer.SerialNoNullable = field("Serial Number") ?? computer.SerialNoNullable;
+                        computer.ManufacturerNullable = field("Manufacturer") ?? computer.ManufacturerNullable;
+                        computer.ModelNo = field("Model") ?? computer.ModelNo;
+                        computer.InventorySource = connection.ConnectionNameDisplayName;
+                        computer.InventoryDate = DateTime.UtcNow;
+                        session.Save(computer);
+                        count++;
+                    }
+                }
+            }
+            return String.Format("{0} computers imported from {1}.", count, connection.ConnectionNameDisplayName);
         }
 
         /// <summary>

@@ -11,7 +11,6 @@ using Welrotec.BatchProcessing.Data;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Data.ViewModels.DataFeeds;
 using Welrotec.Web.Logic.Example;
-using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Welrotec.Web.Logic.Services.BatchProcesses;
 using Xunit;
@@ -106,7 +105,7 @@ namespace Welrotec.Web.Logic.Tests
         }
 
         [Fact]
-        public void AOneOffInventoryUploadKeepsItsConnectionAndFiles()
+        public void AOneOffInventoryUploadIsImportedFromItsFilesIntoTheComputers()
         {
             using (WebHost.BeginRequest("admin"))
             {
@@ -117,6 +116,7 @@ namespace Welrotec.Web.Logic.Tests
                 dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain", "PC-1,CORP", "PC-2,CORP"), extension, model.ConnectionExID, InventoryOneOffUploadType.Computer);
                 dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,Display Name", "PC-1,CORP,Visio"), extension, model.ConnectionExID, InventoryOneOffUploadType.InstallerEvidence);
                 dataImport.StartOneOffInventoryBatchProcess(model.ConnectionExID, model.ConnectionName);
+                RunQueuedImports();
                 dataImport.ActivityCompletedInventoryOneOffFiles(model.ConnectionName, model.ConnectionExID);
 
                 var connection = WebHost.Resolve<IComplianceDatabaseLayer>().ComplianceConnection.GetAllByConnectionTypeID((int)ConnectionType.CustomerDataSchedule)
@@ -124,7 +124,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("Audit upload_" + model.ConnectionExID, connection.ConnectionName);
                 Assert.Equal(new[] { "Computer.csv", "InstallerEvidence.csv" }, Directory.GetFiles(model.ConnectionFolder).Select(Path.GetFileName).OrderBy(f => f));
                 Assert.Contains(model.ConnectionFolder, connection.ConnectionString);
-                Assert.Contains(Queued(), m => m.TaskID == model.ConnectionExID && m.TaskTypeID == (int)BatchProcessExecutionType.InventoryImportSpreadsheet && m["Spreadsheet"] == "Audit upload");
+                Assert.Equal(new[] { "PC-1", "PC-2" }, WebHost.Resolve<ILogic>().Computers.GetAllComputers().Where(c => c.InventorySource == "Audit upload").Select(c => c.ComputerName).OrderBy(n => n));
             }
         }
 
@@ -223,11 +223,6 @@ namespace Welrotec.Web.Logic.Tests
         private static void RunQueuedImports()
         {
             ComplianceDatabase.RunQueuedBusinessImports(WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession());
-        }
-
-        private static System.Collections.Generic.IList<BatchProcessMessage> Queued()
-        {
-            return Welrotec.MessageQueue.QueueFactory.Instance.GetMessages<BatchProcessMessage>("fnmsBatchProcessIncoming");
         }
 
         /// <summary>
