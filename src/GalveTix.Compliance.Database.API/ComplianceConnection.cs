@@ -27,16 +27,21 @@ namespace GalveTix.Compliance.Database.API
         public bool Enabled { get; set; }
 
         /// <summary>
-        /// The name that the data inputs page shows for the connection.
+        /// The connection's external key; a one-off upload keeps its files in a folder named after it.
         /// </summary>
-        public string Name { get; set; }
+        public Guid ConnectionExID { get; set; }
 
-        public int ComplianceConnectionTypeID { get; set; }
+        public string ConnectionName { get; set; }
 
-        /// <summary>
-        /// Whether the connection is the primary one of its source type.
-        /// </summary>
-        public bool IsPrimary { get; set; }
+        public string ConnectionNameDisplayName { get; set; }
+
+        public int ConnectionTypeID { get; set; }
+
+        public string SourceTypeDisplayName { get; set; }
+
+        public int ExpiryPeriod { get; set; }
+
+        public bool PrimaryConnection { get; set; }
 
         /// <summary>
         /// Whether the connection was made only to test a connection's settings.

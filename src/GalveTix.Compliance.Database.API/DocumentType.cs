@@ -4,7 +4,8 @@ using GalveTix.Database.API;
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
-    /// A kind of document attached to objects: a file uploaded, the location of a file, or a URL.
+    /// A kind of document attached to objects: a file uploaded, a Microsoft licensing
+    /// statement, the location of a file, or a URL.
     /// </summary>
     public class DocumentType : DatabaseObject
     {
@@ -13,11 +14,16 @@ namespace GalveTix.Compliance.Database.API
         /// </summary>
         public const int File = (int)DocumentTypes.FileAttachmentDoc;
 
+        /// <summary>
+        /// The type of a Microsoft licensing statement that an import attached to its purchase order.
+        /// </summary>
+        public const int DocumentMicrosoftLicensingStatement = 2;
+
         public enum DocumentTypes
         {
             FileAttachmentDoc = 1,
-            FileLocationDoc = 2,
-            UrlDoc = 3
+            FileLocationDoc = 3,
+            UrlDoc = 4
         }
 
         [Key]

@@ -129,6 +129,8 @@ namespace GalveTix.Compliance.Database.API
 
         DocumentTable Document { get; }
 
+        DocumentHistoryTable DocumentHistory { get; }
+
         InstanceUserTable InstanceUser { get; }
 
         InstanceTable Instance { get; }
@@ -217,6 +219,10 @@ namespace GalveTix.Compliance.Database.API
 
         TaskExecutionStatusTable TaskExecutionStatus { get; }
 
+        TaskExecutionStatusStepTable TaskExecutionStatusStep { get; }
+
+        BatchProcessExecutionTable BatchProcessExecution { get; }
+
         ComplianceSettingTable ComplianceSetting { get; }
 
         ComplianceConnectionTable ComplianceConnection { get; }
@@ -224,8 +230,6 @@ namespace GalveTix.Compliance.Database.API
         BatchProcessExecutionDataTable BatchProcessExecutionData { get; }
 
         ComplianceConnectionParameterTable ComplianceConnectionParameter { get; }
-
-        DocumentHistoryTable DocumentHistory { get; }
 
         /// <summary>
         /// The session that this layer shares with its callers.

@@ -22,11 +22,6 @@ namespace GalveTix.Compliance.Database.API
         public string OperatorLoginNullable { get; set; }
 
         /// <summary>
-        /// When the execution ended; null while it runs.
-        /// </summary>
-        public DateTime? DateEnded { get; set; }
-
-        /// <summary>
         /// The kind of task, such as "BusinessImport".
         /// </summary>
         public string TaskType { get; set; }
@@ -35,5 +30,14 @@ namespace GalveTix.Compliance.Database.API
         /// The inventory beacon that ran the task; null where the application server ran it.
         /// </summary>
         public int? BeaconID { get; set; }
+
+        public Guid SessionUID { get; set; }
+
+        public int EventTypeStatusID { get; set; }
+
+        /// <summary>
+        /// When the execution ended; null while it runs.
+        /// </summary>
+        public DateTime? DateCompleted { get; set; }
     }
 }

@@ -31,12 +31,12 @@ namespace GalveTix.Compliance.Database.Impl.API
                 return session.Query<ComplianceConnection>().ToList().Select(c => new InventoryDataFeedsModel
                 {
                     Id = c.ComplianceConnectionID,
-                    Name = c.Name,
-                    ConnectionName = c.Name,
+                    Name = c.ConnectionName,
+                    ConnectionName = c.ConnectionName,
                     FeedType = c.ConnectionType,
                     SourceType = c.SourceType,
-                    ConnectionTypeID = c.ComplianceConnectionTypeID,
-                    IsPrimary = c.IsPrimary,
+                    ConnectionTypeID = c.ConnectionTypeID,
+                    IsPrimary = c.PrimaryConnection,
                     IsRemote = c.BeaconID != null,
                     TestConnection = c.TestConnection,
                     BeaconName = c.BeaconID != null && beacons.ContainsKey(c.BeaconID.Value) ? beacons[c.BeaconID.Value] : null,
@@ -49,7 +49,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 .Select(g => new BusinessImportDataFeedModel
                 {
                     Name = g.Key,
-                    LastCompletedTaskID = g.Where(t => t.DateEnded != null).OrderByDescending(t => t.DateEnded).Select(t => (int?)t.TaskExecutionStatusID).FirstOrDefault()
+                    LastCompletedTaskID = g.Where(t => t.DateCompleted != null).OrderByDescending(t => t.DateCompleted).Select(t => (int?)t.TaskExecutionStatusID).FirstOrDefault()
                 }));
 
             XpoSession.RegisterTableFunction("dbo.Grid_BusinessImportObjectSummaryByExecutionID", (session, args) =>
@@ -111,7 +111,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 {
                     foreach (ComplianceConnection connection in session.Query<ComplianceConnection>().Where(c => c.SourceType == primary.SourceType).ToList())
                     {
-                        connection.IsPrimary = connection.ComplianceConnectionID == connectionID;
+                        connection.PrimaryConnection = connection.ComplianceConnectionID == connectionID;
                         session.Save(connection);
                     }
                 }

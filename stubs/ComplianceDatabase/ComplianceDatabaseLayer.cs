@@ -51,6 +51,8 @@ namespace GalveTix.Compliance.Database.Impl.API
             ComplianceConnection = new ComplianceConnectionTable(m_Session);
             ComplianceSetting = new ComplianceSettingTable(m_Session);
             TaskExecutionStatus = new TaskExecutionStatusTable(m_Session);
+            TaskExecutionStatusStep = new TaskExecutionStatusStepTable(m_Session);
+            BatchProcessExecution = new BatchProcessExecutionTable(m_Session);
             SoftwareTitleAction = new SoftwareTitleActionInfoTable(m_Session);
             SoftwareTitleHierarchy = new SoftwareTitleHierarchyTable(m_Session);
             SoftwareTitleInstallerEvidence = new SoftwareTitleInstallerEvidenceTable(m_Session);
@@ -180,6 +182,10 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceSettingTable ComplianceSetting { get; private set; }
 
         public TaskExecutionStatusTable TaskExecutionStatus { get; private set; }
+
+        public TaskExecutionStatusStepTable TaskExecutionStatusStep { get; private set; }
+
+        public BatchProcessExecutionTable BatchProcessExecution { get; private set; }
 
         public SoftwareTitleActionInfoTable SoftwareTitleAction { get; private set; }
 

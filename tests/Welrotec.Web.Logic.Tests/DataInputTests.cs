@@ -25,9 +25,9 @@ namespace Welrotec.Web.Logic.Tests
                 var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
                 var beacon = new GalveTix.Compliance.Database.API.Beacon { BeaconUID = Guid.NewGuid(), BeaconName = "Feed Tests Beacon" };
                 session.Save(beacon);
-                var local = new ComplianceConnection { Name = "Feed Tests IM", ConnectionType = "GalveTix", SourceType = "GalveTix", ConnectionString = "Server=feeds;Database=IM", Enabled = true };
-                var first = new ComplianceConnection { Name = "Feed Tests SCCM 1", ConnectionType = "SCCM", SourceType = "Feed Tests SCCM", ConnectionString = "Server=sccm1", Enabled = true, IsPrimary = true, BeaconID = beacon.BeaconID };
-                var second = new ComplianceConnection { Name = "Feed Tests SCCM 2", ConnectionType = "SCCM", SourceType = "Feed Tests SCCM", ConnectionString = "Server=sccm2", Enabled = true, BeaconID = beacon.BeaconID };
+                var local = new ComplianceConnection { ConnectionName = "Feed Tests IM", ConnectionType = "GalveTix", SourceType = "GalveTix", ConnectionString = "Server=feeds;Database=IM", Enabled = true };
+                var first = new ComplianceConnection { ConnectionName = "Feed Tests SCCM 1", ConnectionType = "SCCM", SourceType = "Feed Tests SCCM", ConnectionString = "Server=sccm1", Enabled = true, PrimaryConnection = true, BeaconID = beacon.BeaconID };
+                var second = new ComplianceConnection { ConnectionName = "Feed Tests SCCM 2", ConnectionType = "SCCM", SourceType = "Feed Tests SCCM", ConnectionString = "Server=sccm2", Enabled = true, BeaconID = beacon.BeaconID };
                 new[] { local, first, second }.ToList().ForEach(session.Save);
                 session.Save(new ImportValidationIssue { ComplianceConnectionID = second.ComplianceConnectionID, Issue = "Computer without a name" });
                 session.Save(new ImportValidationIssue { ComplianceConnectionID = second.ComplianceConnectionID, Issue = "Computer without a name" });
@@ -59,8 +59,8 @@ namespace Welrotec.Web.Logic.Tests
                 var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
                 var beacon = new GalveTix.Compliance.Database.API.Beacon { BeaconUID = Guid.NewGuid(), BeaconName = "Business Import Tests Beacon" };
                 session.Save(beacon);
-                var earlier = new TaskExecutionStatus { TaskName = "Business Import Tests HR", TaskType = "BusinessImport", DateStarted = new DateTime(2026, 5, 1), DateEnded = new DateTime(2026, 5, 1, 1, 0, 0), BeaconID = beacon.BeaconID };
-                var latest = new TaskExecutionStatus { TaskName = "Business Import Tests HR", TaskType = "BusinessImport", DateStarted = new DateTime(2026, 5, 2), DateEnded = new DateTime(2026, 5, 2, 1, 0, 0), BeaconID = beacon.BeaconID };
+                var earlier = new TaskExecutionStatus { TaskName = "Business Import Tests HR", TaskType = "BusinessImport", DateStarted = new DateTime(2026, 5, 1), DateCompleted = new DateTime(2026, 5, 1, 1, 0, 0), BeaconID = beacon.BeaconID };
+                var latest = new TaskExecutionStatus { TaskName = "Business Import Tests HR", TaskType = "BusinessImport", DateStarted = new DateTime(2026, 5, 2), DateCompleted = new DateTime(2026, 5, 2, 1, 0, 0), BeaconID = beacon.BeaconID };
                 session.Save(earlier);
                 session.Save(latest);
                 session.Save(new BusinessImportObjectStatistic { TaskExecutionStatusID = latest.TaskExecutionStatusID, ObjectName = "User", ProcessedCount = 40 });

@@ -54,7 +54,7 @@ namespace Welrotec.Web.Logic.Tests
                 var types = (ICustomValueRangeLookupStrategy)DependencyResolver.Current.GetService(
                     typeof(ILogicService).Assembly.GetType("Welrotec.Web.Logic.Services.Documents.DocumentTypeRangeLookupStrategy", true));
 
-                Assert.Equal(new object[] { 1, 3 }, types.Lookup().Select(t => t.Key));
+                Assert.Equal(new object[] { 1, 2, 4 }, types.Lookup().Select(t => t.Key));
             }
         }
 

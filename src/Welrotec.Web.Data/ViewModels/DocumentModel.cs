@@ -23,6 +23,11 @@ namespace Welrotec.Web.Data.ViewModels
         public byte[] DocumentFile { get; set; }
 
         /// <summary>
+        /// The object that the document is attached to.
+        /// </summary>
+        public int OwnerObjectId { get; set; }
+
+        /// <summary>
         /// The operator who attached the document.
         /// </summary>
         public string User { get; set; }

@@ -3,7 +3,7 @@ using System.Configuration;
 namespace GalveTix.Implementation.Configuring.ConfApi
 {
     /// <summary>
-    /// A setting of the product's configuration: the application setting of its name, else its default.
+    /// A configuration setting: the application setting of its name, else its default.
     /// </summary>
     public class ConfSetting
     {
@@ -19,6 +19,11 @@ namespace GalveTix.Implementation.Configuring.ConfApi
         public string Value
         {
             get { return ConfigurationManager.AppSettings[m_Name] ?? m_Default; }
+        }
+
+        public static explicit operator string(ConfSetting setting)
+        {
+            return setting.Value;
         }
     }
 }
