@@ -28,6 +28,11 @@ namespace GalveTix.Compliance.Database.API
         /// <summary>
         /// The computer that the alert is about, where it is about one.
         /// </summary>
+        /// <summary>
+        /// The inventory beacon that the alert is about.
+        /// </summary>
+        public int? BeaconIDNullable { get; set; }
+
         public int? ComplianceComputerIDNullable { get; set; }
 
         /// <summary>

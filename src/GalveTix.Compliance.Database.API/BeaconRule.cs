@@ -5,7 +5,8 @@ using GalveTix.Database.API;
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
-    /// A rule that the inventory beacons run on the devices of a target.
+    /// A rule that the inventory beacons run: an action on targets (<see cref="BeaconRuleBeaconTargetMapping"/>)
+    /// on a schedule; a rule that is not included is disabled.
     /// </summary>
     public class BeaconRule : DatabaseObject
     {
@@ -17,8 +18,22 @@ namespace GalveTix.Compliance.Database.API
         public int RulePriority { get; set; }
 
         /// <summary>
-        /// The target whose devices the rule runs on.
+        /// The first target whose devices the rule runs on.
         /// </summary>
         public int BeaconTargetID { get; set; }
+
+        public int BeaconRuleActionID { get; set; }
+
+        /// <summary>
+        /// Whether the rule is enabled.
+        /// </summary>
+        public bool Include { get; set; }
+
+        public bool Internal { get; set; }
+
+        /// <summary>
+        /// The rule's schedule as XML.
+        /// </summary>
+        public string BeaconScheduleData { get; set; }
     }
 }

@@ -8,6 +8,16 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class BeaconSiteSubnetMapping : DatabaseObject
     {
+        public BeaconSiteSubnetMapping()
+        {
+        }
+
+        public BeaconSiteSubnetMapping(int beaconID, int subnetID)
+        {
+            BeaconID = beaconID;
+            SubnetID = subnetID;
+        }
+
         [Key(true)]
         public int BeaconSiteSubnetMappingID { get; set; }
 

@@ -22,5 +22,17 @@ namespace GalveTix.Compliance.Database.API
         {
             Remove(Session.Query<BeaconSiteSubnetMapping>().Where(r => r.BeaconID == beaconID && r.SubnetID == subnetID));
         }
+
+        /// <summary>
+        /// Deletes the stored mappings of the beacons and subnets of <paramref name="subset"/>, and stores <paramref name="replacement"/>.
+        /// </summary>
+        public void ReplaceSubset(BeaconSiteSubnetMappingCollection subset, BeaconSiteSubnetMappingCollection replacement)
+        {
+            foreach (BeaconSiteSubnetMapping mapping in subset)
+            {
+                RemoveByBeaconIDSubnetID(mapping.BeaconID, mapping.SubnetID);
+            }
+            SaveAll(replacement);
+        }
     }
 }

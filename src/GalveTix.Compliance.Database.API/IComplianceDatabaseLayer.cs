@@ -157,6 +157,14 @@ namespace GalveTix.Compliance.Database.API
 
         SiteTable Site { get; }
 
+        BeaconActivityStatusTable BeaconActivityStatus { get; }
+
+        BeaconTargetTable BeaconTarget { get; }
+
+        BeaconPropertyValueTable BeaconPropertyValue { get; }
+
+        AvailablePackageTable AvailablePackage { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

@@ -83,6 +83,11 @@ namespace GalveTix.Compliance.Database.API
         AlertInfoCollection GetAlertsByDeviceIDs(int[] deviceIDs);
 
         /// <summary>
+        /// The alerts about the inventory beacons, with their types' names and messages.
+        /// </summary>
+        AlertInfoCollection GetAlertsByBeaconIDs(int[] beaconIDs);
+
+        /// <summary>
         /// Stores a device that an operator entered; returns its key.
         /// </summary>
         int DiscoveredDeviceAddManual(int complianceComputerID, string deviceName, string ntDomainName, string dnsFullName, string ipAddress, string operatingSystem, string physicalAddress, bool isAgentInstalled, int virtualizationProductNameID, int virtualizationPort, bool isSqlServer, bool isVdiBroker, string brokerProduct, bool isVdi);

@@ -23,6 +23,15 @@ namespace GalveTix.Compliance.Database.API
         public string DefaultValue { get; set; }
 
         /// <summary>
+        /// The default text, under the name that some callers give it.
+        /// </summary>
+        public string DefaultDescription
+        {
+            get { return DefaultValue; }
+            set { DefaultValue = value; }
+        }
+
+        /// <summary>
         /// The name as it is shown: its default text, the one language that the database holds.
         /// </summary>
         public string DisplayName

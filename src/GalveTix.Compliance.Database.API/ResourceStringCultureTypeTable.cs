@@ -1,3 +1,4 @@
+using System.Linq;
 using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Database.API
@@ -10,6 +11,11 @@ namespace GalveTix.Compliance.Database.API
         public ResourceStringCultureTypeTable(XpoSession session)
             : base(session)
         {
+        }
+
+        public ResourceStringCultureType GetByResourceStringCultureType(string resourceString, string cultureType)
+        {
+            return Session.Query<ResourceStringCultureType>().FirstOrDefault(r => r.ResourceString == resourceString && r.CultureType == cultureType);
         }
     }
 }

@@ -80,7 +80,7 @@ namespace Welrotec.Web.Core
         /// <summary>
         /// The values as an XML document for a table function: an <c>id</c> element for each value.
         /// </summary>
-        public static string ToXml<T>(IEnumerable<T> values)
+        public static string ToXml<T>(this IEnumerable<T> values)
         {
             return new XElement("ids", values.Select(v => new XElement("id", Convert.ToString(v, CultureInfo.InvariantCulture)))).ToString(SaveOptions.DisableFormatting);
         }

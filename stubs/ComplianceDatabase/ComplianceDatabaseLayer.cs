@@ -32,6 +32,10 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            AvailablePackage = new AvailablePackageTable(m_Session);
+            BeaconPropertyValue = new BeaconPropertyValueTable(m_Session);
+            BeaconTarget = new BeaconTargetTable(m_Session);
+            BeaconActivityStatus = new BeaconActivityStatusTable(m_Session);
             Site = new SiteTable(m_Session);
             BeaconPolicy = new BeaconPolicyTable(m_Session);
             BeaconSiteSubnetMapping = new BeaconSiteSubnetMappingTable(m_Session);
@@ -108,6 +112,14 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
+
+        public AvailablePackageTable AvailablePackage { get; private set; }
+
+        public BeaconPropertyValueTable BeaconPropertyValue { get; private set; }
+
+        public BeaconTargetTable BeaconTarget { get; private set; }
+
+        public BeaconActivityStatusTable BeaconActivityStatus { get; private set; }
 
         public SiteTable Site { get; private set; }
 

@@ -11,6 +11,7 @@ namespace Welrotec.LicenseManagement
             FNMSProductFull = new LicenseTerm();
             FNMSProductAppRat = new LicenseTerm();
             EOSLData = new LicenseTerm();
+            PurlBladeVMware = new LicenseTerm();
         }
 
         /// <summary>
@@ -45,6 +46,11 @@ namespace Welrotec.LicenseManagement
         /// The term for the end-of-support-life data of the application library: never available here.
         /// </summary>
         public LicenseTerm EOSLData { get; private set; }
+
+        /// <summary>
+        /// The term for the VMware inventory blade: never available here.
+        /// </summary>
+        public LicenseTerm PurlBladeVMware { get; private set; }
 
         /// <summary>
         /// Whether the licence is for application recognition only (its AppRat term available without the full

@@ -1,5 +1,6 @@
 using System.Linq;
 using Welrotec.Web.Core.Models;
+using Welrotec.Web.Data.ViewModels.Beacons;
 using Welrotec.Web.Data.ViewModels.Beacons.IMSettings;
 using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Services.IMSettings;

@@ -34,6 +34,16 @@ namespace Welrotec.Web.Core.Models
         {
             return Added.Concat(Removed).ToList();
         }
+
+        /// <summary>
+        /// The changes as an XML document for a table function: an <c>added</c> or <c>removed</c> element for each key.
+        /// </summary>
+        public string ToXml()
+        {
+            return new XElement("changes",
+                Added.Select(k => new XElement("added", Convert.ToString(k, CultureInfo.InvariantCulture))),
+                Removed.Select(k => new XElement("removed", Convert.ToString(k, CultureInfo.InvariantCulture)))).ToString(SaveOptions.DisableFormatting);
+        }
     }
 
     /// <summary>

@@ -2,22 +2,33 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 
 namespace Welrotec.Web.Core.Models
 {
     /// <summary>
     /// The rows of a query whose text values contain the search text (all rows where it is empty).
     /// </summary>
-    public class SearchQueryable<T> : IEnumerable<T>
+    public class SearchQueryable<T> : IQueryable<T>
     {
         private readonly IQueryable<T> m_Query;
         private readonly string m_SearchText;
+        private readonly Func<T, string>[] m_SearchFields;
 
         public SearchQueryable(IQueryable<T> query, string searchText)
         {
             Ensure.ArgumentNotNull("query", query);
             m_Query = query;
             m_SearchText = searchText;
+        }
+
+        /// <summary>
+        /// The rows of a query whose values of the given fields contain the search text (all rows where it is empty).
+        /// </summary>
+        public SearchQueryable(IQueryable<T> query, string searchText, params Expression<Func<T, string>>[] searchFields)
+            : this(query, searchText)
+        {
+            m_SearchFields = searchFields.Select(f => f.Compile()).ToArray();
         }
 
         /// <summary>
@@ -35,11 +46,35 @@ namespace Welrotec.Web.Core.Models
             {
                 return m_Query.GetEnumerator();
             }
-            var textProperties = typeof(T).GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanRead).ToList();
+            Func<T, string>[] fields = m_SearchFields ?? typeof(T).GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanRead)
+                .Select(p => (Func<T, string>)(row => (string)p.GetValue(row))).ToArray();
             string searchText = m_SearchText.Trim();
             return m_Query.AsEnumerable()
-                .Where(row => textProperties.Any(p => ((string)p.GetValue(row) ?? String.Empty).IndexOf(searchText, StringComparison.CurrentCultureIgnoreCase) >= 0))
+                .Where(row => fields.Any(f => (f(row) ?? String.Empty).IndexOf(searchText, StringComparison.CurrentCultureIgnoreCase) >= 0))
                 .GetEnumerator();
+        }
+
+        public Type ElementType
+        {
+            get { return typeof(T); }
+        }
+
+        /// <summary>
+        /// The found rows as a query, for callers that query them further.
+        /// </summary>
+        public Expression Expression
+        {
+            get { return Found().Expression; }
+        }
+
+        public IQueryProvider Provider
+        {
+            get { return Found().Provider; }
+        }
+
+        private IQueryable<T> Found()
+        {
+            return String.IsNullOrWhiteSpace(m_SearchText) ? m_Query : this.AsEnumerable().ToList().AsQueryable();
         }
 
         IEnumerator IEnumerable.GetEnumerator()

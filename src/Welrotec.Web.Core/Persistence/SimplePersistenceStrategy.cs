@@ -53,6 +53,14 @@ namespace Welrotec.Web.Core.Persistence
             }
         }
 
+        /// <summary>
+        /// Deletes the stored row with the key.
+        /// </summary>
+        protected virtual void DoDelete(int key)
+        {
+            Session.Delete(DoLoad(key));
+        }
+
         protected virtual void AfterSave(TModel model)
         {
         }
@@ -91,7 +99,7 @@ namespace Welrotec.Web.Core.Persistence
 
         protected override void DeleteCore(int key)
         {
-            Session.Delete(DoLoad(key));
+            DoDelete(key);
             AfterDelete();
         }
     }

@@ -14,6 +14,13 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int SiteID { get; set; }
 
+        public string SiteName { get; set; }
+
+        /// <summary>
+        /// The subnet as address/bits.
+        /// </summary>
+        public string SubnetAddress { get; set; }
+
         public bool IsEnabled { get; set; }
 
         public bool AutoPopulated { get; set; }

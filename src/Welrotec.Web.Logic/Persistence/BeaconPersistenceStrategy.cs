@@ -5,7 +5,6 @@ using Welrotec.Beacon.Data;
 using Welrotec.Beacon.Data.Scheduling;
 using Welrotec.Web.Data.ViewModels;
 using GalveTix.Implementation.Configuring.ConfApi;
-using Welrotec.Web.Logic.Validation;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.Impl;
 using Welrotec.Common.Logging;

@@ -9,7 +9,6 @@ using Welrotec.Web.Data.ViewModels;
 using GalveTix.Compliance.Logic.Core.Impl;
 using ItemSelection = Welrotec.Web.Data.ViewModels.ItemSelection;
 using ItemSelectionType = Welrotec.Web.Data.ViewModels.ItemSelectionType;
-using Welrotec.Web.Logic.Extensions;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Implementation.Configuring.ConfApi;
 using Welrotec.Beacon.Data;

@@ -5,10 +5,16 @@ namespace Welrotec.Broker.Connections
     public static class ActionsFactory
     {
         private static readonly TenantActions s_TenantActions = new TenantActions();
+        private static readonly BeaconActions s_BeaconActions = new BeaconActions();
 
         public static TenantActions TenantActions
         {
             get { return s_TenantActions; }
+        }
+
+        public static BeaconActions BeaconActions
+        {
+            get { return s_BeaconActions; }
         }
     }
 }

@@ -7,6 +7,10 @@ namespace Welrotec.Web.Data.ViewModels.Beacons
     {
         public string TreeKey { get; set; }
 
+        public string TreeParentKey { get; set; }
+
         public string TreeName { get; set; }
+
+        public int BeaconID { get; set; }
     }
 }

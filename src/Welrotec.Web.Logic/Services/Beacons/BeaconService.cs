@@ -7,7 +7,6 @@ using System.Globalization;
 
 using Welrotec.Beacon.Data;
 using Welrotec.Beacon.Data.OnPremise;
-using Welrotec.Beacon.Data.OnPremise.Persistence;
 using Welrotec.Beacon.Data.PolicyModel;
 using Welrotec.Broker;
 using Welrotec.Broker.Connections;
@@ -26,6 +25,8 @@ using GalveTix.Database;
 using GalveTix.Database.Xpo;
 namespace Welrotec.Web.Logic.Services.Beacons
 {
+    using Beacon = GalveTix.Compliance.Database.API.Beacon;
+
     /// <summary>
     /// This service implements the necessary methods for maintenance
     /// and execution of customer Beacons.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
-using GalveTix.Compliance.Database.API.InventoryImport;
 using System.Data;
 using DevExpress.Xpo;
 using System.Linq.Expressions;
@@ -10,8 +9,6 @@ using GalveTix.Database.API;
 using Welrotec.Web.Core;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Persistence;
-using GalveTix.Compliance.Database.API.Filter;
-using Welrotec.Web.Util.BeaconDiscoveryRules;
 using GalveTix.Implementation.Configuring.ConfApi;
 
 namespace Welrotec.Web.Logic.Services.Actions

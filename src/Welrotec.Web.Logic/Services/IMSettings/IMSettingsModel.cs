@@ -1,6 +1,0 @@
-namespace Welrotec.Web.Logic.Services.IMSettings
-{
-    public interface IMSettingsModel
-    {
-    }
-}
