@@ -9,23 +9,28 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class AvailablePackage : DatabaseObject
     {
-        /// <summary>
-        /// The <see cref="PackageTypeID"/> of a beacon package.
-        /// </summary>
-        public const int BeaconPackageTypeID = 1;
-
-        /// <summary>
-        /// The <see cref="PackageTypeID"/> of an inventory agent package.
-        /// </summary>
-        public const int AgentPackageTypeID = 2;
-
         [Key(true)]
         public int AvailablePackageID { get; set; }
 
-        public int PackageTypeID { get; set; }
+        /// <summary>
+        /// The kind of package (<see cref="AvailablePackageType"/>).
+        /// </summary>
+        public int AvailablePackageTypeID { get; set; }
+
+        public string FullName { get; set; }
 
         public string Version { get; set; }
 
         public string Build { get; set; }
+
+        public bool UseInAgentPolicy { get; set; }
+
+        public bool IsDeprecated { get; set; }
+
+        public string WebUIRelativeURL { get; set; }
+
+        public string DeprecationKBNameNullable { get; set; }
+
+        public string DeprecationKBLinkNullable { get; set; }
     }
 }

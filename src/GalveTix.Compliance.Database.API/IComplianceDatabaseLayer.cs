@@ -165,6 +165,22 @@ namespace GalveTix.Compliance.Database.API
 
         AvailablePackageTable AvailablePackage { get; }
 
+        BeaconGroupTable BeaconGroup { get; }
+
+        BeaconGroupBeaconMappingTable BeaconGroupBeaconMapping { get; }
+
+        BeaconGroupBeaconTargetMappingTable BeaconGroupBeaconTargetMapping { get; }
+
+        BeaconRuleTable BeaconRule { get; }
+
+        BeaconRuleActionTable BeaconRuleAction { get; }
+
+        BeaconRuleActionPropertyValueTable BeaconRuleActionPropertyValue { get; }
+
+        BeaconTargetPropertyValueTable BeaconTargetPropertyValue { get; }
+
+        MasterConfigurationFileSelectionTable MasterConfigurationFileSelection { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

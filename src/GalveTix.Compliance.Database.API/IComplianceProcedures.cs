@@ -88,6 +88,21 @@ namespace GalveTix.Compliance.Database.API
         AlertInfoCollection GetAlertsByBeaconIDs(int[] beaconIDs);
 
         /// <summary>
+        /// The inventory agent package that the agents' policy upgrades to: the latest agent package in use by the policy, if any.
+        /// </summary>
+        AvailablePackage GetActiveAvailablePackage();
+
+        /// <summary>
+        /// Puts the inventory beacons in the beacon group, or in none where the group is null.
+        /// </summary>
+        void BeaconGroupBeaconsUpdateForAll(int[] beaconIDs, int? beaconGroupID);
+
+        /// <summary>
+        /// Makes the beacon group serve the beacon targets, or none where the group is null.
+        /// </summary>
+        void BeaconGroupTargetsUpdateForAll(int[] beaconTargetIDs, int? beaconGroupID);
+
+        /// <summary>
         /// Stores a device that an operator entered; returns its key.
         /// </summary>
         int DiscoveredDeviceAddManual(int complianceComputerID, string deviceName, string ntDomainName, string dnsFullName, string ipAddress, string operatingSystem, string physicalAddress, bool isAgentInstalled, int virtualizationProductNameID, int virtualizationPort, bool isSqlServer, bool isVdiBroker, string brokerProduct, bool isVdi);

@@ -12,7 +12,7 @@ namespace Welrotec.Beacon.Data
     {
         public BeaconUpgradeVersionList(IEnumerable<AvailablePackage> packages)
         {
-            AddRange(packages.Where(p => p.PackageTypeID == AvailablePackage.BeaconPackageTypeID)
+            AddRange(packages.Where(p => p.AvailablePackageTypeID == (int)AvailablePackageType.Beacon)
                 .Select(p => new BeaconUpgradeVersion(p))
                 .OrderByDescending(v => ParseVersion(v.FullVersionString)));
         }

@@ -32,6 +32,14 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            MasterConfigurationFileSelection = new MasterConfigurationFileSelectionTable(m_Session);
+            BeaconTargetPropertyValue = new BeaconTargetPropertyValueTable(m_Session);
+            BeaconRuleActionPropertyValue = new BeaconRuleActionPropertyValueTable(m_Session);
+            BeaconRuleAction = new BeaconRuleActionTable(m_Session);
+            BeaconRule = new BeaconRuleTable(m_Session);
+            BeaconGroupBeaconTargetMapping = new BeaconGroupBeaconTargetMappingTable(m_Session);
+            BeaconGroupBeaconMapping = new BeaconGroupBeaconMappingTable(m_Session);
+            BeaconGroup = new BeaconGroupTable(m_Session);
             AvailablePackage = new AvailablePackageTable(m_Session);
             BeaconPropertyValue = new BeaconPropertyValueTable(m_Session);
             BeaconTarget = new BeaconTargetTable(m_Session);
@@ -112,6 +120,22 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
+
+        public MasterConfigurationFileSelectionTable MasterConfigurationFileSelection { get; private set; }
+
+        public BeaconTargetPropertyValueTable BeaconTargetPropertyValue { get; private set; }
+
+        public BeaconRuleActionPropertyValueTable BeaconRuleActionPropertyValue { get; private set; }
+
+        public BeaconRuleActionTable BeaconRuleAction { get; private set; }
+
+        public BeaconRuleTable BeaconRule { get; private set; }
+
+        public BeaconGroupBeaconTargetMappingTable BeaconGroupBeaconTargetMapping { get; private set; }
+
+        public BeaconGroupBeaconMappingTable BeaconGroupBeaconMapping { get; private set; }
+
+        public BeaconGroupTable BeaconGroup { get; private set; }
 
         public AvailablePackageTable AvailablePackage { get; private set; }
 

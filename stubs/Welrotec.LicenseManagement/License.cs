@@ -12,6 +12,7 @@ namespace Welrotec.LicenseManagement
             FNMSProductAppRat = new LicenseTerm();
             EOSLData = new LicenseTerm();
             PurlBladeVMware = new LicenseTerm();
+            PurlBladeIBM = new LicenseTerm();
         }
 
         /// <summary>
@@ -51,6 +52,11 @@ namespace Welrotec.LicenseManagement
         /// The term for the VMware inventory blade: never available here.
         /// </summary>
         public LicenseTerm PurlBladeVMware { get; private set; }
+
+        /// <summary>
+        /// The term for the IBM PVU inventory blade: never available here.
+        /// </summary>
+        public LicenseTerm PurlBladeIBM { get; private set; }
 
         /// <summary>
         /// Whether the licence is for application recognition only (its AppRat term available without the full

@@ -22,6 +22,8 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         private const string c_Device = "Device";
         private const string c_Site = "Site";
         private const string c_SiteSubnet = "SiteSubnet";
+        private const string c_IBMPVUTarget = "BIBMPVUManagedTarget";
+        private const string c_VirtualClusterServerTarget = "BIBMPVUVirtualClusterServerTarget";
 
         private static readonly XmlSerializer s_ScheduleSerializer = new XmlSerializer(typeof(Schedule));
 
@@ -206,11 +208,98 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             }
         }
 
+        public PlatformPropertyLookup<PropertyValue> GetPerPlatformIMProperties()
+        {
+            var lookup = new PlatformPropertyLookup<PropertyValue>();
+            List<BeaconPolicyPlatformPropertyValue> rows = Session.Query<BeaconPolicyPlatformPropertyValue>().OrderBy(p => p.BeaconPolicyPlatformPropertyValueID).ToList();
+            foreach (PlatformWithProperties<PropertyValue> platform in lookup.TargetedPlatforms)
+            {
+                platform.Properties.AddRange(rows.Where(r => r.Platform == platform.Platform).Select(r => new PropertyValue { Name = r.KeyName, Value = r.Value }));
+            }
+            return lookup;
+        }
+
+        public void SavePerPlatformIMProperties(PlatformPropertyLookup<PropertyValue> properties)
+        {
+            foreach (PlatformWithProperties<PropertyValue> platform in properties.TargetedPlatforms)
+            {
+                foreach (PropertyValue property in platform.Properties)
+                {
+                    BeaconPolicyPlatformPropertyValue row = Session.Query<BeaconPolicyPlatformPropertyValue>().FirstOrDefault(p => p.Platform == platform.Platform && p.KeyName == property.Name)
+                        ?? new BeaconPolicyPlatformPropertyValue { Platform = platform.Platform, KeyName = property.Name };
+                    row.Value = property.Value;
+                    Session.Save(row);
+                }
+            }
+        }
+
+        public Schedule GetAgentScheduleData()
+        {
+            string xml = CurrentPolicy().AgentScheduleData;
+            if (string.IsNullOrEmpty(xml))
+            {
+                return new Schedule();
+            }
+            using (var reader = new StringReader(xml))
+            {
+                return (Schedule)s_ScheduleSerializer.Deserialize(reader);
+            }
+        }
+
+        public void SaveAgentScheduleData(Schedule schedule)
+        {
+            BeaconPolicy policy = CurrentPolicy();
+            using (var writer = new StringWriter())
+            {
+                s_ScheduleSerializer.Serialize(writer, schedule);
+                policy.AgentScheduleData = writer.ToString();
+            }
+            m_DatabaseLayer.BeaconPolicy.Save(policy);
+        }
+
+        public TargetCollection GetIBMPVUTargets()
+        {
+            return TargetsWithProperty(c_IBMPVUTarget);
+        }
+
+        public TargetCollection GetVirtualClusterServerTargets()
+        {
+            return TargetsWithProperty(c_VirtualClusterServerTarget);
+        }
+
+        public void SaveTargetSetting(IEnumerable<int> ibmPVUTargetIDs, IEnumerable<int> virtualClusterServerTargetIDs)
+        {
+            SetTargetProperty(c_IBMPVUTarget, ibmPVUTargetIDs.ToList());
+            SetTargetProperty(c_VirtualClusterServerTarget, virtualClusterServerTargetIDs.ToList());
+        }
+
         public void IncrementRevision()
         {
             BeaconPolicy policy = m_DatabaseLayer.BeaconPolicy.GetAll().OrderByDescending(p => p.BeaconPolicyID).First();
             policy.RevisionNumber++;
             m_DatabaseLayer.BeaconPolicy.Save(policy);
+        }
+
+        private BeaconPolicy CurrentPolicy()
+        {
+            return m_DatabaseLayer.BeaconPolicy.GetAll().OrderByDescending(p => p.BeaconPolicyID).First();
+        }
+
+        private TargetCollection TargetsWithProperty(string keyName)
+        {
+            var targetIDs = Session.Query<BeaconTargetPropertyValue>().Where(p => p.KeyName == keyName && p.Value == "true").Select(p => p.BeaconTargetID).ToList();
+            var targets = new TargetCollection();
+            targets.AddRange(Session.Query<BeaconTarget>().Where(t => targetIDs.Contains(t.BeaconTargetID)).OrderBy(t => t.Name).ToList().Select(t => ToTarget(t, false)));
+            return targets;
+        }
+
+        private void SetTargetProperty(string keyName, List<int> targetIDs)
+        {
+            DeleteAll(Session.Query<BeaconTargetPropertyValue>().Where(p => p.KeyName == keyName));
+            foreach (int targetID in targetIDs.Distinct())
+            {
+                Session.Save(new BeaconTargetPropertyValue { BeaconTargetID = targetID, KeyName = keyName, Value = "true" });
+            }
         }
 
         private Target ToTarget(BeaconTarget row, bool withMappings)
@@ -283,7 +372,11 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 ActionName = Session.Query<BeaconRuleAction>().Where(a => a.BeaconRuleActionID == row.BeaconRuleActionID).Select(a => a.Name).FirstOrDefault()
             };
             var targetIDs = Session.Query<BeaconRuleBeaconTargetMapping>().Where(m => m.BeaconRuleID == row.BeaconRuleID).Select(m => m.BeaconTargetID).ToList();
-            rule.TargetNames.AddRange(Session.Query<BeaconTarget>().Where(t => targetIDs.Contains(t.BeaconTargetID)).OrderBy(t => t.Name).Select(t => t.Name));
+            foreach (string targetName in Session.Query<BeaconTarget>().Where(t => targetIDs.Contains(t.BeaconTargetID)).OrderBy(t => t.Name).Select(t => t.Name))
+            {
+                rule.TargetNames.Add(targetName);
+            }
+            rule.Action = rule.ActionName == null ? null : GetAction(row.BeaconRuleActionID);
             if (!string.IsNullOrEmpty(row.BeaconScheduleData))
             {
                 using (var reader = new StringReader(row.BeaconScheduleData))

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Welrotec.Beacon.Data.PolicyModel;
+using Welrotec.Beacon.Data.Scheduling;
 
 namespace GalveTix.Compliance.Logic.Core.Impl
 {
@@ -61,6 +62,38 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         /// Stores the global property values, each in the place of the stored value of its name.
         /// </summary>
         void SaveGlobalProperties(PropertyValueCollection properties);
+
+        /// <summary>
+        /// The inventory agent's policy property values by platform.
+        /// </summary>
+        PlatformPropertyLookup<PropertyValue> GetPerPlatformIMProperties();
+
+        /// <summary>
+        /// Stores the inventory agent's property values of each platform, each in the place of the stored value of its name.
+        /// </summary>
+        void SavePerPlatformIMProperties(PlatformPropertyLookup<PropertyValue> properties);
+
+        /// <summary>
+        /// The inventory agent's schedule.
+        /// </summary>
+        Schedule GetAgentScheduleData();
+
+        void SaveAgentScheduleData(Schedule schedule);
+
+        /// <summary>
+        /// The targets whose devices are scanned for IBM PVU.
+        /// </summary>
+        TargetCollection GetIBMPVUTargets();
+
+        /// <summary>
+        /// The targets whose virtual cluster servers are scanned for IBM PVU.
+        /// </summary>
+        TargetCollection GetVirtualClusterServerTargets();
+
+        /// <summary>
+        /// Makes exactly the targets of the IDs the IBM PVU targets and the virtual cluster server targets.
+        /// </summary>
+        void SaveTargetSetting(IEnumerable<int> ibmPVUTargetIDs, IEnumerable<int> virtualClusterServerTargetIDs);
 
         /// <summary>
         /// Raises the policy's revision, so that the beacons download the changed policy.

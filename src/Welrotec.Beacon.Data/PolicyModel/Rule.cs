@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Welrotec.Beacon.Data.Scheduling;
 
@@ -20,9 +21,19 @@ namespace Welrotec.Beacon.Data.PolicyModel
 
         public bool Include { get; set; }
 
-        public List<string> TargetNames { get; set; }
+        public ICollection<string> TargetNames { get; set; }
 
         public string ActionName { get; set; }
+
+        /// <summary>
+        /// The rule's action, with its properties.
+        /// </summary>
+        public BeaconAction Action { get; set; }
+
+        /// <summary>
+        /// The UID that the program that made the rule gave it.
+        /// </summary>
+        public Guid ExternalId { get; set; }
 
         public Schedule Schedule { get; set; }
     }

@@ -1,6 +1,0 @@
-namespace Welrotec.Web.Data.ViewModels.Beacons
-{
-    public class AgentUpgradeVersionList
-    {
-    }
-}
