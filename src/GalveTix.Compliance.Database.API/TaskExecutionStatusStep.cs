@@ -5,7 +5,7 @@ using GalveTix.Database.API;
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
-    /// A step of a task's run on an inventory beacon.
+    /// A step of a beacon rule's run on one inventory beacon, with the devices it succeeded and failed on.
     /// </summary>
     public class TaskExecutionStatusStep : DatabaseObject
     {
@@ -17,5 +17,15 @@ namespace GalveTix.Compliance.Database.API
         public int TaskStepID { get; set; }
 
         public Guid BeaconUID { get; set; }
+
+        public string Status { get; set; }
+
+        public DateTime DateStarted { get; set; }
+
+        public DateTime? DateEnded { get; set; }
+
+        public int DevicesSucceeded { get; set; }
+
+        public int DevicesFailed { get; set; }
     }
 }

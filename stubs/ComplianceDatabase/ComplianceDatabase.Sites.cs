@@ -22,12 +22,15 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterView(session =>
             {
                 Dictionary<int, int> beacons = session.Query<BeaconSiteSubnetMapping>().ToList().GroupBy(m => m.SubnetID).ToDictionary(g => g.Key, g => g.First().BeaconID);
+                Dictionary<int, string> siteNames = session.Query<Site>().ToList().ToDictionary(s => s.SiteID, s => s.Name);
                 return session.Query<SiteSubnet>().OrderBy(s => s.SubnetID).ToList().Select(s => new SubnetModel
                 {
                     SubnetID = s.SubnetID,
                     SubnetIP = s.IPSubnet,
                     SubnetBits = s.IPSubnetBits,
+                    SubnetAddress = s.IPSubnet + "/" + s.IPSubnetBits,
                     SiteID = s.SiteID,
+                    SiteName = siteNames.ContainsKey(s.SiteID) ? siteNames[s.SiteID] : null,
                     IsEnabled = s.Enabled,
                     AutoPopulated = s.AutoPopulated,
                     BeaconID = beacons.ContainsKey(s.SubnetID) ? (int?)beacons[s.SubnetID] : null

@@ -273,6 +273,29 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             SetTargetProperty(c_VirtualClusterServerTarget, virtualClusterServerTargetIDs.ToList());
         }
 
+        public Policy GetPolicy()
+        {
+            var policy = new Policy { RevisionNumber = CurrentPolicy().RevisionNumber };
+            policy.Properties.AddRange(GetGlobalProperties());
+            foreach (BeaconRule row in Session.Query<BeaconRule>().Where(r => r.Include).OrderBy(r => r.RuleName).ToList())
+            {
+                Rule rule = ToRule(row);
+                policy.Rules.Add(rule);
+                if (rule.Action != null && !policy.Actions.Any(a => a.ActionID == rule.Action.ActionID))
+                {
+                    policy.Actions.Add(rule.Action);
+                }
+                foreach (BeaconTarget target in Session.Query<BeaconTarget>().Where(t => rule.TargetNames.Contains(t.Name)).OrderBy(t => t.Name).ToList())
+                {
+                    if (!policy.Targets.Any(t => t.TargetID == target.BeaconTargetID))
+                    {
+                        policy.Targets.Add(ToTarget(target, true));
+                    }
+                }
+            }
+            return policy;
+        }
+
         public void IncrementRevision()
         {
             BeaconPolicy policy = m_DatabaseLayer.BeaconPolicy.GetAll().OrderByDescending(p => p.BeaconPolicyID).First();

@@ -96,6 +96,11 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         void SaveTargetSetting(IEnumerable<int> ibmPVUTargetIDs, IEnumerable<int> virtualClusterServerTargetIDs);
 
         /// <summary>
+        /// The policy that the beacons download: the enabled rules, each with its action and targets, and the global properties.
+        /// </summary>
+        Policy GetPolicy();
+
+        /// <summary>
         /// Raises the policy's revision, so that the beacons download the changed policy.
         /// </summary>
         void IncrementRevision();
