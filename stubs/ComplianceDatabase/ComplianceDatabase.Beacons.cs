@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Xml.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
@@ -97,7 +96,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 int? beaconID = args[0] == null ? (int?)null : Convert.ToInt32(args[0]);
                 List<BeaconSubnet> subnets = BeaconSubnets(session).Where(s => s.BeaconID == beaconID).ToList();
                 return session.Query<DiscoveredDevice>().OrderBy(d => d.DeviceName).ToList()
-                    .Select(d => new { Device = d, Subnet = subnets.FirstOrDefault(s => InBeaconSubnet(d.IPAddress, s.Subnet.IPSubnet, s.Subnet.IPSubnetBits)) })
+                    .Select(d => new { Device = d, Subnet = subnets.FirstOrDefault(s => ComplianceProcedures.InSubnet(d.IPAddress, s.Subnet.IPSubnet, s.Subnet.IPSubnetBits)) })
                     .Where(d => d.Subnet != null)
                     .Select(d => new DeviceListModel
                     {
@@ -191,7 +190,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                     ID = d.DiscoveredDeviceID,
                     Name = d.DeviceName,
                     Address = d.IPAddress,
-                    Site = subnets.Where(s => InBeaconSubnet(d.IPAddress, s.Subnet.IPSubnet, s.Subnet.IPSubnetBits)).Select(s => s.SiteName).FirstOrDefault() ?? string.Empty
+                    Site = subnets.Where(s => ComplianceProcedures.InSubnet(d.IPAddress, s.Subnet.IPSubnet, s.Subnet.IPSubnetBits)).Select(s => s.SiteName).FirstOrDefault() ?? string.Empty
                 }).ToList();
             });
             // Each rule with its current run (its latest) and its last finished run, their devices and beacons counted from the runs' steps.
@@ -322,28 +321,6 @@ namespace GalveTix.Compliance.Database.Impl.API
             };
             add(null, null);
             return tree;
-        }
-
-        private static bool InBeaconSubnet(string ipAddress, string subnet, int bits)
-        {
-            IPAddress address;
-            IPAddress network;
-            if (!IPAddress.TryParse(ipAddress ?? string.Empty, out address) || !IPAddress.TryParse(subnet ?? string.Empty, out network)
-                || address.AddressFamily != network.AddressFamily)
-            {
-                return false;
-            }
-            byte[] a = address.GetAddressBytes();
-            byte[] n = network.GetAddressBytes();
-            for (int bit = 0; bit < bits && bit < a.Length * 8; bit++)
-            {
-                int mask = 0x80 >> (bit % 8);
-                if ((a[bit / 8] & mask) != (n[bit / 8] & mask))
-                {
-                    return false;
-                }
-            }
-            return true;
         }
 
         /// <summary>

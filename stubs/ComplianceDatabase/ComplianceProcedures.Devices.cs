@@ -85,7 +85,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 .FirstOrDefault();
         }
 
-        private static bool InSubnet(string ipAddress, string subnet, int bits)
+        internal static bool InSubnet(string ipAddress, string subnet, int bits)
         {
             IPAddress address, network;
             if (!IPAddress.TryParse(ipAddress ?? String.Empty, out address) || !IPAddress.TryParse(subnet ?? String.Empty, out network)
