@@ -285,6 +285,10 @@ namespace GalveTix.Compliance.Database.Impl.API
                     .Where(t => (targetIDs.Contains(t.BeaconTargetID) || changes.Added.Contains(t.BeaconTargetID)) && !changes.Removed.Contains(t.BeaconTargetID))
                     .Select(t => new BeaconGroupTargetsListModel { TargetID = t.BeaconTargetID, TargetName = t.Name }).ToList();
             });
+            // dbo.Grid_MasterConfigurationFileVersionListModel: the revisions of the inventory settings.
+            XpoSession.RegisterTableFunction("dbo.Grid_MasterConfigurationFileVersionListModel", (session, args) =>
+                session.Query<MasterConfigurationFile>().OrderBy(f => f.Revision).ToList()
+                    .Select(f => new MasterConfigurationFileVersionListModel { Revision = f.Revision, DateCreated = f.DateCreated }).ToList());
         }
 
         /// <summary>
