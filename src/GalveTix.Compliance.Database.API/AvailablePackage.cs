@@ -1,17 +1,21 @@
+using System;
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
-    /// A package, such as an inventory agent installer, that operators can download from the web UI.
+    /// A package of the inventory beacon or agent that can be deployed.
     /// </summary>
-    public class AvailablePackage
+    public class AvailablePackage : DatabaseObject
     {
-        [DevExpress.Xpo.Key(true)]
+        [Key(true)]
         public int AvailablePackageID { get; set; }
 
         /// <summary>
-        /// The package's address relative to the web UI's root.
+        /// The kind of package (<see cref="AvailablePackageType"/>).
         /// </summary>
-        public string WebUIRelativeURL { get; set; }
+        public int AvailablePackageTypeID { get; set; }
 
         /// <summary>
         /// The package's path in the package store, ending in its file name.
@@ -21,5 +25,18 @@ namespace GalveTix.Compliance.Database.API
         public string Version { get; set; }
 
         public string Build { get; set; }
+
+        public bool UseInAgentPolicy { get; set; }
+
+        public bool IsDeprecated { get; set; }
+
+        /// <summary>
+        /// The package's address relative to the web UI's root.
+        /// </summary>
+        public string WebUIRelativeURL { get; set; }
+
+        public string DeprecationKBNameNullable { get; set; }
+
+        public string DeprecationKBLinkNullable { get; set; }
     }
 }

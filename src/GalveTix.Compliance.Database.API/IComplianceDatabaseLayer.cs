@@ -231,6 +231,30 @@ namespace GalveTix.Compliance.Database.API
 
         ComplianceConnectionParameterTable ComplianceConnectionParameter { get; }
 
+        BeaconActivityStatusTable BeaconActivityStatus { get; }
+
+        BeaconTargetTable BeaconTarget { get; }
+
+        BeaconPropertyValueTable BeaconPropertyValue { get; }
+
+        AvailablePackageTable AvailablePackage { get; }
+
+        BeaconGroupTable BeaconGroup { get; }
+
+        BeaconGroupBeaconMappingTable BeaconGroupBeaconMapping { get; }
+
+        BeaconGroupBeaconTargetMappingTable BeaconGroupBeaconTargetMapping { get; }
+
+        BeaconRuleTable BeaconRule { get; }
+
+        BeaconRuleActionTable BeaconRuleAction { get; }
+
+        BeaconRuleActionPropertyValueTable BeaconRuleActionPropertyValue { get; }
+
+        BeaconTargetPropertyValueTable BeaconTargetPropertyValue { get; }
+
+        MasterConfigurationFileSelectionTable MasterConfigurationFileSelection { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

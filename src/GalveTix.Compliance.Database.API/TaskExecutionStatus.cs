@@ -5,12 +5,15 @@ using GalveTix.Database.API;
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
-    /// The status of one execution of a task, such as a business import run by an inventory beacon.
+    /// The status of one execution of a task, such as a business import run by an inventory
+    /// beacon or a beacon rule's task.
     /// </summary>
     public class TaskExecutionStatus : DatabaseObject
     {
         [Key(true)]
         public int TaskExecutionStatusID { get; set; }
+
+        public int BeaconRuleID { get; set; }
 
         public string TaskName { get; set; }
 

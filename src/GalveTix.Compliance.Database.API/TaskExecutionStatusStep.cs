@@ -1,10 +1,12 @@
+using System;
 using DevExpress.Xpo;
 using GalveTix.Database.API;
 
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
-    /// A step of a task's execution, with its state and the log file saved for it.
+    /// A step of a task's execution (for a beacon rule's run, on one inventory beacon), with its state, the devices
+    /// it succeeded and failed on, and the log file saved for it.
     /// </summary>
     public class TaskExecutionStatusStep : DatabaseObject
     {
@@ -18,5 +20,17 @@ namespace GalveTix.Compliance.Database.API
         public int EventTypeStatusID { get; set; }
 
         public byte[] LogFile { get; set; }
+
+        public Guid BeaconUID { get; set; }
+
+        public string Status { get; set; }
+
+        public DateTime DateStarted { get; set; }
+
+        public DateTime? DateEnded { get; set; }
+
+        public int DevicesSucceeded { get; set; }
+
+        public int DevicesFailed { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using GalveTix.Compliance.Database.API;
+
 namespace Welrotec.Beacon.Data
 {
     /// <summary>
@@ -5,13 +7,26 @@ namespace Welrotec.Beacon.Data
     /// </summary>
     public class BeaconUpgradeVersion
     {
+        public BeaconUpgradeVersion(AvailablePackage package)
+        {
+            PackageID = package.AvailablePackageID;
+            FriendlyVersionString = package.Version;
+            BuildNumberString = package.Build;
+            FullVersionString = string.IsNullOrEmpty(package.Build) ? package.Version : package.Version + "." + package.Build;
+        }
+
+        public int PackageID { get; private set; }
+
         /// <summary>
-        /// The available package that installs this version.
+        /// The version as shown, such as 21.0.
         /// </summary>
-        public int PackageID { get; set; }
+        public string FriendlyVersionString { get; private set; }
 
-        public string FriendlyVersionString { get; set; }
+        public string BuildNumberString { get; private set; }
 
-        public string BuildNumberString { get; set; }
+        /// <summary>
+        /// The version with its build number, such as 21.0.1234.
+        /// </summary>
+        public string FullVersionString { get; private set; }
     }
 }

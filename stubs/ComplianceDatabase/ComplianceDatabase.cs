@@ -53,6 +53,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterOracleInstances();
                 RegisterEvidence();
                 RegisterDataInputs();
+                RegisterBeacons();
                 Seed(new XpoSession());
             }
         }

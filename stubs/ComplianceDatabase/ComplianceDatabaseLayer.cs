@@ -34,6 +34,18 @@ namespace GalveTix.Compliance.Database.Impl.API
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
             DocumentHistory = new DocumentHistoryTable(m_Session);
+            MasterConfigurationFileSelection = new MasterConfigurationFileSelectionTable(m_Session);
+            BeaconTargetPropertyValue = new BeaconTargetPropertyValueTable(m_Session);
+            BeaconRuleActionPropertyValue = new BeaconRuleActionPropertyValueTable(m_Session);
+            BeaconRuleAction = new BeaconRuleActionTable(m_Session);
+            BeaconRule = new BeaconRuleTable(m_Session);
+            BeaconGroupBeaconTargetMapping = new BeaconGroupBeaconTargetMappingTable(m_Session);
+            BeaconGroupBeaconMapping = new BeaconGroupBeaconMappingTable(m_Session);
+            BeaconGroup = new BeaconGroupTable(m_Session);
+            AvailablePackage = new AvailablePackageTable(m_Session);
+            BeaconPropertyValue = new BeaconPropertyValueTable(m_Session);
+            BeaconTarget = new BeaconTargetTable(m_Session);
+            BeaconActivityStatus = new BeaconActivityStatusTable(m_Session);
             Site = new SiteTable(m_Session);
             BeaconPolicy = new BeaconPolicyTable(m_Session);
             BeaconSiteSubnetMapping = new BeaconSiteSubnetMappingTable(m_Session);
@@ -148,6 +160,30 @@ namespace GalveTix.Compliance.Database.Impl.API
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
 
         public DocumentHistoryTable DocumentHistory { get; private set; }
+
+        public MasterConfigurationFileSelectionTable MasterConfigurationFileSelection { get; private set; }
+
+        public BeaconTargetPropertyValueTable BeaconTargetPropertyValue { get; private set; }
+
+        public BeaconRuleActionPropertyValueTable BeaconRuleActionPropertyValue { get; private set; }
+
+        public BeaconRuleActionTable BeaconRuleAction { get; private set; }
+
+        public BeaconRuleTable BeaconRule { get; private set; }
+
+        public BeaconGroupBeaconTargetMappingTable BeaconGroupBeaconTargetMapping { get; private set; }
+
+        public BeaconGroupBeaconMappingTable BeaconGroupBeaconMapping { get; private set; }
+
+        public BeaconGroupTable BeaconGroup { get; private set; }
+
+        public AvailablePackageTable AvailablePackage { get; private set; }
+
+        public BeaconPropertyValueTable BeaconPropertyValue { get; private set; }
+
+        public BeaconTargetTable BeaconTarget { get; private set; }
+
+        public BeaconActivityStatusTable BeaconActivityStatus { get; private set; }
 
         public SiteTable Site { get; private set; }
 

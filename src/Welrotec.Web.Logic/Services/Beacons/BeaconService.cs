@@ -7,7 +7,6 @@ using System.Globalization;
 
 using Welrotec.Beacon.Data;
 using Welrotec.Beacon.Data.OnPremise;
-using Welrotec.Beacon.Data.OnPremise.Persistence;
 using Welrotec.Beacon.Data.PolicyModel;
 using Welrotec.Broker;
 using Welrotec.Broker.Connections;
@@ -26,6 +25,8 @@ using GalveTix.Database;
 using GalveTix.Database.Xpo;
 namespace Welrotec.Web.Logic.Services.Beacons
 {
+    using Beacon = GalveTix.Compliance.Database.API.Beacon;
+
     /// <summary>
     /// This service implements the necessary methods for maintenance
     /// and execution of customer Beacons.
@@ -69,7 +70,7 @@ namespace Welrotec.Web.Logic.Services.Beacons
         /// <returns>The list of beacons</returns>
         public IEnumerable<BeaconListModel> GetBeacons()
         {
-            var beacons = Session.Query<BeaconListModel>();
+            var beacons = Session.Query<BeaconListModel>().ToList();
             foreach (var b in beacons)
             {
                 b.PolicyStatus = m_persistence.BeaconPolicyStatusGet(b.CurrentPolicyRevisionNo,b.LastKnownActivityTime);
@@ -320,7 +321,7 @@ namespace Welrotec.Web.Logic.Services.Beacons
         public void DisableSubnets(IEnumerable<int> subnetIds)
         {
             if (!subnetIds.Any()) { return; }
-            var subnetsToDisable = m_SitesService.GetSubnetsbySubnetIds(subnetIds);
+            var subnetsToDisable = m_SitesService.GetSubnetsbySubnetIds(subnetIds).ToList();
             if (subnetsToDisable.Count() != subnetIds.Count())
             {
                 throw new Exception("One or more selected subnets no longer exist in the system.");

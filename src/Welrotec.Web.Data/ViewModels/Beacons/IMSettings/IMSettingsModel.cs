@@ -1,6 +1,0 @@
-namespace Welrotec.Web.Data.ViewModels.Beacons.IMSettings
-{
-    public interface IMSettingsModel
-    {
-    }
-}
