@@ -5,7 +5,7 @@ using GalveTix.Database.API;
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
-    /// The exchange rate of a currency from a date on.
+    /// The exchange rate of a currency in a snapshot of rates (from a date on).
     /// </summary>
     public class CurrencyRate : DatabaseObject
     {
@@ -14,8 +14,14 @@ namespace GalveTix.Compliance.Database.API
 
         public int CurrencyID { get; set; }
 
-        public decimal Rate { get; set; }
+        public double Rate { get; set; }
 
         public DateTime EffectiveDate { get; set; }
+
+        public int SnapshotID { get; set; }
+
+        public string UpdatedUser { get; set; }
+
+        public DateTime UpdatedDate { get; set; }
     }
 }

@@ -14,5 +14,12 @@ namespace GalveTix.Compliance.Database.API
         public decimal Rate { get; set; }
 
         public DateTime EffectiveDate { get; set; }
+
+        public int SnapshotID { get; set; }
+
+        /// <summary>
+        /// The currency as the rate pickers show it: its code and title.
+        /// </summary>
+        public string CurrencyDisplayText { get; set; }
     }
 }

@@ -20,5 +20,14 @@ namespace GalveTix.Compliance.Database.API
         {
             return Session.GetObjectByKey<Currency>(currencyID);
         }
+
+        /// <summary>
+        /// Stores the currency and answers its ID.
+        /// </summary>
+        public new int Save(Currency currency)
+        {
+            base.Save(currency);
+            return currency.CurrencyID;
+        }
     }
 }

@@ -397,5 +397,15 @@ namespace GalveTix.Compliance.Database.API
         SoftwareTitleInfoWithReasonCollection ReCalculateSoftwareTitlesByUpDownGradeRights(int softwareTitleID, bool downgradeOnly, int? softwareTitleProductID,
             bool includeVersions, bool includeEditions, int? versionID, bool greaterThanEqual, int? editionID, bool appTitle, string appVersion,
             bool upgrade, bool downgrade, System.DateTime? maintenanceEndDate, bool maintenanceNotProvided, int? tenantID, int softwareLicenseID);
+
+        /// <summary>
+        /// dbo.IsSingleCurrencyMode: whether the tenant works in one currency only.
+        /// </summary>
+        bool IsSingleCurrencyMode();
+
+        /// <summary>
+        /// dbo.CurrencyOrSnapshotIsInUsed: whether a price holds a rate of the currency, or of the snapshot.
+        /// </summary>
+        bool CurrencyOrSnapshotIsInUsed(int? currencyID, int? snapshotID);
     }
 }

@@ -6,5 +6,9 @@ namespace GalveTix.Compliance.Database.API
     public interface ICoreTables
     {
         ContainerImageTable ContainerImage { get; }
+
+        CurrencyRateTable CurrencyRate { get; }
+
+        CurrencyRateSnapshotTable CurrencyRateSnapshot { get; }
     }
 }

@@ -40,5 +40,10 @@ namespace GalveTix.Compliance.Database.API
         /// The time (UTC) from which the scheduler is to recalculate the entitlement recommendations of purchases; empty where none is due.
         /// </summary>
         public const int RecommendationsRecalculationDeadlineTime = 405;
+
+        /// <summary>
+        /// Whether the tenant shares anonymous usage data with the cloud portal.
+        /// </summary>
+        public const int CloudPortal_ShareAnonymousData = 407;
     }
 }

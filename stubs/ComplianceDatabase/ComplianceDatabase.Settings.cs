@@ -35,7 +35,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             return session.Query<CurrencyRate>()
                 .Where(r => r.CurrencyID == defaultCurrencyID && r.EffectiveDate <= DateTime.Now)
                 .OrderByDescending(r => r.EffectiveDate)
-                .Select(r => new CurrencyRateInfo { CurrencyRateID = r.CurrencyRateID, CurrencyID = r.CurrencyID, Rate = r.Rate, EffectiveDate = r.EffectiveDate })
+                .Select(r => new CurrencyRateInfo { CurrencyRateID = r.CurrencyRateID, CurrencyID = r.CurrencyID, Rate = (decimal)r.Rate, EffectiveDate = r.EffectiveDate })
                 .FirstOrDefault();
         }
 

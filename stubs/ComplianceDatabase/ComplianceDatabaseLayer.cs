@@ -8,7 +8,7 @@ using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
-    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction, ILicensingTables, IDiscoveryTables, ICoreTables
+    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction, ILicensingTables, IDiscoveryTables, ICoreTables, IAdministrationTables
     {
         private readonly XpoSession m_Session = new XpoSession();
 
@@ -90,6 +90,8 @@ namespace GalveTix.Compliance.Database.Impl.API
             ComplianceComputerType = new ComplianceComputerTypeTable(m_Session);
             CloudServiceInstance = new CloudServiceInstanceTable(m_Session);
             ContainerImage = new ContainerImageTable(m_Session);
+            CurrencyRate = new CurrencyRateTable(m_Session);
+            CurrencyRateSnapshot = new CurrencyRateSnapshotTable(m_Session);
             MemberEx = new MemberExTable(m_Session);
             RoleI18N = new RoleI18NTable(m_Session);
             SAMLConfiguration = new SAMLConfigurationTable(m_Session);
@@ -271,6 +273,10 @@ namespace GalveTix.Compliance.Database.Impl.API
         public CloudServiceInstanceTable CloudServiceInstance { get; private set; }
 
         public ContainerImageTable ContainerImage { get; private set; }
+
+        public CurrencyRateTable CurrencyRate { get; private set; }
+
+        public CurrencyRateSnapshotTable CurrencyRateSnapshot { get; private set; }
 
         public MemberExTable MemberEx { get; private set; }
 

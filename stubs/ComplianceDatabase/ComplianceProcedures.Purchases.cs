@@ -172,7 +172,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             var ids = new HashSet<int>(currencyRateIDs ?? new int[0]);
             var rates = new CurrencyRateInfoCollection();
             rates.AddRange(m_Layer.GetXpoSession().Query<CurrencyRate>().Where(r => ids.Contains(r.CurrencyRateID)).ToList()
-                .Select(r => new CurrencyRateInfo { CurrencyRateID = r.CurrencyRateID, CurrencyID = r.CurrencyID, Rate = r.Rate, EffectiveDate = r.EffectiveDate }));
+                .Select(r => new CurrencyRateInfo { CurrencyRateID = r.CurrencyRateID, CurrencyID = r.CurrencyID, Rate = (decimal)r.Rate, EffectiveDate = r.EffectiveDate }));
             return rates;
         }
 

@@ -2,15 +2,12 @@
 // No licence is installed here, so no licence term is present or available; nothing can make one so.
 namespace Welrotec.LicenseManagement
 {
-    public sealed class License
+    public sealed class License : LicenseDetailsInstance
     {
         private static readonly License s_Current = new License();
 
         private License()
         {
-            FNMSProductFull = new LicenseTerm();
-            FNMSProductAppRat = new LicenseTerm();
-            EOSLData = new LicenseTerm();
         }
 
         /// <summary>
@@ -37,22 +34,28 @@ namespace Welrotec.LicenseManagement
             return string.Empty;
         }
 
-        public LicenseTerm FNMSProductFull { get; private set; }
-
-        public LicenseTerm FNMSProductAppRat { get; private set; }
-
         /// <summary>
-        /// The term for the end-of-support-life data of the application library: never available here.
+        /// The licence of the tenant of the UID: none is installed here, so one with no term available.
         /// </summary>
-        public LicenseTerm EOSLData { get; private set; }
-
-        /// <summary>
-        /// Whether the licence is for application recognition only (its AppRat term available without the full
-        /// product's): computed from the terms, so never here.
-        /// </summary>
-        public bool HasFNMSProductAppRatLicenseOnly()
+        public static LicenseDetailsInstance GetLicenseByTenant(string tenantUID)
         {
-            return FNMSProductAppRat.Available && !FNMSProductFull.Available;
+            return new LicenseDetailsInstance();
+        }
+
+        /// <summary>
+        /// The company that the installed licence is issued to: none here.
+        /// </summary>
+        public static string CompanyName
+        {
+            get { return string.Empty; }
+        }
+
+        /// <summary>
+        /// When the installed licence expires: no licence is installed here, so no date.
+        /// </summary>
+        public static System.DateTime? ExpiryDate
+        {
+            get { return null; }
         }
     }
 }

@@ -21,12 +21,12 @@ namespace Welrotec.Web.Core.Caching
         {
         }
 
-        /// <param name="dependencyKey">The key under which <see cref="CacheExtensions.Invalidate"/> removes the results.</param>
-        public CacheAttribute(CacheScope scope, int durationSeconds, string dependencyKey)
+        /// <param name="key">The key under which <see cref="CacheExtensions.Invalidate"/> removes the results.</param>
+        public CacheAttribute(CacheScope scope, int durationSeconds, string key)
         {
             Scope = scope;
             DurationSeconds = durationSeconds;
-            DependencyKey = dependencyKey;
+            DependencyKey = key;
         }
 
         /// <param name="dependencyKey">The key under which <see cref="CacheExtensions.Invalidate"/> removes the results.</param>

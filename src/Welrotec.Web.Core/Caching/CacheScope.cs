@@ -68,6 +68,21 @@ namespace Welrotec.Web.Core.Caching
         /// <summary>
         /// The requests of the signed-in user.
         /// </summary>
-        User
+        User,
+
+        /// <summary>
+        /// The whole site.
+        /// </summary>
+        Site,
+
+        /// <summary>
+        /// The running process.
+        /// </summary>
+        Process,
+
+        /// <summary>
+        /// The client's browser.
+        /// </summary>
+        Client
     }
 }

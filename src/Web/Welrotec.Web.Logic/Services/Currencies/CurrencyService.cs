@@ -5,20 +5,14 @@ using System.Web;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo;
 using Welrotec.Common.Logging;
-using Welrotec.Web.Business;
 using Welrotec.Web.Core.Caching;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
-using Welrotec.Web.Data.ViewModels.CrossModel;
-using Welrotec.Web.Logic.Services.AssetInventory;
-using Welrotec.Web.Logic.Services.Suppliers;
 using Welrotec.Web.Data.ViewModels.CurrencyEditor;
 using GalveTix.Compliance;
 using GalveTix.Compliance.Data.API;
 using GalveTix.Compliance.Database.API;
-using GalveTix.Compliance.Database.API.XPO;
 using GalveTix.Compliance.Logic.Core.API;
-using Welrotec.Compliance.ComplianceAPIService;
 
 
 
