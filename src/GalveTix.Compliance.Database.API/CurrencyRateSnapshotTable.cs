@@ -30,8 +30,15 @@ namespace GalveTix.Compliance.Database.API
             return snapshot.CurrencyRateSnapshotID;
         }
 
+        /// <summary>
+        /// Deletes the snapshot, and its rates with it, as the rates' foreign key cascades.
+        /// </summary>
         public void RemoveByID(int snapshotID)
         {
+            foreach (CurrencyRate rate in Session.Query<CurrencyRate>().Where(r => r.SnapshotID == snapshotID).ToList())
+            {
+                Session.Delete(rate);
+            }
             Remove(Session.Query<CurrencyRateSnapshot>().Where(s => s.CurrencyRateSnapshotID == snapshotID));
         }
     }

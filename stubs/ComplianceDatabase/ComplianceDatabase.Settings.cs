@@ -1,11 +1,14 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
-// stubs/ComplianceDatabase): the stored procedures of the tenant's and the operators' settings.
+// stubs/ComplianceDatabase): the stored procedures and views of the tenant's and the operators' settings,
+// the hardware thresholds and the cookie consents.
 using System;
 using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
+using GalveTix.Compliance.Security.Common;
+using Welrotec.Web.Data.ViewModels;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
@@ -23,6 +26,96 @@ namespace GalveTix.Compliance.Database.Impl.API
             // The view dbo.CurrentCultureType: the language of the connection, which the web application
             // sets from the signed-in operator's choice.
             XpoSession.RegisterView(session => new[] { new CurrentCultureType { CultureType = CultureInfo.CurrentUICulture.Name } });
+            XpoSession.RegisterProcedure("dbo.GetOperatorTenantDefaultCurrencyID", (session, args) =>
+                new[]
+                {
+                    new Dictionary<string, object>
+                    {
+                        { "OperatorCurrencyID", OperatorSettingInt(session, c_CurrencySettingNameID) },
+                        { "TenantCurrencyID", TenantSettingInt(session, c_CurrencySettingNameID) }
+                    }
+                });
+            XpoSession.RegisterProcedure("dbo.EcmSettingsGet", (session, args) => EcmSettingsGet(session, (string)args[0]));
+            XpoSession.RegisterProcedure("dbo.EcmSettingsSet", (session, args) => EcmSettingsSet(session, (string)args[0], (string)args[1], (string)args[2]));
+            // The view dbo.CurrencyI18N: the currencies, each with its title.
+            XpoSession.RegisterView(session => session.Query<Currency>().AsEnumerable()
+                .Select(c => new CurrencyI18N
+                {
+                    CurrencyID = c.CurrencyID,
+                    CurrencyResourceID = c.CurrencyResourceID,
+                    DefaultValue = Currency.GetCurrencyTitle(c.CurrencyName, c.CurrencyResourceID),
+                    IsActive = c.IsActive
+                }));
+            // The view of the hardware thresholds: the predefined searches with their amber thresholds.
+            XpoSession.RegisterView(session => session.Query<CompliancePredefinedSearch>().AsEnumerable()
+                .Select(p => new ThresholdListModel
+                {
+                    CompliancePredefinedSearchID = p.CompliancePredefinedSearchID,
+                    SearchName = p.SearchName,
+                    AmberThreshold = p.AmberThreshold
+                }));
+            // The view of the cookies with the signed-in operator's consent to each: a necessary cookie is
+            // always allowed, an optional one where the operator has allowed it.
+            XpoSession.RegisterView(session => OperatorCookieConsents(session));
+        }
+
+        private static IEnumerable<OperatorCookieConsentModel> OperatorCookieConsents(XpoSession session)
+        {
+            int? operatorID = CurrentOperatorID(session);
+            List<ComplianceOperatorCookieConsent> consents = session.Query<ComplianceOperatorCookieConsent>()
+                .Where(c => c.ComplianceOperatorID == operatorID).ToList();
+            return session.Query<Cookie>().AsEnumerable()
+                .Select(c => new OperatorCookieConsentModel
+                {
+                    CookieID = c.CookieID,
+                    Name = c.Name,
+                    CookieType = c.CookieTypeID,
+                    IsAllowed = c.CookieTypeID == (int)CookieTypeEnums.Necessary || consents.Any(cc => cc.CookieID == c.CookieID && cc.IsAllowed)
+                })
+                .ToList();
+        }
+
+        /// <summary>
+        /// dbo.EcmSettingsGet: the signed-in operator's settings document under the key.
+        /// </summary>
+        private static IEnumerable<IDictionary<string, object>> EcmSettingsGet(XpoSession session, string key)
+        {
+            int? operatorID = CurrentOperatorID(session);
+            return session.Query<EcmSetting>()
+                .Where(s => s.ComplianceOperatorID == operatorID && s.SettingKey == key)
+                .AsEnumerable()
+                .Select(s => (IDictionary<string, object>)new Dictionary<string, object>
+                {
+                    { "SettingType", s.SettingType },
+                    { "SettingValueString", s.SettingValueString }
+                })
+                .ToList();
+        }
+
+        /// <summary>
+        /// dbo.EcmSettingsSet: stores the signed-in operator's settings document under the key; an empty
+        /// document removes it.
+        /// </summary>
+        private static object EcmSettingsSet(XpoSession session, string key, string settingType, string xml)
+        {
+            int operatorID = CurrentOperatorID(session) ?? 0;
+            EcmSetting setting = session.Query<EcmSetting>().FirstOrDefault(s => s.ComplianceOperatorID == operatorID && s.SettingKey == key);
+            if (xml == null)
+            {
+                if (setting != null)
+                {
+                    session.Delete(setting);
+                }
+                return null;
+            }
+            if (setting == null)
+            {
+                setting = new EcmSetting { ComplianceOperatorID = operatorID, SettingKey = key };
+            }
+            setting.SettingType = settingType;
+            setting.SettingValueString = xml;
+            session.Save(setting);
+            return null;
         }
 
         /// <summary>
@@ -51,6 +144,30 @@ namespace GalveTix.Compliance.Database.Impl.API
                 throw new InvalidOperationException("Neither the operator nor the tenant has a time zone.");
             }
             return timezone;
+        }
+
+        /// <summary>
+        /// The signed-in operator's own setting, as a number; null where the operator has none.
+        /// </summary>
+        private static int? OperatorSettingInt(XpoSession session, int settingNameID)
+        {
+            int? operatorID = CurrentOperatorID(session);
+            string value = session.Query<OperatorTenantSetting>()
+                .Where(s => s.ComplianceOperatorID == operatorID && s.SettingNameID == settingNameID)
+                .Select(s => s.SettingValue)
+                .FirstOrDefault();
+            int result;
+            return Int32.TryParse(value, out result) ? result : (int?)null;
+        }
+
+        /// <summary>
+        /// The tenant's setting, as a number; null where it has none.
+        /// </summary>
+        private static int? TenantSettingInt(XpoSession session, int settingNameID)
+        {
+            string value = session.Query<ComplianceTenantSetting>().Where(s => s.SettingNameID == settingNameID).Select(s => s.SettingValue).FirstOrDefault();
+            int result;
+            return Int32.TryParse(value, out result) ? result : (int?)null;
         }
 
         /// <summary>

@@ -48,6 +48,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterPaymentSchedules();
                 RegisterDevices();
                 RegisterPurchases();
+                RegisterCurrencies();
                 Seed(new XpoSession());
             }
         }

@@ -17,7 +17,8 @@ namespace Welrotec.Web.Core.Caching
         private const string c_Prefix = "Welrotec.Web.Core.Caching|";
 
         /// <summary>
-        /// The cached value, or the value that the factory makes, which is then cached.
+        /// The cached value, or the value that the factory makes, which is then cached. A value cached without
+        /// a dependency key is invalidated by its own key.
         /// </summary>
         /// <param name="durationSeconds">How long the value is kept; 0 for as long as the cache keeps it.</param>
         /// <param name="slidingExpiration">Whether each use extends the duration.</param>
@@ -28,7 +29,7 @@ namespace Welrotec.Web.Core.Caching
             {
                 return factory();
             }
-            string scopedKey = ScopePrefix(scope) + dependencyKey + "|" + key;
+            string scopedKey = ScopePrefix(scope) + (dependencyKey ?? key) + "|" + key;
             object cached = scope == CacheScope.Context ? HttpContext.Current.Items[scopedKey] : cache.Get(scopedKey);
             if (cached != null)
             {
