@@ -1,6 +1,6 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
 // stubs/ComplianceDatabase): the stored procedures and views of the tenant's and the operators' settings,
-// the hardware thresholds and the cookie consents.
+// the hardware thresholds, the cookie consents and the alerts.
 using System;
 using System.Globalization;
 using System.Collections.Generic;
@@ -57,6 +57,26 @@ namespace GalveTix.Compliance.Database.Impl.API
             // The view of the cookies with the signed-in operator's consent to each: a necessary cookie is
             // always allowed, an optional one where the operator has allowed it.
             XpoSession.RegisterView(session => OperatorCookieConsents(session));
+            // The view dbo.AlertView: the alerts, each with its type's name and its message, the argument put in.
+            XpoSession.RegisterView(session =>
+                (from a in session.Query<Alert>().AsEnumerable()
+                 join t in session.Query<AlertType>().AsEnumerable() on a.AlertTypeID equals t.AlertTypeID
+                 select new AlertView
+                 {
+                     AlertID = a.AlertID,
+                     AlertTypeID = a.AlertTypeID,
+                     AlertTypeName = t.Name,
+                     AlertMessage = t.Message != null && a.MessageArgument != null ? String.Format(t.Message, a.MessageArgument) : t.Message,
+                     Ignored = a.Ignored,
+                     CreationDate = a.CreationDate
+                 }).ToList());
+            // The view of the active servers that count against the product activation's limit: the active
+            // computers whose operating system is a server edition (as dbo.IsServerOperatingSystem tells).
+            XpoSession.RegisterView(session => session.Query<ComplianceComputer>().AsEnumerable()
+                .Where(c => c.ComplianceComputerStatusID == (int)ComplianceComputerStatus.Active
+                    && c.OperatingSystem != null && c.OperatingSystem.IndexOf("server", StringComparison.OrdinalIgnoreCase) >= 0)
+                .Select(c => new FNMPActiveServersListModel { ComplianceComputerID = c.ComplianceComputerID, ComputerName = c.ComputerName, OperatingSystem = c.OperatingSystem })
+                .ToList());
         }
 
         private static IEnumerable<OperatorCookieConsentModel> OperatorCookieConsents(XpoSession session)

@@ -3,6 +3,7 @@ using System.Linq;
 using GalveTix.Compliance.Database.API;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Example;
+using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Welrotec.Web.Logic.Services.SystemSettings;
 using Xunit;
@@ -154,6 +155,68 @@ namespace Welrotec.Web.Logic.Tests
 
                 Assert.Equal(8, settings.GetThresholdValues().Single(t => t.CompliancePredefinedSearchID == 2911).AmberThreshold);
                 Assert.Equal(7, settings.GetThresholdValues().Single(t => t.CompliancePredefinedSearchID == 2912).AmberThreshold);
+            }
+        }
+
+        [Fact]
+        public void AlertsAreListedWithTheirTypesAndMessages()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                session.Save(new AlertType { AlertTypeID = 2901, Name = "Settings tests expiry", Message = "Expires on {0}." });
+                session.Save(new AlertType { AlertTypeID = 2902, Name = "Settings tests unlinked", Message = "Not linked." });
+                var expiry = new Alert { AlertTypeID = 2901, MessageArgument = "1 May", CreationDate = new System.DateTime(2026, 5, 1) };
+                var unlinked = new Alert { AlertTypeID = 2902, CreationDate = new System.DateTime(2026, 6, 1) };
+                session.Save(expiry);
+                session.Save(unlinked);
+                IAlertsService alerts = WebHost.Resolve<ILogic>().Alerts;
+
+                Assert.Equal(new[] { "Not linked.", "Expires on 1 May." }, alerts.GetAllAlerts()
+                    .Where(a => a.AlertID == expiry.AlertID || a.AlertID == unlinked.AlertID).Select(a => a.AlertMessage));
+                Assert.Equal(new[] { "Settings tests expiry", "Settings tests unlinked" },
+                    alerts.GetAllAlertTypes().Where(t => t.AlertTypeID > 2900).Select(t => t.Name));
+            }
+        }
+
+        [Fact]
+        public void TheEULAIsAgreedTo()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var eula = WebHost.Resolve<ILogic>().EULA;
+                Assert.False(eula.HasAgreedToEULA());
+                eula.AgreeToEULA();
+                Assert.True(eula.HasAgreedToEULA());
+            }
+        }
+
+        [Fact]
+        public void ProductActivationShowsNoLicenceAndNoActivatedDevicesWhenTheCheckRefuses()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var computers = WebHost.Resolve<ComputerEditPersistenceStrategy>();
+                foreach (string name in new[] { "ACTIVATION-SRV1", "ACTIVATION-SRV2" })
+                {
+                    ComputerPropertiesModel server = computers.LoadEmpty(1);
+                    server.Name = name;
+                    server.OperatingSystem = "Windows Server 2022";
+                    computers.Save(server);
+                }
+                var activation = WebHost.Resolve<ILogic>().ProductActivation;
+
+                ActiveComputerCount count = activation.GetActiveDeviceStatus();
+                Assert.Equal(0, count.MaxManagedDevices);
+                Assert.Equal(0, count.MaxManagedServers);
+                Assert.Equal(activation.GetAllFnmpActiveServersList().Count(), count.ActiveServers);
+                Assert.Contains(activation.GetAllFnmpActiveServersList(), s => s.ComputerName == "ACTIVATION-SRV2");
+                Assert.Empty(activation.GetAllFNMPLicenses());
+                Assert.Empty(activation.GetFNMPServerLicenses());
+                Assert.Null(activation.GetLicenseDetails().ProductVersion);
+                Assert.Null(activation.GetLicensedProducts().DevicesLicensed);
+                Assert.False(activation.IsStreamlinedLoginEnabled(null));
+                Assert.False(activation.IsStreamlinedLoginEnabled("9b2c5e1a-0000-4000-8000-000000000001"));
             }
         }
     }
