@@ -219,5 +219,57 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.False(activation.IsStreamlinedLoginEnabled("9b2c5e1a-0000-4000-8000-000000000001"));
             }
         }
+
+        [Fact]
+        public void CloudServiceProvidersAreAddedRenamedAndRemovedAndIntegrationsFollowTheLicence()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var options = WebHost.Resolve<ILogic>().SystemOptions;
+                CloudServiceProvidersOptionsModel providers = options.GetCloudServiceProviders();
+                providers.Providers.Add(new CloudServiceProviderOption { Name = "Tests Cloud Options One" });
+                providers.Providers.Add(new CloudServiceProviderOption { Name = "Tests Cloud Options Two" });
+                Assert.True(options.EnsureUniqueCloudServiceProviders(providers.Providers));
+                options.SaveCloudServiceProviders(providers);
+
+                providers = options.GetCloudServiceProviders();
+                CloudServiceProviderOption cloud = providers.Providers.Single(p => p.Name == "Tests Cloud Options One");
+                cloud.Name = "TESTS CLOUD OPTIONS TWO";
+                Assert.False(options.EnsureUniqueCloudServiceProviders(providers.Providers));
+                cloud.Name = "Tests Cloud Options Renamed";
+                providers.Providers.RemoveAll(p => p.Name == "Tests Cloud Options Two");
+                options.SaveCloudServiceProviders(providers);
+
+                Assert.Equal(new[] { "Tests Cloud Options Renamed" }, options.GetCloudServiceProviders().Providers.Select(p => p.Name).Where(n => n.StartsWith("Tests Cloud Options")));
+                Assert.Equal(System.Tuple.Create(0, 0, 0, "Tests Cloud Options Renamed"), options.GetRelatedInventoryAndLicenseCountsByCloudServiceProviderID(cloud.CloudServiceProviderID));
+                providers.Providers.Remove(cloud);
+                options.SaveCloudServiceProviders(providers);
+                Assert.DoesNotContain(options.GetCloudServiceProviders().Providers, p => p.Name.StartsWith("Tests Cloud Options"));
+                Assert.Contains(options.GetCloudServiceProviders().Providers, p => p.Name == "Microsoft Azure");
+
+                Assert.False(options.IsServiceNowIntegrationLicensed());
+                Assert.False(options.IsSaasManagerIntegrationLicensed());
+                Assert.False(options.IsFnmpAPIIntegrationLicensed());
+            }
+        }
+
+        [Fact]
+        public void AnOptionSavedIsReadBack()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var options = WebHost.Resolve<ILogic>().SystemOptions;
+                InventoryOptionsModel inventory = options.GetInventoryOptions();
+                bool linked = inventory.LinkVMAssetsToVMHost;
+                bool located = inventory.UpdateVMLocationToHost;
+                options.SaveInventoryOptions(new InventoryOptionsModel { LinkVMAssetsToVMHost = !linked, UpdateVMLocationToHost = located });
+
+                InventoryOptionsModel saved = options.GetInventoryOptions();
+                Assert.Equal(!linked, saved.LinkVMAssetsToVMHost);
+                Assert.Equal(located, saved.UpdateVMLocationToHost);
+                options.SaveInventoryOptions(inventory);
+                Assert.Equal(linked, options.GetInventoryOptions().LinkVMAssetsToVMHost);
+            }
+        }
     }
 }

@@ -1,14 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Welrotec.LicenseManagement;
 using Welrotec.Web.Data.ViewModels;
 using GalveTix.Compliance.Database.API;
 
 namespace Welrotec.Web.Logic.Services.SystemOptions
 {
     /// <summary>
-    /// The tenant's system options, kept as tenant settings. Only the inventory options are read and
-    /// saved here (the computers service reads them); nothing calls the other members, and each throws
-    /// <see cref="NotSupportedException"/>.
+    /// The tenant's system options, kept as tenant settings and tables: the inventory options (which the
+    /// computers service reads), the cloud service providers, and the integrations that the product's
+    /// licence grants. The other options' models hold nothing that the program reads or writes, and each
+    /// of their members throws <see cref="NotSupportedException"/>.
     /// </summary>
     public class SystemOptionsService : LogicServiceBase<ISystemOptionsService>, ISystemOptionsService
     {
@@ -94,9 +97,12 @@ namespace Welrotec.Web.Logic.Services.SystemOptions
             throw new NotSupportedException("SystemOptionsService.IsServiceNowExportEnabled");
         }
 
+        /// <summary>
+        /// Whether the product's licence has the ServiceNow integration term available.
+        /// </summary>
         public bool IsServiceNowIntegrationLicensed()
         {
-            throw new NotSupportedException("SystemOptionsService.IsServiceNowIntegrationLicensed");
+            return License.CurrentLicense.ServiceNowIntegration.Available;
         }
 
         public string GetSaaSManagerOverviewURL()
@@ -159,14 +165,20 @@ namespace Welrotec.Web.Logic.Services.SystemOptions
             throw new NotSupportedException("SystemOptionsService.GetSaaSManagerOptions");
         }
 
+        /// <summary>
+        /// Whether the product's licence has the SaaS Manager integration term available.
+        /// </summary>
         public bool IsSaasManagerIntegrationLicensed()
         {
-            throw new NotSupportedException("SystemOptionsService.IsSaasManagerIntegrationLicensed");
+            return License.CurrentLicense.SaasManagerIntegration.Available;
         }
 
+        /// <summary>
+        /// Whether the product's licence grants the compliance API integration.
+        /// </summary>
         public bool IsFnmpAPIIntegrationLicensed()
         {
-            throw new NotSupportedException("SystemOptionsService.IsFnmpAPIIntegrationLicensed");
+            return License.CurrentLicense.ComplianceAPIIntegration.Value;
         }
 
         public string GetServiceNowFrameURL()
@@ -199,24 +211,61 @@ namespace Welrotec.Web.Logic.Services.SystemOptions
             throw new NotSupportedException("SystemOptionsService.GetWebApiConfig");
         }
 
+        /// <summary>
+        /// The cloud service providers, by name.
+        /// </summary>
         public CloudServiceProvidersOptionsModel GetCloudServiceProviders()
         {
-            throw new NotSupportedException("SystemOptionsService.GetCloudServiceProviders");
+            return new CloudServiceProvidersOptionsModel
+            {
+                Providers = DatabaseLayer.CloudServiceProvider.GetAllOrderedByName()
+                    .Select(p => new CloudServiceProviderOption { CloudServiceProviderID = p.CloudServiceProviderID, Name = p.Name })
+                    .ToList()
+            };
         }
 
+        /// <summary>
+        /// Whether no two of the providers have the same name (compared without case or surrounding blanks).
+        /// </summary>
         public bool EnsureUniqueCloudServiceProviders(IEnumerable<CloudServiceProviderOption> providers)
         {
-            throw new NotSupportedException("SystemOptionsService.EnsureUniqueCloudServiceProviders");
+            var names = providers.Select(p => (p.Name ?? string.Empty).Trim()).ToList();
+            return names.Distinct(StringComparer.OrdinalIgnoreCase).Count() == names.Count;
         }
 
+        /// <summary>
+        /// Saves the providers: those without an ID are added, the others renamed, and the stored providers
+        /// that the model no longer lists are removed.
+        /// </summary>
         public void SaveCloudServiceProviders(CloudServiceProvidersOptionsModel model)
         {
-            throw new NotSupportedException("SystemOptionsService.SaveCloudServiceProviders");
+            var kept = new HashSet<int>(model.Providers.Where(p => p.CloudServiceProviderID > 0).Select(p => p.CloudServiceProviderID));
+            foreach (CloudServiceProvider removed in DatabaseLayer.CloudServiceProvider.GetAll().Where(p => !kept.Contains(p.CloudServiceProviderID)).ToList())
+            {
+                DatabaseLayer.CloudServiceProvider.RemoveByID(removed.CloudServiceProviderID);
+            }
+            foreach (CloudServiceProviderOption option in model.Providers)
+            {
+                CloudServiceProvider provider = option.CloudServiceProviderID > 0
+                    ? DatabaseLayer.CloudServiceProvider.GetByID(option.CloudServiceProviderID)
+                    : new CloudServiceProvider();
+                provider.Name = option.Name.Trim();
+                option.CloudServiceProviderID = DatabaseLayer.CloudServiceProvider.Save(provider);
+            }
         }
 
+        /// <summary>
+        /// What refers to the provider: its computers, its cloud service instances and the licences that
+        /// cover it, with its name.
+        /// </summary>
         public Tuple<int, int, int, string> GetRelatedInventoryAndLicenseCountsByCloudServiceProviderID(int cloudServiceProviderID)
         {
-            throw new NotSupportedException("SystemOptionsService.GetRelatedInventoryAndLicenseCountsByCloudServiceProviderID");
+            CloudServiceProvider provider = DatabaseLayer.CloudServiceProvider.GetByID(cloudServiceProviderID);
+            return Tuple.Create(
+                Session.Query<ComplianceComputer>().Count(c => c.CloudServiceProviderIDNullable == cloudServiceProviderID),
+                Session.Query<CloudServiceInstance>().Count(i => i.CloudServiceProviderID == cloudServiceProviderID),
+                Session.Query<SoftwareLicenseCloudServiceProvider>().Count(l => l.CloudServiceProviderID == cloudServiceProviderID),
+                provider == null ? null : provider.Name);
         }
     }
 }
