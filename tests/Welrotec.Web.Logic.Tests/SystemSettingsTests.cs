@@ -221,7 +221,7 @@ namespace Welrotec.Web.Logic.Tests
         }
 
         [Fact]
-        public void CloudServiceProvidersAreAddedRenamedAndRemovedAndIntegrationsFollowTheLicence()
+        public void CloudProvidersAndTheSaasManagerAddressAreSavedAndIntegrationsFollowTheLicence()
         {
             using (WebHost.BeginRequest("admin"))
             {
@@ -246,6 +246,12 @@ namespace Welrotec.Web.Logic.Tests
                 options.SaveCloudServiceProviders(providers);
                 Assert.DoesNotContain(options.GetCloudServiceProviders().Providers, p => p.Name.StartsWith("Tests Cloud Options"));
                 Assert.Contains(options.GetCloudServiceProviders().Providers, p => p.Name == "Microsoft Azure");
+
+                string saasUrl = options.GetSaaSManagerOptions().SaasManagerUrl;
+                options.SaveSaaSManagerOptions(new SaasManagerOptionsModel { SaasManagerUrl = "https://saas.example/{orgId}/licenses/{licenseId}" });
+                Assert.Equal("https://saas.example/{orgId}/licenses/{licenseId}", options.GetSaaSManagerOptions().SaasManagerUrl);
+                options.SaveSaaSManagerOptions(new SaasManagerOptionsModel { SaasManagerUrl = saasUrl });
+                Assert.True(options.IsOrgIdAvailable());
 
                 Assert.False(options.IsServiceNowIntegrationLicensed());
                 Assert.False(options.IsSaasManagerIntegrationLicensed());

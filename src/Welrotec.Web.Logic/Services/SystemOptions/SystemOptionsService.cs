@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Welrotec.LicenseManagement;
+using Welrotec.Broker.Connections;
+using GalveTix.Database;
 using Welrotec.Web.Data.ViewModels;
 using GalveTix.Compliance.Database.API;
 
@@ -9,12 +11,17 @@ namespace Welrotec.Web.Logic.Services.SystemOptions
 {
     /// <summary>
     /// The tenant's system options, kept as tenant settings and tables: the inventory options (which the
-    /// computers service reads), the cloud service providers, and the integrations that the product's
-    /// licence grants. The other options' models hold nothing that the program reads or writes, and each
+    /// computers service reads), the cloud service providers, the address of the SaaS Manager's pages, and
+    /// the integrations that the product's licence grants. The other options' models hold nothing that the program reads or writes, and each
     /// of their members throws <see cref="NotSupportedException"/>.
     /// </summary>
     public class SystemOptionsService : LogicServiceBase<ISystemOptionsService>, ISystemOptionsService
     {
+        /// <summary>
+        /// The tenant setting that holds the address of the SaaS Manager's pages (which the licence edit page reads).
+        /// </summary>
+        private const int c_SaasManagerUrlSettingNameID = 226;
+
         /// <summary>
         /// Initializes a new instance of the <see cref="SystemOptionsService"/> class.
         /// </summary>
@@ -140,9 +147,18 @@ namespace Welrotec.Web.Logic.Services.SystemOptions
             throw new NotSupportedException("SystemOptionsService.IsOptimaExportEnabled");
         }
 
+        /// <summary>
+        /// Whether the tenant has an organization ID: the connection's in a cloud or multi-tenant configuration,
+        /// else the tenant row's, as the licence edit page takes it.
+        /// </summary>
         public bool IsOrgIdAvailable()
         {
-            throw new NotSupportedException("SystemOptionsService.IsOrgIdAvailable");
+            if (ActionsFactory.TenantActions.IsCloudConfiguration() || ActionsFactory.TenantActions.IsOnPremisesMultiTenantConfiguration())
+            {
+                return DatabaseTenantContext.ContextOrganizationID.HasValue;
+            }
+            Tenant tenant = DatabaseLayer.Tenant.GetAll().FirstOrDefault();
+            return tenant != null && tenant.OrganizationID > 0;
         }
 
         public void SaveOptimaExportOptions(OptimaExportOptionsModel optimaExportOptions)
@@ -155,14 +171,20 @@ namespace Welrotec.Web.Logic.Services.SystemOptions
             throw new NotSupportedException("SystemOptionsService.GetOptimaExportOptions");
         }
 
+        /// <summary>
+        /// Saves the address of the SaaS Manager's pages as the tenant's setting.
+        /// </summary>
         public void SaveSaaSManagerOptions(SaasManagerOptionsModel saasManagerOptions)
         {
-            throw new NotSupportedException("SystemOptionsService.SaveSaaSManagerOptions");
+            SetComplianceTenantSetting(c_SaasManagerUrlSettingNameID, saasManagerOptions.SaasManagerUrl ?? string.Empty);
         }
 
+        /// <summary>
+        /// The address of the SaaS Manager's pages, from the tenant's setting; empty where none is set.
+        /// </summary>
         public SaasManagerOptionsModel GetSaaSManagerOptions()
         {
-            throw new NotSupportedException("SystemOptionsService.GetSaaSManagerOptions");
+            return new SaasManagerOptionsModel { SaasManagerUrl = GetComplianceTenantSetting(c_SaasManagerUrlSettingNameID) ?? string.Empty };
         }
 
         /// <summary>
