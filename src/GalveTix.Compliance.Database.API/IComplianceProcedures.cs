@@ -484,5 +484,15 @@ namespace GalveTix.Compliance.Database.API
         /// Accepts all the changes of the computer's inventory that wait for approval.
         /// </summary>
         void AssetAcceptAllChangesByComputerID(int complianceComputerID);
+
+        /// <summary>
+        /// dbo.IsSingleCurrencyMode: whether the tenant works in one currency only.
+        /// </summary>
+        bool IsSingleCurrencyMode();
+
+        /// <summary>
+        /// dbo.CurrencyOrSnapshotIsInUsed: whether a price holds a rate of the currency, or of the snapshot.
+        /// </summary>
+        bool CurrencyOrSnapshotIsInUsed(int? currencyID, int? snapshotID);
     }
 }
