@@ -14,6 +14,16 @@ namespace GalveTix.Compliance.Database.API
 
         public string TargetName { get; set; }
 
+        /// <summary>
+        /// The target's name, as the beacon and inventory settings pages show it.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// Whether the target is offered to operators.
+        /// </summary>
+        public bool Visible { get; set; }
+
         public string DeviceNamePattern { get; set; }
 
         public string IPAddressPattern { get; set; }

@@ -47,6 +47,8 @@ namespace GalveTix.Compliance.Database.API
 
         GroupExTable GroupEx { get; }
 
+        BeaconTargetTable BeaconTarget { get; }
+
         ComplianceComputerTable ComplianceComputer { get; }
 
         ComplianceComputerTypeTable ComplianceComputerType { get; }

@@ -269,5 +269,10 @@ namespace GalveTix.Compliance.Database.API
         void ComplianceComputerChangeComputerTypeByComputerIDList(int[] complianceComputerIDs, int complianceComputerTypeID);
 
         VDICatalogCollection AccessedVDICatalogsGetByComplianceComputerID(int complianceComputerID);
+
+        /// <summary>
+        /// Whether the database serves several tenants.
+        /// </summary>
+        bool IsMultiTenantEnabled();
     }
 }

@@ -33,6 +33,12 @@ namespace GalveTix.Compliance.Database.API
 
         public int? ComplianceComputerIDNullable { get; set; }
 
+        public int ComplianceComputerID
+        {
+            get { return ComplianceComputerIDNullable.GetValueOrDefault(); }
+            set { ComplianceComputerIDNullable = value; }
+        }
+
         public int? ComplianceUserIDNullable { get; set; }
 
         public int ComplianceUserID

@@ -12,5 +12,17 @@ namespace GalveTix.Compliance.Database.API
         public int TenantID { get; set; }
 
         public int OrganizationID { get; set; }
+
+        /// <summary>
+        /// The tenant's organization, as the nullable column reads.
+        /// </summary>
+        public int? OrganizationIDNullable
+        {
+            get { return OrganizationID; }
+        }
+
+        public string TenantUID { get; set; }
+
+        public string TenantName { get; set; }
     }
 }

@@ -7,6 +7,8 @@ namespace GalveTix.Compliance.Database.API
     {
         public const int GalveTix_Tenant_Currency = 25;
 
+        public const int CloudPortal_ShareAnonymousData = 180;
+
         public const int GalveTix_Tenant_Timezone = 138;
 
         public const int GalveTix_Discovery_WebAPIRequestLimitPerUser = 190;

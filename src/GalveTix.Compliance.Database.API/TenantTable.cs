@@ -12,5 +12,13 @@ namespace GalveTix.Compliance.Database.API
             : base(session)
         {
         }
+
+        /// <summary>
+        /// The tenant of the UID, or null where none has it.
+        /// </summary>
+        public Tenant GetByUID(string tenantUID)
+        {
+            return Session.Query<Tenant>().FirstOrDefault(t => t.TenantUID == tenantUID);
+        }
     }
 }

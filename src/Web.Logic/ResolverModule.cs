@@ -136,6 +136,9 @@ namespace Welrotec.Web.Logic
                 .AsSelf().AsImplementedInterfaces();
             builder.RegisterGeneric(typeof(Persistence.EnterpriseGroupPersistenceStrategy<>)).AsSelf();
             builder.RegisterType<GalveTix.Compliance.Logic.Core.Impl.BeaconPolicyLogic>().As<GalveTix.Compliance.Logic.Core.Impl.IBeaconPolicyLogic>();
+            builder.RegisterType<Extensions.SubDomainParser>().As<Extensions.ISubDomainParser>();
+            builder.RegisterType<Services.Security.SamlActivityLoggerHandler>().As<Services.Security.ISamlErrorHandler>();
+            builder.RegisterType<Services.Accounts.ApplicationConfigurationFlags>().As<Services.Accounts.IApplicationConfigurationFlags>();
             builder.Register(c => HttpRuntime.Cache).As<System.Web.Caching.Cache>();
 
             // Automatically register Oracle Option services

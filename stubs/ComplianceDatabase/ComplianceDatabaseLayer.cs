@@ -8,7 +8,7 @@ using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
-    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction, ILicensingTables, IDiscoveryTables, ICoreTables
+    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction, ILicensingTables, IDiscoveryTables, ICoreTables, IAdministrationTables, GalveTix.Database.API.IDatabaseLayer
     {
         private readonly XpoSession m_Session = new XpoSession();
 
@@ -72,6 +72,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             ComplianceOperator = new ComplianceOperatorTable(m_Session);
             ComplianceOperatorTenant = new ComplianceOperatorTenantTable(m_Session);
             GroupEx = new GroupExTable(m_Session);
+            BeaconTarget = new BeaconTargetTable(m_Session);
             ComplianceComputer = new ComplianceComputerTable(m_Session);
             ComplianceComputerType = new ComplianceComputerTypeTable(m_Session);
             CloudServiceInstance = new CloudServiceInstanceTable(m_Session);
@@ -189,6 +190,8 @@ namespace GalveTix.Compliance.Database.Impl.API
 
         public GroupExTable GroupEx { get; private set; }
 
+        public BeaconTargetTable BeaconTarget { get; private set; }
+
         public ComplianceComputerTable ComplianceComputer { get; private set; }
 
         public ComplianceComputerTypeTable ComplianceComputerType { get; private set; }
@@ -249,6 +252,11 @@ namespace GalveTix.Compliance.Database.Impl.API
         public XpoSession GetXpoSession()
         {
             return m_Session;
+        }
+
+        XpoSession GalveTix.Database.API.IDatabaseLayer.Session
+        {
+            get { return m_Session; }
         }
 
         public XpoSession Session

@@ -1,16 +1,15 @@
 // Stand-in for the product's licence (Welrotec.LicenseManagement): the licence check always refuses.
 // No licence is installed here, so no licence term is present or available; nothing can make one so.
+using System;
+
 namespace Welrotec.LicenseManagement
 {
-    public sealed class License
+    public sealed class License : LicenseDetailsInstance
     {
         private static readonly License s_Current = new License();
 
         private License()
         {
-            FNMSProductFull = new LicenseTerm();
-            FNMSProductAppRat = new LicenseTerm();
-            EOSLData = new LicenseTerm();
         }
 
         /// <summary>
@@ -19,6 +18,30 @@ namespace Welrotec.LicenseManagement
         public static License CurrentLicense
         {
             get { return s_Current; }
+        }
+
+        /// <summary>
+        /// The licence of a tenant of a multi-tenant installation: here the installed one, as no tenant has its own.
+        /// </summary>
+        public static LicenseDetailsInstance GetLicenseByTenant(string tenantUID)
+        {
+            return s_Current;
+        }
+
+        /// <summary>
+        /// The company that the licence was issued to: none here, as no licence is installed.
+        /// </summary>
+        public static string CompanyName
+        {
+            get { return string.Empty; }
+        }
+
+        /// <summary>
+        /// The date the licence expires: none here, as no licence is installed.
+        /// </summary>
+        public static DateTime? ExpiryDate
+        {
+            get { return null; }
         }
 
         /// <summary>
@@ -35,24 +58,6 @@ namespace Welrotec.LicenseManagement
         public string GetProductName()
         {
             return string.Empty;
-        }
-
-        public LicenseTerm FNMSProductFull { get; private set; }
-
-        public LicenseTerm FNMSProductAppRat { get; private set; }
-
-        /// <summary>
-        /// The term for the end-of-support-life data of the application library: never available here.
-        /// </summary>
-        public LicenseTerm EOSLData { get; private set; }
-
-        /// <summary>
-        /// Whether the licence is for application recognition only (its AppRat term available without the full
-        /// product's): computed from the terms, so never here.
-        /// </summary>
-        public bool HasFNMSProductAppRatLicenseOnly()
-        {
-            return FNMSProductAppRat.Available && !FNMSProductFull.Available;
         }
     }
 }

@@ -2,7 +2,7 @@
 // never present and never available.
 namespace Welrotec.LicenseManagement
 {
-    public sealed class LicenseTerm
+    public sealed class LicenseTerm : ILicenseTerm
     {
         internal LicenseTerm()
         {

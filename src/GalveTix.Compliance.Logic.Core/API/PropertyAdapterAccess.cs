@@ -14,6 +14,11 @@ namespace GalveTix.Compliance.Logic.Core.API
         /// <summary>
         /// The object may be changed: the same as <see cref="ReadWrite"/>.
         /// </summary>
-        Write = ReadWrite
+        Write = ReadWrite,
+
+        /// <summary>
+        /// The object may be changed: the same as <see cref="ReadWrite"/>.
+        /// </summary>
+        Edit = ReadWrite
     }
 }

@@ -20,7 +20,8 @@ namespace GalveTix.Compliance.Logic.Core.API
             LicenseRelatedDocuments,
             LicenseRelatedGroupAllocations,
             Application,
-            ApplicationRelatedLicenses
+            ApplicationRelatedLicenses,
+            UserRelatedDocuments
         }
     }
 }

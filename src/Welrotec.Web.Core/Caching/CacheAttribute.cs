@@ -9,6 +9,14 @@ namespace Welrotec.Web.Core.Caching
     public sealed class CacheAttribute : Attribute
     {
         /// <summary>
+        /// Results cached for the request's context.
+        /// </summary>
+        public CacheAttribute()
+            : this(CacheScope.Context)
+        {
+        }
+
+        /// <summary>
         /// Results cached in the scope for as long as the cache keeps them.
         /// </summary>
         public CacheAttribute(CacheScope scope)

@@ -8,6 +8,11 @@ namespace Welrotec.Web.Data.ViewModels
 
         ComplianceUser,
 
+        /// <summary>
+        /// The same as <see cref="ComplianceUser"/>.
+        /// </summary>
+        User = ComplianceUser,
+
         Contract,
 
         PurchaseOrder,

@@ -6,6 +6,8 @@ namespace Welrotec.Broker.Connections
     /// </summary>
     public enum ConnectionType
     {
-        Admin
+        Admin,
+
+        ReadOnly
     }
 }

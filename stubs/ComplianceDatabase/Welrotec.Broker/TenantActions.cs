@@ -49,5 +49,13 @@ namespace Welrotec.Broker.Connections
         {
             return null;
         }
+
+        /// <summary>
+        /// The UID of the tenant that the domain names: none here, as no tenant is registered with a broker by its domain.
+        /// </summary>
+        public string LookupTenantUIDByDomain(string domain, ConnectionType connectionType)
+        {
+            return null;
+        }
     }
 }

@@ -1,6 +1,120 @@
+using System;
+using Welrotec.Web.Core.Models;
+
 namespace Welrotec.Web.Data.ViewModels.Users
 {
-    public class UserEditModel
+    /// <summary>
+    /// A user, as its edit page edits it: names, status, job, manager, account and domain, contact details,
+    /// address, enterprise groups, licences allocated to it and documents.
+    /// </summary>
+    public class UserEditModel : EditModelBase
     {
+        public UserEditModel()
+        {
+            AssociatedLicenses = new ListChanges<string, UserLicensesConsumptionModel>();
+            DocumentChanges = new ListChanges<int, DocumentModel>();
+            EnterpriseGroups = new UserEditModel_EnterpriseGroups();
+            Suffix = new StringWithKey<int>(0);
+            ComplianceUserStatus = new StringWithKey<int>(0);
+            UserTitle = new StringWithKey<int>(0);
+            EmploymentStatus = new StringWithKey<int>(0);
+        }
+
+        /// <summary>
+        /// A model for editing the users with the keys together.
+        /// </summary>
+        public UserEditModel(int[] keys)
+            : this()
+        {
+            Ids = keys;
+            IsMultiEdit = keys.Length > 1;
+        }
+
+        public int[] Ids { get; set; }
+
+        public bool IsMultiEdit { get; set; }
+
+        public bool IsReadOnly { get; set; }
+
+        /// <summary>
+        /// The names of the properties that the edit changed.
+        /// </summary>
+        public string[] ModifiedProperties { get; set; }
+
+        /// <summary>
+        /// Whether the user has resources or responsibilities that a handover can move.
+        /// </summary>
+        public bool HasResponsibilities { get; set; }
+
+        public int ComplianceUserId { get; set; }
+
+        public string FirstName { get; set; }
+
+        public string MiddleName { get; set; }
+
+        public string LastName { get; set; }
+
+        public string FullName { get; set; }
+
+        public StringWithKey<int> Suffix { get; set; }
+
+        public StringWithKey<int> ComplianceUserStatus { get; set; }
+
+        public StringWithKey<int> UserTitle { get; set; }
+
+        public string JobTitle { get; set; }
+
+        public string EmployeeId { get; set; }
+
+        public StringWithKey<int> EmploymentStatus { get; set; }
+
+        public int? ManagerUserId { get; set; }
+
+        public string Manager { get; set; }
+
+        public string AccountName { get; set; }
+
+        public int? DomainId { get; set; }
+
+        public string Domain { get; set; }
+
+        public string LastInventorySource { get; set; }
+
+        public string Email { get; set; }
+
+        public string AlternateEmail { get; set; }
+
+        public string Phone { get; set; }
+
+        public string Fax { get; set; }
+
+        public string Mobile { get; set; }
+
+        public string StreetAddress { get; set; }
+
+        public string City { get; set; }
+
+        public string State { get; set; }
+
+        public string PostalCode { get; set; }
+
+        public string Country { get; set; }
+
+        public string CreatedBy { get; set; }
+
+        public DateTime? CreationDate { get; set; }
+
+        public string LastUpdatedBy { get; set; }
+
+        public DateTime? LastUpdatedDate { get; set; }
+
+        public UserEditModel_EnterpriseGroups EnterpriseGroups { get; set; }
+
+        /// <summary>
+        /// The licences allocated to the user that the edit added and changed.
+        /// </summary>
+        public ListChanges<string, UserLicensesConsumptionModel> AssociatedLicenses { get; set; }
+
+        public ListChanges<int, DocumentModel> DocumentChanges { get; set; }
     }
 }

@@ -1,6 +1,10 @@
 namespace Welrotec.Web.Data.ViewModels.Users
 {
-    public class UserHistoryListModel
+    /// <summary>
+    /// An entry of a user's history: its creation, the changes of its properties and documents, and its deletion.
+    /// </summary>
+    public class UserHistoryListModel : ComplianceHistoryI18N
     {
+        public int? ComplianceUserID { get; set; }
     }
 }

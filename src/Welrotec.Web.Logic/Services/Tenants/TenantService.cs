@@ -2,7 +2,6 @@ using Autofac;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database;
 using Welrotec.Broker.Connections;
-using Welrotec.Broker.Connections.Actions;
 using Welrotec.Common.Logging;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Caching;

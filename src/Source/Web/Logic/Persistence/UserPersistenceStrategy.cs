@@ -5,11 +5,6 @@ using GalveTix.Compliance.Logic.Core.Impl;
 using Welrotec.Web.Data.ViewModels;
 using GalveTix.Database.Xpo;
 using GalveTix.Compliance.Database.API;
-using Welrotec.Web.Logic.Services.BusinessUnits;
-using Welrotec.Web.Logic.Services.Locations;
-using Welrotec.Web.Logic.Services.CostCenters;
-using Welrotec.Web.Logic.Services.UserCategories;
-using Welrotec.Web.Logic.Services.SelectionScopeOperators;
 using System.Data;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Persistence;
@@ -20,8 +15,6 @@ using Welrotec.Web.Logic.Services.SystemSettings;
 using GalveTix.Database.API;
 using Welrotec.Web.Logic.Services.EnterpriseGroups;
 using Welrotec.BatchProcessing.Data;
-using DevExpress.Xpo.DB.Exceptions;
-using Welrotec.Compliance.ComplianceAPIService;
 using Polly;
 
 namespace Welrotec.Web.Logic.Persistence

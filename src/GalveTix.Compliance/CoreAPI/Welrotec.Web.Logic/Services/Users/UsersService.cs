@@ -72,7 +72,7 @@ namespace Welrotec.Web.Logic.Services.Users
             }
 
             var statusIDsToIgnore = new[] { (int)ComplianceUserStatus.DEPRECATED, (int)ComplianceUserStatus.DECOMMISSIONED };
-            var statusesToIgnore = m_StaticLookup.Lookup(typeof(ComplianceUserStatus)).Where(e => statusIDsToIgnore.Contains(e.Key)).Select(e => e.Value);
+            var statusesToIgnore = m_StaticLookup.Lookup(typeof(ComplianceUserStatus)).Where(e => statusIDsToIgnore.Contains((int)e.Key)).Select(e => e.Value);
 
             var users = Session.Query<UserSearchModel>().Where(u => u.IsIncluded && !statusIDsToIgnore.Contains(u.UserStatus));
 

@@ -1,0 +1,10 @@
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// The tables of the administration part of the compliance database.
+    /// </summary>
+    public interface IAdministrationTables
+    {
+        ComplianceTenantSettingTable ComplianceTenantSetting { get; }
+    }
+}
