@@ -29,6 +29,21 @@ namespace GalveTix.Compliance.Database.Impl.API
                 var inTenant = new HashSet<int>(session.Query<ComplianceOperatorTenant>().Where(t => t.TenantId == tenantID).Select(t => t.ComplianceOperatorID));
                 return session.Query<ComplianceOperator>().Any(o => o.OperatorLogin == login && o.ComplianceOperatorID != accountID && inTenant.Contains(o.ComplianceOperatorID));
             });
+
+            XpoSession.RegisterTableFunction("dbo.GetRightsForMultipleRoles", (session, args) => RightsForRoles(session, Convert.ToString(args[0])));
+
+            // dbo.SetOperatorTaskTypeSettingDefaults: gives the operator a task type setting for each activity type
+            // that it has none for, following the activity type where the type is monitored.
+            XpoSession.RegisterProcedure("dbo.SetOperatorTaskTypeSettingDefaults", (session, args) =>
+            {
+                int operatorID = Convert.ToInt32(args[0]);
+                var set = new HashSet<int>(session.Query<OperatorTaskTypeSetting>().Where(s => s.ComplianceOperatorID == operatorID).Select(s => s.ActivityTypeID));
+                foreach (ActivityType type in session.Query<ActivityType>().Where(t => !set.Contains(t.ActivityTypeID)).ToList())
+                {
+                    session.Save(new OperatorTaskTypeSetting { ComplianceOperatorID = operatorID, ActivityTypeID = type.ActivityTypeID, Enabled = type.IsMonitored });
+                }
+                return null;
+            });
         }
 
         /// <summary>
@@ -66,6 +81,24 @@ namespace GalveTix.Compliance.Database.Impl.API
             {
                 ComplianceOperatorID = o.ComplianceOperatorID,
                 HasFullAccess = !rolesByOperator[o.ComplianceOperatorID].Any(scopedRoles.Contains)
+            });
+        }
+
+        /// <summary>
+        /// dbo.GetRightsForMultipleRoles: the rights of the roles (IDs separated by commas), each feature
+        /// (resource_action) with whether the role allows it, the role's name and the enterprise group it is scoped to.
+        /// </summary>
+        private static IEnumerable<AccessFeatureView> RightsForRoles(XpoSession session, string roleIDs)
+        {
+            var ids = new HashSet<int>((roleIDs ?? String.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(id => Convert.ToInt32(id.Trim())));
+            Dictionary<int, GroupEx> groups = session.Query<GroupEx>().ToList().ToDictionary(g => g.GroupID);
+            return session.Query<RoleRight>().Where(r => ids.Contains(r.GroupID)).OrderBy(r => r.RoleRightID).ToList().Select(r => new AccessFeatureView
+            {
+                Name = r.ResourceName + "_" + r.Action,
+                GroupName = r.ResourceName,
+                IsAllowed = !r.IsDenied,
+                Role = groups.ContainsKey(r.GroupID) ? groups[r.GroupID].GroupCN : null,
+                EnterpriseScope = r.ScopeGroupID.HasValue && groups.ContainsKey(r.ScopeGroupID.Value) ? groups[r.ScopeGroupID.Value].GroupCN : null
             });
         }
     }
