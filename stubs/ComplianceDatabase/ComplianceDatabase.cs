@@ -43,6 +43,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterApplications();
                 RegisterApplicationRelations();
                 RegisterSites();
+                RegisterUsers();
                 Seed(new XpoSession());
             }
         }

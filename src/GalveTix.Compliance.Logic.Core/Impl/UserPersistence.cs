@@ -176,11 +176,13 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         }
 
         /// <summary>
-        /// Whether any of the users has resources (computers assigned to them, licences allocated to them) that a handover can move.
+        /// Whether any of the users has resources or responsibilities (computers assigned to them, licences they manage,
+        /// licences allocated to them) that a handover can move.
         /// </summary>
         public bool CountResponsibilitiesAndResourcesByUserIDs(int[] userIDs)
         {
             return m_Session.Query<ComplianceComputer>().Any(c => c.AssignedUserIDNullable.HasValue && userIDs.Contains(c.AssignedUserIDNullable.Value))
+                || m_Session.Query<SoftwareLicense>().Any(l => l.ManagerID != 0 && userIDs.Contains(l.ManagerID))
                 || m_Session.Query<SoftwareLicenseAllocation>().Any(a => a.ComplianceUserIDNullable.HasValue && userIDs.Contains(a.ComplianceUserIDNullable.Value));
         }
 

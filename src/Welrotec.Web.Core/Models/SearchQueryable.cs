@@ -2,22 +2,41 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 
 namespace Welrotec.Web.Core.Models
 {
     /// <summary>
-    /// The rows of a query whose text values contain the search text (all rows where it is empty).
+    /// The rows of a query whose text values contain the search text (all rows where it is empty); a query itself,
+    /// which further conditions narrow, read when it runs.
     /// </summary>
-    public class SearchQueryable<T> : IEnumerable<T>
+    public class SearchQueryable<T> : IQueryable<T>
     {
         private readonly IQueryable<T> m_Query;
         private readonly string m_SearchText;
+        private readonly IQueryable<T> m_Searched;
 
         public SearchQueryable(IQueryable<T> query, string searchText)
         {
             Ensure.ArgumentNotNull("query", query);
             m_Query = query;
             m_SearchText = searchText;
+            m_Searched = Rows().AsQueryable();
+        }
+
+        public Type ElementType
+        {
+            get { return typeof(T); }
+        }
+
+        public Expression Expression
+        {
+            get { return m_Searched.Expression; }
+        }
+
+        public IQueryProvider Provider
+        {
+            get { return m_Searched.Provider; }
         }
 
         /// <summary>
@@ -40,6 +59,20 @@ namespace Welrotec.Web.Core.Models
             return m_Query.AsEnumerable()
                 .Where(row => textProperties.Any(p => ((string)p.GetValue(row) ?? String.Empty).IndexOf(searchText, StringComparison.CurrentCultureIgnoreCase) >= 0))
                 .GetEnumerator();
+        }
+
+        /// <summary>
+        /// The searched rows, read each time they are enumerated.
+        /// </summary>
+        private IEnumerable<T> Rows()
+        {
+            using (IEnumerator<T> rows = GetEnumerator())
+            {
+                while (rows.MoveNext())
+                {
+                    yield return rows.Current;
+                }
+            }
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 using Welrotec.Web.Core.Models;
 
 namespace Welrotec.Web.Data.ViewModels.Users
@@ -46,6 +47,7 @@ namespace Welrotec.Web.Data.ViewModels.Users
         /// </summary>
         public bool HasResponsibilities { get; set; }
 
+        [Key]
         public int ComplianceUserId { get; set; }
 
         public string FirstName { get; set; }
