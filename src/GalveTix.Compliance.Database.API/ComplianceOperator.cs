@@ -1,3 +1,4 @@
+using System;
 using DevExpress.Xpo;
 using GalveTix.Database.API;
 
@@ -60,5 +61,15 @@ namespace GalveTix.Compliance.Database.API
         /// Whether the operator may act in every tenant.
         /// </summary>
         public bool GlobalOperator { get; set; }
+
+        /// <summary>
+        /// When the operator last signed in.
+        /// </summary>
+        public DateTime? LastLogin { get; set; }
+
+        /// <summary>
+        /// When the operator last signed out.
+        /// </summary>
+        public DateTime? LastLogout { get; set; }
     }
 }

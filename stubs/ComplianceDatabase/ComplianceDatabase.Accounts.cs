@@ -16,6 +16,11 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         internal const int OperatorTargetTypeID = 16;
 
+        /// <summary>
+        /// The setting (SettingNameID) of the language of a tenant or operator.
+        /// </summary>
+        private const int c_CultureSettingNameID = 37;
+
         private static void RegisterAccounts()
         {
             XpoSession.RegisterView(session => AccountRows(session));
@@ -30,6 +35,92 @@ namespace GalveTix.Compliance.Database.Impl.API
                 return session.Query<ComplianceOperator>().Any(o => o.OperatorLogin == login && o.ComplianceOperatorID != accountID && inTenant.Contains(o.ComplianceOperatorID));
             });
 
+            XpoSession.RegisterProcedure("dbo.ComplianceOperatorAdd", (session, args) =>
+            {
+                session.Save(new ComplianceOperator
+                {
+                    OperatorLogin = (string)args[0],
+                    OperatorName = (string)args[1],
+                    IsEnabled = Convert.ToBoolean(args[2]),
+                    Email = (string)args[3],
+                    JobTitle = (string)args[4],
+                    GlobalOperator = Convert.ToBoolean(args[12]),
+                    Interactive = Convert.ToBoolean(args[13])
+                });
+                return null;
+            });
+            // dbo.OperatorTenantSettingSetCultureType_MT: the operator's language becomes the tenant's (its setting 37), or
+            // the first installed language where the tenant has none.
+            XpoSession.RegisterProcedure("dbo.OperatorTenantSettingSetCultureType_MT", (session, args) =>
+            {
+                int operatorID = Convert.ToInt32(args[0]);
+                ComplianceTenantSetting tenantCulture = session.Query<ComplianceTenantSetting>().FirstOrDefault(s => s.SettingNameID == c_CultureSettingNameID);
+                string culture = tenantCulture != null ? tenantCulture.SettingValue
+                    : session.Query<ComplianceCultureType>().Where(c => c.Installed).Select(c => c.CultureType).FirstOrDefault();
+                if (culture != null)
+                {
+                    OperatorTenantSetting setting = session.Query<OperatorTenantSetting>().FirstOrDefault(s => s.ComplianceOperatorID == operatorID && s.SettingNameID == c_CultureSettingNameID)
+                        ?? new OperatorTenantSetting { ComplianceOperatorID = operatorID, SettingNameID = c_CultureSettingNameID };
+                    setting.SettingValue = culture;
+                    session.Save(setting);
+                }
+                return null;
+            });
+            // dbo.ComplianceOperatorTenantPermissionSet: gives the operator access to the tenant; the access row.
+            XpoSession.RegisterProcedure("dbo.ComplianceOperatorTenantPermissionSet", (session, args) =>
+            {
+                int operatorID = Convert.ToInt32(args[0]);
+                short tenantID = Convert.ToInt16(args[1]);
+                session.EnsureObjectByKey<ComplianceOperator>(operatorID);
+                ComplianceOperatorTenant access = session.Query<ComplianceOperatorTenant>().FirstOrDefault(t => t.ComplianceOperatorID == operatorID && t.TenantId == tenantID);
+                if (access == null)
+                {
+                    access = new ComplianceOperatorTenant { ComplianceOperatorID = operatorID, TenantId = tenantID };
+                    session.Save(access);
+                }
+                return new List<IDictionary<string, object>>
+                {
+                    new Dictionary<string, object>
+                    {
+                        { "ComplianceOperatorTenantID", access.ComplianceOperatorTenantID },
+                        { "ComplianceOperatorID", access.ComplianceOperatorID },
+                        { "TenantId", access.TenantId }
+                    }
+                };
+            });
+            // dbo.RightsGetAllForCurrentOperator: the rights of the roles of the signed-in operator, the denied ones with them
+            // where asked for.
+            XpoSession.RegisterProcedure("dbo.RightsGetAllForCurrentOperator", (session, args) =>
+            {
+                bool includeDenied = Convert.ToBoolean(args[0]);
+                int? operatorID = CurrentOperatorID(session);
+                var roles = new HashSet<int>(session.Query<MemberEx>().Where(m => m.TargetTypeID == OperatorTargetTypeID && m.TargetID == operatorID).Select(m => m.GroupID));
+                return session.Query<RoleRight>().Where(r => roles.Contains(r.GroupID) && (includeDenied || !r.IsDenied)).OrderBy(r => r.RoleRightID).ToList()
+                    .Select(r => (IDictionary<string, object>)new Dictionary<string, object>
+                    {
+                        { "RoleID", r.GroupID },
+                        { "RoleIDSpecified", true },
+                        { "ResourceName", r.ResourceName },
+                        { "Action", r.Action },
+                        { "IsDenied", r.IsDenied },
+                        { "ScopeGroupID", r.ScopeGroupID ?? 0 },
+                        { "ScopeGroupIDSpecified", r.ScopeGroupID.HasValue }
+                    }).ToList();
+            });
+            XpoSession.RegisterProcedure("dbo.RecordComplianceOperatorLogin", (session, args) =>
+            {
+                ComplianceOperator oper = OperatorByLogin(session, (string)args[0]);
+                oper.LastLogin = Convert.ToDateTime(args[1]);
+                session.Save(oper);
+                return null;
+            });
+            XpoSession.RegisterProcedure("dbo.RecordComplianceOperatorLogout", (session, args) =>
+            {
+                ComplianceOperator oper = OperatorByLogin(session, (string)args[0]);
+                oper.LastLogout = Convert.ToDateTime(args[1]);
+                session.Save(oper);
+                return null;
+            });
             XpoSession.RegisterTableFunction("dbo.GetRightsForMultipleRoles", (session, args) => RightsForRoles(session, Convert.ToString(args[0])));
 
             // dbo.SetOperatorTaskTypeSettingDefaults: gives the operator a task type setting for each activity type
@@ -82,6 +173,19 @@ namespace GalveTix.Compliance.Database.Impl.API
                 ComplianceOperatorID = o.ComplianceOperatorID,
                 HasFullAccess = !rolesByOperator[o.ComplianceOperatorID].Any(scopedRoles.Contains)
             });
+        }
+
+        /// <summary>
+        /// The operator of the login; the procedures that record its sign-in and sign-out fail where there is none.
+        /// </summary>
+        private static ComplianceOperator OperatorByLogin(XpoSession session, string login)
+        {
+            ComplianceOperator oper = session.Query<ComplianceOperator>().FirstOrDefault(o => o.OperatorLogin == login);
+            if (oper == null)
+            {
+                throw new InvalidOperationException("There is no operator with the login " + login + ".");
+            }
+            return oper;
         }
 
         /// <summary>

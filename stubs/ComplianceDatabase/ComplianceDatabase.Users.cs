@@ -82,6 +82,17 @@ namespace GalveTix.Compliance.Database.Impl.API
                 return null;
             });
 
+            // dbo.TenantGetForSingleReadOnlyOperator: the tenant of the signed-in operator where it is an operator of that
+            // one tenant only and not a global operator.
+            XpoSession.RegisterProcedure("dbo.TenantGetForSingleReadOnlyOperator", (session, args) =>
+            {
+                int? operatorID = CurrentOperatorID(session);
+                ComplianceOperator oper = operatorID.HasValue ? session.GetObjectByKey<ComplianceOperator>(operatorID.Value) : null;
+                var tenantIDs = session.Query<ComplianceOperatorTenant>().Where(t => t.ComplianceOperatorID == operatorID).Select(t => (int)t.TenantId).Distinct().ToList();
+                return session.Query<Tenant>().Where(t => oper != null && !oper.GlobalOperator && tenantIDs.Count == 1 && tenantIDs.Contains(t.TenantID)).ToList()
+                    .Select(t => (IDictionary<string, object>)new Dictionary<string, object> { { "TenantUID", t.TenantUID } }).ToList();
+            });
+
             // The tenants of the drop-down: their UID where the signed-in operator may work on them, none where not.
             XpoSession.RegisterView(session =>
             {

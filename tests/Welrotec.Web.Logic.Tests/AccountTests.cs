@@ -1,11 +1,21 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Web;
+using GalveTix.Compliance.Security.Sso;
+using Kentor.AuthServices.Exceptions;
+using Welrotec.Common.Logging.ActivityLogging;
+using Welrotec.Web.Core.Profiling;
+using Welrotec.Web.Logic.Services.IMSettings;
 using GalveTix.Compliance.Database.API;
+using GalveTix.Compliance.Security.Common.Configuration;
 using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Data.ViewModels.SystemOptions;
 using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Welrotec.Web.Logic.Services.Operators;
+using Welrotec.Web.Logic.Services.Security;
 using Xunit;
 
 namespace Welrotec.Web.Logic.Tests
@@ -66,6 +76,103 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Null(WebHost.Resolve<IOperatorImportService>().GetAccountMembers("ACCT-20"));
                 Assert.Null(WebHost.Resolve<IOperatorImportService>().GetAccount("ACCT-20"));
                 Assert.Equal(accountsBefore, accounts.GetAccounts().Count());
+            }
+        }
+
+        [Fact]
+        public void OperatorsTheirRolesRightsAndSignInsAndTheSecurityOptionsAreKept()
+        {
+            DateTime signedIn = new DateTime(2026, 3, 4, 9, 30, 0);
+            int first;
+            int roleID;
+            using (WebHost.BeginRequest("admin"))
+            {
+                ISecurityService security = WebHost.Resolve<ILogic>().Security;
+                first = security.CreateOperator(new FnoodIdentity { Username = "securitytests.one", FirstName = "Sec", LastName = "One", JobTitle = "Auditor" });
+                int second = security.CreateOperator(new FnoodIdentity { Username = "securitytests.two", FirstName = "Sec", LastName = "Two", ServiceMember = true });
+                var roles = WebHost.Resolve<RoleEditPersistenceStrategy>();
+                RoleEditModel role = roles.LoadEmpty();
+                role.RoleName = "Security Tests Buyers";
+                role.RoleAccessRights = new List<AccessRight> { new AccessRight { Name = "CMPurchaseOrders", PrivilegeType = PrivilegeType.ReadOnly } };
+                roles.Save(role);
+                roleID = role.RoleID;
+                GroupEx roleGroup = WebHost.Resolve<IComplianceDatabaseLayer>().GroupEx.GetAll().Single(g => g.GroupID == roleID);
+
+                Assert.True(security.AssignRole(first, roleGroup));
+                Assert.False(security.AssignRole(first, roleGroup));
+                Assert.True(security.EnableOperator(second, false));
+                Assert.NotNull(security.CreateOperatorTenant(first, 1));
+                Assert.True(security.TryRecordOperatorLogin("securitytests.one", signedIn));
+                Assert.True(security.TryRecordOperatorLogout("securitytests.one"));
+                Assert.False(security.TryRecordOperatorLogin("securitytests.nobody", signedIn));
+
+                SecurityOptionsModel options = security.GetSecurityOptions();
+                options.EnableAttachmentFile = true;
+                options.EnableAttachmentUrl = false;
+                options.AuthenticationOptions.State = SamlConfigurationState.Enabled;
+                options.AuthenticationOptions.MetadataURL = "https://idp.securitytests.example/metadata";
+                security.SaveAttachmentOptions(options);
+                security.SaveAuthenticationOptions(options);
+                security.SaveLoginTimeoutMinutes(45);
+
+                SecurityOptionsModel saved = security.GetSecurityOptions();
+                Assert.Equal(new[] { true, true, false }, new[] { saved.EnableAttachmentFile, saved.EnableAttachmentUpload, saved.EnableAttachmentUrl });
+                Assert.Equal(new object[] { 45, SamlConfigurationState.Enabled, "https://idp.securitytests.example/metadata" },
+                    new object[] { security.GetLoginTimeoutMinutes(), saved.AuthenticationOptions.State, saved.AuthenticationOptions.MetadataURL });
+                ComplianceOperator one = security.GetOperatorByLogin("securitytests.one");
+                Assert.Equal(new object[] { "Sec One", signedIn, true }, new object[] { one.OperatorName, one.LastLogin, one.LastLogout.HasValue });
+                Assert.False(security.GetOperatorByLogin("securitytests.two").IsEnabled);
+                Assert.NotNull(security.GetComplianceOperatorTenantByComplianceOperatorIDAndTenantID(first, 1));
+            }
+            using (WebHost.BeginRequest("securitytests.one"))
+            {
+                ISecurityService security = WebHost.Resolve<ILogic>().Security;
+
+                Assert.Contains(security.GetCurrentOperatorRights(), r => r.RoleID == roleID && r.RightName == "CMPurchaseOrders_list");
+                Assert.Equal(roleID.ToString(), security.GetCurrentOperatorRoles());
+            }
+        }
+
+        [Fact]
+        public void FailedSamlSignOnsAreWrittenToTheActivityLogWithTheirCauseAndRequest()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var handler = WebHost.Resolve<ISamlErrorHandler>();
+                var context = new HttpContextWrapper(HttpContext.Current);
+                var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                int lastEvent = session.Query<ActivityEvent>().Select(e => e.ActivityEventID).DefaultIfEmpty().Max();
+
+                Assert.True(handler.HandleError(context, new SamlCoreException("Sign-on failed", new Exception("Response rejected", new AuthServicesException("The signature is not valid")))));
+                Assert.True(handler.HandleError(context, new SamlCoreException("The identity provider is not known")));
+
+                var events = session.Query<ActivityEvent>().Where(e => e.ActivityEventID > lastEvent).OrderBy(e => e.ActivityEventID).ToList();
+                Assert.Equal(new[] { EventCategory.SAMLAuthenticationFailure, EventCategory.SAMLAuthenticationFailure }, events.Select(e => e.EventCategoryID));
+                Assert.All(events, e => Assert.Equal(new object[] { EventSourceType.User, "admin" }, new object[] { e.EventSourceTypeID, e.OperatorLogin }));
+                var messages = events.Select(e => session.Query<ActivityEventParameter>().Single(p => p.ActivityEventID == e.ActivityEventID && p.EventParameterTypeID == EventParameterType.Message).Value);
+                Assert.Equal(new[] { "The signature is not valid", "The identity provider is not known" }, messages);
+                var requestUIDs = session.Query<ActivityEventParameter>().Where(p => p.ActivityEventID > lastEvent && p.EventParameterTypeID == EventParameterType.RequestUID).Select(p => p.Value).Distinct();
+                Assert.Equal(new[] { RequestTracing.GetRequestUID(context) }, requestUIDs);
+            }
+        }
+
+        [Fact]
+        public void TheHardwareScanTargetsAreTheVisibleBeaconTargetsByName()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                var targets = new[] { new BeaconTarget { Name = "Scan Tests Servers", Visible = true }, new BeaconTarget { Name = "Scan Tests Hidden" }, new BeaconTarget { Name = "Scan Tests Desktops", Visible = true } };
+                foreach (BeaconTarget target in targets)
+                {
+                    session.Save(target);
+                }
+
+                var lookup = WebHost.Resolve<IMSettingsHardwareScanTargetsLookupStrategy>();
+
+                Assert.Equal(new object[] { targets[2].BeaconTargetID, targets[0].BeaconTargetID },
+                    lookup.Lookup(null).Where(e => e.Value.StartsWith("Scan Tests")).Select(e => e.Key));
+                Assert.True(lookup.SupportsContextFreeLookup);
             }
         }
 

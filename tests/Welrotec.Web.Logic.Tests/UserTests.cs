@@ -2,11 +2,13 @@ using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Data.ViewModels.Tenants;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels.Users;
 using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
+using Welrotec.Web.Logic.Services.Tenants;
 using Welrotec.Web.Logic.Services.Users;
 using Xunit;
 
@@ -103,6 +105,34 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { kept }, users.GetUserResponsibilityLicense(from).Select(l => l.SoftwareLicenseID));
                 Assert.Empty(users.GetComputers(from));
                 Assert.Empty(users.GetUserRelatedSoftwareLicense(from, null));
+            }
+        }
+
+        [Fact]
+        public void TheTenantIsFoundByHostAndOfferedToTheOperatorsThatMayWorkOnIt()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                ITenantService tenants = WebHost.Resolve<ITenantService>();
+                var dropDown = WebHost.Resolve<TenantSelectionValueRangeLookupStrategy>();
+                var before = dropDown.Lookup().Select(e => e.Value).ToList();
+                string readOnlyBefore = tenants.GetReadOnlyTenantUIDByCurrentOperator();
+
+                WebHost.Resolve<ILogic>().Security.CreateOperatorTenant(1, 1);
+
+                Assert.Equal(new[] { "Unauthorized tenants", "Welrotec" }, before);
+                Assert.Equal(new[] { "Authorized tenants", "Welrotec" }, dropDown.Lookup().Select(e => e.Value));
+                Assert.Equal("welrotec", (string)dropDown.Lookup(null).Last().Key);
+                Assert.Equal(new[] { null, "welrotec" }, new[] { readOnlyBefore, tenants.GetReadOnlyTenantUIDByCurrentOperator() });
+                Assert.False(tenants.IsMultiTenantEnabled());
+                Assert.Null(tenants.GetCurrentTenant().TenantUID);
+                Assert.Equal(1, tenants.GetCurrentTenantOrganizationID());
+                Assert.Same(DomainTenancyResult.NotPresent, tenants.GetTenantByHostname("localhost"));
+                // The broker's stand-in knows no tenant by its domain.
+                Assert.Same(DomainTenancyResult.TenantNotFound, tenants.GetTenantByHostname("acme.welrotec.example"));
+                Assert.Same(DomainTenancyResult.NotPresent, tenants.GetTenancyResultFor("welrotec"));
+                Assert.False(tenants.AllowAutomaticReadOnlyOperatorAccess("welrotec"));
+                Assert.NotNull(tenants.GetTenantSettings());
             }
         }
 

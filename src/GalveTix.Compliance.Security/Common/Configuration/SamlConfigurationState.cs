@@ -5,6 +5,8 @@ namespace GalveTix.Compliance.Security.Common.Configuration
     /// </summary>
     public enum SamlConfigurationState
     {
-        Disabled
+        Disabled,
+
+        Enabled
     }
 }
