@@ -107,6 +107,21 @@ namespace GalveTix.Compliance.Database.Impl.API
                         { "ScopeGroupIDSpecified", r.ScopeGroupID.HasValue }
                     }).ToList();
             });
+            // dbo.CreateOrUpdateAPIServiceAccountByComplianceOperatorID: the operator's web service account, made where it
+            // has none, takes the description (and the token where one is given), with who changed it, when.
+            XpoSession.RegisterProcedure("dbo.CreateOrUpdateAPIServiceAccountByComplianceOperatorID", (session, args) =>
+            {
+                int operatorID = Convert.ToInt32(args[0]);
+                session.EnsureObjectByKey<ComplianceOperator>(operatorID);
+                APIServiceAccount account = session.Query<APIServiceAccount>().FirstOrDefault(a => a.ComplianceOperatorID == operatorID)
+                    ?? new APIServiceAccount { ComplianceOperatorID = operatorID };
+                account.AccessToken = (string)args[1] ?? account.AccessToken;
+                account.Description = (string)args[2];
+                account.UpdatedUser = (string)args[3];
+                account.UpdatedDate = Convert.ToDateTime(args[4]);
+                session.Save(account);
+                return null;
+            });
             XpoSession.RegisterProcedure("dbo.RecordComplianceOperatorLogin", (session, args) =>
             {
                 ComplianceOperator oper = OperatorByLogin(session, (string)args[0]);
@@ -138,10 +153,12 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// The operators, each with its roles as "[1],[5]" (null where it has none).
+        /// The operators, each with its roles as "[1],[5]" (null where it has none) and the description and access count
+        /// of its web service account.
         /// </summary>
         private static IEnumerable<AccountListModel> AccountRows(XpoSession session)
         {
+            Dictionary<int, APIServiceAccount> serviceAccounts = session.Query<APIServiceAccount>().ToList().GroupBy(a => a.ComplianceOperatorID).ToDictionary(g => g.Key, g => g.First());
             ILookup<int, int> roles = session.Query<MemberEx>().Where(m => m.TargetTypeID == OperatorTargetTypeID)
                 .Join(session.Query<GroupEx>().Where(g => g.GroupTypeID == (int)EGroupType.Role), m => m.GroupID, g => g.GroupID, (m, g) => m)
                 .ToLookup(m => m.TargetID, m => m.GroupID);
@@ -156,6 +173,8 @@ namespace GalveTix.Compliance.Database.Impl.API
                 JobTitle = o.JobTitle,
                 Interactive = o.Interactive,
                 GlobalOperator = o.GlobalOperator,
+                Description = serviceAccounts.ContainsKey(o.ComplianceOperatorID) ? serviceAccounts[o.ComplianceOperatorID].Description : null,
+                AccessCount = serviceAccounts.ContainsKey(o.ComplianceOperatorID) ? serviceAccounts[o.ComplianceOperatorID].AccessCount : 0,
                 RoleIDs = roles[o.ComplianceOperatorID].Any() ? String.Join(",", roles[o.ComplianceOperatorID].OrderBy(id => id).Select(id => "[" + id + "]")) : null
             });
         }

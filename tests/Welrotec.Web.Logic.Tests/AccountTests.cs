@@ -30,6 +30,11 @@ namespace Welrotec.Web.Logic.Tests
                 IAccountsService accounts = WebHost.Resolve<ILogic>().Accounts;
                 int auditor = NewAccount(accounts, "accounttests.auditor", "Auditor");
                 int buyer = NewAccount(accounts, "accounttests.buyer", "Buyer");
+                AccountEditModel service = accounts.Create();
+                service.OperatorLogin = "accounttests.service";
+                service.Name = "Inventory feed";
+                service.Description = "Reads the inventory";
+                accounts.Save(service);
 
                 AccountEditModel loaded = accounts.Get(buyer);
                 loaded.JobTitle = "Chief buyer";
@@ -39,6 +44,9 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("Chief buyer", accounts.Get(buyer).JobTitle);
                 Assert.Contains(accounts.GetAccounts(), a => a.AccountID == auditor && !a.Enabled && a.Status == "Disabled");
                 Assert.Contains(accounts.GetNewAccounts(), a => a.AccountID == buyer && a.Enabled);
+                Assert.Equal("Reads the inventory", accounts.Get(service.AccountID).Description);
+                Assert.Contains(accounts.GetAccounts(null, false), a => a.AccountID == service.AccountID);
+                Assert.DoesNotContain(accounts.GetAccounts(null, false), a => a.AccountID == buyer);
                 var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
                 Assert.Equal(new[] { 1, 3, 5 }, session.Query<OperatorTaskTypeSetting>().Where(s => s.ComplianceOperatorID == buyer && s.Enabled).Select(s => s.ActivityTypeID).OrderBy(id => id));
             }
@@ -68,6 +76,7 @@ namespace Welrotec.Web.Logic.Tests
                 accounts.InitFnoodAccount("ACCT-20", null);
                 accounts.SyncFnoodAccount();
 
+                Assert.Equal(new[] { reader.AccountID }, accounts.GetAccounts(role.RoleID).Select(a => a.AccountID));
                 Assert.Equal(new int?[] { role.RoleID }, accounts.Get(reader.AccountID).Roles.Select(r => r.RoleID));
                 // The product's licence offers no access right, so the role's rights show none.
                 Assert.Empty(accounts.GetAccountAccessRights(reader.AccountID, new[] { role.RoleID }));
@@ -101,6 +110,8 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.True(security.AssignRole(first, roleGroup));
                 Assert.False(security.AssignRole(first, roleGroup));
                 Assert.True(security.EnableOperator(second, false));
+                Assert.True(security.AssignWebServiceRole(second));
+                Assert.Equal("Web Service", security.GetWebServiceRole().GroupCN);
                 Assert.NotNull(security.CreateOperatorTenant(first, 1));
                 Assert.True(security.TryRecordOperatorLogin("securitytests.one", signedIn));
                 Assert.True(security.TryRecordOperatorLogout("securitytests.one"));

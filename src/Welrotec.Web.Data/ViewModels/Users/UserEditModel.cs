@@ -28,12 +28,17 @@ namespace Welrotec.Web.Data.ViewModels.Users
             : this()
         {
             Ids = keys;
-            IsMultiEdit = keys.Length > 1;
         }
 
         public int[] Ids { get; set; }
 
-        public bool IsMultiEdit { get; set; }
+        /// <summary>
+        /// Whether the model edits several users together.
+        /// </summary>
+        public bool IsMultiEdit
+        {
+            get { return Ids != null && Ids.Length > 1; }
+        }
 
         public bool IsReadOnly { get; set; }
 
