@@ -8,6 +8,15 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class AssetType : DatabaseObject, INameIDInfoI18N
     {
+        public AssetType()
+        {
+        }
+
+        public AssetType(int assetTypeID)
+        {
+            AssetTypeID = assetTypeID;
+        }
+
         [Key(true)]
         public int AssetTypeID { get; set; }
 
@@ -16,9 +25,14 @@ namespace GalveTix.Compliance.Database.API
         public string DefaultValue { get; set; }
 
         /// <summary>
-        /// Whether assets of the type are managed: linked to the inventory of computers.
+        /// Whether assets of the type are managed: inventoried computers that are linked to their inventory.
         /// </summary>
         public bool ManagedType { get; set; }
+
+        /// <summary>
+        /// The type's bit, where managed types are combined into one value.
+        /// </summary>
+        public int BitwiseValue { get; set; }
 
         int INameIDInfoI18N.ID
         {

@@ -51,6 +51,10 @@ namespace GalveTix.Compliance.Database.API
 
         ComplianceComputerTable ComplianceComputer { get; }
 
+        AssetTable Asset { get; }
+
+        ComplianceHistoryTable ComplianceHistory { get; }
+
         ComplianceComputerTypeTable ComplianceComputerType { get; }
 
         CloudServiceProviderTable CloudServiceProvider { get; }
@@ -83,6 +87,11 @@ namespace GalveTix.Compliance.Database.API
         void Execute(string procedureName, params DatabaseParameter[] parameters);
 
         /// <summary>
+        /// Stores a row of any table.
+        /// </summary>
+        void Save(object row);
+
+        /// <summary>
         /// Begins a transaction on the layer's session.
         /// </summary>
         void BeginTransaction();
@@ -91,6 +100,11 @@ namespace GalveTix.Compliance.Database.API
         /// Commits the layer's transaction.
         /// </summary>
         void CommitTransaction();
+
+        /// <summary>
+        /// Begins a transaction that is rolled back at the end of the scope unless it was committed.
+        /// </summary>
+        GalveTix.Database.API.DatabaseTransactionScope DoTransaction();
 
         /// <summary>
         /// Rolls the layer's transaction back.
@@ -159,10 +173,65 @@ namespace GalveTix.Compliance.Database.API
 
         SiteTable Site { get; }
 
+        PaymentScheduleDetailTable PaymentScheduleDetail { get; }
+
+        AssetContractPaymentScheduleTable AssetContractPaymentSchedule { get; }
+
+        SoftwareLicenseContractPaymentScheduleTable SoftwareLicenseContractPaymentSchedule { get; }
+
+        ContractVendorTable ContractVendor { get; }
+
+        ContractUseRightTable ContractUseRight { get; }
+
+        ContractUseRightIBMTable ContractUseRightIBM { get; }
+
+        ContractStatusTable ContractStatus { get; }
+
+        ContractTypeInfoTable ContractTypeInfo { get; }
+
+        ComplianceResponsibilityTable ComplianceResponsibility { get; }
+
+        TaskExecutionStatusTable TaskExecutionStatus { get; }
+
+        ComplianceSettingTable ComplianceSetting { get; }
+
+        ComplianceConnectionTable ComplianceConnection { get; }
+
+        BatchProcessExecutionDataTable BatchProcessExecutionData { get; }
+
+        ComplianceConnectionParameterTable ComplianceConnectionParameter { get; }
+
+        DocumentHistoryTable DocumentHistory { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>
         XpoSession GetXpoSession();
+
+        PurchaseOrderTable PurchaseOrder { get; }
+
+        PurchaseOrderDetailTable PurchaseOrderDetail { get; }
+
+        PurchaseOrderDetailStatusTable PurchaseOrderDetailStatus { get; }
+
+        PurchaseOrderDetailTypeTable PurchaseOrderDetailType { get; }
+
+        EntitlementTransactionTable EntitlementTransaction { get; }
+
+        EntitlementTransactionOtherCandidateTable EntitlementTransactionOtherCandidate { get; }
+
+        EntitlementRecommendationTable EntitlementRecommendation { get; }
+
+        SoftwareSkuTable SoftwareSku { get; }
+
+        SoftwareLicenseTypeI18NTable SoftwareLicenseTypeI18N { get; }
+
+        ContractTable Contract { get; }
+
+        /// <summary>
+        /// The administration tables, such as the tenant settings.
+        /// </summary>
+        AdministrationTables Administration { get; }
 
         /// <summary>
         /// The session that this layer shares with its callers.

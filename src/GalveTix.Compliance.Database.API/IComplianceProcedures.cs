@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using GalveTix.Database.API;
 
@@ -8,6 +9,21 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public interface IComplianceProcedures
     {
+        /// <summary>
+        /// The beacon that ran a business import task execution.
+        /// </summary>
+        Beacon BeaconGetByBusinessImportExecutionStatusID(int taskExecutionStatusID);
+
+        /// <summary>
+        /// The latest execution of a batch process type that the operator requested; null where there is none.
+        /// </summary>
+        BatchProcessExecution GetMostRecentBatchProcessExecutionForOperatorLogin(string operatorLogin, int batchProcessTypeID);
+
+        /// <summary>
+        /// What a purchase order import that the operator ran in the period changed, and the alerts that it raised.
+        /// </summary>
+        PurchaseOrderImportSummary GetPurchaseOrderImportSummary(DateTime importStartTime, DateTime importEndTime, string operatorLogin);
+
         /// <summary>
         /// Removes the shutdown messages whose expiry date has passed and returns the others.
         /// </summary>
@@ -269,6 +285,148 @@ namespace GalveTix.Compliance.Database.API
         void ComplianceComputerChangeComputerTypeByComputerIDList(int[] complianceComputerIDs, int complianceComputerTypeID);
 
         VDICatalogCollection AccessedVDICatalogsGetByComplianceComputerID(int complianceComputerID);
+
+        /// <summary>
+        /// The assets covered by the contracts.
+        /// </summary>
+        AssetContractCollection AssetContractGetAllByManyContractID(int[] contractIDs);
+
+        /// <summary>
+        /// The payment schedules of the contracts that cover the assets.
+        /// </summary>
+        AssetContractPaymentScheduleCollection AssetContractPaymentScheduleGetAllByManyAssetID(int[] assetIDs);
+
+        /// <summary>
+        /// Takes the asset off the payment schedules of the contract.
+        /// </summary>
+        void AssetContractPaymentScheduleRemoveByAssetIDContractID(int assetID, int contractID);
+
+        /// <summary>
+        /// Takes the licence off the payment schedules of the contract.
+        /// </summary>
+        void SoftwareLicenseContractPaymentScheduleRemoveBySoftwareLicenseIDContractID(int softwareLicenseID, int contractID);
+
+        /// <summary>
+        /// Deletes the payment schedules with what is linked to them.
+        /// </summary>
+        void PaymentScheduleDeleteByManyPaymentScheduleID(int[] paymentScheduleIDs);
+
+        /// <summary>
+        /// Relates each purchase order line (the key) to the contract (the value).
+        /// </summary>
+        void PurchaseOrderDetailUpdateContract(Dictionary<int, int> contractIDsByPurchaseOrderDetailID);
+
+        /// <summary>
+        /// Unrelates each purchase order line (the key) from the contract (the value).
+        /// </summary>
+        void PurchaseOrderDetailRemoveContract(Dictionary<int, int> contractIDsByPurchaseOrderDetailID);
+
+        /// <summary>
+        /// dbo.PurchaseOrderDetailGetMany: the purchase order lines of the IDs.
+        /// </summary>
+        PurchaseOrderDetailCollection PurchaseOrderDetailGetMany(int[] purchaseOrderDetailIDs);
+
+        /// <summary>
+        /// dbo.PurchaseOrderGetMany: the purchase orders of the IDs.
+        /// </summary>
+        PurchaseOrderCollection PurchaseOrderGetMany(int[] purchaseOrderIDs);
+
+        /// <summary>
+        /// dbo.PurchaseOrderDetailDeleteMany: deletes the purchase order lines with their custom property values, alerts,
+        /// entitlement transactions and recommendations, and unlinks their assets; with <paramref name="deleteEmptyPurchaseOrders"/>
+        /// also the purchase orders left without lines.
+        /// </summary>
+        void PurchaseOrderDetailDeleteMany(int[] purchaseOrderDetailIDs, bool deleteEmptyPurchaseOrders);
+
+        /// <summary>
+        /// dbo.GetNextSequenceNumberForPurchaseOrderLine: the sequence number after the highest one of the order's lines.
+        /// </summary>
+        int GetNextSequenceNumberForPurchaseOrderLine(int purchaseOrderID);
+
+        /// <summary>
+        /// dbo.PurchaseOrderDetailAvailableEffectiveQuantity: the entitlements of the line (quantity times quantity per
+        /// unit) that no accepted transaction has given a licence yet.
+        /// </summary>
+        int PurchaseOrderDetailAvailableEffectiveQuantity(int purchaseOrderDetailID);
+
+        /// <summary>
+        /// dbo.GetAlertsByPurchaseOrderDetailIDs: the alerts about the purchase order lines.
+        /// </summary>
+        AlertInfoCollection GetAlertsByPurchaseOrderDetailIDs(int[] purchaseOrderDetailIDs);
+
+        /// <summary>
+        /// dbo.EntitlementTransactionGetManyByPurchaseOrderDetailID: the entitlement transactions of the lines; with
+        /// <paramref name="acceptedOnly"/> only the accepted ones.
+        /// </summary>
+        EntitlementTransactionCollection EntitlementTransactionGetManyByPurchaseOrderDetailID(int[] purchaseOrderDetailIDs, bool acceptedOnly);
+
+        /// <summary>
+        /// dbo.EntitlementTransactionGetAllByManyIDs: the entitlement transactions of the IDs.
+        /// </summary>
+        EntitlementTransactionCollection EntitlementTransactionGetAllByManyIDs(int[] entitlementTransactionIDs);
+
+        /// <summary>
+        /// dbo.SoftwareSkuGetAllByManyIDs: the SKUs of the IDs.
+        /// </summary>
+        SoftwareSkuCollection SoftwareSkuGetAllByManyIDs(int[] softwareSkuIDs);
+
+        /// <summary>
+        /// dbo.SoftwareLicenseGetAllByManySoftwareLicenseID: the licences of the IDs.
+        /// </summary>
+        SoftwareLicenseCollection SoftwareLicenseGetAllByManySoftwareLicenseID(int[] softwareLicenseIDs);
+
+        /// <summary>
+        /// dbo.SoftwareTitleLicenseGetByManySoftwareTitleIDs: the links of the titles to the licences that cover them.
+        /// </summary>
+        SoftwareTitleLicenseCollection SoftwareTitleLicenseGetByManySoftwareTitleIDs(int[] softwareTitleIDs);
+
+        /// <summary>
+        /// dbo.MSSelectPoolGetAllI18N: the Microsoft Select product pools.
+        /// </summary>
+        MSSelectPoolI18NCollection MSSelectPoolGetAllI18N();
+
+        /// <summary>
+        /// dbo.CurrencyRateInfoGetMany: the currency rates of the IDs.
+        /// </summary>
+        CurrencyRateInfoCollection CurrencyRateInfoGetMany(int[] currencyRateIDs, bool includeCurrency, bool includeInactive);
+
+        /// <summary>
+        /// dbo.ReCalculateSoftwareTitlesByUpDownGradeRights: the titles that the up- and downgrade rights of the licence
+        /// (the last argument) reach, with the reason.
+        /// </summary>
+        SoftwareTitleInfoWithReasonCollection ReCalculateSoftwareTitlesByUpDownGradeRights(int softwareTitleID, bool downgradeOnly, int? softwareTitleProductID,
+            bool includeVersions, bool includeEditions, int? versionID, bool greaterThanEqual, int? editionID, bool appTitle, string appVersion,
+            bool upgrade, bool downgrade, System.DateTime? maintenanceEndDate, bool maintenanceNotProvided, int? tenantID, int softwareLicenseID);
+
+        /// <summary>
+        /// Creates an asset of the type for each of the computers that is no asset's inventory yet, linked to it.
+        /// </summary>
+        void ComplianceComputerCreateAssetByComputerIDs(int[] complianceComputerIDs, int assetTypeID, string createdBy, string updatedBy);
+
+        /// <summary>
+        /// The asset rows with the IDs.
+        /// </summary>
+        AssetCollection AssetGetMany(int[] assetIDs);
+
+        /// <summary>
+        /// Links the asset to the purchase order lines.
+        /// </summary>
+        void AssetPurchaseOrderLinkAnAssetToManyPOLines(int assetID, int[] purchaseOrderDetailIDs);
+
+        /// <summary>
+        /// Unlinks the asset from the purchase order lines.
+        /// </summary>
+        void AssetPurchaseOrderUnlinkAnAssetFromManyPOLines(int assetID, int[] purchaseOrderDetailIDs);
+
+        /// <summary>
+        /// Sets the asset compliance status of the computer from the changes of its inventory that wait for approval.
+        /// </summary>
+        void AssetUpdateComplianceStatusForComputerID(int complianceComputerID);
+
+        /// <summary>
+        /// Accepts all the changes of the computer's inventory that wait for approval.
+        /// </summary>
+        void AssetAcceptAllChangesByComputerID(int complianceComputerID);
 
         /// <summary>
         /// Whether the database serves several tenants.

@@ -94,6 +94,8 @@ namespace Welrotec.Web.Logic
                 .InstancePerDependency()
                 .OnRelease(l => l.Dispose());
 
+            builder.Register(c => GalveTix.Compliance.Database.Impl.InventoryDatabaseFactory.Create()).As<IInventoryDatabaseSession>().InstancePerLifetimeScope();
+            builder.RegisterType<GalveTix.Compliance.Logic.Core.Impl.BeaconPolicyLogic>().As<GalveTix.Compliance.Logic.Core.Impl.IBeaconPolicyLogic>();
             builder.Register(c => Welrotec.BatchProcessing.Database.BatchProcessingDatabaseLayerFactory.Create())
                 .As<Welrotec.BatchProcessing.Database.API.IBatchProcessingDatabaseLayer>()
                 .InstancePerLifetimeScope()
@@ -135,7 +137,6 @@ namespace Welrotec.Web.Logic
                 .Where(t => t.IsClass && !t.IsAbstract && (t.IsAssignableTo<ICustomValueRangeLookupStrategy>() || t.IsAssignableTo<IStaticValueRangeLookupStrategy>() || t.IsAssignableTo<ICallbackControlLookupStrategy>()))
                 .AsSelf().AsImplementedInterfaces();
             builder.RegisterGeneric(typeof(Persistence.EnterpriseGroupPersistenceStrategy<>)).AsSelf();
-            builder.RegisterType<GalveTix.Compliance.Logic.Core.Impl.BeaconPolicyLogic>().As<GalveTix.Compliance.Logic.Core.Impl.IBeaconPolicyLogic>();
             builder.RegisterType<Extensions.SubDomainParser>().As<Extensions.ISubDomainParser>();
             builder.RegisterType<Services.Security.SamlActivityLoggerHandler>().As<Services.Security.ISamlErrorHandler>();
             builder.RegisterType<Services.Accounts.ApplicationConfigurationFlags>().As<Services.Accounts.IApplicationConfigurationFlags>();

@@ -31,6 +31,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 s_Created = true;
                 RegisterSettings();
                 RegisterVendors();
+                RegisterContracts();
                 RegisterEnterpriseGroups();
                 RegisterAccounts();
                 RegisterRoles();
@@ -40,9 +41,15 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterPointsRules();
                 RegisterApplicationEdit();
                 RegisterComputers();
+                RegisterComputerRelations();
                 RegisterApplications();
                 RegisterApplicationRelations();
                 RegisterSites();
+                RegisterDocuments();
+                RegisterPaymentSchedules();
+                RegisterDevices();
+                RegisterPurchases();
+                RegisterAssets();
                 RegisterUsers();
                 Seed(new XpoSession());
             }

@@ -32,9 +32,24 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            DocumentHistory = new DocumentHistoryTable(m_Session);
             Site = new SiteTable(m_Session);
             BeaconPolicy = new BeaconPolicyTable(m_Session);
             BeaconSiteSubnetMapping = new BeaconSiteSubnetMappingTable(m_Session);
+            SoftwareLicenseContractPaymentSchedule = new SoftwareLicenseContractPaymentScheduleTable(m_Session);
+            AssetContractPaymentSchedule = new AssetContractPaymentScheduleTable(m_Session);
+            PaymentScheduleDetail = new PaymentScheduleDetailTable(m_Session);
+            ComplianceResponsibility = new ComplianceResponsibilityTable(m_Session);
+            ContractTypeInfo = new ContractTypeInfoTable(m_Session);
+            ContractStatus = new ContractStatusTable(m_Session);
+            ContractUseRightIBM = new ContractUseRightIBMTable(m_Session);
+            ContractUseRight = new ContractUseRightTable(m_Session);
+            ContractVendor = new ContractVendorTable(m_Session);
+            ComplianceConnectionParameter = new ComplianceConnectionParameterTable(m_Session);
+            BatchProcessExecutionData = new BatchProcessExecutionDataTable(m_Session);
+            ComplianceConnection = new ComplianceConnectionTable(m_Session);
+            ComplianceSetting = new ComplianceSettingTable(m_Session);
+            TaskExecutionStatus = new TaskExecutionStatusTable(m_Session);
             SoftwareTitleAction = new SoftwareTitleActionInfoTable(m_Session);
             SoftwareTitleHierarchy = new SoftwareTitleHierarchyTable(m_Session);
             SoftwareTitleInstallerEvidence = new SoftwareTitleInstallerEvidenceTable(m_Session);
@@ -74,6 +89,8 @@ namespace GalveTix.Compliance.Database.Impl.API
             GroupEx = new GroupExTable(m_Session);
             BeaconTarget = new BeaconTargetTable(m_Session);
             ComplianceComputer = new ComplianceComputerTable(m_Session);
+            Asset = new AssetTable(m_Session);
+            ComplianceHistory = new ComplianceHistoryTable(m_Session);
             ComplianceComputerType = new ComplianceComputerTypeTable(m_Session);
             CloudServiceInstance = new CloudServiceInstanceTable(m_Session);
             ContainerImage = new ContainerImageTable(m_Session);
@@ -82,6 +99,17 @@ namespace GalveTix.Compliance.Database.Impl.API
             SAMLConfiguration = new SAMLConfigurationTable(m_Session);
             UIItemTargetSubType = new UIItemTargetSubTypeTable(m_Session);
             ResourceStringCultureType = new ResourceStringCultureTypeTable(m_Session);
+            PurchaseOrder = new PurchaseOrderTable(m_Session);
+            PurchaseOrderDetail = new PurchaseOrderDetailTable(m_Session);
+            PurchaseOrderDetailStatus = new PurchaseOrderDetailStatusTable(m_Session);
+            PurchaseOrderDetailType = new PurchaseOrderDetailTypeTable(m_Session);
+            EntitlementTransaction = new EntitlementTransactionTable(m_Session);
+            EntitlementTransactionOtherCandidate = new EntitlementTransactionOtherCandidateTable(m_Session);
+            EntitlementRecommendation = new EntitlementRecommendationTable(m_Session);
+            SoftwareSku = new SoftwareSkuTable(m_Session);
+            SoftwareLicenseTypeI18N = new SoftwareLicenseTypeI18NTable(m_Session);
+            Contract = new ContractTable(m_Session);
+            Administration = new AdministrationTables(m_Session);
         }
 
         public IComplianceProcedures Procedures { get; private set; }
@@ -110,11 +138,41 @@ namespace GalveTix.Compliance.Database.Impl.API
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
 
+        public DocumentHistoryTable DocumentHistory { get; private set; }
+
         public SiteTable Site { get; private set; }
 
         public BeaconPolicyTable BeaconPolicy { get; private set; }
 
         public BeaconSiteSubnetMappingTable BeaconSiteSubnetMapping { get; private set; }
+
+        public SoftwareLicenseContractPaymentScheduleTable SoftwareLicenseContractPaymentSchedule { get; private set; }
+
+        public AssetContractPaymentScheduleTable AssetContractPaymentSchedule { get; private set; }
+
+        public PaymentScheduleDetailTable PaymentScheduleDetail { get; private set; }
+
+        public ComplianceResponsibilityTable ComplianceResponsibility { get; private set; }
+
+        public ContractTypeInfoTable ContractTypeInfo { get; private set; }
+
+        public ContractStatusTable ContractStatus { get; private set; }
+
+        public ContractUseRightIBMTable ContractUseRightIBM { get; private set; }
+
+        public ContractUseRightTable ContractUseRight { get; private set; }
+
+        public ContractVendorTable ContractVendor { get; private set; }
+
+        public ComplianceConnectionParameterTable ComplianceConnectionParameter { get; private set; }
+
+        public BatchProcessExecutionDataTable BatchProcessExecutionData { get; private set; }
+
+        public ComplianceConnectionTable ComplianceConnection { get; private set; }
+
+        public ComplianceSettingTable ComplianceSetting { get; private set; }
+
+        public TaskExecutionStatusTable TaskExecutionStatus { get; private set; }
 
         public SoftwareTitleActionInfoTable SoftwareTitleAction { get; private set; }
 
@@ -164,6 +222,28 @@ namespace GalveTix.Compliance.Database.Impl.API
 
         public SoftwareLicenseTable SoftwareLicense { get; private set; }
 
+        public PurchaseOrderTable PurchaseOrder { get; private set; }
+
+        public PurchaseOrderDetailTable PurchaseOrderDetail { get; private set; }
+
+        public PurchaseOrderDetailStatusTable PurchaseOrderDetailStatus { get; private set; }
+
+        public PurchaseOrderDetailTypeTable PurchaseOrderDetailType { get; private set; }
+
+        public EntitlementTransactionTable EntitlementTransaction { get; private set; }
+
+        public EntitlementTransactionOtherCandidateTable EntitlementTransactionOtherCandidate { get; private set; }
+
+        public EntitlementRecommendationTable EntitlementRecommendation { get; private set; }
+
+        public SoftwareSkuTable SoftwareSku { get; private set; }
+
+        public SoftwareLicenseTypeI18NTable SoftwareLicenseTypeI18N { get; private set; }
+
+        public ContractTable Contract { get; private set; }
+
+        public AdministrationTables Administration { get; private set; }
+
         public PurchaseProgramTable PurchaseProgram { get; private set; }
 
         public InstanceUserTable InstanceUser { get; private set; }
@@ -193,6 +273,10 @@ namespace GalveTix.Compliance.Database.Impl.API
         public BeaconTargetTable BeaconTarget { get; private set; }
 
         public ComplianceComputerTable ComplianceComputer { get; private set; }
+
+        public AssetTable Asset { get; private set; }
+
+        public ComplianceHistoryTable ComplianceHistory { get; private set; }
 
         public ComplianceComputerTypeTable ComplianceComputerType { get; private set; }
 
@@ -233,6 +317,11 @@ namespace GalveTix.Compliance.Database.Impl.API
             m_Session.BeginTransaction();
         }
 
+        public void Save(object row)
+        {
+            m_Session.Save(row);
+        }
+
         public void CommitTransaction()
         {
             m_Session.CommitTransaction();
@@ -246,7 +335,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         public DatabaseTransactionScope DoTransaction()
         {
             m_Session.BeginTransaction();
-            return new DatabaseTransactionScope(m_Session.CommitTransaction, m_Session.RollbackTransaction);
+            return new DatabaseTransactionScope(m_Session.CommitTransaction, () => { if (m_Session.InTransaction) { m_Session.RollbackTransaction(); } });
         }
 
         public XpoSession GetXpoSession()

@@ -22,6 +22,7 @@ namespace GalveTix.Database.API
             Updated,
             Deleted,
             None = Unchanged,
+            Unmodified = Unchanged,
             New = Added,
             Add = Added,
             Inserted = Added,
@@ -30,7 +31,9 @@ namespace GalveTix.Database.API
             Update = Updated,
             ModifiedNotProcessed = Updated,
             Delete = Deleted,
-            Create = Added
+            Create = Added,
+            Changed = Updated,
+            Removed = Deleted
         }
 
         private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();

@@ -9,6 +9,11 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         ReadOnly,
 
+        /// <summary>
+        /// The object may be read: the same as <see cref="ReadOnly"/>.
+        /// </summary>
+        Read = ReadOnly,
+
         ReadWrite,
 
         /// <summary>
@@ -19,6 +24,8 @@ namespace GalveTix.Compliance.Logic.Core.API
         /// <summary>
         /// The object may be changed: the same as <see cref="ReadWrite"/>.
         /// </summary>
-        Edit = ReadWrite
+        Edit = ReadWrite,
+
+        Manage = ReadWrite
     }
 }

@@ -21,7 +21,16 @@ namespace GalveTix.Compliance.Logic.Core.API
             LicenseRelatedGroupAllocations,
             Application,
             ApplicationRelatedLicenses,
-            UserRelatedDocuments
+            UserRelatedDocuments,
+            Contract,
+            ContractRelatedAssets,
+            ContractRelatedDocuments,
+            ContractRelatedSoftwareLicenses,
+            ContractRelatedTermsAndConditions,
+            ContractRelatedUserResponsibility,
+            TermAndCondition,
+            Asset,
+            AssetRelatedDocuments
         }
     }
 }

@@ -15,6 +15,7 @@ namespace Welrotec.Web.Core.Models
         private readonly IQueryable<T> m_Query;
         private readonly string m_SearchText;
         private readonly IQueryable<T> m_Searched;
+        private string[] m_SearchProperties;
 
         public SearchQueryable(IQueryable<T> query, string searchText)
         {
@@ -40,6 +41,16 @@ namespace Welrotec.Web.Core.Models
         }
 
         /// <summary>
+        /// The rows of a query whose named text values contain the search text (all rows where it is empty).
+        /// </summary>
+        /// <param name="searchProperties">The names of the properties searched.</param>
+        public SearchQueryable(IQueryable<T> query, string searchText, params string[] searchProperties)
+            : this(query, searchText)
+        {
+            m_SearchProperties = searchProperties;
+        }
+
+        /// <summary>
         /// The rows of a query that is searched already (such as by the database's own search), as they are.
         /// </summary>
         /// <param name="searched">Whether the query has been searched: its rows are taken as they are either way.</param>
@@ -54,7 +65,9 @@ namespace Welrotec.Web.Core.Models
             {
                 return m_Query.GetEnumerator();
             }
-            var textProperties = typeof(T).GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanRead).ToList();
+            var textProperties = typeof(T).GetProperties()
+                .Where(p => p.PropertyType == typeof(string) && p.CanRead && (m_SearchProperties == null || m_SearchProperties.Contains(p.Name)))
+                .ToList();
             string searchText = m_SearchText.Trim();
             return m_Query.AsEnumerable()
                 .Where(row => textProperties.Any(p => ((string)p.GetValue(row) ?? String.Empty).IndexOf(searchText, StringComparison.CurrentCultureIgnoreCase) >= 0))

@@ -19,6 +19,12 @@ namespace Welrotec.Web.Logic.Persistence
     {
         private const int c_MaxPartDepth = 4;
 
+        /// <summary>
+        /// The flag that tells a model for several objects from one for a single object: it is set by the model,
+        /// not loaded from the objects, so consolidating the models leaves it alone.
+        /// </summary>
+        private const string c_MultiEditFlag = "IsMultiEdit";
+
         protected DynamicPersistenceStrategy(IComplianceDatabaseLayer databaseLayer)
             : base(databaseLayer)
         {
@@ -50,6 +56,15 @@ namespace Welrotec.Web.Logic.Persistence
 
         protected virtual void RefreshModelCore(TModel model)
         {
+        }
+
+        /// <summary>
+        /// A text of the model as the adapter takes it: in a single edit an empty text is no value; in a multi-edit
+        /// the text is taken as the consolidated model gives it.
+        /// </summary>
+        protected static string ProcessStringForMapping(bool isMultiEdit, string value)
+        {
+            return !isMultiEdit && String.IsNullOrEmpty(value) ? null : value;
         }
 
         /// <summary>
@@ -115,7 +130,7 @@ namespace Welrotec.Web.Logic.Persistence
             }
             foreach (PropertyInfo property in model.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0 || property.IsDefined(typeof(KeyAttribute), true))
+                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0 || property.IsDefined(typeof(KeyAttribute), true) || property.Name == c_MultiEditFlag)
                 {
                     continue;
                 }
@@ -168,6 +183,11 @@ namespace Welrotec.Web.Logic.Persistence
                     {
                         property.SetValue(single, property.GetValue(consolidated));
                     }
+                }
+                else if (property.PropertyType.IsGenericType && (property.PropertyType.GetGenericTypeDefinition() == typeof(ListChanges<>) || property.PropertyType.GetGenericTypeDefinition() == typeof(ListChanges<,>)))
+                {
+                    // The changes that the edit made to a related list apply to each of the objects edited together.
+                    property.SetValue(single, property.GetValue(consolidated));
                 }
                 else if (property.PropertyType.Namespace == consolidated.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
                 {
