@@ -1,7 +1,7 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
 // stubs/ComplianceDatabase): the views, table functions and stored procedures of users, their resources and
 // responsibilities (the computers assigned to them, the assets of those computers, the licences they manage and
-// the licences allocated to them), their handover to another user, and the tenants.
+// the licences allocated to them, the contracts they are responsible for), their handover to another user, and the tenants.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,6 +18,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         private const string c_ComputerKey = "C";
         private const string c_ManagedLicenseKey = "L";
         private const string c_AllocationKey = "A";
+        private const string c_ContractKey = "K";
 
         private static void RegisterUsers()
         {
@@ -63,6 +64,15 @@ namespace GalveTix.Compliance.Database.Impl.API
                 ComplianceUserID = l.ManagerID,
                 LicenseName = l.Name
             }));
+            // The contracts that users are responsible for.
+            XpoSession.RegisterView(session => session.Query<ComplianceResponsibility>().ToList()
+                .Join(session.Query<Contract>().ToList(), r => r.ContractID, c => c.ContractID, (r, c) => new UserContractsModel
+                {
+                    ContractID = c.ContractID,
+                    ComplianceUserID = r.ComplianceUserID,
+                    ContractNo = c.ContractNo,
+                    ContractName = c.ContractName
+                }));
             XpoSession.RegisterTableFunction("dbo.Grid_LicenseListModelByUserID", (session, args) =>
                 UserLicenses(session, args[0] == null ? (int?)null : Convert.ToInt32(args[0]), (ListChanges<string, UserLicensesConsumptionModel>)args[1]));
             XpoSession.RegisterTableFunction("dbo.TreeGrid_UserHandover", (session, args) => UserHandoverTree(session, Convert.ToInt32(args[1])));
@@ -188,7 +198,8 @@ namespace GalveTix.Compliance.Database.Impl.API
 
         /// <summary>
         /// dbo.TreeGrid_UserHandover: the user's resources and responsibilities that a handover can move, under
-        /// their kind: the computers assigned to the user, the licences it manages and the licences allocated to it.
+        /// their kind: the computers assigned to the user, the licences it manages, the licences allocated to it and the
+        /// contracts it is responsible for.
         /// The stand-in keeps no state of the grid's opened nodes, so the tree holds every row.
         /// </summary>
         private static IEnumerable<UserHandoverTreeListModel> UserHandoverTree(XpoSession session, int userID)
@@ -206,12 +217,17 @@ namespace GalveTix.Compliance.Database.Impl.API
                     Name = names.ContainsKey(a.SoftwareLicenseID) ? names[a.SoftwareLicenseID] : null,
                     Type = "LicenseAllocation"
                 }).ToList();
+            Dictionary<int, Contract> contracts = session.Query<Contract>().ToList().ToDictionary(c => c.ContractID);
+            var responsibilities = session.Query<ComplianceResponsibility>().Where(r => r.ComplianceUserID == userID).Select(r => r.ContractID).Distinct().ToList()
+                .Where(contracts.ContainsKey).Select(id => contracts[id]).OrderBy(c => c.ContractNo)
+                .Select(c => new UserHandoverTreeListModel { ID = c_ContractKey + "_" + c.ContractID, ParentID = c_ContractKey, Name = c.ContractNo, Type = "Contract" }).ToList();
             var rows = new List<UserHandoverTreeListModel>();
             foreach (var kind in new[]
             {
                 new { Key = c_ComputerKey, Name = "Computers", Children = computers },
                 new { Key = c_ManagedLicenseKey, Name = "Licenses", Children = managed },
-                new { Key = c_AllocationKey, Name = "License allocations", Children = allocations }
+                new { Key = c_AllocationKey, Name = "License allocations", Children = allocations },
+                new { Key = c_ContractKey, Name = "Contracts", Children = responsibilities }
             }.Where(k => k.Children.Any()))
             {
                 rows.Add(new UserHandoverTreeListModel { ID = kind.Key, Name = kind.Name, HasChildren = true, Type = kind.Name });
@@ -223,7 +239,8 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// <summary>
         /// dbo.HandoverResourceAndResponsibilities: the user's resources and responsibilities with the keys (separated
         /// by spaces, a kind's key standing for all of that kind) go to the other user, or are released where there is
-        /// none: a released computer has no assigned user, a released licence no manager, a released allocation goes.
+        /// none: a released computer has no assigned user, a released licence no manager, a released allocation or
+        /// responsibility for a contract goes.
         /// </summary>
         private static void HandoverResourceAndResponsibilities(XpoSession session, int fromUserID, string keys, int? toUserID)
         {
@@ -249,6 +266,18 @@ namespace GalveTix.Compliance.Database.Impl.API
                 else
                 {
                     session.Delete(allocation);
+                }
+            }
+            foreach (ComplianceResponsibility responsibility in session.Query<ComplianceResponsibility>().Where(r => r.ComplianceUserID == fromUserID).ToList().Where(r => chosen(c_ContractKey, r.ContractID)))
+            {
+                if (toUserID.HasValue)
+                {
+                    responsibility.ComplianceUserID = toUserID.Value;
+                    session.Save(responsibility);
+                }
+                else
+                {
+                    session.Delete(responsibility);
                 }
             }
         }

@@ -16,6 +16,8 @@ namespace Welrotec.Web.Logic.Tests
 {
     public class UserTests
     {
+        private static readonly string[] s_ContractRights = { "CMContracts_create", "CMContracts_modify" };
+
         [Fact]
         public void UsersAreCreatedLoadedUpdatedListedSearchedAndDeletedWithTheirHistory()
         {
@@ -51,13 +53,14 @@ namespace Welrotec.Web.Logic.Tests
         [Fact]
         public void AUsersRelatedListsAreAnsweredAndItsResourcesReleased()
         {
-            using (WebHost.BeginRequest("admin"))
+            using (WebHost.BeginRequest("admin", s_ContractRights))
             {
                 IUsersService users = WebHost.Resolve<ILogic>().Users;
                 int grace = NewUser(users, "Grace", "Listtests", null);
                 int[] licenses = { NewLicense("User Tests Managed One", grace), NewLicense("User Tests Managed Two", grace) };
                 int[] computers = { NewComputer("USERTESTS-PC1", grace, "User Tests Laptop"), NewComputer("USERTESTS-PC2", grace, null) };
                 Allocate(users, grace, licenses[0]);
+                int[] contracts = { NewContract("UT-2", grace), NewContract("UT-3", grace) };
                 var added = new ListChanges<string, UserLicensesConsumptionModel>();
                 added.Added.Add(new UserLicensesConsumptionModel { ID = "new1", SoftwareLicenseID = licenses[1], SoftwareLicenseAllocationStatus = 1 });
 
@@ -65,23 +68,25 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "User Tests Laptop" }, users.GetUserAsset(grace).Select(a => a.ShortDescription));
                 Assert.Equal(licenses, users.GetUserResponsibilityLicense(grace).Select(l => l.SoftwareLicenseID).OrderBy(id => id));
                 Assert.Equal(licenses, users.GetUserRelatedSoftwareLicense(grace, added).Select(l => l.SoftwareLicenseID).OrderBy(id => id));
+                Assert.Equal(contracts, users.GetUserContracts(grace).Select(c => c.ContractID).OrderBy(id => id));
                 Assert.True(users.GetHandoverInfo(grace).HasResposibilities);
                 Assert.Equal(new[] { "C", "C_" + computers[0], "C_" + computers[1], "L", "L_" + licenses[0], "L_" + licenses[1], "A" },
                     users.GetUserHandoverTree(grace).Take(7).Select(r => r.ID));
 
-                users.SaveUserHandover(new UserHandoverEditModel { UserId = grace, SelectedKeys = "C_" + computers[0] + ",L,A", HandoverAction = (int)UserHandoverModel.Action.Release });
+                users.SaveUserHandover(new UserHandoverEditModel { UserId = grace, SelectedKeys = "C_" + computers[0] + ",L,A,K_" + contracts[0], HandoverAction = (int)UserHandoverModel.Action.Release });
 
                 Assert.Equal(new[] { computers[1] }, users.GetComputers(grace).Select(c => c.ComplianceComputerID));
                 Assert.Empty(users.GetUserResponsibilityLicense(grace));
                 Assert.Empty(users.GetUserRelatedSoftwareLicense(grace, null));
-                Assert.Equal(new[] { "C", "C_" + computers[1] }, users.GetUserHandoverTree(grace).Select(r => r.ID));
+                Assert.Equal(new[] { contracts[1] }, users.GetUserContracts(grace).Select(c => c.ContractID));
+                Assert.Equal(new[] { "C", "C_" + computers[1], "K", "K_" + contracts[1] }, users.GetUserHandoverTree(grace).Select(r => r.ID));
             }
         }
 
         [Fact]
         public void AHandoverMovesTheRelatedRowsToTheOtherUser()
         {
-            using (WebHost.BeginRequest("admin"))
+            using (WebHost.BeginRequest("admin", s_ContractRights))
             {
                 IUsersService users = WebHost.Resolve<ILogic>().Users;
                 int from = NewUser(users, "Hedy", "Handovertests", null);
@@ -90,11 +95,12 @@ namespace Welrotec.Web.Logic.Tests
                 int kept = NewLicense("User Tests Kept", from);
                 int computer = NewComputer("USERTESTS-PC3", from, null);
                 Allocate(users, from, license);
+                int contract = NewContract("UT-1", from);
 
                 users.SaveUserHandover(new UserHandoverEditModel
                 {
                     UserId = from,
-                    SelectedKeys = "C,A,L_" + license,
+                    SelectedKeys = "C,A,K,L_" + license,
                     HandoverAction = (int)UserHandoverModel.Action.Transfer,
                     TransferredUserId = to
                 });
@@ -102,6 +108,8 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { computer }, users.GetComputers(to).Select(c => c.ComplianceComputerID));
                 Assert.Equal(new[] { license }, users.GetUserResponsibilityLicense(to).Select(l => l.SoftwareLicenseID));
                 Assert.Equal(new[] { license }, users.GetUserRelatedSoftwareLicense(to, null).Select(l => l.SoftwareLicenseID));
+                Assert.Equal(new[] { contract }, users.GetUserContracts(to).Select(c => c.ContractID));
+                Assert.Empty(users.GetUserContracts(from));
                 Assert.Equal(new[] { kept }, users.GetUserResponsibilityLicense(from).Select(l => l.SoftwareLicenseID));
                 Assert.Empty(users.GetComputers(from));
                 Assert.Empty(users.GetUserRelatedSoftwareLicense(from, null));
@@ -144,6 +152,19 @@ namespace Welrotec.Web.Logic.Tests
             UserEditModel user = users.GetUserForEdit(userID);
             user.AssociatedLicenses.Added.Add(new UserLicensesConsumptionModel { ID = "new" + licenseID, SoftwareLicenseID = licenseID, SoftwareLicenseAllocationStatus = 1 });
             users.SaveUser(user);
+        }
+
+        /// <summary>
+        /// A contract that the user is responsible for, saved through the contract service.
+        /// </summary>
+        private static int NewContract(string number, int responsibleUserID)
+        {
+            var contracts = WebHost.Resolve<ILogic>().Contract;
+            ContractEditModel contract = contracts.GetEmptyContractForEdit(ContractType.General);
+            contract.ContractNo = number;
+            contract.Responsibilities.Added.Add(new ContractResponsibilitesEditModel { ComplianceUserID = responsibleUserID });
+            contracts.SaveContract(contract);
+            return contract.ContractId;
         }
 
         private static int NewLicense(string name, int managerUserID)

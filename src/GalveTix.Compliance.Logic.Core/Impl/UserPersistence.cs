@@ -142,8 +142,8 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         }
 
         /// <summary>
-        /// Deletes the users with their custom property values; the computers and licence allocations that name
-        /// them lose them.
+        /// Deletes the users with their custom property values, licence allocations and contract responsibilities; the
+        /// computers, licences and users that name them as assigned user or manager lose them.
         /// </summary>
         public void ComplianceUserDeleteByUserIDs(params int[] userIDs)
         {
@@ -166,6 +166,14 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 {
                     m_Session.Delete(allocation);
                 }
+                foreach (SoftwareLicense license in m_Session.Query<SoftwareLicense>().Where(l => l.ManagerID == id).ToList())
+                {
+                    license.ManagerID = 0;
+                }
+                foreach (ComplianceResponsibility responsibility in m_Session.Query<ComplianceResponsibility>().Where(r => r.ComplianceUserID == id).ToList())
+                {
+                    m_Session.Delete(responsibility);
+                }
                 foreach (ComplianceUser managed in m_Session.Query<ComplianceUser>().Where(u => u.ManagerIDNullable == id).ToList())
                 {
                     managed.ManagerIDNullable = null;
@@ -177,12 +185,13 @@ namespace GalveTix.Compliance.Logic.Core.Impl
 
         /// <summary>
         /// Whether any of the users has resources or responsibilities (computers assigned to them, licences they manage,
-        /// licences allocated to them) that a handover can move.
+        /// licences allocated to them, contracts they are responsible for) that a handover can move.
         /// </summary>
         public bool CountResponsibilitiesAndResourcesByUserIDs(int[] userIDs)
         {
             return m_Session.Query<ComplianceComputer>().Any(c => c.AssignedUserIDNullable.HasValue && userIDs.Contains(c.AssignedUserIDNullable.Value))
                 || m_Session.Query<SoftwareLicense>().Any(l => l.ManagerID != 0 && userIDs.Contains(l.ManagerID))
+                || m_Session.Query<ComplianceResponsibility>().Any(r => userIDs.Contains(r.ComplianceUserID))
                 || m_Session.Query<SoftwareLicenseAllocation>().Any(a => a.ComplianceUserIDNullable.HasValue && userIDs.Contains(a.ComplianceUserIDNullable.Value));
         }
 
