@@ -6,6 +6,7 @@ using GalveTix.Compliance.Security.Sso;
 using Kentor.AuthServices.Exceptions;
 using Welrotec.Common.Logging.ActivityLogging;
 using Welrotec.Web.Core.Profiling;
+using Welrotec.Web.Logic.Services.Accounts;
 using Welrotec.Web.Logic.Services.IMSettings;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Security.Common.Configuration;
@@ -164,6 +165,19 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "The signature is not valid", "The identity provider is not known" }, messages);
                 var requestUIDs = session.Query<ActivityEventParameter>().Where(p => p.ActivityEventID > lastEvent && p.EventParameterTypeID == EventParameterType.RequestUID).Select(p => p.Value).Distinct();
                 Assert.Equal(new[] { RequestTracing.GetRequestUID(context) }, requestUIDs);
+            }
+        }
+
+        [Fact]
+        public void TheSamlAccountIDIsAnEmailAddressWhereTheTenantSettingAsksForIt()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                bool before = WebHost.Resolve<IApplicationConfigurationFlags>().RequireEmailIdForSAMLAccountId;
+                // No job of the program writes the setting (189): it is written to the store as the database's setup would.
+                WebHost.Resolve<IComplianceDatabaseLayer>().ComplianceTenantSetting.Save(new ComplianceTenantSetting(189) { SettingValue = "1" });
+
+                Assert.Equal(new[] { false, true }, new[] { before, WebHost.Resolve<IApplicationConfigurationFlags>().RequireEmailIdForSAMLAccountId });
             }
         }
 
