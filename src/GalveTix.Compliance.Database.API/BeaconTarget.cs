@@ -12,6 +12,9 @@ namespace GalveTix.Compliance.Database.API
         [Key(true)]
         public int BeaconTargetID { get; set; }
 
+        /// <summary>
+        /// The target's name, as the beacon and inventory settings pages show it.
+        /// </summary>
         public string Name { get; set; }
 
         public string Description { get; set; }
@@ -22,6 +25,9 @@ namespace GalveTix.Compliance.Database.API
 
         public bool Internal { get; set; }
 
+        /// <summary>
+        /// Whether the target is offered to operators.
+        /// </summary>
         public bool Visible { get; set; }
     }
 }

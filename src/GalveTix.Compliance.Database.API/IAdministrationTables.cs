@@ -6,5 +6,7 @@ namespace GalveTix.Compliance.Database.API
     public interface IAdministrationTables
     {
         CurrencyTable Currency { get; }
+
+        ComplianceTenantSettingTable ComplianceTenantSetting { get; }
     }
 }

@@ -48,6 +48,8 @@ namespace GalveTix.Compliance.Database.API
 
         GroupExTable GroupEx { get; }
 
+        BeaconTargetTable BeaconTarget { get; }
+
         ComplianceComputerTable ComplianceComputer { get; }
 
         AssetTable Asset { get; }
@@ -232,8 +234,6 @@ namespace GalveTix.Compliance.Database.API
         ComplianceConnectionParameterTable ComplianceConnectionParameter { get; }
 
         BeaconActivityStatusTable BeaconActivityStatus { get; }
-
-        BeaconTargetTable BeaconTarget { get; }
 
         BeaconPropertyValueTable BeaconPropertyValue { get; }
 

@@ -494,5 +494,10 @@ namespace GalveTix.Compliance.Database.API
         /// dbo.CurrencyOrSnapshotIsInUsed: whether a price holds a rate of the currency, or of the snapshot.
         /// </summary>
         bool CurrencyOrSnapshotIsInUsed(int? currencyID, int? snapshotID);
+
+        /// <summary>
+        /// Whether the database serves several tenants.
+        /// </summary>
+        bool IsMultiTenantEnabled();
     }
 }

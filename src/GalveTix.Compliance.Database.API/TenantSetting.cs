@@ -7,6 +7,8 @@ namespace GalveTix.Compliance.Database.API
     {
         public const int GalveTix_Tenant_Currency = 25;
 
+        public const int CloudPortal_ShareAnonymousData = 180;
+
         public const int GalveTix_Tenant_Timezone = 138;
 
         public const int GalveTix_Discovery_WebAPIRequestLimitPerUser = 190;
@@ -40,10 +42,5 @@ namespace GalveTix.Compliance.Database.API
         /// The time (UTC) from which the scheduler is to recalculate the entitlement recommendations of purchases; empty where none is due.
         /// </summary>
         public const int RecommendationsRecalculationDeadlineTime = 405;
-
-        /// <summary>
-        /// Whether the tenant shares anonymous usage data with the cloud portal.
-        /// </summary>
-        public const int CloudPortal_ShareAnonymousData = 407;
     }
 }

@@ -137,6 +137,9 @@ namespace Welrotec.Web.Logic
                 .Where(t => t.IsClass && !t.IsAbstract && (t.IsAssignableTo<ICustomValueRangeLookupStrategy>() || t.IsAssignableTo<IStaticValueRangeLookupStrategy>() || t.IsAssignableTo<ICallbackControlLookupStrategy>()))
                 .AsSelf().AsImplementedInterfaces();
             builder.RegisterGeneric(typeof(Persistence.EnterpriseGroupPersistenceStrategy<>)).AsSelf();
+            builder.RegisterType<Extensions.SubDomainParser>().As<Extensions.ISubDomainParser>();
+            builder.RegisterType<Services.Security.SamlActivityLoggerHandler>().As<Services.Security.ISamlErrorHandler>();
+            builder.RegisterType<Services.Accounts.ApplicationConfigurationFlags>().As<Services.Accounts.IApplicationConfigurationFlags>();
             builder.Register(c => HttpRuntime.Cache).As<System.Web.Caching.Cache>();
 
             // Automatically register Oracle Option services

@@ -309,7 +309,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private static void ImportUserAssignments(XpoSession session, List<Dictionary<string, string>> rows)
         {
-            Func<Dictionary<string, string>, string, int, int?> group = (row, column, groupTypeID) =>
+            Func<Dictionary<string, string>, string, int, string> group = (row, column, groupTypeID) =>
             {
                 string path;
                 if (!row.TryGetValue(column, out path) || path.Length == 0)
@@ -319,7 +319,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 GroupEx root = session.Query<GroupEx>().Single(g => g.GroupTypeID == groupTypeID && g.ParentGroupExID == null);
                 string fullPath = root.Path + ":" + path.Replace('\\', ':');
                 GroupEx found = session.Query<GroupEx>().FirstOrDefault(g => g.GroupTypeID == groupTypeID && String.Equals(g.Path, fullPath, StringComparison.OrdinalIgnoreCase));
-                return found == null ? (int?)null : found.GroupID;
+                return found == null ? null : found.GroupExID;
             };
             foreach (Dictionary<string, string> row in rows)
             {
@@ -332,9 +332,9 @@ namespace GalveTix.Compliance.Database.Impl.API
                 string text;
                 user.EmployeeNumber = row.TryGetValue("Employee number", out text) && text.Length > 0 ? text : user.EmployeeNumber;
                 user.Email = row.TryGetValue("Email", out text) && text.Length > 0 ? text : user.Email;
-                user.LocationID = group(row, "Location", (int)EGroupType.Location) ?? user.LocationID;
-                user.CostCenterID = group(row, "Cost Center", (int)EGroupType.CostCenter) ?? user.CostCenterID;
-                user.BusinessUnitID = group(row, "Corporate Unit", (int)EGroupType.CorporateUnit) ?? user.BusinessUnitID;
+                user.LocationIDNullable = group(row, "Location", (int)EGroupType.Location) ?? user.LocationIDNullable;
+                user.CostCenterIDNullable = group(row, "Cost Center", (int)EGroupType.CostCenter) ?? user.CostCenterIDNullable;
+                user.BusinessUnitIDNullable = group(row, "Corporate Unit", (int)EGroupType.CorporateUnit) ?? user.BusinessUnitIDNullable;
                 session.Save(user);
             }
         }

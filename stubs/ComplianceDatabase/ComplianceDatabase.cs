@@ -55,6 +55,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterDataInputs();
                 RegisterBeacons();
                 RegisterCurrencies();
+                RegisterUsers();
                 Seed(new XpoSession());
             }
         }

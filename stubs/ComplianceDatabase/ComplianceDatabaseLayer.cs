@@ -9,7 +9,7 @@ using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
-    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction, ILicensingTables, IDiscoveryTables, ICoreTables, IAdministrationTables
+    public class ComplianceDatabaseLayer : IComplianceDatabaseLayer, IDatabaseTransaction, ILicensingTables, IDiscoveryTables, ICoreTables, IAdministrationTables, GalveTix.Database.API.IDatabaseLayer
     {
         private readonly XpoSession m_Session = new XpoSession();
 
@@ -425,6 +425,11 @@ namespace GalveTix.Compliance.Database.Impl.API
         public XpoSession GetXpoSession()
         {
             return m_Session;
+        }
+
+        XpoSession GalveTix.Database.API.IDatabaseLayer.Session
+        {
+            get { return m_Session; }
         }
 
         public XpoSession Session

@@ -78,7 +78,7 @@ namespace Welrotec.Web.Logic.Tests
                 var users = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession().Query<ComplianceUser>()
                                    .Where(u => u.UserName.StartsWith("assign.")).OrderBy(u => u.UserName).ToList();
                 Assert.Equal(new[] { "E100", "E200" }, users.Select(u => u.EmployeeNumber));
-                Assert.All(users, u => Assert.Equal(leeds.GroupID, u.LocationID));
+                Assert.All(users, u => Assert.Equal(leeds.TreeKey, u.LocationIDNullable));
             }
         }
 

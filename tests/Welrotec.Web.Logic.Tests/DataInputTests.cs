@@ -33,7 +33,7 @@ namespace Welrotec.Web.Logic.Tests
                 session.Save(new ImportValidationIssue { ComplianceConnectionID = second.ComplianceConnectionID, Issue = "Computer without a name" });
                 var dataInputs = WebHost.Resolve<ILogic>().DataInputs;
 
-                var feeds = dataInputs.GetAllFeeds().Where(f => f.Name.StartsWith("Feed Tests")).ToList();
+                var feeds = dataInputs.GetAllFeeds().Where(f => f.Name != null && f.Name.StartsWith("Feed Tests")).ToList();
                 Assert.Equal(new[] { "Feed Tests SCCM 1", "Feed Tests IM", "Feed Tests SCCM 2" }, feeds.Select(f => f.Name));
                 Assert.Equal(new[] { true, false }, new[] { feeds[0].CanDelete, feeds[1].CanDelete });
                 Assert.Equal("Feed Tests Beacon", dataInputs.GetConnectionNameModel(second.ComplianceConnectionID).BeaconName);

@@ -21,6 +21,11 @@ namespace GalveTix.Compliance.Logic.Core.API
         /// </summary>
         Write = ReadWrite,
 
+        /// <summary>
+        /// The object may be changed: the same as <see cref="ReadWrite"/>.
+        /// </summary>
+        Edit = ReadWrite,
+
         Manage = ReadWrite
     }
 }

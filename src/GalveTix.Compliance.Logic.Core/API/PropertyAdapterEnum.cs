@@ -21,6 +21,7 @@ namespace GalveTix.Compliance.Logic.Core.API
             LicenseRelatedGroupAllocations,
             Application,
             ApplicationRelatedLicenses,
+            UserRelatedDocuments,
             Contract,
             ContractRelatedAssets,
             ContractRelatedDocuments,
