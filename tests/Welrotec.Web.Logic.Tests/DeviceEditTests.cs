@@ -38,7 +38,7 @@ namespace Welrotec.Web.Logic.Tests
                 devices.SaveDevice(unidentified);
 
                 var beacon = new GalveTix.Compliance.Database.API.Beacon { BeaconUID = Guid.NewGuid(), BeaconName = "Device Tests Beacon" };
-                var rule = new BeaconRule { RuleName = "Device Tests Rule" };
+                var rule = new BeaconRule { RuleName = "Device Tests Rule", Internal = true };
                 session.Save(beacon);
                 session.Save(rule);
                 session.Save(new DiscoveredDeviceTaskStatus { DeviceID = inSite.DeviceID, TaskTypeID = 4, Success = true, StartDateTime = new DateTime(2026, 3, 1), BeaconUIDNullable = beacon.BeaconUID, BeaconRuleIDNullable = rule.BeaconRuleID });
