@@ -70,7 +70,7 @@ namespace Welrotec.Web.Logic.Services.Beacons
         /// <returns>The list of beacons</returns>
         public IEnumerable<BeaconListModel> GetBeacons()
         {
-            var beacons = Session.Query<BeaconListModel>().ToList();
+            var beacons = Session.Query<BeaconListModel>();
             foreach (var b in beacons)
             {
                 b.PolicyStatus = m_persistence.BeaconPolicyStatusGet(b.CurrentPolicyRevisionNo,b.LastKnownActivityTime);
@@ -321,7 +321,7 @@ namespace Welrotec.Web.Logic.Services.Beacons
         public void DisableSubnets(IEnumerable<int> subnetIds)
         {
             if (!subnetIds.Any()) { return; }
-            var subnetsToDisable = m_SitesService.GetSubnetsbySubnetIds(subnetIds).ToList();
+            var subnetsToDisable = m_SitesService.GetSubnetsbySubnetIds(subnetIds);
             if (subnetsToDisable.Count() != subnetIds.Count())
             {
                 throw new Exception("One or more selected subnets no longer exist in the system.");
