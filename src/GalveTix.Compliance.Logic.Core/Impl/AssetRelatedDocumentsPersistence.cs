@@ -1,22 +1,16 @@
-using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
-using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Logic.Core.Impl
 {
     /// <summary>
     /// Loads and saves the documents attached to assets.
     /// </summary>
-    public class AssetRelatedDocumentsPersistence
+    public class AssetRelatedDocumentsPersistence : RelatedDocumentsPersistence
     {
-        private readonly XpoSession m_Session;
-        private readonly ComplianceHistoryWriter m_History;
-
         public AssetRelatedDocumentsPersistence(IComplianceDatabaseLayer databaseLayer)
+            : base(databaseLayer, "Asset", "AssetID")
         {
-            m_Session = databaseLayer.GetXpoSession();
-            m_History = new ComplianceHistoryWriter(m_Session, "Asset");
         }
 
         /// <summary>
@@ -25,18 +19,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         public AssetRelatedDocumentsPropertyAdapter GetRelatedDocuments(int[] assetIDs)
         {
             var adapter = new AssetRelatedDocumentsPropertyAdapter(assetIDs);
-            foreach (Document document in m_Session.Query<Document>().Where(d => assetIDs.Contains(d.AssetID)).OrderBy(d => d.DocumentID))
-            {
-                adapter.RelatedDocuments.Add(new DocumentInfo
-                {
-                    DocumentID = document.DocumentID,
-                    AssetID = document.AssetID,
-                    DocumentTypeID = document.DocumentTypeID,
-                    DocumentName = document.DocumentName,
-                    DocumentDescription = document.DocumentDescription,
-                    UserName = document.UserName
-                });
-            }
+            LoadDocuments(adapter.RelatedDocuments, assetIDs);
             return adapter;
         }
 
@@ -45,34 +28,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         /// </summary>
         public void SaveRelatedDocuments(AssetRelatedDocumentsPropertyAdapter adapter, int assetID)
         {
-            foreach (DocumentInfo info in adapter.RelatedDocuments)
-            {
-                Document stored = info.DocumentID > 0 ? m_Session.GetObjectByKey<Document>(info.DocumentID) : null;
-                if (LicenseAdapterPersistence.IsDeleted(info))
-                {
-                    if (stored != null && stored.AssetID == assetID)
-                    {
-                        m_Session.Delete(stored);
-                        m_History.Write(assetID, "Updated", "Document", stored.DocumentName, null);
-                    }
-                    continue;
-                }
-                if (stored != null)
-                {
-                    continue;
-                }
-                var document = new Document
-                {
-                    AssetID = assetID,
-                    DocumentTypeID = info.DocumentTypeID,
-                    DocumentName = info.DocumentName,
-                    DocumentDescription = info.DocumentDescription,
-                    UserName = info.UserName ?? ComplianceHistoryWriter.OperatorLogin
-                };
-                m_Session.Save(document);
-                info.DocumentID = document.DocumentID;
-                m_History.Write(assetID, "Updated", "Document", null, document.DocumentName);
-            }
+            SaveDocuments(adapter.RelatedDocuments, assetID);
         }
     }
 }
