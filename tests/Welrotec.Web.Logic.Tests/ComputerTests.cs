@@ -36,6 +36,8 @@ namespace Welrotec.Web.Logic.Tests
 
                 strategy.Delete(second.ComplianceComputerID);
                 Assert.Null(session.GetObjectByKey<ComplianceComputer>(second.ComplianceComputerID));
+                WebHost.Resolve<ILogic>().Computers.DeleteComputers(new[] { first.ComplianceComputerID });
+                Assert.Null(session.GetObjectByKey<ComplianceComputer>(first.ComplianceComputerID));
             }
         }
 

@@ -114,8 +114,8 @@ namespace Welrotec.Web.Logic.Tests
             using (WebHost.BeginRequest("admin"))
             {
                 var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
-                var windows = new AvailablePackage { FullName = "agents/14.2/managesoft.msi", Version = "14.2", Build = "1180", WebUIRelativeURL = "Download/Agents/managesoft.msi" };
-                var linux = new AvailablePackage { FullName = "agents/14.2/managesoft.rpm", Version = "14.2", WebUIRelativeURL = "Download/Agents/managesoft.rpm" };
+                var windows = new AvailablePackage { AvailablePackageTypeID = (int)AvailablePackageType.Agent, FullName = "agents/14.2/managesoft.msi", Version = "14.2", Build = "1180", WebUIRelativeURL = "Download/Agents/managesoft.msi" };
+                var linux = new AvailablePackage { AvailablePackageTypeID = (int)AvailablePackageType.Agent, FullName = "agents/14.2/managesoft.rpm", Version = "14.2", WebUIRelativeURL = "Download/Agents/managesoft.rpm" };
                 session.Save(windows);
                 session.Save(linux);
                 var dataInputs = WebHost.Resolve<ILogic>().DataInputs;
@@ -128,6 +128,9 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new KeyValuePair<object, string>(SpreadsheetFileFormat.CSV, "Comma-separated values (.csv)"), entries.First());
                 Assert.Equal(entries.Select(e => e.Value).OrderBy(v => v, StringComparer.CurrentCulture), entries.Select(e => e.Value));
                 Assert.DoesNotContain(entries, e => (SpreadsheetFileFormat)e.Key == SpreadsheetFileFormat.Unknown);
+                Assert.Equal(new object[] { windows.AvailablePackageID, linux.AvailablePackageID }, DownloadLookup("DownloadManualAgentRangeLookupStrategy").Lookup()
+                    .Where(a => a.Value.StartsWith("14.2")).Select(a => a.Key));
+                Assert.Equal(-1, DownloadLookup("DownloadBeaconVersionsRangeLookupStrategy").Lookup().First().Key);
             }
         }
 
@@ -196,6 +199,11 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.False(batchProcesses.HasPendingProcessExecution(39));
                 Assert.Equal(first.BatchProcessExecutionID, batchProcesses.GetMostRecentCompletedBatchProcessExecution(39).BatchProcessExecutionID);
             }
+        }
+
+        private static ICustomValueRangeLookupStrategy DownloadLookup(string name)
+        {
+            return (ICustomValueRangeLookupStrategy)DependencyResolver.Current.GetService(typeof(DataInputsService).Assembly.GetType("Welrotec.Web.Logic.Services.DataInputs." + name, true));
         }
     }
 }
