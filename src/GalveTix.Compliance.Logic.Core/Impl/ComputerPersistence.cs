@@ -196,12 +196,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         /// </summary>
         private static ComplianceComputer Copy(ComplianceComputer computer)
         {
-            var copy = new ComplianceComputer();
-            foreach (var property in typeof(ComplianceComputer).GetProperties().Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
-            {
-                property.SetValue(copy, property.GetValue(computer));
-            }
-            return copy;
+            return RowCopy.Of(computer);
         }
 
         private ComputerPropertyAdapter Adapter(ComplianceComputer computer)

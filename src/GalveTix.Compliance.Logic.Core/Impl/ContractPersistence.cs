@@ -439,14 +439,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         /// </summary>
         private static Contract Copy(Contract contract)
         {
-            var copy = new Contract();
-            foreach (PropertyInfo property in typeof(Contract).GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)
-                .Where(p => typeof(Contract).GetProperty(p.Name + "Nullable") == null && !(p.Name.StartsWith("Is", StringComparison.Ordinal) && p.Name.EndsWith("Null", StringComparison.Ordinal))))
-            {
-                property.SetValue(copy, property.GetValue(contract));
-            }
-            return copy;
+            return RowCopy.Of(contract, p => typeof(Contract).GetProperty(p.Name + "Nullable") == null && !(p.Name.StartsWith("Is", StringComparison.Ordinal) && p.Name.EndsWith("Null", StringComparison.Ordinal)));
         }
     }
 }

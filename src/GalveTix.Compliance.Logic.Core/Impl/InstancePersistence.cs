@@ -141,12 +141,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         /// </summary>
         private static Instance Copy(Instance instance)
         {
-            var copy = new Instance();
-            foreach (var property in typeof(Instance).GetProperties().Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
-            {
-                property.SetValue(copy, property.GetValue(instance));
-            }
-            return copy;
+            return RowCopy.Of(instance);
         }
 
         private InstancePropertyAdapter Adapter(Instance instance)

@@ -168,13 +168,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         /// </summary>
         private static PurchaseOrderDetail Copy(PurchaseOrderDetail stored)
         {
-            var copy = new PurchaseOrderDetail();
-            foreach (System.Reflection.PropertyInfo property in typeof(PurchaseOrderDetail).GetProperties()
-                .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && p.DeclaringType == typeof(PurchaseOrderDetail)))
-            {
-                property.SetValue(copy, property.GetValue(stored));
-            }
-            return copy;
+            return RowCopy.Of(stored, p => p.DeclaringType == typeof(PurchaseOrderDetail));
         }
 
         private static object ColumnValue(PurchaseOrderDetail detail, string column)

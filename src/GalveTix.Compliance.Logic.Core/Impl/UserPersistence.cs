@@ -210,12 +210,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         /// </summary>
         private static ComplianceUser Copy(ComplianceUser user)
         {
-            var copy = new ComplianceUser();
-            foreach (var property in typeof(ComplianceUser).GetProperties().Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
-            {
-                property.SetValue(copy, property.GetValue(user));
-            }
-            return copy;
+            return RowCopy.Of(user);
         }
 
         private UserPropertyAdapter Adapter(ComplianceUser user)

@@ -1,0 +1,26 @@
+using System;
+using System.Linq;
+using System.Reflection;
+
+namespace GalveTix.Compliance.Logic.Core.Impl
+{
+    /// <summary>
+    /// Working copies of stored rows, which an edit changes before a save takes them.
+    /// </summary>
+    internal static class RowCopy
+    {
+        /// <summary>
+        /// A copy of the row's readable and writable properties, of those that the filter takes where one is given.
+        /// </summary>
+        public static T Of<T>(T row, Func<PropertyInfo, bool> include = null) where T : new()
+        {
+            var copy = new T();
+            foreach (PropertyInfo property in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && (include == null || include(p))))
+            {
+                property.SetValue(copy, property.GetValue(row));
+            }
+            return copy;
+        }
+    }
+}
