@@ -45,7 +45,16 @@ namespace Welrotec.Web.Core.Caching
             Flags = flags;
         }
 
+        /// <param name="variance">What the cached results vary by.</param>
+        public CacheAttribute(CacheScope scope, int durationSeconds, CacheVariance variance)
+            : this(scope, durationSeconds, (string)null)
+        {
+            Variance = variance;
+        }
+
         public CacheScope Scope { get; private set; }
+
+        public CacheVariance Variance { get; private set; }
 
         public int DurationSeconds { get; private set; }
 

@@ -2,7 +2,6 @@ using Autofac;
 using Welrotec.Web.Data.ViewModels.Containers;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
-using Welrotec.Web.Core.Facets;
 using Welrotec.Web.Core.Persistence;
 using Welrotec.Web.Logic.Helpers;
 using GalveTix.Compliance.Database.API;

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalveTix.Common.Util;
 using GalveTix.Compliance.Common;
-using GalveTix.Compliance.Common.Auditing;
-using GalveTix.Compliance.Data.Impl;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.Impl;
 using Welrotec.LicenseManagement;

@@ -6,6 +6,7 @@ using System.Web.Mvc;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
 using GalveTix.Compliance.Database.API;
+using Welrotec.Web.Data.ViewModels;
 
 namespace Welrotec.Web.Logic.Services.TaskExecutionStatus
 {
