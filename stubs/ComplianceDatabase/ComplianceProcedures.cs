@@ -46,7 +46,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         public byte[] GetLogFileByTaskExecutionStep(bool isTask, int taskStepID)
         {
-            throw new NotSupportedException("dbo.GetLogFileByTaskExecutionStep");
+            return ComplianceDatabase.GetLogFileByTaskExecutionStep(m_Layer.GetXpoSession(), isTask, taskStepID);
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace Welrotec.Web.Data.ViewModels
     {
         public int SoftwareUsageID { get; set; }
 
-        public string ComputerName { get; set; }
+        public int ComputerID { get; set; }
 
         public string UserName { get; set; }
 
