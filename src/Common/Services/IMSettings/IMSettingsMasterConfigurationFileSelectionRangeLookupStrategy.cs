@@ -1,3 +1,4 @@
+using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
 using GalveTix.Compliance.Database.API;
 using System;

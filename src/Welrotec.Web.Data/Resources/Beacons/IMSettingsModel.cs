@@ -19,5 +19,10 @@ namespace Welrotec.Web.Data.Resources.Beacons
         {
             get { return "{0} - {1}"; }
         }
+
+        public static string LatestAgentUpgrageVersionFormatString
+        {
+            get { return "Latest version ({0})"; }
+        }
     }
 }

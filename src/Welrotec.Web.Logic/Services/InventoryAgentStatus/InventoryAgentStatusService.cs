@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DevExpress.Xpo;
 using Welrotec.Web.Core;
-using Welrotec.Web.Data.QueryObjects;
 using Welrotec.Web.Data.ViewModels;
-using Welrotec.Web.Logic.Services.Queries;
 using Welrotec.Xpo;
 using GalveTix.Compliance.Database.API;
 

@@ -1,5 +1,5 @@
+using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
-using Welrotec.Web.Core.Resources;
 using Welrotec.Web.Data.ViewModels.Beacons.IMSettings;
 using System.Collections.Generic;
 using System.Web.Mvc;
