@@ -54,6 +54,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterEvidence();
                 RegisterDataInputs();
                 RegisterBeacons();
+                RegisterIMSettings();
                 RegisterCurrencies();
                 RegisterUsers();
                 Seed(new XpoSession());
