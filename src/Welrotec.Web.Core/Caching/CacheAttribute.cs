@@ -45,6 +45,13 @@ namespace Welrotec.Web.Core.Caching
             Flags = flags;
         }
 
+        /// <param name="cachedName">The name under which the results are kept, so that methods sharing it are invalidated together.</param>
+        public CacheAttribute(CacheScope scope, int durationInSeconds, CacheFlags cacheFlags = CacheFlags.None, string cachedName = null)
+            : this(scope, durationInSeconds, cachedName)
+        {
+            Flags = cacheFlags;
+        }
+
         public CacheScope Scope { get; private set; }
 
         public int DurationSeconds { get; private set; }
