@@ -203,6 +203,18 @@ namespace GalveTix.Compliance.Database.API
 
         PaymentScheduleDetailTable PaymentScheduleDetail { get; }
 
+        ComplianceOperatorDashboardTable ComplianceOperatorDashboard { get; }
+
+        ComplianceOperatorDashboardWidgetTable ComplianceOperatorDashboardWidget { get; }
+
+        ComplianceOperatorDashboardViewTable ComplianceOperatorDashboardView { get; }
+
+        DashboardTemplateTable DashboardTemplate { get; }
+
+        DashboardTemplateWidgetTable DashboardTemplateWidget { get; }
+
+        DashboardWidgetTable DashboardWidget { get; }
+
         AssetContractPaymentScheduleTable AssetContractPaymentSchedule { get; }
 
         SoftwareLicenseContractPaymentScheduleTable SoftwareLicenseContractPaymentSchedule { get; }

@@ -16,6 +16,17 @@ namespace Welrotec.Web.Core
         }
 
         /// <summary>
+        /// Whether the operator may use the controller action, written "Controller/Action" (a leading "/" and a
+        /// query are ignored): the right "Controller_Action". An HTTP GET of the action needs the same right.
+        /// </summary>
+        public static bool HasAccessToAction(string action, bool isHttpGet)
+        {
+            string path = action.Split('?')[0].Trim('/');
+            int slash = path.LastIndexOf('/');
+            return slash > 0 && HasAccess(path.Substring(0, slash).Replace('/', '_'), path.Substring(slash + 1));
+        }
+
+        /// <summary>
         /// Whether the installed licence makes the term, such as "FNMS full product", available.
         /// </summary>
         public static bool CheckLicenseTerm(string termName)

@@ -113,7 +113,10 @@ namespace GalveTix.Compliance.Database.Impl.API
                 ContractType = types.ContainsKey(c.ContractTypeID) ? types[c.ContractTypeID] : null,
                 VendorName = c.VendorID.HasValue && vendors.ContainsKey(c.VendorID.Value) ? vendors[c.VendorID.Value] : null,
                 StartDate = c.StartDate,
-                EndDate = c.EndDate
+                EndDate = c.EndDate,
+                ContractExpiryThreshold = c.EndDate.HasValue ? (c.EndDate.Value.Date - DateTime.Today).Days : (int?)null,
+                ContractRenewalThreshold = c.RenewalDate.HasValue ? (c.RenewalDate.Value.Date - DateTime.Today).Days : (int?)null,
+                ContractReviewThreshold = c.PreExpiryDate.HasValue ? (c.PreExpiryDate.Value.Date - DateTime.Today).Days : (int?)null
             });
         }
 

@@ -56,6 +56,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterBeacons();
                 RegisterCurrencies();
                 RegisterUsers();
+                RegisterManagement();
                 Seed(new XpoSession());
             }
         }

@@ -50,6 +50,12 @@ namespace GalveTix.Compliance.Database.Impl.API
             BeaconPolicy = new BeaconPolicyTable(m_Session);
             BeaconSiteSubnetMapping = new BeaconSiteSubnetMappingTable(m_Session);
             SoftwareLicenseContractPaymentSchedule = new SoftwareLicenseContractPaymentScheduleTable(m_Session);
+            ComplianceOperatorDashboard = new ComplianceOperatorDashboardTable(m_Session);
+            ComplianceOperatorDashboardWidget = new ComplianceOperatorDashboardWidgetTable(m_Session);
+            ComplianceOperatorDashboardView = new ComplianceOperatorDashboardViewTable(m_Session);
+            DashboardTemplate = new DashboardTemplateTable(m_Session);
+            DashboardTemplateWidget = new DashboardTemplateWidgetTable(m_Session);
+            DashboardWidget = new DashboardWidgetTable(m_Session);
             AssetContractPaymentSchedule = new AssetContractPaymentScheduleTable(m_Session);
             PaymentScheduleDetail = new PaymentScheduleDetailTable(m_Session);
             ComplianceResponsibility = new ComplianceResponsibilityTable(m_Session);
@@ -194,6 +200,18 @@ namespace GalveTix.Compliance.Database.Impl.API
         public BeaconSiteSubnetMappingTable BeaconSiteSubnetMapping { get; private set; }
 
         public SoftwareLicenseContractPaymentScheduleTable SoftwareLicenseContractPaymentSchedule { get; private set; }
+
+        public ComplianceOperatorDashboardTable ComplianceOperatorDashboard { get; private set; }
+
+        public ComplianceOperatorDashboardWidgetTable ComplianceOperatorDashboardWidget { get; private set; }
+
+        public ComplianceOperatorDashboardViewTable ComplianceOperatorDashboardView { get; private set; }
+
+        public DashboardTemplateTable DashboardTemplate { get; private set; }
+
+        public DashboardTemplateWidgetTable DashboardTemplateWidget { get; private set; }
+
+        public DashboardWidgetTable DashboardWidget { get; private set; }
 
         public AssetContractPaymentScheduleTable AssetContractPaymentSchedule { get; private set; }
 

@@ -5,7 +5,9 @@ using System.Web.Mvc;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Example;
+using Welrotec.Web.Logic.Services;
 using Welrotec.Web.Logic.Services.FNMEA;
+using Welrotec.Web.Logic.Services.Management;
 using Welrotec.Web.Logic.Services.Reports;
 using Xunit;
 
@@ -13,6 +15,60 @@ namespace Welrotec.Web.Logic.Tests
 {
     public class ManagementTests
     {
+        [Fact]
+        public void DashboardWidgetsAndTemplatesAreSavedAndRead()
+        {
+            using (WebHost.BeginRequest("admin", "Management_LicenseCompliance", "Management_ContractExpire"))
+            {
+                IManagementService management = WebHost.Resolve<ILogic>().ManagementDashboard;
+                management.GetDashboardInfo();
+                management.AddComplianceOperatorWidgets(new[] { 1, 3 });
+
+                DashboardModel dashboard = management.GetDashboardInfo();
+                Assert.Equal(new[] { "Management/LicenseCompliance", "Management/ContractExpire" }, dashboard.Widgets.Take(2).Select(w => w.Action));
+                Assert.Equal(2, dashboard.Widgets[0].ColumnSpan);
+
+                management.CreateDashboardTemplateFromCurrentOperatorDashboard("Managers " + Guid.NewGuid());
+                dashboard = management.GetDashboardInfo();
+                int templateID = dashboard.AvailableDashboardTemplates.ValueRange.Single(t => t.Value == dashboard.OperatorDashboardInfo.DashboardTemplateName).Key;
+                Assert.False(dashboard.OperatorDashboardInfo.IsModified);
+
+                WidgetDetail contracts = dashboard.Widgets.First(w => w.DashboardWidgetID == 3);
+                management.SaveDashboard(new Dictionary<int, int> { { contracts.ComplianceOperatorDashboardWidgetID, 1 } });
+                dashboard = management.GetDashboardInfo();
+                Assert.Equal(new[] { 3 }, dashboard.Widgets.Select(w => w.DashboardWidgetID));
+                Assert.True(dashboard.OperatorDashboardInfo.IsModified);
+
+                management.ReplaceCurrentDashboardFromTemplate(templateID);
+                dashboard = management.GetDashboardInfo();
+                Assert.Equal(new[] { 1, 3 }, dashboard.Widgets.Take(2).Select(w => w.DashboardWidgetID));
+                Assert.False(dashboard.OperatorDashboardInfo.IsModified);
+
+                management.DeleteDashboardTemplate(templateID);
+                Assert.DoesNotContain(management.GetDashboardInfo().AvailableDashboardTemplates.ValueRange, t => t.Key == templateID);
+            }
+        }
+
+        [Fact]
+        public void AWidgetWhoseActionTheOperatorMayNotUseIsLeftOut()
+        {
+            using (WebHost.BeginRequest("admin", "Management_UnauthorizedInstallations"))
+            {
+                IManagementService management = WebHost.Resolve<ILogic>().ManagementDashboard;
+                management.GetDashboardInfo();
+                management.AddComplianceOperatorWidgets(new[] { 2 });
+                DashboardModel dashboard = management.GetDashboardInfo();
+                Assert.Contains(dashboard.Widgets, w => w.DashboardWidgetID == 2);
+                Assert.Contains(dashboard.AvailableWidgets.ValueRange, w => w.Key == 2);
+            }
+            using (WebHost.BeginRequest("admin", "Management_LicenseCompliance"))
+            {
+                DashboardModel dashboard = WebHost.Resolve<ILogic>().ManagementDashboard.GetDashboardInfo();
+                Assert.DoesNotContain(dashboard.Widgets, w => w.DashboardWidgetID == 2);
+                Assert.Equal(new[] { 1 }, dashboard.AvailableWidgets.ValueRange.Select(w => w.Key));
+            }
+        }
+
         [Fact]
         public void TheBreakdownTypeDropDownListsTheFNMEABreakdowns()
         {

@@ -17,6 +17,14 @@ namespace Welrotec.Web.Core.Models
             Value = string.Join(", ", ValueRange.Where(p => Key.Contains(p.Key)).Select(p => p.Value));
         }
 
+        /// <summary>
+        /// Keys chosen from IDs with names, the names' default texts as the display values.
+        /// </summary>
+        public StringWithMultiKey(IEnumerable<T> keys, IEnumerable<GalveTix.Compliance.Database.API.NameIDInfoI18N> valueRange)
+            : this(keys, valueRange.Select(i => new KeyValuePair<T, string>((T)(object)i.ID, i.DefaultValue)))
+        {
+        }
+
         public IEnumerable<T> Key { get; set; }
 
         public IList<KeyValuePair<T, string>> ValueRange { get; private set; }

@@ -2,5 +2,6 @@ namespace Welrotec.Web.Data.ViewModels
 {
     public class ComputersWidgetModel
     {
+        public int Months { get; set; }
     }
 }

@@ -20,5 +20,20 @@ namespace Welrotec.Web.Data.ViewModels
         public DateTime? StartDate { get; set; }
 
         public DateTime? EndDate { get; set; }
+
+        /// <summary>
+        /// The days from today to the contract's end (negative once it has ended).
+        /// </summary>
+        public int? ContractExpiryThreshold { get; set; }
+
+        /// <summary>
+        /// The days from today to the contract's renewal date.
+        /// </summary>
+        public int? ContractRenewalThreshold { get; set; }
+
+        /// <summary>
+        /// The days from today to the contract's review (pre-expiry) date.
+        /// </summary>
+        public int? ContractReviewThreshold { get; set; }
     }
 }

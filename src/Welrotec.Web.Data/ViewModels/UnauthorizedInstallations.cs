@@ -2,5 +2,6 @@ namespace Welrotec.Web.Data.ViewModels
 {
     public class UnauthorizedInstallations
     {
+        public int Count { get; set; }
     }
 }

@@ -15,6 +15,11 @@ namespace DevExpress.Data.Filtering
 
         public object Value { get; set; }
 
+        public static implicit operator OperandValue(int value)
+        {
+            return new OperandValue(value);
+        }
+
         /// <summary>
         /// The value as criteria text writes it, as DevExpress' OperandValue does (a number as its digits).
         /// </summary>

@@ -1,0 +1,12 @@
+namespace Welrotec.Web.Data.ViewModels
+{
+    /// <summary>
+    /// A row of a dashboard widget's figures.
+    /// </summary>
+    public class PublisherProductInBreach
+    {
+        public int PublisherId { get; set; }
+
+        public string PublisherName { get; set; }
+    }
+}
