@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
+using GalveTix.Compliance.Database.API;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Example;
+using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Welrotec.Web.Logic.Services.FNMEA;
 using Welrotec.Web.Logic.Services.Management;
@@ -46,6 +48,58 @@ namespace Welrotec.Web.Logic.Tests
 
                 management.DeleteDashboardTemplate(templateID);
                 Assert.DoesNotContain(management.GetDashboardInfo().AvailableDashboardTemplates.ValueRange, t => t.Key == templateID);
+            }
+        }
+
+        [Fact]
+        public void TheContractFiguresCountTheContractsDueWithinThirtyDays()
+        {
+            using (WebHost.BeginRequest("admin", "CMContracts_create", "CMContracts_modify"))
+            {
+                IManagementService management = WebHost.Resolve<ILogic>().ManagementDashboard;
+                int expiring = management.GetContractExpire().ContractsCount;
+                int renewals = management.GetContractRenewals().ContractsCount;
+                int reviews = management.GetContractReviews().ContractsCount;
+
+                var strategy = WebHost.Resolve<ContractEditPersistenceStrategy>();
+                foreach (int days in new[] { 10, 100 })
+                {
+                    ContractEditModel contract = strategy.LoadEmpty(ContractType.General);
+                    contract.ContractNo = "DB-" + days;
+                    contract.ExpiryDate = DateTime.Today.AddDays(days);
+                    contract.NextRenewalDate = DateTime.Today.AddDays(days - 5);
+                    contract.ReviewDate = DateTime.Today.AddDays(days + 25);
+                    strategy.Save(contract);
+                }
+
+                ContractExpire expire = management.GetContractExpire();
+                Assert.Equal(30, expire.Days);
+                Assert.Equal(expiring + 1, expire.ContractsCount);
+                Assert.Equal(renewals + 1, management.GetContractRenewals().ContractsCount);
+                Assert.Equal(reviews, management.GetContractReviews().ContractsCount);
+            }
+        }
+
+        [Fact]
+        public void TheComputerAndPurchaseFiguresCountTheStoredRows()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                IManagementService management = WebHost.Resolve<ILogic>().ManagementDashboard;
+                ComputersWidgetModel computers = management.GetComputers();
+                int unresolved = management.GetUnresolvedPurchases().UnresolvedPurchases;
+
+                var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                session.Save(new ComplianceComputer { ComputerName = "DASH-NEW", CreationDate = DateTime.Today, InventoryDate = DateTime.Today });
+                session.Save(new ComplianceComputer { ComputerName = "DASH-OLD", CreationDate = DateTime.Today.AddYears(-8), InventoryDate = DateTime.Today.AddYears(-6) });
+                session.Save(new PurchaseOrderDetail { ItemDescription = "Open", PurchaseOrderDetailStatusID = 1 });
+                session.Save(new PurchaseOrderDetail { ItemDescription = "Cancelled", PurchaseOrderDetailStatusID = 3 });
+
+                ComputersWidgetModel now = management.GetComputers();
+                Assert.Equal(60, now.Months);
+                Assert.Equal(computers.NewComputers + 1, now.NewComputers);
+                Assert.Equal(computers.MissingComputers + 1, now.MissingComputers);
+                Assert.Equal(unresolved + 1, management.GetUnresolvedPurchases().UnresolvedPurchases);
             }
         }
 

@@ -1,3 +1,5 @@
+using System;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
@@ -5,5 +7,19 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class PaymentsDue
     {
+        /// <summary>
+        /// The payment.
+        /// </summary>
+        public int PaymentScheduleDetailID { get; set; }
+
+        /// <summary>
+        /// When it falls due.
+        /// </summary>
+        public DateTime DueDate { get; set; }
+
+        /// <summary>
+        /// Its budgeted amount.
+        /// </summary>
+        public decimal Amount { get; set; }
     }
 }
