@@ -1,11 +1,13 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
-// stubs/ComplianceDatabase): the views of the management dashboard.
+// stubs/ComplianceDatabase): the views and procedures of the management dashboard
+// (the widgets' figures, each computed from the stored rows).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using DevExpress.Data.Filtering;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
+using Welrotec.Web.Data.ViewModels;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
@@ -15,11 +17,66 @@ namespace GalveTix.Compliance.Database.Impl.API
         {
             XpoSession.RegisterView(session => ComplianceOperatorDashboardRows(session));
 
+            XpoSession.RegisterView(session => new[] { new AssetsAwaitingInventory { Count = session.Query<Asset>().Count(a => a.InventoryDate == null && a.InventoryDateManual == null) } });
+
+            // dbo.Gadget_GetLicenseCompliance: the licences, those consumed beyond their entitlements, and the rest.
+            XpoSession.RegisterProcedure("dbo.Gadget_GetLicenseCompliance", (session, args) =>
+            {
+                var compliance = LicenseCompliance(session);
+                return new[] { ManagementRow("Licenses", compliance.Count, "InBreach", compliance.Count(c => c.InBreach), "Compliant", compliance.Count(c => !c.InBreach)) };
+            });
+            // dbo.Gadget_GetLicenseOptimization(@Threshold): the licences with at least @Threshold entitlements unused.
+            XpoSession.RegisterProcedure("dbo.Gadget_GetLicenseOptimization", (session, args) =>
+            {
+                int threshold = ManagementArgument(args[0]);
+                return new[] { ManagementRow("OptimisableLicenses", LicenseCompliance(session).Count(c => c.Entitlements - c.Consumption >= threshold)) };
+            });
+            // dbo.Gadget_GetPublishersInBreach(@Top): the @Top publishers with the most licences in breach.
+            XpoSession.RegisterProcedure("dbo.Gadget_GetPublishersInBreach", (session, args) =>
+            {
+                int top = ManagementArgument(args[0]);
+                Dictionary<int, string> publishers = session.Query<Vendor>().ToDictionary(v => v.VendorID, v => v.VendorName);
+                return LicenseCompliance(session).Where(c => c.InBreach && c.License.PublisherIDNullable.HasValue)
+                    .GroupBy(c => c.License.PublisherIDNullable.Value)
+                    .OrderByDescending(g => g.Count()).ThenBy(g => g.Key).Take(top)
+                    .Select(g => ManagementRow("PublisherId", g.Key, "PublisherName", publishers.ContainsKey(g.Key) ? publishers[g.Key] : null, "BreachCount", g.Count())).ToList();
+            });
+            // dbo.Gadget_GetLicenseCoverage: the consumption covered by entitlements, then the consumption beyond them.
+            XpoSession.RegisterProcedure("dbo.Gadget_GetLicenseCoverage", (session, args) =>
+            {
+                var compliance = LicenseCompliance(session);
+                return new[]
+                {
+                    ManagementRow("Count", compliance.Sum(c => Math.Min(c.Consumption, c.Entitlements))),
+                    ManagementRow("Count", compliance.Sum(c => Math.Max(c.Consumption - c.Entitlements, 0)))
+                };
+            });
+            // dbo.Gadget_GetUnassignedInventory: the computers assigned to no user and no location.
+            XpoSession.RegisterProcedure("dbo.Gadget_GetUnassignedInventory", (session, args) =>
+                new[] { ManagementRow("UnassignedComputers", session.Query<ComplianceComputer>().Count(c => c.AssignedUserIDNullable == null && c.LocationID == null)) });
+            // dbo.Gadget_GetInventoryIssues: the computers never inventoried.
+            XpoSession.RegisterProcedure("dbo.Gadget_GetInventoryIssues", (session, args) =>
+                new[] { ManagementRow("NotInventoried", session.Query<ComplianceComputer>().Count(c => c.InventoryDate == null)) });
+            // dbo.Gadget_PlannedPayments: the budgeted amounts of the payments not yet made, by the month they fall due
+            // in, over the next twelve months.
+            XpoSession.RegisterProcedure("dbo.Gadget_PlannedPayments", (session, args) =>
+                session.Query<PaymentScheduleDetail>().Where(d => d.PaymentDateNullable == null && d.DueDateNullable.HasValue
+                        && d.DueDateNullable.Value >= DateTime.Today && d.DueDateNullable.Value < DateTime.Today.AddMonths(12)).ToList()
+                    .GroupBy(d => new DateTime(d.DueDateNullable.Value.Year, d.DueDateNullable.Value.Month, 1))
+                    .OrderBy(g => g.Key)
+                    .Select(g => ManagementRow("Month", g.Key, "Amount", g.Sum(d => d.BudgetedAmountNullable ?? 0m))).ToList());
+            // dbo.Gadget_PaymentOptimization: the payments made for more than their budget, the largest overspend first.
+            XpoSession.RegisterProcedure("dbo.Gadget_PaymentOptimization", (session, args) =>
+                session.Query<PaymentScheduleDetail>().Where(d => d.ActualAmountNullable.HasValue && d.BudgetedAmountNullable.HasValue && d.ActualAmountNullable.Value > d.BudgetedAmountNullable.Value).ToList()
+                    .OrderByDescending(d => d.ActualAmountNullable.Value - d.BudgetedAmountNullable.Value)
+                    .Select(d => ManagementRow("PaymentScheduleDetailID", d.PaymentScheduleDetailID, "BudgetedAmount", d.BudgetedAmountNullable.Value,
+                        "ActualAmount", d.ActualAmountNullable.Value, "Overspend", d.ActualAmountNullable.Value - d.BudgetedAmountNullable.Value)).ToList());
+
             // dbo.Gadget_GetNewComputers(@Months): the computers first recorded in the last 30 days, and those not
             // inventoried in the last @Months months.
             XpoSession.RegisterProcedure("dbo.Gadget_GetNewComputers", (session, args) =>
             {
-                int months = Convert.ToInt32(args[0] is OperandValue ? ((OperandValue)args[0]).Value : args[0]);
+                int months = ManagementArgument(args[0]);
                 var computers = session.Query<ComplianceComputer>().ToList();
                 return new[] { ManagementRow(
                     "NewComputers", computers.Count(c => c.CreationDate >= DateTime.Today.AddDays(-30)),
@@ -39,6 +96,14 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// The purchase line status Cancelled (PurchaseOrderDetailStatus).
         /// </summary>
         private const int c_CancelledPurchaseStatusID = 3;
+
+        /// <summary>
+        /// A procedure's integer argument, given as a value or as an OperandValue.
+        /// </summary>
+        private static int ManagementArgument(object argument)
+        {
+            return Convert.ToInt32(argument is OperandValue ? ((OperandValue)argument).Value : argument);
+        }
 
         /// <summary>
         /// A row of a procedure's result, from column names and values in turn.

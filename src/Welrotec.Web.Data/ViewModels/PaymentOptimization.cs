@@ -5,5 +5,24 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class PaymentOptimization
     {
+        /// <summary>
+        /// The payment.
+        /// </summary>
+        public int PaymentScheduleDetailID { get; set; }
+
+        /// <summary>
+        /// Its budgeted amount.
+        /// </summary>
+        public decimal BudgetedAmount { get; set; }
+
+        /// <summary>
+        /// The amount paid.
+        /// </summary>
+        public decimal ActualAmount { get; set; }
+
+        /// <summary>
+        /// How much the amount paid exceeds the budget.
+        /// </summary>
+        public decimal Overspend { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
@@ -5,5 +7,14 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class PlannedPayments
     {
+        /// <summary>
+        /// The month the payments fall due in.
+        /// </summary>
+        public DateTime Month { get; set; }
+
+        /// <summary>
+        /// The budgeted amount of the payments not yet made.
+        /// </summary>
+        public decimal Amount { get; set; }
     }
 }

@@ -8,5 +8,10 @@ namespace Welrotec.Web.Data.ViewModels
         public int PublisherId { get; set; }
 
         public string PublisherName { get; set; }
+
+        /// <summary>
+        /// The publisher's licences in breach.
+        /// </summary>
+        public int BreachCount { get; set; }
     }
 }
