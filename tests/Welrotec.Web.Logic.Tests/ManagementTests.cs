@@ -104,6 +104,29 @@ namespace Welrotec.Web.Logic.Tests
         }
 
         [Fact]
+        public void TheLicenceFiguresFollowEachLicencesEntitlementsAndConsumption()
+        {
+            using (WebHost.BeginRequest("admin", "CMLicenses_create", "CMLicenses_modify"))
+            {
+                IManagementService management = WebHost.Resolve<ILogic>().ManagementDashboard;
+                LicenseComplianceWidgetModel compliance = management.GetLicenseCompliance();
+                int optimisable = management.GetLicenseOptimisation().OptimisableLicenses;
+                List<LicenseCoverage> coverage = management.GetLicenseCoverage().Coverage;
+
+                Consume(NewLicense("Dashboard Over", 3), 5);
+                Consume(NewLicense("Dashboard Under", 10), 3);
+
+                LicenseComplianceWidgetModel now = management.GetLicenseCompliance();
+                Assert.Equal(new[] { compliance.Licenses + 2, compliance.InBreach + 1, compliance.Compliant + 1 }, new[] { now.Licenses, now.InBreach, now.Compliant });
+                LicenseOptimisationWidgetModel optimisation = management.GetLicenseOptimisation();
+                Assert.Equal(new[] { 5, optimisable + 1 }, new[] { optimisation.LicenseOptimisationThreshold, optimisation.OptimisableLicenses });
+                List<LicenseCoverage> nowCoverage = management.GetLicenseCoverage().Coverage;
+                Assert.Equal(new[] { "Licensed", "Unlicensed" }, nowCoverage.Select(c => c.Name));
+                Assert.Equal(new[] { coverage[0].Count + 6, coverage[1].Count + 2 }, nowCoverage.Select(c => c.Count));
+            }
+        }
+
+        [Fact]
         public void AWidgetWhoseActionTheOperatorMayNotUseIsLeftOut()
         {
             using (WebHost.BeginRequest("admin", "Management_UnauthorizedInstallations"))
@@ -170,6 +193,28 @@ namespace Welrotec.Web.Logic.Tests
             Assert.Equal(january.ToString("Y"), state.Path.Last().Label);
             Assert.Equal(2, state.Points.Count());
             Assert.Equal(1, state.SelectedOptionIndex);
+        }
+
+        private static int NewLicense(string name, int entitlements)
+        {
+            LicenseEditModel model = WebHost.Resolve<ILogic>().Licenses.GetEmptyLicenseForEdit(1);
+            model.Name = name;
+            model.LicenseTypeID = 1;
+            model.Compliance.EntitlementConsumptionSection.ExtraEntitlements = entitlements;
+            WebHost.Resolve<LicenseEditPersistenceStrategy>().Save(model);
+            return model.SoftwareLicenseID;
+        }
+
+        /// <summary>
+        /// Stores the allocations that the compliance calculation makes: one computer for each licence used.
+        /// </summary>
+        private static void Consume(int licenseId, int used)
+        {
+            var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+            for (int computer = 1; computer <= used; computer++)
+            {
+                session.Save(new SoftwareLicenseAllocation(licenseId, computer, null, null, null, null, null) { NumberAllocated = 1, NumberUsed = 1 });
+            }
         }
     }
 }
