@@ -58,6 +58,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterCurrencies();
                 RegisterUsers();
                 RegisterSap();
+                RegisterManagement();
                 Seed(new XpoSession());
             }
         }

@@ -45,11 +45,24 @@ namespace Welrotec.Web.Core.Caching
             Flags = flags;
         }
 
+        /// <summary>
+        /// Caches the results for the duration, varying as given.
+        /// </summary>
         /// <param name="variance">What the cached results vary by.</param>
         public CacheAttribute(CacheScope scope, int durationSeconds, CacheVariance variance)
             : this(scope, durationSeconds, (string)null)
         {
             Variance = variance;
+        }
+
+        /// <summary>
+        /// Caches the results for the duration under a name of their own, with the options given.
+        /// </summary>
+        /// <param name="cachedName">The name under which the results are kept, so that methods sharing it are invalidated together.</param>
+        public CacheAttribute(CacheScope scope, int durationInSeconds, CacheFlags cacheFlags = CacheFlags.None, string cachedName = null)
+            : this(scope, durationInSeconds, cachedName)
+        {
+            Flags = cacheFlags;
         }
 
         public CacheScope Scope { get; private set; }

@@ -98,6 +98,11 @@ namespace Welrotec.Web.Core.Caching
         /// <summary>
         /// The database the tenant's data is in.
         /// </summary>
-        Database
+        Database,
+
+        /// <summary>
+        /// The running instance of the application.
+        /// </summary>
+        Instance
     }
 }
