@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Web;
 using GalveTix.Compliance.Security.Sso;
 using Kentor.AuthServices.Exceptions;
@@ -15,7 +16,9 @@ using Welrotec.Web.Data.ViewModels.SystemOptions;
 using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
+using Welrotec.Web.Logic.Configuration;
 using Welrotec.Web.Logic.Services.Operators;
+using Welrotec.Web.Logic.Services.Operators.EvvoDorOperations;
 using Welrotec.Web.Logic.Services.Security;
 using Xunit;
 
@@ -71,6 +74,7 @@ namespace Welrotec.Web.Logic.Tests
                 reader.Roles = new List<AccountRoles> { new AccountRoles { RoleID = role.RoleID } };
                 accounts.Save(reader);
                 int accountsBefore = accounts.GetAccounts().Count();
+                SubscribeNetListener.EnsureStarted(WebHost.Resolve<ISignOnConfiguration>().AccountSyncUri);
 
                 accounts.SetFnoodValbevoID("VB-19");
                 accounts.InitFnoodAccount("ACCT-19", null);
@@ -82,10 +86,19 @@ namespace Welrotec.Web.Logic.Tests
                 // The product's licence offers no access right, so the role's rights show none.
                 Assert.Empty(accounts.GetAccountAccessRights(reader.AccountID, new[] { role.RoleID }));
                 Assert.Equal(new[] { "ACCT-20", "VB-19" }, new[] { accounts.GetFnoodAccountID(), accounts.GetFnoodValbevoID() });
-                // The FlexNet Operations stand-in gives no session, so the account has no members to synchronise.
-                Assert.Null(WebHost.Resolve<IOperatorImportService>().GetAccountMembers("ACCT-20"));
-                Assert.Null(WebHost.Resolve<IOperatorImportService>().GetAccount("ACCT-20"));
-                Assert.Equal(accountsBefore, accounts.GetAccounts().Count());
+                // The FlexNet Operations stand-in signs the sync user in and names it the member of the account asked
+                // for, so the sync made it an operator; the account is the one asked for, without a tenant.
+                FnoodIdentity member = WebHost.Resolve<IOperatorImportService>().GetAccountMembers("ACCT-20").Single();
+                Assert.Equal(new[] { "ACCT-20", "sync" }, new[] { member.AccountID, member.Username });
+                Assert.Null(member.TenantUID);
+                Assert.False(member.IsAdministrator);
+                FnoodAccount account = WebHost.Resolve<IOperatorImportService>().GetAccount("ACCT-21");
+                Assert.Equal(new[] { "ACCT-21", "ACCT-21", null, null }, new[] { account.accountName, account.accountID, account.valbevoID, account.fnmpTenantID });
+                Assert.Equal(accountsBefore + 1, accounts.GetAccounts().Count());
+                Assert.True(WebHost.Resolve<ILogic>().Security.GetOperatorByLogin("sync").IsEnabled);
+                // Without a session the stand-in answers nothing.
+                var unsigned = new SubscribeNetService { Url = new Uri(new Uri(WebHost.Resolve<ISignOnConfiguration>().AccountSyncUri), "service/snetmgr/services/SubscribeNet").AbsoluteUri };
+                Assert.Throws<WebException>(() => unsigned.Get(new AccountReference { ID = "ACCT-20" }));
             }
         }
 
