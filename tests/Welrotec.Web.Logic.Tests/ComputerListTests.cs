@@ -1,6 +1,9 @@
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using Welrotec.Web.Data.ViewModels;
+using Welrotec.Technopedia;
+using Welrotec.Web.Data.ViewModels.Computers;
+using Welrotec.Web.Logic.Configuration;
 using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
@@ -164,6 +167,24 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.False(computers.CloudServiceProviderDelete(provider));
                 Assert.True(computers.CloudServiceProviderDelete(other));
                 Assert.NotNull(computers.CloudServiceProviderGetByID(provider));
+            }
+        }
+
+        [Fact]
+        public void AHardwareModelIsReadFromTheTechnopediaServiceByItsID()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                string serviceUrl = ExternalServicesConfig.LoadConfiguration().Technopedia.ServiceUrl;
+                TechnopediaApi.EnsureStarted(serviceUrl);
+
+                ComputerModel model = WebHost.Resolve<ILogic>().Computers.GetComputerDataFromTechnopedia("TP-4711");
+                Assert.Equal("TP-4711", model.ComputerModelTPID);
+                Assert.Equal("TP-4711", model.Model);
+                Assert.Equal("TP-4711", model.Title);
+                Assert.Equal(serviceUrl + "TP-4711", model.ModelUrl);
+                Assert.Null(model.Manufacturer);
+                Assert.Null(model.IntroducedAt);
             }
         }
 
