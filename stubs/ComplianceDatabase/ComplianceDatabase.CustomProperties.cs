@@ -15,19 +15,24 @@ namespace GalveTix.Compliance.Database.Impl.API
     public static partial class ComplianceDatabase
     {
         /// <summary>
-        /// Where the custom properties of each object type are stored: the property table's class, and the
-        /// names of the tables and columns that a list of the objects reads their values from.
+        /// Where the custom properties of each kind of object are stored, by the number that the object lists ask
+        /// dbo.GetAllCustomPropertiesForObject with: the property table's class, the names of the tables and columns
+        /// that a list of the objects reads their values from, and the target type of the UI items that name the
+        /// properties. The lists number some kinds otherwise than the UI items do: assets 9, purchase order
+        /// details 20 (the number of users' UI items), users <see cref="ComplianceObjectType.User"/>.
         /// </summary>
         private static readonly Dictionary<int, CustomPropertyTables> s_CustomPropertyTables = new Dictionary<int, CustomPropertyTables>
         {
-            { (int)DatabaseTargetType.SoftwareLicense, new CustomPropertyTables(typeof(SoftwareLicenseTypeProperty), "SoftwareLicenseTypeProperty", "SoftwareLicensePropertyValue", "SoftwareLicenseID", "SoftwareLicenseTypePropertyID") },
-            { (int)DatabaseTargetType.ComputerProperties, new CustomPropertyTables(typeof(ComplianceComputerTypeProperty), "ComplianceComputerTypeProperty", "ComplianceComputerPropertyValue", "ComplianceComputerID", "ComplianceComputerTypePropertyID") },
-            { (int)DatabaseTargetType.SoftwareTitle, new CustomPropertyTables(typeof(SoftwareTitleProperty), "SoftwareTitleProperty", "SoftwareTitlePropertyValue", "SoftwareTitleID", "SoftwareTitlePropertyID") },
-            { (int)DatabaseTargetType.Asset, new CustomPropertyTables(typeof(AssetTypeProperty), "AssetTypeProperty", "AssetPropertyValue", "AssetID", "AssetTypePropertyID") },
-            { (int)DatabaseTargetType.Contract, new CustomPropertyTables(typeof(ContractProperty), "ContractProperty", "ContractPropertyValue", "ContractID", "ContractPropertyID") },
-            { (int)DatabaseTargetType.Vendor, new CustomPropertyTables(typeof(VendorProperty), "VendorProperty", "VendorPropertyValue", "VendorID", "VendorPropertyID") },
-            { (int)DatabaseTargetType.PurchaseOrderDetail, new CustomPropertyTables(typeof(PurchaseOrderDetailProperty), "PurchaseOrderDetailProperty", "PurchaseOrderDetailPropertyValue", "PurchaseOrderDetailID", "PurchaseOrderDetailPropertyID") },
-            { (int)DatabaseTargetType.User, new CustomPropertyTables(typeof(ComplianceUserTypeProperty), "ComplianceUserTypeProperty", "ComplianceUserPropertyValue", "ComplianceUserID", "ComplianceUserTypePropertyID") }
+            { (int)DatabaseTargetType.SoftwareLicense, new CustomPropertyTables(typeof(SoftwareLicenseTypeProperty), "SoftwareLicenseTypeProperty", "SoftwareLicensePropertyValue", "SoftwareLicenseID", "SoftwareLicenseTypePropertyID", DatabaseTargetType.SoftwareLicense) },
+            { (int)DatabaseTargetType.ComputerProperties, new CustomPropertyTables(typeof(ComplianceComputerTypeProperty), "ComplianceComputerTypeProperty", "ComplianceComputerPropertyValue", "ComplianceComputerID", "ComplianceComputerTypePropertyID", DatabaseTargetType.ComputerProperties) },
+            { (int)DatabaseTargetType.SoftwareTitle, new CustomPropertyTables(typeof(SoftwareTitleProperty), "SoftwareTitleProperty", "SoftwareTitlePropertyValue", "SoftwareTitleID", "SoftwareTitlePropertyID", DatabaseTargetType.SoftwareTitle) },
+            { (int)DatabaseTargetType.Asset, new CustomPropertyTables(typeof(AssetTypeProperty), "AssetTypeProperty", "AssetPropertyValue", "AssetID", "AssetTypePropertyID", DatabaseTargetType.Asset) },
+            { 9, new CustomPropertyTables(typeof(AssetTypeProperty), "AssetTypeProperty", "AssetPropertyValue", "AssetID", "AssetTypePropertyID", DatabaseTargetType.Asset) },
+            { (int)DatabaseTargetType.Contract, new CustomPropertyTables(typeof(ContractProperty), "ContractProperty", "ContractPropertyValue", "ContractID", "ContractPropertyID", DatabaseTargetType.Contract) },
+            { (int)DatabaseTargetType.Vendor, new CustomPropertyTables(typeof(VendorProperty), "VendorProperty", "VendorPropertyValue", "VendorID", "VendorPropertyID", DatabaseTargetType.Vendor) },
+            { (int)DatabaseTargetType.PurchaseOrderDetail, new CustomPropertyTables(typeof(PurchaseOrderDetailProperty), "PurchaseOrderDetailProperty", "PurchaseOrderDetailPropertyValue", "PurchaseOrderDetailID", "PurchaseOrderDetailPropertyID", DatabaseTargetType.PurchaseOrderDetail) },
+            { 20, new CustomPropertyTables(typeof(PurchaseOrderDetailProperty), "PurchaseOrderDetailProperty", "PurchaseOrderDetailPropertyValue", "PurchaseOrderDetailID", "PurchaseOrderDetailPropertyID", DatabaseTargetType.PurchaseOrderDetail) },
+            { ComplianceObjectType.User, new CustomPropertyTables(typeof(ComplianceUserTypeProperty), "ComplianceUserTypeProperty", "ComplianceUserPropertyValue", "ComplianceUserID", "ComplianceUserTypePropertyID", DatabaseTargetType.User) }
         };
 
         private static void RegisterCustomProperties()
@@ -61,7 +66,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             {
                 return Enumerable.Empty<CustomPropertiesMetadataByTargetType>();
             }
-            var uiItems = Tables<UIItem>().Where(i => i.TargetTypeID == targetTypeID).ToList();
+            var uiItems = Tables<UIItem>().Where(i => i.TargetTypeID == (int)tables.UITargetType).ToList();
             var texts = Tables<ResourceStringCultureType>().Where(t => t.CultureType == "en-US").ToList();
             return new XpoSession().Query(tables.PropertyClass).Cast<ICustomProperty>().ToList()
                 .Select(p => new { Property = p, Item = uiItems.FirstOrDefault(i => String.Equals(i.ItemResourceName, p.Name, StringComparison.OrdinalIgnoreCase)) })
@@ -128,8 +133,9 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private sealed class CustomPropertyTables
         {
-            public CustomPropertyTables(Type propertyClass, string propertyTable, string propertyValueTable, string objectIDName, string propertyIDName)
+            public CustomPropertyTables(Type propertyClass, string propertyTable, string propertyValueTable, string objectIDName, string propertyIDName, DatabaseTargetType uiTargetType)
             {
+                UITargetType = uiTargetType;
                 PropertyClass = propertyClass;
                 PropertyTable = propertyTable;
                 PropertyValueTable = propertyValueTable;
@@ -146,6 +152,8 @@ namespace GalveTix.Compliance.Database.Impl.API
             public string ObjectIDName { get; private set; }
 
             public string PropertyIDName { get; private set; }
+
+            public DatabaseTargetType UITargetType { get; private set; }
         }
     }
 }

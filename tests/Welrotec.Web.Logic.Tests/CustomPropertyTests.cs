@@ -1,8 +1,12 @@
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
 using System.Linq;
+using GalveTix.EnumerationEntities;
 using GalveTix.Compliance.Data.API;
 using GalveTix.Compliance.Database.API;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Data.ViewModels.Users;
 using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
@@ -38,6 +42,141 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("SoftwareLicensePropertyValue", stored.PropertyValueTable);
                 Assert.NotNull(WebHost.Resolve<ILogic>().Licenses.GetAllLicenses().ToList());
             }
+        }
+
+        [Fact]
+        public void LicenceCustomPropertiesArePlacedEditedAndDeleted()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                ICustomPropertiesService service = WebHost.Resolve<ILogic>().CustomProperties;
+                CustomPropertyEditModel seats = service.GetEmptyCustomPropertyForEdit((int)DatabaseTargetType.SoftwareLicense);
+                Assert.Equal("General", seats.TabID.Key);
+                seats.ResourceName = "PlacedSeats";
+                seats.DisplayName = "Placed seats";
+                seats.UIInsertTypeID = (int)UIInsertType.After;
+                seats.TabPropertyID.Key = "Name";
+                service.SaveCustomProperty(seats);
+
+                CustomPropertyEditModel region = service.GetEmptyCustomPropertyForEdit((int)DatabaseTargetType.SoftwareLicense);
+                region.ResourceName = "PlacedRegion";
+                region.DisplayName = "Placed region";
+                region.TabID.Key = "ComplianceTab";
+                service.PopulatePlacementControls(region);
+                region.TabPropertyID.Key = "MeasurementDate";
+                service.SaveCustomProperty(region);
+
+                int regionID = service.GetUIItems((int)DatabaseTargetType.SoftwareLicense, 1).Single(i => i.ItemResourceName == "PlacedRegion").UIItemID;
+                CustomPropertyEditModel loaded = service.GetCustomPropertyForEdit(regionID);
+                Assert.Equal(new[] { "ComplianceTab", "MeasurementDate" }, new[] { loaded.TabID.Key, loaded.TabPropertyID.Key });
+                loaded.TabID.Key = "General";
+                service.PopulatePlacementControls(loaded);
+                Assert.Equal(new object[] { "Name", "PlacedSeats", "Publisher" }, loaded.TabPropertyID.PossibleValues.Select(p => p.Key).Take(3));
+
+                loaded.ResourceName = "PlacedRegion";
+                loaded.DisplayName = "Placed regions";
+                loaded.SubTypeList.Key = new[] { 1, 2 };
+                service.SaveCustomProperty(loaded);
+                service.DeleteCustomProperty(service.GetUIItems((int)DatabaseTargetType.SoftwareLicense, 1).Single(i => i.ItemResourceName == "PlacedSeats").UIItemID);
+
+                var stored = service.GetCustomPropertiesMetadataByTargetTypeID((int)DatabaseTargetType.SoftwareLicense, true).Where(p => p.PropertyName.StartsWith("Placed")).ToList();
+                Assert.Equal(new[] { "Placed regions", "Placed regions" }, stored.Select(p => p.DisplayName));
+                Assert.Equal("Placed regions", service.GetCustomPropertyForEdit(regionID).DisplayName);
+                Assert.DoesNotContain(service.GetUIItems((int)DatabaseTargetType.SoftwareLicense, 1), i => i.ItemResourceName == "PlacedSeats");
+            }
+        }
+
+        [Fact]
+        public void ADropDownCustomPropertyOffersItsItemsOnUsers()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                ILogic logic = WebHost.Resolve<ILogic>();
+                CustomPropertyEditModel tier = logic.CustomProperties.GetEmptyCustomPropertyForEdit((int)DatabaseTargetType.User);
+                tier.ResourceName = "UserTier";
+                tier.DisplayName = "User tier";
+                tier.UIFieldTypeID = (int)UIFieldTypeEnumeration.CtrDropDown;
+                tier.UIInsertTypeID = (int)UIInsertType.After;
+                tier.TabPropertyID.Key = "LastName";
+                tier.DropDownList.Add(new CustomPropertyDropDownListItem { Name = "Gold" });
+                tier.DropDownList.Add(new CustomPropertyDropDownListItem { Name = "Silver" });
+                logic.CustomProperties.SaveCustomProperty(tier);
+
+                int gold = NewUser(logic, "Goldie", "UserTier", "Gold");
+                int silver = NewUser(logic, "Silvia", "UserTier", "Silver");
+
+                var goldTier = (StringWithKey<string>)logic.Users.GetUserForEdit(gold).GetPropertyValue("UserTier");
+                Assert.Equal("Gold", goldTier.Key);
+                Assert.Equal(new[] { "Gold", "Silver" }, goldTier.ValueRange.Select(i => i.Value));
+                Assert.Equal("Silver", logic.Users.GetUserForEdit(silver).GetPropertyValue("UserTier").ToString());
+                Assert.Equal(new[] { "Gold", "Silver" }, CustomPropertyHelper.GetAllCustomPropertiesInfoForObject(ComplianceObjectType.User).Single(p => p.PropertyName == "UserTier").DataSource.Select(i => i.Key));
+                var listed = logic.Users.GetUsers().Where(u => u.ComplianceUserID == gold || u.ComplianceUserID == silver).OrderBy(u => u.ComplianceUserID).ToList();
+                Assert.Equal(new object[] { "Gold", "Silver" }, listed.Select(u => u.GetType().GetProperty("CustomProperty_ComplianceUserTypeProperty_UserTier").GetValue(u)));
+            }
+        }
+
+        [Fact]
+        public void LicenceCustomPropertyValuesAreSavedAndReadBack()
+        {
+            using (WebHost.BeginRequest("admin", "CMLicenses_create", "CMLicenses_modify"))
+            {
+                ILogic logic = WebHost.Resolve<ILogic>();
+                CustomPropertyEditModel budget = logic.CustomProperties.GetEmptyCustomPropertyForEdit((int)DatabaseTargetType.SoftwareLicense);
+                budget.ResourceName = "BudgetCode";
+                budget.DisplayName = "Budget code";
+                budget.TabPropertyID.Key = "Notes";
+                logic.CustomProperties.SaveCustomProperty(budget);
+                var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
+
+                var ids = new List<int>();
+                foreach (string code in new[] { "BC-100", "BC-200" })
+                {
+                    LicenseEditModel license = strategy.LoadEmpty(1);
+                    license.Name = "Budget licence " + code;
+                    license.SetCustomPropertyValue("BudgetCode", code);
+                    strategy.Save(license);
+                    ids.Add(license.SoftwareLicenseID);
+                }
+
+                Assert.Equal(new object[] { "BC-100", "BC-200" }, ids.Select(id => logic.Licenses.GetLicenseForEdit(id).GetPropertyValue("BudgetCode")));
+                LicenseEditModel changed = logic.Licenses.GetLicenseForEdit(ids[1]);
+                changed.SetCustomPropertyValue("BudgetCode", "BC-300");
+                strategy.Save(changed);
+                Assert.Equal("BC-300", logic.Licenses.GetLicenseForEdit(ids[1]).GetPropertyValue("BudgetCode"));
+            }
+        }
+
+        [Fact]
+        public void ACustomPropertyValueOfTheWrongTypeIsRefused()
+        {
+            using (WebHost.BeginRequest("admin"))
+            {
+                ILogic logic = WebHost.Resolve<ILogic>();
+                CustomPropertyEditModel badge = logic.CustomProperties.GetEmptyCustomPropertyForEdit((int)DatabaseTargetType.User);
+                badge.ResourceName = "BadgeNumber";
+                badge.DisplayName = "Badge number";
+                badge.UIFieldTypeID = (int)UIFieldTypeEnumeration.CtrDecimal;
+                badge.UIInsertTypeID = (int)UIInsertType.After;
+                badge.TabPropertyID.Key = "FirstName";
+                logic.CustomProperties.SaveCustomProperty(badge);
+
+                UserEditModel user = logic.Users.GetEmptyUserForEdit();
+                var refused = Assert.Throws<ValidationException>(() => user.SetCustomPropertyValue("BadgeNumber", "twelve"));
+                Assert.Equal("The value 'twelve' is not valid for Badge number.", refused.Message);
+                user.SetCustomPropertyValue("BadgeNumber", "12");
+                Assert.Equal(12, user.GetPropertyValue("BadgeNumber"));
+            }
+        }
+
+        private static int NewUser(ILogic logic, string firstName, string lastName, string tier)
+        {
+            UserEditModel user = logic.Users.GetEmptyUserForEdit();
+            user.FirstName = firstName;
+            user.LastName = lastName;
+            user.FullName = firstName + " " + lastName;
+            user.SetCustomPropertyValue("UserTier", tier);
+            logic.Users.SaveUser(user);
+            return user.ComplianceUserId;
         }
     }
 }

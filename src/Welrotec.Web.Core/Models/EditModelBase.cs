@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using System.ComponentModel.DataAnnotations;
 
 namespace Welrotec.Web.Core.Models
 {
@@ -12,12 +13,60 @@ namespace Welrotec.Web.Core.Models
     public abstract class EditModelBase : IEditModel, ICustomProperties
     {
         private readonly Dictionary<string, object> m_CustomProperties = new Dictionary<string, object>();
+        private readonly Dictionary<string, Type> m_CustomPropertyTypes = new Dictionary<string, Type>();
+        private readonly Dictionary<string, string> m_CustomPropertyDisplayNames = new Dictionary<string, string>();
         private Dictionary<string, object> m_OriginalValues;
         private readonly HashSet<string> m_MultiValuedProperties = new HashSet<string>();
 
         public void AddCustomProperty(string displayName, string propertyName, Type propertyType, object value, IEnumerable<Attribute> attributes = null)
         {
             m_CustomProperties[propertyName] = value;
+            m_CustomPropertyTypes[propertyName] = propertyType;
+            m_CustomPropertyDisplayNames[propertyName] = displayName;
+        }
+
+        /// <summary>
+        /// Sets the value of a custom property as the edit page posts it: taken in the property's type, and for a
+        /// drop-down, as the key of one of its items. A value that the property's type can't take is refused.
+        /// </summary>
+        /// <exception cref="ValidationException">The value is not valid for the property; the message says so.</exception>
+        public void SetCustomPropertyValue(string propertyName, object value)
+        {
+            Ensure.ArgumentNotNull("propertyName", propertyName);
+
+            Type type;
+            if (!m_CustomPropertyTypes.TryGetValue(propertyName, out type))
+            {
+                throw new ArgumentException("The model has no custom property " + propertyName + ".", "propertyName");
+            }
+            string text = value as string;
+            var dropDown = m_CustomProperties[propertyName] as StringWithKey<string>;
+            if (type == typeof(StringWithKey<string>) && dropDown != null)
+            {
+                if (!String.IsNullOrEmpty(text) && !dropDown.ValueRange.Any(i => i.Key == text))
+                {
+                    throw NotValid(propertyName, value);
+                }
+                m_CustomProperties[propertyName] = new StringWithKey<string>(text ?? String.Empty, dropDown.ValueRange);
+                return;
+            }
+            if (type == null || type == typeof(LayoutTab) || type == typeof(LayoutSection))
+            {
+                throw NotValid(propertyName, value);
+            }
+            try
+            {
+                m_CustomProperties[propertyName] = Conversion.ConvertTo(value, type);
+            }
+            catch (Exception)
+            {
+                throw NotValid(propertyName, value);
+            }
+        }
+
+        private ValidationException NotValid(string propertyName, object value)
+        {
+            return new ValidationException(String.Format("The value '{0}' is not valid for {1}.", value, m_CustomPropertyDisplayNames[propertyName] ?? propertyName));
         }
 
         public IDictionary<string, object> GetCustomProperties()

@@ -67,6 +67,14 @@ namespace Welrotec.Web.Core.Models
             get { return ValueRange.Select(p => new KeyValuePair<object, string>(p.Key, p.Value)); }
         }
 
+        /// <summary>
+        /// The key as text, as a value of the key is stored.
+        /// </summary>
+        public override string ToString()
+        {
+            return Key == null ? null : Convert.ToString(Key, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         private static T ConvertKey(object key)
         {
             if (key == null || key is T)

@@ -49,6 +49,25 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool IsMultiEdit { get; set; }
 
+        public bool ShowContainers { get; set; }
+
+        public IEnumerable<NotificationModel> Notifications { get; set; }
+
+        /// <summary>
+        /// The application's licences, in the order in which they are consumed.
+        /// </summary>
+        public IEnumerable<ApplicationLicenseConsumptionListModel> LicenseOrder { get; set; }
+
+        public IEnumerable<ApplicationVersionModel> VersionOrder { get; set; }
+
+        public IEnumerable<ApplicationEditionModel> EditionOrder { get; set; }
+
+        /// <summary>
+        /// The tab "General" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "General")]
+        public LayoutTab General { get; set; }
+
         public string Name { get; set; }
 
         public string FullName { get; set; }
@@ -95,7 +114,11 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int Installed { get; set; }
 
-        public bool ShowContainers { get; set; }
+        /// <summary>
+        /// The tab "Lifecycle" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Lifecycle")]
+        public LayoutTab Lifecycle { get; set; }
 
         public int? SoftwareLifeCycleID { get; set; }
 
@@ -117,24 +140,31 @@ namespace Welrotec.Web.Data.ViewModels
 
         public ApplicationEditModel_CustomEOSL CustomEOSL { get; set; } = new ApplicationEditModel_CustomEOSL();
 
-        public ApplicationEditModel_SuiteDetails SuiteDetails { get; set; } = new ApplicationEditModel_SuiteDetails();
-
-        public ApplicationEditModel_UsageDetails UsageDetails { get; set; } = new ApplicationEditModel_UsageDetails();
-
         public IEnumerable<ApplicationEndOfSupportLifeListModel> EndOfSupportLifeList { get; set; }
 
         public IEnumerable<ApplicationServicePackListModel> ServicePackList { get; set; }
 
-        public IEnumerable<NotificationModel> Notifications { get; set; }
+        /// <summary>
+        /// The tab "Suite" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Suite")]
+        public LayoutTab Suite { get; set; }
+
+        public ApplicationEditModel_SuiteDetails SuiteDetails { get; set; } = new ApplicationEditModel_SuiteDetails();
 
         /// <summary>
-        /// The application's licences, in the order in which they are consumed.
+        /// The tab "Usage" of the edit page: the properties below, up to the next tab, are shown on it.
         /// </summary>
-        public IEnumerable<ApplicationLicenseConsumptionListModel> LicenseOrder { get; set; }
+        [Display(Name = "Usage")]
+        public LayoutTab Usage { get; set; }
 
-        public IEnumerable<ApplicationVersionModel> VersionOrder { get; set; }
+        public ApplicationEditModel_UsageDetails UsageDetails { get; set; } = new ApplicationEditModel_UsageDetails();
 
-        public IEnumerable<ApplicationEditionModel> EditionOrder { get; set; }
+        /// <summary>
+        /// The tab "Evidence" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Evidence")]
+        public LayoutTab Evidence { get; set; }
 
         public ListChanges<int> InstallerEvidence { get; set; }
 
@@ -147,6 +177,12 @@ namespace Welrotec.Web.Data.ViewModels
         public ListChanges<int, ApplicationSuiteEvidenceChangesModel> SuiteEvidence { get; set; }
 
         public ListChanges<int, ApplicationSuiteEvidenceChangesModel> SuiteMemberEvidence { get; set; }
+
+        /// <summary>
+        /// The tab "Computers" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Computers")]
+        public LayoutTab Computers { get; set; }
 
         public ListChanges<int> RelatedComputers { get; set; }
 

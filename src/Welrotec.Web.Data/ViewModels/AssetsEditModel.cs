@@ -52,6 +52,12 @@ namespace Welrotec.Web.Data.ViewModels
         [Key]
         public int AssetId { get; set; }
 
+        /// <summary>
+        /// The tab "General" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "General")]
+        public LayoutTab General { get; set; }
+
         public int AssetTypeId { get; set; }
 
         public string Asset_tag { get; set; }
@@ -73,6 +79,20 @@ namespace Welrotec.Web.Data.ViewModels
         public int? MasterAssetId { get; set; }
 
         public string MasterAssetName { get; set; }
+
+        public ListChanges<int> SubAssets { get; set; }
+
+        public string CategoryGroupExID { get; set; }
+
+        public string CategoryPath { get; set; }
+
+        public AssetsEditModel_EnterpriseGroups EnterpriseGroups { get; set; } = new AssetsEditModel_EnterpriseGroups();
+
+        /// <summary>
+        /// The tab "Hardware" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Hardware")]
+        public LayoutTab Hardware { get; set; }
 
         public int? LinkedComputerId { get; set; }
 
@@ -122,15 +142,15 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int? AssignedChassisType { get; set; }
 
-        public string CategoryGroupExID { get; set; }
-
-        public string CategoryPath { get; set; }
-
-        public AssetsEditModel_EnterpriseGroups EnterpriseGroups { get; set; } = new AssetsEditModel_EnterpriseGroups();
-
         public string Calculated { get; set; }
 
         public string LastLoggedOn { get; set; }
+
+        /// <summary>
+        /// The tab "Acquisition" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Acquisition")]
+        public LayoutTab Acquisition { get; set; }
 
         public StringWithKey<int> AcquisitionMode { get; set; } = new StringWithKey<int>(0);
 
@@ -150,6 +170,36 @@ namespace Welrotec.Web.Data.ViewModels
 
         public AssetsEditModel_Retirement Retirement { get; set; } = new AssetsEditModel_Retirement();
 
+        /// <summary>
+        /// The tab "Contracts" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Contracts")]
+        public LayoutTab Contracts { get; set; }
+
+        public ListChanges<string, ContractPaymentTreeListModel> AssociatedContracts { get; set; }
+
+        /// <summary>
+        /// The tab "Purchases" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Purchases")]
+        public LayoutTab Purchases { get; set; }
+
+        public ListChanges<int> AssociatedPurchases { get; set; }
+
+        /// <summary>
+        /// The tab "Documents" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Documents")]
+        public LayoutTab Documents { get; set; }
+
+        public ListChanges<int, DocumentModel> DocumentChanges { get; set; }
+
+        /// <summary>
+        /// The tab "History" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "History")]
+        public LayoutTab History { get; set; }
+
         public string CreatedBy { get; set; }
 
         public DateTime? CreationDate { get; set; }
@@ -157,13 +207,5 @@ namespace Welrotec.Web.Data.ViewModels
         public string LastUpdatedBy { get; set; }
 
         public DateTime? LastUpdatedDate { get; set; }
-
-        public ListChanges<string, ContractPaymentTreeListModel> AssociatedContracts { get; set; }
-
-        public ListChanges<int> AssociatedPurchases { get; set; }
-
-        public ListChanges<int, DocumentModel> DocumentChanges { get; set; }
-
-        public ListChanges<int> SubAssets { get; set; }
     }
 }

@@ -57,6 +57,54 @@ namespace Welrotec.Web.Data.ViewModels
         /// </summary>
         public int[] SelectedComplianceComputerTypeIDsForCPW { get; set; }
 
+        public bool HasLinkedAsset { get; set; }
+
+        public bool HasVirtualMachineFollowedHost { get; set; }
+
+        public bool IsPvuModeEnabled { get; set; }
+
+        /// <summary>
+        /// Whether the computer is an instance that a cloud service provider runs.
+        /// </summary>
+        public bool IsCloudInstance
+        {
+            get { return CloudServiceProviderID != 0 && InventoryDeviceType != 6; }
+        }
+
+        /// <summary>
+        /// Whether the computer is a host that a cloud service provider runs.
+        /// </summary>
+        public bool IsCloudHost
+        {
+            get { return CloudServiceProviderID != 0 && InventoryDeviceType == 6; }
+        }
+
+        /// <summary>
+        /// Whether the edit gives any of the cloud instance's properties.
+        /// </summary>
+        public bool IsCloudInstancePropertiesSet
+        {
+            get { return !string.IsNullOrEmpty(InstanceCloudID) || Cloud_InstanceType != null || Cloud_AvailabilityZone != null || Cloud_InstanceRegion != null || Cloud_LastKnownState != null; }
+        }
+
+        /// <summary>
+        /// Whether the edit gives any of the cloud host's properties.
+        /// </summary>
+        public bool IsCloudHostPropertiesSet
+        {
+            get { return Cloud_InstanceType != null || Cloud_AvailabilityZone != null || Cloud_InstanceRegion != null || Cloud_Host_LastKnownState != null; }
+        }
+
+        public bool ShowContainers { get; set; }
+
+        public IList<NotificationModel> Notifications { get; set; }
+
+        /// <summary>
+        /// The tab "General" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "General")]
+        public LayoutTab General { get; set; }
+
         public int ComputerTypeID { get; set; }
 
         /// <summary>
@@ -88,18 +136,6 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string ChassisNumber { get; set; }
 
-        public DateTime? LastInventoryDate { get; set; }
-
-        public string LastInventorySource { get; set; }
-
-        public string LastInventorySourceLocalized { get; set; }
-
-        public string InventoryConnectionName { get; set; }
-
-        public int CloudServiceProviderID { get; set; }
-
-        public string HostID { get; set; }
-
         public string FirmwareSerialNumber { get; set; }
 
         public string MachineID { get; set; }
@@ -114,11 +150,37 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string LinkedToAsset { get; set; }
 
-        public bool HasLinkedAsset { get; set; }
+        public string CategoryPath { get; set; }
 
-        public bool HasVirtualMachineFollowedHost { get; set; }
+        public string CategoryGroupExID { get; set; }
 
-        public bool IsPvuModeEnabled { get; set; }
+        /// <summary>
+        /// The tab "Inventory" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Inventory")]
+        public LayoutTab Inventory { get; set; }
+
+        public DateTime? LastInventoryDate { get; set; }
+
+        public string LastInventorySource { get; set; }
+
+        public string LastInventorySourceLocalized { get; set; }
+
+        public string InventoryConnectionName { get; set; }
+
+        public string Calculated { get; set; }
+
+        public int? CalculatedUserID { get; set; }
+
+        public string LastLoggedOn { get; set; }
+
+        public int? LastLoggedOnUserID { get; set; }
+
+        /// <summary>
+        /// The tab "Hardware" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Hardware")]
+        public LayoutTab Hardware { get; set; }
 
         public string OperatingSystem { get; set; }
 
@@ -157,6 +219,12 @@ namespace Welrotec.Web.Data.ViewModels
         public int? AssignedChassisType { get; set; }
 
         public string InventoryChassisType { get; set; }
+
+        /// <summary>
+        /// The tab "Virtual machine" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Virtual machine")]
+        public LayoutTab VirtualMachine { get; set; }
 
         public string VM_Name { get; set; }
 
@@ -207,29 +275,22 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string Host { get; set; }
 
+        public string HostID { get; set; }
+
         public bool SyncLocationwithVMHost { get; set; }
 
-        public string Calculated { get; set; }
+        /// <summary>
+        /// The virtual machines that the edit added to the host and removed from it.
+        /// </summary>
+        public ListChanges<int> VirtualMachines { get; set; }
 
-        public int? CalculatedUserID { get; set; }
+        /// <summary>
+        /// The tab "Cloud" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Cloud")]
+        public LayoutTab Cloud { get; set; }
 
-        public string LastLoggedOn { get; set; }
-
-        public int? LastLoggedOnUserID { get; set; }
-
-        public ComputerPropertiesModel_Ownership Ownership { get; set; }
-
-        public string CategoryPath { get; set; }
-
-        public string CategoryGroupExID { get; set; }
-
-        public string CreatedBy { get; set; }
-
-        public DateTime CreationDate { get; set; }
-
-        public string LastUpdatedBy { get; set; }
-
-        public DateTime LastUpdatedDate { get; set; }
+        public int CloudServiceProviderID { get; set; }
 
         public long? CloudServiceInstanceID { get; set; }
 
@@ -266,38 +327,10 @@ namespace Welrotec.Web.Data.ViewModels
         public string Cloud_HostID { get; set; }
 
         /// <summary>
-        /// Whether the computer is an instance that a cloud service provider runs.
+        /// The tab "Containers" of the edit page: the properties below, up to the next tab, are shown on it.
         /// </summary>
-        public bool IsCloudInstance
-        {
-            get { return CloudServiceProviderID != 0 && InventoryDeviceType != 6; }
-        }
-
-        /// <summary>
-        /// Whether the computer is a host that a cloud service provider runs.
-        /// </summary>
-        public bool IsCloudHost
-        {
-            get { return CloudServiceProviderID != 0 && InventoryDeviceType == 6; }
-        }
-
-        /// <summary>
-        /// Whether the edit gives any of the cloud instance's properties.
-        /// </summary>
-        public bool IsCloudInstancePropertiesSet
-        {
-            get { return !string.IsNullOrEmpty(InstanceCloudID) || Cloud_InstanceType != null || Cloud_AvailabilityZone != null || Cloud_InstanceRegion != null || Cloud_LastKnownState != null; }
-        }
-
-        /// <summary>
-        /// Whether the edit gives any of the cloud host's properties.
-        /// </summary>
-        public bool IsCloudHostPropertiesSet
-        {
-            get { return Cloud_InstanceType != null || Cloud_AvailabilityZone != null || Cloud_InstanceRegion != null || Cloud_Host_LastKnownState != null; }
-        }
-
-        public bool ShowContainers { get; set; }
+        [Display(Name = "Containers")]
+        public LayoutTab Containers { get; set; }
 
         public string ImageID { get; set; }
 
@@ -311,16 +344,37 @@ namespace Welrotec.Web.Data.ViewModels
 
         public DateTime? ImageCreatedDate { get; set; }
 
-        public IList<NotificationModel> Notifications { get; set; }
-
         /// <summary>
-        /// The virtual machines that the edit added to the host and removed from it.
+        /// The tab "Licenses" of the edit page: the properties below, up to the next tab, are shown on it.
         /// </summary>
-        public ListChanges<int> VirtualMachines { get; set; }
+        [Display(Name = "Licenses")]
+        public LayoutTab Licenses { get; set; }
 
         /// <summary>
         /// The licence allocations of the computer that the edit added and updated.
         /// </summary>
         public ListChanges<string, ComputerLicensesConsumptionModel> AssociatedLicenses { get; set; }
+
+        /// <summary>
+        /// The tab "Ownership" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Ownership")]
+        public LayoutTab OwnershipTab { get; set; }
+
+        public ComputerPropertiesModel_Ownership Ownership { get; set; }
+
+        /// <summary>
+        /// The tab "History" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "History")]
+        public LayoutTab History { get; set; }
+
+        public string CreatedBy { get; set; }
+
+        public DateTime CreationDate { get; set; }
+
+        public string LastUpdatedBy { get; set; }
+
+        public DateTime LastUpdatedDate { get; set; }
     }
 }

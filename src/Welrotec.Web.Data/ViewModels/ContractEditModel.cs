@@ -29,27 +29,6 @@ namespace Welrotec.Web.Data.ViewModels
             Ids = keys;
         }
 
-        public ListChanges<int> Assets { get; set; }
-
-        public ListChanges<int> Contract3rdPartyVendors { get; set; }
-
-        public ListChanges<int, DocumentModel> DocumentChanges { get; set; }
-
-        public ListChanges<int> Licenses { get; set; }
-
-        public ListChanges<int> PaymentSchedules { get; set; }
-
-        public ListChanges<int> Purchases { get; set; }
-
-        public ListChanges<int, ContractResponsibilitesEditModel> Responsibilities { get; set; }
-
-        public ListChanges<int, TermsConditionEditModel> TermsConditions { get; set; }
-
-        /// <summary>
-        /// The additional vendors of the contract.
-        /// </summary>
-        public ListChanges<int> Vendors { get; set; }
-
         [Key]
         public int ContractId { get; set; }
 
@@ -66,6 +45,25 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool IsReadOnly { get; set; }
 
+        public List<NotificationModel> Notifications { get; set; } = new List<NotificationModel>();
+
+        /// <summary>
+        /// The parts of the contract (such as "Licenses", "Assets", "PurchaseProgram") that the edit page shows for
+        /// the contract's type; null where it shows all.
+        /// </summary>
+        public IList<string> AvailableTags { get; set; }
+
+        /// <summary>
+        /// The contract types whose custom properties the model shows, where the custom property wizard lays them out.
+        /// </summary>
+        public int[] SelectedContractTypeIDsForCPW { get; set; }
+
+        /// <summary>
+        /// The tab "General" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "General")]
+        public LayoutTab Identification { get; set; }
+
         public StringWithKey<int> ContractType { get; set; }
 
         public string ContractNo { get; set; }
@@ -73,6 +71,8 @@ namespace Welrotec.Web.Data.ViewModels
         public string Description { get; set; }
 
         public StringWithKey<int> Status { get; set; }
+
+        public ContractEditModel_General General { get; set; } = new ContractEditModel_General();
 
         public StringWithKey<int> PurchaseProgram { get; set; }
 
@@ -84,9 +84,19 @@ namespace Welrotec.Web.Data.ViewModels
 
         public int? ApplicationLevel { get; set; }
 
-        public ContractEditModel_General General { get; set; } = new ContractEditModel_General();
-
         public string ReplacedContractBy { get; set; }
+
+        public string Comments { get; set; }
+
+        public string CategoryGroupExID { get; set; }
+
+        public string CategoryPath { get; set; }
+
+        /// <summary>
+        /// The tab "Terms" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Terms")]
+        public LayoutTab Terms { get; set; }
 
         public bool NeverExpires { get; set; }
 
@@ -105,17 +115,82 @@ namespace Welrotec.Web.Data.ViewModels
 
         public DateTime? LastRenewedDate { get; set; }
 
+        public ListChanges<int, TermsConditionEditModel> TermsConditions { get; set; }
+
+        public ContractEditModel_UseRights UseRights { get; set; } = new ContractEditModel_UseRights();
+
+        /// <summary>
+        /// The tab "Financials" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Financials")]
+        public LayoutTab Financials { get; set; }
+
         public CurrencyModel GlobalAmount { get; set; } = new CurrencyModel();
 
         public CurrencyModel MonthlyAmount { get; set; } = new CurrencyModel();
 
-        public string Comments { get; set; }
+        public ListChanges<int> PaymentSchedules { get; set; }
+
+        /// <summary>
+        /// The tab "Vendors" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Vendors")]
+        public LayoutTab VendorsTab { get; set; }
+
+        /// <summary>
+        /// The additional vendors of the contract.
+        /// </summary>
+        public ListChanges<int> Vendors { get; set; }
+
+        public ListChanges<int> Contract3rdPartyVendors { get; set; }
+
+        /// <summary>
+        /// The tab "Assets" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Assets")]
+        public LayoutTab AssetsTab { get; set; }
+
+        public ListChanges<int> Assets { get; set; }
+
+        /// <summary>
+        /// The tab "Licenses" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Licenses")]
+        public LayoutTab LicensesTab { get; set; }
+
+        public ListChanges<int> Licenses { get; set; }
+
+        /// <summary>
+        /// The tab "Purchases" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Purchases")]
+        public LayoutTab PurchasesTab { get; set; }
+
+        public ListChanges<int> Purchases { get; set; }
+
+        /// <summary>
+        /// The tab "Ownership" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Ownership")]
+        public LayoutTab OwnershipTab { get; set; }
 
         public ContractEditModel_Ownership Ownership { get; set; } = new ContractEditModel_Ownership();
 
-        public string CategoryGroupExID { get; set; }
+        public ListChanges<int, ContractResponsibilitesEditModel> Responsibilities { get; set; }
 
-        public string CategoryPath { get; set; }
+        /// <summary>
+        /// The tab "Documents" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Documents")]
+        public LayoutTab Documents { get; set; }
+
+        public ListChanges<int, DocumentModel> DocumentChanges { get; set; }
+
+        /// <summary>
+        /// The tab "History" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "History")]
+        public LayoutTab History { get; set; }
 
         public string CreatedBy { get; set; }
 
@@ -124,21 +199,6 @@ namespace Welrotec.Web.Data.ViewModels
         public string LastUpdatedBy { get; set; }
 
         public DateTime? LastUpdatedDate { get; set; }
-
-        public ContractEditModel_UseRights UseRights { get; set; } = new ContractEditModel_UseRights();
-
-        public List<NotificationModel> Notifications { get; set; } = new List<NotificationModel>();
-
-        /// <summary>
-        /// The parts of the contract (such as "Licenses", "Assets", "PurchaseProgram") that the edit page shows for
-        /// the contract's type; null where it shows all.
-        /// </summary>
-        public IList<string> AvailableTags { get; set; }
-
-        /// <summary>
-        /// The contract types whose custom properties the model shows, where the custom property wizard lays them out.
-        /// </summary>
-        public int[] SelectedContractTypeIDsForCPW { get; set; }
 
         /// <summary>
         /// Whether the edit page shows the part of the contract.

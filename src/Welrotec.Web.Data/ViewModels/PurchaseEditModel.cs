@@ -29,6 +29,14 @@ namespace Welrotec.Web.Data.ViewModels
 
         public bool IsReadOnly { get; set; }
 
+        public List<NotificationModel> Notifications { get; set; }
+
+        /// <summary>
+        /// The tab "General" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "General")]
+        public LayoutTab General { get; set; }
+
         public PurchaseOrderEditModel PurchaseOrder { get; set; }
 
         public int SequenceNumber { get; set; }
@@ -40,6 +48,26 @@ namespace Welrotec.Web.Data.ViewModels
         public StringWithKey<int> ItemStatus { get; set; }
 
         public StringWithKey<int> Type { get; set; }
+
+        public int? PublisherID { get; set; }
+
+        public string Publisher { get; set; }
+
+        public int? QuantityPerUnit { get; set; }
+
+        public int? PurchaseQuantity { get; set; }
+
+        public int? ProductPool { get; set; }
+
+        public int? ProductPoints { get; set; }
+
+        public string Comments { get; set; }
+
+        /// <summary>
+        /// The tab "Agreement" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Agreement")]
+        public LayoutTab Agreement { get; set; }
 
         public int? ContractID { get; set; }
 
@@ -57,11 +85,23 @@ namespace Welrotec.Web.Data.ViewModels
 
         public DateTime? ExpiryDate { get; set; }
 
+        /// <summary>
+        /// The tab "Financials" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Financials")]
+        public LayoutTab Financials { get; set; }
+
         public PurchaseEditModel_CostDetails CostDetails { get; set; }
 
-        public int? PublisherID { get; set; }
+        public string InvoiceNumber { get; set; }
 
-        public string Publisher { get; set; }
+        public DateTime? InvoiceDate { get; set; }
+
+        /// <summary>
+        /// The tab "Shipping" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Shipping")]
+        public LayoutTab Shipping { get; set; }
 
         public DateTime? ShippingDate { get; set; }
 
@@ -69,29 +109,11 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string ShippingLocation { get; set; }
 
-        public int? QuantityPerUnit { get; set; }
-
-        public string InvoiceNumber { get; set; }
-
-        public DateTime? InvoiceDate { get; set; }
-
-        public int? PurchaseQuantity { get; set; }
-
-        public int? ProductPool { get; set; }
-
-        public int? ProductPoints { get; set; }
-
-        public string Comments { get; set; }
-
-        public PurchaseEditModel_Ownership Ownership { get; set; }
-
-        public string LastUpdatedBy { get; set; }
-
-        public DateTime? LastUpdatedDate { get; set; }
-
-        public string CreatedBy { get; set; }
-
-        public DateTime? CreationDate { get; set; }
+        /// <summary>
+        /// The tab "Licenses" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Licenses")]
+        public LayoutTab LicensesTab { get; set; }
 
         /// <summary>
         /// The licences that the edit linked to the purchase, changed or unlinked.
@@ -99,12 +121,44 @@ namespace Welrotec.Web.Data.ViewModels
         public ListChanges<string, PurchaseLicenseEditModel> Licenses { get; set; }
 
         /// <summary>
+        /// The tab "Assets" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Assets")]
+        public LayoutTab AssetsTab { get; set; }
+
+        /// <summary>
         /// The assets that the edit linked to the purchase or unlinked.
         /// </summary>
         public ListChanges<int> Assets { get; set; }
 
+        /// <summary>
+        /// The tab "Ownership" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Ownership")]
+        public LayoutTab OwnershipTab { get; set; }
+
+        public PurchaseEditModel_Ownership Ownership { get; set; }
+
+        /// <summary>
+        /// The tab "Documents" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Documents")]
+        public LayoutTab Documents { get; set; }
+
         public ListChanges<int, DocumentModel> DocumentChanges { get; set; }
 
-        public List<NotificationModel> Notifications { get; set; }
+        /// <summary>
+        /// The tab "History" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "History")]
+        public LayoutTab History { get; set; }
+
+        public string CreatedBy { get; set; }
+
+        public DateTime? CreationDate { get; set; }
+
+        public string LastUpdatedBy { get; set; }
+
+        public DateTime? LastUpdatedDate { get; set; }
     }
 }

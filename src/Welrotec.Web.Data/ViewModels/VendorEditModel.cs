@@ -19,6 +19,12 @@ namespace Welrotec.Web.Data.ViewModels
         [Key]
         public int VendorId { get; set; }
 
+        /// <summary>
+        /// The tab "General" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "General")]
+        public LayoutTab General { get; set; }
+
         public string Name { get; set; }
 
         public string PhoneNumber { get; set; }
@@ -28,6 +34,12 @@ namespace Welrotec.Web.Data.ViewModels
         public string Email { get; set; }
 
         public string Web { get; set; }
+
+        /// <summary>
+        /// The tab "Address" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Address")]
+        public LayoutTab Address { get; set; }
 
         public string StreetAddress { get; set; }
 
@@ -39,6 +51,36 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string PostalCode { get; set; }
 
+        /// <summary>
+        /// The tab "Assets" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Assets")]
+        public LayoutTab Assets { get; set; }
+
+        public ListChanges<int> VendorAssets { get; set; }
+
+        /// <summary>
+        /// The tab "Purchases" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Purchases")]
+        public LayoutTab Purchases { get; set; }
+
+        public ListChanges<int> VendorPurchases { get; set; }
+
+        /// <summary>
+        /// The tab "Contracts" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Contracts")]
+        public LayoutTab Contracts { get; set; }
+
+        public ListChanges<int> VendorContracts { get; set; }
+
+        /// <summary>
+        /// The tab "History" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "History")]
+        public LayoutTab History { get; set; }
+
         public string CreatedBy { get; set; }
 
         public DateTime? CreationDate { get; set; }
@@ -46,11 +88,5 @@ namespace Welrotec.Web.Data.ViewModels
         public string LastUpdatedBy { get; set; }
 
         public DateTime? LastUpdatedDate { get; set; }
-
-        public ListChanges<int> VendorAssets { get; set; }
-
-        public ListChanges<int> VendorPurchases { get; set; }
-
-        public ListChanges<int> VendorContracts { get; set; }
     }
 }

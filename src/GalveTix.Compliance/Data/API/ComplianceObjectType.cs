@@ -1,10 +1,12 @@
 namespace GalveTix.Compliance.Data.API
 {
     /// <summary>
-    /// The types of objects that carry custom properties, as the target type IDs of their properties (dbo.TargetType).
+    /// The numbers by which the lists of objects ask for the custom properties of their kind
+    /// (dbo.GetAllCustomPropertiesForObject). Users' is not the target type of their UI items (20), since the
+    /// purchase order detail lists ask with that number.
     /// </summary>
     public static class ComplianceObjectType
     {
-        public const int User = (int)DatabaseTargetType.User;
+        public const int User = 8;
     }
 }

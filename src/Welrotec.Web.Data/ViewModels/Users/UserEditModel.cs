@@ -55,6 +55,12 @@ namespace Welrotec.Web.Data.ViewModels.Users
         [Key]
         public int ComplianceUserId { get; set; }
 
+        /// <summary>
+        /// The tab "General" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "General")]
+        public LayoutTab General { get; set; }
+
         public string FirstName { get; set; }
 
         public string MiddleName { get; set; }
@@ -87,6 +93,12 @@ namespace Welrotec.Web.Data.ViewModels.Users
 
         public string LastInventorySource { get; set; }
 
+        /// <summary>
+        /// The tab "Contact" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Contact")]
+        public LayoutTab Contact { get; set; }
+
         public string Email { get; set; }
 
         public string AlternateEmail { get; set; }
@@ -107,6 +119,39 @@ namespace Welrotec.Web.Data.ViewModels.Users
 
         public string Country { get; set; }
 
+        /// <summary>
+        /// The tab "Enterprise groups" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Enterprise groups")]
+        public LayoutTab EnterpriseGroupsTab { get; set; }
+
+        public UserEditModel_EnterpriseGroups EnterpriseGroups { get; set; }
+
+        /// <summary>
+        /// The tab "Licenses" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Licenses")]
+        public LayoutTab Licenses { get; set; }
+
+        /// <summary>
+        /// The licences allocated to the user that the edit added and changed.
+        /// </summary>
+        public ListChanges<string, UserLicensesConsumptionModel> AssociatedLicenses { get; set; }
+
+        /// <summary>
+        /// The tab "Documents" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "Documents")]
+        public LayoutTab Documents { get; set; }
+
+        public ListChanges<int, DocumentModel> DocumentChanges { get; set; }
+
+        /// <summary>
+        /// The tab "History" of the edit page: the properties below, up to the next tab, are shown on it.
+        /// </summary>
+        [Display(Name = "History")]
+        public LayoutTab History { get; set; }
+
         public string CreatedBy { get; set; }
 
         public DateTime? CreationDate { get; set; }
@@ -114,14 +159,5 @@ namespace Welrotec.Web.Data.ViewModels.Users
         public string LastUpdatedBy { get; set; }
 
         public DateTime? LastUpdatedDate { get; set; }
-
-        public UserEditModel_EnterpriseGroups EnterpriseGroups { get; set; }
-
-        /// <summary>
-        /// The licences allocated to the user that the edit added and changed.
-        /// </summary>
-        public ListChanges<string, UserLicensesConsumptionModel> AssociatedLicenses { get; set; }
-
-        public ListChanges<int, DocumentModel> DocumentChanges { get; set; }
     }
 }
