@@ -255,6 +255,14 @@ namespace GalveTix.Compliance.Database.API
 
         MasterConfigurationFileSelectionTable MasterConfigurationFileSelection { get; }
 
+        ComplianceSearchFolderTable ComplianceSearchFolder { get; }
+
+        ComplianceSavedSearchTable ComplianceSavedSearch { get; }
+
+        ComplianceSavedSearchCurrentUserTable ComplianceSavedSearchCurrentUser { get; }
+
+        ComplianceSearchTypeTable ComplianceSearchType { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

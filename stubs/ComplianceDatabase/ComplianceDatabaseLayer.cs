@@ -33,6 +33,10 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            ComplianceSearchType = new ComplianceSearchTypeTable(m_Session);
+            ComplianceSavedSearchCurrentUser = new ComplianceSavedSearchCurrentUserTable(m_Session);
+            ComplianceSavedSearch = new ComplianceSavedSearchTable(m_Session);
+            ComplianceSearchFolder = new ComplianceSearchFolderTable(m_Session);
             DocumentHistory = new DocumentHistoryTable(m_Session);
             MasterConfigurationFileSelection = new MasterConfigurationFileSelectionTable(m_Session);
             BeaconTargetPropertyValue = new BeaconTargetPropertyValueTable(m_Session);
@@ -160,6 +164,14 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
+
+        public ComplianceSearchTypeTable ComplianceSearchType { get; private set; }
+
+        public ComplianceSavedSearchCurrentUserTable ComplianceSavedSearchCurrentUser { get; private set; }
+
+        public ComplianceSavedSearchTable ComplianceSavedSearch { get; private set; }
+
+        public ComplianceSearchFolderTable ComplianceSearchFolder { get; private set; }
 
         public DocumentHistoryTable DocumentHistory { get; private set; }
 

@@ -93,6 +93,11 @@ namespace Welrotec.Web.Core.Caching
         /// <summary>
         /// The client's browser.
         /// </summary>
-        Client
+        Client,
+
+        /// <summary>
+        /// The requests made in the same language.
+        /// </summary>
+        Localization
     }
 }

@@ -57,7 +57,7 @@ namespace Welrotec.Web.Core.Persistence
             Ensure.ArgumentNotNull("model", model);
 
             int key = s_KeyProperty == null ? 0 : Convert.ToInt32(s_KeyProperty.GetValue(model) ?? 0);
-            if (key == 0)
+            if (IsNew(model))
             {
                 CreateCore(model);
             }
@@ -93,6 +93,14 @@ namespace Welrotec.Web.Core.Persistence
         protected abstract void UpdateCore(int key, TModel model);
 
         protected abstract void DeleteCore(int key);
+
+        /// <summary>
+        /// Whether Save creates the model rather than updating it: by default, when its key is not yet set.
+        /// </summary>
+        protected virtual bool IsNew(TModel model)
+        {
+            return s_KeyProperty == null || Convert.ToInt32(s_KeyProperty.GetValue(model) ?? 0) == 0;
+        }
 
         /// <summary>
         /// Adds to the collection the persistent rows of a list's changes, each marked with its change: the added

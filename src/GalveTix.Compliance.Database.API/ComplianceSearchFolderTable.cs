@@ -1,0 +1,36 @@
+using System.Linq;
+using GalveTix.Database.Xpo;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// The rows of ComplianceSearchFolder.
+    /// </summary>
+    public class ComplianceSearchFolderTable : TableBase<ComplianceSearchFolder, ComplianceSearchFolderCollection>
+    {
+        public ComplianceSearchFolderTable(XpoSession session)
+            : base(session)
+        {
+        }
+
+        public ComplianceSearchFolder GetByID(int id)
+        {
+            return Session.GetObjectByKey<ComplianceSearchFolder>(id);
+        }
+
+        public void RemoveByID(int id)
+        {
+            Remove(Session.Query<ComplianceSearchFolder>().Where(r => r.ComplianceSearchFolderID == id));
+        }
+
+        public ComplianceSearchFolderCollection GetAllByParentFolderID(int parentFolderID)
+        {
+            return Collect(Session.Query<ComplianceSearchFolder>().Where(r => r.ParentFolderID == parentFolderID));
+        }
+
+        public ComplianceSearchFolderCollection GetAllBySystemID(int systemID)
+        {
+            return Collect(Session.Query<ComplianceSearchFolder>().Where(r => r.ComplianceSearchFolderSystemID == systemID));
+        }
+    }
+}

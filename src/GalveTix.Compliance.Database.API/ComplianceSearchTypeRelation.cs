@@ -1,0 +1,14 @@
+using DevExpress.Xpo;
+using GalveTix.Database.API;
+
+namespace GalveTix.Compliance.Database.API
+{
+    /// <summary>
+    /// A link from one search type to another that a report can follow.
+    /// </summary>
+    public class ComplianceSearchTypeRelation : DatabaseObject
+    {
+        [Key(true)]
+        public int ComplianceSearchTypeRelationID { get; set; }
+    }
+}

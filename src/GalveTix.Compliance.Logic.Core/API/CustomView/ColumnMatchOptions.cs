@@ -1,0 +1,9 @@
+namespace GalveTix.Compliance.Logic.Core.API.CustomView
+{
+    /// <summary>
+    /// How a column of a custom view takes part in the text search.
+    /// </summary>
+    public enum ColumnMatchOptions
+    {
+    }
+}
