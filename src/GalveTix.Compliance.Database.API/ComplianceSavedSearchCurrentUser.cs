@@ -10,5 +10,17 @@ namespace GalveTix.Compliance.Database.API
     {
         [Key]
         public int ComplianceSavedSearchID { get; set; }
+
+        public int? ComplianceSavedSearchSystemIDNullable { get; set; }
+
+        public string Description { get; set; }
+
+        public string SavedSearchFilter { get; set; }
+
+        public string SavedSearchLink { get; set; }
+
+        public string SearchName { get; set; }
+
+        public string SearchXML { get; set; }
     }
 }

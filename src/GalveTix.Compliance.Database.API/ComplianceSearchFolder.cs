@@ -14,5 +14,21 @@ namespace GalveTix.Compliance.Database.API
         public int ComplianceSearchFolderSystemID { get; set; }
 
         public int ParentFolderID { get; set; }
+
+        public bool CanDelete { get; set; }
+
+        public int ComplianceSearchTypeID { get; set; }
+
+        public int CreatedByOperatorID { get; set; }
+
+        public string Name { get; set; }
+
+        public int? ParentFolderIDNullable { get; set; }
+
+        public string Path { get; set; }
+
+        public bool PredefinedSearchesCreated { get; set; }
+
+        public int RestrictedAccessTypeID { get; set; }
     }
 }

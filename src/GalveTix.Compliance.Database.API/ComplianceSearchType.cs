@@ -12,5 +12,9 @@ namespace GalveTix.Compliance.Database.API
         public int ComplianceSearchTypeID { get; set; }
 
         public string TypeName { get; set; }
+
+        public bool IsTypeNameResourceNameNull { get; set; }
+
+        public string TypeNameResourceName { get; set; }
     }
 }

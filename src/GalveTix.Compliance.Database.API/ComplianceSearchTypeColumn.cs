@@ -17,5 +17,11 @@ namespace GalveTix.Compliance.Database.API
         /// The T-SQL statement whose rows (ID, DefaultName) are the values that the column can take.
         /// </summary>
         public string SelectOptionsSQL { get; set; }
+
+        public string ColumnNameResourceName { get; set; }
+
+        public int ComplianceSearchTypeID { get; set; }
+
+        public bool IsColumnNameResourceNameNull { get; set; }
     }
 }

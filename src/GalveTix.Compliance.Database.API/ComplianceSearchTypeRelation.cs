@@ -10,5 +10,9 @@ namespace GalveTix.Compliance.Database.API
     {
         [Key(true)]
         public int ComplianceSearchTypeRelationID { get; set; }
+
+        public string DescriptionResourceName { get; set; }
+
+        public int FromSearchTypeID { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using DevExpress.Xpo;
 using GalveTix.Database.API;
 
@@ -10,5 +11,21 @@ namespace GalveTix.Compliance.Database.API
     {
         [Key(true)]
         public int QuerySnapshotID { get; set; }
+
+        public int ComplianceOperatorID { get; set; }
+
+        public int? ComplianceSavedSearchIDNullable { get; set; }
+
+        public string QueryContext { get; set; }
+
+        public long SnapshotBuildTime { get; set; }
+
+        public DateTime SnapshotDate { get; set; }
+
+        public string SnapshotName { get; set; }
+
+        public long SnapshotRows { get; set; }
+
+        public string SnapshotSchema { get; set; }
     }
 }

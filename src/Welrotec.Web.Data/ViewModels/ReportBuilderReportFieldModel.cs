@@ -5,5 +5,16 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class ReportBuilderReportFieldModel
     {
+        public string DisplayName { get; set; }
+
+        public int Id { get; set; }
+
+        public bool IsSearchable { get; set; }
+
+        public bool IsVisible { get; set; }
+
+        public string Name { get; set; }
+
+        public int Position { get; set; }
     }
 }

@@ -5,5 +5,12 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class ReportBuilderReportObjectModel
     {
+        public string DisplayName { get; set; }
+
+        public int Id { get; set; }
+
+        public string LinkName { get; set; }
+
+        public string Name { get; set; }
     }
 }

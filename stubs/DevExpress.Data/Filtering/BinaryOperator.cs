@@ -1,31 +1,65 @@
 // Replacement for DevExpress' BinaryOperator (not served by any registry here): the comparison of a
 // property's value with a value.
 using System;
+using System.Collections;
+using System.Text.RegularExpressions;
 
 namespace DevExpress.Data.Filtering
 {
     public class BinaryOperator : CriteriaOperator
     {
-        private readonly string m_PropertyName;
-        private readonly object m_Value;
-        private readonly BinaryOperatorType m_Type;
-
         public BinaryOperator(string propertyName, object value, BinaryOperatorType type)
+            : this(new OperandProperty(propertyName), value, type)
         {
-            m_PropertyName = propertyName;
-            m_Value = value;
-            m_Type = type;
         }
+
+        public BinaryOperator(CriteriaOperator leftOperand, object rightOperand, BinaryOperatorType type)
+        {
+            LeftOperand = leftOperand;
+            RightOperand = rightOperand as CriteriaOperator ?? new ConstantValue(rightOperand);
+            OperatorType = type;
+        }
+
+        public CriteriaOperator LeftOperand { get; set; }
+
+        public CriteriaOperator RightOperand { get; set; }
+
+        public BinaryOperatorType OperatorType { get; set; }
 
         internal override bool Fit(object obj)
         {
-            var property = obj.GetType().GetProperty(m_PropertyName);
-            if (property == null)
+            object left = LeftOperand.Evaluate(obj);
+            object right = RightOperand.Evaluate(obj);
+            switch (OperatorType)
             {
-                throw new InvalidOperationException(obj.GetType().Name + " has no property " + m_PropertyName + ".");
+                case BinaryOperatorType.Equal:
+                    return Equals(left, right);
+                case BinaryOperatorType.NotEqual:
+                    return !Equals(left, right);
+                case BinaryOperatorType.Like:
+                    return left != null && Regex.IsMatch(Convert.ToString(left), "^" + Regex.Escape(Convert.ToString(right)).Replace("%", ".*").Replace("_", ".") + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             }
-            bool equal = Equals(property.GetValue(obj), m_Value);
-            return m_Type == BinaryOperatorType.Equal ? equal : !equal;
+            if (left == null || right == null)
+            {
+                return false;
+            }
+            int comparison = Comparer.Default.Compare(left, right);
+            switch (OperatorType)
+            {
+                case BinaryOperatorType.Greater:
+                    return comparison > 0;
+                case BinaryOperatorType.GreaterOrEqual:
+                    return comparison >= 0;
+                case BinaryOperatorType.Less:
+                    return comparison < 0;
+                default:
+                    return comparison <= 0;
+            }
+        }
+
+        public override T Accept<T>(ICriteriaVisitor<T> visitor)
+        {
+            return visitor.Visit(this);
         }
     }
 }

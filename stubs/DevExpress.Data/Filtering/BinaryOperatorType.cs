@@ -5,6 +5,11 @@ namespace DevExpress.Data.Filtering
     public enum BinaryOperatorType
     {
         Equal,
-        NotEqual
+        NotEqual,
+        Greater,
+        Less,
+        LessOrEqual,
+        GreaterOrEqual,
+        Like
     }
 }

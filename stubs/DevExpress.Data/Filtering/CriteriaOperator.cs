@@ -38,8 +38,60 @@ namespace DevExpress.Data.Filtering
         }
 
         /// <summary>
+        /// The conditions joined by AND; null ones are left out, and one alone is given as it is.
+        /// </summary>
+        public static CriteriaOperator And(IEnumerable<CriteriaOperator> operands)
+        {
+            return Join(GroupOperatorType.And, operands);
+        }
+
+        public static CriteriaOperator And(params CriteriaOperator[] operands)
+        {
+            return Join(GroupOperatorType.And, operands);
+        }
+
+        /// <summary>
+        /// The conditions joined by OR; null ones are left out, and one alone is given as it is.
+        /// </summary>
+        public static CriteriaOperator Or(IEnumerable<CriteriaOperator> operands)
+        {
+            return Join(GroupOperatorType.Or, operands);
+        }
+
+        public static CriteriaOperator Or(params CriteriaOperator[] operands)
+        {
+            return Join(GroupOperatorType.Or, operands);
+        }
+
+        private static CriteriaOperator Join(GroupOperatorType type, IEnumerable<CriteriaOperator> operands)
+        {
+            CriteriaOperator[] list = operands.Where(o => !ReferenceEquals(o, null)).ToArray();
+            return list.Length == 0 ? null : list.Length == 1 ? list[0] : new GroupOperator(type, list);
+        }
+
+        /// <summary>
         /// Whether the object meets the condition.
         /// </summary>
-        internal abstract bool Fit(object obj);
+        internal virtual bool Fit(object obj)
+        {
+            return Convert.ToBoolean(Evaluate(obj));
+        }
+
+        /// <summary>
+        /// The value of the operand for the object: a condition gives whether the object meets it.
+        /// </summary>
+        internal virtual object Evaluate(object obj)
+        {
+            return Fit(obj);
+        }
+
+        /// <summary>
+        /// Gives the operator to the visitor's method for its kind; an operand that the visitor has no method for
+        /// throws, naming its kind.
+        /// </summary>
+        public virtual T Accept<T>(ICriteriaVisitor<T> visitor)
+        {
+            throw new NotSupportedException(GetType().Name);
+        }
     }
 }

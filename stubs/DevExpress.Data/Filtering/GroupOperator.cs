@@ -1,23 +1,30 @@
 // Replacement for DevExpress' GroupOperator (not served by any registry here): conditions joined by
 // AND or by OR.
+using System.Collections.Generic;
 using System.Linq;
 
 namespace DevExpress.Data.Filtering
 {
     public class GroupOperator : CriteriaOperator
     {
-        private readonly GroupOperatorType m_Type;
-        private readonly CriteriaOperator[] m_Operands;
-
         public GroupOperator(GroupOperatorType type, params CriteriaOperator[] operands)
         {
-            m_Type = type;
-            m_Operands = operands;
+            OperatorType = type;
+            Operands = operands.ToList();
         }
+
+        public GroupOperatorType OperatorType { get; set; }
+
+        public List<CriteriaOperator> Operands { get; private set; }
 
         internal override bool Fit(object obj)
         {
-            return m_Type == GroupOperatorType.And ? m_Operands.All(o => o.Fit(obj)) : m_Operands.Any(o => o.Fit(obj));
+            return OperatorType == GroupOperatorType.And ? Operands.All(o => o.Fit(obj)) : Operands.Any(o => o.Fit(obj));
+        }
+
+        public override T Accept<T>(ICriteriaVisitor<T> visitor)
+        {
+            return visitor.Visit(this);
         }
     }
 }

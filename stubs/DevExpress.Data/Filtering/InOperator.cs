@@ -8,19 +8,30 @@ namespace DevExpress.Data.Filtering
 {
     public class InOperator : CriteriaOperator
     {
-        private readonly string m_PropertyName;
-        private readonly List<object> m_Values;
-
         public InOperator(string propertyName, IEnumerable values)
+            : this(new OperandProperty(propertyName), values.Cast<object>().Select(v => v as CriteriaOperator ?? new ConstantValue(v)))
         {
-            m_PropertyName = propertyName;
-            m_Values = values.Cast<object>().ToList();
         }
+
+        public InOperator(CriteriaOperator leftOperand, IEnumerable<CriteriaOperator> operands)
+        {
+            LeftOperand = leftOperand;
+            Operands = operands.ToList();
+        }
+
+        public CriteriaOperator LeftOperand { get; set; }
+
+        public List<CriteriaOperator> Operands { get; private set; }
 
         internal override bool Fit(object obj)
         {
-            object value = obj.GetType().GetProperty(m_PropertyName).GetValue(obj);
-            return m_Values.Any(v => Equals(v, value));
+            object value = LeftOperand.Evaluate(obj);
+            return Operands.Any(o => Equals(o.Evaluate(obj), value));
+        }
+
+        public override T Accept<T>(ICriteriaVisitor<T> visitor)
+        {
+            return visitor.Visit(this);
         }
     }
 }

@@ -2,7 +2,7 @@
 // or a stored procedure call.
 namespace DevExpress.Data.Filtering
 {
-    public class OperandValue
+    public class OperandValue : CriteriaOperator
     {
         public OperandValue()
         {
@@ -14,6 +14,16 @@ namespace DevExpress.Data.Filtering
         }
 
         public object Value { get; set; }
+
+        internal override object Evaluate(object obj)
+        {
+            return Value;
+        }
+
+        public override T Accept<T>(ICriteriaVisitor<T> visitor)
+        {
+            return visitor.Visit(this);
+        }
 
         /// <summary>
         /// The value as criteria text writes it, as DevExpress' OperandValue does (a number as its digits).

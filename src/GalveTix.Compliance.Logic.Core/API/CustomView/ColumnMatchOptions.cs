@@ -5,5 +5,8 @@ namespace GalveTix.Compliance.Logic.Core.API.CustomView
     /// </summary>
     public enum ColumnMatchOptions
     {
+        noMatch,
+
+        senseMatch,
     }
 }

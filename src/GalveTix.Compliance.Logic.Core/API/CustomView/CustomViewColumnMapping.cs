@@ -1,3 +1,5 @@
+using System;
+
 namespace GalveTix.Compliance.Logic.Core.API.CustomView
 {
     /// <summary>
@@ -5,5 +7,16 @@ namespace GalveTix.Compliance.Logic.Core.API.CustomView
     /// </summary>
     public class CustomViewColumnMapping
     {
+        public string ColumnName { get; set; }
+
+        public string FieldName { get; set; }
+
+        public Type FieldType { get; set; }
+
+        public string ParentName { get; set; }
+
+        public string RelationName { get; set; }
+
+        public string RelationPath { get; set; }
     }
 }

@@ -5,5 +5,40 @@ namespace GalveTix.Compliance.Logic.Core.API.CustomView
     /// </summary>
     public enum FilterConditionOperation
     {
+        beginsWith,
+
+        between,
+
+        containedIn,
+
+        contains,
+
+        endsWith,
+
+        endsWithNC,
+
+        equals,
+
+        greaterThan,
+
+        greaterThanOrEqual,
+
+        isNonFalse,
+
+        isNonTrue,
+
+        lessThan,
+
+        lessThanOrEqual,
+
+        notBetween,
+
+        notContainedIn,
+
+        notContains,
+
+        notEndsWithNC,
+
+        notEquals,
     }
 }

@@ -2,5 +2,16 @@ namespace Welrotec.Web.Data.ViewModels.Reports
 {
     public class ReportListModel
     {
+        public bool CanDelete { get; set; }
+
+        public int FolderID { get; set; }
+
+        public string FolderPath { get; set; }
+
+        public int RestrictedAccessTypeID { get; set; }
+
+        public string SavedSearchLink { get; set; }
+
+        public int SystemId { get; set; }
     }
 }

@@ -1,0 +1,10 @@
+namespace Welrotec.Web.Data.ViewModels
+{
+    /// <summary>
+    /// The built-in report folders.
+    /// </summary>
+    public enum SystemSearchFolder
+    {
+        PrivateFolder,
+    }
+}
