@@ -23,5 +23,17 @@ namespace GalveTix.Compliance.Database.API
         public int ComplianceSearchTypeID { get; set; }
 
         public bool IsColumnNameResourceNameNull { get; set; }
+
+        public int FilterGroupType { get; set; }
+
+        public string LinkAction { get; set; }
+
+        public string LinkController { get; set; }
+
+        public string LinkFragmentField { get; set; }
+
+        public bool LinkIndicateOrigin { get; set; }
+
+        public bool SelectByDefault { get; set; }
     }
 }

@@ -14,5 +14,13 @@ namespace GalveTix.Compliance.Database.API
         public string DescriptionResourceName { get; set; }
 
         public int FromSearchTypeID { get; set; }
+
+        public string DescriptionDefault { get; set; }
+
+        public string RelationName { get; set; }
+
+        public bool ToMany { get; set; }
+
+        public int ToSearchTypeID { get; set; }
     }
 }

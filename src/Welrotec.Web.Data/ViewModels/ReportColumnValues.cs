@@ -5,5 +5,10 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class ReportColumnValues
     {
+        public object ID { get; set; }
+
+        public string ResourceName { get; set; }
+
+        public string DefaultName { get; set; }
     }
 }

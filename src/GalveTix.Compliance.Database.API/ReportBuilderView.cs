@@ -1,6 +1,0 @@
-namespace GalveTix.Compliance.Database.API
-{
-    public class ReportBuilderView
-    {
-    }
-}
