@@ -2,6 +2,8 @@ namespace Welrotec.Web.Data.ViewModels.Reports
 {
     public class ReportListModel
     {
+        public string Title { get; set; }
+
         public bool CanDelete { get; set; }
 
         public int FolderID { get; set; }
