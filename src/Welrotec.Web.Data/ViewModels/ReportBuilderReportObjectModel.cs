@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Welrotec.Web.Data.ViewModels
 {
     /// <summary>
@@ -5,6 +7,16 @@ namespace Welrotec.Web.Data.ViewModels
     /// </summary>
     public class ReportBuilderReportObjectModel
     {
+        public ReportBuilderReportObjectModel()
+        {
+            Columns = new List<ReportBuilderReportFieldModel>();
+            ChildObjects = new List<ReportBuilderReportObjectModel>();
+        }
+
+        public List<ReportBuilderReportFieldModel> Columns { get; set; }
+
+        public List<ReportBuilderReportObjectModel> ChildObjects { get; set; }
+
         public string DisplayName { get; set; }
 
         public int Id { get; set; }
