@@ -31,7 +31,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string Description { get; set; }
 
-        public int FolderID { get; set; }
+        public int? FolderID { get; set; }
 
         public SavedViewAccess Access { get; set; }
 
