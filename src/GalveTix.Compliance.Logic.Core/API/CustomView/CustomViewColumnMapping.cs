@@ -18,5 +18,15 @@ namespace GalveTix.Compliance.Logic.Core.API.CustomView
         public string RelationName { get; set; }
 
         public string RelationPath { get; set; }
+
+        /// <summary>
+        /// How deep in the custom view's objects the column's object stands (0 for the main object).
+        /// </summary>
+        public int QueryDepth { get; set; }
+
+        /// <summary>
+        /// The kind of filter that the column offers by default.
+        /// </summary>
+        public EFilterType DefaultFilterType { get; set; }
     }
 }
