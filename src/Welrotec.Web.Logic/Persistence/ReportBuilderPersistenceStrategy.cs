@@ -16,13 +16,19 @@ using DevExpress.Xpo;
 using Welrotec.Common.Logging;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Display;
+using Welrotec.Web.Core.Logic;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Core.Persistence;
+using Welrotec.Web.Data.Internal;
 using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Data.ViewModels.Mappings;
+using Welrotec.Web.Logic.Filtering;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
 using GalveTix.Compliance.Logic.Core.API.CustomView;
 using GalveTix.Compliance.Logic.Core.Impl;
+using GalveTix.Compliance.Logic.Core.Impl.Database;
+using GalveTix.Networking.WebService;
 
 namespace Welrotec.Web.Logic.Persistence
 {
