@@ -54,8 +54,11 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterEvidence();
                 RegisterDataInputs();
                 RegisterBeacons();
+                RegisterIMSettings();
                 RegisterCurrencies();
                 RegisterUsers();
+                RegisterSap();
+                RegisterManagement();
                 Seed(new XpoSession());
             }
         }

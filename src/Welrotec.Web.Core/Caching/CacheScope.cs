@@ -96,8 +96,19 @@ namespace Welrotec.Web.Core.Caching
         Client,
 
         /// <summary>
+<<<<<<< HEAD
         /// The requests made in the same language.
         /// </summary>
         Localization
+=======
+        /// The database the tenant's data is in.
+        /// </summary>
+        Database,
+
+        /// <summary>
+        /// The running instance of the application.
+        /// </summary>
+        Instance
+>>>>>>> main
     }
 }

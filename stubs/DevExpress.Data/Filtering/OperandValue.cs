@@ -25,6 +25,11 @@ namespace DevExpress.Data.Filtering
             return visitor.Visit(this);
         }
 
+        public static implicit operator OperandValue(int value)
+        {
+            return new OperandValue(value);
+        }
+
         /// <summary>
         /// The value as criteria text writes it, as DevExpress' OperandValue does (a number as its digits).
         /// </summary>
