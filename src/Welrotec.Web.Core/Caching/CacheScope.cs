@@ -96,11 +96,11 @@ namespace Welrotec.Web.Core.Caching
         Client,
 
         /// <summary>
-<<<<<<< HEAD
         /// The requests made in the same language.
         /// </summary>
-        Localization
-=======
+        Localization,
+
+        /// <summary>
         /// The database the tenant's data is in.
         /// </summary>
         Database,
@@ -109,6 +109,5 @@ namespace Welrotec.Web.Core.Caching
         /// The running instance of the application.
         /// </summary>
         Instance
->>>>>>> main
     }
 }
