@@ -13,6 +13,8 @@ namespace Welrotec.Common.Logging
 
         void Debug(string format, params object[] args);
 
+        void Debug(Exception exception, string format, params object[] args);
+
         void Trace(string format, params object[] args);
 
         void Warn(string format, params object[] args);

@@ -44,6 +44,11 @@ namespace Welrotec.Common.Logging
                 Write(TraceEventType.Verbose, format, args);
             }
 
+            public void Debug(Exception exception, string format, params object[] args)
+            {
+                Write(TraceEventType.Verbose, format + " " + exception, args);
+            }
+
             public void Trace(string format, params object[] args)
             {
                 Write(TraceEventType.Verbose, format, args);

@@ -120,7 +120,7 @@ namespace Welrotec.Web.Core
         /// <summary>
         /// The value converted to the type; null, or an empty text, gives the type's default value.
         /// </summary>
-        public static object ConvertTo(object value, Type type)
+        public static object ConvertTo(this object value, Type type)
         {
             Type targetType = GetPrimitiveType(type);
             if (value == null || (value is string && ((string)value).Length == 0 && targetType != typeof(string)))
@@ -157,11 +157,35 @@ namespace Welrotec.Web.Core
         /// <summary>
         /// Whether the type holds a single value: a primitive, a text, a date, a decimal, a GUID, an enum, or one of these made nullable.
         /// </summary>
-        public static bool IsPrimitiveType(Type type)
+        public static bool IsPrimitiveType(this Type type)
         {
             Type primitiveType = GetPrimitiveType(type);
             return primitiveType.IsPrimitive || primitiveType.IsEnum || primitiveType == typeof(string) || primitiveType == typeof(decimal)
                 || primitiveType == typeof(DateTime) || primitiveType == typeof(DateTimeOffset) || primitiveType == typeof(TimeSpan) || primitiveType == typeof(Guid);
+        }
+
+        /// <summary>
+        /// Whether the type is a collection of values (other than a text).
+        /// </summary>
+        public static bool IsCollection(this Type type)
+        {
+            return type != typeof(string) && typeof(System.Collections.IEnumerable).IsAssignableFrom(type);
+        }
+
+        /// <summary>
+        /// A new list of the element type (a <see cref="List{T}"/>), holding the items given, or none.
+        /// </summary>
+        public static System.Collections.IList CreateGenericList(Type elementType, System.Collections.IEnumerable items)
+        {
+            var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
+            if (items != null)
+            {
+                foreach (object item in items)
+                {
+                    list.Add(item);
+                }
+            }
+            return list;
         }
 
         /// <summary>

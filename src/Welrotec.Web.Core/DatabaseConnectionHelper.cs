@@ -20,5 +20,33 @@ namespace Welrotec.Web.Core
             ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[IMConnectionStringName];
             return settings != null ? settings.ConnectionString : null;
         }
+
+        /// <summary>
+        /// The name of the compliance database's connection string in the configuration.
+        /// </summary>
+        public const string ConnectionStringName = "ComplianceDatabase";
+
+        /// <summary>
+        /// The name of the FlexNet Manager Platform data warehouse's connection string in the configuration.
+        /// </summary>
+        public const string FNMPDatawarehouseConnectionStringName = "FNMPDataWarehouse";
+
+        /// <summary>
+        /// The connection string of the compliance database; null where none is configured.
+        /// </summary>
+        public static string GetConnectionString()
+        {
+            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[ConnectionStringName];
+            return settings != null ? settings.ConnectionString : null;
+        }
+
+        /// <summary>
+        /// The connection string of the FlexNet Manager Platform data warehouse; null where none is configured.
+        /// </summary>
+        public static string GetFNMPDatawarehouseConnectionString()
+        {
+            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[FNMPDatawarehouseConnectionStringName];
+            return settings != null ? settings.ConnectionString : null;
+        }
     }
 }

@@ -42,5 +42,46 @@ namespace Welrotec.Web.Core
                 throw new ArgumentException(name + " must not be empty.", name);
             }
         }
+
+        /// <exception cref="InvalidOperationException">value is null or empty.</exception>
+        public static void NotEmpty(string name, string value)
+        {
+            if (String.IsNullOrEmpty(value))
+            {
+                throw new InvalidOperationException(name + " must not be empty.");
+            }
+        }
+
+        /// <summary>
+        /// The value, which must exist.
+        /// </summary>
+        /// <exception cref="InvalidOperationException">value is null.</exception>
+        public static T MustExist<T>(string name, T value)
+        {
+            if (value == null)
+            {
+                throw new InvalidOperationException(name + " must exist.");
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// The text, which must not be empty.
+        /// </summary>
+        /// <exception cref="InvalidOperationException">value is null or empty.</exception>
+        public static string MustNotBeEmpty(string name, string value)
+        {
+            NotEmpty(name, value);
+            return value;
+        }
+
+        /// <exception cref="InvalidOperationException">value is not null.</exception>
+        public static void MustBeNull<T>(string name, T value)
+        {
+            if (value != null)
+            {
+                throw new InvalidOperationException(name + " must be null.");
+            }
+        }
     }
 }

@@ -22,7 +22,11 @@ namespace DevExpress.Xpo
         // The last key generated for the objects of each class, as an identity column keeps it: a key is not reused.
         private static readonly Dictionary<List<object>, long> s_LastKeys = new Dictionary<List<object>, long>();
 
+        // The stores of the other databases, by name, each as process-wide as the compliance database's.
+        private static readonly Dictionary<string, Dictionary<Type, List<object>>> s_NamedStores = new Dictionary<string, Dictionary<Type, List<object>>>();
+
         private readonly Dictionary<Type, List<object>> m_Store;
+        private readonly Dictionary<Type, XPClassInfo> m_ClassInfos = new Dictionary<Type, XPClassInfo>();
         private List<Action> m_Undo;
 
         /// <summary>
@@ -39,6 +43,20 @@ namespace DevExpress.Xpo
         protected Session(bool ownStore)
         {
             m_Store = ownStore ? new Dictionary<Type, List<object>>() : s_Store;
+        }
+
+        /// <summary>
+        /// A session on the process-wide store of another database, by its name, such as the snapshot database.
+        /// </summary>
+        protected Session(string database)
+        {
+            lock (s_Lock)
+            {
+                if (!s_NamedStores.TryGetValue(database, out m_Store))
+                {
+                    s_NamedStores[database] = m_Store = new Dictionary<Type, List<object>>();
+                }
+            }
         }
 
         /// <summary>
@@ -75,7 +93,60 @@ namespace DevExpress.Xpo
 
         public XPClassInfo GetClassInfo<T>()
         {
-            return new XPClassInfo(typeof(T));
+            return GetClassInfo(typeof(T));
+        }
+
+        /// <summary>
+        /// The metadata of the class, one for each class in this session.
+        /// </summary>
+        public XPClassInfo GetClassInfo(Type classType)
+        {
+            XPClassInfo classInfo;
+            if (!m_ClassInfos.TryGetValue(classType, out classInfo))
+            {
+                m_ClassInfos[classType] = classInfo = new XPClassInfo(classType);
+            }
+            return classInfo;
+        }
+
+        /// <summary>
+        /// Whether the object is not (yet) stored.
+        /// </summary>
+        public bool IsNewObject(object obj)
+        {
+            lock (s_Lock)
+            {
+                List<object> objects;
+                return !(m_Store.TryGetValue(obj.GetType(), out objects) && objects.Contains(obj));
+            }
+        }
+
+        /// <summary>
+        /// The value of the object's key.
+        /// </summary>
+        public object GetKeyValue(object obj)
+        {
+            return GetKeyProperty(obj.GetType()).GetValue(obj);
+        }
+
+        /// <summary>
+        /// Deletes the stored object of the class with the key, where there is one.
+        /// </summary>
+        public void DeleteObjectByKey<T>(object key)
+        {
+            object obj = GetObjectByKey(typeof(T), key);
+            if (obj != null)
+            {
+                Delete(obj);
+            }
+        }
+
+        /// <summary>
+        /// Drops the objects that the session has loaded. The in-memory store hands out its own objects and the
+        /// session keeps none apart, so there is nothing to drop.
+        /// </summary>
+        public void DropIdentityMap()
+        {
         }
 
         /// <summary>

@@ -11,14 +11,20 @@ namespace GalveTix.Database.Xpo
     /// (<c>Contains</c>, <c>StartsWith</c>, ...) is false, and a text function of it is NULL, where LINQ to Objects
     /// would fail on the null.
     /// </summary>
-    internal sealed class NullSafeQuery<T> : IOrderedQueryable<T>
+    internal sealed class NullSafeQuery<T> : IOrderedQueryable<T>, ISessionQuery
     {
         private readonly IQueryable<T> m_Inner;
 
-        public NullSafeQuery(IQueryable<T> inner)
+        public NullSafeQuery(IQueryable<T> inner, XpoSession session = null)
         {
             m_Inner = inner;
+            Session = session;
         }
+
+        /// <summary>
+        /// The session whose rows the query reads.
+        /// </summary>
+        public XpoSession Session { get; private set; }
 
         public Type ElementType
         {
@@ -32,7 +38,7 @@ namespace GalveTix.Database.Xpo
 
         public IQueryProvider Provider
         {
-            get { return new NullSafeQueryProvider(m_Inner.Provider); }
+            get { return new NullSafeQueryProvider(m_Inner.Provider, Session); }
         }
 
         public IEnumerator<T> GetEnumerator()
@@ -47,16 +53,26 @@ namespace GalveTix.Database.Xpo
     }
 
     /// <summary>
+    /// A query that reads the rows of a session.
+    /// </summary>
+    internal interface ISessionQuery
+    {
+        XpoSession Session { get; }
+    }
+
+    /// <summary>
     /// The provider of <see cref="NullSafeQuery{T}"/>: it runs the queries of the store's own provider with their text
     /// calls made null-safe.
     /// </summary>
     internal sealed class NullSafeQueryProvider : IQueryProvider
     {
         private readonly IQueryProvider m_Inner;
+        private readonly XpoSession m_Session;
 
-        public NullSafeQueryProvider(IQueryProvider inner)
+        public NullSafeQueryProvider(IQueryProvider inner, XpoSession session = null)
         {
             m_Inner = inner;
+            m_Session = session;
         }
 
         public IQueryable CreateQuery(Expression expression)
@@ -68,7 +84,7 @@ namespace GalveTix.Database.Xpo
 
         public IQueryable<TElement> CreateQuery<TElement>(Expression expression)
         {
-            return new NullSafeQuery<TElement>(m_Inner.CreateQuery<TElement>(expression));
+            return new NullSafeQuery<TElement>(m_Inner.CreateQuery<TElement>(expression), m_Session);
         }
 
         public object Execute(Expression expression)

@@ -62,6 +62,15 @@ namespace Welrotec.Web.Core.Display
             return value is T ? (T)value : default(T);
         }
 
+        /// <summary>
+        /// The value of a request item, or the default value given where the request has none.
+        /// </summary>
+        public static T GetRequestItem<T>(this HttpContextBase context, Expression<Func<RequestItems, T>> item, T defaultValue)
+        {
+            object value = context.Items[RequestItemKey(item)];
+            return value is T ? (T)value : defaultValue;
+        }
+
         private static string RequestItemKey(LambdaExpression item)
         {
             return typeof(RequestItems).FullName + "." + Conversion.GetExpressionText(item);

@@ -9,5 +9,10 @@ namespace Welrotec.Web.Core.Display
         /// The context under which the operator's settings for the controller are kept.
         /// </summary>
         string SettingsContext { get; }
+
+        /// <summary>
+        /// The context of the controller that serves the request.
+        /// </summary>
+        System.Web.Mvc.ControllerContext ControllerContext { get; }
     }
 }
