@@ -11,7 +11,17 @@ namespace GalveTix.Compliance.Database.API
         [Key(true)]
         public int ComplianceSavedSearchID { get; set; }
 
-        public int ComplianceSavedSearchSystemID { get; set; }
+        /// <summary>
+        /// The ID of the built-in report that the row is, or null for a report that an operator built.
+        /// </summary>
+        public int? ComplianceSavedSearchSystemIDNullable { get; set; }
+
+        [NonPersistent]
+        public int ComplianceSavedSearchSystemID
+        {
+            get { return ComplianceSavedSearchSystemIDNullable ?? 0; }
+            set { ComplianceSavedSearchSystemIDNullable = value; }
+        }
 
         public int ComplianceSearchFolderID { get; set; }
 
@@ -21,9 +31,17 @@ namespace GalveTix.Compliance.Database.API
 
         public string Description { get; set; }
 
-        public bool IsComplianceSavedSearchSystemIDNull { get; set; }
+        [NonPersistent]
+        public bool IsComplianceSavedSearchSystemIDNull
+        {
+            get { return !ComplianceSavedSearchSystemIDNullable.HasValue; }
+        }
 
-        public bool IsSearchXMLNull { get; set; }
+        [NonPersistent]
+        public bool IsSearchXMLNull
+        {
+            get { return SearchXML == null; }
+        }
 
         public int RestrictedAccessTypeID { get; set; }
 

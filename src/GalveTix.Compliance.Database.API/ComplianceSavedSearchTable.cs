@@ -30,7 +30,7 @@ namespace GalveTix.Compliance.Database.API
 
         public ComplianceSavedSearchCollection GetAllBySystemID(int systemID)
         {
-            return Collect(Session.Query<ComplianceSavedSearch>().Where(r => r.ComplianceSavedSearchSystemID == systemID));
+            return Collect(Session.Query<ComplianceSavedSearch>().Where(r => r.ComplianceSavedSearchSystemIDNullable == systemID));
         }
     }
 }

@@ -11,9 +11,17 @@ namespace GalveTix.Compliance.Database.API
         [Key(true)]
         public int ComplianceSearchFolderID { get; set; }
 
-        public int ComplianceSearchFolderSystemID { get; set; }
+        /// <summary>
+        /// The ID of the built-in folder that the row is (such as the root of the reports), or null for a folder that an operator made.
+        /// </summary>
+        public int? ComplianceSearchFolderSystemID { get; set; }
 
-        public int ParentFolderID { get; set; }
+        [NonPersistent]
+        public int ParentFolderID
+        {
+            get { return ParentFolderIDNullable ?? 0; }
+            set { ParentFolderIDNullable = value; }
+        }
 
         public bool CanDelete { get; set; }
 

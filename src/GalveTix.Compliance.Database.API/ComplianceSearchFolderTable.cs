@@ -18,6 +18,15 @@ namespace GalveTix.Compliance.Database.API
             return Session.GetObjectByKey<ComplianceSearchFolder>(id);
         }
 
+        /// <summary>
+        /// Stores the folder; returns its ID.
+        /// </summary>
+        public new int Save(ComplianceSearchFolder folder)
+        {
+            base.Save(folder);
+            return folder.ComplianceSearchFolderID;
+        }
+
         public void RemoveByID(int id)
         {
             Remove(Session.Query<ComplianceSearchFolder>().Where(r => r.ComplianceSearchFolderID == id));
@@ -25,7 +34,7 @@ namespace GalveTix.Compliance.Database.API
 
         public ComplianceSearchFolderCollection GetAllByParentFolderID(int parentFolderID)
         {
-            return Collect(Session.Query<ComplianceSearchFolder>().Where(r => r.ParentFolderID == parentFolderID));
+            return Collect(Session.Query<ComplianceSearchFolder>().Where(r => r.ParentFolderIDNullable == parentFolderID));
         }
 
         public ComplianceSearchFolderCollection GetAllBySystemID(int systemID)

@@ -13,8 +13,17 @@ namespace GalveTix.Compliance.Database.API
 
         public string TypeName { get; set; }
 
-        public bool IsTypeNameResourceNameNull { get; set; }
+        [NonPersistent]
+        public bool IsTypeNameResourceNameNull
+        {
+            get { return TypeNameResourceName == null; }
+        }
 
         public string TypeNameResourceName { get; set; }
+
+        /// <summary>
+        /// The table or view that the object's rows come from, such as "dbo.Vendor".
+        /// </summary>
+        public string SourceSQL { get; set; }
     }
 }

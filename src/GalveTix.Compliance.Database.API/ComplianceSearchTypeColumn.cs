@@ -22,7 +22,11 @@ namespace GalveTix.Compliance.Database.API
 
         public int ComplianceSearchTypeID { get; set; }
 
-        public bool IsColumnNameResourceNameNull { get; set; }
+        [NonPersistent]
+        public bool IsColumnNameResourceNameNull
+        {
+            get { return ColumnNameResourceName == null; }
+        }
 
         public int FilterGroupType { get; set; }
 
@@ -35,5 +39,15 @@ namespace GalveTix.Compliance.Database.API
         public bool LinkIndicateOrigin { get; set; }
 
         public bool SelectByDefault { get; set; }
+
+        /// <summary>
+        /// The column of the object's source that the report column selects, such as "AddressCity".
+        /// </summary>
+        public string SelectSQL { get; set; }
+
+        /// <summary>
+        /// The SQL type of the column's values: "nvarchar", "int", "bit", "datetime" or "decimal".
+        /// </summary>
+        public string DataType { get; set; }
     }
 }

@@ -22,5 +22,15 @@ namespace GalveTix.Compliance.Database.API
         public bool ToMany { get; set; }
 
         public int ToSearchTypeID { get; set; }
+
+        /// <summary>
+        /// The column of the source of the object that the relation starts from, which the related rows match.
+        /// </summary>
+        public string FromColumnSQL { get; set; }
+
+        /// <summary>
+        /// The column of the source of the related object that matches <see cref="FromColumnSQL"/>.
+        /// </summary>
+        public string ToColumnSQL { get; set; }
     }
 }

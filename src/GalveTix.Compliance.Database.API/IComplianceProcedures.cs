@@ -499,5 +499,10 @@ namespace GalveTix.Compliance.Database.API
         /// Whether the database serves several tenants.
         /// </summary>
         bool IsMultiTenantEnabled();
+
+        /// <summary>
+        /// Whether the report folder is private (restricted to the operator who made it).
+        /// </summary>
+        bool IsSearchFolderPrivate(int folderID);
     }
 }

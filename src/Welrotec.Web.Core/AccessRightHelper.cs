@@ -1,3 +1,4 @@
+using System;
 using System.Web;
 using Welrotec.LicenseManagement;
 
@@ -32,6 +33,24 @@ namespace Welrotec.Web.Core
         public static bool CheckLicenseTerm(string termName)
         {
             return License.CurrentLicense.GetTerm(termName).Available;
+        }
+
+        /// <summary>
+        /// Whether the operator may use the action of the entity (the resource of the right "entity_action").
+        /// </summary>
+        public static bool HasAccessToAction(string action, string entity, bool isHttpGet)
+        {
+            return HasAccessToAction(entity + "/" + action, isHttpGet);
+        }
+
+        /// <summary>
+        /// Whether the text names an action of the entity: both are plain names (letters, digits, '-' and '_'), as a
+        /// controller's actions and the access rights' resources are; a part of a path such as "Purchases.Licenses" is not.
+        /// </summary>
+        public static bool DoesActionExist(string action, string entity, bool isHttpGet)
+        {
+            return !String.IsNullOrEmpty(action) && !String.IsNullOrEmpty(entity)
+                && System.Text.RegularExpressions.Regex.IsMatch(action + entity, @"^[\w\-]+$");
         }
     }
 }

@@ -101,7 +101,7 @@ namespace Welrotec.Web.Core
             return new XElement("ids", values.Select(v => new XElement("id", Convert.ToString(v, CultureInfo.InvariantCulture)))).ToString(SaveOptions.DisableFormatting);
         }
 
-        public static T FromJSON<T>(string json, bool ignoreErrors)
+        public static T FromJSON<T>(this string json, bool ignoreErrors)
         {
             try
             {
@@ -115,6 +115,43 @@ namespace Welrotec.Web.Core
                 }
                 return default(T);
             }
+        }
+
+        /// <summary>
+        /// The value as JSON text.
+        /// </summary>
+        /// <param name="ignoreErrors">Whether a value that can't be written gives null rather than an exception.</param>
+        public static string ToJSON(this object value, bool ignoreErrors)
+        {
+            try
+            {
+                return JsonConvert.SerializeObject(value);
+            }
+            catch (JsonException)
+            {
+                if (!ignoreErrors)
+                {
+                    throw;
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The value of the XML attribute converted to the type (an enum by its name), or the default value where there is no attribute.
+        /// </summary>
+        public static T GetValueOrDefault<T>(XAttribute attribute, T defaultValue)
+        {
+            return attribute == null ? defaultValue : (T)ConvertTo(attribute.Value, typeof(T));
+        }
+
+        /// <summary>
+        /// The value that the dictionary holds for the key, or the default value where the key is null or not in it.
+        /// </summary>
+        public static TValue GetValueOrDefault<TKey, TValue>(IDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue)
+        {
+            TValue value;
+            return key != null && dictionary.TryGetValue(key, out value) ? value : defaultValue;
         }
 
         /// <summary>

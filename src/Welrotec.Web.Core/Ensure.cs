@@ -56,7 +56,7 @@ namespace Welrotec.Web.Core
         /// The value, which must exist.
         /// </summary>
         /// <exception cref="InvalidOperationException">value is null.</exception>
-        public static T MustExist<T>(string name, T value)
+        public static T MustExist<T>(this string name, T value)
         {
             if (value == null)
             {

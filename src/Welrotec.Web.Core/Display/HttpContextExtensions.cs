@@ -90,5 +90,14 @@ namespace Welrotec.Web.Core.Display
                 m_Pop();
             }
         }
+
+        /// <summary>
+        /// Whether the request is the first load of its page rather than a callback of the page's script
+        /// (which sends the header "X-Requested-With").
+        /// </summary>
+        public static bool IsFirstLoad(this HttpContextBase context)
+        {
+            return String.IsNullOrEmpty(context.Request.Headers["X-Requested-With"]);
+        }
     }
 }

@@ -37,6 +37,13 @@ namespace Welrotec.Web.Core.Models
         {
         }
 
+        /// <param name="source">The rows, already read.</param>
+        /// <param name="query">Narrows the rows; run each time the rows are read.</param>
+        public GridQueryable(IEnumerable<T> source, Func<GridQueryable<T>, IQueryable<T>, IQueryable<T>> query)
+            : this(source.AsQueryable(), null, query, null)
+        {
+        }
+
         /// <param name="source">The rows.</param>
         /// <param name="query">Prepares the session and narrows the rows; run each time the rows are read.</param>
         /// <param name="gridAction">Applies the grid's action to the rows of the snapshot session.</param>

@@ -42,5 +42,26 @@ namespace Welrotec.Web.Core.Models
         {
             return GetParentModel(metadata) as T;
         }
+
+        /// <summary>
+        /// The key of the filter that the property's drop-down lists the values of, such as a report column's name;
+        /// null where the view gives none.
+        /// </summary>
+        public static string GetFilterKey(this ModelMetadata metadata)
+        {
+            object key;
+            metadata.AdditionalValues.TryGetValue("FilterKey", out key);
+            return key as string;
+        }
+
+        /// <summary>
+        /// The most values that the property's filter drop-down lists; 0 where the view sets no limit.
+        /// </summary>
+        public static int GetFilterMaxValueCount(this ModelMetadata metadata)
+        {
+            object count;
+            metadata.AdditionalValues.TryGetValue("FilterMaxValueCount", out count);
+            return count == null ? 0 : Convert.ToInt32(count);
+        }
     }
 }

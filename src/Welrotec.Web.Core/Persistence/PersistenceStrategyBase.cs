@@ -84,7 +84,13 @@ namespace Welrotec.Web.Core.Persistence
             DeleteCore(key);
         }
 
-        protected abstract TModel LoadEmptyCore(int? type = null);
+        /// <summary>
+        /// A new, empty model; by default one made by the model's parameterless constructor.
+        /// </summary>
+        protected virtual TModel LoadEmptyCore(int? type = null)
+        {
+            return Activator.CreateInstance<TModel>();
+        }
 
         protected abstract TModel LoadCore(int key);
 

@@ -15,6 +15,7 @@ namespace Welrotec.Web.Data.ViewModels
             IsNew = true;
             SessionUid = Guid.NewGuid();
             SelectedObjects = new List<ReportBuilderReportObjectModel>();
+            System = new ReportBuilderSystemModel();
         }
 
         [Key]
@@ -44,5 +45,10 @@ namespace Welrotec.Web.Data.ViewModels
         public string SavedSearchLink { get; set; }
 
         public string ViewUrl { get; set; }
+
+        /// <summary>
+        /// What the report builder offers to build the report on.
+        /// </summary>
+        public ReportBuilderSystemModel System { get; set; }
     }
 }

@@ -27,6 +27,11 @@ namespace DevExpress.Data.Filtering
                 && Comparer.Default.Compare(value, EndExpression.Evaluate(obj)) <= 0;
         }
 
+        public override string ToString()
+        {
+            return TestExpression + " Between(" + BeginExpression + ", " + EndExpression + ")";
+        }
+
         public override T Accept<T>(ICriteriaVisitor<T> visitor)
         {
             return visitor.Visit(this);

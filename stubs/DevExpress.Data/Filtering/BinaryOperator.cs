@@ -57,6 +57,22 @@ namespace DevExpress.Data.Filtering
             }
         }
 
+        public override string ToString()
+        {
+            string op;
+            switch (OperatorType)
+            {
+                case BinaryOperatorType.Equal: op = "="; break;
+                case BinaryOperatorType.NotEqual: op = "<>"; break;
+                case BinaryOperatorType.Greater: op = ">"; break;
+                case BinaryOperatorType.GreaterOrEqual: op = ">="; break;
+                case BinaryOperatorType.Less: op = "<"; break;
+                case BinaryOperatorType.LessOrEqual: op = "<="; break;
+                default: op = "Like"; break;
+            }
+            return CriteriaParser.FormatOperand(LeftOperand) + " " + op + " " + CriteriaParser.FormatOperand(RightOperand);
+        }
+
         public override T Accept<T>(ICriteriaVisitor<T> visitor)
         {
             return visitor.Visit(this);

@@ -8,5 +8,13 @@ namespace DevExpress.Data.Filtering
             : base(value)
         {
         }
+
+        /// <summary>
+        /// The value's text form in a condition: 'text', a number, #date#, True/False, or ? for null.
+        /// </summary>
+        public override string ToString()
+        {
+            return CriteriaParser.FormatValue(Value);
+        }
     }
 }

@@ -16,25 +16,7 @@ namespace DevExpress.Data.Filtering
         /// </summary>
         public static CriteriaOperator Parse(string criteria, params object[] parameters)
         {
-            string[] orParts = Regex.Split(criteria.Trim(), @"\s+OR\s+", RegexOptions.IgnoreCase);
-            string[] andParts = Regex.Split(criteria.Trim(), @"\s+AND\s+", RegexOptions.IgnoreCase);
-            if (orParts.Length > 1 && andParts.Length > 1)
-            {
-                throw new NotSupportedException(criteria);
-            }
-            bool isOr = orParts.Length > 1;
-            var operands = new List<CriteriaOperator>();
-            int next = 0;
-            foreach (string part in isOr ? orParts : andParts)
-            {
-                Match comparison = Regex.Match(part.Trim(), @"^\[?(\w+)\]?\s*(=|<>|!=)\s*\?$");
-                if (!comparison.Success || parameters == null || next >= parameters.Length)
-                {
-                    throw new NotSupportedException(criteria);
-                }
-                operands.Add(new BinaryOperator(comparison.Groups[1].Value, parameters[next++], comparison.Groups[2].Value == "=" ? BinaryOperatorType.Equal : BinaryOperatorType.NotEqual));
-            }
-            return operands.Count == 1 ? operands[0] : new GroupOperator(isOr ? GroupOperatorType.Or : GroupOperatorType.And, operands.ToArray());
+            return CriteriaParser.Parse(criteria, parameters);
         }
 
         /// <summary>

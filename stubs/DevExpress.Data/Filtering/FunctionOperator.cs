@@ -35,6 +35,11 @@ namespace DevExpress.Data.Filtering
             }
         }
 
+        public override string ToString()
+        {
+            return OperatorType + "(" + string.Join(", ", Operands.Select(o => o.ToString())) + ")";
+        }
+
         public override T Accept<T>(ICriteriaVisitor<T> visitor)
         {
             return visitor.Visit(this);

@@ -22,6 +22,11 @@ namespace DevExpress.Data.Filtering
             return OperatorType == GroupOperatorType.And ? Operands.All(o => o.Fit(obj)) : Operands.Any(o => o.Fit(obj));
         }
 
+        public override string ToString()
+        {
+            return string.Join(OperatorType == GroupOperatorType.And ? " And " : " Or ", Operands.Select(CriteriaParser.FormatOperand));
+        }
+
         public override T Accept<T>(ICriteriaVisitor<T> visitor)
         {
             return visitor.Visit(this);

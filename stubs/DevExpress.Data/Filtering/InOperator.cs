@@ -29,6 +29,11 @@ namespace DevExpress.Data.Filtering
             return Operands.Any(o => Equals(o.Evaluate(obj), value));
         }
 
+        public override string ToString()
+        {
+            return LeftOperand + " In (" + string.Join(", ", Operands.Select(o => o.ToString())) + ")";
+        }
+
         public override T Accept<T>(ICriteriaVisitor<T> visitor)
         {
             return visitor.Visit(this);

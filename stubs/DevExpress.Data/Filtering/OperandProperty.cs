@@ -20,5 +20,10 @@ namespace DevExpress.Data.Filtering
             }
             return property.GetValue(obj);
         }
+
+        public override string ToString()
+        {
+            return "[" + PropertyName + "]";
+        }
     }
 }

@@ -19,6 +19,11 @@ namespace DevExpress.Data.Filtering
             return OperatorType == UnaryOperatorType.Not ? !Operand.Fit(obj) : Operand.Evaluate(obj) == null;
         }
 
+        public override string ToString()
+        {
+            return OperatorType == UnaryOperatorType.Not ? "Not (" + Operand + ")" : Operand + " Is Null";
+        }
+
         public override T Accept<T>(ICriteriaVisitor<T> visitor)
         {
             return visitor.Visit(this);

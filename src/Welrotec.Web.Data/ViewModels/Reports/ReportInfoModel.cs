@@ -32,6 +32,25 @@ namespace Welrotec.Web.Data.ViewModels.Reports
         /// <summary>
         /// The query context under which a report's results are kept in snapshots.
         /// </summary>
+        /// <summary>
+        /// The built-in reports whose access right is other than the reports' own.
+        /// </summary>
+        public static class BuiltInReports
+        {
+            private static readonly System.Collections.Generic.Dictionary<int, string> s_OverrideActions = new System.Collections.Generic.Dictionary<int, string>();
+
+            /// <summary>
+            /// The action whose right the built-in report with the system ID needs instead of the reports' own
+            /// (checked against the entity "Reports"); null for a report that needs the reports' own right.
+            /// No built-in report of the program's files names such an action.
+            /// </summary>
+            public static string GetBuitlInReportOverrideAction(int systemId)
+            {
+                string action;
+                return s_OverrideActions.TryGetValue(systemId, out action) ? action : null;
+            }
+        }
+
         public static string GetQueryContext(int reportId)
         {
             return "Reports/Report/" + reportId.ToString(CultureInfo.InvariantCulture);

@@ -2,6 +2,12 @@ namespace Welrotec.Web.Data.ViewModels.Reports
 {
     public class ReportListModel
     {
+        /// <summary>
+        /// The report's ID.
+        /// </summary>
+        [System.ComponentModel.DataAnnotations.Key]
+        public int Id { get; set; }
+
         public string Title { get; set; }
 
         public bool CanDelete { get; set; }

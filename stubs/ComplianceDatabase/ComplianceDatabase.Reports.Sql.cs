@@ -1,0 +1,456 @@
+// Stand-in for the product's SQL Server compliance database (part of the database stand-in in
+// stubs/ComplianceDatabase): the T-SQL SELECT statements over the database's tables that a report and the
+// drop-down of a report column run (SELECT [DISTINCT] columns FROM [dbo].[Table] [AS alias], LEFT OUTER or
+// INNER JOINs ON conditions, WHERE with AND, OR, NOT, comparisons, LIKE, IN, IS NULL and BETWEEN),
+// computed over the stored rows with SQL's rules for NULL.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using GalveTix.Compliance.Database.API;
+using GalveTix.Database.Xpo;
+
+namespace GalveTix.Compliance.Database.Impl.API
+{
+    public static partial class ComplianceDatabase
+    {
+        /// <summary>
+        /// The statements over the tables: a SELECT whose source is a bracketed table of the dbo schema, not a table
+        /// function; the pattern matches the whole statement.
+        /// </summary>
+        private const string c_TableSelectPattern = @"^\s*SELECT\s.*?\sFROM\s+\[dbo\]\.\[\w+\](?!\s*\().*$";
+
+        /// <summary>
+        /// Runs a SELECT statement over the tables and gives its rows.
+        /// </summary>
+        internal static DataTable SelectFromTables(XpoSession session, string sql, IDictionary<string, object> parameters)
+        {
+            return new SqlSelect(session, sql, parameters).Run();
+        }
+
+        /// <summary>
+        /// One SELECT statement: its tokens, parsed and run as they are read.
+        /// </summary>
+        private class SqlSelect
+        {
+            private static readonly Regex s_Token = new Regex(@"\s*(?:(?<str>N?'(?:[^']|'')*')|(?<id>\[[^\]]+\])|(?<num>\d+(?:\.\d+)?)|(?<par>@\w+)|(?<word>[A-Za-z_]\w*)|(?<sym><>|<=|>=|!=|[(),.=<>*]))", RegexOptions.Compiled);
+
+            private readonly XpoSession m_Session;
+            private readonly IDictionary<string, object> m_Parameters;
+            private readonly List<KeyValuePair<string, string>> m_Tokens = new List<KeyValuePair<string, string>>();
+            private readonly string m_Sql;
+            private int m_Position;
+            private readonly List<KeyValuePair<string, Type>> m_Sources = new List<KeyValuePair<string, Type>>();
+
+            public SqlSelect(XpoSession session, string sql, IDictionary<string, object> parameters)
+            {
+                m_Session = session;
+                m_Sql = sql;
+                m_Parameters = parameters ?? new Dictionary<string, object>();
+                int index = 0;
+                string text = sql.TrimEnd(' ', ';', '\r', '\n', '\t');
+                while (index < text.Length)
+                {
+                    Match token = s_Token.Match(text, index);
+                    if (!token.Success || token.Index != index)
+                    {
+                        throw new NotSupportedException(sql);
+                    }
+                    string kind = new[] { "str", "id", "num", "par", "word", "sym" }.First(k => token.Groups[k].Success);
+                    m_Tokens.Add(new KeyValuePair<string, string>(kind, token.Groups[kind].Value));
+                    index += token.Length;
+                }
+            }
+
+            public DataTable Run()
+            {
+                Expect("SELECT");
+                bool distinct = Accept("DISTINCT");
+                int selectStart = m_Position;
+                SkipTo("FROM");
+                int selectEnd = m_Position;
+
+                Expect("FROM");
+                List<Dictionary<string, object>> rows = ReadSource().Select(row => row).ToList();
+                while (IsWord("LEFT") || IsWord("INNER") || IsWord("JOIN"))
+                {
+                    bool left = Accept("LEFT");
+                    Accept("OUTER");
+                    Accept("INNER");
+                    Expect("JOIN");
+                    List<Dictionary<string, object>> joined = ReadSource();
+                    string alias = m_Sources.Last().Key;
+                    Expect("ON");
+                    int on = m_Position;
+                    var result = new List<Dictionary<string, object>>();
+                    foreach (Dictionary<string, object> row in rows)
+                    {
+                        bool matched = false;
+                        foreach (Dictionary<string, object> right in joined)
+                        {
+                            var combined = new Dictionary<string, object>(row, StringComparer.OrdinalIgnoreCase);
+                            combined[alias] = right[alias];
+                            m_Position = on;
+                            if (ReadCondition(combined) == true)
+                            {
+                                result.Add(combined);
+                                matched = true;
+                            }
+                        }
+                        if (!matched && left)
+                        {
+                            var combined = new Dictionary<string, object>(row, StringComparer.OrdinalIgnoreCase);
+                            combined[alias] = null;
+                            result.Add(combined);
+                        }
+                    }
+                    m_Position = on;
+                    ReadCondition(new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase));
+                    rows = result;
+                }
+
+                if (Accept("WHERE"))
+                {
+                    int where = m_Position;
+                    rows = rows.Where(row =>
+                    {
+                        m_Position = where;
+                        return ReadCondition(row) == true;
+                    }).ToList();
+                    m_Position = where;
+                    ReadCondition(null);
+                }
+                if (m_Position < m_Tokens.Count)
+                {
+                    throw new NotSupportedException(m_Sql);
+                }
+
+                // The selected columns, read for each row.
+                var table = new DataTable();
+                int end = m_Position;
+                m_Position = selectStart;
+                var items = new List<KeyValuePair<string, int>>();
+                while (m_Position < selectEnd)
+                {
+                    int itemStart = m_Position;
+                    Type type;
+                    string name;
+                    ReadOperand(null, out type, out name);
+                    if (Accept("AS"))
+                    {
+                        name = Next().Value.Trim('[', ']');
+                    }
+                    table.Columns.Add(name, type == null ? typeof(string) : Nullable.GetUnderlyingType(type) ?? type);
+                    items.Add(new KeyValuePair<string, int>(name, itemStart));
+                    Accept(",");
+                }
+                var seen = new HashSet<string>();
+                foreach (Dictionary<string, object> row in rows)
+                {
+                    object[] values = items.Select(item =>
+                    {
+                        m_Position = item.Value;
+                        Type type;
+                        string name;
+                        return ReadOperand(row, out type, out name) ?? DBNull.Value;
+                    }).ToArray();
+                    if (!distinct || seen.Add(string.Join("\u0001", values.Select(v => Convert.ToString(v, CultureInfo.InvariantCulture)))))
+                    {
+                        table.Rows.Add(values);
+                    }
+                }
+                m_Position = end;
+                return table;
+            }
+
+            /// <summary>
+            /// The rows of a source table, each by the source's alias.
+            /// </summary>
+            private List<Dictionary<string, object>> ReadSource()
+            {
+                string schema = Next().Value.Trim('[', ']');
+                Expect(".");
+                string tableName = Next().Value.Trim('[', ']');
+                if (!string.Equals(schema, "dbo", StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new NotSupportedException(m_Sql);
+                }
+                Type entityType = typeof(IComplianceDatabaseLayer).Assembly.GetType("GalveTix.Compliance.Database.API." + tableName);
+                if (entityType == null)
+                {
+                    throw new NotSupportedException("dbo." + tableName);
+                }
+                string alias = Accept("AS") ? Next().Value.Trim('[', ']') : tableName;
+                m_Sources.Add(new KeyValuePair<string, Type>(alias, entityType));
+                return m_Session.Query(entityType).Cast<object>().ToList()
+                    .Select(entity => new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { alias, entity } })
+                    .ToList();
+            }
+
+            /// <summary>
+            /// Reads a condition (OR of ANDs of predicates); evaluated where a row is given: true, false or unknown (null).
+            /// </summary>
+            private bool? ReadCondition(Dictionary<string, object> row)
+            {
+                bool? result = ReadAnd(row);
+                while (Accept("OR"))
+                {
+                    bool? right = ReadAnd(row);
+                    result = result == true || right == true ? true : result == false && right == false ? (bool?)false : null;
+                }
+                return result;
+            }
+
+            private bool? ReadAnd(Dictionary<string, object> row)
+            {
+                bool? result = ReadNot(row);
+                while (Accept("AND"))
+                {
+                    bool? right = ReadNot(row);
+                    result = result == false || right == false ? false : result == true && right == true ? (bool?)true : null;
+                }
+                return result;
+            }
+
+            private bool? ReadNot(Dictionary<string, object> row)
+            {
+                if (Accept("NOT"))
+                {
+                    bool? operand = ReadNot(row);
+                    return operand.HasValue ? !operand.Value : (bool?)null;
+                }
+                return ReadPredicate(row);
+            }
+
+            private bool? ReadPredicate(Dictionary<string, object> row)
+            {
+                if (Accept("("))
+                {
+                    bool? inner = ReadCondition(row);
+                    Expect(")");
+                    return inner;
+                }
+                Type type;
+                string name;
+                object left = ReadOperand(row, out type, out name);
+                if (Accept("IS"))
+                {
+                    bool not = Accept("NOT");
+                    Expect("NULL");
+                    return (left == null) != not;
+                }
+                bool negate = Accept("NOT");
+                bool? result;
+                if (Accept("LIKE"))
+                {
+                    object pattern = ReadOperand(row, out type, out name);
+                    result = left == null || pattern == null ? (bool?)null : Like(Convert.ToString(left, CultureInfo.InvariantCulture), (string)pattern);
+                }
+                else if (Accept("IN"))
+                {
+                    Expect("(");
+                    var values = new List<object>();
+                    do
+                    {
+                        values.Add(ReadOperand(row, out type, out name));
+                    }
+                    while (Accept(","));
+                    Expect(")");
+                    result = left == null ? (bool?)null : values.Any(v => v != null && Compare(left, v) == 0) ? true : values.Any(v => v == null) ? (bool?)null : false;
+                }
+                else if (Accept("BETWEEN"))
+                {
+                    object low = ReadOperand(row, out type, out name);
+                    Expect("AND");
+                    object high = ReadOperand(row, out type, out name);
+                    result = left == null || low == null || high == null ? (bool?)null : Compare(left, low) >= 0 && Compare(left, high) <= 0;
+                }
+                else
+                {
+                    if (negate)
+                    {
+                        throw new NotSupportedException(m_Sql);
+                    }
+                    string op = Next().Value;
+                    object right = ReadOperand(row, out type, out name);
+                    if (left == null || right == null)
+                    {
+                        return null;
+                    }
+                    int comparison = Compare(left, right);
+                    switch (op)
+                    {
+                        case "=": return comparison == 0;
+                        case "<>":
+                        case "!=": return comparison != 0;
+                        case "<": return comparison < 0;
+                        case "<=": return comparison <= 0;
+                        case ">": return comparison > 0;
+                        case ">=": return comparison >= 0;
+                        default: throw new NotSupportedException(m_Sql);
+                    }
+                }
+                return negate && result.HasValue ? !result.Value : result;
+            }
+
+            /// <summary>
+            /// Reads a column, a literal, NULL or a parameter; gives its value where a row is given, and the column's type and name.
+            /// </summary>
+            private object ReadOperand(Dictionary<string, object> row, out Type type, out string name)
+            {
+                KeyValuePair<string, string> token = Next();
+                type = null;
+                name = null;
+                switch (token.Key)
+                {
+                    case "str":
+                        type = typeof(string);
+                        string text = token.Value.StartsWith("N") ? token.Value.Substring(1) : token.Value;
+                        return text.Substring(1, text.Length - 2).Replace("''", "'");
+                    case "num":
+                        type = typeof(decimal);
+                        return decimal.Parse(token.Value, CultureInfo.InvariantCulture);
+                    case "par":
+                        object value;
+                        if (!m_Parameters.TryGetValue(token.Value, out value) && !m_Parameters.TryGetValue(token.Value.Substring(1), out value))
+                        {
+                            throw new NotSupportedException(token.Value);
+                        }
+                        type = value == null ? typeof(string) : value.GetType();
+                        return value;
+                    case "word":
+                        if (string.Equals(token.Value, "NULL", StringComparison.OrdinalIgnoreCase))
+                        {
+                            return null;
+                        }
+                        goto case "id";
+                    case "id":
+                        string alias = null;
+                        string column = token.Value.Trim('[', ']');
+                        if (Accept("."))
+                        {
+                            alias = column;
+                            column = Next().Value.Trim('[', ']');
+                        }
+                        KeyValuePair<string, Type> source = alias == null ? m_Sources[0] : m_Sources.Single(s => string.Equals(s.Key, alias, StringComparison.OrdinalIgnoreCase));
+                        PropertyInfo property = source.Value.GetProperty(column);
+                        if (property == null)
+                        {
+                            throw new NotSupportedException(source.Value.Name + "." + column);
+                        }
+                        type = property.PropertyType;
+                        name = column;
+                        if (row == null)
+                        {
+                            return null;
+                        }
+                        object entity;
+                        row.TryGetValue(source.Key, out entity);
+                        return entity == null ? null : property.GetValue(entity);
+                    default:
+                        throw new NotSupportedException(m_Sql);
+                }
+            }
+
+            private static int Compare(object left, object right)
+            {
+                if (left is DateTime || right is DateTime)
+                {
+                    return Convert.ToDateTime(left, CultureInfo.InvariantCulture).CompareTo(Convert.ToDateTime(right, CultureInfo.InvariantCulture));
+                }
+                if (IsNumber(left) || IsNumber(right))
+                {
+                    return ToNumber(left).CompareTo(ToNumber(right));
+                }
+                return string.Compare(Convert.ToString(left, CultureInfo.InvariantCulture), Convert.ToString(right, CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase);
+            }
+
+            private static bool IsNumber(object value)
+            {
+                return value is int || value is long || value is short || value is byte || value is decimal || value is double || value is float || value is bool || value is Enum;
+            }
+
+            private static decimal ToNumber(object value)
+            {
+                return value is bool ? ((bool)value ? 1m : 0m) : value is Enum ? Convert.ToInt64(value) : Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+            }
+
+            /// <summary>
+            /// Whether the text matches the LIKE pattern (% any text, _ one character, [x] the character x or a set), ignoring case.
+            /// </summary>
+            private static bool Like(string text, string pattern)
+            {
+                var regex = new StringBuilder("^");
+                for (int i = 0; i < pattern.Length; i++)
+                {
+                    char c = pattern[i];
+                    if (c == '%')
+                    {
+                        regex.Append(".*");
+                    }
+                    else if (c == '_')
+                    {
+                        regex.Append('.');
+                    }
+                    else if (c == '[' && pattern.IndexOf(']', i + 1) > i + 1)
+                    {
+                        int close = pattern.IndexOf(']', i + 2);
+                        string set = pattern.Substring(i + 1, close - i - 1);
+                        regex.Append(set.Length == 1 ? Regex.Escape(set) : "[" + set.Replace("\\", "\\\\") + "]");
+                        i = close;
+                    }
+                    else
+                    {
+                        regex.Append(Regex.Escape(c.ToString()));
+                    }
+                }
+                return Regex.IsMatch(text, regex.Append('$').ToString(), RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            }
+
+            private KeyValuePair<string, string> Next()
+            {
+                if (m_Position >= m_Tokens.Count)
+                {
+                    throw new NotSupportedException(m_Sql);
+                }
+                return m_Tokens[m_Position++];
+            }
+
+            private bool IsWord(string word)
+            {
+                return m_Position < m_Tokens.Count && m_Tokens[m_Position].Key == "word" && string.Equals(m_Tokens[m_Position].Value, word, StringComparison.OrdinalIgnoreCase);
+            }
+
+            private bool Accept(string text)
+            {
+                if (m_Position < m_Tokens.Count && (m_Tokens[m_Position].Key == "word" || m_Tokens[m_Position].Key == "sym")
+                    && string.Equals(m_Tokens[m_Position].Value, text, StringComparison.OrdinalIgnoreCase))
+                {
+                    m_Position++;
+                    return true;
+                }
+                return false;
+            }
+
+            private void Expect(string text)
+            {
+                if (!Accept(text))
+                {
+                    throw new NotSupportedException(m_Sql);
+                }
+            }
+
+            private void SkipTo(string word)
+            {
+                while (m_Position < m_Tokens.Count && !IsWord(word))
+                {
+                    m_Position++;
+                }
+            }
+        }
+    }
+}
