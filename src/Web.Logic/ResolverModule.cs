@@ -79,6 +79,9 @@ namespace Welrotec.Web.Logic
             builder.Register(c => c.Resolve<IWebConfiguration>().FlexAuthEndpoint)
                 .As<IFlexAuthEndpointConfiguration>()
                 .SingleInstance();
+            builder.Register(c => (IWebUIConfiguration)c.Resolve<IWebConfiguration>())
+                .As<IWebUIConfiguration>()
+                .SingleInstance();
 
             // Create a new IComplianceDatabaseLayer instance for each request, and
             // dispose when the request ends.
@@ -137,6 +140,11 @@ namespace Welrotec.Web.Logic
                 .Where(t => t.IsClass && !t.IsAbstract && (t.IsAssignableTo<ICustomValueRangeLookupStrategy>() || t.IsAssignableTo<IStaticValueRangeLookupStrategy>() || t.IsAssignableTo<ICallbackControlLookupStrategy>()))
                 .AsSelf().AsImplementedInterfaces();
             builder.RegisterGeneric(typeof(Persistence.EnterpriseGroupPersistenceStrategy<>)).AsSelf();
+            builder.Register(c => GalveTix.Compliance.Database.Impl.SnapshotDatabaseFactory.Create()).As<GalveTix.Database.Xpo.ISnapshotDatabaseSession>().InstancePerLifetimeScope();
+            builder.Register((c, p) => GalveTix.Compliance.Database.Impl.SnapshotDatabaseFactory.CreateSource(p.TypedAs<string>())).As<GalveTix.Database.Xpo.IPartitionedDatabaseSession>();
+            builder.RegisterType<Persistence.ReportSnapshotManager>().AsSelf();
+            builder.RegisterGeneric(typeof(Persistence.QuerySnapshotManager<>)).AsSelf();
+            builder.RegisterGeneric(typeof(Persistence.ReportExternalSnapshotManager<>)).AsSelf();
             builder.RegisterType<Extensions.SubDomainParser>().As<Extensions.ISubDomainParser>();
             builder.RegisterType<Services.Security.SamlActivityLoggerHandler>().As<Services.Security.ISamlErrorHandler>();
             builder.RegisterType<Services.Accounts.ApplicationConfigurationFlags>().As<Services.Accounts.IApplicationConfigurationFlags>();

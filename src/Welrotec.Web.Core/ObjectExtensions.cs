@@ -13,6 +13,10 @@ namespace Welrotec.Web.Core
         /// </summary>
         public static IDictionary<string, object> GetObjectValues(this object value)
         {
+            if (value == null)
+            {
+                return new Dictionary<string, object>();
+            }
             var dictionary = value as IDictionary<string, object>;
             if (dictionary != null)
             {

@@ -59,6 +59,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterUsers();
                 RegisterSap();
                 RegisterManagement();
+                RegisterReports();
                 Seed(new XpoSession());
             }
         }

@@ -6,7 +6,7 @@ namespace Welrotec.Web.Logic.Configuration
     /// <summary>
     /// The root configuration section of the web application, <c>welrotec.web</c>.
     /// </summary>
-    public class WebConfigurationSection : ConfigurationSection, IWebConfiguration
+    public class WebConfigurationSection : ConfigurationSection, IWebConfiguration, IWebUIConfiguration
     {
         [ConfigurationProperty("dataImport")]
         public DataImportConfigurationElement DataImport
@@ -92,6 +92,24 @@ namespace Welrotec.Web.Logic.Configuration
         public bool EnableStickyGrids
         {
             get { return (bool)this["enableStickyGrids"]; }
+        }
+
+        /// <summary>
+        /// The time in seconds that a report's query may take.
+        /// </summary>
+        [ConfigurationProperty("reportTimeoutSeconds", DefaultValue = 600)]
+        public int ReportTimeoutSeconds
+        {
+            get { return (int)this["reportTimeoutSeconds"]; }
+        }
+
+        /// <summary>
+        /// Whether reports are generated asynchronously.
+        /// </summary>
+        [ConfigurationProperty("reportAsyncEnabled", DefaultValue = false)]
+        public bool IsReportAsyncEnabled
+        {
+            get { return (bool)this["reportAsyncEnabled"]; }
         }
 
         [ConfigurationProperty("gtmContainerId", DefaultValue = "")]
