@@ -13,6 +13,15 @@ namespace GalveTix.Compliance.Database.API
 
         public int? ComplianceSavedSearchSystemIDNullable { get; set; }
 
+        /// <summary>
+        /// The ID of the built-in report that the row is, or 0 for a report that an operator built.
+        /// </summary>
+        [NonPersistent]
+        public int ComplianceSavedSearchSystemID
+        {
+            get { return ComplianceSavedSearchSystemIDNullable ?? 0; }
+        }
+
         public string Description { get; set; }
 
         public string SavedSearchFilter { get; set; }
