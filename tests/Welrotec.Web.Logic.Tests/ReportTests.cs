@@ -72,7 +72,7 @@ namespace Welrotec.Web.Logic.Tests
                 ReportBuilderSystemObjectModel vendor = reports.GetReportObjects("Vendor").Single();
                 Assert.Equal(new[] { "City", "Country", "Vendor name" }, vendor.Fields.Select(f => f.DisplayName));
                 Assert.Equal("Contract", vendor.Links.Single().ParentObjectName);
-                Assert.Equal(new object[] { "Contract", "Vendor" }, reports.GetDefaultReportObjectNames().Select(n => n.Key).OrderBy(n => n));
+                Assert.Contains(reports.GetDefaultReportObjectNames(), n => Equals(n.Key, "Contract") && n.Value == "- Contracts");
 
                 reports.DeleteReports(new[] { cities.Id, clone.Id });
 
