@@ -17,5 +17,37 @@ namespace GalveTix.Compliance.Database.API
         /// The T-SQL statement whose rows (ID, DefaultName) are the values that the column can take.
         /// </summary>
         public string SelectOptionsSQL { get; set; }
+
+        public string ColumnNameResourceName { get; set; }
+
+        public int ComplianceSearchTypeID { get; set; }
+
+        [NonPersistent]
+        public bool IsColumnNameResourceNameNull
+        {
+            get { return ColumnNameResourceName == null; }
+        }
+
+        public int FilterGroupType { get; set; }
+
+        public string LinkAction { get; set; }
+
+        public string LinkController { get; set; }
+
+        public string LinkFragmentField { get; set; }
+
+        public bool LinkIndicateOrigin { get; set; }
+
+        public bool SelectByDefault { get; set; }
+
+        /// <summary>
+        /// The column of the object's source that the report column selects, such as "AddressCity".
+        /// </summary>
+        public string SelectSQL { get; set; }
+
+        /// <summary>
+        /// The SQL type of the column's values: "nvarchar", "int", "bit", "datetime" or "decimal".
+        /// </summary>
+        public string DataType { get; set; }
     }
 }

@@ -101,7 +101,7 @@ namespace Welrotec.Web.Core
             return new XElement("ids", values.Select(v => new XElement("id", Convert.ToString(v, CultureInfo.InvariantCulture)))).ToString(SaveOptions.DisableFormatting);
         }
 
-        public static T FromJSON<T>(string json, bool ignoreErrors)
+        public static T FromJSON<T>(this string json, bool ignoreErrors)
         {
             try
             {
@@ -118,9 +118,46 @@ namespace Welrotec.Web.Core
         }
 
         /// <summary>
+        /// The value as JSON text.
+        /// </summary>
+        /// <param name="ignoreErrors">Whether a value that can't be written gives null rather than an exception.</param>
+        public static string ToJSON(this object value, bool ignoreErrors)
+        {
+            try
+            {
+                return JsonConvert.SerializeObject(value);
+            }
+            catch (JsonException)
+            {
+                if (!ignoreErrors)
+                {
+                    throw;
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The value of the XML attribute converted to the type (an enum by its name), or the default value where there is no attribute.
+        /// </summary>
+        public static T GetValueOrDefault<T>(XAttribute attribute, T defaultValue)
+        {
+            return attribute == null ? defaultValue : (T)ConvertTo(attribute.Value, typeof(T));
+        }
+
+        /// <summary>
+        /// The value that the dictionary holds for the key, or the default value where the key is null or not in it.
+        /// </summary>
+        public static TValue GetValueOrDefault<TKey, TValue>(IDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue)
+        {
+            TValue value;
+            return key != null && dictionary.TryGetValue(key, out value) ? value : defaultValue;
+        }
+
+        /// <summary>
         /// The value converted to the type; null, or an empty text, gives the type's default value.
         /// </summary>
-        public static object ConvertTo(object value, Type type)
+        public static object ConvertTo(this object value, Type type)
         {
             Type targetType = GetPrimitiveType(type);
             if (value == null || (value is string && ((string)value).Length == 0 && targetType != typeof(string)))
@@ -157,11 +194,35 @@ namespace Welrotec.Web.Core
         /// <summary>
         /// Whether the type holds a single value: a primitive, a text, a date, a decimal, a GUID, an enum, or one of these made nullable.
         /// </summary>
-        public static bool IsPrimitiveType(Type type)
+        public static bool IsPrimitiveType(this Type type)
         {
             Type primitiveType = GetPrimitiveType(type);
             return primitiveType.IsPrimitive || primitiveType.IsEnum || primitiveType == typeof(string) || primitiveType == typeof(decimal)
                 || primitiveType == typeof(DateTime) || primitiveType == typeof(DateTimeOffset) || primitiveType == typeof(TimeSpan) || primitiveType == typeof(Guid);
+        }
+
+        /// <summary>
+        /// Whether the type is a collection of values (other than a text).
+        /// </summary>
+        public static bool IsCollection(this Type type)
+        {
+            return type != typeof(string) && typeof(System.Collections.IEnumerable).IsAssignableFrom(type);
+        }
+
+        /// <summary>
+        /// A new list of the element type (a <see cref="List{T}"/>), holding the items given, or none.
+        /// </summary>
+        public static System.Collections.IList CreateGenericList(Type elementType, System.Collections.IEnumerable items)
+        {
+            var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
+            if (items != null)
+            {
+                foreach (object item in items)
+                {
+                    list.Add(item);
+                }
+            }
+            return list;
         }
 
         /// <summary>

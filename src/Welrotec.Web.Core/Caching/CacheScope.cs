@@ -96,6 +96,11 @@ namespace Welrotec.Web.Core.Caching
         Client,
 
         /// <summary>
+        /// The requests made in the same language.
+        /// </summary>
+        Localization,
+
+        /// <summary>
         /// The database the tenant's data is in.
         /// </summary>
         Database,

@@ -16,30 +16,64 @@ namespace DevExpress.Data.Filtering
         /// </summary>
         public static CriteriaOperator Parse(string criteria, params object[] parameters)
         {
-            string[] orParts = Regex.Split(criteria.Trim(), @"\s+OR\s+", RegexOptions.IgnoreCase);
-            string[] andParts = Regex.Split(criteria.Trim(), @"\s+AND\s+", RegexOptions.IgnoreCase);
-            if (orParts.Length > 1 && andParts.Length > 1)
-            {
-                throw new NotSupportedException(criteria);
-            }
-            bool isOr = orParts.Length > 1;
-            var operands = new List<CriteriaOperator>();
-            int next = 0;
-            foreach (string part in isOr ? orParts : andParts)
-            {
-                Match comparison = Regex.Match(part.Trim(), @"^\[?(\w+)\]?\s*(=|<>|!=)\s*\?$");
-                if (!comparison.Success || parameters == null || next >= parameters.Length)
-                {
-                    throw new NotSupportedException(criteria);
-                }
-                operands.Add(new BinaryOperator(comparison.Groups[1].Value, parameters[next++], comparison.Groups[2].Value == "=" ? BinaryOperatorType.Equal : BinaryOperatorType.NotEqual));
-            }
-            return operands.Count == 1 ? operands[0] : new GroupOperator(isOr ? GroupOperatorType.Or : GroupOperatorType.And, operands.ToArray());
+            return CriteriaParser.Parse(criteria, parameters);
+        }
+
+        /// <summary>
+        /// The conditions joined by AND; null ones are left out, and one alone is given as it is.
+        /// </summary>
+        public static CriteriaOperator And(IEnumerable<CriteriaOperator> operands)
+        {
+            return Join(GroupOperatorType.And, operands);
+        }
+
+        public static CriteriaOperator And(params CriteriaOperator[] operands)
+        {
+            return Join(GroupOperatorType.And, operands);
+        }
+
+        /// <summary>
+        /// The conditions joined by OR; null ones are left out, and one alone is given as it is.
+        /// </summary>
+        public static CriteriaOperator Or(IEnumerable<CriteriaOperator> operands)
+        {
+            return Join(GroupOperatorType.Or, operands);
+        }
+
+        public static CriteriaOperator Or(params CriteriaOperator[] operands)
+        {
+            return Join(GroupOperatorType.Or, operands);
+        }
+
+        private static CriteriaOperator Join(GroupOperatorType type, IEnumerable<CriteriaOperator> operands)
+        {
+            CriteriaOperator[] list = operands.Where(o => !ReferenceEquals(o, null)).ToArray();
+            return list.Length == 0 ? null : list.Length == 1 ? list[0] : new GroupOperator(type, list);
         }
 
         /// <summary>
         /// Whether the object meets the condition.
         /// </summary>
-        internal abstract bool Fit(object obj);
+        internal virtual bool Fit(object obj)
+        {
+            return Convert.ToBoolean(Evaluate(obj));
+        }
+
+        /// <summary>
+        /// The value of the operand for the object: a condition gives whether the object meets it.
+        /// </summary>
+        internal virtual object Evaluate(object obj)
+        {
+            return Fit(obj);
+        }
+
+        /// <summary>
+        /// Gives the operator to the visitor's method for its kind; an operand that the visitor has no method for
+        /// throws, naming its kind.
+        /// </summary>
+        public virtual T Accept<T>(ICriteriaVisitor<T> visitor)
+        {
+            throw new NotSupportedException(GetType().Name);
+        }
     }
 }
