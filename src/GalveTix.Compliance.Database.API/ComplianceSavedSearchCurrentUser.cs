@@ -22,5 +22,11 @@ namespace GalveTix.Compliance.Database.API
         public string SearchName { get; set; }
 
         public string SearchXML { get; set; }
+
+        public int ComplianceSearchFolderID { get; set; }
+
+        public int RestrictedAccessTypeID { get; set; }
+
+        public int CreatedByOperatorID { get; set; }
     }
 }

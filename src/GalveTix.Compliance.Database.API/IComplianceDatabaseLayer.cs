@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using GalveTix.Database;
+using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Database.API
@@ -87,6 +88,12 @@ namespace GalveTix.Compliance.Database.API
         /// </summary>
         TCollection GetResults<TCollection, TEntity>(TableBase<TEntity, TCollection> table, string procedureName, params DatabaseParameter[] parameters)
             where TCollection : List<TEntity>, new();
+
+        /// <summary>
+        /// The rows of the result set that a stored procedure selects for the parameters; its output parameters take
+        /// the values that it sets.
+        /// </summary>
+        DatabaseObjectCollection GetResults(string procedureName, params DatabaseParameter[] parameters);
 
         /// <summary>
         /// A parameter without a value, such as an output parameter, for <see cref="Execute"/>.

@@ -1,9 +1,12 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
 // stubs/ComplianceDatabase): the views and procedures of the management dashboard
-// (the widgets' figures, each computed from the stored rows).
+// (the widgets' figures, each computed from the stored rows), of the saved views, and of the query snapshots'
+// change tracking (each view's rows compared with those its snapshot session last saw).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using GalveTix.Database;
 using DevExpress.Data.Filtering;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
@@ -90,6 +93,83 @@ namespace GalveTix.Compliance.Database.Impl.API
                 session.Query<PaymentScheduleDetail>().Where(d => d.PaymentDateNullable == null && d.DueDateNullable.HasValue && d.DueDateNullable.Value <= DateTime.Today.AddDays(30))
                     .OrderBy(d => d.DueDateNullable).ToList()
                     .Select(d => ManagementRow("PaymentScheduleDetailID", d.PaymentScheduleDetailID, "DueDate", d.DueDateNullable.Value, "Amount", d.BudgetedAmountNullable ?? 0m)).ToList());
+
+            // The view ComplianceSavedSearchCurrentUser: the saved searches, with their access and owner, for the
+            // signed-in operator (who may see which is left to the caller).
+            XpoSession.RegisterView(session => session.Query<ComplianceSavedSearch>().ToList().Select(s => new ComplianceSavedSearchCurrentUser
+            {
+                ComplianceSavedSearchID = s.ComplianceSavedSearchID,
+                ComplianceSavedSearchSystemIDNullable = s.IsComplianceSavedSearchSystemIDNull ? (int?)null : s.ComplianceSavedSearchSystemID,
+                SearchName = s.SearchName,
+                Description = s.Description,
+                SavedSearchLink = s.SavedSearchLink,
+                SavedSearchFilter = s.SavedSearchFilter,
+                SearchXML = s.SearchXML,
+                ComplianceSearchFolderID = s.ComplianceSearchFolderID,
+                RestrictedAccessTypeID = s.RestrictedAccessTypeID,
+                CreatedByOperatorID = s.CreatedByOperatorID
+            }));
+
+            // dbo.SyncDependencies(@viewName): records the tables a view reads for change tracking. The stand-in tracks
+            // a view's changes by its rows (see GetChangedKeys), so it only checks that it knows the view.
+            XpoSession.RegisterProcedure("dbo.SyncDependencies", (session, args) =>
+            {
+                string viewName = (string)Parameter(args, "@viewName").Value;
+                session.PrintMessage("Dependencies of " + viewName + " (" + TrackedView(viewName).FullName + ") synchronised.");
+                return null;
+            });
+            // dbo.GetChangedKeys(@viewName, @keyName, @sessionUid OUTPUT, @generation OUTPUT, @rebuild OUTPUT): the keys
+            // of the view's rows added, changed or removed since the generation of the snapshot session; a new
+            // session (or a generation that is not the session's last) asks for a rebuild.
+            XpoSession.RegisterProcedure("dbo.GetChangedKeys", (session, args) =>
+            {
+                string viewName = (string)Parameter(args, "@viewName").Value;
+                string keyName = (string)Parameter(args, "@keyName").Value;
+                DatabaseParameter sessionUid = Parameter(args, "@sessionUid");
+                DatabaseParameter generation = Parameter(args, "@generation");
+                Type viewType = TrackedView(viewName);
+                PropertyInfo key = viewType.GetProperty(keyName);
+                Dictionary<object, string> rows = session.Query(viewType).Cast<object>().ToList()
+                    .ToDictionary(row => key.GetValue(row), row => String.Join("|", viewType.GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0).Select(p => Convert.ToString(p.GetValue(row)))));
+                lock (s_ChangeTracking)
+                {
+                    Tuple<long, Dictionary<object, string>> seen;
+                    string uid = sessionUid.Value as string;
+                    if (String.IsNullOrEmpty(uid) || !s_ChangeTracking.TryGetValue(uid, out seen))
+                    {
+                        uid = Guid.NewGuid().ToString();
+                        seen = null;
+                    }
+                    long last = seen == null ? 0 : seen.Item1;
+                    Parameter(args, "@rebuild").Value = seen == null || Convert.ToInt64(generation.Value ?? 0L) != last;
+                    var changed = seen == null ? new List<object>()
+                        : rows.Where(r => !seen.Item2.ContainsKey(r.Key) || seen.Item2[r.Key] != r.Value).Select(r => r.Key)
+                            .Concat(seen.Item2.Keys.Where(k => !rows.ContainsKey(k))).ToList();
+                    s_ChangeTracking[uid] = Tuple.Create(last + 1, rows);
+                    sessionUid.Value = uid;
+                    generation.Value = last + 1;
+                    return changed.Select(k => ManagementRow(keyName, k)).ToList();
+                }
+            });
+        }
+
+        /// <summary>
+        /// The rows of each view that each snapshot session (by its UID) last saw, with the session's generation.
+        /// </summary>
+        private static readonly Dictionary<string, Tuple<long, Dictionary<object, string>>> s_ChangeTracking = new Dictionary<string, Tuple<long, Dictionary<object, string>>>();
+
+        /// <summary>
+        /// The class of the view (or table) of the name that a query snapshot tracks.
+        /// </summary>
+        private static Type TrackedView(string viewName)
+        {
+            Type viewType = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.FullName.StartsWith("Welrotec.Web.Logic,") || a.FullName.StartsWith("GalveTix.Compliance.Database.API,"))
+                .SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.IsClass && !t.IsAbstract && t.IsPublic && new DevExpress.Xpo.Metadata.XPClassInfo(t).TableName == viewName);
+            if (viewType == null)
+            {
+                throw new NotSupportedException("dbo." + viewName);
+            }
+            return viewType;
         }
 
         /// <summary>

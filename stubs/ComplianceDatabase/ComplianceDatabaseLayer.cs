@@ -413,6 +413,15 @@ namespace GalveTix.Compliance.Database.Impl.API
             return result;
         }
 
+        /// <summary>
+        /// Runs the registered procedure on the layer's session with the parameters; the rows that it returns by
+        /// their column names. It sets the values of the output parameters.
+        /// </summary>
+        public DatabaseObjectCollection GetResults(string procedureName, params DatabaseParameter[] parameters)
+        {
+            return new DatabaseObjectCollection(m_Session.GetRowsFromSproc(procedureName, parameters));
+        }
+
         public DatabaseParameter CreateParameter(string name, DbType dbType, ParameterDirection direction)
         {
             return new DatabaseParameter(name, null, dbType, direction);

@@ -8,5 +8,7 @@ namespace Welrotec.Web.Data.ViewModels
         Personal,
 
         Public,
+
+        Private,
     }
 }

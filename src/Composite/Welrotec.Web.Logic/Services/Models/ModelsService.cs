@@ -292,10 +292,10 @@ namespace Welrotec.Web.Logic.Services.Models
             if (accessDenied)
                 throw new DBConcurrencyException();
 
-            string gridLayout = m_SystemSettings.GetOperatorSetting(keys => keys.GridLayout, settingsContext: viewInfo.SettingsContext);
+            string gridLayout = m_SystemSettings.GetOperatorSetting(keys => keys.GridLayout, contextKey: viewInfo.SettingsContext);
             viewInfo.SetFilterParam(keys => keys.GridLayout, gridLayout);
 
-            var showNotificationsOnly = m_SystemSettings.GetOperatorSetting(keys => keys.ShowNotificationsOnly, false, settingsContext: viewInfo.SettingsContext);
+            var showNotificationsOnly = m_SystemSettings.GetOperatorSetting(keys => keys.ShowNotificationsOnly, false, contextKey: viewInfo.SettingsContext);
             viewInfo.SetFilterParam(keys => keys.ShowNotificationsOnly, showNotificationsOnly);
 
             savedView.ComplianceSearchTypeID = ((ICoreTables)DatabaseLayer).ComplianceSearchType.GetByTypeName("Custom").ComplianceSearchTypeID;
