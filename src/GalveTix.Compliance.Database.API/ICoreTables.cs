@@ -10,5 +10,7 @@ namespace GalveTix.Compliance.Database.API
         CurrencyRateTable CurrencyRate { get; }
 
         CurrencyRateSnapshotTable CurrencyRateSnapshot { get; }
+
+        ComplianceSearchTypeTable ComplianceSearchType { get; }
     }
 }

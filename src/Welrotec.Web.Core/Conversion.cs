@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Web.Mvc;
 using Newtonsoft.Json;
+using Welrotec.Web.Core.Models;
 
 namespace Welrotec.Web.Core
 {
@@ -118,6 +119,26 @@ namespace Welrotec.Web.Core
         }
 
         /// <summary>
+        /// The value as JSON text.
+        /// </summary>
+        /// <param name="ignoreErrors">Whether a value that can't be written gives null rather than an exception.</param>
+        public static string ToJSON(this object value, bool ignoreErrors)
+        {
+            try
+            {
+                return JsonConvert.SerializeObject(value);
+            }
+            catch (JsonException)
+            {
+                if (!ignoreErrors)
+                {
+                    throw;
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
         /// The value converted to the type; null, or an empty text, gives the type's default value.
         /// </summary>
         public static object ConvertTo(this object value, Type type)
@@ -194,6 +215,36 @@ namespace Welrotec.Web.Core
         public static string GetExpressionText(LambdaExpression expression)
         {
             return ExpressionHelper.GetExpressionText(expression);
+        }
+
+        /// <summary>
+        /// The URL with the query parameter set to the value: its former values are removed, and where the value is
+        /// null the parameter is left out.
+        /// </summary>
+        public static string UrlAppendParameter(string url, string name, string value)
+        {
+            string[] parts = url.Split(new[] { '?' }, 2);
+            List<string> query = (parts.Length > 1 ? parts[1].Split('&') : new string[0])
+                .Where(pair => pair.Length > 0 && Uri.UnescapeDataString(pair.Split('=')[0]) != name).ToList();
+            if (value != null)
+            {
+                query.Add(Uri.EscapeDataString(name) + "=" + Uri.EscapeDataString(value));
+            }
+            return query.Count == 0 ? parts[0] : parts[0] + "?" + String.Join("&", query);
+        }
+
+        /// <summary>
+        /// The description of a view model class: the property that names its objects is the one its
+        /// <see cref="System.ComponentModel.DataAnnotations.DisplayColumnAttribute"/> gives, else its first text
+        /// property whose name ends in "Name", else its first text property.
+        /// </summary>
+        public static IViewModel GetViewModel(Type modelType)
+        {
+            var displayColumn = (System.ComponentModel.DataAnnotations.DisplayColumnAttribute)Attribute.GetCustomAttribute(modelType, typeof(System.ComponentModel.DataAnnotations.DisplayColumnAttribute));
+            var texts = modelType.GetProperties().Where(p => p.PropertyType == typeof(string) && p.GetIndexParameters().Length == 0).ToList();
+            string displayProperty = displayColumn != null ? displayColumn.DisplayColumn
+                : texts.Where(p => p.Name.EndsWith("Name", StringComparison.Ordinal)).Concat(texts).Select(p => p.Name).FirstOrDefault();
+            return new ViewModelDescription(displayProperty);
         }
     }
 }

@@ -23,5 +23,10 @@ namespace GalveTix.Database
         public DbType DbType { get; private set; }
 
         public ParameterDirection Direction { get; private set; }
+
+        /// <summary>
+        /// The size of a text or binary parameter (0: the value's own).
+        /// </summary>
+        public int Size { get; set; }
     }
 }

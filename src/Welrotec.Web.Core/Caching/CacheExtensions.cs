@@ -60,6 +60,15 @@ namespace Welrotec.Web.Core.Caching
         }
 
         /// <summary>
+        /// The value cached for the whole application under the key, or the value that the factory makes, which is
+        /// then cached.
+        /// </summary>
+        public static T Get<T>(this Cache cache, string key, Func<T> factory)
+        {
+            return Get(cache, key, factory, CacheScope.Global);
+        }
+
+        /// <summary>
         /// Removes the values cached under the dependency key for the current member of the scope.
         /// </summary>
         public static void Invalidate(this Cache cache, CacheScope scope, string dependencyKey)

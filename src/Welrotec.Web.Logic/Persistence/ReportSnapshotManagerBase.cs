@@ -195,7 +195,9 @@ namespace Welrotec.Web.Logic.Persistence
 
             if (generate)
             {
-                if (queryInfo != null && transaction != null)
+                // A snapshot is recycled only where its table takes the rows of the model asked for (a bulk copy of
+                // another model's columns would fail); otherwise a new snapshot is made.
+                if (queryInfo != null && transaction != null && (options.ModelType == null || options.ModelType.IsAssignableFrom(queryInfo.QueryType)))
                 {
                     try
                     {
