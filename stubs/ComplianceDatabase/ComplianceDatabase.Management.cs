@@ -1,6 +1,6 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
 // stubs/ComplianceDatabase): the views and procedures of the management dashboard
-// (the widgets' figures, each computed from the stored rows), of the saved views, and of the query snapshots'
+// (the widgets' figures, each computed from the stored rows), and of the model query snapshots'
 // change tracking (each view's rows compared with those its snapshot session last saw).
 using System;
 using System.Collections.Generic;
@@ -93,22 +93,6 @@ namespace GalveTix.Compliance.Database.Impl.API
                 session.Query<PaymentScheduleDetail>().Where(d => d.PaymentDateNullable == null && d.DueDateNullable.HasValue && d.DueDateNullable.Value <= DateTime.Today.AddDays(30))
                     .OrderBy(d => d.DueDateNullable).ToList()
                     .Select(d => ManagementRow("PaymentScheduleDetailID", d.PaymentScheduleDetailID, "DueDate", d.DueDateNullable.Value, "Amount", d.BudgetedAmountNullable ?? 0m)).ToList());
-
-            // The view ComplianceSavedSearchCurrentUser: the saved searches, with their access and owner, for the
-            // signed-in operator (who may see which is left to the caller).
-            XpoSession.RegisterView(session => session.Query<ComplianceSavedSearch>().ToList().Select(s => new ComplianceSavedSearchCurrentUser
-            {
-                ComplianceSavedSearchID = s.ComplianceSavedSearchID,
-                ComplianceSavedSearchSystemIDNullable = s.IsComplianceSavedSearchSystemIDNull ? (int?)null : s.ComplianceSavedSearchSystemID,
-                SearchName = s.SearchName,
-                Description = s.Description,
-                SavedSearchLink = s.SavedSearchLink,
-                SavedSearchFilter = s.SavedSearchFilter,
-                SearchXML = s.SearchXML,
-                ComplianceSearchFolderID = s.ComplianceSearchFolderID,
-                RestrictedAccessTypeID = s.RestrictedAccessTypeID,
-                CreatedByOperatorID = s.CreatedByOperatorID
-            }));
 
             // dbo.SyncDependencies(@viewName): records the tables a view reads for change tracking. The stand-in tracks
             // a view's changes by its rows (see GetChangedKeys), so it only checks that it knows the view.

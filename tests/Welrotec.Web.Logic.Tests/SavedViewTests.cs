@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Linq;
 using System.Web;
 using GalveTix.Compliance.Database.API;
@@ -40,7 +39,8 @@ namespace Welrotec.Web.Logic.Tests
                 IModelsService models = WebHost.Resolve<ILogic>().Models;
 
                 Assert.Equal("Vendors A-M", models.GetSavedViewInfo(publicView).Title);
-                Assert.Throws<DBConcurrencyException>(() => models.GetSavedViewInfo(privateView));
+                // The saved searches that others may see leave out another operator's private ones.
+                Assert.Throws<InvalidOperationException>(() => models.GetSavedViewInfo(privateView));
             }
         }
 
