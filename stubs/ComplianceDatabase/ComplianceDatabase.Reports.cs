@@ -38,7 +38,10 @@ namespace GalveTix.Compliance.Database.Impl.API
                 Description = r.Description,
                 SearchXML = r.SearchXML,
                 SavedSearchLink = r.SavedSearchLink,
-                SavedSearchFilter = r.SavedSearchFilter
+                SavedSearchFilter = r.SavedSearchFilter,
+                ComplianceSearchFolderID = r.ComplianceSearchFolderID,
+                RestrictedAccessTypeID = r.RestrictedAccessTypeID,
+                CreatedByOperatorID = r.CreatedByOperatorID
             }));
 
             // The list of reports: the visible reports of existing folders, each with the path of its folder (".1.5.9.").

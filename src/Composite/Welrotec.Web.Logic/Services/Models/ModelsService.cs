@@ -255,7 +255,7 @@ namespace Welrotec.Web.Logic.Services.Models
                 Description = savedViewCurrentUser.Description ?? String.Empty,
                 ViewUrl = savedViewCurrentUser.SavedSearchLink,
                 FolderId = savedViewCurrentUser.ComplianceSearchFolderID,
-                Access = (savedViewCurrentUser.RestrictedAccessTypeID == 1) ? SavedViewAccess.Public : SavedViewAccess.Private,
+                Access = (savedViewCurrentUser.RestrictedAccessTypeID == (int)RestrictedAccessType.Public) ? SavedViewAccess.Public : SavedViewAccess.Private,
                 SettingsContext = httpContext.GetRequestItem(items => items.ControllerData).SettingsContext,
                 FilterParamsJson = savedViewCurrentUser.SavedSearchFilter
             };
@@ -285,17 +285,17 @@ namespace Welrotec.Web.Logic.Services.Models
                 savedView = Session.EnsureObjectByKey<ComplianceSavedSearch>(viewInfo.ViewId.Value);
             }
             bool notOwner = !viewInfo.IsNew && savedView.CreatedByOperatorID != HttpContext.Current.Wrapper().GetOperatorID();
-            bool storedPrivate = !viewInfo.IsNew && savedView.RestrictedAccessTypeID != 1;
+            bool storedPrivate = !viewInfo.IsNew && savedView.RestrictedAccessTypeID != (int)RestrictedAccessType.Public;
             bool accessDenied = (viewInfo.Access == SavedViewAccess.Private) ? notOwner : !AccessRightHelper.HasAccess("CMViews", "modify");
             if (storedPrivate && notOwner)
                 accessDenied = true;
             if (accessDenied)
                 throw new DBConcurrencyException();
 
-            string gridLayout = m_SystemSettings.GetOperatorSetting(keys => keys.GridLayout, settingsContext: viewInfo.SettingsContext);
+            string gridLayout = m_SystemSettings.GetOperatorSetting(keys => keys.GridLayout, contextKey: viewInfo.SettingsContext);
             viewInfo.SetFilterParam(keys => keys.GridLayout, gridLayout);
 
-            var showNotificationsOnly = m_SystemSettings.GetOperatorSetting(keys => keys.ShowNotificationsOnly, false, settingsContext: viewInfo.SettingsContext);
+            var showNotificationsOnly = m_SystemSettings.GetOperatorSetting(keys => keys.ShowNotificationsOnly, false, contextKey: viewInfo.SettingsContext);
             viewInfo.SetFilterParam(keys => keys.ShowNotificationsOnly, showNotificationsOnly);
 
             savedView.ComplianceSearchTypeID = ((ICoreTables)DatabaseLayer).ComplianceSearchType.GetByTypeName("Custom").ComplianceSearchTypeID;
@@ -303,7 +303,7 @@ namespace Welrotec.Web.Logic.Services.Models
             savedView.Description = viewInfo.Description;
             savedView.CreatedByOperatorID = HttpContext.Current.Wrapper().GetOperatorID();
 
-            savedView.RestrictedAccessTypeID = (viewInfo.Access == SavedViewAccess.Public) ? 1 : 2;
+            savedView.RestrictedAccessTypeID = (viewInfo.Access == SavedViewAccess.Public) ? (int)RestrictedAccessType.Public : (int)RestrictedAccessType.Private;
             savedView.SavedSearchLink = Conversion.UrlAppendParameter(viewInfo.ViewUrl, "_viewId", null);
             savedView.SavedSearchFilter = Conversion.ToJSON(viewInfo.FilterParams, true);
 
