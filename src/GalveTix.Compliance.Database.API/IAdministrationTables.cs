@@ -8,5 +8,9 @@ namespace GalveTix.Compliance.Database.API
         CurrencyTable Currency { get; }
 
         ComplianceTenantSettingTable ComplianceTenantSetting { get; }
+
+        MasterConfigurationFileSelectionTable MasterConfigurationFileSelection { get; }
+
+        MasterConfigurationFileVersionsTable MasterConfigurationFileVersions { get; }
     }
 }

@@ -275,6 +275,8 @@ namespace GalveTix.Compliance.Database.API
 
         ComplianceSearchTypeTable ComplianceSearchType { get; }
 
+        MasterConfigurationFileVersionsTable MasterConfigurationFileVersions { get; }
+
         /// <summary>
         /// The session that this layer shares with its callers.
         /// </summary>

@@ -118,7 +118,8 @@ namespace GalveTix.Compliance.Database.Impl.API
                 TreeKey = b.Beacon.BeaconUID.ToString(),
                 TreeParentKey = b.ParentKey,
                 TreeName = b.Beacon.BeaconName,
-                BeaconID = b.Beacon.BeaconID
+                BeaconID = b.Beacon.BeaconID,
+                CheckBeaconConnectionCount = session.Query<ComplianceConnection>().Count(c => c.BeaconID == b.Beacon.BeaconID && c.Enabled && c.LastImportEnded == null)
             }).ToList());
             // dbo.Tree_BeaconParentSelectionTreeModel(expanded, isTree, beaconUID): the beacons that the beacon of the UID can
             // report to: each beacon but that one and those under it.

@@ -9,6 +9,8 @@ using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using GalveTix.Compliance.Security.Common;
 using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Data.ViewModels.Beacons;
+using Welrotec.Web.Data.ViewModels.SystemHealth;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
@@ -208,6 +210,86 @@ namespace GalveTix.Compliance.Database.Impl.API
         private static IEnumerable<IDictionary<string, object>> Row(string column, object value)
         {
             return new[] { new Dictionary<string, object> { { column, value } } };
+        }
+
+        private const string c_FNMEASourceType = "FNMEA";
+        private const string c_DataPlatformSourceType = "DataPlatform";
+
+        /// <summary>
+        /// The views of the system health page, each computed from the stored rows.
+        /// </summary>
+        private static void RegisterSystemHealth()
+        {
+            // The inventory data feeds: the connections that are not test connections.
+            XpoSession.RegisterView(session => session.Query<ComplianceConnection>().Where(c => !c.TestConnection).ToList()
+                .Select(c => new InventoryDataFeed
+                {
+                    ComplianceConnectionID = c.ComplianceConnectionID,
+                    ConnectionName = c.ConnectionName,
+                    SourceTypeInternal = c.SourceType,
+                    LastImportEnded = c.LastImportEnded
+                }));
+            // The licence reconcile: when a complete measurement last ended successfully.
+            XpoSession.RegisterView(session => new[]
+            {
+                new LicenseReconcileHealthStatusModel
+                {
+                    LastSuccessful = session.Query<LicenseMeasurement>().Where(m => !m.IsPartial && m.Success && m.MeasurementEndTimeNullable != null).ToList()
+                        .Max(m => m.MeasurementEndTimeNullable)
+                }
+            });
+            // The beacons' issues: the enabled beacons not in contact for a day.
+            XpoSession.RegisterView(session => session.Query<Beacon>().Where(b => b.BeaconStatus).ToList()
+                .Where(b => b.LastKnownActivityTimeNullable == null || b.LastKnownActivityTimeNullable < DateTime.UtcNow.AddDays(-1))
+                .Select(b => new BeaconIssueListModel { BeaconID = b.BeaconID, BeaconName = b.BeaconName, LastKnownActivityTime = b.LastKnownActivityTimeNullable }));
+            // The FNMEA agents' report log rotation: the FNMEA connections and when they last imported.
+            XpoSession.RegisterView(session => session.Query<ComplianceConnection>().Where(c => c.SourceType == c_FNMEASourceType).ToList()
+                .Select(c => new FNMEAAgentWidgetReportLogRotationStatusListModel
+                {
+                    ComplianceConnectionID = c.ComplianceConnectionID,
+                    AgentName = c.ConnectionName,
+                    LastReportDate = c.LastImportEnded
+                }));
+            // The content libraries: the last import of each.
+            XpoSession.RegisterView(session => LastLibraryImport(session, "ARL")
+                .Select(i => new ARLStatusWidgetModel { SoftwareRecognitionImportID = i.SoftwareRecognitionImportID, ARLVersion = i.Version, UpdatedAt = i.UpdatedAt, IsSuccess = i.IsSuccess }));
+            XpoSession.RegisterView(session => LastLibraryImport(session, "PURL").Select(i => new PURLWidgetModel { Version = i.Version, UpdateDate = i.UpdatedAt }));
+            XpoSession.RegisterView(session => LastLibraryImport(session, "SKU").Select(i => new SKUWidgetModel { Version = i.Version, UpdateDate = i.UpdatedAt }));
+            // The business data inputs: the business imports by name, with when each last completed.
+            XpoSession.RegisterView(session => session.Query<TaskExecutionStatus>().Where(t => t.TaskType == c_BusinessImportTaskType).ToList()
+                .GroupBy(t => t.TaskName)
+                .OrderBy(g => g.Key)
+                .Select(g => new BusinessDataInputs { Name = g.Key, LastCompleted = g.Max(t => t.DateCompleted) }));
+            // The data platform: whether a data platform connection is configured and when one last imported; always one row.
+            XpoSession.RegisterView(session =>
+            {
+                var connections = session.Query<ComplianceConnection>().Where(c => c.SourceType == c_DataPlatformSourceType && !c.TestConnection).ToList();
+                return new[] { new DataPlatformWidgetModel { IsConfigured = connections.Any(), LastImportEnded = connections.Max(c => c.LastImportEnded) } };
+            });
+            // The issues that imports left unresolved, with their connections, and how many there are.
+            XpoSession.RegisterView(session => ImportResolverErrors(session));
+            XpoSession.RegisterView(session => new[] { new ImportResolverErrorWidgetModel { ErrorCount = ImportResolverErrors(session).Count } });
+        }
+
+        /// <summary>
+        /// The last import of the content library, if any.
+        /// </summary>
+        private static IEnumerable<SoftwareRecognitionImport> LastLibraryImport(XpoSession session, string library)
+        {
+            return session.Query<SoftwareRecognitionImport>().Where(i => i.Library == library).ToList()
+                .OrderByDescending(i => i.UpdatedAt).ThenByDescending(i => i.SoftwareRecognitionImportID).Take(1);
+        }
+
+        private static List<ImportResolverErrorModel> ImportResolverErrors(XpoSession session)
+        {
+            Dictionary<int, string> connections = session.Query<ComplianceConnection>().ToList().ToDictionary(c => c.ComplianceConnectionID, c => c.ConnectionName);
+            return session.Query<ImportValidationIssue>().ToList().Select(i => new ImportResolverErrorModel
+            {
+                ImportValidationIssueID = i.ImportValidationIssueID,
+                ComplianceConnectionID = i.ComplianceConnectionID,
+                ConnectionName = connections.ContainsKey(i.ComplianceConnectionID) ? connections[i.ComplianceConnectionID] : null,
+                Issue = i.Issue
+            }).ToList();
         }
     }
 }

@@ -60,6 +60,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 RegisterSap();
                 RegisterManagement();
                 RegisterReports();
+                RegisterSystemHealth();
                 Seed(new XpoSession());
             }
         }

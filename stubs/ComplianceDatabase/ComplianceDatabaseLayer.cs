@@ -33,6 +33,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             Cookie = new CookieTable(m_Session);
             ComplianceOperatorCookieConsent = new ComplianceOperatorCookieConsentTable(m_Session);
             CompliancePredefinedSearch = new CompliancePredefinedSearchTable(m_Session);
+            MasterConfigurationFileVersions = new MasterConfigurationFileVersionsTable(m_Session);
             ComplianceSearchType = new ComplianceSearchTypeTable(m_Session);
             ComplianceSavedSearchCurrentUser = new ComplianceSavedSearchCurrentUserTable(m_Session);
             ComplianceSavedSearch = new ComplianceSavedSearchTable(m_Session);
@@ -170,6 +171,8 @@ namespace GalveTix.Compliance.Database.Impl.API
         public ComplianceOperatorCookieConsentTable ComplianceOperatorCookieConsent { get; private set; }
 
         public CompliancePredefinedSearchTable CompliancePredefinedSearch { get; private set; }
+
+        public MasterConfigurationFileVersionsTable MasterConfigurationFileVersions { get; private set; }
 
         public ComplianceSearchTypeTable ComplianceSearchType { get; private set; }
 

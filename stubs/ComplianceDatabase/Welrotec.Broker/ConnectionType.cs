@@ -8,6 +8,11 @@ namespace Welrotec.Broker.Connections
     {
         Admin,
 
-        ReadOnly
+        ReadOnly,
+
+        /// <summary>
+        /// A connection to the sites' (tenants') databases.
+        /// </summary>
+        SiteConnection
     }
 }

@@ -1,5 +1,7 @@
 // Stand-in for the beacon broker (Welrotec.Broker): its tenant actions, for an installation of one tenant.
 // Compiled into the logic assembly, beside the database stand-in, as it answers in the program's types.
+using System.Collections.Generic;
+using System.Linq;
 using GalveTix.Compliance.Security.Sso;
 
 namespace Welrotec.Broker.Connections
@@ -56,6 +58,33 @@ namespace Welrotec.Broker.Connections
         public string LookupTenantUIDByDomain(string domain, ConnectionType connectionType)
         {
             return null;
+        }
+
+        /// <summary>
+        /// The tenants that the connection reaches: those of the compliance database, read from its tenants table.
+        /// </summary>
+        public static IList<ITenantInfo> GetAllTenants(ConnectionType connectionType)
+        {
+            GalveTix.Compliance.Database.Impl.API.ComplianceDatabase.EnsureCreated();
+            using (var session = new GalveTix.Database.Xpo.XpoSession())
+            {
+                return session.Query<GalveTix.Compliance.Database.API.Tenant>().ToList()
+                    .Select(tenant => (ITenantInfo)new TenantInfo(tenant.TenantUID))
+                    .ToList();
+            }
+        }
+
+        /// <summary>
+        /// A tenant as the broker knows it.
+        /// </summary>
+        private sealed class TenantInfo : ITenantInfo
+        {
+            public TenantInfo(string tenantUID)
+            {
+                TenantUID = tenantUID;
+            }
+
+            public string TenantUID { get; private set; }
         }
     }
 }

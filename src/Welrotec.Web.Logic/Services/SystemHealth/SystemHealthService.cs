@@ -1,14 +1,12 @@
 using System;
 using System.Linq;
 using Welrotec.Broker.Connections;
-using Welrotec.Broker.Connections.ActionsFactory;
 using Welrotec.Web.Core;
 using Welrotec.Web.Data.Models;
 using Welrotec.Web.Data.ViewModels.SystemHealth;
 using Welrotec.Web.Logic.Services.Beacons;
 using Welrotec.Web.Logic.Services.SystemSettings;
 using Welrotec.Web.Data.ViewModels;
-using Welrotec.Web.Data.Services;
 using DevExpress.Xpo;
 using DevExpress.Data.Filtering;
 using Welrotec.Web.Logic.Persistence;
@@ -18,6 +16,8 @@ using GalveTix.Compliance.Database.API;
 
 namespace Welrotec.Web.Logic.Services.SystemHealth
 {
+    using Beacon = GalveTix.Compliance.Database.API.Beacon;
+
     /// <summary>
     /// The SystemHealthService class contains the implementation of all of the services methods for the
     /// System Health logic layer.
