@@ -188,8 +188,9 @@ namespace DevExpress.Xpo
                 {
                     return;
                 }
-                PropertyInfo keyProperty = GetKeyProperty(obj.GetType());
-                if (keyProperty.GetCustomAttribute<KeyAttribute>().AutoGenerate && Convert.ToInt64(keyProperty.GetValue(obj)) == 0)
+                // A class without a key (such as the snapshot table of a model that has none) is stored as it is.
+                PropertyInfo keyProperty = obj.GetType().GetProperties().FirstOrDefault(p => p.IsDefined(typeof(KeyAttribute), true));
+                if (keyProperty != null && keyProperty.GetCustomAttribute<KeyAttribute>().AutoGenerate && Convert.ToInt64(keyProperty.GetValue(obj)) == 0)
                 {
                     long last;
                     s_LastKeys.TryGetValue(objects, out last);

@@ -102,13 +102,13 @@ namespace GalveTix.Database.Xpo
 
         /// <summary>
         /// Creates the table of the class. The compliance database's store keeps rows by class, so its tables exist
-        /// with their classes: the class only has to have a key.
+        /// with their classes.
         /// </summary>
         public virtual void CreateTable(Type classType)
         {
-            if (GetClassInfo(classType).KeyProperty == null)
+            if (classType == null)
             {
-                throw new InvalidOperationException(classType.Name + " has no key property.");
+                throw new ArgumentNullException("classType");
             }
         }
 
