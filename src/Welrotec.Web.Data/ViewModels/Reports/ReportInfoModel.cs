@@ -30,9 +30,6 @@ namespace Welrotec.Web.Data.ViewModels.Reports
         public string SavedSearchFilter { get; set; }
 
         /// <summary>
-        /// The query context under which a report's results are kept in snapshots.
-        /// </summary>
-        /// <summary>
         /// The built-in reports whose access right is other than the reports' own.
         /// </summary>
         public static class BuiltInReports
@@ -51,6 +48,9 @@ namespace Welrotec.Web.Data.ViewModels.Reports
             }
         }
 
+        /// <summary>
+        /// The query context under which a report's results are kept in snapshots.
+        /// </summary>
         public static string GetQueryContext(int reportId)
         {
             return "Reports/Report/" + reportId.ToString(CultureInfo.InvariantCulture);
