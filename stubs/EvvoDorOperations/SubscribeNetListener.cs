@@ -6,10 +6,8 @@
 // the account the reference names, who are the session's user.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
-using System.Text;
-using System.Threading;
+using Welrotec.StandIns;
 
 namespace Welrotec.Web.Logic.Services.Operators.EvvoDorOperations
 {
@@ -20,65 +18,25 @@ namespace Welrotec.Web.Logic.Services.Operators.EvvoDorOperations
     {
         private static readonly object s_Lock = new object();
         private static readonly Dictionary<string, string> s_Sessions = new Dictionary<string, string>();
-        private static HttpListener s_Listener;
+        private static readonly LocalHttpListener s_Listener = new LocalHttpListener("SubscribeNetListener", Answer);
 
         /// <summary>
         /// Starts answering at the account-sync address (an http://127.0.0.1:port/ address), once per process.
         /// </summary>
         public static void EnsureStarted(string accountSyncUri)
         {
-            lock (s_Lock)
-            {
-                if (s_Listener != null)
-                {
-                    return;
-                }
-                var uri = new Uri(accountSyncUri);
-                if (uri.Host != "127.0.0.1")
-                {
-                    throw new ArgumentException("The stand-in answers on 127.0.0.1 only, not on " + uri.Host + ".", "accountSyncUri");
-                }
-                s_Listener = new HttpListener();
-                s_Listener.Prefixes.Add(uri.GetLeftPart(UriPartial.Authority) + "/");
-                s_Listener.Start();
-                var thread = new Thread(Serve) { IsBackground = true, Name = "SubscribeNetListener" };
-                thread.Start();
-            }
-        }
-
-        private static void Serve()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = s_Listener.GetContext();
-                }
-                catch (HttpListenerException)
-                {
-                    return;
-                }
-                catch (ObjectDisposedException)
-                {
-                    return;
-                }
-                Answer(context);
-            }
+            s_Listener.EnsureStarted(accountSyncUri, "accountSyncUri");
         }
 
         private static void Answer(HttpListenerContext context)
         {
             SubscribeNetCall call = null;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+            try
             {
-                try
-                {
-                    call = context.Request.HttpMethod == "POST" ? SubscribeNetService.Read<SubscribeNetCall>(reader.ReadToEnd()) : null;
-                }
-                catch (InvalidOperationException)
-                {
-                }
+                call = context.Request.HttpMethod == "POST" ? SubscribeNetService.Read<SubscribeNetCall>(LocalHttpListener.ReadBody(context)) : null;
+            }
+            catch (InvalidOperationException)
+            {
             }
             HttpStatusCode status = HttpStatusCode.BadRequest;
             SubscribeNetAnswer answer = null;
@@ -89,12 +47,7 @@ namespace Welrotec.Web.Logic.Services.Operators.EvvoDorOperations
                     answer = Answer(call, ref status);
                 }
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(answer == null ? "" : SubscribeNetService.Write(answer));
-            context.Response.StatusCode = (int)status;
-            context.Response.ContentType = "text/xml; charset=utf-8";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.OutputStream.Close();
+            LocalHttpListener.Reply(context, status, "text/xml; charset=utf-8", answer == null ? "" : SubscribeNetService.Write(answer));
         }
 
         /// <summary>

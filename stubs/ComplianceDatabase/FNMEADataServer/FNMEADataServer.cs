@@ -17,14 +17,12 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
-using System.Threading;
 using Newtonsoft.Json;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Services.FNMEA;
+using Welrotec.StandIns;
 
 namespace Welrotec.FNMEA
 {
@@ -37,30 +35,14 @@ namespace Welrotec.FNMEA
 
         private static readonly object s_Lock = new object();
         private static readonly List<FNMEAUsageSample> s_Samples = new List<FNMEAUsageSample>();
-        private static HttpListener s_Listener;
+        private static readonly LocalHttpListener s_Listener = new LocalHttpListener("FNMEADataServer", Answer);
 
         /// <summary>
         /// Starts answering at the server's address (an http://127.0.0.1:port address), once per process.
         /// </summary>
         public static void EnsureStarted(string serverUrl)
         {
-            lock (s_Lock)
-            {
-                if (s_Listener != null)
-                {
-                    return;
-                }
-                var uri = new Uri(serverUrl);
-                if (uri.Host != "127.0.0.1")
-                {
-                    throw new ArgumentException("The stand-in answers on 127.0.0.1 only, not on " + uri.Host + ".", "serverUrl");
-                }
-                s_Listener = new HttpListener();
-                s_Listener.Prefixes.Add(uri.GetLeftPart(UriPartial.Authority) + "/");
-                s_Listener.Start();
-                var thread = new Thread(Serve) { IsBackground = true, Name = "FNMEADataServer" };
-                thread.Start();
-            }
+            s_Listener.EnsureStarted(serverUrl, "serverUrl");
         }
 
         /// <summary>
@@ -74,35 +56,10 @@ namespace Welrotec.FNMEA
             }
         }
 
-        private static void Serve()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = s_Listener.GetContext();
-                }
-                catch (HttpListenerException)
-                {
-                    return;
-                }
-                catch (ObjectDisposedException)
-                {
-                    return;
-                }
-                Answer(context);
-            }
-        }
-
         private static void Answer(HttpListenerContext context)
         {
             string path = context.Request.Url.AbsolutePath;
-            string request;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-            {
-                request = reader.ReadToEnd();
-            }
+            string request = LocalHttpListener.ReadBody(context);
             HttpStatusCode status = HttpStatusCode.OK;
             string body;
             try
@@ -123,12 +80,7 @@ namespace Welrotec.FNMEA
                 status = HttpStatusCode.BadRequest;
                 body = e.Message;
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(body);
-            context.Response.StatusCode = (int)status;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.OutputStream.Close();
+            LocalHttpListener.Reply(context, status, "application/json", body);
         }
 
         /// <summary>

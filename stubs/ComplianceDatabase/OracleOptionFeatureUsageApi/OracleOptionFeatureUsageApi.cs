@@ -4,13 +4,11 @@
 // where the inventory the request reports found it used, by the instance on the host the request names.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
-using System.Text;
-using System.Threading;
 using Newtonsoft.Json;
 using Welrotec.Web.Data.ViewModels.OracleInstance;
 using Welrotec.Web.Logic.Services.OracleInstance;
+using Welrotec.StandIns;
 
 namespace Welrotec.OracleTransparency
 {
@@ -19,61 +17,19 @@ namespace Welrotec.OracleTransparency
     /// </summary>
     public static class OracleOptionFeatureUsageApi
     {
-        private static readonly object s_Lock = new object();
-        private static HttpListener s_Listener;
+        private static readonly LocalHttpListener s_Listener = new LocalHttpListener("OracleOptionFeatureUsageApi", Answer);
 
         /// <summary>
         /// Starts answering at the endpoint's address (an http://127.0.0.1:port/ address), once per process.
         /// </summary>
         public static void EnsureStarted(string endpointUri)
         {
-            lock (s_Lock)
-            {
-                if (s_Listener != null)
-                {
-                    return;
-                }
-                var uri = new Uri(endpointUri);
-                if (uri.Host != "127.0.0.1")
-                {
-                    throw new ArgumentException("The stand-in answers on 127.0.0.1 only, not on " + uri.Host + ".", "endpointUri");
-                }
-                s_Listener = new HttpListener();
-                s_Listener.Prefixes.Add(uri.GetLeftPart(UriPartial.Authority) + "/");
-                s_Listener.Start();
-                var thread = new Thread(Serve) { IsBackground = true, Name = "OracleOptionFeatureUsageApi" };
-                thread.Start();
-            }
-        }
-
-        private static void Serve()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = s_Listener.GetContext();
-                }
-                catch (HttpListenerException)
-                {
-                    return;
-                }
-                catch (ObjectDisposedException)
-                {
-                    return;
-                }
-                Answer(context);
-            }
+            s_Listener.EnsureStarted(endpointUri, "endpointUri");
         }
 
         private static void Answer(HttpListenerContext context)
         {
-            OracleOptionFeatureUsageApiModel request;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-            {
-                request = context.Request.HttpMethod == "POST" ? JsonConvert.DeserializeObject<OracleOptionFeatureUsageApiModel>(reader.ReadToEnd()) : null;
-            }
+            OracleOptionFeatureUsageApiModel request = context.Request.HttpMethod == "POST" ? JsonConvert.DeserializeObject<OracleOptionFeatureUsageApiModel>(LocalHttpListener.ReadBody(context)) : null;
             HttpStatusCode status;
             string body;
             if (request == null || request.FeatureName == null || request.InstanceDetails == null)
@@ -86,12 +42,7 @@ namespace Welrotec.OracleTransparency
                 status = HttpStatusCode.OK;
                 body = JsonConvert.SerializeObject(Usage(request));
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(body);
-            context.Response.StatusCode = (int)status;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.OutputStream.Close();
+            LocalHttpListener.Reply(context, status, "application/json", body);
         }
 
         /// <summary>

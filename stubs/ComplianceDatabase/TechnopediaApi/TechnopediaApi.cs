@@ -5,10 +5,9 @@
 // owner is left out and both dates come with the exception "Unknown". A GET without an ID is answered 404.
 using System;
 using System.Net;
-using System.Text;
-using System.Threading;
 using Newtonsoft.Json;
 using Welrotec.Import.Services.Utils;
+using Welrotec.StandIns;
 
 namespace Welrotec.Technopedia
 {
@@ -17,60 +16,22 @@ namespace Welrotec.Technopedia
     /// </summary>
     public static class TechnopediaApi
     {
-        private static readonly object s_Lock = new object();
-        private static HttpListener s_Listener;
-        private static string s_BasePath;
+        private static readonly LocalHttpListener s_Listener = new LocalHttpListener("TechnopediaApi", Answer);
 
         /// <summary>
         /// Starts answering under the service's address (an http://127.0.0.1:port/path/ address), once per process.
         /// </summary>
         public static void EnsureStarted(string serviceUrl)
         {
-            lock (s_Lock)
-            {
-                if (s_Listener != null)
-                {
-                    return;
-                }
-                var uri = new Uri(serviceUrl);
-                if (uri.Host != "127.0.0.1")
-                {
-                    throw new ArgumentException("The stand-in answers on 127.0.0.1 only, not on " + uri.Host + ".", "serviceUrl");
-                }
-                s_BasePath = uri.AbsolutePath.EndsWith("/") ? uri.AbsolutePath : uri.AbsolutePath + "/";
-                s_Listener = new HttpListener();
-                s_Listener.Prefixes.Add(uri.GetLeftPart(UriPartial.Authority) + "/");
-                s_Listener.Start();
-                var thread = new Thread(Serve) { IsBackground = true, Name = "TechnopediaApi" };
-                thread.Start();
-            }
-        }
-
-        private static void Serve()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = s_Listener.GetContext();
-                }
-                catch (HttpListenerException)
-                {
-                    return;
-                }
-                catch (ObjectDisposedException)
-                {
-                    return;
-                }
-                Answer(context);
-            }
+            s_Listener.EnsureStarted(serviceUrl, "serviceUrl");
         }
 
         private static void Answer(HttpListenerContext context)
         {
+            string root = s_Listener.Address.AbsolutePath;
+            string basePath = root.EndsWith("/") ? root : root + "/";
             string path = context.Request.Url.AbsolutePath;
-            string id = path.StartsWith(s_BasePath, StringComparison.Ordinal) ? Uri.UnescapeDataString(path.Substring(s_BasePath.Length)) : null;
+            string id = path.StartsWith(basePath, StringComparison.Ordinal) ? Uri.UnescapeDataString(path.Substring(basePath.Length)) : null;
             HttpStatusCode status;
             string body;
             if (context.Request.HttpMethod != "GET" || String.IsNullOrEmpty(id) || id.Contains("/"))
@@ -83,12 +44,7 @@ namespace Welrotec.Technopedia
                 status = HttpStatusCode.OK;
                 body = JsonConvert.SerializeObject(Model(id, context.Request.Url.GetLeftPart(UriPartial.Path)));
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(body);
-            context.Response.StatusCode = (int)status;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.OutputStream.Close();
+            LocalHttpListener.Reply(context, status, "application/json", body);
         }
 
         /// <summary>
