@@ -13,6 +13,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
+using Welrotec.StandIns;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
@@ -35,44 +36,28 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// <summary>
         /// One SELECT statement: its tokens, parsed and run as they are read.
         /// </summary>
-        private class SqlSelect
+        private class SqlSelect : TokenReader
         {
             private static readonly Regex s_Token = new Regex(@"\s*(?:(?<str>N?'(?:[^']|'')*')|(?<id>\[[^\]]+\])|(?<num>\d+(?:\.\d+)?)|(?<par>@\w+)|(?<word>[A-Za-z_]\w*)|(?<sym><>|<=|>=|!=|[(),.=<>*]))", RegexOptions.Compiled);
 
             private readonly XpoSession m_Session;
             private readonly IDictionary<string, object> m_Parameters;
-            private readonly List<KeyValuePair<string, string>> m_Tokens = new List<KeyValuePair<string, string>>();
-            private readonly string m_Sql;
-            private int m_Position;
             private readonly List<KeyValuePair<string, Type>> m_Sources = new List<KeyValuePair<string, Type>>();
 
             public SqlSelect(XpoSession session, string sql, IDictionary<string, object> parameters)
+                : base(sql, sql.TrimEnd(' ', ';', '\r', '\n', '\t'), s_Token, new[] { "str", "id", "num", "par", "word", "sym" })
             {
                 m_Session = session;
-                m_Sql = sql;
                 m_Parameters = parameters ?? new Dictionary<string, object>();
-                int index = 0;
-                string text = sql.TrimEnd(' ', ';', '\r', '\n', '\t');
-                while (index < text.Length)
-                {
-                    Match token = s_Token.Match(text, index);
-                    if (!token.Success || token.Index != index)
-                    {
-                        throw new NotSupportedException(sql);
-                    }
-                    string kind = new[] { "str", "id", "num", "par", "word", "sym" }.First(k => token.Groups[k].Success);
-                    m_Tokens.Add(new KeyValuePair<string, string>(kind, token.Groups[kind].Value));
-                    index += token.Length;
-                }
             }
 
             public DataTable Run()
             {
                 Expect("SELECT");
                 bool distinct = Accept("DISTINCT");
-                int selectStart = m_Position;
+                int selectStart = Position;
                 SkipTo("FROM");
-                int selectEnd = m_Position;
+                int selectEnd = Position;
 
                 Expect("FROM");
                 List<Dictionary<string, object>> rows = ReadSource().Select(row => row).ToList();
@@ -85,7 +70,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                     List<Dictionary<string, object>> joined = ReadSource();
                     string alias = m_Sources.Last().Key;
                     Expect("ON");
-                    int on = m_Position;
+                    int on = Position;
                     var result = new List<Dictionary<string, object>>();
                     foreach (Dictionary<string, object> row in rows)
                     {
@@ -94,7 +79,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                         {
                             var combined = new Dictionary<string, object>(row, StringComparer.OrdinalIgnoreCase);
                             combined[alias] = right[alias];
-                            m_Position = on;
+                            Position = on;
                             if (ReadCondition(combined) == true)
                             {
                                 result.Add(combined);
@@ -108,35 +93,35 @@ namespace GalveTix.Compliance.Database.Impl.API
                             result.Add(combined);
                         }
                     }
-                    m_Position = on;
+                    Position = on;
                     ReadCondition(new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase));
                     rows = result;
                 }
 
                 if (Accept("WHERE"))
                 {
-                    int where = m_Position;
+                    int where = Position;
                     rows = rows.Where(row =>
                     {
-                        m_Position = where;
+                        Position = where;
                         return ReadCondition(row) == true;
                     }).ToList();
-                    m_Position = where;
+                    Position = where;
                     ReadCondition(null);
                 }
-                if (m_Position < m_Tokens.Count)
+                if (!AtEnd)
                 {
-                    throw new NotSupportedException(m_Sql);
+                    throw new NotSupportedException(Text);
                 }
 
                 // The selected columns, read for each row.
                 var table = new DataTable();
-                int end = m_Position;
-                m_Position = selectStart;
+                int end = Position;
+                Position = selectStart;
                 var items = new List<KeyValuePair<string, int>>();
-                while (m_Position < selectEnd)
+                while (Position < selectEnd)
                 {
-                    int itemStart = m_Position;
+                    int itemStart = Position;
                     Type type;
                     string name;
                     ReadOperand(null, out type, out name);
@@ -153,7 +138,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 {
                     object[] values = items.Select(item =>
                     {
-                        m_Position = item.Value;
+                        Position = item.Value;
                         Type type;
                         string name;
                         return ReadOperand(row, out type, out name) ?? DBNull.Value;
@@ -163,7 +148,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                         table.Rows.Add(values);
                     }
                 }
-                m_Position = end;
+                Position = end;
                 return table;
             }
 
@@ -177,7 +162,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 string tableName = Next().Value.Trim('[', ']');
                 if (!string.Equals(schema, "dbo", StringComparison.OrdinalIgnoreCase))
                 {
-                    throw new NotSupportedException(m_Sql);
+                    throw new NotSupportedException(Text);
                 }
                 Type entityType = typeof(IComplianceDatabaseLayer).Assembly.GetType("GalveTix.Compliance.Database.API." + tableName);
                 if (entityType == null)
@@ -273,7 +258,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 {
                     if (negate)
                     {
-                        throw new NotSupportedException(m_Sql);
+                        throw new NotSupportedException(Text);
                     }
                     string op = Next().Value;
                     object right = ReadOperand(row, out type, out name);
@@ -291,7 +276,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                         case "<=": return comparison <= 0;
                         case ">": return comparison > 0;
                         case ">=": return comparison >= 0;
-                        default: throw new NotSupportedException(m_Sql);
+                        default: throw new NotSupportedException(Text);
                     }
                 }
                 return negate && result.HasValue ? !result.Value : result;
@@ -352,7 +337,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                         row.TryGetValue(source.Key, out entity);
                         return entity == null ? null : property.GetValue(entity);
                     default:
-                        throw new NotSupportedException(m_Sql);
+                        throw new NotSupportedException(Text);
                 }
             }
 
@@ -409,47 +394,6 @@ namespace GalveTix.Compliance.Database.Impl.API
                     }
                 }
                 return Regex.IsMatch(text, regex.Append('$').ToString(), RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            }
-
-            private KeyValuePair<string, string> Next()
-            {
-                if (m_Position >= m_Tokens.Count)
-                {
-                    throw new NotSupportedException(m_Sql);
-                }
-                return m_Tokens[m_Position++];
-            }
-
-            private bool IsWord(string word)
-            {
-                return m_Position < m_Tokens.Count && m_Tokens[m_Position].Key == "word" && string.Equals(m_Tokens[m_Position].Value, word, StringComparison.OrdinalIgnoreCase);
-            }
-
-            private bool Accept(string text)
-            {
-                if (m_Position < m_Tokens.Count && (m_Tokens[m_Position].Key == "word" || m_Tokens[m_Position].Key == "sym")
-                    && string.Equals(m_Tokens[m_Position].Value, text, StringComparison.OrdinalIgnoreCase))
-                {
-                    m_Position++;
-                    return true;
-                }
-                return false;
-            }
-
-            private void Expect(string text)
-            {
-                if (!Accept(text))
-                {
-                    throw new NotSupportedException(m_Sql);
-                }
-            }
-
-            private void SkipTo(string word)
-            {
-                while (m_Position < m_Tokens.Count && !IsWord(word))
-                {
-                    m_Position++;
-                }
             }
         }
     }

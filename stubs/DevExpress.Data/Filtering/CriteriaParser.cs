@@ -6,38 +6,22 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using System.Text.RegularExpressions;
+using Welrotec.StandIns;
 
 namespace DevExpress.Data.Filtering
 {
-    internal class CriteriaParser
+    internal class CriteriaParser : TokenReader
     {
         private static readonly Regex s_Token = new Regex(@"\s*(?:(?<str>'(?:[^']|'')*')|(?<prop>\[[^\]]*\])|(?<date>#[^#]*#)|(?<num>-?\d+(?:\.\d+)?)|(?<word>[A-Za-z_][\w.]*)|(?<sym><>|<=|>=|!=|==|[(),=<>?]))", RegexOptions.Compiled);
 
-        private readonly List<KeyValuePair<string, string>> m_Tokens = new List<KeyValuePair<string, string>>();
         private readonly object[] m_Parameters;
-        private readonly string m_Text;
-        private int m_Position;
         private int m_Parameter;
 
         private CriteriaParser(string text, object[] parameters)
+            : base(text, text.TrimEnd(), s_Token, new[] { "str", "prop", "date", "num", "word", "sym" })
         {
-            m_Text = text;
             m_Parameters = parameters ?? new object[0];
-            int index = 0;
-            string trimmed = text.TrimEnd();
-            while (index < trimmed.Length)
-            {
-                Match token = s_Token.Match(trimmed, index);
-                if (!token.Success || token.Index != index)
-                {
-                    throw new NotSupportedException(text);
-                }
-                string kind = new[] { "str", "prop", "date", "num", "word", "sym" }.First(k => token.Groups[k].Success);
-                m_Tokens.Add(new KeyValuePair<string, string>(kind, token.Groups[kind].Value));
-                index += token.Length;
-            }
         }
 
         public static CriteriaOperator Parse(string text, object[] parameters)
@@ -48,7 +32,7 @@ namespace DevExpress.Data.Filtering
             }
             var parser = new CriteriaParser(text, parameters);
             CriteriaOperator result = parser.ReadOr();
-            if (parser.m_Position < parser.m_Tokens.Count)
+            if (!parser.AtEnd)
             {
                 throw new NotSupportedException(text);
             }
@@ -156,7 +140,7 @@ namespace DevExpress.Data.Filtering
             }
             else
             {
-                throw new NotSupportedException(m_Text);
+                throw new NotSupportedException(Text);
             }
             return new BinaryOperator(left, ReadOperand(), type);
         }
@@ -182,7 +166,7 @@ namespace DevExpress.Data.Filtering
                     {
                         if (m_Parameter >= m_Parameters.Length)
                         {
-                            throw new NotSupportedException(m_Text);
+                            throw new NotSupportedException(Text);
                         }
                         return new ConstantValue(m_Parameters[m_Parameter++]);
                     }
@@ -221,35 +205,7 @@ namespace DevExpress.Data.Filtering
                     }
                     return new OperandProperty(token.Value);
             }
-            throw new NotSupportedException(m_Text);
-        }
-
-        private KeyValuePair<string, string> Next()
-        {
-            if (m_Position >= m_Tokens.Count)
-            {
-                throw new NotSupportedException(m_Text);
-            }
-            return m_Tokens[m_Position++];
-        }
-
-        private bool Accept(string text)
-        {
-            if (m_Position < m_Tokens.Count && (m_Tokens[m_Position].Key == "word" || m_Tokens[m_Position].Key == "sym")
-                && string.Equals(m_Tokens[m_Position].Value, text, StringComparison.OrdinalIgnoreCase))
-            {
-                m_Position++;
-                return true;
-            }
-            return false;
-        }
-
-        private void Expect(string text)
-        {
-            if (!Accept(text))
-            {
-                throw new NotSupportedException(m_Text);
-            }
+            throw new NotSupportedException(Text);
         }
 
         /// <summary>
