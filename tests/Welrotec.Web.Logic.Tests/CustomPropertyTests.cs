@@ -92,15 +92,7 @@ namespace Welrotec.Web.Logic.Tests
             using (WebHost.BeginRequest("admin"))
             {
                 ILogic logic = WebHost.Resolve<ILogic>();
-                CustomPropertyEditModel tier = logic.CustomProperties.GetEmptyCustomPropertyForEdit((int)DatabaseTargetType.User);
-                tier.ResourceName = "UserTier";
-                tier.DisplayName = "User tier";
-                tier.UIFieldTypeID = (int)UIFieldTypeEnumeration.CtrDropDown;
-                tier.UIInsertTypeID = (int)UIInsertType.After;
-                tier.TabPropertyID.Key = "LastName";
-                tier.DropDownList.Add(new CustomPropertyDropDownListItem { Name = "Gold" });
-                tier.DropDownList.Add(new CustomPropertyDropDownListItem { Name = "Silver" });
-                logic.CustomProperties.SaveCustomProperty(tier);
+                SaveProperty(logic, DatabaseTargetType.User, "UserTier", "User tier", UIInsertType.After, "LastName", UIFieldTypeEnumeration.CtrDropDown, "Gold", "Silver");
 
                 int gold = NewUser(logic, "Goldie", "UserTier", "Gold");
                 int silver = NewUser(logic, "Silvia", "UserTier", "Silver");
@@ -121,11 +113,7 @@ namespace Welrotec.Web.Logic.Tests
             using (WebHost.BeginRequest("admin", "CMLicenses_create", "CMLicenses_modify"))
             {
                 ILogic logic = WebHost.Resolve<ILogic>();
-                CustomPropertyEditModel budget = logic.CustomProperties.GetEmptyCustomPropertyForEdit((int)DatabaseTargetType.SoftwareLicense);
-                budget.ResourceName = "BudgetCode";
-                budget.DisplayName = "Budget code";
-                budget.TabPropertyID.Key = "Notes";
-                logic.CustomProperties.SaveCustomProperty(budget);
+                SaveProperty(logic, DatabaseTargetType.SoftwareLicense, "BudgetCode", "Budget code", UIInsertType.Before, "Notes");
                 var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
 
                 var ids = new List<int>();
@@ -152,13 +140,7 @@ namespace Welrotec.Web.Logic.Tests
             using (WebHost.BeginRequest("admin"))
             {
                 ILogic logic = WebHost.Resolve<ILogic>();
-                CustomPropertyEditModel badge = logic.CustomProperties.GetEmptyCustomPropertyForEdit((int)DatabaseTargetType.User);
-                badge.ResourceName = "BadgeNumber";
-                badge.DisplayName = "Badge number";
-                badge.UIFieldTypeID = (int)UIFieldTypeEnumeration.CtrDecimal;
-                badge.UIInsertTypeID = (int)UIInsertType.After;
-                badge.TabPropertyID.Key = "FirstName";
-                logic.CustomProperties.SaveCustomProperty(badge);
+                SaveProperty(logic, DatabaseTargetType.User, "BadgeNumber", "Badge number", UIInsertType.After, "FirstName", UIFieldTypeEnumeration.CtrDecimal);
 
                 UserEditModel user = logic.Users.GetEmptyUserForEdit();
                 var refused = Assert.Throws<ValidationException>(() => user.SetCustomPropertyValue("BadgeNumber", "twelve"));
@@ -166,6 +148,28 @@ namespace Welrotec.Web.Logic.Tests
                 user.SetCustomPropertyValue("BadgeNumber", "12");
                 Assert.Equal(12, user.GetPropertyValue("BadgeNumber"));
             }
+        }
+
+        /// <summary>
+        /// A new custom property of the target type, placed before or after the property named, saved through the
+        /// custom properties service; of the field type given (the edit's own where none) with the drop-down items named.
+        /// </summary>
+        private static void SaveProperty(ILogic logic, DatabaseTargetType target, string name, string displayName, UIInsertType insert, string tabProperty, UIFieldTypeEnumeration? fieldType = null, params string[] items)
+        {
+            CustomPropertyEditModel property = logic.CustomProperties.GetEmptyCustomPropertyForEdit((int)target);
+            property.ResourceName = name;
+            property.DisplayName = displayName;
+            if (fieldType != null)
+            {
+                property.UIFieldTypeID = (int)fieldType.Value;
+            }
+            property.UIInsertTypeID = (int)insert;
+            property.TabPropertyID.Key = tabProperty;
+            foreach (string item in items)
+            {
+                property.DropDownList.Add(new CustomPropertyDropDownListItem { Name = item });
+            }
+            logic.CustomProperties.SaveCustomProperty(property);
         }
 
         private static int NewUser(ILogic logic, string firstName, string lastName, string tier)

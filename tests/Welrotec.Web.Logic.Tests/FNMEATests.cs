@@ -21,9 +21,7 @@ namespace Welrotec.Web.Logic.Tests
         {
             using (WebHost.BeginRequest("admin"))
             {
-                string daemon = Daemon();
-                AddUsage(daemon, "ls1", "solver", 0, 3, 4, 0);
-                AddUsage(daemon, "ls2", "mesher", 0, 1, 2, 0);
+                string daemon = Daemon(Solver(0, 3, 4, 0), Usage("ls2", "mesher", 0, 1, 2, 0));
                 IFNMEAService fnmea = WebHost.Resolve<ILogic>().FNMEA;
 
                 FeatureUsageSummaryPublisherListModel publisher = fnmea.SearchPublishers(null).Single(p => p.VendorDaemon == daemon);
@@ -41,10 +39,7 @@ namespace Welrotec.Web.Logic.Tests
         {
             using (WebHost.BeginRequest("admin"))
             {
-                string daemon = Daemon();
-                AddUsage(daemon, "ls1", "solver", 0, 3, 4, 1, "hostA");
-                AddUsage(daemon, "ls1", "solver", 1, 2, 4, 2, "hostB");
-                AddUsage(daemon, "ls1", "solver", 2, 4, 4, 0, "hostA");
+                string daemon = Daemon(Solver(0, 3, 4, 1, "hostA"), Solver(1, 2, 4, 2, "hostB"), Solver(2, 4, 4, 0, "hostA"));
                 dynamic viewBag = new ExpandoObject();
 
                 var rows = WebHost.Resolve<ILogic>().FNMEA.GetDataForFeatureUsageSummaryReport(new FeatureUsageSummaryParams
@@ -68,9 +63,7 @@ namespace Welrotec.Web.Logic.Tests
         {
             using (WebHost.BeginRequest("admin"))
             {
-                string daemon = Daemon();
-                AddUsage(daemon, "ls1", "solver", 0, 3, 5, 1);
-                AddUsage(daemon, "ls1", "solver", 1, 2, 5, 0);
+                string daemon = Daemon(Solver(0, 3, 5, 1), Solver(1, 2, 5, 0));
                 IFNMEAService fnmea = WebHost.Resolve<ILogic>().FNMEA;
 
                 var data = fnmea.GetDataForPeakUsageDenialReportData(PeakParams(daemon, s_Monday, s_Monday.AddDays(1)), true, new ExpandoObject(), false);
@@ -86,9 +79,7 @@ namespace Welrotec.Web.Logic.Tests
         {
             using (WebHost.BeginRequest("admin"))
             {
-                string daemon = Daemon();
-                AddUsage(daemon, "ls1", "solver", 0, 3, 5, 1);
-                AddUsage(daemon, "ls1", "solver", 2, 1, 5, 4);
+                string daemon = Daemon(Solver(0, 3, 5, 1), Solver(2, 1, 5, 4));
 
                 var series = WebHost.Resolve<ILogic>().FNMEA.GetPudChartData(PeakParams(daemon, s_Monday, s_Monday.AddDays(2)), true).ToList();
 
@@ -125,11 +116,7 @@ namespace Welrotec.Web.Logic.Tests
         {
             using (WebHost.BeginRequest("admin"))
             {
-                string daemon = Daemon();
-                AddUsage(daemon, "ls1", "solver", 0, 2, 9, 0);
-                AddUsage(daemon, "ls1", "solver", 0.25, 7, 9, 0);
-                AddUsage(daemon, "ls1", "solver", 0.5, 5, 9, 0);
-                AddUsage(daemon, "ls1", "solver", 1, 6, 9, 0);
+                string daemon = Daemon(Solver(0, 2, 9, 0), Solver(0.25, 7, 9, 0), Solver(0.5, 5, 9, 0), Solver(1, 6, 9, 0));
 
                 var series = WebHost.Resolve<ILogic>().FNMEA.GetPudChartData(PeakParams(daemon, s_Monday, s_Monday.AddDays(1)), true).ToList();
 
@@ -139,20 +126,36 @@ namespace Welrotec.Web.Logic.Tests
         }
 
         /// <summary>
-        /// A vendor daemon no other test uses, and the data server started.
+        /// A vendor daemon no other test uses, its usage samples added to the data server (started).
         /// </summary>
-        private static string Daemon()
+        private static string Daemon(params FNMEAUsageSample[] samples)
         {
             FNMEADataServer.EnsureStarted("http://127.0.0.1:47031");
-            return "vd" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string daemon = "vd" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            foreach (FNMEAUsageSample sample in samples)
+            {
+                sample.VendorDaemon = daemon;
+            }
+            FNMEADataServer.AddUsage(samples);
+            return daemon;
         }
 
-        private static void AddUsage(string daemon, string server, string feature, double days, int inUse, int available, int denied, string host = null)
+        /// <summary>
+        /// A usage sample of the solver feature on the licence server ls1.
+        /// </summary>
+        private static FNMEAUsageSample Solver(double days, int inUse, int available, int denied, string host = null)
+        {
+            return Usage("ls1", "solver", days, inUse, available, denied, host);
+        }
+
+        /// <summary>
+        /// A usage sample of Acme's feature on the licence server, the days after Monday at nine.
+        /// </summary>
+        private static FNMEAUsageSample Usage(string server, string feature, double days, int inUse, int available, int denied, string host = null)
         {
             var sample = new FNMEAUsageSample
             {
                 Publisher = "Acme",
-                VendorDaemon = daemon,
                 LicenseServer = server,
                 Feature = feature,
                 Time = s_Monday.AddDays(days).AddHours(9),
@@ -164,7 +167,7 @@ namespace Welrotec.Web.Logic.Tests
             {
                 sample.Attributes["userHost"] = host;
             }
-            FNMEADataServer.AddUsage(sample);
+            return sample;
         }
 
         private static DateRange Period(DateTime from, DateTime to)

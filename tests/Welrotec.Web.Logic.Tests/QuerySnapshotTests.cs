@@ -22,8 +22,8 @@ namespace Welrotec.Web.Logic.Tests
         {
             using (WebHost.BeginRequest("admin"))
             {
-                int first = SaveVendor("Grid Snapshot Vendor A");
-                SaveVendor("Grid Snapshot Vendor B");
+                int first = VendorTestData.SaveVendor("Grid Snapshot Vendor A");
+                VendorTestData.SaveVendor("Grid Snapshot Vendor B");
                 var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
                 var query = session.Query<Vendor>().Where(v => v.VendorName.StartsWith("Grid Snapshot Vendor"));
                 var manager = WebHost.Resolve<QuerySnapshotManager<Vendor>.Factory>()(query, true, 3600);
@@ -35,7 +35,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("ctx://Tests/GridSnapshot", info.QueryContext);
                 Assert.Equal(2, info.SnapshotRows);
 
-                RenameVendor(first, "Grid Snapshot Vendor C");
+                VendorTestData.RenameVendor(first, "Grid Snapshot Vendor C");
                 var updated = manager.UpdateSnapshot(new[] { first }, "Tests/GridSnapshot").Select(v => v.VendorName).OrderBy(n => n);
 
                 Assert.Equal(new[] { "Grid Snapshot Vendor B", "Grid Snapshot Vendor C" }, updated);
@@ -51,8 +51,8 @@ namespace Welrotec.Web.Logic.Tests
         {
             using (WebHost.BeginRequest("admin"))
             {
-                SaveVendor("Report Snapshot Vendor B");
-                SaveVendor("Report Snapshot Vendor A");
+                VendorTestData.SaveVendor("Report Snapshot Vendor B");
+                VendorTestData.SaveVendor("Report Snapshot Vendor A");
                 var report = new ComplianceSavedSearch { SearchName = "Report snapshot vendors", SearchSQL = c_VendorReportSql, SearchSQLConnection = "Live" };
                 WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession().Save(report);
                 var manager = WebHost.Resolve<Func<ReportSnapshotManager>>()();
@@ -88,8 +88,8 @@ namespace Welrotec.Web.Logic.Tests
         {
             using (WebHost.BeginRequest("admin"))
             {
-                SaveVendor("External Snapshot Vendor A");
-                SaveVendor("External Snapshot Vendor B");
+                VendorTestData.SaveVendor("External Snapshot Vendor A");
+                VendorTestData.SaveVendor("External Snapshot Vendor B");
                 var report = new ComplianceSavedSearch { SearchName = "External snapshot vendors", SearchSQLConnection = "Live" };
                 WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession().Save(report);
                 var vendors = WebHost.Resolve<ILogic>().Vendors;
@@ -108,34 +108,17 @@ namespace Welrotec.Web.Logic.Tests
         {
             using (WebHost.BeginRequest("admin"))
             {
-                int first = SaveVendor("Kept Snapshot Vendor A");
-                SaveVendor("Kept Snapshot Vendor B");
+                int first = VendorTestData.SaveVendor("Kept Snapshot Vendor A");
+                VendorTestData.SaveVendor("Kept Snapshot Vendor B");
                 var manager = WebHost.Resolve<ReportSnapshotManager>();
                 var queryParams = new { Prefix = "Kept Snapshot Vendor %" };
                 manager.GetReportResults(c_VendorReportSql, null, queryParams, queryContext: "Tests/KeptSnapshot");
 
-                RenameVendor(first, "Kept Snapshot Vendor C");
+                VendorTestData.RenameVendor(first, "Kept Snapshot Vendor C");
 
                 Assert.Equal(new[] { "Kept Snapshot Vendor A", "Kept Snapshot Vendor B" }, Names(manager.GetReportResults(c_VendorReportSql, null, queryParams, queryContext: "Tests/KeptSnapshot")));
                 Assert.Equal(new[] { "Kept Snapshot Vendor B", "Kept Snapshot Vendor C" }, Names(manager.GetReportResults(c_VendorReportSql, null, queryParams, generateAlways: true, queryContext: "Tests/KeptSnapshot")));
             }
-        }
-
-        private static int SaveVendor(string name)
-        {
-            var vendors = WebHost.Resolve<ILogic>().Vendors;
-            VendorEditModel vendor = vendors.GetEmptyVendorForEdit();
-            vendor.Name = name;
-            vendors.SaveVendor(vendor);
-            return vendor.VendorId;
-        }
-
-        private static void RenameVendor(int vendorId, string name)
-        {
-            var vendors = WebHost.Resolve<ILogic>().Vendors;
-            VendorEditModel vendor = vendors.GetVendorForEdit(vendorId);
-            vendor.Name = name;
-            vendors.SaveVendor(vendor);
         }
 
         private static IEnumerable<string> Names(IEnumerable rows)

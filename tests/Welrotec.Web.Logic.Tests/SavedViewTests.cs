@@ -49,17 +49,17 @@ namespace Welrotec.Web.Logic.Tests
         {
             using (WebHost.BeginRequest("admin", "CMVendors_create", "CMVendors_modify"))
             {
-                int first = SaveVendor("Model Snapshot Vendor A");
-                int second = SaveVendor("Model Snapshot Vendor B");
+                int first = VendorTestData.SaveVendor("Model Snapshot Vendor A");
+                int second = VendorTestData.SaveVendor("Model Snapshot Vendor B");
                 IModelsService models = WebHost.Resolve<ILogic>().Models;
                 var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
                 var query = session.Query<Vendor>().Where(v => v.VendorName.StartsWith("Model Snapshot Vendor"));
 
                 var taken = models.GetQuerySnapshot(query, "Tests/ModelSnapshot").Select(v => v.VendorName).OrderBy(n => n).ToList();
-                RenameVendor(first, "Model Snapshot Vendor C");
+                VendorTestData.RenameVendor(first, "Model Snapshot Vendor C");
                 var updated = models.UpdateQuerySnapshot(new[] { first }, query, "Tests/ModelSnapshot").Select(v => v.VendorName).OrderBy(n => n).ToList();
                 models.GetQuerySnapshotWithChanges(query, null, "Tests/ModelSnapshot");
-                RenameVendor(second, "Model Snapshot Vendor D");
+                VendorTestData.RenameVendor(second, "Model Snapshot Vendor D");
                 var changed = models.GetQuerySnapshotWithChanges(query, null, "Tests/ModelSnapshot").Select(v => v.VendorName).OrderBy(n => n).ToList();
 
                 Assert.True(models.IsSnapshotEnabled("Tests/ModelSnapshot"));
@@ -72,23 +72,6 @@ namespace Welrotec.Web.Logic.Tests
 
                 Assert.Null(WebHost.Resolve<Welrotec.Web.Logic.Persistence.QuerySnapshotManager<Vendor>.Factory>()(query, true, 3600).GetSnapshotInfo("Tests/ModelSnapshot"));
             }
-        }
-
-        private static int SaveVendor(string name)
-        {
-            var vendors = WebHost.Resolve<ILogic>().Vendors;
-            VendorEditModel vendor = vendors.GetEmptyVendorForEdit();
-            vendor.Name = name;
-            vendors.SaveVendor(vendor);
-            return vendor.VendorId;
-        }
-
-        private static void RenameVendor(int vendorID, string name)
-        {
-            var vendors = WebHost.Resolve<ILogic>().Vendors;
-            VendorEditModel vendor = vendors.GetVendorForEdit(vendorID);
-            vendor.Name = name;
-            vendors.SaveVendor(vendor);
         }
 
         /// <summary>
