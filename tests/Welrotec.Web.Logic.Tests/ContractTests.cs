@@ -82,7 +82,7 @@ namespace Welrotec.Web.Logic.Tests
             {
                 XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
                 int[] licenses = { NewLicense("Related Office"), NewLicense("Related Visio") };
-                int[] vendors = { NewVendor("Related Reseller"), NewVendor("Related Outsourcer") };
+                int[] vendors = { VendorTestData.SaveVendor("Related Reseller"), VendorTestData.SaveVendor("Related Outsourcer") };
                 var order = new PurchaseOrder { PurchaseOrderNo = "RP-1" };
                 session.Save(order);
                 var lines = new[] { new PurchaseOrderDetail { PurchaseOrderID = order.PurchaseOrderID, ItemDescription = "Support year 1" }, new PurchaseOrderDetail { PurchaseOrderID = order.PurchaseOrderID, ItemDescription = "Support year 2" } };
@@ -170,7 +170,7 @@ namespace Welrotec.Web.Logic.Tests
             using (WebHost.BeginRequest("admin", s_Rights))
             {
                 int[] licenses = { NewLicense("Listed Project"), NewLicense("Listed Access"), NewLicense("Listed Excel") };
-                int[] vendors = { NewVendor("Listed Vendor A"), NewVendor("Listed Vendor B") };
+                int[] vendors = { VendorTestData.SaveVendor("Listed Vendor A"), VendorTestData.SaveVendor("Listed Vendor B") };
                 var contracts = WebHost.Resolve<ILogic>().Contract;
                 ContractEditModel contract = NewContract("RA-1", "Added And Removed", null);
                 contract.Licenses.Added.AddRange(licenses.Take(2));
@@ -222,15 +222,6 @@ namespace Welrotec.Web.Logic.Tests
             license.Name = name;
             strategy.Save(license);
             return license.SoftwareLicenseID;
-        }
-
-        private static int NewVendor(string name)
-        {
-            var vendors = WebHost.Resolve<ILogic>().Vendors;
-            VendorEditModel vendor = vendors.GetEmptyVendorForEdit();
-            vendor.Name = name;
-            vendors.SaveVendor(vendor);
-            return vendor.VendorId;
         }
 
         private static string[] Granted(AccessRight right, PrivilegeType privilege)

@@ -101,8 +101,8 @@ namespace Welrotec.Web.Logic.Tests
                 ILicensesService licenses = logic.Licenses;
                 int metricID = licenses.SoftwareLicenseMetricEnsureExists("Drop-down metric", 17).Value;
                 int reasonID = licenses.SoftwareLicenseExemptionReasonEnsureExists("Drop-down reason").SoftwareLicenseExemptionReasonID;
-                int publisherID = NewVendor(logic, "Drop-down Publisher");
-                NewVendor(logic, "Drop-down Supplier");
+                int publisherID = VendorTestData.SaveVendor("Drop-down Publisher");
+                VendorTestData.SaveVendor("Drop-down Supplier");
                 LicenseEditModel model = licenses.GetEmptyLicenseForEdit(17);
                 model.Name = "Drop-down Licence";
                 model.LicenseTypeID = 17;
@@ -186,14 +186,6 @@ namespace Welrotec.Web.Logic.Tests
                 SoftwareLicenseExemptionReasonID = exemptionReasonID
             });
             WebHost.Resolve<LicenseEditPersistenceStrategy>().Save(model);
-        }
-
-        private static int NewVendor(ILogic logic, string name)
-        {
-            VendorEditModel vendor = logic.Vendors.GetEmptyVendorForEdit();
-            vendor.Name = name;
-            logic.Vendors.SaveVendor(vendor);
-            return vendor.VendorId;
         }
 
         /// <summary>

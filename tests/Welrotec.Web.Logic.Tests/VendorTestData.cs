@@ -5,7 +5,7 @@ using Welrotec.Web.Logic.Services;
 namespace Welrotec.Web.Logic.Tests
 {
     /// <summary>
-    /// Makes and renames the vendors of the snapshot and saved view tests through the vendors service.
+    /// Makes and renames the vendors of the tests through the vendors service.
     /// </summary>
     internal static class VendorTestData
     {
