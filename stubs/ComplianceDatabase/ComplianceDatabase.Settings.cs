@@ -33,7 +33,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 {
                     new Dictionary<string, object>
                     {
-                        { "OperatorCurrencyID", OperatorSettingInt(session, c_CurrencySettingNameID) },
+                        { "OperatorCurrencyID", AsInt(OperatorSettingValue(session, c_CurrencySettingNameID)) },
                         { "TenantCurrencyID", TenantSettingInt(session, c_CurrencySettingNameID) }
                     }
                 });
@@ -169,27 +169,11 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// The signed-in operator's own setting, as a number; null where the operator has none.
-        /// </summary>
-        private static int? OperatorSettingInt(XpoSession session, int settingNameID)
-        {
-            int? operatorID = CurrentOperatorID(session);
-            string value = session.Query<OperatorTenantSetting>()
-                .Where(s => s.ComplianceOperatorID == operatorID && s.SettingNameID == settingNameID)
-                .Select(s => s.SettingValue)
-                .FirstOrDefault();
-            int result;
-            return Int32.TryParse(value, out result) ? result : (int?)null;
-        }
-
-        /// <summary>
         /// The tenant's setting, as a number; null where it has none.
         /// </summary>
         private static int? TenantSettingInt(XpoSession session, int settingNameID)
         {
-            string value = session.Query<ComplianceTenantSetting>().Where(s => s.SettingNameID == settingNameID).Select(s => s.SettingValue).FirstOrDefault();
-            int result;
-            return Int32.TryParse(value, out result) ? result : (int?)null;
+            return AsInt(TenantSettingValue(session, settingNameID));
         }
 
         /// <summary>
@@ -197,12 +181,34 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private static int? SettingInt(XpoSession session, int settingNameID)
         {
+            return AsInt(OperatorSettingValue(session, settingNameID) ?? TenantSettingValue(session, settingNameID));
+        }
+
+        /// <summary>
+        /// The signed-in operator's own setting; null where the operator has none.
+        /// </summary>
+        private static string OperatorSettingValue(XpoSession session, int settingNameID)
+        {
             int? operatorID = CurrentOperatorID(session);
-            string value = session.Query<OperatorTenantSetting>()
+            return session.Query<OperatorTenantSetting>()
                 .Where(s => s.ComplianceOperatorID == operatorID && s.SettingNameID == settingNameID)
                 .Select(s => s.SettingValue)
-                .FirstOrDefault()
-                ?? session.Query<ComplianceTenantSetting>().Where(s => s.SettingNameID == settingNameID).Select(s => s.SettingValue).FirstOrDefault();
+                .FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The tenant's setting; null where it has none.
+        /// </summary>
+        private static string TenantSettingValue(XpoSession session, int settingNameID)
+        {
+            return session.Query<ComplianceTenantSetting>().Where(s => s.SettingNameID == settingNameID).Select(s => s.SettingValue).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The setting's value as a number; null where it is none.
+        /// </summary>
+        private static int? AsInt(string value)
+        {
             int result;
             return Int32.TryParse(value, out result) ? result : (int?)null;
         }
