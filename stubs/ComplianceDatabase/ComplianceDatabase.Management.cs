@@ -113,8 +113,9 @@ namespace GalveTix.Compliance.Database.Impl.API
                 DatabaseParameter generation = Parameter(args, "@generation");
                 Type viewType = TrackedView(viewName);
                 PropertyInfo key = viewType.GetProperty(keyName);
+                PropertyInfo[] columns = viewType.GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0).ToArray();
                 Dictionary<object, string> rows = session.Query(viewType).Cast<object>().ToList()
-                    .ToDictionary(row => key.GetValue(row), row => String.Join("|", viewType.GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0).Select(p => Convert.ToString(p.GetValue(row)))));
+                    .ToDictionary(row => key.GetValue(row), row => String.Join("|", columns.Select(p => Convert.ToString(p.GetValue(row)))));
                 lock (s_ChangeTracking)
                 {
                     Tuple<long, Dictionary<object, string>> seen;
@@ -143,13 +144,22 @@ namespace GalveTix.Compliance.Database.Impl.API
         private static readonly Dictionary<string, Tuple<long, Dictionary<object, string>>> s_ChangeTracking = new Dictionary<string, Tuple<long, Dictionary<object, string>>>();
 
         /// <summary>
+        /// The classes of the views (and tables) that query snapshots may track, by the name of the view: the first
+        /// public class of the logic and the database API assemblies mapped to each name, gathered once.
+        /// </summary>
+        private static readonly Lazy<Dictionary<string, Type>> s_TrackedViews = new Lazy<Dictionary<string, Type>>(() =>
+            AppDomain.CurrentDomain.GetAssemblies().Where(a => a.FullName.StartsWith("Welrotec.Web.Logic,") || a.FullName.StartsWith("GalveTix.Compliance.Database.API,"))
+                .SelectMany(a => a.GetTypes()).Where(t => t.IsClass && !t.IsAbstract && t.IsPublic)
+                .GroupBy(t => new DevExpress.Xpo.Metadata.XPClassInfo(t).TableName)
+                .ToDictionary(g => g.Key, g => g.First()));
+
+        /// <summary>
         /// The class of the view (or table) of the name that a query snapshot tracks.
         /// </summary>
         private static Type TrackedView(string viewName)
         {
-            Type viewType = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.FullName.StartsWith("Welrotec.Web.Logic,") || a.FullName.StartsWith("GalveTix.Compliance.Database.API,"))
-                .SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.IsClass && !t.IsAbstract && t.IsPublic && new DevExpress.Xpo.Metadata.XPClassInfo(t).TableName == viewName);
-            if (viewType == null)
+            Type viewType;
+            if (!s_TrackedViews.Value.TryGetValue(viewName, out viewType))
             {
                 throw new NotSupportedException("dbo." + viewName);
             }
