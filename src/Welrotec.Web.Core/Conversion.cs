@@ -238,7 +238,7 @@ namespace Welrotec.Web.Core
         /// The URL with the query parameter set to the value: its former values are removed, and where the value is
         /// null the parameter is left out.
         /// </summary>
-        public static string UrlAppendParameter(string url, string name, string value)
+        public static string UrlAppendParameter(this string url, string name, string value)
         {
             string[] parts = url.Split(new[] { '?' }, 2);
             List<string> query = (parts.Length > 1 ? parts[1].Split('&') : new string[0])
