@@ -20,18 +20,7 @@ namespace Welrotec.Broker.Connections
         /// </summary>
         public ITenantInfo LookupTenant(Guid beaconUID)
         {
-            return new XpoSession().Query<GalveTix.Compliance.Database.API.Beacon>().Any(b => b.BeaconUID == beaconUID) ? new OnPremisesTenant() : null;
-        }
-
-        /// <summary>
-        /// The one tenant of an on-premises installation.
-        /// </summary>
-        private sealed class OnPremisesTenant : ITenantInfo
-        {
-            public string TenantUID
-            {
-                get { return null; }
-            }
+            return new XpoSession().Query<GalveTix.Compliance.Database.API.Beacon>().Any(b => b.BeaconUID == beaconUID) ? new TenantActions.TenantInfo(null) : null;
         }
     }
 }

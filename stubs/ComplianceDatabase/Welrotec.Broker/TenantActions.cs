@@ -75,9 +75,9 @@ namespace Welrotec.Broker.Connections
         }
 
         /// <summary>
-        /// A tenant as the broker knows it.
+        /// A tenant as the broker knows it (the UID null for the one tenant of an on-premises installation).
         /// </summary>
-        private sealed class TenantInfo : ITenantInfo
+        internal sealed class TenantInfo : ITenantInfo
         {
             public TenantInfo(string tenantUID)
             {
