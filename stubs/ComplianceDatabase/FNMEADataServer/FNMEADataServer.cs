@@ -183,6 +183,10 @@ namespace Welrotec.FNMEA
             FNMEASummaryPeriod interval = (FNMEASummaryPeriod)Enum.Parse(typeof(FNMEASummaryPeriod), query.SummaryPeriod);
             bool byOrg = bool.Parse(query.OrgBreakdown ?? bool.FalseString);
             bool describe = bool.Parse(query.DescribeFeature ?? bool.FalseString);
+            if (query.Breakdown != null && !s_BreakdownColumns.ContainsKey(query.Breakdown))
+            {
+                throw new ArgumentException("No breakdown " + query.Breakdown + ".");
+            }
             List<FNMEAUsageSample> chosen = Select(samples, query.TenantID, query.Publisher, query.LicenseServer, query.Feature).ToList();
             var rows = chosen.Where(s => s.Time.Date >= period.Item1 && s.Time.Date <= period.Item2)
                 .GroupBy(s => new
@@ -282,14 +286,10 @@ namespace Welrotec.FNMEA
         }
 
         /// <summary>
-        /// The sample's value of a breakdown attribute (null where it has none); an unknown breakdown is refused.
+        /// The sample's value of a breakdown attribute (null where it has none).
         /// </summary>
         private static string Attribute(FNMEAUsageSample sample, string breakdown)
         {
-            if (!s_BreakdownColumns.ContainsKey(breakdown))
-            {
-                throw new ArgumentException("No breakdown " + breakdown + ".");
-            }
             string value;
             return sample.Attributes.TryGetValue(breakdown, out value) ? value : null;
         }
