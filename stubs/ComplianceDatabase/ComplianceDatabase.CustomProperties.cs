@@ -23,16 +23,16 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private static readonly Dictionary<int, CustomPropertyTables> s_CustomPropertyTables = new Dictionary<int, CustomPropertyTables>
         {
-            { (int)DatabaseTargetType.SoftwareLicense, new CustomPropertyTables(typeof(SoftwareLicenseTypeProperty), "SoftwareLicenseTypeProperty", "SoftwareLicensePropertyValue", "SoftwareLicenseID", "SoftwareLicenseTypePropertyID", DatabaseTargetType.SoftwareLicense) },
-            { (int)DatabaseTargetType.ComputerProperties, new CustomPropertyTables(typeof(ComplianceComputerTypeProperty), "ComplianceComputerTypeProperty", "ComplianceComputerPropertyValue", "ComplianceComputerID", "ComplianceComputerTypePropertyID", DatabaseTargetType.ComputerProperties) },
-            { (int)DatabaseTargetType.SoftwareTitle, new CustomPropertyTables(typeof(SoftwareTitleProperty), "SoftwareTitleProperty", "SoftwareTitlePropertyValue", "SoftwareTitleID", "SoftwareTitlePropertyID", DatabaseTargetType.SoftwareTitle) },
-            { (int)DatabaseTargetType.Asset, new CustomPropertyTables(typeof(AssetTypeProperty), "AssetTypeProperty", "AssetPropertyValue", "AssetID", "AssetTypePropertyID", DatabaseTargetType.Asset) },
-            { 9, new CustomPropertyTables(typeof(AssetTypeProperty), "AssetTypeProperty", "AssetPropertyValue", "AssetID", "AssetTypePropertyID", DatabaseTargetType.Asset) },
-            { (int)DatabaseTargetType.Contract, new CustomPropertyTables(typeof(ContractProperty), "ContractProperty", "ContractPropertyValue", "ContractID", "ContractPropertyID", DatabaseTargetType.Contract) },
-            { (int)DatabaseTargetType.Vendor, new CustomPropertyTables(typeof(VendorProperty), "VendorProperty", "VendorPropertyValue", "VendorID", "VendorPropertyID", DatabaseTargetType.Vendor) },
-            { (int)DatabaseTargetType.PurchaseOrderDetail, new CustomPropertyTables(typeof(PurchaseOrderDetailProperty), "PurchaseOrderDetailProperty", "PurchaseOrderDetailPropertyValue", "PurchaseOrderDetailID", "PurchaseOrderDetailPropertyID", DatabaseTargetType.PurchaseOrderDetail) },
-            { 20, new CustomPropertyTables(typeof(PurchaseOrderDetailProperty), "PurchaseOrderDetailProperty", "PurchaseOrderDetailPropertyValue", "PurchaseOrderDetailID", "PurchaseOrderDetailPropertyID", DatabaseTargetType.PurchaseOrderDetail) },
-            { ComplianceObjectType.User, new CustomPropertyTables(typeof(ComplianceUserTypeProperty), "ComplianceUserTypeProperty", "ComplianceUserPropertyValue", "ComplianceUserID", "ComplianceUserTypePropertyID", DatabaseTargetType.User) }
+            { (int)DatabaseTargetType.SoftwareLicense, new CustomPropertyTables(typeof(SoftwareLicenseTypeProperty), "SoftwareLicense", DatabaseTargetType.SoftwareLicense) },
+            { (int)DatabaseTargetType.ComputerProperties, new CustomPropertyTables(typeof(ComplianceComputerTypeProperty), "ComplianceComputer", DatabaseTargetType.ComputerProperties) },
+            { (int)DatabaseTargetType.SoftwareTitle, new CustomPropertyTables(typeof(SoftwareTitleProperty), "SoftwareTitle", DatabaseTargetType.SoftwareTitle) },
+            { (int)DatabaseTargetType.Asset, new CustomPropertyTables(typeof(AssetTypeProperty), "Asset", DatabaseTargetType.Asset) },
+            { 9, new CustomPropertyTables(typeof(AssetTypeProperty), "Asset", DatabaseTargetType.Asset) },
+            { (int)DatabaseTargetType.Contract, new CustomPropertyTables(typeof(ContractProperty), "Contract", DatabaseTargetType.Contract) },
+            { (int)DatabaseTargetType.Vendor, new CustomPropertyTables(typeof(VendorProperty), "Vendor", DatabaseTargetType.Vendor) },
+            { (int)DatabaseTargetType.PurchaseOrderDetail, new CustomPropertyTables(typeof(PurchaseOrderDetailProperty), "PurchaseOrderDetail", DatabaseTargetType.PurchaseOrderDetail) },
+            { 20, new CustomPropertyTables(typeof(PurchaseOrderDetailProperty), "PurchaseOrderDetail", DatabaseTargetType.PurchaseOrderDetail) },
+            { ComplianceObjectType.User, new CustomPropertyTables(typeof(ComplianceUserTypeProperty), "ComplianceUser", DatabaseTargetType.User) }
         };
 
         private static void RegisterCustomProperties()
@@ -129,18 +129,20 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// Where the custom properties of an object type are stored.
+        /// Where the custom properties of an object type are stored, named as the database names them: the property
+        /// table after its class, with the key column <c>&lt;table&gt;ID</c>; the values in
+        /// <c>&lt;object&gt;PropertyValue</c>, by the object's key column <c>&lt;object&gt;ID</c>.
         /// </summary>
         private sealed class CustomPropertyTables
         {
-            public CustomPropertyTables(Type propertyClass, string propertyTable, string propertyValueTable, string objectIDName, string propertyIDName, DatabaseTargetType uiTargetType)
+            public CustomPropertyTables(Type propertyClass, string objectName, DatabaseTargetType uiTargetType)
             {
                 UITargetType = uiTargetType;
                 PropertyClass = propertyClass;
-                PropertyTable = propertyTable;
-                PropertyValueTable = propertyValueTable;
-                ObjectIDName = objectIDName;
-                PropertyIDName = propertyIDName;
+                PropertyTable = propertyClass.Name;
+                PropertyValueTable = objectName + "PropertyValue";
+                ObjectIDName = objectName + "ID";
+                PropertyIDName = PropertyTable + "ID";
             }
 
             public Type PropertyClass { get; private set; }
