@@ -47,8 +47,8 @@ namespace Welrotec.StandIns
 
         /// <summary>
         /// Starts answering at the address's host and port (an http://127.0.0.1:port/ address), once: a later call
-        /// does nothing. An address on another host is refused with an ArgumentException naming
-        /// <paramref name="parameterName"/>.
+        /// does nothing, unless the start failed (the port in use), when it tries again. An address on another host
+        /// is refused with an ArgumentException naming <paramref name="parameterName"/>.
         /// </summary>
         public void EnsureStarted(string address, string parameterName)
         {
@@ -63,9 +63,10 @@ namespace Welrotec.StandIns
                 {
                     throw new ArgumentException("The stand-in answers on 127.0.0.1 only, not on " + uri.Host + ".", parameterName);
                 }
-                m_Listener = new HttpListener();
-                m_Listener.Prefixes.Add(uri.GetLeftPart(UriPartial.Authority) + "/");
-                m_Listener.Start();
+                var listener = new HttpListener();
+                listener.Prefixes.Add(uri.GetLeftPart(UriPartial.Authority) + "/");
+                listener.Start();
+                m_Listener = listener;
                 m_Address = uri;
                 var thread = new Thread(Serve) { IsBackground = true, Name = m_Name };
                 thread.Start();
