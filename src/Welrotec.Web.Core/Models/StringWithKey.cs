@@ -81,8 +81,7 @@ namespace Welrotec.Web.Core.Models
             {
                 return (T)key;
             }
-            Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-            return (T)Convert.ChangeType(key is Enum ? Convert.ToInt64(key) : key, type);
+            return (T)Convert.ChangeType(key is Enum ? Convert.ToInt64(key) : key, Conversion.GetPrimitiveType(typeof(T)));
         }
     }
 }
