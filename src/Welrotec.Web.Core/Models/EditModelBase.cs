@@ -119,9 +119,6 @@ namespace Welrotec.Web.Core.Models
         }
 
         /// <summary>
-        /// Takes the current values as the ones the model was loaded with.
-        /// </summary>
-        /// <summary>
         /// Whether a property that showed no single value (the objects edited together differed in it) was given one.
         /// </summary>
         public bool HasMultiValuedPropertyChanged(string propertyName)
@@ -130,6 +127,9 @@ namespace Welrotec.Web.Core.Models
             return TryGetOriginalValue(propertyName, out original) && original == null && GetPropertyValue(propertyName) != null;
         }
 
+        /// <summary>
+        /// Takes the current values as the ones the model was loaded with.
+        /// </summary>
         public void AcceptChanges()
         {
             m_OriginalValues = GetType().GetProperties()
