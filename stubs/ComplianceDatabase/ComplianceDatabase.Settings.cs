@@ -274,7 +274,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             });
             // The issues that imports left unresolved, with their connections, and how many there are.
             XpoSession.RegisterView(session => ImportResolverErrors(session));
-            XpoSession.RegisterView(session => new[] { new ImportResolverErrorWidgetModel { ErrorCount = ImportResolverErrors(session).Count } });
+            XpoSession.RegisterView(session => new[] { new ImportResolverErrorWidgetModel { ErrorCount = session.Query<ImportValidationIssue>().Count() } });
         }
 
         /// <summary>
