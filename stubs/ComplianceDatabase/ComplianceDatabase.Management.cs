@@ -63,11 +63,14 @@ namespace GalveTix.Compliance.Database.Impl.API
             // dbo.Gadget_PlannedPayments: the budgeted amounts of the payments not yet made, by the month they fall due
             // in, over the next twelve months.
             XpoSession.RegisterProcedure("dbo.Gadget_PlannedPayments", (session, args) =>
-                session.Query<PaymentScheduleDetail>().Where(d => d.PaymentDateNullable == null && d.DueDateNullable.HasValue
-                        && d.DueDateNullable.Value >= DateTime.Today && d.DueDateNullable.Value < DateTime.Today.AddMonths(12)).ToList()
+            {
+                DateTime today = DateTime.Today, end = today.AddMonths(12);
+                return session.Query<PaymentScheduleDetail>().Where(d => d.PaymentDateNullable == null && d.DueDateNullable.HasValue
+                        && d.DueDateNullable.Value >= today && d.DueDateNullable.Value < end).ToList()
                     .GroupBy(d => new DateTime(d.DueDateNullable.Value.Year, d.DueDateNullable.Value.Month, 1))
                     .OrderBy(g => g.Key)
-                    .Select(g => ManagementRow("Month", g.Key, "Amount", g.Sum(d => d.BudgetedAmountNullable ?? 0m))).ToList());
+                    .Select(g => ManagementRow("Month", g.Key, "Amount", g.Sum(d => d.BudgetedAmountNullable ?? 0m))).ToList();
+            });
             // dbo.Gadget_PaymentOptimization: the payments made for more than their budget, the largest overspend first.
             XpoSession.RegisterProcedure("dbo.Gadget_PaymentOptimization", (session, args) =>
                 session.Query<PaymentScheduleDetail>().Where(d => d.ActualAmountNullable.HasValue && d.BudgetedAmountNullable.HasValue && d.ActualAmountNullable.Value > d.BudgetedAmountNullable.Value).ToList()
@@ -80,19 +83,23 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterProcedure("dbo.Gadget_GetNewComputers", (session, args) =>
             {
                 int months = ManagementArgument(args[0]);
+                DateTime today = DateTime.Today, createdSince = today.AddDays(-30), inventoriedSince = today.AddMonths(-months);
                 var computers = session.Query<ComplianceComputer>().ToList();
                 return new[] { ManagementRow(
-                    "NewComputers", computers.Count(c => c.CreationDate >= DateTime.Today.AddDays(-30)),
-                    "MissingComputers", computers.Count(c => !c.InventoryDate.HasValue || c.InventoryDate.Value < DateTime.Today.AddMonths(-months))) };
+                    "NewComputers", computers.Count(c => c.CreationDate >= createdSince),
+                    "MissingComputers", computers.Count(c => !c.InventoryDate.HasValue || c.InventoryDate.Value < inventoriedSince)) };
             });
             // dbo.Gadget_GetUnresolvedPurchases: the purchase lines neither processed into licences nor cancelled.
             XpoSession.RegisterProcedure("dbo.Gadget_GetUnresolvedPurchases", (session, args) =>
                 new[] { ManagementRow("UnresolvedPurchases", session.Query<PurchaseOrderDetail>().Count(d => d.ProcessedByIDNullable == null && d.PurchaseOrderDetailStatusID != c_CancelledPurchaseStatusID)) });
             // dbo.Gadget_PaymentsDue: the payments not yet made that fall due in the next 30 days, the earliest first.
             XpoSession.RegisterProcedure("dbo.Gadget_PaymentsDue", (session, args) =>
-                session.Query<PaymentScheduleDetail>().Where(d => d.PaymentDateNullable == null && d.DueDateNullable.HasValue && d.DueDateNullable.Value <= DateTime.Today.AddDays(30))
+            {
+                DateTime dueBy = DateTime.Today.AddDays(30);
+                return session.Query<PaymentScheduleDetail>().Where(d => d.PaymentDateNullable == null && d.DueDateNullable.HasValue && d.DueDateNullable.Value <= dueBy)
                     .OrderBy(d => d.DueDateNullable).ToList()
-                    .Select(d => ManagementRow("PaymentScheduleDetailID", d.PaymentScheduleDetailID, "DueDate", d.DueDateNullable.Value, "Amount", d.BudgetedAmountNullable ?? 0m)).ToList());
+                    .Select(d => ManagementRow("PaymentScheduleDetailID", d.PaymentScheduleDetailID, "DueDate", d.DueDateNullable.Value, "Amount", d.BudgetedAmountNullable ?? 0m)).ToList();
+            });
 
             // dbo.SyncDependencies(@viewName): records the tables a view reads for change tracking. The stand-in tracks
             // a view's changes by its rows (see GetChangedKeys), so it only checks that it knows the view.

@@ -245,9 +245,13 @@ namespace GalveTix.Compliance.Database.Impl.API
                 }
             });
             // The beacons' issues: the enabled beacons not in contact for a day.
-            XpoSession.RegisterView(session => session.Query<Beacon>().Where(b => b.BeaconStatus).ToList()
-                .Where(b => b.LastKnownActivityTimeNullable == null || b.LastKnownActivityTimeNullable < DateTime.UtcNow.AddDays(-1))
-                .Select(b => new BeaconIssueListModel { BeaconID = b.BeaconID, BeaconName = b.BeaconName, LastKnownActivityTime = b.LastKnownActivityTimeNullable }));
+            XpoSession.RegisterView(session =>
+            {
+                DateTime contactedSince = DateTime.UtcNow.AddDays(-1);
+                return session.Query<Beacon>().Where(b => b.BeaconStatus).ToList()
+                    .Where(b => b.LastKnownActivityTimeNullable == null || b.LastKnownActivityTimeNullable < contactedSince)
+                    .Select(b => new BeaconIssueListModel { BeaconID = b.BeaconID, BeaconName = b.BeaconName, LastKnownActivityTime = b.LastKnownActivityTimeNullable });
+            });
             // The FNMEA agents' report log rotation: the FNMEA connections and when they last imported.
             XpoSession.RegisterView(session => session.Query<ComplianceConnection>().Where(c => c.SourceType == c_FNMEASourceType).ToList()
                 .Select(c => new FNMEAAgentWidgetReportLogRotationStatusListModel
