@@ -8,7 +8,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo.DB;
 using DevExpress.Xpo.Metadata;
@@ -126,7 +125,7 @@ namespace DevExpress.Xpo
         /// </summary>
         public object GetKeyValue(object obj)
         {
-            return GetKeyProperty(obj.GetType()).GetValue(obj);
+            return GetKeyMember(obj.GetType()).GetValue(obj);
         }
 
         /// <summary>
@@ -164,11 +163,16 @@ namespace DevExpress.Xpo
 
         public object GetObjectByKey(Type classType, object key)
         {
-            PropertyInfo keyProperty = GetKeyProperty(classType);
+            XPMemberInfo keyMember = GetKeyMember(classType);
             lock (s_Lock)
             {
-                return m_Store.Where(p => classType.IsAssignableFrom(p.Key)).SelectMany(p => p.Value)
-                    .FirstOrDefault(o => Equals(Convert.ChangeType(keyProperty.GetValue(o), keyProperty.PropertyType), Convert.ChangeType(key, keyProperty.PropertyType)));
+                List<object> objects = m_Store.Where(p => classType.IsAssignableFrom(p.Key)).SelectMany(p => p.Value).ToList();
+                if (objects.Count == 0)
+                {
+                    return null;
+                }
+                object wanted = Convert.ChangeType(key, keyMember.MemberType);
+                return objects.FirstOrDefault(o => Equals(Convert.ChangeType(keyMember.GetValue(o), keyMember.MemberType), wanted));
             }
         }
 
@@ -189,14 +193,14 @@ namespace DevExpress.Xpo
                     return;
                 }
                 // A class without a key (such as the snapshot table of a model that has none) is stored as it is.
-                PropertyInfo keyProperty = obj.GetType().GetProperties().FirstOrDefault(p => p.IsDefined(typeof(KeyAttribute), true));
-                if (keyProperty != null && keyProperty.GetCustomAttribute<KeyAttribute>().AutoGenerate && Convert.ToInt64(keyProperty.GetValue(obj)) == 0)
+                XPMemberInfo keyMember = GetClassInfo(obj.GetType()).KeyProperty;
+                if (keyMember != null && ((KeyAttribute)keyMember.FindAttributeInfo(typeof(KeyAttribute))).AutoGenerate && Convert.ToInt64(keyMember.GetValue(obj)) == 0)
                 {
                     long last;
                     s_LastKeys.TryGetValue(objects, out last);
-                    long next = Math.Max(last, objects.Select(o => Convert.ToInt64(keyProperty.GetValue(o))).DefaultIfEmpty(0).Max()) + 1;
+                    long next = Math.Max(last, objects.Select(o => Convert.ToInt64(keyMember.GetValue(o))).DefaultIfEmpty(0).Max()) + 1;
                     s_LastKeys[objects] = next;
-                    keyProperty.SetValue(obj, Convert.ChangeType(next, keyProperty.PropertyType));
+                    keyMember.SetValue(obj, Convert.ChangeType(next, keyMember.MemberType));
                 }
                 objects.Add(obj);
                 Undo(() => objects.Remove(obj));
@@ -302,14 +306,17 @@ namespace DevExpress.Xpo
             }
         }
 
-        private static PropertyInfo GetKeyProperty(Type classType)
+        /// <summary>
+        /// The key member of the class, as its class info keeps it; a class without one throws.
+        /// </summary>
+        protected XPMemberInfo GetKeyMember(Type classType)
         {
-            PropertyInfo keyProperty = classType.GetProperties().FirstOrDefault(p => p.IsDefined(typeof(KeyAttribute), true));
-            if (keyProperty == null)
+            XPMemberInfo keyMember = GetClassInfo(classType).KeyProperty;
+            if (keyMember == null)
             {
                 throw new InvalidOperationException(classType.Name + " has no key property.");
             }
-            return keyProperty;
+            return keyMember;
         }
     }
 }
