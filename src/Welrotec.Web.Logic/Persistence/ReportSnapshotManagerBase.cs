@@ -203,7 +203,8 @@ namespace Welrotec.Web.Logic.Persistence
                     {
                         log.Info("Generating report '{0}' for operator {1} into recycled snapshot '{2}'.", queryContext, operatorId, queryInfo.QueryType.Name);
                         transaction.Dispose();
-                        queryInfo.NumberOfRows = GenerateSnapshot(connectionString, options, queryInfo.QueryType, recycle: true);
+                        Type recycledType = queryInfo.QueryType;
+                        queryInfo.NumberOfRows = GenerateSnapshot(connectionString, options, reader => recycledType, recycle: true);
                         queryInfo.SourceConnection = options.Connection;
                         transaction = LockSnapshotForRead(queryInfo.QueryType.Name, true);
                         return;
@@ -216,14 +217,11 @@ namespace Welrotec.Web.Logic.Persistence
                     }
                 }
 
-                var newQueryInfo = new QueryInfo
-                {
-                    SourceConnection = options.Connection,
-                    QueryType = GetSnapshotType(operatorId, queryContext, connectionString, options)
-                };
+                var newQueryInfo = new QueryInfo { SourceConnection = options.Connection };
+                var name = GetSnapshotName(operatorId, queryContext);
 
-                log.Info("Generating report '{0}' for operator {1} into new snapshot '{2}'.", queryContext, operatorId, newQueryInfo.QueryType.Name);
-                newQueryInfo.NumberOfRows = GenerateSnapshot(connectionString, options, newQueryInfo.QueryType, recycle: false);
+                log.Info("Generating report '{0}' for operator {1} into new snapshot '{2}'.", queryContext, operatorId, name);
+                newQueryInfo.NumberOfRows = GenerateSnapshot(connectionString, options, reader => newQueryInfo.QueryType = GetSnapshotType(name, options, reader), recycle: false);
 
                 queryInfo = newQueryInfo;
                 transaction = LockSnapshotForRead(newQueryInfo.QueryType.Name, true);
@@ -247,9 +245,10 @@ namespace Welrotec.Web.Logic.Persistence
         }
 
         /// <summary>
-        /// Runs the report's query and saves its rows to the snapshot table of the class, within the report's timeout.
+        /// Runs the report's query and saves its rows to the snapshot table of the class that the function gives for
+        /// the query's reader, within the report's timeout.
         /// </summary>
-        private long GenerateSnapshot(string connectionString, QuerySnapshotOptions options, Type snapshotType, bool recycle)
+        private long GenerateSnapshot(string connectionString, QuerySnapshotOptions options, Func<IDataReader, Type> snapshotType, bool recycle)
         {
             var timeout = options.Timeout ?? (int)TimeSpan.FromSeconds(Config.ReportTimeoutSeconds).TotalMilliseconds;
             var inferFields = options.ModelType == null && options.ColumnMapping == null;
@@ -262,7 +261,7 @@ namespace Welrotec.Web.Logic.Persistence
                     using (opened.Item1)
                     using (var reader = opened.Item2)
                     {
-                        return MakeSnapshotAsync(reader, options.ModelType, snapshotType, inferFields, recycle, cancel.Token).GetAwaiter().GetResult();
+                        return MakeSnapshotAsync(reader, options.ModelType, snapshotType(reader), inferFields, recycle, cancel.Token).GetAwaiter().GetResult();
                     }
                 }
             }
@@ -271,18 +270,37 @@ namespace Welrotec.Web.Logic.Persistence
             using (ExecuteReader(connectionString, options.Sql, options, out snapshotReader))
             using (snapshotReader)
             {
-                return MakeSnapshot(snapshotReader, options.ModelType, snapshotType, inferFields, recycle);
+                return MakeSnapshot(snapshotReader, options.ModelType, snapshotType(snapshotReader), inferFields, recycle);
             }
         }
 
         /// <summary>
-        /// A new class for the snapshot table of the report's rows: derived from the model where one is given, else
-        /// with a property for each of the report's columns, or, where the columns are not given, for each column
-        /// that the report's query returns. Its key is the row's number in the snapshot.
+        /// A new class for the snapshot table of the report's rows, as <see cref="GetSnapshotType(string, QuerySnapshotOptions, IDataReader)"/>
+        /// makes it; the report's query is run for its columns only where neither the model nor the columns are given.
         /// </summary>
         private Type GetSnapshotType(int operatorId, string queryContext, string connectionString, QuerySnapshotOptions options)
         {
             var name = GetSnapshotName(operatorId, queryContext);
+            if (options.ModelType != null || options.ColumnMapping != null)
+            {
+                return GetSnapshotType(name, options, null);
+            }
+
+            IDataReader reader;
+            using (ExecuteReader(connectionString, options.Sql, options, out reader))
+            using (reader)
+            {
+                return GetSnapshotType(name, options, reader);
+            }
+        }
+
+        /// <summary>
+        /// A new class, of the name, for the snapshot table of the report's rows: derived from the model where one is
+        /// given, else with a property for each of the report's columns, or, where the columns are not given, for each
+        /// column that the reader of the report's query reads. Its key is the row's number in the snapshot.
+        /// </summary>
+        private static Type GetSnapshotType(string name, QuerySnapshotOptions options, IDataReader reader)
+        {
             if (options.ModelType != null)
             {
                 TypeBuilder derived = global::DynamicTypeBuilder.CreateType(name, options.ModelType);
@@ -297,7 +315,7 @@ namespace Welrotec.Web.Logic.Persistence
 
             var columns = options.ColumnMapping != null
                 ? options.ColumnMapping.Select(col => Tuple.Create(col.ColumnName, col.FieldType ?? typeof(string))).ToList()
-                : ReadColumns(connectionString, options);
+                : Enumerable.Range(0, reader.FieldCount).Select(i => Tuple.Create(reader.GetName(i), reader.GetFieldType(i))).ToList();
 
             TypeBuilder builder = global::DynamicTypeBuilder.CreateType(name, typeof(object));
             global::DynamicTypeBuilder.CreateAttribute(builder, typeof(PersistentAttribute));
@@ -309,19 +327,6 @@ namespace Welrotec.Web.Logic.Persistence
                 global::DynamicTypeBuilder.CreateProperty(builder, column.Item1, type);
             }
             return builder.CreateType();
-        }
-
-        /// <summary>
-        /// The names and types of the columns that the report's query returns.
-        /// </summary>
-        private System.Collections.Generic.List<Tuple<string, Type>> ReadColumns(string connectionString, QuerySnapshotOptions options)
-        {
-            IDataReader reader;
-            using (ExecuteReader(connectionString, options.Sql, options, out reader))
-            using (reader)
-            {
-                return Enumerable.Range(0, reader.FieldCount).Select(i => Tuple.Create(reader.GetName(i), reader.GetFieldType(i))).ToList();
-            }
         }
 
         /// <summary>
