@@ -469,11 +469,6 @@ namespace GalveTix.Compliance.Database.Impl.API
             return m_Session;
         }
 
-        XpoSession GalveTix.Database.API.IDatabaseLayer.Session
-        {
-            get { return m_Session; }
-        }
-
         public XpoSession Session
         {
             get { return m_Session; }
