@@ -58,8 +58,7 @@ namespace Welrotec.Web.Core.Display
         /// </summary>
         public static T GetRequestItem<T>(this HttpContextBase context, Expression<Func<RequestItems, T>> item)
         {
-            object value = context.Items[RequestItemKey(item)];
-            return value is T ? (T)value : default(T);
+            return GetRequestItem(context, item, default(T));
         }
 
         /// <summary>
