@@ -273,22 +273,10 @@ namespace GalveTix.Database.Xpo
         public virtual void SaveBulk<T>(IEnumerable<T> rows, bool updateExisting, string ensureObjectType, bool hatchOptimised)
         {
             Type tableClass = (ensureObjectType == null ? null : GetTableClass(ensureObjectType)) ?? typeof(T);
-            XPClassInfo classInfo = GetClassInfo(tableClass);
+            var columns = new ColumnsByName(GetClassInfo(tableClass).Members.Where(m => m.IsPersistent).Select(m => m.Property));
             foreach (T row in rows.ToList())
             {
-                object stored = row;
-                if (!tableClass.IsInstanceOfType(row))
-                {
-                    stored = Activator.CreateInstance(tableClass);
-                    foreach (XPMemberInfo member in classInfo.Members.Where(m => m.IsPersistent))
-                    {
-                        var source = row.GetType().GetProperty(member.Name);
-                        if (source != null && source.CanRead && member.MemberType.IsAssignableFrom(source.PropertyType))
-                        {
-                            member.SetValue(stored, source.GetValue(row));
-                        }
-                    }
-                }
+                object stored = tableClass.IsInstanceOfType(row) ? row : columns.CopyInto(Activator.CreateInstance(tableClass), row);
                 if (updateExisting || m_ToUpdate.Contains(row))
                 {
                     object existing = GetObjectByKey(tableClass, GetKeyValue(stored));
