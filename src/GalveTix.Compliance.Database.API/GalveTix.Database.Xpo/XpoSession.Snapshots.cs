@@ -200,11 +200,12 @@ namespace GalveTix.Database.Xpo
         }
 
         /// <summary>
-        /// Reads the rows of a query of this session, each column a persistent member of the query's class.
+        /// Reads the rows of a query of this session, each column a persistent member of the query's class (with
+        /// <paramref name="includeNonPersistent"/> too: the reader reads the persistent members either way).
         /// </summary>
         public IDataReader GetReaderFromQuery(IQueryable query, bool includeNonPersistent)
         {
-            return new ObjectDataReader(query, GetClassInfo(query.ElementType), includeNonPersistent ? null : GetClassInfo(query.ElementType).PersistentProperties.Cast<XPMemberInfo>().Select(m => m.Name));
+            return new ObjectDataReader(query, GetClassInfo(query.ElementType));
         }
 
         /// <summary>
