@@ -90,11 +90,6 @@ namespace Welrotec.Web.Core
         }
 
         /// <summary>
-        /// The object that a JSON text describes.
-        /// </summary>
-        /// <param name="json">The JSON text.</param>
-        /// <param name="ignoreErrors">Whether a text that can't be read gives the default value rather than an exception.</param>
-        /// <summary>
         /// The values as an XML document for a table function: an <c>id</c> element for each value.
         /// </summary>
         public static string ToXml<T>(this IEnumerable<T> values)
@@ -102,6 +97,11 @@ namespace Welrotec.Web.Core
             return new XElement("ids", values.Select(v => new XElement("id", Convert.ToString(v, CultureInfo.InvariantCulture)))).ToString(SaveOptions.DisableFormatting);
         }
 
+        /// <summary>
+        /// The object that a JSON text describes.
+        /// </summary>
+        /// <param name="json">The JSON text.</param>
+        /// <param name="ignoreErrors">Whether a text that can't be read gives the default value rather than an exception.</param>
         public static T FromJSON<T>(this string json, bool ignoreErrors)
         {
             try
