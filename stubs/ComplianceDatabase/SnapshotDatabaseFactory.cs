@@ -28,7 +28,7 @@ namespace GalveTix.Compliance.Database.Impl
         public static ISnapshotDatabaseSession Create()
         {
             API.ComplianceDatabase.EnsureCreated();
-            return new SnapshotDatabaseSession();
+            return new DatabaseSession(new SnapshotXpoSession());
         }
 
         /// <summary>
@@ -42,29 +42,17 @@ namespace GalveTix.Compliance.Database.Impl
                 throw new NotSupportedException("Source database: " + connectionString);
             }
             API.ComplianceDatabase.EnsureCreated();
-            return new PartitionedDatabaseSession(new XpoSession());
+            return new DatabaseSession(new XpoSession());
         }
 
-        private sealed class PartitionedDatabaseSession : IPartitionedDatabaseSession, IDisposable
+        /// <summary>
+        /// A session on the snapshot database or on a source database, which it disposes with itself.
+        /// </summary>
+        private sealed class DatabaseSession : ISnapshotDatabaseSession, IPartitionedDatabaseSession, IDisposable
         {
-            public PartitionedDatabaseSession(XpoSession session)
+            public DatabaseSession(XpoSession session)
             {
                 Session = session;
-            }
-
-            public XpoSession Session { get; private set; }
-
-            public void Dispose()
-            {
-                Session.Dispose();
-            }
-        }
-
-        private sealed class SnapshotDatabaseSession : ISnapshotDatabaseSession, IDisposable
-        {
-            public SnapshotDatabaseSession()
-            {
-                Session = new SnapshotXpoSession();
             }
 
             public XpoSession Session { get; private set; }
