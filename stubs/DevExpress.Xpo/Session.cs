@@ -166,8 +166,8 @@ namespace DevExpress.Xpo
             XPMemberInfo keyMember = GetKeyMember(classType);
             lock (s_Lock)
             {
-                List<object> objects = m_Store.Where(p => classType.IsAssignableFrom(p.Key)).SelectMany(p => p.Value).ToList();
-                if (objects.Count == 0)
+                IEnumerable<object> objects = m_Store.Where(p => classType.IsAssignableFrom(p.Key)).SelectMany(p => p.Value);
+                if (!objects.Any())
                 {
                     return null;
                 }
