@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
-using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Logic.Core.Impl
@@ -114,7 +113,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             m_Session.Save(stored);
 
             SaveVirtualMachine(stored, adapter.VM);
-            SaveCustomPropertyValues(stored.ComplianceComputerID, adapter.ComplianceComputerPropertyValueCollection);
+            CustomPropertyValueRows.Save(m_Session, adapter.ComplianceComputerPropertyValueCollection, "ComplianceComputerID", stored.ComplianceComputerID, "ComplianceComputerTypePropertyID");
 
             if (isNew)
             {
@@ -266,26 +265,6 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 vm.HostName = host == null ? vm.HostName : host.ComputerName;
             }
             m_Session.Save(vm);
-        }
-
-        private void SaveCustomPropertyValues(int computerID, IEnumerable<ComplianceComputerPropertyValue> values)
-        {
-            foreach (ComplianceComputerPropertyValue value in values.Where(v => v.ModifyState != DatabaseObject.ModifyStates.Unchanged))
-            {
-                ComplianceComputerPropertyValue stored = m_Session.Query<ComplianceComputerPropertyValue>()
-                    .FirstOrDefault(v => v.ComplianceComputerID == computerID && v.ComplianceComputerTypePropertyID == value.ComplianceComputerTypePropertyID);
-                if (value.ModifyState == DatabaseObject.ModifyStates.Deleted)
-                {
-                    if (stored != null)
-                    {
-                        m_Session.Delete(stored);
-                    }
-                    continue;
-                }
-                stored = stored ?? new ComplianceComputerPropertyValue { ComplianceComputerID = computerID, ComplianceComputerTypePropertyID = value.ComplianceComputerTypePropertyID };
-                stored.PropertyValue = value.PropertyValue;
-                m_Session.Save(stored);
-            }
         }
     }
 }

@@ -298,7 +298,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 }
             }
 
-            SaveCustomPropertyValues(contractID, adapter.ContractPropertyValueCollection);
+            CustomPropertyValueRows.Save(m_Session, adapter.ContractPropertyValueCollection, "ContractID", contractID, "ContractPropertyID");
             foreach (PropertyAdapter child in adapter.ModifiedChildPropertyAdapters)
             {
                 SaveChild(contractID, child);
@@ -384,26 +384,6 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 return;
             }
             throw new NotSupportedException(child.GetType().Name);
-        }
-
-        private void SaveCustomPropertyValues(int contractID, IEnumerable<ContractPropertyValue> values)
-        {
-            foreach (ContractPropertyValue value in values.Where(v => v.ModifyState != DatabaseObject.ModifyStates.Unchanged))
-            {
-                ContractPropertyValue stored = m_Session.Query<ContractPropertyValue>()
-                    .FirstOrDefault(v => v.ContractID == contractID && v.ContractPropertyID == value.ContractPropertyID);
-                if (value.ModifyState == DatabaseObject.ModifyStates.Deleted)
-                {
-                    if (stored != null)
-                    {
-                        m_Session.Delete(stored);
-                    }
-                    continue;
-                }
-                stored = stored ?? new ContractPropertyValue { ContractID = contractID, ContractPropertyID = value.ContractPropertyID };
-                stored.PropertyValue = value.PropertyValue;
-                m_Session.Save(stored);
-            }
         }
 
         private void DeleteAll<T>(IEnumerable<T> rows)

@@ -147,7 +147,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 }
             }
 
-            SaveCustomPropertyValues(detail.PurchaseOrderDetailID, adapter.PurchaseOrderDetailPropertyValueCollection);
+            CustomPropertyValueRows.Save(m_Session, adapter.PurchaseOrderDetailPropertyValueCollection, "PurchaseOrderDetailID", detail.PurchaseOrderDetailID, "PurchaseOrderDetailPropertyID");
             SaveRelatedLicenses(detail, adapter.RelatedLicenses);
             SaveRelatedAssets(detail.PurchaseOrderDetailID, adapter.RelatedAssetsFromChild);
             return detail.PurchaseOrderDetailID;
@@ -202,26 +202,6 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             }
             ComplianceUser user = m_Session.Query<ComplianceUser>().FirstOrDefault(u => u.ComplianceUserID == complianceUserID);
             return user == null ? new UserInfo(complianceUserID.Value) : new UserInfo(complianceUserID.Value) { Domain = user.Domain, UserName = user.UserName };
-        }
-
-        private void SaveCustomPropertyValues(int purchaseOrderDetailID, IEnumerable<PurchaseOrderDetailPropertyValue> values)
-        {
-            foreach (PurchaseOrderDetailPropertyValue value in values.Where(v => v.ModifyState != DatabaseObject.ModifyStates.Unchanged))
-            {
-                PurchaseOrderDetailPropertyValue stored = m_Session.Query<PurchaseOrderDetailPropertyValue>()
-                    .FirstOrDefault(v => v.PurchaseOrderDetailID == purchaseOrderDetailID && v.PurchaseOrderDetailPropertyID == value.PurchaseOrderDetailPropertyID);
-                if (value.ModifyState == DatabaseObject.ModifyStates.Deleted)
-                {
-                    if (stored != null)
-                    {
-                        m_Session.Delete(stored);
-                    }
-                    continue;
-                }
-                stored = stored ?? new PurchaseOrderDetailPropertyValue { PurchaseOrderDetailID = purchaseOrderDetailID, PurchaseOrderDetailPropertyID = value.PurchaseOrderDetailPropertyID };
-                stored.PropertyValue = value.PropertyValue;
-                m_Session.Save(stored);
-            }
         }
 
         /// <summary>

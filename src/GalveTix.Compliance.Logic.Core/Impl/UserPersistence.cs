@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
-using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Logic.Core.Impl
@@ -106,7 +105,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             stored.UpdatedDate = DateTime.Now;
             m_Session.Save(stored);
 
-            SaveCustomPropertyValues(stored.ComplianceUserID, adapter.ComplianceUserPropertyValueCollection);
+            CustomPropertyValueRows.Save(m_Session, adapter.ComplianceUserPropertyValueCollection, "ComplianceUserID", stored.ComplianceUserID, "ComplianceUserTypePropertyID");
             foreach (UserRelatedDocumentsPropertyAdapter documents in adapter.ModifiedChildPropertyAdapters.OfType<UserRelatedDocumentsPropertyAdapter>())
             {
                 new UserRelatedDocumentsPersistence(m_DatabaseLayer).SaveRelatedDocuments(documents, stored.ComplianceUserID);
@@ -237,26 +236,6 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         private GroupEx Group(string groupExID)
         {
             return (String.IsNullOrEmpty(groupExID) ? null : m_DatabaseLayer.GroupEx.GetByID(groupExID)) ?? new GroupEx(0);
-        }
-
-        private void SaveCustomPropertyValues(int userID, IEnumerable<ComplianceUserPropertyValue> values)
-        {
-            foreach (ComplianceUserPropertyValue value in values.Where(v => v.ModifyState != DatabaseObject.ModifyStates.Unchanged))
-            {
-                ComplianceUserPropertyValue stored = m_Session.Query<ComplianceUserPropertyValue>()
-                    .FirstOrDefault(v => v.ComplianceUserID == userID && v.ComplianceUserTypePropertyID == value.ComplianceUserTypePropertyID);
-                if (value.ModifyState == DatabaseObject.ModifyStates.Deleted)
-                {
-                    if (stored != null)
-                    {
-                        m_Session.Delete(stored);
-                    }
-                    continue;
-                }
-                stored = stored ?? new ComplianceUserPropertyValue { ComplianceUserID = userID, ComplianceUserTypePropertyID = value.ComplianceUserTypePropertyID };
-                stored.PropertyValue = value.PropertyValue;
-                m_Session.Save(stored);
-            }
         }
     }
 }

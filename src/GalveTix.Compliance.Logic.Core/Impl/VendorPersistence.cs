@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
-using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Logic.Core.Impl
@@ -72,7 +71,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             vendor.UpdatedUser = ComplianceHistoryWriter.OperatorLogin;
             vendor.UpdatedDate = DateTime.Now;
             m_Session.Save(vendor);
-            SaveCustomPropertyValues(vendor.VendorID, adapter.VendorPropertyValueCollection);
+            CustomPropertyValueRows.Save(m_Session, adapter.VendorPropertyValueCollection, "VendorID", vendor.VendorID, "VendorPropertyID");
 
             if (!suppressHistory)
             {
@@ -120,26 +119,6 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 throw new ArgumentException("There is no vendor with ID " + vendorID + ".", "vendorID");
             }
             return vendor;
-        }
-
-        private void SaveCustomPropertyValues(int vendorID, IEnumerable<VendorPropertyValue> values)
-        {
-            foreach (VendorPropertyValue value in values.Where(v => v.ModifyState != DatabaseObject.ModifyStates.Unchanged))
-            {
-                VendorPropertyValue stored = m_Session.Query<VendorPropertyValue>()
-                    .FirstOrDefault(v => v.VendorID == vendorID && v.VendorPropertyID == value.VendorPropertyID);
-                if (value.ModifyState == DatabaseObject.ModifyStates.Deleted)
-                {
-                    if (stored != null)
-                    {
-                        m_Session.Delete(stored);
-                    }
-                    continue;
-                }
-                stored = stored ?? new VendorPropertyValue { VendorID = vendorID, VendorPropertyID = value.VendorPropertyID };
-                stored.PropertyValue = value.PropertyValue;
-                m_Session.Save(stored);
-            }
         }
     }
 }
