@@ -373,7 +373,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             {
                 SoftwareLicensePropertyValue stored = m_Session.Query<SoftwareLicensePropertyValue>()
                     .FirstOrDefault(v => v.SoftwareLicenseID == licenseID && v.SoftwareLicenseTypePropertyID == value.SoftwareLicenseTypePropertyID);
-                if (IsDeleted(value))
+                if (value.ModifyState == DatabaseObject.ModifyStates.Deleted)
                 {
                     if (stored != null)
                     {
@@ -567,14 +567,6 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                     property.SetValue(target, property.GetValue(source));
                 }
             }
-        }
-
-        /// <summary>
-        /// Whether a save deletes the row.
-        /// </summary>
-        internal static bool IsDeleted(DatabaseObject row)
-        {
-            return row.ModifyState.ToString().StartsWith("Delete", StringComparison.Ordinal);
         }
 
         private SoftwareLicense GetLicense(int licenseID)

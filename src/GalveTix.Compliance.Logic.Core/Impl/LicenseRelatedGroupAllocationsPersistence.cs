@@ -1,6 +1,7 @@
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
+using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Logic.Core.Impl
@@ -53,7 +54,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 SoftwareLicenseGroupAllocationExInfo stored = ReferenceEquals(m_Session.GetObjectByKey<SoftwareLicenseGroupAllocationExInfo>(allocation.SoftwareLicenseGroupAllocationExInfoID), allocation)
                     ? allocation
                     : m_Session.Query<SoftwareLicenseGroupAllocationExInfo>().FirstOrDefault(g => g.SoftwareLicenseID == licenseID && g.GroupExID == allocation.GroupExID);
-                if (allocation.Allocated <= 0 || LicenseAdapterPersistence.IsDeleted(allocation))
+                if (allocation.Allocated <= 0 || allocation.ModifyState == DatabaseObject.ModifyStates.Deleted)
                 {
                     if (stored != null)
                     {

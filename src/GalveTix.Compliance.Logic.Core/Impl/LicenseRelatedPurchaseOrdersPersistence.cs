@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
+using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Logic.Core.Impl
@@ -33,7 +34,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                     EntitlementTransaction stored = m_Session.Query<EntitlementTransaction>().FirstOrDefault(t =>
                         t.SoftwareLicenseID == licenseID
                         && (detail.EntitlementTransactionID != 0 ? t.EntitlementTransactionID == detail.EntitlementTransactionID : t.PurchaseOrderDetailID == detail.PurchaseOrderDetailID));
-                    if (LicenseAdapterPersistence.IsDeleted(detail))
+                    if (detail.ModifyState == DatabaseObject.ModifyStates.Deleted)
                     {
                         if (stored != null)
                         {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using GalveTix.Compliance.Database.API;
+using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
 
 namespace GalveTix.Compliance.Logic.Core.Impl
@@ -56,7 +57,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             foreach (DocumentInfo info in documents)
             {
                 Document stored = info.DocumentID > 0 ? m_Session.GetObjectByKey<Document>(info.DocumentID) : null;
-                if (LicenseAdapterPersistence.IsDeleted(info))
+                if (info.ModifyState == DatabaseObject.ModifyStates.Deleted)
                 {
                     if (stored != null && OwnerOf(stored) == ownerID)
                     {
