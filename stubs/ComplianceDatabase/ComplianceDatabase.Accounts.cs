@@ -213,7 +213,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private static IEnumerable<AccessFeatureView> RightsForRoles(XpoSession session, string roleIDs)
         {
-            var ids = new HashSet<int>((roleIDs ?? String.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(id => Convert.ToInt32(id.Trim())));
+            var ids = new HashSet<int>(IDsOf(roleIDs));
             Dictionary<int, GroupEx> groups = session.Query<GroupEx>().ToList().ToDictionary(g => g.GroupID);
             return session.Query<RoleRight>().Where(r => ids.Contains(r.GroupID)).OrderBy(r => r.RoleRightID).ToList().Select(r => new AccessFeatureView
             {

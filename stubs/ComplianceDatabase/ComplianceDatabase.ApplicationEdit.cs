@@ -83,7 +83,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             });
             XpoSession.RegisterProcedure("dbo.ProcessAlertsForSoftwareTitleEvidence", (session, args) =>
             {
-                var evidenceIDs = new HashSet<int>(Convert.ToString(args[0]).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => Convert.ToInt32(s.Trim())));
+                var evidenceIDs = new HashSet<int>(IDsOf(args[0]));
                 int[] titleIDs = session.Query<SoftwareTitleInstallerEvidence>().Where(l => evidenceIDs.Contains(l.InstallerEvidenceID)).Select(l => l.SoftwareTitleID).Distinct().ToArray();
                 ComplianceProcedures.ProcessAlertsForSoftwareTitles(session, titleIDs);
                 return null;

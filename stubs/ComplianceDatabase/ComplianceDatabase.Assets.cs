@@ -141,7 +141,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private static List<AssetSerialNumListModel> DuplicateAssets(XpoSession session, string assetIDs)
         {
-            var ids = new HashSet<int>((assetIDs ?? String.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(id => Int32.Parse(id.Trim())));
+            var ids = new HashSet<int>(IDsOf(assetIDs));
             List<Asset> assets = session.Query<Asset>().Where(a => !String.IsNullOrEmpty(a.SerialNumber)).ToList();
             var serials = new HashSet<string>(assets.Where(a => ids.Contains(a.AssetID)).Select(a => a.SerialNumber), StringComparer.OrdinalIgnoreCase);
             return assets.Where(a => serials.Contains(a.SerialNumber))

@@ -203,7 +203,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private static object ProcessComputerAlerts(XpoSession session, string computerIDs)
         {
-            var ids = (computerIDs ?? String.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Int32.Parse).ToList();
+            int[] ids = IDsOf(computerIDs);
             var gone = ids.Where(id => session.GetObjectByKey<ComplianceComputer>(id) == null).ToList();
             foreach (Alert alert in session.Query<Alert>().Where(a => a.ComplianceComputerIDNullable.HasValue && gone.Contains(a.ComplianceComputerIDNullable.Value)).ToList())
             {

@@ -93,7 +93,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             });
             XpoSession.RegisterProcedure("dbo.SoftwareLicenseContract_SpecialUse_Unlinked", (session, args) =>
             {
-                foreach (int licenseID in Convert.ToString(args[0]).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => Convert.ToInt32(s.Trim())))
+                foreach (int licenseID in IDsOf(args[0]))
                 {
                     StopInheritingFromUnlinkedContracts(session, licenseID);
                 }

@@ -35,7 +35,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterTableFunction("dbo.DiscoveredDeviceGetLastTaskTypeStatusByDeviceID", (session, args) => LastTaskStatuses(session, Convert.ToInt32(args[0])));
             XpoSession.RegisterTableFunction("dbo.BeaconRuleGetManyByDeviceIDAndBeaconTargetIDs", (session, args) =>
             {
-                var targetIDs = new HashSet<int>(((string)args[1] ?? String.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(id => Int32.Parse(id, CultureInfo.InvariantCulture)));
+                var targetIDs = new HashSet<int>(IDsOf((string)args[1], ' '));
                 return Tables<BeaconRule>().Where(r => targetIDs.Contains(r.BeaconTargetID)).ToList();
             });
             XpoSession.RegisterTableFunction("dbo.Tree_DeviceTreeModel", (session, args) => DeviceTree(session, Convert.ToInt32(args[0]),
@@ -120,7 +120,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             }));
             XpoSession.RegisterProcedure("dbo.DeleteComputerByIds", (session, args) =>
             {
-                var ids = new HashSet<int>(((string)args[0] ?? String.Empty).Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(id => Int32.Parse(id, CultureInfo.InvariantCulture)));
+                var ids = new HashSet<int>(IDsOf((string)args[0], ',', ' '));
                 var hardwareObjects = new HashSet<int>(session.Query<InventoryHardwareObject>().Where(h => ids.Contains(h.ComputerID)).Select(h => h.HardwareObjectID));
                 var rows = session.Query<InventoryComputer>().Where(c => ids.Contains(c.ComputerID)).Cast<object>()
                     .Concat(session.Query<InventoryHardwareObject>().Where(h => ids.Contains(h.ComputerID)))

@@ -382,14 +382,6 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// The IDs of a comma-separated list.
-        /// </summary>
-        private static int[] IDsOf(object list)
-        {
-            return Convert.ToString(list).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => Convert.ToInt32(s.Trim())).ToArray();
-        }
-
-        /// <summary>
         /// The computers with the IDs, by name.
         /// </summary>
         private static List<ComplianceComputer> ComputersWith(XpoSession session, IEnumerable<int> ids)

@@ -253,7 +253,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             string text = list as string;
             return String.IsNullOrWhiteSpace(text)
                 ? null
-                : new HashSet<int>(text.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(Int32.Parse));
+                : new HashSet<int>(IDsOf(text, ',', ' '));
         }
 
         /// <summary>

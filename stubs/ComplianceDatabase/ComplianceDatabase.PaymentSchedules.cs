@@ -57,7 +57,7 @@ namespace GalveTix.Compliance.Database.Impl.API
 
             XpoSession.RegisterProcedure("dbo.PaymentScheduleDetailUpdatePaymentStatusByIDs", (session, args) =>
             {
-                var ids = new HashSet<int>(Convert.ToString(args[0]).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(id => Int32.Parse(id.Trim(), CultureInfo.InvariantCulture)));
+                var ids = new HashSet<int>(IDsOf(args[0]));
                 int status = Convert.ToInt32(args[1]);
                 foreach (PaymentScheduleDetail detail in session.Query<PaymentScheduleDetail>().Where(d => ids.Contains(d.PaymentScheduleDetailID)).ToList())
                 {

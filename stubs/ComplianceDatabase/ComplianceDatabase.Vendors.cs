@@ -66,7 +66,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             int vendorID = (int)args[0];
             foreach (var change in new[] { new { IDs = (string)args[1], VendorID = (int?)vendorID }, new { IDs = (string)args[2], VendorID = (int?)null } })
             {
-                var ids = new HashSet<int>((change.IDs ?? String.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Int32.Parse));
+                var ids = new HashSet<int>(IDsOf(change.IDs));
                 foreach (T row in session.Query<T>().Where(r => ids.Contains(key(r))).ToList())
                 {
                     setVendor(row, change.VendorID);

@@ -3,6 +3,7 @@
 // and registers the database's views, table functions and stored procedures with XpoSession. Each
 // computes its answer from the stored rows. The partial files beside this one hold them by area.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Web;
@@ -77,6 +78,15 @@ namespace GalveTix.Compliance.Database.Impl.API
             }
             string login = context.User.Identity.Name;
             return session.Query<ComplianceOperator>().Where(o => o.OperatorLogin == login).Select(o => (int?)o.ComplianceOperatorID).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The IDs of a list that a procedure takes as text, parted by the separators (by commas where none are given); none where there is no list.
+        /// </summary>
+        private static int[] IDsOf(object list, params char[] separators)
+        {
+            return Convert.ToString(list, CultureInfo.InvariantCulture).Split(separators.Length == 0 ? new[] { ',' } : separators, StringSplitOptions.RemoveEmptyEntries)
+                .Select(id => Int32.Parse(id, CultureInfo.InvariantCulture)).ToArray();
         }
 
         private static void Seed(XpoSession session)
