@@ -74,17 +74,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterProcedure("dbo.GetAlertsByContractIds", (session, args) =>
             {
                 var ids = new HashSet<int>(args.Select(a => Convert.ToInt32(a is OperandValue ? ((OperandValue)a).Value : a)));
-                Dictionary<int, AlertType> types = session.Query<AlertType>().ToDictionary(t => t.AlertTypeID);
-                return session.Query<Alert>().Where(a => a.ContractIDNullable != null && ids.Contains(a.ContractIDNullable.Value)).OrderBy(a => a.AlertID).ToList()
-                    .Select(a => (IDictionary<string, object>)new Dictionary<string, object>
-                    {
-                        { "AlertID", a.AlertID },
-                        { "AlertTypeID", a.AlertTypeID },
-                        { "AlertTypeName", types.ContainsKey(a.AlertTypeID) ? types[a.AlertTypeID].Name : null },
-                        { "AlertMessage", types.ContainsKey(a.AlertTypeID) && a.MessageArgument != null ? String.Format(types[a.AlertTypeID].Message, a.MessageArgument) : null },
-                        { "Ignored", a.Ignored },
-                        { "CreationDate", a.CreationDate }
-                    }).ToList();
+                return AlertRows(session, a => a.ContractIDNullable != null && ids.Contains(a.ContractIDNullable.Value));
             });
             XpoSession.RegisterProcedure("dbo.UpdateLicenseWithInheritanceRulesByContractID", (session, args) =>
             {

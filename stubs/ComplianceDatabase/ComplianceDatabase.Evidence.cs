@@ -398,20 +398,10 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// <summary>
         /// The alerts of the applications, as dbo.GetAlertsByApplicationIds gives them.
         /// </summary>
-        private static IEnumerable<IDictionary<string, object>> AlertsOfApplications(XpoSession session, IEnumerable<int> softwareTitleIDs)
+        private static List<IDictionary<string, object>> AlertsOfApplications(XpoSession session, IEnumerable<int> softwareTitleIDs)
         {
             var ids = new HashSet<int>(softwareTitleIDs);
-            Dictionary<int, AlertType> types = session.Query<AlertType>().ToDictionary(t => t.AlertTypeID);
-            return session.Query<Alert>().Where(a => a.SoftwareTitleIDNullable != null && ids.Contains(a.SoftwareTitleIDNullable.Value)).OrderBy(a => a.AlertID).ToList()
-                .Select(a => (IDictionary<string, object>)new Dictionary<string, object>
-                {
-                    { "AlertID", a.AlertID },
-                    { "AlertTypeID", a.AlertTypeID },
-                    { "AlertTypeName", types.ContainsKey(a.AlertTypeID) ? types[a.AlertTypeID].Name : null },
-                    { "AlertMessage", types.ContainsKey(a.AlertTypeID) && a.MessageArgument != null ? String.Format(types[a.AlertTypeID].Message, a.MessageArgument) : null },
-                    { "Ignored", a.Ignored },
-                    { "CreationDate", a.CreationDate }
-                }).ToList();
+            return AlertRows(session, a => a.SoftwareTitleIDNullable != null && ids.Contains(a.SoftwareTitleIDNullable.Value));
         }
 
         /// <summary>

@@ -22,21 +22,9 @@ namespace GalveTix.Compliance.Database.Impl.API
             {
                 object value = args.Length > 0 && args[0] is OperandValue ? ((OperandValue)args[0]).Value : args.FirstOrDefault();
                 string version = Convert.ToString(value);
-                Dictionary<int, AlertType> types = session.Query<AlertType>().ToDictionary(t => t.AlertTypeID);
-                return session.Query<Alert>()
-                    .Where(a => a.MessageArgument == version && a.ComplianceComputerIDNullable == null && a.DeviceIDNullable == null
-                        && a.BeaconIDNullable == null && a.SoftwareLicenseIDNullable == null && a.ContractIDNullable == null
-                        && a.PurchaseOrderDetailIDNullable == null && a.SoftwareTitleIDNullable == null)
-                    .OrderBy(a => a.AlertID).ToList()
-                    .Select(a => (IDictionary<string, object>)new Dictionary<string, object>
-                    {
-                        { "AlertID", a.AlertID },
-                        { "AlertTypeID", a.AlertTypeID },
-                        { "AlertTypeName", types.ContainsKey(a.AlertTypeID) ? types[a.AlertTypeID].Name : null },
-                        { "AlertMessage", types.ContainsKey(a.AlertTypeID) && types[a.AlertTypeID].Message != null ? String.Format(types[a.AlertTypeID].Message, a.MessageArgument) : null },
-                        { "Ignored", a.Ignored },
-                        { "CreationDate", a.CreationDate }
-                    }).ToList();
+                return AlertRows(session, a => a.MessageArgument == version && a.ComplianceComputerIDNullable == null && a.DeviceIDNullable == null
+                    && a.BeaconIDNullable == null && a.SoftwareLicenseIDNullable == null && a.ContractIDNullable == null
+                    && a.PurchaseOrderDetailIDNullable == null && a.SoftwareTitleIDNullable == null);
             });
 
             // dbo.Grid_AgentStatus: one row for each computer that an inventory agent has reported, with the date of

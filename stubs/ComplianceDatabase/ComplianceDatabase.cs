@@ -3,9 +3,11 @@
 // and registers the database's views, table functions and stored procedures with XpoSession. Each
 // computes its answer from the stored rows. The partial files beside this one hold them by area.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Web;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
@@ -87,6 +89,30 @@ namespace GalveTix.Compliance.Database.Impl.API
         {
             return Convert.ToString(list, CultureInfo.InvariantCulture).Split(separators.Length == 0 ? new[] { ',' } : separators, StringSplitOptions.RemoveEmptyEntries)
                 .Select(id => Int32.Parse(id, CultureInfo.InvariantCulture)).ToArray();
+        }
+
+        /// <summary>
+        /// The alerts that the filter takes, as the dbo.GetAlertsBy... procedures read as rows give them: oldest first, with
+        /// their type's name and their message (null where the alert has no argument for it).
+        /// </summary>
+        private static List<IDictionary<string, object>> AlertRows(XpoSession session, Expression<Func<Alert, bool>> which)
+        {
+            Dictionary<int, AlertType> types = session.Query<AlertType>().ToDictionary(t => t.AlertTypeID);
+            return session.Query<Alert>().Where(which).OrderBy(a => a.AlertID).ToList()
+                .Select(a =>
+                {
+                    AlertType type;
+                    types.TryGetValue(a.AlertTypeID, out type);
+                    return (IDictionary<string, object>)new Dictionary<string, object>
+                    {
+                        { "AlertID", a.AlertID },
+                        { "AlertTypeID", a.AlertTypeID },
+                        { "AlertTypeName", type != null ? type.Name : null },
+                        { "AlertMessage", type != null && type.Message != null && a.MessageArgument != null ? String.Format(type.Message, a.MessageArgument) : null },
+                        { "Ignored", a.Ignored },
+                        { "CreationDate", a.CreationDate }
+                    };
+                }).ToList();
         }
 
         private static void Seed(XpoSession session)
