@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
 using GalveTix.Database.API;
@@ -559,14 +558,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
 
         private static void CopyValues<T>(T source, T target, params string[] except)
         {
-            foreach (PropertyInfo property in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance))
-            {
-                if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0
-                    && property.DeclaringType == typeof(T) && !except.Contains(property.Name))
-                {
-                    property.SetValue(target, property.GetValue(source));
-                }
-            }
+            RowCopy.Into(source, target, p => p.DeclaringType == typeof(T) && !except.Contains(p.Name));
         }
 
         private SoftwareLicense GetLicense(int licenseID)

@@ -15,12 +15,20 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         public static T Of<T>(T row, Func<PropertyInfo, bool> include = null) where T : new()
         {
             var copy = new T();
+            Into(row, copy, include);
+            return copy;
+        }
+
+        /// <summary>
+        /// Copies the row's readable and writable properties onto the target, those that the filter takes where one is given.
+        /// </summary>
+        public static void Into<T>(T row, T target, Func<PropertyInfo, bool> include = null)
+        {
             foreach (PropertyInfo property in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance)
                 .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && (include == null || include(p))))
             {
-                property.SetValue(copy, property.GetValue(row));
+                property.SetValue(target, property.GetValue(row));
             }
-            return copy;
         }
     }
 }
