@@ -63,7 +63,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                     .Select(d => new ContractPurchaseListModel { PurchaseOrderDetailID = d.PurchaseOrderDetailID }).ToList();
             });
             XpoSession.RegisterTableFunction("dbo.Grid_ContractPaymentListModelbyAsset", (session, args) =>
-                AssetContracts(session, args[0] == null ? (int?)null : Convert.ToInt32(args[0]), Convert.ToString(args[2])));
+                ContractPaymentRows(session, StoredAssetContracts(session, args[0] == null ? (int?)null : Convert.ToInt32(args[0])), Convert.ToString(args[2])));
             XpoSession.RegisterProcedure("dbo.AssetContractPaymentScheduleUpdateByTreeGrid", (session, args) =>
             {
                 UpdateAssetContracts(session, Convert.ToInt32(args[0]), Convert.ToString(args[1]));
@@ -93,29 +93,6 @@ namespace GalveTix.Compliance.Database.Impl.API
         {
             return session.Query<AssetContractPaymentSchedule>().Where(l => assetID.HasValue && l.AssetID == assetID.Value)
                 .Select(l => Tuple.Create(l.ContractID, l.PaymentScheduleID)).ToList();
-        }
-
-        /// <summary>
-        /// dbo.Grid_ContractPaymentListModelbyAsset: the contracts linked to the asset, each followed by its payment
-        /// schedules linked to the asset, with the unsaved changes applied.
-        /// </summary>
-        private static List<ContractPaymentTreeListModel> AssetContracts(XpoSession session, int? assetID, string changesXml)
-        {
-            Dictionary<int, Contract> contracts = session.Query<Contract>().ToDictionary(c => c.ContractID);
-            return ApplyContractChanges(StoredAssetContracts(session, assetID), changesXml)
-                .Where(l => contracts.ContainsKey(l.Item1))
-                .OrderBy(l => l.Item1).ThenBy(l => l.Item2)
-                .Select(l => new ContractPaymentTreeListModel
-                {
-                    TreeKey = "C" + l.Item1 + (l.Item2.HasValue ? "P" + l.Item2 : String.Empty),
-                    TreeParentKey = l.Item2.HasValue ? "C" + l.Item1 : null,
-                    TreeLevel = l.Item2.HasValue ? 2 : 1,
-                    ContractID = l.Item1,
-                    PaymentScheduleID = l.Item2,
-                    ContractNo = contracts[l.Item1].ContractNo,
-                    ContractName = contracts[l.Item1].ContractName
-                })
-                .ToList();
         }
 
         /// <summary>

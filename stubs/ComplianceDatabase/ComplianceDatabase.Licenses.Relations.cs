@@ -26,7 +26,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             // The trees hold every node: the stand-in keeps no state of the grid's opened nodes, so whether the grid is a
             // tree and the keys of the nodes it has expanded narrow nothing.
             XpoSession.RegisterTableFunction("dbo.Grid_ContractPaymentListModelbyLicense", (session, args) =>
-                LicenseContracts(session, (int?)args[0], args[2].ToString()));
+                ContractPaymentRows(session, StoredLicenseContracts(session, (int?)args[0]), args[2].ToString()));
             XpoSession.RegisterTableFunction("dbo.GetAllLicenseContractExpiry", (session, args) => LicenseContractExpiry(session));
 
             XpoSession.RegisterTableFunction("dbo.Grid_LicenseGroupAssignments", (session, args) =>
@@ -172,13 +172,13 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// dbo.Grid_ContractPaymentListModelbyLicense: the contracts linked to the licence, each followed by its payment
-        /// schedules linked to the licence, with the unsaved changes applied.
+        /// dbo.Grid_ContractPaymentListModelbyLicense and dbo.Grid_ContractPaymentListModelbyAsset: the contracts of the
+        /// stored links of the licence or asset, each followed by its payment schedules linked to it, with the unsaved changes applied.
         /// </summary>
-        private static List<ContractPaymentTreeListModel> LicenseContracts(XpoSession session, int? licenseID, string changesXml)
+        private static List<ContractPaymentTreeListModel> ContractPaymentRows(XpoSession session, List<Tuple<int, int?>> links, string changesXml)
         {
             Dictionary<int, Contract> contracts = session.Query<Contract>().ToDictionary(c => c.ContractID);
-            return ApplyContractChanges(StoredLicenseContracts(session, licenseID), changesXml)
+            return ApplyContractChanges(links, changesXml)
                 .Where(l => contracts.ContainsKey(l.Item1))
                 .OrderBy(l => l.Item1).ThenBy(l => l.Item2)
                 .Select(l => new ContractPaymentTreeListModel
