@@ -95,17 +95,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 bool includeDenied = Convert.ToBoolean(args[0]);
                 int? operatorID = CurrentOperatorID(session);
                 var roles = new HashSet<int>(session.Query<MemberEx>().Where(m => m.TargetTypeID == OperatorTargetTypeID && m.TargetID == operatorID).Select(m => m.GroupID));
-                return session.Query<RoleRight>().Where(r => roles.Contains(r.GroupID) && (includeDenied || !r.IsDenied)).OrderBy(r => r.RoleRightID).ToList()
-                    .Select(r => (IDictionary<string, object>)new Dictionary<string, object>
-                    {
-                        { "RoleID", r.GroupID },
-                        { "RoleIDSpecified", true },
-                        { "ResourceName", r.ResourceName },
-                        { "Action", r.Action },
-                        { "IsDenied", r.IsDenied },
-                        { "ScopeGroupID", r.ScopeGroupID ?? 0 },
-                        { "ScopeGroupIDSpecified", r.ScopeGroupID.HasValue }
-                    }).ToList();
+                return RightRows(session, r => roles.Contains(r.GroupID) && (includeDenied || !r.IsDenied));
             });
             // dbo.CreateOrUpdateAPIServiceAccountByComplianceOperatorID: the operator's web service account, made where it
             // has none, takes the description (and the token where one is given), with who changed it, when.

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Data.ViewModels.CognosLicense;
@@ -57,17 +58,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterProcedure("dbo.RightsGetAllByGroup", (session, args) =>
             {
                 int groupID = Convert.ToInt32(args[0]);
-                return session.Query<RoleRight>().Where(r => r.GroupID == groupID).OrderBy(r => r.RoleRightID).ToList()
-                    .Select(r => (IDictionary<string, object>)new Dictionary<string, object>
-                    {
-                        { "RoleID", r.GroupID },
-                        { "RoleIDSpecified", true },
-                        { "ResourceName", r.ResourceName },
-                        { "Action", r.Action },
-                        { "IsDenied", r.IsDenied },
-                        { "ScopeGroupID", r.ScopeGroupID ?? 0 },
-                        { "ScopeGroupIDSpecified", r.ScopeGroupID.HasValue }
-                    }).ToList();
+                return RightRows(session, r => r.GroupID == groupID);
             });
             XpoSession.RegisterProcedure("dbo.RightsSaveAllByGroup", (session, args) =>
             {
@@ -95,6 +86,24 @@ namespace GalveTix.Compliance.Database.Impl.API
             return session.Query<GroupEx>().Where(g => g.GroupTypeID == (int)EGroupType.Role).ToList()
                 .Where(g => !IsTreeRoot(g))
                 .OrderBy(g => g.GroupCN, StringComparer.CurrentCultureIgnoreCase);
+        }
+
+        /// <summary>
+        /// The rights that the filter takes, as the dbo.Rights... procedures give them: in the order they were stored.
+        /// </summary>
+        private static List<IDictionary<string, object>> RightRows(XpoSession session, Expression<Func<RoleRight, bool>> which)
+        {
+            return session.Query<RoleRight>().Where(which).OrderBy(r => r.RoleRightID).ToList()
+                .Select(r => (IDictionary<string, object>)new Dictionary<string, object>
+                {
+                    { "RoleID", r.GroupID },
+                    { "RoleIDSpecified", true },
+                    { "ResourceName", r.ResourceName },
+                    { "Action", r.Action },
+                    { "IsDenied", r.IsDenied },
+                    { "ScopeGroupID", r.ScopeGroupID ?? 0 },
+                    { "ScopeGroupIDSpecified", r.ScopeGroupID.HasValue }
+                }).ToList();
         }
 
         /// <summary>
