@@ -16,17 +16,7 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private static void RegisterApplicationEdit()
         {
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "SoftwareTitle").Select(h => new ApplicationHistoryListModel
-            {
-                SoftwareTitleID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            XpoSession.RegisterView(session => HistoryRows<ApplicationHistoryListModel>(session, h => h.ObjectType == "SoftwareTitle", (row, h) => row.SoftwareTitleID = h.ObjectID));
             XpoSession.RegisterView(session =>
             {
                 Dictionary<int, SoftwareTitlePublisher> publishers = session.Query<SoftwareTitlePublisher>().ToDictionary(p => p.SoftwareTitlePublisherID);

@@ -27,28 +27,11 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterView(session => AssetRows<AssetAwaitingInventory>(session)
                 .Where(a => a.ManagedType && !session.Query<ComplianceComputer>().Any(c => c.AssetID == a.AssetID)));
             XpoSession.RegisterView(session => session.Query<Asset>().Select(a => new AssetSearchModel { AssetID = a.AssetID, ShortDescription = a.ShortDescription }));
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "Asset").Select(h => new AssetHistoryListModel
+            XpoSession.RegisterView(session => HistoryRows<AssetHistoryListModel>(session, h => h.ObjectType == "Asset", (row, h) => row.AssetID = h.ObjectID));
+            XpoSession.RegisterView(session => HistoryRows<AssetChangesListModel>(session, h => h.ComplianceComputerID.HasValue, (row, h) =>
             {
-                AssetID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ComplianceComputerID.HasValue).Select(h => new AssetChangesListModel
-            {
-                ComplianceComputerID = h.ComplianceComputerID,
-                NeedsApproval = h.NeedsApproval,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
+                row.ComplianceComputerID = h.ComplianceComputerID;
+                row.NeedsApproval = h.NeedsApproval;
             }));
             XpoSession.RegisterTableFunction("dbo.Grid_SubassetListModelbyAsset", (session, args) =>
             {

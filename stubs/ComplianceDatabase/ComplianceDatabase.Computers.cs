@@ -15,17 +15,7 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private static void RegisterComputers()
         {
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "ComplianceComputer").Select(h => new ComputerHistoryListModel
-            {
-                ComplianceComputerID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            XpoSession.RegisterView(session => HistoryRows<ComputerHistoryListModel>(session, h => h.ObjectType == "ComplianceComputer", (row, h) => row.ComplianceComputerID = h.ObjectID));
             XpoSession.RegisterView(session => session.Query<ComplianceComputer>().Select(c => new FNMPComplianceComputerLicense
             {
                 ComplianceComputerID = c.ComplianceComputerID,

@@ -21,17 +21,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterView(session => session.Query<ContractType>().Select(t => new ContractTypeInfo { ContractTypeID = t.ContractTypeID, ResourceName = t.ResourceName, DefaultValue = t.DefaultValue }));
             XpoSession.RegisterView(session => ContractRows(session));
             XpoSession.RegisterView(session => session.Query<Contract>().Select(c => new ContractSearchModel { ContractId = c.ContractID, ContractNo = c.ContractNo, ContractName = c.ContractName }));
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "Contract").Select(h => new ContractHistoryListModel
-            {
-                ContractID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            XpoSession.RegisterView(session => HistoryRows<ContractHistoryListModel>(session, h => h.ObjectType == "Contract", (row, h) => row.ContractID = h.ObjectID));
             XpoSession.RegisterView(session => session.Query<TermAndCondition>().Where(t => t.EndDate.HasValue).Select(t => new ExpiringTermsConditionsModel
             {
                 ContractID = t.ContractID,

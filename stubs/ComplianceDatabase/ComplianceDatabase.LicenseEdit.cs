@@ -26,17 +26,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 LicenseProducts(session, (int?)args[0], (ListChanges<int, SoftwareLicenseProductChangesModel>)args[2])
                     .Where(p => p.SoftwareTitleProductID == (int)args[1]).Take(1));
             XpoSession.RegisterTableFunction("dbo.ContractUseRightsGetByLicenseID", (session, args) => ContractUseRights(session, Convert.ToInt32(args[0])));
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "SoftwareLicense").Select(h => new LicenseHistoryListModel
-            {
-                SoftwareLicenseID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            XpoSession.RegisterView(session => HistoryRows<LicenseHistoryListModel>(session, h => h.ObjectType == "SoftwareLicense", (row, h) => row.SoftwareLicenseID = h.ObjectID));
             XpoSession.RegisterView(PartialRenewalPurchases);
             XpoSession.RegisterProcedure("dbo.UpdateLicenseWithInheritanceRulesBySoftwareLicenseID", (session, args) =>
             {

@@ -16,17 +16,7 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private static void RegisterOracleInstances()
         {
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "Instance").Select(h => new OracleInstanceHistoryListModel
-            {
-                InstanceID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            XpoSession.RegisterView(session => HistoryRows<OracleInstanceHistoryListModel>(session, h => h.ObjectType == "Instance", (row, h) => row.InstanceID = h.ObjectID));
             // dbo.Grid_OracleInstanceOptionsByInstance(softwareTitleID, instanceID, computerID, @Changes): the
             // options of the instance, with the unsaved changes of their use applied.
             XpoSession.RegisterTableFunction("dbo.Grid_OracleInstanceOptionsByInstance", (session, args) =>

@@ -185,17 +185,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                     rows.Add(new PaymentScheduleHistoryListModel { PaymentScheduleID = schedule.PaymentScheduleID, HistoryDate = schedule.UpdatedDate.Value, OperatorLogin = schedule.UpdatedUser, Action = "Updated" });
                 }
             }
-            rows.AddRange(session.Query<ComplianceHistory>().Where(h => h.ObjectType == "PaymentSchedule").ToList().Select(h => new PaymentScheduleHistoryListModel
-            {
-                PaymentScheduleID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            rows.AddRange(HistoryRows<PaymentScheduleHistoryListModel>(session, h => h.ObjectType == "PaymentSchedule", (row, h) => row.PaymentScheduleID = h.ObjectID));
             return rows.OrderBy(h => h.HistoryDate).ToList();
         }
 

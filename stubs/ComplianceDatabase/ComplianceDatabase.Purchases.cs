@@ -59,17 +59,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 Adjustment = p.AvailableQuantity
             }));
             XpoSession.RegisterView(session => session.Query<Asset>().Select(a => new AssetSearchModel { AssetID = a.AssetID, ShortDescription = a.ShortDescription }));
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "PurchaseOrderDetail").Select(h => new PurchaseHistoryListModel
-            {
-                PurchaseOrderDetailID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            XpoSession.RegisterView(session => HistoryRows<PurchaseHistoryListModel>(session, h => h.ObjectType == "PurchaseOrderDetail", (row, h) => row.PurchaseOrderDetailID = h.ObjectID));
 
             XpoSession.RegisterTableFunction("dbo.Grid_PurchaseLicenseModelByPurchase", (session, args) => PurchaseLicenses(session, (int?)args[0], args[1]));
             XpoSession.RegisterTableFunction("dbo.Grid_AssetListModelByPODetail", (session, args) =>

@@ -31,17 +31,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 FlatName = d.FlatName,
                 QualifiedName = d.QualifiedName
             }));
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "ComplianceUser").ToList().Select(h => new UserHistoryListModel
-            {
-                ComplianceUserID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            XpoSession.RegisterView(session => HistoryRows<UserHistoryListModel>(session, h => h.ObjectType == "ComplianceUser", (row, h) => row.ComplianceUserID = h.ObjectID));
             XpoSession.RegisterView(session => session.Query<ComplianceComputer>().Where(c => c.AssignedUserIDNullable.HasValue).ToList().Select(c => new UserComputersModel
             {
                 ComplianceComputerID = c.ComplianceComputerID,

@@ -18,17 +18,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterView(session => session.Query<Vendor>().Select(v => new PublisherListModel { VendorID = v.VendorID, Name = v.VendorName }));
             XpoSession.RegisterView(session => session.Query<Vendor>().Select(v => new SupplierListModel { VendorID = v.VendorID, Name = v.VendorName }));
             XpoSession.RegisterView(session => session.Query<Vendor>().Select(v => new ContractVendorListModel { VendorID = v.VendorID, Name = v.VendorName }));
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "Vendor").Select(h => new VendorHistoryListModel
-            {
-                VendorID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            XpoSession.RegisterView(session => HistoryRows<VendorHistoryListModel>(session, h => h.ObjectType == "Vendor", (row, h) => row.VendorID = h.ObjectID));
 
             XpoSession.RegisterTableFunction("dbo.Grid_PurchaseListModelByVendor", (session, args) =>
                 PurchaseRows(session, session.Query<PurchaseOrder>().Where(p => p.VendorID == (int?)args[0]), (int?)args[0]));

@@ -12,6 +12,7 @@ using System.Web;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using Newtonsoft.Json.Linq;
+using Welrotec.Web.Data.ViewModels;
 
 namespace GalveTix.Compliance.Database.Impl.API
 {
@@ -113,6 +114,29 @@ namespace GalveTix.Compliance.Database.Impl.API
                         { "CreationDate", a.CreationDate }
                     };
                 }).ToList();
+        }
+
+        /// <summary>
+        /// The changes of the history that the filter takes, as the history grids read them: each with what the grid
+        /// shows of every change, and what <paramref name="setRow"/> takes of it for the grid's own columns (the ID of its row).
+        /// </summary>
+        private static List<T> HistoryRows<T>(XpoSession session, Expression<Func<ComplianceHistory, bool>> which, Action<T, ComplianceHistory> setRow) where T : ComplianceHistoryI18N, new()
+        {
+            return session.Query<ComplianceHistory>().Where(which).ToList().Select(h =>
+            {
+                var row = new T
+                {
+                    ComplianceHistoryID = h.ComplianceHistoryID,
+                    HistoryDate = h.HistoryDate,
+                    OperatorLogin = h.OperatorLogin,
+                    Action = h.Action,
+                    PropertyName = h.PropertyName,
+                    OldValue = h.OldValue,
+                    NewValue = h.NewValue
+                };
+                setRow(row, h);
+                return row;
+            }).ToList();
         }
 
         private static void Seed(XpoSession session)
