@@ -286,11 +286,6 @@ namespace GalveTix.Compliance.Database.Impl.API
             }).OrderBy(h => h.Name).ToList();
         }
 
-        private static string ComputerName(XpoSession session, int computerID)
-        {
-            return session.Query<ComplianceComputer>().Where(c => c.ComplianceComputerID == computerID).Select(c => c.ComputerName).FirstOrDefault();
-        }
-
         /// <summary>
         /// The cluster's hosts (with the unsaved host changes) and the virtual machines on them with their processor
         /// affinity; in a tree, the virtual machines of the expanded hosts only.

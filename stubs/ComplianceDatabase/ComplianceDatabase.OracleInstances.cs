@@ -47,7 +47,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                     Id = i.InstanceID,
                     Name = i.InstanceName,
                     Application = TitleName(session, i.SoftwareTitleID),
-                    Computer = InstanceComputerName(session, i.ComplianceComputerID),
+                    Computer = ComputerName(session, i.ComplianceComputerID),
                     LastInventoryDate = i.InventoryDate
                 }).OrderBy(i => i.Name).ToList();
             });
@@ -150,12 +150,6 @@ namespace GalveTix.Compliance.Database.Impl.API
         {
             SoftwareTitle title = softwareTitleID == 0 ? null : session.GetObjectByKey<SoftwareTitle>(softwareTitleID);
             return title == null ? null : title.FullName;
-        }
-
-        private static string InstanceComputerName(XpoSession session, int complianceComputerID)
-        {
-            ComplianceComputer computer = session.GetObjectByKey<ComplianceComputer>(complianceComputerID);
-            return computer == null ? null : computer.ComputerName;
         }
     }
 }
