@@ -254,7 +254,7 @@ namespace Welrotec.Web.Logic.Tests
 
         private static string[] Granted(PrivilegeType privilege)
         {
-            return new ApplicationAccessRight().GetAccessRight(privilege).FeatureSets[privilege].Where(f => f.AccessLevel == AccessFeatureState.Grant).Select(f => f.Name).ToArray();
+            return AccessRightTestData.Granted(new ApplicationAccessRight().GetAccessRight(privilege), privilege);
         }
     }
 }

@@ -7,6 +7,7 @@ using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Welrotec.Web.Logic.Services.Assets;
 using Xunit;
+using static Welrotec.Web.Logic.Tests.AccessRightTestData;
 
 namespace Welrotec.Web.Logic.Tests
 {
@@ -231,11 +232,6 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("MERGE-PRN1-RENAMED", saved.Name);
                 Assert.Equal("Second floor", saved.Note);
             }
-        }
-
-        private static string[] Granted(AccessRight right, PrivilegeType privilege)
-        {
-            return right.FeatureSets[privilege].Where(f => f.AccessLevel == AccessFeatureState.Grant).Select(f => f.Name).ToArray();
         }
 
         private static System.Web.Mvc.ModelMetadata Metadata(int assetTypeID)

@@ -8,6 +8,7 @@ using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Xunit;
+using static Welrotec.Web.Logic.Tests.AccessRightTestData;
 
 namespace Welrotec.Web.Logic.Tests
 {
@@ -222,11 +223,6 @@ namespace Welrotec.Web.Logic.Tests
             license.Name = name;
             strategy.Save(license);
             return license.SoftwareLicenseID;
-        }
-
-        private static string[] Granted(AccessRight right, PrivilegeType privilege)
-        {
-            return right.FeatureSets[privilege].Where(f => f.AccessLevel == AccessFeatureState.Grant).Select(f => f.Name).ToArray();
         }
 
         private static ContractEditModel NewContract(string number, string name, DateTime? termEnd)

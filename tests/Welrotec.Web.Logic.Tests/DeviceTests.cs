@@ -6,6 +6,7 @@ using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services.Devices;
 using Xunit;
+using static Welrotec.Web.Logic.Tests.AccessRightTestData;
 
 namespace Welrotec.Web.Logic.Tests
 {
@@ -75,11 +76,6 @@ namespace Welrotec.Web.Logic.Tests
             Assert.Contains("CMInventory_execute", Granted(device, PrivilegeType.Private));
             Assert.Equal(new[] { "CMDiscDevices_list", "CMDiscDevices_read" }, Granted(discoveryDevice, PrivilegeType.ReadOnly));
             Assert.Equal(5, Granted(discoveryDevice, PrivilegeType.Private).Length);
-        }
-
-        private static string[] Granted(AccessRight right, PrivilegeType privilege)
-        {
-            return right.FeatureSets[privilege].Where(f => f.AccessLevel == AccessFeatureState.Grant).Select(f => f.Name).ToArray();
         }
     }
 }

@@ -268,7 +268,7 @@ namespace Welrotec.Web.Logic.Tests
 
         private static string[] Granted(PrivilegeType privilege)
         {
-            return new LicenseAccessRight().GetAccessRight(privilege).FeatureSets[privilege].Where(f => f.AccessLevel == AccessFeatureState.Grant).Select(f => f.Name).ToArray();
+            return AccessRightTestData.Granted(new LicenseAccessRight().GetAccessRight(privilege), privilege);
         }
     }
 }

@@ -89,7 +89,7 @@ namespace Welrotec.Web.Logic.Tests
 
         private static string[] Granted(PrivilegeType privilege)
         {
-            return new PurchaseAccessRight().GetAccessRight(privilege).FeatureSets[privilege].Where(f => f.AccessLevel == AccessFeatureState.Grant).Select(f => f.Name).ToArray();
+            return AccessRightTestData.Granted(new PurchaseAccessRight().GetAccessRight(privilege), privilege);
         }
 
         private static ModelMetadata Metadata(EntitlementTransactionBuilderModel model)

@@ -6,6 +6,7 @@ using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Xunit;
+using static Welrotec.Web.Logic.Tests.AccessRightTestData;
 
 namespace Welrotec.Web.Logic.Tests
 {
@@ -115,11 +116,6 @@ namespace Welrotec.Web.Logic.Tests
             Assert.Equal(new[] { "CMVendors_list", "CMVendors_read" }, Granted(vendorRight, PrivilegeType.ReadOnly));
             Assert.Equal(new[] { "CMVendors_list", "CMVendors_read", "CMVendors_modify", "CMVendors_create" }, Granted(vendorRight, PrivilegeType.WritePublic));
             Assert.Equal(5, Granted(vendorRight, PrivilegeType.Private).Length);
-        }
-
-        private static string[] Granted(AccessRight right, PrivilegeType privilege)
-        {
-            return right.FeatureSets[privilege].Where(f => f.AccessLevel == AccessFeatureState.Grant).Select(f => f.Name).ToArray();
         }
     }
 }
