@@ -10,6 +10,7 @@ using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Xunit;
+using static Welrotec.Web.Logic.Tests.PurchaseTestData;
 
 namespace Welrotec.Web.Logic.Tests
 {
@@ -225,15 +226,6 @@ namespace Welrotec.Web.Logic.Tests
             application.Edition = edition;
             application.Name = String.Join(" ", new[] { product, version, edition }.Where(n => n != null));
             return application;
-        }
-
-        private static int NewLicense(string name)
-        {
-            var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
-            LicenseEditModel license = strategy.LoadEmpty(1);
-            license.Name = name;
-            strategy.Save(license);
-            return license.SoftwareLicenseID;
         }
 
         private static ListChanges<int> Changes(params int[] added)

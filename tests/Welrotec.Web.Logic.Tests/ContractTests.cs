@@ -9,6 +9,7 @@ using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Xunit;
 using static Welrotec.Web.Logic.Tests.AccessRightTestData;
+using static Welrotec.Web.Logic.Tests.PurchaseTestData;
 
 namespace Welrotec.Web.Logic.Tests
 {
@@ -214,15 +215,6 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("Merged Support", saved.Description);
                 Assert.Equal("Renew in spring", saved.Comments);
             }
-        }
-
-        private static int NewLicense(string name)
-        {
-            var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
-            LicenseEditModel license = strategy.LoadEmpty(1);
-            license.Name = name;
-            strategy.Save(license);
-            return license.SoftwareLicenseID;
         }
 
         private static ContractEditModel NewContract(string number, string name, DateTime? termEnd)

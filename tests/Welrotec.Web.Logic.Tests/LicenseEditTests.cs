@@ -8,6 +8,7 @@ using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Xunit;
+using static Welrotec.Web.Logic.Tests.PurchaseTestData;
 
 namespace Welrotec.Web.Logic.Tests
 {
@@ -225,15 +226,6 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { 3, 1, 2 }, new[] { small, large, maintenance }.Select(d => held(id, d)));
                 Assert.Equal(new[] { 0, 7, 7 }, new[] { small, large, maintenance }.Select(d => held(renewal.TransferToLicenseId, d)));
             }
-        }
-
-        private static int NewLicense(string name)
-        {
-            var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
-            LicenseEditModel license = strategy.LoadEmpty(1);
-            license.Name = name;
-            strategy.Save(license);
-            return license.SoftwareLicenseID;
         }
 
         private static SoftwareTitle Title(XpoSession session, int productID, string name, string version, int weight)

@@ -8,7 +8,7 @@ using Welrotec.Web.Logic.Services;
 namespace Welrotec.Web.Logic.Tests
 {
     /// <summary>
-    /// Makes the licences and purchases of the purchase tests through the program's own jobs.
+    /// Makes the licences and purchases of the tests through the program's own jobs.
     /// </summary>
     internal static class PurchaseTestData
     {
