@@ -16,17 +16,7 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private static void RegisterApplicationEdit()
         {
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "SoftwareTitle").Select(h => new ApplicationHistoryListModel
-            {
-                SoftwareTitleID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            XpoSession.RegisterView(session => HistoryRows<ApplicationHistoryListModel>(session, h => h.ObjectType == "SoftwareTitle", (row, h) => row.SoftwareTitleID = h.ObjectID));
             XpoSession.RegisterView(session =>
             {
                 Dictionary<int, SoftwareTitlePublisher> publishers = session.Query<SoftwareTitlePublisher>().ToDictionary(p => p.SoftwareTitlePublisherID);
@@ -68,22 +58,11 @@ namespace GalveTix.Compliance.Database.Impl.API
             });
             XpoSession.RegisterProcedure("dbo.GetAlertsByApplicationIds", (session, args) =>
             {
-                var ids = new HashSet<int>(args.Select(a => Convert.ToInt32(a is OperandValue ? ((OperandValue)a).Value : a)));
-                Dictionary<int, AlertType> types = session.Query<AlertType>().ToDictionary(t => t.AlertTypeID);
-                return session.Query<Alert>().Where(a => a.SoftwareTitleIDNullable != null && ids.Contains(a.SoftwareTitleIDNullable.Value)).OrderBy(a => a.AlertID).ToList()
-                    .Select(a => (IDictionary<string, object>)new Dictionary<string, object>
-                    {
-                        { "AlertID", a.AlertID },
-                        { "AlertTypeID", a.AlertTypeID },
-                        { "AlertTypeName", types.ContainsKey(a.AlertTypeID) ? types[a.AlertTypeID].Name : null },
-                        { "AlertMessage", types.ContainsKey(a.AlertTypeID) && a.MessageArgument != null ? String.Format(types[a.AlertTypeID].Message, a.MessageArgument) : null },
-                        { "Ignored", a.Ignored },
-                        { "CreationDate", a.CreationDate }
-                    }).ToList();
+                return AlertsOfApplications(session, args.Select(a => Convert.ToInt32(a is OperandValue ? ((OperandValue)a).Value : a)));
             });
             XpoSession.RegisterProcedure("dbo.ProcessAlertsForSoftwareTitleEvidence", (session, args) =>
             {
-                var evidenceIDs = new HashSet<int>(Convert.ToString(args[0]).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => Convert.ToInt32(s.Trim())));
+                var evidenceIDs = new HashSet<int>(IDsOf(args[0]));
                 int[] titleIDs = session.Query<SoftwareTitleInstallerEvidence>().Where(l => evidenceIDs.Contains(l.InstallerEvidenceID)).Select(l => l.SoftwareTitleID).Distinct().ToArray();
                 ComplianceProcedures.ProcessAlertsForSoftwareTitles(session, titleIDs);
                 return null;

@@ -27,28 +27,11 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterView(session => AssetRows<AssetAwaitingInventory>(session)
                 .Where(a => a.ManagedType && !session.Query<ComplianceComputer>().Any(c => c.AssetID == a.AssetID)));
             XpoSession.RegisterView(session => session.Query<Asset>().Select(a => new AssetSearchModel { AssetID = a.AssetID, ShortDescription = a.ShortDescription }));
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "Asset").Select(h => new AssetHistoryListModel
+            XpoSession.RegisterView(session => HistoryRows<AssetHistoryListModel>(session, h => h.ObjectType == "Asset", (row, h) => row.AssetID = h.ObjectID));
+            XpoSession.RegisterView(session => HistoryRows<AssetChangesListModel>(session, h => h.ComplianceComputerID.HasValue, (row, h) =>
             {
-                AssetID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ComplianceComputerID.HasValue).Select(h => new AssetChangesListModel
-            {
-                ComplianceComputerID = h.ComplianceComputerID,
-                NeedsApproval = h.NeedsApproval,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
+                row.ComplianceComputerID = h.ComplianceComputerID;
+                row.NeedsApproval = h.NeedsApproval;
             }));
             XpoSession.RegisterTableFunction("dbo.Grid_SubassetListModelbyAsset", (session, args) =>
             {
@@ -63,7 +46,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                     .Select(d => new ContractPurchaseListModel { PurchaseOrderDetailID = d.PurchaseOrderDetailID }).ToList();
             });
             XpoSession.RegisterTableFunction("dbo.Grid_ContractPaymentListModelbyAsset", (session, args) =>
-                AssetContracts(session, args[0] == null ? (int?)null : Convert.ToInt32(args[0]), Convert.ToString(args[2])));
+                ContractPaymentRows(session, StoredAssetContracts(session, args[0] == null ? (int?)null : Convert.ToInt32(args[0])), Convert.ToString(args[2])));
             XpoSession.RegisterProcedure("dbo.AssetContractPaymentScheduleUpdateByTreeGrid", (session, args) =>
             {
                 UpdateAssetContracts(session, Convert.ToInt32(args[0]), Convert.ToString(args[1]));
@@ -96,29 +79,6 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// dbo.Grid_ContractPaymentListModelbyAsset: the contracts linked to the asset, each followed by its payment
-        /// schedules linked to the asset, with the unsaved changes applied.
-        /// </summary>
-        private static List<ContractPaymentTreeListModel> AssetContracts(XpoSession session, int? assetID, string changesXml)
-        {
-            Dictionary<int, Contract> contracts = session.Query<Contract>().ToDictionary(c => c.ContractID);
-            return ApplyContractChanges(StoredAssetContracts(session, assetID), changesXml)
-                .Where(l => contracts.ContainsKey(l.Item1))
-                .OrderBy(l => l.Item1).ThenBy(l => l.Item2)
-                .Select(l => new ContractPaymentTreeListModel
-                {
-                    TreeKey = "C" + l.Item1 + (l.Item2.HasValue ? "P" + l.Item2 : String.Empty),
-                    TreeParentKey = l.Item2.HasValue ? "C" + l.Item1 : null,
-                    TreeLevel = l.Item2.HasValue ? 2 : 1,
-                    ContractID = l.Item1,
-                    PaymentScheduleID = l.Item2,
-                    ContractNo = contracts[l.Item1].ContractNo,
-                    ContractName = contracts[l.Item1].ContractName
-                })
-                .ToList();
-        }
-
-        /// <summary>
         /// dbo.AssetContractPaymentScheduleUpdateByTreeGrid: stores the asset's links to contracts and payment schedules
         /// with the tree grid's changes applied.
         /// </summary>
@@ -141,7 +101,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private static List<AssetSerialNumListModel> DuplicateAssets(XpoSession session, string assetIDs)
         {
-            var ids = new HashSet<int>((assetIDs ?? String.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(id => Int32.Parse(id.Trim())));
+            var ids = new HashSet<int>(IDsOf(assetIDs));
             List<Asset> assets = session.Query<Asset>().Where(a => !String.IsNullOrEmpty(a.SerialNumber)).ToList();
             var serials = new HashSet<string>(assets.Where(a => ids.Contains(a.AssetID)).Select(a => a.SerialNumber), StringComparer.OrdinalIgnoreCase);
             return assets.Where(a => serials.Contains(a.SerialNumber))

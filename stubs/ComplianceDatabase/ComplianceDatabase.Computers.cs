@@ -15,17 +15,7 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private static void RegisterComputers()
         {
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "ComplianceComputer").Select(h => new ComputerHistoryListModel
-            {
-                ComplianceComputerID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            XpoSession.RegisterView(session => HistoryRows<ComputerHistoryListModel>(session, h => h.ObjectType == "ComplianceComputer", (row, h) => row.ComplianceComputerID = h.ObjectID));
             XpoSession.RegisterView(session => session.Query<ComplianceComputer>().Select(c => new FNMPComplianceComputerLicense
             {
                 ComplianceComputerID = c.ComplianceComputerID,
@@ -203,7 +193,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private static object ProcessComputerAlerts(XpoSession session, string computerIDs)
         {
-            var ids = (computerIDs ?? String.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Int32.Parse).ToList();
+            int[] ids = IDsOf(computerIDs);
             var gone = ids.Where(id => session.GetObjectByKey<ComplianceComputer>(id) == null).ToList();
             foreach (Alert alert in session.Query<Alert>().Where(a => a.ComplianceComputerIDNullable.HasValue && gone.Contains(a.ComplianceComputerIDNullable.Value)).ToList())
             {

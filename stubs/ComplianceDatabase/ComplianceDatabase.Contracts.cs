@@ -21,17 +21,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterView(session => session.Query<ContractType>().Select(t => new ContractTypeInfo { ContractTypeID = t.ContractTypeID, ResourceName = t.ResourceName, DefaultValue = t.DefaultValue }));
             XpoSession.RegisterView(session => ContractRows(session));
             XpoSession.RegisterView(session => session.Query<Contract>().Select(c => new ContractSearchModel { ContractId = c.ContractID, ContractNo = c.ContractNo, ContractName = c.ContractName }));
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "Contract").Select(h => new ContractHistoryListModel
-            {
-                ContractID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            XpoSession.RegisterView(session => HistoryRows<ContractHistoryListModel>(session, h => h.ObjectType == "Contract", (row, h) => row.ContractID = h.ObjectID));
             XpoSession.RegisterView(session => session.Query<TermAndCondition>().Where(t => t.EndDate.HasValue).Select(t => new ExpiringTermsConditionsModel
             {
                 ContractID = t.ContractID,
@@ -74,17 +64,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterProcedure("dbo.GetAlertsByContractIds", (session, args) =>
             {
                 var ids = new HashSet<int>(args.Select(a => Convert.ToInt32(a is OperandValue ? ((OperandValue)a).Value : a)));
-                Dictionary<int, AlertType> types = session.Query<AlertType>().ToDictionary(t => t.AlertTypeID);
-                return session.Query<Alert>().Where(a => a.ContractIDNullable != null && ids.Contains(a.ContractIDNullable.Value)).OrderBy(a => a.AlertID).ToList()
-                    .Select(a => (IDictionary<string, object>)new Dictionary<string, object>
-                    {
-                        { "AlertID", a.AlertID },
-                        { "AlertTypeID", a.AlertTypeID },
-                        { "AlertTypeName", types.ContainsKey(a.AlertTypeID) ? types[a.AlertTypeID].Name : null },
-                        { "AlertMessage", types.ContainsKey(a.AlertTypeID) && a.MessageArgument != null ? String.Format(types[a.AlertTypeID].Message, a.MessageArgument) : null },
-                        { "Ignored", a.Ignored },
-                        { "CreationDate", a.CreationDate }
-                    }).ToList();
+                return AlertRows(session, a => a.ContractIDNullable != null && ids.Contains(a.ContractIDNullable.Value));
             });
             XpoSession.RegisterProcedure("dbo.UpdateLicenseWithInheritanceRulesByContractID", (session, args) =>
             {
@@ -93,7 +73,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             });
             XpoSession.RegisterProcedure("dbo.SoftwareLicenseContract_SpecialUse_Unlinked", (session, args) =>
             {
-                foreach (int licenseID in Convert.ToString(args[0]).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => Convert.ToInt32(s.Trim())))
+                foreach (int licenseID in IDsOf(args[0]))
                 {
                     StopInheritingFromUnlinkedContracts(session, licenseID);
                 }

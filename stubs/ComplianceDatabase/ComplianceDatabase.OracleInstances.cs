@@ -16,17 +16,7 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private static void RegisterOracleInstances()
         {
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "Instance").Select(h => new OracleInstanceHistoryListModel
-            {
-                InstanceID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            XpoSession.RegisterView(session => HistoryRows<OracleInstanceHistoryListModel>(session, h => h.ObjectType == "Instance", (row, h) => row.InstanceID = h.ObjectID));
             // dbo.Grid_OracleInstanceOptionsByInstance(softwareTitleID, instanceID, computerID, @Changes): the
             // options of the instance, with the unsaved changes of their use applied.
             XpoSession.RegisterTableFunction("dbo.Grid_OracleInstanceOptionsByInstance", (session, args) =>
@@ -57,7 +47,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                     Id = i.InstanceID,
                     Name = i.InstanceName,
                     Application = TitleName(session, i.SoftwareTitleID),
-                    Computer = InstanceComputerName(session, i.ComplianceComputerID),
+                    Computer = ComputerName(session, i.ComplianceComputerID),
                     LastInventoryDate = i.InventoryDate
                 }).OrderBy(i => i.Name).ToList();
             });
@@ -160,12 +150,6 @@ namespace GalveTix.Compliance.Database.Impl.API
         {
             SoftwareTitle title = softwareTitleID == 0 ? null : session.GetObjectByKey<SoftwareTitle>(softwareTitleID);
             return title == null ? null : title.FullName;
-        }
-
-        private static string InstanceComputerName(XpoSession session, int complianceComputerID)
-        {
-            ComplianceComputer computer = session.GetObjectByKey<ComplianceComputer>(complianceComputerID);
-            return computer == null ? null : computer.ComputerName;
         }
     }
 }

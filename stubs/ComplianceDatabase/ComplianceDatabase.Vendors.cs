@@ -18,17 +18,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterView(session => session.Query<Vendor>().Select(v => new PublisherListModel { VendorID = v.VendorID, Name = v.VendorName }));
             XpoSession.RegisterView(session => session.Query<Vendor>().Select(v => new SupplierListModel { VendorID = v.VendorID, Name = v.VendorName }));
             XpoSession.RegisterView(session => session.Query<Vendor>().Select(v => new ContractVendorListModel { VendorID = v.VendorID, Name = v.VendorName }));
-            XpoSession.RegisterView(session => session.Query<ComplianceHistory>().Where(h => h.ObjectType == "Vendor").Select(h => new VendorHistoryListModel
-            {
-                VendorID = h.ObjectID,
-                ComplianceHistoryID = h.ComplianceHistoryID,
-                HistoryDate = h.HistoryDate,
-                OperatorLogin = h.OperatorLogin,
-                Action = h.Action,
-                PropertyName = h.PropertyName,
-                OldValue = h.OldValue,
-                NewValue = h.NewValue
-            }));
+            XpoSession.RegisterView(session => HistoryRows<VendorHistoryListModel>(session, h => h.ObjectType == "Vendor", (row, h) => row.VendorID = h.ObjectID));
 
             XpoSession.RegisterTableFunction("dbo.Grid_PurchaseListModelByVendor", (session, args) =>
                 PurchaseRows(session, session.Query<PurchaseOrder>().Where(p => p.VendorID == (int?)args[0]), (int?)args[0]));
@@ -66,7 +56,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             int vendorID = (int)args[0];
             foreach (var change in new[] { new { IDs = (string)args[1], VendorID = (int?)vendorID }, new { IDs = (string)args[2], VendorID = (int?)null } })
             {
-                var ids = new HashSet<int>((change.IDs ?? String.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Int32.Parse));
+                var ids = new HashSet<int>(IDsOf(change.IDs));
                 foreach (T row in session.Query<T>().Where(r => ids.Contains(key(r))).ToList())
                 {
                     setVendor(row, change.VendorID);

@@ -10,6 +10,7 @@ using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Xunit;
+using static Welrotec.Web.Logic.Tests.PurchaseTestData;
 
 namespace Welrotec.Web.Logic.Tests
 {
@@ -227,15 +228,6 @@ namespace Welrotec.Web.Logic.Tests
             return application;
         }
 
-        private static int NewLicense(string name)
-        {
-            var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
-            LicenseEditModel license = strategy.LoadEmpty(1);
-            license.Name = name;
-            strategy.Save(license);
-            return license.SoftwareLicenseID;
-        }
-
         private static ListChanges<int> Changes(params int[] added)
         {
             var changes = new ListChanges<int>();
@@ -254,7 +246,7 @@ namespace Welrotec.Web.Logic.Tests
 
         private static string[] Granted(PrivilegeType privilege)
         {
-            return new ApplicationAccessRight().GetAccessRight(privilege).FeatureSets[privilege].Where(f => f.AccessLevel == AccessFeatureState.Grant).Select(f => f.Name).ToArray();
+            return AccessRightTestData.Granted(new ApplicationAccessRight().GetAccessRight(privilege), privilege);
         }
     }
 }

@@ -8,6 +8,8 @@ using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Xunit;
+using static Welrotec.Web.Logic.Tests.AccessRightTestData;
+using static Welrotec.Web.Logic.Tests.PurchaseTestData;
 
 namespace Welrotec.Web.Logic.Tests
 {
@@ -213,20 +215,6 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("Merged Support", saved.Description);
                 Assert.Equal("Renew in spring", saved.Comments);
             }
-        }
-
-        private static int NewLicense(string name)
-        {
-            var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
-            LicenseEditModel license = strategy.LoadEmpty(1);
-            license.Name = name;
-            strategy.Save(license);
-            return license.SoftwareLicenseID;
-        }
-
-        private static string[] Granted(AccessRight right, PrivilegeType privilege)
-        {
-            return right.FeatureSets[privilege].Where(f => f.AccessLevel == AccessFeatureState.Grant).Select(f => f.Name).ToArray();
         }
 
         private static ContractEditModel NewContract(string number, string name, DateTime? termEnd)

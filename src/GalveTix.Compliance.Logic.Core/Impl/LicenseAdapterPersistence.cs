@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
 using GalveTix.Database.API;
@@ -373,7 +372,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             {
                 SoftwareLicensePropertyValue stored = m_Session.Query<SoftwareLicensePropertyValue>()
                     .FirstOrDefault(v => v.SoftwareLicenseID == licenseID && v.SoftwareLicenseTypePropertyID == value.SoftwareLicenseTypePropertyID);
-                if (IsDeleted(value))
+                if (value.ModifyState == DatabaseObject.ModifyStates.Deleted)
                 {
                     if (stored != null)
                     {
@@ -559,22 +558,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
 
         private static void CopyValues<T>(T source, T target, params string[] except)
         {
-            foreach (PropertyInfo property in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance))
-            {
-                if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0
-                    && property.DeclaringType == typeof(T) && !except.Contains(property.Name))
-                {
-                    property.SetValue(target, property.GetValue(source));
-                }
-            }
-        }
-
-        /// <summary>
-        /// Whether a save deletes the row.
-        /// </summary>
-        internal static bool IsDeleted(DatabaseObject row)
-        {
-            return row.ModifyState.ToString().StartsWith("Delete", StringComparison.Ordinal);
+            RowCopy.Into(source, target, p => p.DeclaringType == typeof(T) && !except.Contains(p.Name));
         }
 
         private SoftwareLicense GetLicense(int licenseID)
