@@ -1,8 +1,9 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
-// stubs/ComplianceDatabase): the T-SQL SELECT statements over the database's tables that a report and the
-// drop-down of a report column run (SELECT [DISTINCT] columns FROM [dbo].[Table] [AS alias], LEFT OUTER or
-// INNER JOINs ON conditions, WHERE with AND, OR, NOT, comparisons, LIKE, IN, IS NULL and BETWEEN),
-// computed over the stored rows with SQL's rules for NULL.
+// stubs/ComplianceDatabase): the T-SQL SELECT statements over the database's tables that a report, its
+// snapshot and the drop-down of a report column run (SELECT [DISTINCT] [TOP (n|@P)] columns | * FROM
+// dbo.Table or [dbo].[Table] [[AS] alias], LEFT OUTER or INNER JOINs ON conditions, WHERE with AND, OR, NOT,
+// comparisons, LIKE, IN, IS NULL and BETWEEN, ORDER BY columns [ASC|DESC]), computed over the stored rows
+// with SQL's rules for NULL; TOP with a negative limit reads all rows.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -20,10 +21,10 @@ namespace GalveTix.Compliance.Database.Impl.API
     public static partial class ComplianceDatabase
     {
         /// <summary>
-        /// The statements over the tables: a SELECT whose source is a bracketed table of the dbo schema, not a table
-        /// function; the pattern matches the whole statement.
+        /// The statements over the tables: a SELECT whose source is a table of the dbo schema, not a table function;
+        /// the pattern matches the whole statement.
         /// </summary>
-        private const string c_TableSelectPattern = @"^\s*SELECT\s.*?\sFROM\s+\[dbo\]\.\[\w+\](?!\s*\().*$";
+        private const string c_TableSelectPattern = @"^\s*SELECT\s.*?\sFROM\s+(?:dbo|\[dbo\])\.(?:\[\w+\]|\w+\b)(?!\s*\().*$";
 
         /// <summary>
         /// Runs a SELECT statement over the tables and gives its rows.
@@ -38,7 +39,12 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private class SqlSelect : TokenReader
         {
-            private static readonly Regex s_Token = new Regex(@"\s*(?:(?<str>N?'(?:[^']|'')*')|(?<id>\[[^\]]+\])|(?<num>\d+(?:\.\d+)?)|(?<par>@\w+)|(?<word>[A-Za-z_]\w*)|(?<sym><>|<=|>=|!=|[(),.=<>*]))", RegexOptions.Compiled);
+            private static readonly Regex s_Token = new Regex(@"\s*(?:(?<str>N?'(?:[^']|'')*')|(?<id>\[[^\]]+\])|(?<num>-?\d+(?:\.\d+)?)|(?<par>@\w+)|(?<word>[A-Za-z_]\w*)|(?<sym><>|<=|>=|!=|[(),.=<>*]))", RegexOptions.Compiled);
+
+            /// <summary>
+            /// The words that may follow a source, which therefore are not its alias.
+            /// </summary>
+            private static readonly string[] s_Keywords = { "WHERE", "ORDER", "LEFT", "INNER", "JOIN", "ON" };
 
             private readonly XpoSession m_Session;
             private readonly IDictionary<string, object> m_Parameters;
@@ -55,6 +61,13 @@ namespace GalveTix.Compliance.Database.Impl.API
             {
                 Expect("SELECT");
                 bool distinct = Accept("DISTINCT");
+                int top = -1;
+                if (Accept("TOP"))
+                {
+                    Expect("(");
+                    top = Convert.ToInt32(ReadAt(Position, null), CultureInfo.InvariantCulture);
+                    Expect(")");
+                }
                 int selectStart = Position;
                 SkipTo("FROM");
                 int selectEnd = Position;
@@ -109,6 +122,41 @@ namespace GalveTix.Compliance.Database.Impl.API
                     Position = where;
                     ReadCondition(null);
                 }
+                if (Accept("ORDER"))
+                {
+                    // Each key's position and whether it is descending; the keys read for each row, nulls first.
+                    Expect("BY");
+                    var order = new List<KeyValuePair<int, bool>>();
+                    do
+                    {
+                        int key = Position;
+                        ReadAt(key, null);
+                        bool descending = Accept("DESC");
+                        if (!descending)
+                        {
+                            Accept("ASC");
+                        }
+                        order.Add(new KeyValuePair<int, bool>(key, descending));
+                    }
+                    while (Accept(","));
+                    int orderEnd = Position;
+                    rows = rows.Select(row => new KeyValuePair<Dictionary<string, object>, object[]>(row, order.Select(o => ReadAt(o.Key, row)).ToArray()))
+                        .OrderBy(row => row.Value, Comparer<object[]>.Create((x, y) =>
+                        {
+                            for (int i = 0; i < order.Count; i++)
+                            {
+                                int comparison = x[i] == null || y[i] == null ? (x[i] == null ? 0 : 1) - (y[i] == null ? 0 : 1) : Compare(x[i], y[i]);
+                                if (comparison != 0)
+                                {
+                                    return order[i].Value ? -comparison : comparison;
+                                }
+                            }
+                            return 0;
+                        }))
+                        .Select(row => row.Key)
+                        .ToList();
+                    Position = orderEnd;
+                }
                 if (!AtEnd)
                 {
                     throw new NotSupportedException(Text);
@@ -118,31 +166,46 @@ namespace GalveTix.Compliance.Database.Impl.API
                 var table = new DataTable();
                 int end = Position;
                 Position = selectStart;
-                var items = new List<KeyValuePair<string, int>>();
+                var items = new List<Func<Dictionary<string, object>, object>>();
                 while (Position < selectEnd)
                 {
-                    int itemStart = Position;
-                    Type type;
-                    string name;
-                    ReadOperand(null, out type, out name);
-                    if (Accept("AS"))
+                    if (Accept("*"))
                     {
-                        name = Next().Value.Trim('[', ']');
+                        // Every column of the sources: the properties of their classes that a row keeps.
+                        foreach (KeyValuePair<string, Type> source in m_Sources)
+                        {
+                            foreach (PropertyInfo property in source.Value.GetProperties().Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0
+                                && p.DeclaringType != typeof(GalveTix.Database.API.DatabaseObject)))
+                            {
+                                table.Columns.Add(property.Name, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType);
+                                string alias = source.Key;
+                                items.Add(row => ColumnValue(row, alias, property));
+                            }
+                        }
                     }
-                    table.Columns.Add(name, type == null ? typeof(string) : Nullable.GetUnderlyingType(type) ?? type);
-                    items.Add(new KeyValuePair<string, int>(name, itemStart));
+                    else
+                    {
+                        int itemStart = Position;
+                        Type type;
+                        string name;
+                        ReadOperand(null, out type, out name);
+                        if (Accept("AS"))
+                        {
+                            name = Next().Value.Trim('[', ']');
+                        }
+                        table.Columns.Add(name, type == null ? typeof(string) : Nullable.GetUnderlyingType(type) ?? type);
+                        items.Add(row => ReadAt(itemStart, row));
+                    }
                     Accept(",");
                 }
                 var seen = new HashSet<string>();
                 foreach (Dictionary<string, object> row in rows)
                 {
-                    object[] values = items.Select(item =>
+                    if (table.Rows.Count == top)
                     {
-                        Position = item.Value;
-                        Type type;
-                        string name;
-                        return ReadOperand(row, out type, out name) ?? DBNull.Value;
-                    }).ToArray();
+                        break;
+                    }
+                    object[] values = items.Select(item => item(row) ?? DBNull.Value).ToArray();
                     if (!distinct || seen.Add(string.Join("\u0001", values.Select(v => Convert.ToString(v, CultureInfo.InvariantCulture)))))
                     {
                         table.Rows.Add(values);
@@ -164,12 +227,12 @@ namespace GalveTix.Compliance.Database.Impl.API
                 {
                     throw new NotSupportedException(Text);
                 }
-                Type entityType = typeof(IComplianceDatabaseLayer).Assembly.GetType("GalveTix.Compliance.Database.API." + tableName);
-                if (entityType == null)
+                Type entityType = typeof(IComplianceDatabaseLayer).Assembly.GetType("GalveTix.Compliance.Database.API." + tableName, false, true);
+                if (entityType == null || !typeof(GalveTix.Database.API.DatabaseObject).IsAssignableFrom(entityType))
                 {
                     throw new NotSupportedException("dbo." + tableName);
                 }
-                string alias = Accept("AS") ? Next().Value.Trim('[', ']') : tableName;
+                string alias = Accept("AS") || (!AtEnd && s_Keywords.All(keyword => !IsWord(keyword))) ? Next().Value.Trim('[', ']') : tableName;
                 m_Sources.Add(new KeyValuePair<string, Type>(alias, entityType));
                 return m_Session.Query(entityType).Cast<object>().ToList()
                     .Select(entity => new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { alias, entity } })
@@ -233,7 +296,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 if (Accept("LIKE"))
                 {
                     object pattern = ReadOperand(row, out type, out name);
-                    result = left == null || pattern == null ? (bool?)null : Like(Convert.ToString(left, CultureInfo.InvariantCulture), (string)pattern);
+                    result = left == null || pattern == null ? (bool?)null : Like(Convert.ToString(left, CultureInfo.InvariantCulture), Convert.ToString(pattern, CultureInfo.InvariantCulture));
                 }
                 else if (Accept("IN"))
                 {
@@ -303,8 +366,9 @@ namespace GalveTix.Compliance.Database.Impl.API
                         object value;
                         if (!m_Parameters.TryGetValue(token.Value, out value) && !m_Parameters.TryGetValue(token.Value.Substring(1), out value))
                         {
-                            throw new NotSupportedException(token.Value);
+                            throw new InvalidOperationException(string.Format("Must declare the scalar variable \"{0}\".", token.Value));
                         }
+                        value = value == DBNull.Value ? null : value;
                         type = value == null ? typeof(string) : value.GetType();
                         return value;
                     case "word":
@@ -322,23 +386,41 @@ namespace GalveTix.Compliance.Database.Impl.API
                             column = Next().Value.Trim('[', ']');
                         }
                         KeyValuePair<string, Type> source = alias == null ? m_Sources[0] : m_Sources.Single(s => string.Equals(s.Key, alias, StringComparison.OrdinalIgnoreCase));
-                        PropertyInfo property = source.Value.GetProperty(column);
+                        PropertyInfo property = source.Value.GetProperty(column, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                         if (property == null)
                         {
                             throw new NotSupportedException(source.Value.Name + "." + column);
                         }
                         type = property.PropertyType;
-                        name = column;
-                        if (row == null)
-                        {
-                            return null;
-                        }
-                        object entity;
-                        row.TryGetValue(source.Key, out entity);
-                        return entity == null ? null : property.GetValue(entity);
+                        name = property.Name;
+                        return ColumnValue(row, source.Key, property);
                     default:
                         throw new NotSupportedException(Text);
                 }
+            }
+
+            /// <summary>
+            /// Reads the operand at the position; gives its value where a row is given.
+            /// </summary>
+            private object ReadAt(int position, Dictionary<string, object> row)
+            {
+                Position = position;
+                Type type;
+                string name;
+                return ReadOperand(row, out type, out name);
+            }
+
+            /// <summary>
+            /// The value of a column of a source in the row: null where no row is given or the source has none (an outer join's).
+            /// </summary>
+            private static object ColumnValue(Dictionary<string, object> row, string alias, PropertyInfo property)
+            {
+                object entity = null;
+                if (row != null)
+                {
+                    row.TryGetValue(alias, out entity);
+                }
+                return entity == null ? null : property.GetValue(entity);
             }
 
             private static int Compare(object left, object right)
