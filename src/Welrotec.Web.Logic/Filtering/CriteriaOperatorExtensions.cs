@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using DevExpress.Data.Filtering;
 
 namespace Welrotec.Web.Logic.Filtering
@@ -22,8 +21,7 @@ namespace Welrotec.Web.Logic.Filtering
         /// </summary>
         public static CriteriaOperator AndIfNecessary(this IEnumerable<CriteriaOperator> criteria)
         {
-            List<CriteriaOperator> operands = criteria.Where(op => op.IsNotNullRef()).ToList();
-            return operands.Count == 0 ? null : operands.Count == 1 ? operands[0] : new GroupOperator(GroupOperatorType.And, operands.ToArray());
+            return CriteriaOperator.And(criteria);
         }
 
         /// <summary>
