@@ -199,13 +199,13 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Database
                     case FilterConditionOperation.lessThanOrEqual:
                         return field + " <= " + Literal(value, column.DataType);
                     case FilterConditionOperation.beginsWith:
-                        return field + " LIKE " + Text(EscapeLike(value) + "%");
+                        return field + " LIKE " + Text(QueryEscape.EscapeLikeString(value, false, true) + "%");
                     case FilterConditionOperation.endsWith:
-                        return field + " LIKE " + Text("%" + EscapeLike(value));
+                        return field + " LIKE " + Text("%" + QueryEscape.EscapeLikeString(value, false, true));
                     case FilterConditionOperation.contains:
-                        return field + " LIKE " + Text("%" + EscapeLike(value) + "%");
+                        return field + " LIKE " + Text(QueryEscape.EscapeLikeString(value, true, true));
                     case FilterConditionOperation.notContains:
-                        return "(" + field + " NOT LIKE " + Text("%" + EscapeLike(value) + "%") + " OR " + field + " IS NULL)";
+                        return "(" + field + " NOT LIKE " + Text(QueryEscape.EscapeLikeString(value, true, true)) + " OR " + field + " IS NULL)";
                     case FilterConditionOperation.endsWithNC:
                         return field + " LIKE " + Text(value);
                     case FilterConditionOperation.notEndsWithNC:
@@ -239,11 +239,6 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Database
             private static List<string> Values(string json)
             {
                 return JsonConvert.DeserializeObject<List<string>>(json) ?? new List<string>();
-            }
-
-            private static string EscapeLike(string value)
-            {
-                return value.Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
             }
 
             private static string Text(string value)
