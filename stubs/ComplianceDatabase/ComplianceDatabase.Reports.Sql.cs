@@ -35,6 +35,38 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
+        /// The pattern of a T-SQL LIKE, ignoring case: % any text, _ one character, [x] the character x or a set.
+        /// </summary>
+        internal static Regex LikePattern(string pattern)
+        {
+            var regex = new StringBuilder("^");
+            for (int i = 0; i < pattern.Length; i++)
+            {
+                char c = pattern[i];
+                if (c == '%')
+                {
+                    regex.Append(".*");
+                }
+                else if (c == '_')
+                {
+                    regex.Append('.');
+                }
+                else if (c == '[' && pattern.IndexOf(']', i + 1) > i + 1)
+                {
+                    int close = pattern.IndexOf(']', i + 2);
+                    string set = pattern.Substring(i + 1, close - i - 1);
+                    regex.Append(set.Length == 1 ? Regex.Escape(set) : "[" + set.Replace("\\", "\\\\") + "]");
+                    i = close;
+                }
+                else
+                {
+                    regex.Append(Regex.Escape(c.ToString()));
+                }
+            }
+            return new Regex(regex.Append('$').ToString(), RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        }
+
+        /// <summary>
         /// One SELECT statement: its tokens, parsed and run as they are read.
         /// </summary>
         private class SqlSelect : TokenReader
@@ -296,7 +328,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 if (Accept("LIKE"))
                 {
                     object pattern = ReadOperand(row, out type, out name);
-                    result = left == null || pattern == null ? (bool?)null : Like(Convert.ToString(left, CultureInfo.InvariantCulture), Convert.ToString(pattern, CultureInfo.InvariantCulture));
+                    result = left == null || pattern == null ? (bool?)null : LikePattern(Convert.ToString(pattern, CultureInfo.InvariantCulture)).IsMatch(Convert.ToString(left, CultureInfo.InvariantCulture));
                 }
                 else if (Accept("IN"))
                 {
@@ -444,38 +476,6 @@ namespace GalveTix.Compliance.Database.Impl.API
             private static decimal ToNumber(object value)
             {
                 return value is bool ? ((bool)value ? 1m : 0m) : value is Enum ? Convert.ToInt64(value) : Convert.ToDecimal(value, CultureInfo.InvariantCulture);
-            }
-
-            /// <summary>
-            /// Whether the text matches the LIKE pattern (% any text, _ one character, [x] the character x or a set), ignoring case.
-            /// </summary>
-            private static bool Like(string text, string pattern)
-            {
-                var regex = new StringBuilder("^");
-                for (int i = 0; i < pattern.Length; i++)
-                {
-                    char c = pattern[i];
-                    if (c == '%')
-                    {
-                        regex.Append(".*");
-                    }
-                    else if (c == '_')
-                    {
-                        regex.Append('.');
-                    }
-                    else if (c == '[' && pattern.IndexOf(']', i + 1) > i + 1)
-                    {
-                        int close = pattern.IndexOf(']', i + 2);
-                        string set = pattern.Substring(i + 1, close - i - 1);
-                        regex.Append(set.Length == 1 ? Regex.Escape(set) : "[" + set.Replace("\\", "\\\\") + "]");
-                        i = close;
-                    }
-                    else
-                    {
-                        regex.Append(Regex.Escape(c.ToString()));
-                    }
-                }
-                return Regex.IsMatch(text, regex.Append('$').ToString(), RegexOptions.IgnoreCase | RegexOptions.Singleline);
             }
         }
     }

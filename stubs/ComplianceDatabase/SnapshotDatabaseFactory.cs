@@ -141,7 +141,7 @@ namespace GalveTix.Compliance.Database.Impl
                 }
                 string pattern = (string)parameterValues[Array.IndexOf(parameterNames, match.Groups[1].Value)];
                 DateTime? before = match.Groups[2].Success ? DateTime.Now.AddSeconds(int.Parse(match.Groups[2].Value)) : (DateTime?)null;
-                Regex like = LikePattern(pattern);
+                Regex like = API.ComplianceDatabase.LikePattern(pattern);
                 List<string> names;
                 lock (s_Tables)
                 {
@@ -230,16 +230,6 @@ namespace GalveTix.Compliance.Database.Impl
                     throw new InvalidOperationException(string.Format("Invalid object name '{0}'.", name));
                 }
                 return table;
-            }
-
-            /// <summary>
-            /// The pattern of a T-SQL LIKE: % any text, _ any character, [..] a character of a set.
-            /// </summary>
-            private static Regex LikePattern(string like)
-            {
-                string pattern = Regex.Replace(like, @"\[[^\]]*\]|%|_|[^%_\[]+", m =>
-                    m.Value == "%" ? ".*" : m.Value == "_" ? "." : m.Value.StartsWith("[", StringComparison.Ordinal) ? m.Value : Regex.Escape(m.Value));
-                return new Regex("^" + pattern + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             }
         }
     }
