@@ -85,8 +85,8 @@ namespace Welrotec.Web.Logic.Tests
         {
             using (BeginReportsRequest("admin"))
             {
-                SaveVendor("Run Tests Fjord AS", "Bergen", "Norway");
-                SaveVendor("Run Tests Polder BV", "Delft", "Netherlands");
+                VendorTestData.SaveVendor("Run Tests Fjord AS", "Bergen", "Norway");
+                VendorTestData.SaveVendor("Run Tests Polder BV", "Delft", "Netherlands");
                 IReportsService reports = WebHost.Resolve<ILogic>().Reports;
                 ReportBuilderView report = VendorReport(reports, c_CustomReportsFolderID, "Run Tests Vendors", "StartsWith([VendorName], 'Run Tests')", "VendorName", "VendorCity");
                 reports.SaveReport(report);
@@ -109,9 +109,9 @@ namespace Welrotec.Web.Logic.Tests
         {
             using (BeginReportsRequest("admin"))
             {
-                SaveVendor("Filter Tests Alpha", "Oslo", "Norway");
-                SaveVendor("Filter Tests Beta", "Oslo", "Norway");
-                SaveVendor("Filter Tests Gamma", "Paris", "France");
+                VendorTestData.SaveVendor("Filter Tests Alpha", "Oslo", "Norway");
+                VendorTestData.SaveVendor("Filter Tests Beta", "Oslo", "Norway");
+                VendorTestData.SaveVendor("Filter Tests Gamma", "Paris", "France");
                 IReportsService reports = WebHost.Resolve<ILogic>().Reports;
                 ReportBuilderView report = VendorReport(reports, c_CustomReportsFolderID, "Filter Tests Norway",
                     "StartsWith([VendorName], 'Filter Tests') And [VendorCountry] = 'Norway'", "VendorName", "VendorCountry");
@@ -198,16 +198,6 @@ namespace Welrotec.Web.Logic.Tests
                 Columns = columns.Select((column, index) => new ReportBuilderReportFieldModel { Name = column, IsVisible = true, IsSearchable = true, Position = index }).ToList()
             });
             return report;
-        }
-
-        private static void SaveVendor(string name, string city, string country)
-        {
-            var vendors = WebHost.Resolve<ILogic>().Vendors;
-            VendorEditModel vendor = vendors.GetEmptyVendorForEdit();
-            vendor.Name = name;
-            vendor.City = city;
-            vendor.Country = country;
-            vendors.SaveVendor(vendor);
         }
 
         /// <summary>

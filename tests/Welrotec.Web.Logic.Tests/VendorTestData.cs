@@ -10,13 +10,15 @@ namespace Welrotec.Web.Logic.Tests
     internal static class VendorTestData
     {
         /// <summary>
-        /// A new vendor of the name, saved through the vendors service.
+        /// A new vendor of the name, and of the city and country where given, saved through the vendors service.
         /// </summary>
-        public static int SaveVendor(string name)
+        public static int SaveVendor(string name, string city = null, string country = null)
         {
             var vendors = WebHost.Resolve<ILogic>().Vendors;
             VendorEditModel vendor = vendors.GetEmptyVendorForEdit();
             vendor.Name = name;
+            vendor.City = city;
+            vendor.Country = country;
             vendors.SaveVendor(vendor);
             return vendor.VendorId;
         }
