@@ -3,16 +3,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 
 namespace DevExpress.Data.Filtering
 {
     public abstract class CriteriaOperator
     {
         /// <summary>
-        /// The condition that the text states: comparisons of a property with a value,
-        /// <c>Name = ?</c> or <c>Name &lt;&gt; ?</c>, joined by AND or by OR, each <c>?</c> taking the next of the
-        /// parameters. Other criteria language is not known here and throws, naming the text.
+        /// The condition that the text states, in the criteria language that <see cref="CriteriaParser"/> reads (as
+        /// ToString writes it), each <c>?</c> taking the next of the parameters; other criteria language throws,
+        /// naming the text.
         /// </summary>
         public static CriteriaOperator Parse(string criteria, params object[] parameters)
         {
