@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DevExpress.Data.Filtering;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Data.ViewModels;
@@ -58,7 +57,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             });
             XpoSession.RegisterProcedure("dbo.GetAlertsByApplicationIds", (session, args) =>
             {
-                return AlertsOfApplications(session, args.Select(a => Convert.ToInt32(a is OperandValue ? ((OperandValue)a).Value : a)));
+                return AlertsOfApplications(session, args.Select(a => Convert.ToInt32(ArgumentValue(a))));
             });
             XpoSession.RegisterProcedure("dbo.ProcessAlertsForSoftwareTitleEvidence", (session, args) =>
             {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
-using DevExpress.Data.Filtering;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Core.Models;
@@ -63,7 +62,7 @@ namespace GalveTix.Compliance.Database.Impl.API
 
             XpoSession.RegisterProcedure("dbo.GetAlertsByContractIds", (session, args) =>
             {
-                var ids = new HashSet<int>(args.Select(a => Convert.ToInt32(a is OperandValue ? ((OperandValue)a).Value : a)));
+                var ids = new HashSet<int>(args.Select(a => Convert.ToInt32(ArgumentValue(a))));
                 return AlertRows(session, a => a.ContractIDNullable != null && ids.Contains(a.ContractIDNullable.Value));
             });
             XpoSession.RegisterProcedure("dbo.UpdateLicenseWithInheritanceRulesByContractID", (session, args) =>

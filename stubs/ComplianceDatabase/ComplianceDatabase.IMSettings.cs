@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DevExpress.Data.Filtering;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Data.ViewModels;
@@ -20,7 +19,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             // argument is the version; oldest first, with their type's name and message.
             XpoSession.RegisterProcedure("dbo.GetAlertsByAgentVersions", (session, args) =>
             {
-                object value = args.Length > 0 && args[0] is OperandValue ? ((OperandValue)args[0]).Value : args.FirstOrDefault();
+                object value = ArgumentValue(args.FirstOrDefault());
                 string version = Convert.ToString(value);
                 return AlertRows(session, a => a.MessageArgument == version && a.ComplianceComputerIDNullable == null && a.DeviceIDNullable == null
                     && a.BeaconIDNullable == null && a.SoftwareLicenseIDNullable == null && a.ContractIDNullable == null

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using GalveTix.Database;
-using DevExpress.Data.Filtering;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Data.ViewModels;
@@ -183,7 +182,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private static int ManagementArgument(object argument)
         {
-            return Convert.ToInt32(argument is OperandValue ? ((OperandValue)argument).Value : argument);
+            return Convert.ToInt32(ArgumentValue(argument));
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using DevExpress.Data.Filtering;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Core.Models;
@@ -244,7 +243,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private static object UpgradeDowngradeTitles(XpoSession session, object[] args)
         {
-            Func<int, object> arg = i => args.Length > i && args[i] is OperandValue ? ((OperandValue)args[i]).Value : (args.Length > i ? args[i] : null);
+            Func<int, object> arg = i => ArgumentValue(args.ElementAtOrDefault(i));
             int titleID = Convert.ToInt32(arg(0));
             bool includeCurrent = Convert.ToBoolean(arg(10) ?? false);
             SoftwareTitle title = session.Query<SoftwareTitle>().FirstOrDefault(t => t.SoftwareTitleID == titleID);

@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Web;
+using DevExpress.Data.Filtering;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using Newtonsoft.Json.Linq;
@@ -81,6 +82,14 @@ namespace GalveTix.Compliance.Database.Impl.API
             }
             string login = context.User.Identity.Name;
             return session.Query<ComplianceOperator>().Where(o => o.OperatorLogin == login).Select(o => (int?)o.ComplianceOperatorID).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// A procedure's argument as its value: the value of an OperandValue, else the argument itself.
+        /// </summary>
+        private static object ArgumentValue(object argument)
+        {
+            return argument is OperandValue ? ((OperandValue)argument).Value : argument;
         }
 
         /// <summary>
