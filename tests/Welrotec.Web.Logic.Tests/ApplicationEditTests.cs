@@ -86,10 +86,13 @@ namespace Welrotec.Web.Logic.Tests
                 strategy.Save(application);
                 ApplicationEditModel other = NewApplication(strategy, "History Draw", "4.0", "Home");
                 strategy.Save(other);
+                ApplicationEditModel pro = NewApplication(strategy, "History Draw", "5.0", "Pro");
+                strategy.Save(pro);
 
                 ApplicationEditModel loaded = strategy.Load(application.SoftwareTitleID);
                 loaded.Notes = "Checked by audit";
                 loaded.Version = "6.0";
+                loaded.Edition = "Studio";
                 loaded.InstallerEvidence.Added.Add(8502);
                 loaded.InstallerEvidence.Removed.Add(8501);
                 List<ApplicationLicenseConsumptionListModel> order = loaded.LicenseOrder.ToList();
@@ -107,11 +110,13 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("6.0", saved.Version);
                 Assert.Equal(new[] { "History Draw licence 2", "History Draw licence 1" }, saved.LicenseOrder.Select(l => l.Name));
                 Assert.Equal(new[] { 8502 }, session.Query<SoftwareTitleInstallerEvidence>().Where(l => l.SoftwareTitleID == id).Select(l => l.InstallerEvidenceID).ToArray());
-                Assert.Equal("4.0", strategy.Load(other.SoftwareTitleID).Version);
+                Assert.Equal("Studio", saved.Edition);
+                Assert.Equal("4.0 Home", strategy.Load(other.SoftwareTitleID).Version + " " + strategy.Load(other.SoftwareTitleID).Edition);
+                Assert.Equal("5.0 Pro", strategy.Load(pro.SoftwareTitleID).Version + " " + strategy.Load(pro.SoftwareTitleID).Edition);
                 var history = WebHost.Resolve<ILogic>().Applications.GetApplicationHistory(id).ToList();
                 Assert.Equal("Created", history.First().Action);
                 Assert.Contains(history, h => h.Action == "Updated" && h.PropertyName == "Comments" && h.NewValue == "Checked by audit" && h.OperatorLogin == "admin");
-                Assert.Contains(history, h => h.Action == "Updated" && h.PropertyName == "FullName" && h.NewValue == "Edit Tests Corp History Draw 6.0 Home");
+                Assert.Contains(history, h => h.Action == "Updated" && h.PropertyName == "FullName" && h.NewValue == "Edit Tests Corp History Draw 6.0 Studio");
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
 using GalveTix.Database.API;
@@ -90,8 +91,8 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                     PublisherName = adapter.SoftwareTitlePublisher == null ? null : adapter.SoftwareTitlePublisher.PublisherName,
                     IsLocal = product.IsLocal
                 };
-            adapter.SoftwareTitleVersion = title.SoftwareTitleVersionIDNullable == null ? null : m_Session.GetObjectByKey<SoftwareTitleVersion>(title.SoftwareTitleVersionIDNullable.Value);
-            adapter.SoftwareTitleEdition = title.SoftwareTitleEditionIDNullable == null ? null : m_Session.GetObjectByKey<SoftwareTitleEdition>(title.SoftwareTitleEditionIDNullable.Value);
+            adapter.SoftwareTitleVersion = title.SoftwareTitleVersionIDNullable == null ? null : Copy(m_Session.GetObjectByKey<SoftwareTitleVersion>(title.SoftwareTitleVersionIDNullable.Value));
+            adapter.SoftwareTitleEdition = title.SoftwareTitleEditionIDNullable == null ? null : Copy(m_Session.GetObjectByKey<SoftwareTitleEdition>(title.SoftwareTitleEditionIDNullable.Value));
             int productID = title.SoftwareTitleProductID;
             adapter.SoftwareTitleVersionList = new SoftwareTitleVersionCollection(m_Session.Query<SoftwareTitleVersion>().Where(v => productID != 0 && v.SoftwareTitleProductID == productID).OrderBy(v => v.VersionWeight).ToList());
             adapter.SoftwareTitleEditionList = new SoftwareTitleEditionCollection(m_Session.Query<SoftwareTitleEdition>().Where(e => productID != 0 && e.SoftwareTitleProductID == productID).OrderBy(e => e.EditionWeight).ToList());
@@ -152,6 +153,16 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             adapter.SoftwareTitleMembership = new SoftwareTitleMembershipInfoCollection(hierarchy.Where(h => h.ChildSoftwareTitleID == id)
                 .Select(h => new SoftwareTitleMembershipInfo(h.ParentSoftwareTitleID) { IsMandatory = h.IsMandatory }));
             return adapter;
+        }
+
+        /// <summary>
+        /// A copy of a stored row, as the database hands out a row it reads: the edit strategy writes the version and
+        /// edition names it is given into the adapter's rows before they are looked up, which must not rename the
+        /// rows that the product's other applications share.
+        /// </summary>
+        private static T Copy<T>(T row) where T : class
+        {
+            return row == null ? null : (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(row, null);
         }
 
         private int Save(SoftwareTitlePropertyAdapter adapter, SoftwareTitle title)
