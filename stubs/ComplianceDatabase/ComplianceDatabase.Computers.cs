@@ -15,7 +15,12 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private static void RegisterComputers()
         {
-            XpoSession.RegisterView(session => HistoryRows<ComputerHistoryListModel>(session, h => h.ObjectType == "ComplianceComputer", (row, h) => row.ComplianceComputerID = h.ObjectID));
+            // A row of the computer's own history names no application or licence: the view gives 0 there, not NULL.
+            XpoSession.RegisterView(session => HistoryRows<ComputerHistoryListModel>(session, h => h.ObjectType == "ComplianceComputer", (row, h) =>
+            {
+                row.ComplianceComputerID = h.ObjectID;
+                row.SoftwareTitleID = row.SoftwareLicenseID = 0;
+            }));
             XpoSession.RegisterView(session => session.Query<ComplianceComputer>().Select(c => new FNMPComplianceComputerLicense
             {
                 ComplianceComputerID = c.ComplianceComputerID,

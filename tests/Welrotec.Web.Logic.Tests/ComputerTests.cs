@@ -31,8 +31,8 @@ namespace Welrotec.Web.Logic.Tests
 
                 var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
                 Assert.Equal("Windows Server 2019", strategy.Load(first.ComplianceComputerID).OperatingSystem);
-                Assert.Equal(new[] { "Created", "Updated" }, session.Query<ComplianceHistory>()
-                    .Where(h => h.ObjectType == "ComplianceComputer" && h.ObjectID == first.ComplianceComputerID).Select(h => h.Action));
+                Assert.Equal(new[] { "Created ", "Updated OperatingSystem" }, WebHost.Resolve<ILogic>().Computers.GetComputerHistory(first.ComplianceComputerID)
+                    .Select(h => h.Action + " " + h.PropertyName));
 
                 strategy.Delete(second.ComplianceComputerID);
                 Assert.Null(session.GetObjectByKey<ComplianceComputer>(second.ComplianceComputerID));
