@@ -162,12 +162,13 @@ namespace GalveTix.Compliance.Database.Impl.API
 
         /// <summary>
         /// What discovered the devices (all, or the one): for each task type, the beacon and rule of the first
-        /// successful task on the device, and when it ran.
+        /// successful task on the device, and when it ran. The rules are read from their table, not from what the
+        /// device strategy narrows the session's rules to.
         /// </summary>
         private static IEnumerable<DeviceDiscoveredByDetails> DiscoveredBy(XpoSession session, int? deviceID)
         {
             Dictionary<Guid, string> beacons = session.Query<Beacon>().ToList().GroupBy(b => b.BeaconUID).ToDictionary(g => g.Key, g => g.First().BeaconName);
-            Dictionary<int, string> rules = session.Query<BeaconRule>().ToDictionary(r => r.BeaconRuleID, r => r.RuleName);
+            Dictionary<int, string> rules = Tables<BeaconRule>().ToDictionary(r => r.BeaconRuleID, r => r.RuleName);
             return session.Query<DiscoveredDeviceTaskStatus>().ToList()
                 .Where(t => t.Success && (deviceID == null || t.DeviceID == deviceID))
                 .GroupBy(t => new { t.DeviceID, t.TaskTypeID })

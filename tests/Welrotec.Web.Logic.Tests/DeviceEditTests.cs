@@ -52,6 +52,9 @@ namespace Welrotec.Web.Logic.Tests
                 DeviceDiscoveredByDetails discoveredBy = devices.GetDiscoveredByDetails(inSite.DeviceID).Single();
                 Assert.Equal(new[] { "Device Tests Beacon", "Device Tests Rule" }, new[] { discoveredBy.BeaconName, discoveredBy.RuleName });
                 Assert.Empty(devices.GetDiscoveredByDetails(unidentified.DeviceID));
+                devices.GetDeviceForEdit(inSite.DeviceID);
+                Assert.Equal("Device Tests Rule", devices.GetDiscoveredByDetails(inSite.DeviceID).Single().RuleName);
+                Assert.Equal("Device Tests Rule", WebHost.Resolve<DevicePersistenceStrategy>().GetDiscoveredByDetails(inSite.DeviceID).Single().RuleName);
             }
         }
 
