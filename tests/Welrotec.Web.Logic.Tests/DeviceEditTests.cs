@@ -74,6 +74,7 @@ namespace Welrotec.Web.Logic.Tests
                 var strategy = WebHost.Resolve<DevicePersistenceStrategy>();
 
                 DevicePropertiesModel device = strategy.LoadEmpty();
+                Assert.Equal("VMware vCenter / ESX", device.AdvancedVirtualization.VirtualizationProduct.Value);
                 device.DeviceName = "EDIT-DEV1";
                 device.DomainName = "tests";
                 strategy.Save(device);
