@@ -3,6 +3,7 @@ using GalveTix.Compliance.Database.API;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Logic.Example;
+using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
 using Welrotec.Web.Logic.Services.Licenses;
 using Xunit;
@@ -35,6 +36,15 @@ namespace Welrotec.Web.Logic.Tests
 
                 Assert.DoesNotContain(licenses.GetAllLicenseUpdates(false, false), u => u.SoftwareLicenseID == first || u.SoftwareLicenseID == second);
                 Assert.Equal(new[] { second, second }, licenses.GetAllLicenseUpdates(true, false).Where(u => u.SoftwareLicenseID == first || u.SoftwareLicenseID == second).Select(u => u.SoftwareLicenseID));
+
+                // the accepted values are the licence's, in its form and history, listed as accepted and not proposed again
+                LicenseEditModel form = WebHost.Resolve<LicenseEditPersistenceStrategy>().Load(first);
+                Assert.Equal(4, form.UseRights.MaximumVirtualProcessorPerLicense);
+                Assert.Equal(1, library.Session.GetObjectByKey<SoftwareLicense>(first).LicenseTypeID);
+                Assert.Contains(licenses.GetHistory(first), h => h.PropertyName == "NumberOfProcessorsPerOSE" && h.NewValue == "4");
+                Assert.Equal(2, licenses.GetAllLicenseUpdates(false, true).Count(u => u.SoftwareLicenseID == first));
+                licenses.RecalculateUpdates(updates.Where(u => u.SoftwareLicenseID == first).Select(u => u.ID).ToArray());
+                Assert.DoesNotContain(licenses.GetAllLicenseUpdates(false, false), u => u.SoftwareLicenseID == first);
             }
         }
 

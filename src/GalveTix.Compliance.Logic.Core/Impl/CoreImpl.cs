@@ -4,6 +4,7 @@ using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Database.API.Properties;
 using GalveTix.Compliance.Logic.Core.API;
+using GalveTix.Compliance.Logic.Core.Impl.Licensing;
 using GalveTix.Database.API;
 using GalveTix.Database.Xpo;
 
@@ -55,50 +56,12 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         public void SoftwareLicenseUpdateProposalAcceptByManyIDs(int[] useRightProposalIDs, int[] titleProposalIDs, int[] typeChangeProposalIDs)
         {
             XpoSession session = DatabaseLayer.Session;
-            var useRightIDs = new HashSet<int>(useRightProposalIDs ?? new int[0]);
-            var titleIDs = new HashSet<int>(titleProposalIDs ?? new int[0]);
-            var typeChangeIDs = new HashSet<int>(typeChangeProposalIDs ?? new int[0]);
             // The changes are one transaction, the caller's where it has begun one.
             bool ownTransaction = !session.InTransaction;
             using (ownTransaction ? session.DoTransaction() : null)
             {
-                // An accepted application proposal makes the licence cover the application by name.
-                foreach (SoftwareTitleLicenseProposal proposal in session.Query<SoftwareTitleLicenseProposal>().Where(p => titleIDs.Contains(p.SoftwareTitleLicenseProposalID)).ToList())
-                {
-                    SoftwareTitleLicense link = session.Query<SoftwareTitleLicense>()
-                        .FirstOrDefault(l => l.SoftwareLicenseID == proposal.SoftwareLicenseID && l.SoftwareTitleID == proposal.SoftwareTitleID);
-                    if (link == null)
-                    {
-                        link = new SoftwareTitleLicense
-                        {
-                            SoftwareTitleLicenseID = session.Query<SoftwareTitleLicense>().Select(l => l.SoftwareTitleLicenseID).DefaultIfEmpty(0).Max() + 1,
-                            SoftwareLicenseID = proposal.SoftwareLicenseID,
-                            SoftwareTitleID = proposal.SoftwareTitleID
-                        };
-                    }
-                    link.AddedByUpDownGradeRights = false;
-                    session.Save(link);
-                    session.Delete(proposal);
-                }
-
-                // An accepted use-right proposal marks the licence's use rights as updated from the library.
-                foreach (SoftwareLicenseUseRightProposal proposal in session.Query<SoftwareLicenseUseRightProposal>().Where(p => useRightIDs.Contains(p.SoftwareLicenseUseRightProposalID)).ToList())
-                {
-                    SoftwareLicense license = session.Query<SoftwareLicense>().FirstOrDefault(l => l.SoftwareLicenseID == proposal.SoftwareLicenseID);
-                    if (license != null)
-                    {
-                        license.UseRightsAutoUpdated = true;
-                        license.UpdatedDate = DateTime.UtcNow;
-                        session.Save(license);
-                    }
-                    session.Delete(proposal);
-                }
-
-                // A rejected licence type change is dropped.
-                foreach (SoftwareLicenseTypeChangeProposal proposal in session.Query<SoftwareLicenseTypeChangeProposal>().Where(p => typeChangeIDs.Contains(p.SoftwareLicenseTypeChangeProposalID)).ToList())
-                {
-                    session.Delete(proposal);
-                }
+                // The accepted proposals are written into their licences.
+                new LicenseUpdateEngine(DatabaseLayer).Accept(useRightProposalIDs ?? new int[0], titleProposalIDs ?? new int[0], typeChangeProposalIDs ?? new int[0]);
                 if (ownTransaction)
                 {
                     session.ExplicitCommitTransaction();

@@ -123,7 +123,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Licensing
         }
 
         /// <summary>
-        /// Writes the proposals into their licences and drops them.
+        /// Writes the proposals into their licences, with their history; the proposals stay, listed as accepted.
         /// </summary>
         public void Accept(int[] useRightProposalIDs, int[] titleProposalIDs, int[] typeChangeProposalIDs)
         {
@@ -142,7 +142,6 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Licensing
                     m_Session.Save(license);
                 }
                 m_History.Write(proposal.SoftwareLicenseID, "Updated", property.Name, oldValue, proposal.ProposedValue);
-                m_Session.Delete(proposal);
             }
 
             foreach (SoftwareTitleLicenseProposal proposal in m_Session.Query<SoftwareTitleLicenseProposal>().Where(p => titleProposalIDs.Contains(p.SoftwareTitleLicenseProposalID)).ToList())
@@ -152,7 +151,6 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Licensing
                     m_Session.Save(new SoftwareTitleLicense { SoftwareLicenseID = proposal.SoftwareLicenseID, SoftwareTitleID = proposal.SoftwareTitleID });
                     m_History.Write(proposal.SoftwareLicenseID, "Updated", "SoftwareTitle", null, proposal.SoftwareTitleID);
                 }
-                m_Session.Delete(proposal);
             }
 
             foreach (SoftwareLicenseTypeChangeProposal proposal in m_Session.Query<SoftwareLicenseTypeChangeProposal>().Where(p => typeChangeProposalIDs.Contains(p.SoftwareLicenseTypeChangeProposalID)).ToList())
@@ -164,7 +162,6 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Licensing
                     license.LicenseTypeID = proposal.ProposedSoftwareLicenseTypeID;
                     m_Session.Save(license);
                 }
-                m_Session.Delete(proposal);
             }
         }
 
