@@ -38,8 +38,7 @@ namespace GalveTix.Compliance.Database.Impl.API
 
             XpoSession.RegisterTableFunction("dbo.List_LicensesInBreach", (session, args) =>
                 LicenseRows(session, LicenseCompliance(session).Where(c => c.InBreach)));
-            XpoSession.RegisterTableFunction("dbo.GetAllLicenseExpiry", (session, args) =>
-                LicenseRows(session, LicenseCompliance(session).Where(c => c.License.ExpiryDate >= DateTime.Today).OrderBy(c => c.License.ExpiryDate)));
+            XpoSession.RegisterTableFunction("dbo.GetAllLicenseExpiry", (session, args) => LicenseExpiry(session));
             XpoSession.RegisterTableFunction("dbo.Grid_LicenseAndMaintenanceExpiry", (session, args) =>
                 LicenseAndMaintenanceExpiry(session, Convert.ToInt32(args[0])));
 
@@ -157,6 +156,30 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
+        /// dbo.GetAllLicenseExpiry: the licences that have an expiry date or maintenance bought for them (maintenance
+        /// purchases given to them) with one, expired ones too, by their expiry date or else their latest maintenance expiry.
+        /// </summary>
+        private static IEnumerable<LicenseListModel> LicenseExpiry(XpoSession session)
+        {
+            Dictionary<int, DateTime> maintenance = MaintenanceExpiries(session)
+                .GroupBy(m => m.Item2)
+                .ToDictionary(g => g.Key, g => g.Max(m => m.Item1.ExpiryDateNullable.Value));
+            Func<SoftwareLicense, DateTime?> expiry = l => l.ExpiryDate ?? (maintenance.ContainsKey(l.SoftwareLicenseID) ? maintenance[l.SoftwareLicenseID] : (DateTime?)null);
+            return LicenseRows(session, LicenseCompliance(session).Where(c => expiry(c.License).HasValue).OrderBy(c => expiry(c.License)));
+        }
+
+        /// <summary>
+        /// The maintenance purchase lines that have an expiry date, each with a licence that takes entitlements from it.
+        /// </summary>
+        private static List<Tuple<PurchaseOrderDetail, int>> MaintenanceExpiries(XpoSession session)
+        {
+            return session.Query<PurchaseOrderDetail>().ToList()
+                .Where(d => d.MaintenanceOrServiceAgreement && d.ExpiryDateNullable.HasValue)
+                .Join(session.Query<EntitlementTransaction>().ToList(), d => d.PurchaseOrderDetailID, t => t.PurchaseOrderDetailID, (d, t) => Tuple.Create(d, t.SoftwareLicenseID))
+                .ToList();
+        }
+
+        /// <summary>
         /// dbo.Grid_LicenseAndMaintenanceExpiry: the licences that expire from today to the threshold's number of days
         /// ahead, and the maintenance bought for licences (maintenance purchases given to them) that expires then, soonest first.
         /// </summary>
@@ -165,16 +188,15 @@ namespace GalveTix.Compliance.Database.Impl.API
             DateTime from = DateTime.Today;
             DateTime to = from.AddDays(thresholdDays + 1);
             var licenses = session.Query<SoftwareLicense>().ToList();
-            var maintenance = session.Query<PurchaseOrderDetail>().ToList()
-                .Where(d => d.MaintenanceOrServiceAgreement && d.ExpiryDateNullable >= from && d.ExpiryDateNullable < to)
-                .Join(session.Query<EntitlementTransaction>().ToList(), d => d.PurchaseOrderDetailID, t => t.PurchaseOrderDetailID, (d, t) => new { Detail = d, t.SoftwareLicenseID })
-                .Join(licenses, m => m.SoftwareLicenseID, l => l.SoftwareLicenseID, (m, l) => new LicenseExpiryListModel
+            var maintenance = MaintenanceExpiries(session)
+                .Where(m => m.Item1.ExpiryDateNullable >= from && m.Item1.ExpiryDateNullable < to)
+                .Join(licenses, m => m.Item2, l => l.SoftwareLicenseID, (m, l) => new LicenseExpiryListModel
                 {
                     SoftwareLicenseID = l.SoftwareLicenseID,
                     Name = l.Name,
                     IsMaintenance = true,
-                    Description = m.Detail.ItemDescription,
-                    ExpiryDate = m.Detail.ExpiryDateNullable.Value
+                    Description = m.Item1.ItemDescription,
+                    ExpiryDate = m.Item1.ExpiryDateNullable.Value
                 });
             return licenses.Where(l => l.ExpiryDate >= from && l.ExpiryDate < to)
                 .Select(l => new LicenseExpiryListModel { SoftwareLicenseID = l.SoftwareLicenseID, Name = l.Name, ExpiryDate = l.ExpiryDate.Value })

@@ -195,13 +195,13 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// dbo.GetAllLicenseContractExpiry: the licences linked to contracts that end from today on, by the soonest end.
+        /// dbo.GetAllLicenseContractExpiry: the licences linked to contracts that have an end date, ended ones too, by the soonest end.
         /// </summary>
         private static IEnumerable<LicenseListModel> LicenseContractExpiry(XpoSession session)
         {
             Dictionary<int, DateTime?> ends = session.Query<Contract>().ToDictionary(c => c.ContractID, c => c.EndDate);
             Dictionary<int, DateTime> soonest = session.Query<SoftwareLicenseContract>().ToList()
-                .Where(l => ends.ContainsKey(l.ContractID) && ends[l.ContractID] >= DateTime.Today)
+                .Where(l => ends.ContainsKey(l.ContractID) && ends[l.ContractID].HasValue)
                 .GroupBy(l => l.SoftwareLicenseID)
                 .ToDictionary(g => g.Key, g => g.Min(l => ends[l.ContractID].Value));
             return LicenseRows(session, LicenseCompliance(session).Where(c => soonest.ContainsKey(c.License.SoftwareLicenseID)).OrderBy(c => soonest[c.License.SoftwareLicenseID]));

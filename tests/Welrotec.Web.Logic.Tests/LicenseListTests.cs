@@ -125,11 +125,17 @@ namespace Welrotec.Web.Logic.Tests
                 var maintenance = new PurchaseOrderDetail { ItemDescription = "Expiry support", MaintenanceOrServiceAgreement = true, ExpiryDateNullable = DateTime.Today.AddDays(25) };
                 session.Save(maintenance);
                 session.Save(new EntitlementTransaction { SoftwareLicenseID = later, PurchaseOrderDetailID = maintenance.PurchaseOrderDetailID, Quantity = 1 });
+                int expired = NewLicense("Expiry Past", 1, m => m.ExpiryDate = DateTime.Today.AddDays(-3));
+                int supported = NewLicense("Expiry Support Only", 1);
+                var support = new PurchaseOrderDetail { ItemDescription = "Support only", MaintenanceOrServiceAgreement = true, ExpiryDateNullable = DateTime.Today.AddDays(10) };
+                session.Save(support);
+                session.Save(new EntitlementTransaction { SoftwareLicenseID = supported, PurchaseOrderDetailID = support.PurchaseOrderDetailID, Quantity = 1 });
                 var licenses = WebHost.Resolve<ILogic>().Licenses;
 
                 Assert.Equal(new[] { "Expiry Soon:False", "Expiry Later:True" },
                     licenses.GetLicensesAndMaintenanceExpiry(30).Where(e => e.SoftwareLicenseID == soon || e.SoftwareLicenseID == later).Select(e => e.Name + ":" + e.IsMaintenance));
-                Assert.Equal(new[] { soon, later }, licenses.GetAllLicenseExpiry().Select(l => l.SoftwareLicenseID).Where(id => id == soon || id == later));
+                int[] ids = { expired, supported, soon, later };
+                Assert.Equal(ids, licenses.GetAllLicenseExpiry().Select(l => l.SoftwareLicenseID).Where(ids.Contains));
             }
         }
 

@@ -51,7 +51,7 @@ namespace Welrotec.Web.Logic.Tests
                     return license.SoftwareLicenseID;
                 }).ToArray();
 
-                Assert.Equal(new[] { ids[1], ids[0] }, licenses.GetAllContractsExpiry().Select(l => l.SoftwareLicenseID).Where(ids.Contains));
+                Assert.Equal(new[] { ids[2], ids[1], ids[0] }, licenses.GetAllContractsExpiry().Select(l => l.SoftwareLicenseID).Where(ids.Contains));
             }
         }
 
