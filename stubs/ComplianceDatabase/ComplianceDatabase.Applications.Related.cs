@@ -80,6 +80,11 @@ namespace GalveTix.Compliance.Database.Impl.API
                     };
                 }).Where(u => u.Unlicensed > 0).ToList();
             });
+            // The licences linked to the applications with unlicensed installs, and to those with unlicensed access.
+            XpoSession.RegisterView(session => LinkedLicenses(session, session.Query<UnlicensedInstallsList>().Select(u => u.SoftwareTitleID),
+                (titleID, license) => new UnlicensedInstallsRelatedLicenseListModel { SoftwareTitleID = titleID, SoftwareLicenseID = license.SoftwareLicenseID, LicenseName = license.Name }));
+            XpoSession.RegisterView(session => LinkedLicenses(session, session.Query<UnlicensedAccessList>().Select(u => u.SoftwareTitleID),
+                (titleID, license) => new UnlicensedAccessRelatedLicenseListModel { SoftwareTitleID = titleID, SoftwareLicenseID = license.SoftwareLicenseID, LicenseName = license.Name }));
 
             // The drop-downs: the applications that a licence is linked to; products by publisher; editions with their product's name.
             XpoSession.RegisterView(session =>
@@ -245,6 +250,20 @@ namespace GalveTix.Compliance.Database.Impl.API
             return new HashSet<Tuple<int, int>>(session.Query<SoftwareLicenseAllocation>().ToList()
                 .Where(a => allocatedTo(a).HasValue)
                 .SelectMany(a => titlesByLicense[a.SoftwareLicenseID].Select(titleID => Tuple.Create(titleID, allocatedTo(a).Value))));
+        }
+
+        /// <summary>
+        /// The rows that <paramref name="row"/> makes of each licence linked to one of the applications, with the application.
+        /// </summary>
+        private static List<T> LinkedLicenses<T>(XpoSession session, IEnumerable<int> titleIDs, Func<int, SoftwareLicense, T> row)
+        {
+            var wanted = new HashSet<int>(titleIDs);
+            Dictionary<int, SoftwareLicense> licenses = session.Query<SoftwareLicense>().ToDictionary(l => l.SoftwareLicenseID);
+            return session.Query<SoftwareTitleLicense>().ToList()
+                .Where(l => wanted.Contains(l.SoftwareTitleID) && licenses.ContainsKey(l.SoftwareLicenseID))
+                .OrderBy(l => l.SoftwareLicenseID)
+                .Select(l => row(l.SoftwareTitleID, licenses[l.SoftwareLicenseID]))
+                .ToList();
         }
 
         /// <summary>

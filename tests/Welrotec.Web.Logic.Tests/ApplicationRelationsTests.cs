@@ -125,6 +125,10 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("Unlicensed Corp:3:1:2", installs.Publisher + ":" + installs.Installed + ":" + installs.Licensed + ":" + installs.Unlicensed);
                 UnlicensedAccessList access = applications.GetUnlicensedAccess().Single(u => u.SoftwareTitleID == app.SoftwareTitleID);
                 Assert.Equal("2:1:1", access.Accessed + ":" + access.Licensed + ":" + access.Unlicensed);
+                var licenses = WebHost.Resolve<ILogic>().Licenses;
+                string[] names = { installLicence.Name, userLicence.Name };
+                Assert.Equal(names, licenses.GetUnlicensedInstallsRelatedLicenses(app.SoftwareTitleID).Select(l => l.LicenseName));
+                Assert.Equal(names, licenses.GetUnlicensedAccessRelatedLicenses(app.SoftwareTitleID).Select(l => l.LicenseName));
             }
         }
 
