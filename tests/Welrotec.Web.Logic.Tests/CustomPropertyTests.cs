@@ -89,7 +89,7 @@ namespace Welrotec.Web.Logic.Tests
         [Fact]
         public void ADropDownCustomPropertyOffersItsItemsOnUsers()
         {
-            using (WebHost.BeginRequest("admin"))
+            using (WebHost.BeginRequest("admin", "CMContracts_create", "CMContracts_modify"))
             {
                 ILogic logic = WebHost.Resolve<ILogic>();
                 SaveProperty(logic, DatabaseTargetType.User, "UserTier", "User tier", UIInsertType.After, "LastName", UIFieldTypeEnumeration.CtrDropDown, "Gold", "Silver");
@@ -104,6 +104,15 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "Gold", "Silver" }, CustomPropertyHelper.GetAllCustomPropertiesInfoForObject(ComplianceObjectType.User).Single(p => p.PropertyName == "UserTier").DataSource.Select(i => i.Key));
                 var listed = logic.Users.GetUsers().Where(u => u.ComplianceUserID == gold || u.ComplianceUserID == silver).OrderBy(u => u.ComplianceUserID).ToList();
                 Assert.Equal(new object[] { "Gold", "Silver" }, listed.Select(u => u.GetType().GetProperty("CustomProperty_ComplianceUserTypeProperty_UserTier").GetValue(u)));
+
+                SaveProperty(logic, DatabaseTargetType.Contract, "ContractRisk", "Contract risk", UIInsertType.After, "ContractNo", UIFieldTypeEnumeration.CtrDropDown, "Low", "Medium", "High");
+                var contracts = WebHost.Resolve<ContractEditPersistenceStrategy>();
+                ContractEditModel contract = contracts.LoadEmpty(ContractType.General);
+                contract.ContractNo = "RISK-1";
+                Assert.Equal("The value 'Extreme' is not valid for Contract risk.", Assert.Throws<ValidationException>(() => contract.SetCustomPropertyValue("ContractRisk", "Extreme")).Message);
+                contract.SetCustomPropertyValue("ContractRisk", "High");
+                contracts.Save(contract);
+                Assert.Equal("High", ((StringWithKey<string>)contracts.Load(contract.ContractId).GetPropertyValue("ContractRisk")).Key);
             }
         }
 
@@ -137,7 +146,7 @@ namespace Welrotec.Web.Logic.Tests
         [Fact]
         public void ACustomPropertyValueOfTheWrongTypeIsRefused()
         {
-            using (WebHost.BeginRequest("admin"))
+            using (WebHost.BeginRequest("admin", "CMAssets_create", "CMAssets_modify"))
             {
                 ILogic logic = WebHost.Resolve<ILogic>();
                 SaveProperty(logic, DatabaseTargetType.User, "BadgeNumber", "Badge number", UIInsertType.After, "FirstName", UIFieldTypeEnumeration.CtrDecimal);
@@ -147,6 +156,15 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("The value 'twelve' is not valid for Badge number.", refused.Message);
                 user.SetCustomPropertyValue("BadgeNumber", "12");
                 Assert.Equal(12, user.GetPropertyValue("BadgeNumber"));
+
+                SaveProperty(logic, DatabaseTargetType.Asset, "RackUnits", "Rack units", UIInsertType.After, "Asset_tag", UIFieldTypeEnumeration.CtrDecimal);
+                var assets = WebHost.Resolve<AssetEditPersistenceStrategy>();
+                AssetsEditModel asset = assets.LoadEmpty(2);
+                asset.Name = "RACK-SRV1";
+                Assert.Throws<ValidationException>(() => asset.SetCustomPropertyValue("RackUnits", "forty-two"));
+                asset.SetCustomPropertyValue("RackUnits", "42");
+                assets.Save(asset);
+                Assert.Equal(42, assets.Load(asset.AssetId).GetPropertyValue("RackUnits"));
             }
         }
 

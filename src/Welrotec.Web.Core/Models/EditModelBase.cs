@@ -18,9 +18,12 @@ namespace Welrotec.Web.Core.Models
         private Dictionary<string, object> m_OriginalValues;
         private readonly HashSet<string> m_MultiValuedProperties = new HashSet<string>();
 
+        /// <summary>
+        /// Adds a custom property with the value it was loaded with, taken in the property's type.
+        /// </summary>
         public void AddCustomProperty(string displayName, string propertyName, Type propertyType, object value, IEnumerable<Attribute> attributes = null)
         {
-            m_CustomProperties[propertyName] = value;
+            m_CustomProperties[propertyName] = propertyType != null && propertyType.IsPrimitiveType() ? value.ConvertTo(propertyType) : value;
             m_CustomPropertyTypes[propertyName] = propertyType;
             m_CustomPropertyDisplayNames[propertyName] = displayName;
         }

@@ -149,6 +149,12 @@ namespace Welrotec.Web.Logic.Persistence
                 case PropertyAdapterEnum.AdapterTypes.MLOwner:
                     targetTypeID = 10;
                     break;
+                case PropertyAdapterEnum.AdapterTypes.Asset:
+                    targetTypeID = 4;
+                    break;
+                case PropertyAdapterEnum.AdapterTypes.Contract:
+                    targetTypeID = 5;
+                    break;
             }
 
             return targetTypeID;
