@@ -165,6 +165,17 @@ namespace Welrotec.Web.Logic.Tests
                 asset.SetCustomPropertyValue("RackUnits", "42");
                 assets.Save(asset);
                 Assert.Equal(42, assets.Load(asset.AssetId).GetPropertyValue("RackUnits"));
+
+                foreach (int type in new[] { 1, 2 })
+                {
+                    CustomPropertyEditModel only = logic.CustomProperties.GetEmptyCustomPropertyForEdit((int)DatabaseTargetType.Asset);
+                    only.ResourceName = only.DisplayName = "OnlyType" + type;
+                    only.SubTypeList.Key = new[] { type };
+                    only.TabPropertyID.Key = "Asset_tag";
+                    logic.CustomProperties.SaveCustomProperty(only);
+                }
+                Assert.Equal(new[] { "OnlyType2" }, assets.LoadEmpty(2).GetCustomProperties().Keys.Where(k => k.StartsWith("OnlyType")));
+                Assert.DoesNotContain(assets.LoadEmpty(4).GetCustomProperties().Keys, k => k.StartsWith("OnlyType"));
             }
         }
 

@@ -127,10 +127,13 @@ namespace GalveTix.Compliance.Logic.Core.API
             set { Asset.AssetID = value; }
         }
 
+        /// <summary>
+        /// The asset's type, its subtype: the custom properties are those of the type.
+        /// </summary>
         public int AssetTypeID
         {
             get { return Asset.AssetTypeID; }
-            set { Asset.AssetTypeID = value; }
+            set { Asset.AssetTypeID = value; SubTypeID = value; }
         }
 
         public string AssetTag
@@ -488,14 +491,22 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public override IDictionary<string, string> GetCustomProperties()
         {
-            return m_CustomProperties.Any() ? m_CustomProperties.ToDictionary(p => p.PropertyName, p => p.PropertyName) : null;
+            return OfType().Any() ? OfType().ToDictionary(p => p.PropertyName, p => p.PropertyName) : null;
         }
 
         public override object GetPropertyValue(string propertyName)
         {
-            AssetTypeProperty property = m_CustomProperties.FirstOrDefault(p => p.PropertyName == propertyName);
+            AssetTypeProperty property = OfType().FirstOrDefault(p => p.PropertyName == propertyName);
             AssetPropertyValue value = property == null ? null : m_CustomPropertyValues.FirstOrDefault(v => v.AssetTypePropertyID == property.AssetTypePropertyID);
             return value == null ? null : value.PropertyValue;
+        }
+
+        /// <summary>
+        /// The custom properties of the asset's type.
+        /// </summary>
+        private IEnumerable<AssetTypeProperty> OfType()
+        {
+            return m_CustomProperties.Where(p => p.AssetTypeID == AssetTypeID);
         }
     }
 }

@@ -258,7 +258,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             var adapter = new AssetPropertyAdapter(
                 asset,
                 computerProperties,
-                m_Session.Query<AssetTypeProperty>().Where(p => p.AssetTypeID == asset.AssetTypeID).ToList(),
+                m_Session.Query<AssetTypeProperty>().ToList(),
                 m_Session.Query<AssetPropertyValue>().Where(v => id != 0 && v.AssetID == id).ToList());
             adapter.ComplianceComputerID = computer == null ? 0 : computer.ComplianceComputerID;
             adapter.AssetType = m_Session.GetObjectByKey<AssetType>(asset.AssetTypeID) ?? new AssetType(asset.AssetTypeID);
