@@ -73,7 +73,6 @@ namespace Welrotec.Web.Logic.Tests
                 service.PopulatePlacementControls(loaded);
                 Assert.Equal(new object[] { "Name", "PlacedSeats", "Publisher" }, loaded.TabPropertyID.PossibleValues.Select(p => p.Key).Take(3));
 
-                loaded.ResourceName = "PlacedRegion";
                 loaded.DisplayName = "Placed regions";
                 loaded.SubTypeList.Key = new[] { 1, 2 };
                 service.SaveCustomProperty(loaded);
@@ -112,6 +111,15 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("The value 'Extreme' is not valid for Contract risk.", Assert.Throws<ValidationException>(() => contract.SetCustomPropertyValue("ContractRisk", "Extreme")).Message);
                 contract.SetCustomPropertyValue("ContractRisk", "High");
                 contracts.Save(contract);
+
+                CustomPropertyEditModel risk = logic.CustomProperties.GetCustomPropertyForEdit(logic.CustomProperties.GetUIItems((int)DatabaseTargetType.Contract, 3).Single(i => i.ItemResourceName == "ContractRisk").UIItemID);
+                Assert.Equal(new[] { 1, 2, 3 }, risk.SubTypeList.Key);
+                risk.SubTypeList.Key = new[] { 1, 2 };
+                logic.CustomProperties.SaveCustomProperty(risk);
+                risk = logic.CustomProperties.GetCustomPropertyForEdit(risk.CustomPropertyID);
+                Assert.Equal(new[] { "ContractRisk", "Low", "Medium", "High" }, new[] { risk.ResourceName }.Concat(risk.DropDownList.Select(i => i.Name)));
+                Assert.Equal(new[] { 1, 2 }, risk.SubTypeList.Key);
+                Assert.DoesNotContain(logic.CustomProperties.GetUIItems((int)DatabaseTargetType.Contract, 3), i => i.ItemResourceName == "ContractRisk");
                 Assert.Equal("High", ((StringWithKey<string>)contracts.Load(contract.ContractId).GetPropertyValue("ContractRisk")).Key);
             }
         }

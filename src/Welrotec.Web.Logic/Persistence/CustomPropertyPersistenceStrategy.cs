@@ -248,7 +248,7 @@ namespace Welrotec.Web.Logic.Persistence
                         break;
                 }
                 MapFromModel(customTab, model);
-                this.Session.Save(customTab);
+                SaveItemAndRelatedObjects(customTab, model.SubTypeList);
 
                 this.InvalidateCache();
                 this.Session.ExplicitCommitTransaction();
@@ -350,6 +350,8 @@ namespace Welrotec.Web.Logic.Persistence
         protected virtual void MapToModel(UIItem item, CustomPropertyEditModel model)
         {
             model.CustomPropertyID = item.UIItemID;
+            model.ResourceName = item.ItemResourceName;
+            model.DropDownList = (new ModelProperty(item).DataSource ?? new List<KeyValuePair<string, string>>()).Select(i => new CustomPropertyDropDownListItem { Name = i.Key }).ToList();
             model.DisplayName = item.ItemName;
             model.TargetTypeID = item.TargetTypeID;
             model.TargetTypeName = GetTargetTypeName(model.TargetTypeID);
