@@ -73,7 +73,6 @@ namespace Welrotec.Web.Logic.Tests
                 service.PopulatePlacementControls(loaded);
                 Assert.Equal(new object[] { "Name", "PlacedSeats", "Publisher" }, loaded.TabPropertyID.PossibleValues.Select(p => p.Key).Take(3));
 
-                loaded.ResourceName = "PlacedRegion";
                 loaded.DisplayName = "Placed regions";
                 loaded.SubTypeList.Key = new[] { 1, 2 };
                 service.SaveCustomProperty(loaded);
@@ -89,7 +88,7 @@ namespace Welrotec.Web.Logic.Tests
         [Fact]
         public void ADropDownCustomPropertyOffersItsItemsOnUsers()
         {
-            using (WebHost.BeginRequest("admin"))
+            using (WebHost.BeginRequest("admin", "CMContracts_create", "CMContracts_modify"))
             {
                 ILogic logic = WebHost.Resolve<ILogic>();
                 SaveProperty(logic, DatabaseTargetType.User, "UserTier", "User tier", UIInsertType.After, "LastName", UIFieldTypeEnumeration.CtrDropDown, "Gold", "Silver");
@@ -104,6 +103,24 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "Gold", "Silver" }, CustomPropertyHelper.GetAllCustomPropertiesInfoForObject(ComplianceObjectType.User).Single(p => p.PropertyName == "UserTier").DataSource.Select(i => i.Key));
                 var listed = logic.Users.GetUsers().Where(u => u.ComplianceUserID == gold || u.ComplianceUserID == silver).OrderBy(u => u.ComplianceUserID).ToList();
                 Assert.Equal(new object[] { "Gold", "Silver" }, listed.Select(u => u.GetType().GetProperty("CustomProperty_ComplianceUserTypeProperty_UserTier").GetValue(u)));
+
+                SaveProperty(logic, DatabaseTargetType.Contract, "ContractRisk", "Contract risk", UIInsertType.After, "ContractNo", UIFieldTypeEnumeration.CtrDropDown, "Low", "Medium", "High");
+                var contracts = WebHost.Resolve<ContractEditPersistenceStrategy>();
+                ContractEditModel contract = contracts.LoadEmpty(ContractType.General);
+                contract.ContractNo = "RISK-1";
+                Assert.Equal("The value 'Extreme' is not valid for Contract risk.", Assert.Throws<ValidationException>(() => contract.SetCustomPropertyValue("ContractRisk", "Extreme")).Message);
+                contract.SetCustomPropertyValue("ContractRisk", "High");
+                contracts.Save(contract);
+
+                CustomPropertyEditModel risk = logic.CustomProperties.GetCustomPropertyForEdit(logic.CustomProperties.GetUIItems((int)DatabaseTargetType.Contract, 3).Single(i => i.ItemResourceName == "ContractRisk").UIItemID);
+                Assert.Equal(new[] { 1, 2, 3 }, risk.SubTypeList.Key);
+                risk.SubTypeList.Key = new[] { 1, 2 };
+                logic.CustomProperties.SaveCustomProperty(risk);
+                risk = logic.CustomProperties.GetCustomPropertyForEdit(risk.CustomPropertyID);
+                Assert.Equal(new[] { "ContractRisk", "Low", "Medium", "High" }, new[] { risk.ResourceName }.Concat(risk.DropDownList.Select(i => i.Name)));
+                Assert.Equal(new[] { 1, 2 }, risk.SubTypeList.Key);
+                Assert.DoesNotContain(logic.CustomProperties.GetUIItems((int)DatabaseTargetType.Contract, 3), i => i.ItemResourceName == "ContractRisk");
+                Assert.Equal("High", ((StringWithKey<string>)contracts.Load(contract.ContractId).GetPropertyValue("ContractRisk")).Key);
             }
         }
 
@@ -137,7 +154,7 @@ namespace Welrotec.Web.Logic.Tests
         [Fact]
         public void ACustomPropertyValueOfTheWrongTypeIsRefused()
         {
-            using (WebHost.BeginRequest("admin"))
+            using (WebHost.BeginRequest("admin", "CMAssets_create", "CMAssets_modify"))
             {
                 ILogic logic = WebHost.Resolve<ILogic>();
                 SaveProperty(logic, DatabaseTargetType.User, "BadgeNumber", "Badge number", UIInsertType.After, "FirstName", UIFieldTypeEnumeration.CtrDecimal);
@@ -147,6 +164,26 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("The value 'twelve' is not valid for Badge number.", refused.Message);
                 user.SetCustomPropertyValue("BadgeNumber", "12");
                 Assert.Equal(12, user.GetPropertyValue("BadgeNumber"));
+
+                SaveProperty(logic, DatabaseTargetType.Asset, "RackUnits", "Rack units", UIInsertType.After, "Asset_tag", UIFieldTypeEnumeration.CtrDecimal);
+                var assets = WebHost.Resolve<AssetEditPersistenceStrategy>();
+                AssetsEditModel asset = assets.LoadEmpty(2);
+                asset.Name = "RACK-SRV1";
+                Assert.Throws<ValidationException>(() => asset.SetCustomPropertyValue("RackUnits", "forty-two"));
+                asset.SetCustomPropertyValue("RackUnits", "42");
+                assets.Save(asset);
+                Assert.Equal(42, assets.Load(asset.AssetId).GetPropertyValue("RackUnits"));
+
+                foreach (int type in new[] { 1, 2 })
+                {
+                    CustomPropertyEditModel only = logic.CustomProperties.GetEmptyCustomPropertyForEdit((int)DatabaseTargetType.Asset);
+                    only.ResourceName = only.DisplayName = "OnlyType" + type;
+                    only.SubTypeList.Key = new[] { type };
+                    only.TabPropertyID.Key = "Asset_tag";
+                    logic.CustomProperties.SaveCustomProperty(only);
+                }
+                Assert.Equal(new[] { "OnlyType2" }, assets.LoadEmpty(2).GetCustomProperties().Keys.Where(k => k.StartsWith("OnlyType")));
+                Assert.DoesNotContain(assets.LoadEmpty(4).GetCustomProperties().Keys, k => k.StartsWith("OnlyType"));
             }
         }
 
