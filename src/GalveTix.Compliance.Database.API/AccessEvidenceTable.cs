@@ -14,21 +14,11 @@ namespace GalveTix.Compliance.Database.API
         }
 
         /// <summary>
-        /// Deletes the evidence with its links to applications and the computers on which it was found.
+        /// Deletes the evidence; its links to applications and the computers on which it was found go with it.
         /// </summary>
         public void RemoveByID(int id)
         {
-            Delete(Session.Query<SoftwareTitleAccessEvidence>().Where(r => r.AccessEvidenceID == id));
-            Delete(Session.Query<InstalledAccessEvidence>().Where(r => r.AccessEvidenceID == id));
             Remove(Session.Query<AccessEvidence>().Where(r => r.AccessEvidenceID == id));
-        }
-
-        private void Delete<TRow>(IQueryable<TRow> rows)
-        {
-            foreach (TRow row in rows.ToList())
-            {
-                Session.Delete(row);
-            }
         }
     }
 }

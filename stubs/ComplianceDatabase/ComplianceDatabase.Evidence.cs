@@ -26,6 +26,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             RegisterEvidenceLists();
             RegisterEvidenceRelations();
             RegisterEvidenceProcedures();
+            RegisterEvidenceDeletes();
             RegisterCALUsage();
             RegisterOracleLms();
         }
@@ -237,6 +238,31 @@ namespace GalveTix.Compliance.Database.Impl.API
                 AlertsOfApplications(session, session.Query<SoftwareTitleInstallerEvidence>().Where(l => l.InstallerEvidenceID == Convert.ToInt32(args[0])).Select(l => l.SoftwareTitleID)));
             XpoSession.RegisterProcedure("dbo.GetAlertsBySoftwareTitleAccessEvidenceIds", (session, args) =>
                 AlertsOfApplications(session, session.Query<SoftwareTitleAccessEvidence>().Where(l => l.AccessEvidenceID == Convert.ToInt32(args[0])).Select(l => l.SoftwareTitleID)));
+        }
+
+        /// <summary>
+        /// The evidence's foreign keys cascade: a deleted evidence's links to applications and the computers on which
+        /// it was found go with it, and the alerts of the applications that it was linked to are processed anew.
+        /// </summary>
+        private static void RegisterEvidenceDeletes()
+        {
+            XpoSession.RegisterDelete<InstallerEvidence>((session, e) => DeleteEvidenceRows(session, l => l.SoftwareTitleID,
+                session.Query<SoftwareTitleInstallerEvidence>().Where(l => l.InstallerEvidenceID == e.InstallerEvidenceID),
+                session.Query<InstalledInstallerEvidence>().Where(f => f.InstallerEvidenceID == e.InstallerEvidenceID)));
+            XpoSession.RegisterDelete<AccessEvidence>((session, e) => DeleteEvidenceRows(session, l => l.SoftwareTitleID,
+                session.Query<SoftwareTitleAccessEvidence>().Where(l => l.AccessEvidenceID == e.AccessEvidenceID),
+                session.Query<InstalledAccessEvidence>().Where(f => f.AccessEvidenceID == e.AccessEvidenceID)));
+            XpoSession.RegisterDelete<FileEvidence>((session, e) => DeleteEvidenceRows(session, l => l.SoftwareTitleID,
+                session.Query<SoftwareTitleFileEvidence>().Where(l => l.FileEvidenceID == e.FileEvidenceID),
+                session.Query<InstalledFileEvidence>().Where(f => f.FileEvidenceID == e.FileEvidenceID)));
+        }
+
+        private static void DeleteEvidenceRows<TLink, TFound>(XpoSession session, Func<TLink, int> titleOf, IQueryable<TLink> links, IQueryable<TFound> found)
+        {
+            List<TLink> linked = links.ToList();
+            linked.ForEach(l => session.Delete(l));
+            found.ToList().ForEach(f => session.Delete(f));
+            ComplianceProcedures.ProcessAlertsForSoftwareTitles(session, linked.Select(titleOf).ToArray());
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace Welrotec.Web.Logic.Tests
             using (WebHost.BeginRequest("admin", s_Rights))
             {
                 IInstallerEvidenceService evidence = WebHost.Resolve<ILogic>().InstallerEvidence;
-                ApplicationEditModel app = NewApplication("Setup Corp", "Setup Writer", "1");
+                ApplicationEditModel app = NewApplication("Setup Corp", "Setup Writer", "1"), suite = NewApplication("Setup Corp", "Setup Suite", "1");
                 InstallerEvidencePropertiesModel setup = evidence.GetEmptyInstallerEvidenceForEdit();
                 setup.Name = "Setup Writer Installer";
                 setup.Version = "1.0";
@@ -47,11 +47,14 @@ namespace Welrotec.Web.Logic.Tests
                 InstallerEvidencePropertiesModel loaded = evidence.GetInstallerEvidenceForEdit(setup.InstallerEvidenceId);
                 loaded.Publisher = "Setup Corp";
                 loaded.Applications.Added.Add(app.SoftwareTitleID);
+                loaded.Applications.Added.Add(suite.SoftwareTitleID);
                 evidence.SaveEvidence(loaded);
 
                 loaded = evidence.GetInstallerEvidenceForEdit(setup.InstallerEvidenceId);
                 Assert.Equal(new[] { "Setup Writer Installer", "Setup Corp", "Yes", "Yes", "Local" }, new[] { loaded.Name, loaded.Publisher, loaded.Active, loaded.Assigned, loaded.Source });
-                Assert.Equal(new[] { "Setup Corp Setup Writer 1" }, evidence.GetApplications(setup.InstallerEvidenceId, new ListChanges<int>()).Select(a => a.FullName));
+                Func<int> overlapAlerts = () => Session().Query<Alert>().Count(a => a.SoftwareTitleIDNullable == app.SoftwareTitleID || a.SoftwareTitleIDNullable == suite.SoftwareTitleID);
+                Assert.Equal(2, overlapAlerts());
+                Assert.Equal(new[] { "Setup Corp Setup Suite 1", "Setup Corp Setup Writer 1" }, evidence.GetApplications(setup.InstallerEvidenceId, new ListChanges<int>()).Select(a => a.FullName));
                 Assert.Equal(new[] { "SETUP-PC1" }, evidence.GetComputers(setup.InstallerEvidenceId).Select(c => c.ComputerName));
                 Assert.Contains(evidence.GetDiscoveredInstallerEvidence(), e => e.InstallerEvidenceId == setup.InstallerEvidenceId && e.Matches == 1);
                 Assert.Contains(evidence.GetInactiveInstallerEvidence(), e => e.InstallerEvidenceId == tools.InstallerEvidenceId);
@@ -66,6 +69,9 @@ namespace Welrotec.Web.Logic.Tests
                 Session().GetObjectByKey<InstallerEvidence>(tools.InstallerEvidenceId).UpdatedByARL = true;
                 evidence.DeleteInstallerEvidence(new[] { setup.InstallerEvidenceId, tools.InstallerEvidenceId });
                 Assert.Equal(new[] { tools.InstallerEvidenceId }, evidence.GetAllInstallerEvidence().Where(e => e.Name.StartsWith("Setup Writer")).Select(e => e.InstallerEvidenceId));
+                Assert.Empty(evidence.GetApplications(setup.InstallerEvidenceId, new ListChanges<int>()));
+                Assert.Empty(evidence.GetComputers(setup.InstallerEvidenceId));
+                Assert.Equal(0, overlapAlerts());
             }
         }
 
@@ -104,9 +110,11 @@ namespace Welrotec.Web.Logic.Tests
                 evidence.GetAccessEvidenceGeneralInformation(desk.AccessEvidenceId, general);
                 Assert.Equal(new[] { "Remote Desk Client 2.0", "Pro" }, new[] { general.Name, general.Edition });
 
-                WebHost.Resolve<AccessEvidencePersistenceStrategy>().DeleteMultiple(new[] { web.AccessEvidenceId });
-                WebHost.Resolve<AccessEvidencePersistenceStrategy>().Delete(desk.AccessEvidenceId);
+                WebHost.Resolve<AccessEvidencePersistenceStrategy>().DeleteMultiple(new[] { desk.AccessEvidenceId });
+                WebHost.Resolve<AccessEvidencePersistenceStrategy>().Delete(web.AccessEvidenceId);
                 Assert.DoesNotContain(evidence.GetAllAccessEvidence(), e => e.Name.StartsWith("Remote Desk"));
+                Assert.Empty(evidence.GetApplications(desk.AccessEvidenceId, new ListChanges<int>()));
+                Assert.Empty(evidence.GetComputers(desk.AccessEvidenceId));
             }
         }
 
@@ -150,6 +158,8 @@ namespace Welrotec.Web.Logic.Tests
 
                 evidence.DeleteFileEvidence(new[] { exe.FileEvidenceId, dll.FileEvidenceId });
                 Assert.DoesNotContain(evidence.GetAllFileEvidence(), e => e.Name.StartsWith("filer."));
+                Assert.Empty(evidence.GetApplications(exe.FileEvidenceId, new ListChanges<int, FileEvidenceApplicationChangesModel>()));
+                Assert.Empty(evidence.GetComputers(exe.FileEvidenceId));
             }
         }
 
