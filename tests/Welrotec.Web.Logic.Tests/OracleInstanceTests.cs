@@ -222,6 +222,8 @@ namespace Welrotec.Web.Logic.Tests
                 OracleInstanceEditModel mine = strategy.Load(orcl.InstanceID);
                 OracleInstanceEditModel theirs = strategy.Load(orcl.InstanceID);
                 theirs.BusinessApplication = "Their application";
+                theirs.Role.Key = 2;
+                theirs.Environment.Key = 4;
                 strategy.Save(theirs);
 
                 mine.InstallationPath = "/u01/app/oracle/merge";
@@ -230,6 +232,7 @@ namespace Welrotec.Web.Logic.Tests
                 OracleInstanceEditModel loaded = strategy.Load(orcl.InstanceID);
                 Assert.Equal("Their application", loaded.BusinessApplication);
                 Assert.Equal("/u01/app/oracle/merge", loaded.InstallationPath);
+                Assert.Equal(new[] { 2, 4 }, new[] { loaded.Role.Key, loaded.Environment.Key });
             }
         }
 

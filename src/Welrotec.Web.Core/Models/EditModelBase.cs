@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Reflection;
 using System.ComponentModel.DataAnnotations;
 
 namespace Welrotec.Web.Core.Models
@@ -91,7 +92,7 @@ namespace Welrotec.Web.Core.Models
         public bool HasPropertyChanged(string propertyName)
         {
             object original;
-            return !TryGetOriginalValue(propertyName, out original) || !Equals(original, GetPropertyValue(propertyName));
+            return !TryGetOriginalValue(propertyName, out original) || !Equals(TrackedValue(original), TrackedValue(GetPropertyValue(propertyName)));
         }
 
         /// <summary>
@@ -132,13 +133,29 @@ namespace Welrotec.Web.Core.Models
         /// </summary>
         public void AcceptChanges()
         {
-            m_OriginalValues = GetType().GetProperties()
-                .Where(p => p.CanRead && p.GetIndexParameters().Length == 0 && Conversion.IsPrimitiveType(p.PropertyType))
-                .ToDictionary(p => p.Name, p => p.GetValue(this));
+            m_OriginalValues = GetType().GetProperties().Where(IsTracked).ToDictionary(p => p.Name, p => TrackedValue(p.GetValue(this)));
             foreach (var customProperty in m_CustomProperties)
             {
                 m_OriginalValues[customProperty.Key] = customProperty.Value;
             }
+        }
+
+        /// <summary>
+        /// Whether the changes of the property are tracked: a primitive one, or a drop-down (<see cref="StringWithKey{T}"/>).
+        /// </summary>
+        public static bool IsTracked(PropertyInfo property)
+        {
+            Type type = property.PropertyType;
+            return property.CanRead && property.GetIndexParameters().Length == 0
+                && (Conversion.IsPrimitiveType(type) || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(StringWithKey<>));
+        }
+
+        /// <summary>
+        /// The value by which a property's changes are tracked: a drop-down's by its key, as text.
+        /// </summary>
+        public static object TrackedValue(object value)
+        {
+            return value is StringWithKey ? value.ToString() : value;
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace Welrotec.Web.Core.Persistence
     /// Merges an edit with the changes that others saved since the edit model was loaded: a property
     /// that only the edit changed takes the edited value, one that only others changed keeps the
     /// current value, and one that both changed to different values is a conflict; one that showed no
-    /// single value (in objects edited together) takes the edited value.
+    /// single value (in objects edited together) takes the edited value. A drop-down is compared by its key.
     /// </summary>
     public class MergeConcurrencyStrategy<TModel> : IConcurrencyStrategy<TModel>
     {
@@ -16,24 +16,23 @@ namespace Welrotec.Web.Core.Persistence
         {
             conflicts = new List<ConcurrencyConflict>();
             var editModel = edited as EditModelBase;
-            var properties = typeof(TModel).GetProperties()
-                .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && Conversion.IsPrimitiveType(p.PropertyType));
+            var properties = typeof(TModel).GetProperties().Where(p => p.CanWrite && EditModelBase.IsTracked(p));
             foreach (var property in properties)
             {
-                object editedValue = property.GetValue(edited);
-                object currentValue = property.GetValue(current);
+                object editedValue = EditModelBase.TrackedValue(property.GetValue(edited));
+                object currentValue = EditModelBase.TrackedValue(property.GetValue(current));
                 object original;
                 if (editModel == null || !editModel.TryGetOriginalValue(property.Name, out original) || Equals(editedValue, currentValue) || editModel.IsPropertyMultiValued(property.Name))
                 {
-                    property.SetValue(target, editedValue);
+                    property.SetValue(target, property.GetValue(edited));
                 }
                 else if (Equals(editedValue, original))
                 {
-                    property.SetValue(target, currentValue);
+                    property.SetValue(target, property.GetValue(current));
                 }
                 else if (Equals(currentValue, original))
                 {
-                    property.SetValue(target, editedValue);
+                    property.SetValue(target, property.GetValue(edited));
                 }
                 else
                 {
