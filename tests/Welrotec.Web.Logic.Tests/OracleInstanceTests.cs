@@ -153,6 +153,13 @@ namespace Welrotec.Web.Logic.Tests
                 receivables.ParentInstanceID = server.InstanceID;
                 Session().Save(payables);
                 Session().Save(receivables);
+                OracleInstanceEditModel edit = instances.GetOracleInstance(server.InstanceID);
+                edit.Role.Key = 1;
+                instances.SaveOracleInstance(edit);
+                edit = instances.GetOracleInstance(payables.InstanceID);
+                edit.Role.Key = 2;
+                edit.BusinessApplication = "Purchasing";
+                instances.SaveOracleInstance(edit);
 
                 OracleEBSServerInstanceEditModel serverModel = instances.GetOracleEBSServerInstanceEditModelForEdit(server.InstanceID);
                 Assert.True(serverModel.IsLicensable);
@@ -168,6 +175,8 @@ namespace Welrotec.Web.Logic.Tests
 
                 Assert.False(instances.GetOracleEBSServerInstanceEditModelForEdit(server.InstanceID).IsLicensable);
                 Assert.Equal("Finance", instances.GetOracleInstance(server.InstanceID).BusinessApplication);
+                Assert.Equal(1, instances.GetOracleInstance(server.InstanceID).Role.Key);
+                Assert.Equal("2:Purchasing", instances.GetOracleInstance(payables.InstanceID).Role.Key + ":" + instances.GetOracleInstance(payables.InstanceID).BusinessApplication);
                 Assert.Equal(new[] { "Accounts Payable", "Receivables" }, instances.GetOracleServerInstanceApplications(server.InstanceID, null).Select(a => a.Name));
                 Assert.Equal(new[] { "EBS_CLERK" }, instances.GetOracleInstanceUsers(payables.InstanceID, null).Select(u => u.Name));
             }

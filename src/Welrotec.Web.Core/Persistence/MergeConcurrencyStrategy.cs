@@ -9,6 +9,7 @@ namespace Welrotec.Web.Core.Persistence
     /// that only the edit changed takes the edited value, one that only others changed keeps the
     /// current value, and one that both changed to different values is a conflict; one that showed no
     /// single value (in objects edited together) takes the edited value. A drop-down is compared by its key.
+    /// An edit model that was not loaded changes only the values that it gives.
     /// </summary>
     public class MergeConcurrencyStrategy<TModel> : IConcurrencyStrategy<TModel>
     {
@@ -21,8 +22,13 @@ namespace Welrotec.Web.Core.Persistence
             {
                 object editedValue = EditModelBase.TrackedValue(property.GetValue(edited));
                 object currentValue = EditModelBase.TrackedValue(property.GetValue(current));
-                object original;
-                if (editModel == null || !editModel.TryGetOriginalValue(property.Name, out original) || Equals(editedValue, currentValue) || editModel.IsPropertyMultiValued(property.Name))
+                object original = null;
+                bool loaded = editModel != null && editModel.TryGetOriginalValue(property.Name, out original);
+                if (editModel != null && !loaded && editedValue == null)
+                {
+                    property.SetValue(target, property.GetValue(current));
+                }
+                else if (!loaded || Equals(editedValue, currentValue) || editModel.IsPropertyMultiValued(property.Name))
                 {
                     property.SetValue(target, property.GetValue(edited));
                 }

@@ -11,8 +11,6 @@ namespace Welrotec.Web.Data.ViewModels.OracleInstance
     {
         public OracleInstanceEditModel()
         {
-            Environment = new StringWithKey<int>(0);
-            Role = new StringWithKey<int>(0);
             OracleUsers = new ListChanges<int, OracleUsersEditModel>();
             Options = new ListChanges<int, OracleInstanceOptionsEditModel>();
         }
