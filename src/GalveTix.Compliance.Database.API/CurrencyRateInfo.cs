@@ -18,6 +18,11 @@ namespace GalveTix.Compliance.Database.API
         public int SnapshotID { get; set; }
 
         /// <summary>
+        /// The reference currency of the rate's snapshot, the default currency, whose rate is 1.
+        /// </summary>
+        public int SnapshotReferenceCurrencyID { get; set; }
+
+        /// <summary>
         /// The currency as the rate pickers show it: its code and title.
         /// </summary>
         public string CurrencyDisplayText { get; set; }

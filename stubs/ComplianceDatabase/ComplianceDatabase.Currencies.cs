@@ -45,7 +45,8 @@ namespace GalveTix.Compliance.Database.Impl.API
                 .ToList());
             // The view of the rates as a snapshot's edit page shows them.
             XpoSession.RegisterView(session => RateRows(session).Select(ToRateInfoModel).ToList());
-            // The view dbo.CurrencyRateInfo: the rates of all snapshots, each with its currency's code and title.
+            // The view dbo.CurrencyRateInfo: the rates of all snapshots, each with its currency's code and title and
+            // its snapshot's reference currency.
             XpoSession.RegisterView(session => RateRows(session)
                 .Select(r => new CurrencyRateInfo
                 {
@@ -54,6 +55,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                     Rate = (decimal)r.Rate.Rate,
                     EffectiveDate = r.Rate.EffectiveDate,
                     SnapshotID = r.Rate.SnapshotID,
+                    SnapshotReferenceCurrencyID = r.Snapshot.SnapshotReferenceCurrencyID,
                     CurrencyDisplayText = r.Currency.CurrencyCode + " - " + Currency.GetCurrencyTitle(r.Currency.CurrencyName, r.Currency.CurrencyResourceID)
                 })
                 .ToList());

@@ -147,10 +147,9 @@ namespace GalveTix.Compliance.Database.Impl.API
         internal static CurrencyRateInfo CurrencyRateInfoGetUserDefault(XpoSession session, int? currencyID)
         {
             int? defaultCurrencyID = currencyID ?? SettingInt(session, c_CurrencySettingNameID);
-            return session.Query<CurrencyRate>()
+            return session.Query<CurrencyRateInfo>()
                 .Where(r => r.CurrencyID == defaultCurrencyID && r.EffectiveDate <= DateTime.Now)
                 .OrderByDescending(r => r.EffectiveDate)
-                .Select(r => new CurrencyRateInfo { CurrencyRateID = r.CurrencyRateID, CurrencyID = r.CurrencyID, Rate = (decimal)r.Rate, EffectiveDate = r.EffectiveDate })
                 .FirstOrDefault();
         }
 

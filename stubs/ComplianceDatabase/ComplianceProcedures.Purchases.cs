@@ -165,14 +165,13 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// dbo.CurrencyRateInfoGetMany: the rates of the IDs, computed from the stored currency rates.
+        /// dbo.CurrencyRateInfoGetMany: the rates of the IDs, as the view dbo.CurrencyRateInfo gives them.
         /// </summary>
         public CurrencyRateInfoCollection CurrencyRateInfoGetMany(int[] currencyRateIDs, bool includeCurrency, bool includeInactive)
         {
             var ids = new HashSet<int>(currencyRateIDs ?? new int[0]);
             var rates = new CurrencyRateInfoCollection();
-            rates.AddRange(m_Layer.GetXpoSession().Query<CurrencyRate>().Where(r => ids.Contains(r.CurrencyRateID)).ToList()
-                .Select(r => new CurrencyRateInfo { CurrencyRateID = r.CurrencyRateID, CurrencyID = r.CurrencyID, Rate = (decimal)r.Rate, EffectiveDate = r.EffectiveDate }));
+            rates.AddRange(m_Layer.GetXpoSession().Query<CurrencyRateInfo>().Where(r => ids.Contains(r.CurrencyRateID)));
             return rates;
         }
 

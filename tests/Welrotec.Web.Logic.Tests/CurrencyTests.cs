@@ -92,6 +92,8 @@ namespace Welrotec.Web.Logic.Tests
             using (WebHost.BeginRequest("admin"))
             {
                 ICurrencyService currencies = WebHost.Resolve<ILogic>().Currencies;
+                // A currency whose rate is the new default's (1 once the default is switched) is not the default.
+                NewCurrency(currencies, "Currency Tests Koruna", "CZK", 0.1);
                 int kroneID = NewCurrency(currencies, "Currency Tests Krone", "SEK", 0.1);
                 int randID = NewCurrency(currencies, "Currency Tests Rand", "ZAR", 0.05);
 
@@ -101,6 +103,9 @@ namespace Welrotec.Web.Logic.Tests
                 CurrencyEditorModel editor = currencies.GetCurrencyEditorModel(null, 1);
                 Assert.Equal(kroneID, editor.SnapshotRates.Single(r => r.Default).CurrencyID);
                 Assert.Equal(0.5m, Math.Round(editor.SnapshotRates.Single(r => r.CurrencyID == randID).Rate, 6));
+                var rands = new CurrencyValue(10m, editor.SnapshotRates.Single(r => r.CurrencyID == randID).CurrencyRateID);
+                rands.TrySetCurrencyRates(WebHost.Resolve<IComplianceDatabaseLayer>().Procedures.CurrencyRateInfoGetMany(editor.SnapshotRates.Select(r => r.CurrencyRateID).ToArray(), true, true));
+                Assert.Equal(editor.SnapshotRates.Single(r => r.CurrencyID == kroneID).CurrencyRateID, rands.ToDefaultCurrency().CurrencyRateID);
 
                 currencies.SwitchDefaultCurrency(1);
                 Assert.True(currencies.GetModelForEdit(1, true).IsDefault);

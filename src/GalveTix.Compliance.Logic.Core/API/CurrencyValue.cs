@@ -75,11 +75,11 @@ namespace GalveTix.Compliance.Logic.Core.API
         }
 
         /// <summary>
-        /// The amount in the default currency: in the known rate of the default currency (rate 1), where one is known.
+        /// The amount in the default currency: in the known rate of the default currency (its snapshot's reference), where one is known.
         /// </summary>
         public CurrencyValue ToDefaultCurrency()
         {
-            CurrencyRateInfo defaultRate = Rates.FirstOrDefault(r => r.Rate == 1m);
+            CurrencyRateInfo defaultRate = Rates.FirstOrDefault(r => r.CurrencyID == r.SnapshotReferenceCurrencyID);
             var result = new CurrencyValue(Value == null ? (decimal?)null : Value.Value * RateOf(CurrencyRateID), defaultRate == null ? CurrencyRateID : defaultRate.CurrencyRateID);
             result.TrySetCurrencyRates(Rates);
             return result;

@@ -8,7 +8,7 @@ namespace Welrotec.Web.Data.ViewModels.CurrencyEditor
     public class CurrencyEditorRateModel
     {
         /// <summary>
-        /// The rate as its snapshot holds it; the reference currency's rate, 1, is the default.
+        /// The rate as its snapshot holds it; the snapshot's reference currency is the default.
         /// </summary>
         public CurrencyEditorRateModel(CurrencyRateInfo info)
         {
@@ -16,7 +16,7 @@ namespace Welrotec.Web.Data.ViewModels.CurrencyEditor
             CurrencyID = info.CurrencyID;
             Rate = info.Rate;
             CurrencyDisplayName = info.CurrencyDisplayText;
-            Default = info.Rate == 1m;
+            Default = info.CurrencyID == info.SnapshotReferenceCurrencyID;
         }
 
         public int CurrencyRateID { get; set; }
