@@ -2,7 +2,6 @@
 // stubs/ComplianceDatabase): the table functions and stored procedures of the enterprise groups.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
@@ -186,7 +185,7 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private static void SavePathsInCurrentCulture(XpoSession session, GroupEx group)
         {
-            string culture = CultureInfo.CurrentUICulture.Name;
+            string culture = ConnectionCulture(session);
             GroupExPathCultureType paths = session.Query<GroupExPathCultureType>().FirstOrDefault(p => p.GroupID == group.GroupID && p.CultureType == culture)
                 ?? new GroupExPathCultureType { GroupID = group.GroupID, CultureType = culture };
             paths.Path = group.Path;

@@ -25,9 +25,8 @@ namespace GalveTix.Compliance.Database.Impl.API
                 Row("TimezoneID", DefaultTimezone(session).TimezoneID));
             XpoSession.RegisterProcedure("dbo.GetOperatorTenantDefaultTimezoneTypeID", (session, args) =>
                 Row("TimezoneTypeID", DefaultTimezone(session).TimezoneTypeID));
-            // The view dbo.CurrentCultureType: the language of the connection, which the web application
-            // sets from the signed-in operator's choice.
-            XpoSession.RegisterView(session => new[] { new CurrentCultureType { CultureType = CultureInfo.CurrentUICulture.Name } });
+            // The view dbo.CurrentCultureType: the language of the connection.
+            XpoSession.RegisterView(session => new[] { new CurrentCultureType { CultureType = ConnectionCulture(session) } });
             XpoSession.RegisterProcedure("dbo.GetOperatorTenantDefaultCurrencyID", (session, args) =>
                 new[]
                 {
@@ -181,6 +180,14 @@ namespace GalveTix.Compliance.Database.Impl.API
         private static int? SettingInt(XpoSession session, int settingNameID)
         {
             return AsInt(OperatorSettingValue(session, settingNameID) ?? TenantSettingValue(session, settingNameID));
+        }
+
+        /// <summary>
+        /// The language of the connection: the signed-in operator's saved language, else the thread's.
+        /// </summary>
+        internal static string ConnectionCulture(XpoSession session)
+        {
+            return OperatorSettingValue(session, c_CultureSettingNameID) ?? CultureInfo.CurrentUICulture.Name;
         }
 
         /// <summary>

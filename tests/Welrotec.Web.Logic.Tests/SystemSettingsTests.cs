@@ -31,6 +31,12 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("en-US", settings.GetCompatibleCultureType("xx-YY"));
                 settings.SaveCultureTypeInitializedFromFnoodLogin(1, true);
                 Assert.True(settings.GetCultureTypeInitializedFromFnoodLogin(1));
+                string language = settings.GetUICulture();
+                settings.SaveCultureType(1, "fr-FR");
+                var preferences = new MyPreferencesEditModel();
+                settings.SetModelForEdit(preferences);
+                Assert.Equal(new[] { "fr-FR", "fr-FR" }, new[] { settings.GetUICulture(), preferences.Languages.Key });
+                settings.SaveCultureType(1, language);
 
                 Assert.Equal(new object[] { "AU", "DE", "JP", "GB", "US" },
                     WebHost.Resolve<CountryNamesLookupStrategy>().Lookup().Select(c => c.Key));
