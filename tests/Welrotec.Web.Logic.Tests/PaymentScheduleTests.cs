@@ -105,7 +105,9 @@ namespace Welrotec.Web.Logic.Tests
 
                 int last = InstallmentIDs(id).Last();
                 loaded.Installments.Removed.Add(new PaymentScheduleInstallmentModel { InstallmentId = last, PaymentScheduleID = id });
+                loaded.Licenses.Removed.Add(licenseContracts[0]);
                 strategy.Save(loaded);
+                Assert.Equal(new[] { "Schedule licence B" }, WebHost.Resolve<ILogic>().PaymentSchedules.GetLicensesForPaymentSchedule(id, new ListChanges<int>()).Select(l => l.LicenseName));
 
                 Assert.Equal(2, InstallmentIDs(id).Length);
                 Assert.Equal(new DateTime(2025, 6, 30), strategy.Load(id).EndDate);
