@@ -25,6 +25,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterView(session => InstallmentRows<InstallmentDueListModel>(session));
             XpoSession.RegisterView(session => InstallmentLicenseRows(session));
             XpoSession.RegisterView(session => PaymentScheduleHistory(session));
+            XpoSession.RegisterUpdateTrigger<PaymentSchedule>(RecordPaymentScheduleChanges);
             XpoSession.RegisterView(session => LicenseContracts(session).Select(l => new PaymentScheduleLicenseSearchModel
             {
                 ContractID = l.Item1.ContractID,
@@ -168,25 +169,45 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// The history of the payment schedules: their creation and last update, as their rows record them (an update
-        /// date within milliseconds of the creation date being the creation's own, the create taking the two one after the other), and the changes written to the history table.
+        /// The history of the payment schedules: their creation, as their rows record it, and the changes written to
+        /// the history table.
         /// </summary>
         private static IEnumerable<PaymentScheduleHistoryListModel> PaymentScheduleHistory(XpoSession session)
         {
             var rows = new List<PaymentScheduleHistoryListModel>();
-            foreach (PaymentSchedule schedule in session.Query<PaymentSchedule>().ToList())
+            foreach (PaymentSchedule schedule in session.Query<PaymentSchedule>().Where(s => s.CreationDate.HasValue).ToList())
             {
-                if (schedule.CreationDate.HasValue)
-                {
-                    rows.Add(new PaymentScheduleHistoryListModel { PaymentScheduleID = schedule.PaymentScheduleID, HistoryDate = schedule.CreationDate.Value, OperatorLogin = schedule.CreationUser, Action = "Created" });
-                }
-                if (schedule.UpdatedDate.HasValue && (!schedule.CreationDate.HasValue || schedule.UpdatedDate.Value - schedule.CreationDate.Value >= TimeSpan.FromMilliseconds(10)))
-                {
-                    rows.Add(new PaymentScheduleHistoryListModel { PaymentScheduleID = schedule.PaymentScheduleID, HistoryDate = schedule.UpdatedDate.Value, OperatorLogin = schedule.UpdatedUser, Action = "Updated" });
-                }
+                rows.Add(new PaymentScheduleHistoryListModel { PaymentScheduleID = schedule.PaymentScheduleID, HistoryDate = schedule.CreationDate.Value, OperatorLogin = schedule.CreationUser, Action = "Created" });
             }
             rows.AddRange(HistoryRows<PaymentScheduleHistoryListModel>(session, h => h.ObjectType == "PaymentSchedule", (row, h) => row.PaymentScheduleID = h.ObjectID));
             return rows.OrderBy(h => h.HistoryDate).ToList();
+        }
+
+        /// <summary>
+        /// The payment schedule's update trigger: writes each changed column, but for the update's own user and date,
+        /// to the history table with its old and new value.
+        /// </summary>
+        private static void RecordPaymentScheduleChanges(XpoSession session, PaymentSchedule before, PaymentSchedule after)
+        {
+            foreach (PropertyInfo column in typeof(PaymentSchedule).GetProperties().Where(p => p.DeclaringType == typeof(PaymentSchedule) && p.Name != "UpdatedUser" && p.Name != "UpdatedDate"))
+            {
+                object oldValue = column.GetValue(before);
+                object newValue = column.GetValue(after);
+                if (!Equals(oldValue, newValue))
+                {
+                    session.Save(new ComplianceHistory
+                    {
+                        ObjectType = "PaymentSchedule",
+                        ObjectID = after.PaymentScheduleID,
+                        Action = "Updated",
+                        PropertyName = column.Name,
+                        OldValue = oldValue == null ? null : Convert.ToString(oldValue),
+                        NewValue = newValue == null ? null : Convert.ToString(newValue),
+                        HistoryDate = after.UpdatedDate ?? DateTime.Now,
+                        OperatorLogin = after.UpdatedUser
+                    });
+                }
+            }
         }
 
         /// <summary>

@@ -46,7 +46,11 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new DateTime(2026, 9, 30), schedules.GetPaymentScheduleForEdit(id).EndDate);
                 Assert.Equal(new[] { "Created schedule licence A", "Created schedule licence B" }, schedules.GetLicensesForPaymentSchedule(id, new ListChanges<int>()).Select(l => l.LicenseName).OrderBy(n => n));
                 Assert.Equal(new[] { "Created schedule asset A", "Created schedule asset B" }, schedules.GetAssetsForPaymentSchedule(id, new ListChanges<int, PaymentScheduleAssetEditModel>()).Select(a => a.Description).OrderBy(n => n));
-                Assert.Equal(new[] { "Created", "Updated" }, schedules.GetPaymentScheduleHistory(id).Select(h => h.Action));
+                schedule = schedules.GetPaymentScheduleForEdit(id);
+                schedule.Notes = "Renewed twice";
+                schedules.SavePaymentSchedule(schedule);
+                Assert.Equal("Created", schedules.GetPaymentScheduleHistory(id).First().Action);
+                Assert.Equal(new[] { "Updated: Renewed", "Updated: Renewed twice" }, schedules.GetPaymentScheduleHistory(id).Where(h => h.PropertyName == "Comment").Select(h => h.Action + ": " + h.NewValue));
             }
         }
 
