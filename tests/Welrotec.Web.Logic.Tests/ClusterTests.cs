@@ -32,6 +32,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.DoesNotContain(clusters.HostsSearch("aff-host"), h => h.Id == hostA);
                 Assert.Equal(new[] { "HO" + hostA, "HO" + hostA + "_VM" + vmA, "HO" + hostB, "HO" + hostB + "_VM" + vmB },
                     clusters.SearchForAffinity(clusterID, withHostB, null).Select(r => r.ID));
+                Assert.Equal(new[] { "HO" + hostB + "_VM" + vmB }, clusters.SearchForAffinity(clusterID, withHostB, "aff-vm-b").Select(r => r.ID));
                 Assert.Contains(clusters.GetAllVirtualComputers(true, false, true), r => r.ID == "CL" + clusterID + "_HO" + hostA + "_VM" + vmA);
             }
         }

@@ -35,6 +35,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { lease.ContractId }, contracts.SearchForContract("listed lease").Select(c => c.ContractId));
                 Assert.Empty(contracts.SearchForContract("listed lease", lease.ContractId));
                 Assert.Contains(contracts.SearchForContractsAndRelatedPaymentSchedules(null), n => n.TreeKey == "C" + support.ContractId && n.TreeLevel == 1);
+                Assert.Equal(new[] { "Listed Lease" }, contracts.SearchForContractsAndRelatedPaymentSchedules("listed lease").Select(n => n.Name));
             }
         }
 

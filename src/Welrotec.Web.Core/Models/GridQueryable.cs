@@ -8,7 +8,8 @@ using GalveTix.Database.Xpo;
 namespace Welrotec.Web.Core.Models
 {
     /// <summary>
-    /// The rows of a grid or tree grid. The service's query runs each time the rows are read; where the grid
+    /// The rows of a grid or tree grid. The service's query runs each time the rows are read, and the rows are
+    /// narrowed to those that contain the search text (unless the query has narrowed the tree to them); where the grid
     /// sends an action on some of its rows (<see cref="GridAction"/> on <see cref="GridActionKeys"/>), the rows are
     /// copied into a snapshot session of their own, the service's grid action changes them there, and the rows
     /// are read from the snapshot.
@@ -21,6 +22,7 @@ namespace Welrotec.Web.Core.Models
         private readonly Func<GridQueryable<T>, IQueryable<T>, IQueryable<T>> m_Query;
         private readonly Action<GridQueryable<T>, IQueryable<T>, XpoSession, string> m_GridAction;
         private bool m_InGridAction;
+        private bool m_Searched;
 
         /// <param name="source">The rows.</param>
         /// <param name="searchText">The text that the rows shown contain (all rows where it is empty).</param>
@@ -96,19 +98,33 @@ namespace Welrotec.Web.Core.Models
         public IQueryable<T> GetTreeQueryable(IQueryable<T> queryable, int topLevel)
         {
             PropertyInfo level = typeof(T).GetProperty("TreeLevel");
-            PropertyInfo key = typeof(T).GetProperty("TreeKey");
-            PropertyInfo parentKey = typeof(T).GetProperty("TreeParentKey");
-            List<T> nodes = queryable.AsEnumerable().Where(node => (int)level.GetValue(node) >= topLevel).ToList();
+            m_Searched = true;
+            return Search(queryable.AsEnumerable().Where(node => (int)level.GetValue(node) >= topLevel).ToList());
+        }
+
+        /// <summary>
+        /// The rows: where there is search text, those whose text values contain it, with their ancestors where the
+        /// model is a tree's node (TreeKey and TreeParentKey).
+        /// </summary>
+        private IQueryable<T> Search(List<T> nodes)
+        {
             if (String.IsNullOrWhiteSpace(m_SearchText))
             {
                 return nodes.AsQueryable();
             }
+            PropertyInfo key = typeof(T).GetProperty("TreeKey");
+            PropertyInfo parentKey = typeof(T).GetProperty("TreeParentKey");
             string searchText = m_SearchText.Trim();
             List<PropertyInfo> textProperties = typeof(T).GetProperties()
                 .Where(p => p.PropertyType == typeof(string) && p.CanRead && p != key && p != parentKey).ToList();
+            Func<T, bool> contains = node => textProperties.Any(p => ((string)p.GetValue(node) ?? String.Empty).IndexOf(searchText, StringComparison.CurrentCultureIgnoreCase) >= 0);
+            if (key == null || parentKey == null)
+            {
+                return nodes.Where(contains).ToList().AsQueryable();
+            }
             Dictionary<string, T> nodesByKey = nodes.ToDictionary(node => (string)key.GetValue(node));
             var shown = new HashSet<string>();
-            foreach (T found in nodes.Where(node => textProperties.Any(p => ((string)p.GetValue(node) ?? String.Empty).IndexOf(searchText, StringComparison.CurrentCultureIgnoreCase) >= 0)))
+            foreach (T found in nodes.Where(contains))
             {
                 T node = found;
                 while (node != null && shown.Add((string)key.GetValue(node)))
@@ -122,7 +138,12 @@ namespace Welrotec.Web.Core.Models
 
         public IEnumerator<T> GetEnumerator()
         {
+            m_Searched = false;
             IQueryable<T> rows = m_Query(this, m_Source);
+            if (!m_Searched)
+            {
+                rows = Search(rows.ToList());
+            }
             if (m_GridAction == null || GridAction == null || m_InGridAction)
             {
                 return rows.ToList().GetEnumerator();
