@@ -5,8 +5,8 @@ using GalveTix.Database.API;
 namespace GalveTix.Compliance.Database.API
 {
     /// <summary>
-    /// An asset's link to a contract (by AssetContract, or by the asset and the contract), or to one of the
-    /// contract's payment schedules, with the dates it is covered.
+    /// An asset's link to a contract (its AssetContract) covered by one of the contract's payment schedules, with
+    /// the dates it is covered.
     /// </summary>
     public class AssetContractPaymentSchedule : DatabaseObject
     {
@@ -20,9 +20,5 @@ namespace GalveTix.Compliance.Database.API
         public DateTime ActiveStartDate { get; set; }
 
         public DateTime? ActiveEndDateNullable { get; set; }
-
-        public int AssetID { get; set; }
-
-        public int ContractID { get; set; }
     }
 }

@@ -72,26 +72,46 @@ namespace GalveTix.Compliance.Database.Impl.API
             }).ToList();
         }
 
+        /// <summary>
+        /// The asset's links to contracts (AssetContract) and, through them, to payment schedules
+        /// (AssetContractPaymentSchedule), as (contract ID, payment schedule ID or null) pairs.
+        /// </summary>
         private static List<Tuple<int, int?>> StoredAssetContracts(XpoSession session, int? assetID)
         {
-            return session.Query<AssetContractPaymentSchedule>().Where(l => assetID.HasValue && l.AssetID == assetID.Value)
-                .Select(l => Tuple.Create(l.ContractID, l.PaymentScheduleID)).ToList();
+            return ContractLinks(
+                session.Query<AssetContract>().Where(c => assetID.HasValue && c.AssetID == assetID.Value).Select(c => Tuple.Create(c.AssetContractID, c.ContractID)),
+                session.Query<AssetContractPaymentSchedule>().Select(p => Tuple.Create(p.AssetContractID, p.PaymentScheduleID)));
         }
 
         /// <summary>
         /// dbo.AssetContractPaymentScheduleUpdateByTreeGrid: stores the asset's links to contracts and payment schedules
-        /// with the tree grid's changes applied.
+        /// with the tree grid's changes applied; the links that stay keep their rows.
         /// </summary>
         private static void UpdateAssetContracts(XpoSession session, int assetID, string changesXml)
         {
             List<Tuple<int, int?>> links = ApplyContractChanges(StoredAssetContracts(session, assetID), changesXml);
-            foreach (AssetContractPaymentSchedule link in session.Query<AssetContractPaymentSchedule>().Where(l => l.AssetID == assetID).ToList())
+            Dictionary<int, AssetContract> contracts = session.Query<AssetContract>().Where(c => c.AssetID == assetID).ToDictionary(c => c.AssetContractID);
+            foreach (AssetContractPaymentSchedule schedule in session.Query<AssetContractPaymentSchedule>().Where(p => contracts.ContainsKey(p.AssetContractID)).ToList()
+                .Where(p => !links.Contains(Tuple.Create(contracts[p.AssetContractID].ContractID, p.PaymentScheduleID))))
             {
-                session.Delete(link);
+                session.Delete(schedule);
             }
-            foreach (Tuple<int, int?> link in links)
+            foreach (AssetContract contract in contracts.Values.Where(c => !links.Any(l => l.Item1 == c.ContractID)))
             {
-                session.Save(new AssetContractPaymentSchedule { AssetID = assetID, ContractID = link.Item1, PaymentScheduleID = link.Item2 });
+                session.Delete(contract);
+            }
+            foreach (Tuple<int, int?> link in links.Except(StoredAssetContracts(session, assetID)).ToList())
+            {
+                AssetContract contract = session.Query<AssetContract>().FirstOrDefault(c => c.AssetID == assetID && c.ContractID == link.Item1);
+                if (contract == null)
+                {
+                    contract = new AssetContract { AssetID = assetID, ContractID = link.Item1 };
+                    session.Save(contract);
+                }
+                if (link.Item2.HasValue)
+                {
+                    session.Save(new AssetContractPaymentSchedule { AssetContractID = contract.AssetContractID, PaymentScheduleID = link.Item2 });
+                }
             }
         }
 

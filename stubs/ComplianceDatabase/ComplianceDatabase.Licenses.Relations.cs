@@ -103,12 +103,20 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// </summary>
         private static List<Tuple<int, int?>> StoredLicenseContracts(XpoSession session, int? licenseID)
         {
-            var contracts = session.Query<SoftwareLicenseContract>().Where(c => licenseID.HasValue && c.SoftwareLicenseID == licenseID.Value).ToList();
-            var ids = contracts.ToDictionary(c => c.SoftwareLicenseContractID, c => c.ContractID);
-            return contracts.Select(c => Tuple.Create(c.ContractID, (int?)null))
-                .Concat(session.Query<SoftwareLicenseContractPaymentSchedule>().ToList()
-                    .Where(p => ids.ContainsKey(p.SoftwareLicenseContractID))
-                    .Select(p => Tuple.Create(ids[p.SoftwareLicenseContractID], (int?)p.PaymentScheduleID)))
+            return ContractLinks(
+                session.Query<SoftwareLicenseContract>().Where(c => licenseID.HasValue && c.SoftwareLicenseID == licenseID.Value).Select(c => Tuple.Create(c.SoftwareLicenseContractID, c.ContractID)),
+                session.Query<SoftwareLicenseContractPaymentSchedule>().Select(p => Tuple.Create(p.SoftwareLicenseContractID, (int?)p.PaymentScheduleID)));
+        }
+
+        /// <summary>
+        /// The links to contracts, given as (link ID, contract ID) pairs, and the payment schedules linked to them,
+        /// given as (link ID, payment schedule ID) pairs, as (contract ID, payment schedule ID or null) pairs.
+        /// </summary>
+        private static List<Tuple<int, int?>> ContractLinks(IEnumerable<Tuple<int, int>> contracts, IEnumerable<Tuple<int, int?>> schedules)
+        {
+            Dictionary<int, int> ids = contracts.ToDictionary(c => c.Item1, c => c.Item2);
+            return ids.Values.Select(c => Tuple.Create(c, (int?)null))
+                .Concat(schedules.ToList().Where(p => ids.ContainsKey(p.Item1) && p.Item2.HasValue).Select(p => Tuple.Create(ids[p.Item1], p.Item2)))
                 .ToList();
         }
 

@@ -134,6 +134,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(lines.Select(l => l.PurchaseOrderDetailID), assets.GetPurchases(second, new ListChanges<int>()).Select(p => p.PurchaseOrderDetailID));
                 Assert.Equal(new[] { lines[1].PurchaseOrderDetailID }, assets.GetPurchases(first, new ListChanges<int> { Removed = { lines[0].PurchaseOrderDetailID } }).Select(p => p.PurchaseOrderDetailID));
                 Assert.Equal(new[] { "RELATED-C1" }, assets.GetContractsAndRelatedPaymentSchedules(first, null).Select(c => c.ContractNo));
+                Assert.Equal(new[] { "RELATED-MON1", "RELATED-MON2" }, WebHost.Resolve<ILogic>().Contract.GetRelatedAssets(contracts[0].ContractID, new ListChanges<int>()).Select(a => a.ShortDescription));
                 var addSecond = new ListChanges<string, ContractPaymentTreeListModel>();
                 addSecond.Added.Add(new ContractPaymentTreeListModel { ContractID = contracts[1].ContractID });
                 Assert.Equal(new[] { "RELATED-C1", "RELATED-C2" }, assets.GetContractsAndRelatedPaymentSchedules(second, addSecond).Select(c => c.ContractNo));

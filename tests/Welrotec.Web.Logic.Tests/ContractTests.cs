@@ -4,6 +4,7 @@ using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Data.ViewModels.PaymentSchedules;
 using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
@@ -104,8 +105,14 @@ namespace Welrotec.Web.Logic.Tests
                 contract.Responsibilities.Added.AddRange(users.Select(u => new ContractResponsibilitesEditModel { ComplianceUserID = u.ComplianceUserID }));
                 contracts.SaveContract(contract);
                 int id = contract.ContractId;
-                session.Save(new PaymentSchedule { ContractID = id, Description = "Quarterly" });
+                var quarterly = new PaymentSchedule { ContractID = id, Description = "Quarterly" };
+                session.Save(quarterly);
                 session.Save(new PaymentSchedule { ContractID = id, Description = "Yearly" });
+                var schedules = WebHost.Resolve<PaymentSchedulePersistenceStrategy>();
+                PaymentScheduleEditModel schedule = schedules.Load(quarterly.PaymentScheduleID);
+                schedule.Assets.Added.Add(new PaymentScheduleAssetEditModel { AssetContractId = session.Query<AssetContract>().Single(l => l.AssetID == assets[0].AssetID).AssetContractID });
+                schedules.Save(schedule);
+                Assert.Equal(new[] { "C" + id, "C" + id + "P" + quarterly.PaymentScheduleID }, WebHost.Resolve<ILogic>().Assets.GetContractsAndRelatedPaymentSchedules(assets[0].AssetID, null).Select(c => c.TreeKey));
 
                 Assert.Equal(new[] { "Related Office", "Related Visio" }, contracts.GetContractLicenses(id, new ListChanges<int>()).Select(l => l.Name));
                 Assert.Equal(new[] { "Support year 1", "Support year 2" }, contracts.GetContractPurchases(id, new ListChanges<int>()).Select(p => p.ItemDescription));
