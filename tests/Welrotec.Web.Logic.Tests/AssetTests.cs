@@ -140,6 +140,15 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "RELATED-C1", "RELATED-C2" }, assets.GetContractsAndRelatedPaymentSchedules(second, addSecond).Select(c => c.ContractNo));
                 Assert.Contains(assets.SearchPurchases("related-line"), p => p.PurchaseOrderDetailID == lines[1].PurchaseOrderDetailID);
 
+                AssetsEditModel single = assets.GetAssetForEdit(first);
+                single.AssociatedPurchases.Removed.Add(lines[0].PurchaseOrderDetailID);
+                single.AssociatedContracts.Added.Add(new ContractPaymentTreeListModel { ContractID = contracts[1].ContractID });
+                single.SubAssets.Added.Add(second);
+                assets.SaveAsset(single);
+                Assert.Equal(new[] { lines[1].PurchaseOrderDetailID }, assets.GetPurchases(first, new ListChanges<int>()).Select(p => p.PurchaseOrderDetailID));
+                Assert.Equal(new[] { "RELATED-C1", "RELATED-C2" }, assets.GetContractsAndRelatedPaymentSchedules(first, null).Select(c => c.ContractNo));
+                Assert.Equal(new[] { "RELATED-MON2" }, assets.GetSubAssets(first, new ListChanges<int>()).Select(a => a.ShortDescription));
+
                 // The licences of an asset are a fixed placeholder row in the first commit's service.
                 Assert.Equal(new[] { "Test" }, assets.GetLicences(first, new ListChanges<int>()).Select(l => l.Name));
             }

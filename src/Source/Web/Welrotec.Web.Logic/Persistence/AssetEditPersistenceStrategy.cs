@@ -382,6 +382,9 @@ namespace Welrotec.Web.Logic.Persistence
                 MapToAdapter(model, adapter);
                 FillAssetDocuments(adapter, model);
                 model.AssetId = legacyPersistence.Save(ref adapter, keys);
+                UpdateAssetPurchaseOrderLink(model);
+                UpdateAssetContractLink(model);
+                UpdateAssetToSubassetsLink(model);
             }
             else
             {
