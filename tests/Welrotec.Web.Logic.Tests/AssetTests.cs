@@ -55,7 +55,10 @@ namespace Welrotec.Web.Logic.Tests
                 AssetsEditModel loaded = strategy.Load(parent);
                 Assert.Equal("EDIT-SRV1", loaded.Name);
                 loaded.Note = "Rack 4";
+                loaded.Warranty = new StringWithKey<int>(3);
+                loaded.AcquisitionMode = new StringWithKey<int>(2);
                 strategy.Save(loaded);
+                Assert.Equal(new[] { "Extended", "Leased" }, new[] { strategy.Load(parent).Warranty.Value, strategy.Load(parent).AcquisitionMode.Value });
 
                 Assert.Equal("Rack 4", assets.GetAssetForEdit(parent).Note);
                 Assert.Equal("EDIT-SRV1", strategy.Load(children[0]).MasterAssetName);

@@ -152,11 +152,11 @@ namespace Welrotec.Web.Data.ViewModels
         [Display(Name = "Acquisition")]
         public LayoutTab Acquisition { get; set; }
 
-        public StringWithKey<int> AcquisitionMode { get; set; } = new StringWithKey<int>(0);
+        public StringWithKey<int> AcquisitionMode { get; set; }
 
         public DateTime? DeliveryDate { get; set; }
 
-        public StringWithKey<int> Warranty { get; set; } = new StringWithKey<int>(0);
+        public StringWithKey<int> Warranty { get; set; }
 
         public DateTime? EndOfWarranty { get; set; }
 
@@ -164,7 +164,7 @@ namespace Welrotec.Web.Data.ViewModels
 
         public CurrencyModel Amount { get; set; } = new CurrencyModel();
 
-        public StringWithKey<int> Frequency { get; set; } = new StringWithKey<int>(0);
+        public StringWithKey<int> Frequency { get; set; }
 
         public AssetsEditModel_LeaseInformation LeaseInformation { get; set; } = new AssetsEditModel_LeaseInformation();
 

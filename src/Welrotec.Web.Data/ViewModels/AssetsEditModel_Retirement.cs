@@ -18,6 +18,6 @@ namespace Welrotec.Web.Data.ViewModels
 
         public string Recipient { get; set; }
 
-        public StringWithKey<int> Reason { get; set; } = new StringWithKey<int>(0);
+        public StringWithKey<int> Reason { get; set; }
     }
 }
