@@ -55,7 +55,10 @@ namespace Welrotec.Web.Logic.Tests
                 AssetsEditModel loaded = strategy.Load(parent);
                 Assert.Equal("EDIT-SRV1", loaded.Name);
                 loaded.Note = "Rack 4";
+                loaded.Warranty = new StringWithKey<int>(3);
+                loaded.AcquisitionMode = new StringWithKey<int>(2);
                 strategy.Save(loaded);
+                Assert.Equal(new[] { "Extended", "Leased" }, new[] { strategy.Load(parent).Warranty.Value, strategy.Load(parent).AcquisitionMode.Value });
 
                 Assert.Equal("Rack 4", assets.GetAssetForEdit(parent).Note);
                 Assert.Equal("EDIT-SRV1", strategy.Load(children[0]).MasterAssetName);
@@ -134,10 +137,20 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(lines.Select(l => l.PurchaseOrderDetailID), assets.GetPurchases(second, new ListChanges<int>()).Select(p => p.PurchaseOrderDetailID));
                 Assert.Equal(new[] { lines[1].PurchaseOrderDetailID }, assets.GetPurchases(first, new ListChanges<int> { Removed = { lines[0].PurchaseOrderDetailID } }).Select(p => p.PurchaseOrderDetailID));
                 Assert.Equal(new[] { "RELATED-C1" }, assets.GetContractsAndRelatedPaymentSchedules(first, null).Select(c => c.ContractNo));
+                Assert.Equal(new[] { "RELATED-MON1", "RELATED-MON2" }, WebHost.Resolve<ILogic>().Contract.GetRelatedAssets(contracts[0].ContractID, new ListChanges<int>()).Select(a => a.ShortDescription));
                 var addSecond = new ListChanges<string, ContractPaymentTreeListModel>();
                 addSecond.Added.Add(new ContractPaymentTreeListModel { ContractID = contracts[1].ContractID });
                 Assert.Equal(new[] { "RELATED-C1", "RELATED-C2" }, assets.GetContractsAndRelatedPaymentSchedules(second, addSecond).Select(c => c.ContractNo));
                 Assert.Contains(assets.SearchPurchases("related-line"), p => p.PurchaseOrderDetailID == lines[1].PurchaseOrderDetailID);
+
+                AssetsEditModel single = assets.GetAssetForEdit(first);
+                single.AssociatedPurchases.Removed.Add(lines[0].PurchaseOrderDetailID);
+                single.AssociatedContracts.Added.Add(new ContractPaymentTreeListModel { ContractID = contracts[1].ContractID });
+                single.SubAssets.Added.Add(second);
+                assets.SaveAsset(single);
+                Assert.Equal(new[] { lines[1].PurchaseOrderDetailID }, assets.GetPurchases(first, new ListChanges<int>()).Select(p => p.PurchaseOrderDetailID));
+                Assert.Equal(new[] { "RELATED-C1", "RELATED-C2" }, assets.GetContractsAndRelatedPaymentSchedules(first, null).Select(c => c.ContractNo));
+                Assert.Equal(new[] { "RELATED-MON2" }, assets.GetSubAssets(first, new ListChanges<int>()).Select(a => a.ShortDescription));
 
                 // The licences of an asset are a fixed placeholder row in the first commit's service.
                 Assert.Equal(new[] { "Test" }, assets.GetLicences(first, new ListChanges<int>()).Select(l => l.Name));
