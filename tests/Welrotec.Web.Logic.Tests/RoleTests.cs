@@ -36,9 +36,17 @@ namespace Welrotec.Web.Logic.Tests
                 RoleEditModel auditors = NewRole(strategy, "Role Tests Auditors", "Read the vendors", "CMVendors", PrivilegeType.ReadOnly);
                 RoleEditModel buyers = NewRole(strategy, "Role Tests Buyers", "Buy", "CMPurchaseOrders", PrivilegeType.WritePublic);
 
+                var groups = WebHost.Resolve<ILogic>().EnterpriseGroups;
+                var bristol = new GroupTreeEditModel { ParentGroupID = 1, TreeName = "Role Tests Bristol" };
+                var finance = new GroupTreeEditModel { ParentGroupID = 2, TreeName = "Role Tests Finance" };
+                groups.AddGroup(bristol);
+                groups.AddGroup(finance);
+
                 RoleEditModel loaded = strategy.Load(auditors.RoleID);
                 loaded.RoleName = "Role Tests Readers";
                 loaded.RoleAccessRights = new List<AccessRight> { new AccessRight { Name = "CMVendors", PrivilegeType = PrivilegeType.WritePublic } };
+                loaded.Ownership.LocationGroupExID = groups.GetGroup(bristol.GroupID).TreeKey;
+                loaded.Ownership.CorporateUnitGroupExID = groups.GetGroup(finance.GroupID).TreeKey;
                 roles.SaveRole(loaded);
                 RoleEditModel copy = roles.GetModelForEdit(buyers.RoleID, true);
 
@@ -49,6 +57,12 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Empty(roles.GetEmptyRoleForEdit().RoleAccessRights);
                 Assert.Contains(roles.GetAllRoles(), r => r.RoleID == buyers.RoleID && r.Name == "Role Tests Buyers" && r.OperatorCount == 0);
                 Assert.Contains(roles.GetAllRolesList(), r => r.RoleID == auditors.RoleID && r.Name == "Role Tests Readers");
+
+                RoleOwnershipModel scope = strategy.Load(auditors.RoleID).Ownership;
+                Assert.Equal(new[] { "Locations:Role Tests Bristol", "Corporate Units:Role Tests Finance" }, new[] { scope.LocationPath, scope.CorporateUnitPath });
+                IEnumerable<string> usedByRoles;
+                groups.DeleteGroups(new[] { scope.LocationGroupExID }, out usedByRoles);
+                Assert.Equal(new[] { "Role Tests Readers" }, usedByRoles);
 
                 roles.DeleteRole(buyers.RoleID);
 
