@@ -202,6 +202,10 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(GrantedFeatures("CMVendors", PrivilegeType.Private), SavedFeatures(core, role.RoleID));
                 Assert.Equal(GrantedFeatures("CMVendors", PrivilegeType.WritePublic), SavedFeatures(core, other.RoleID));
                 Assert.NotEqual(GrantedFeatures("CMVendors", PrivilegeType.ReadOnly), GrantedFeatures("CMVendors", PrivilegeType.Private));
+                // The drop-down's choices grant what they name: viewing only, or the imports and reports on Modify.
+                Assert.Equal(new[] { "CMContracts_list", "CMContracts_read" }, SavedFeatures(core, NewRole(strategy, "Role Tests Contract Viewers", null, "CMContracts", PrivilegeType.View).RoleID));
+                Assert.Contains("CMCustomViews_modify", SavedFeatures(core, NewRole(strategy, "Role Tests Report Modifiers", null, "CMReporting", PrivilegeType.Modify).RoleID));
+                Assert.Contains("CMInvImport_configure", SavedFeatures(core, NewRole(strategy, "Role Tests Import Modifiers", null, "CMInvImport", PrivilegeType.Modify).RoleID));
             }
         }
 
