@@ -67,7 +67,7 @@ namespace GalveTix.Compliance.Database.API
         public string NameResourceName { get; set; }
 
         /// <summary>
-        /// Whether the group is built in (the root of its tree, or the administrator role).
+        /// Whether the group is built in: the administrator role.
         /// </summary>
         public bool IsStockLocation { get; set; }
 

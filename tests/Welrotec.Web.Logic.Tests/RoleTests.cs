@@ -97,6 +97,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.False(logic.Roles.IsAccountsAssignedToRole(empty.RoleID));
                 Assert.Contains(logic.Roles.GetAllRoles(), r => r.RoleID == staffed.RoleID && r.OperatorCount == 2);
                 Assert.Equal("AdministratorRole", layer.GroupEx.GetByGroupID(logic.Roles.GetAdministratorRoleID().Value).NameResourceName);
+                Assert.Equal("AdministratorRole", logic.Security.GetAdministratorRole().NameResourceName);
                 // Without a licence no access right is offered, so refreshing leaves none.
                 Assert.Empty(refreshed.RoleAccessRights);
             }
