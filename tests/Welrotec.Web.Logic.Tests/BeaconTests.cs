@@ -203,6 +203,9 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.True(WebHost.Resolve<ILogic>().Targets.IsPartOfARule(targetID));
                 Assert.True(WebHost.Resolve<ILogic>().Actions.IsPartOfARule(actionID));
                 Assert.DoesNotContain(rules.GetRulesList(), r => r.RuleID == weekly.RuleID);
+                // The rule's key to its action refuses the action's delete.
+                Assert.ThrowsAny<Exception>(() => WebHost.Resolve<ILogic>().Actions.DeleteAction(actionID));
+                Assert.Equal("POLICY INVENTORY", rules.GetRulesList().Single(r => r.RuleID == nightly.RuleID).Action);
             }
         }
 

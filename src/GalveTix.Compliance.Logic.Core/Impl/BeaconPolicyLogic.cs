@@ -136,6 +136,11 @@ namespace GalveTix.Compliance.Logic.Core.Impl
 
         public void DeleteAction(int actionID)
         {
+            if (Session.Query<BeaconRule>().Any(r => r.BeaconRuleActionID == actionID))
+            {
+                throw new InvalidOperationException(
+                    "The DELETE statement conflicted with the REFERENCE constraint \"FK_BeaconRule_BeaconRuleAction\": a rule uses the action.");
+            }
             DeleteAll(Session.Query<BeaconRuleActionPropertyValue>().Where(p => p.BeaconRuleActionID == actionID));
             DeleteAll(Session.Query<BeaconRuleAction>().Where(a => a.BeaconRuleActionID == actionID));
         }
