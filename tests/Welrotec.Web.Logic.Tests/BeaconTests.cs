@@ -92,6 +92,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "FolderStatisticsFileCount", "FolderStatisticsMaxAge" }, beacons.GetBeaconPropertyValues(child.BeaconID).Select(p => p.KeyName));
                 Assert.Equal(new object[] { 7, 600L }, new object[] { widget.TotalFilesWaiting, widget.OldestPending });
                 Assert.Equal(BeaconExistence.ExistsInTenant, beacons.BeaconUIDExists(child.BeaconUID));
+                Assert.Equal("Not yet reported", beacons.GetBeacons().Single(b => b.BeaconID == child.BeaconID).BeaconStatus);
 
                 beacons.DeleteBeacons(new[] { parent.BeaconID.ToString() });
                 Assert.Equal(BeaconExistence.NotExists, beacons.BeaconUIDExists(parent.BeaconUID));

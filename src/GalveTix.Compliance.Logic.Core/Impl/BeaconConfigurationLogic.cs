@@ -40,8 +40,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 PrimaryParentUIDNullable = parentUID,
                 UpgradeModeID = upgradeModeID,
                 BeaconStatus = enabled,
-                AvailablePackageIDNullable = specificVersionPackageID,
-                ActivityStatusID = 2
+                AvailablePackageIDNullable = specificVersionPackageID
             });
             if (postCreateHook != null)
             {
