@@ -1,5 +1,5 @@
 // Stand-in for the product's SQL Server compliance database (part of the database stand-in in
-// stubs/ComplianceDatabase): the views and table function of the sites and their subnets.
+// stubs/ComplianceDatabase): the views and table function of the sites and their subnets, and the subnets' key to their site.
 using System.Collections.Generic;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
@@ -35,6 +35,14 @@ namespace GalveTix.Compliance.Database.Impl.API
                     AutoPopulated = s.AutoPopulated,
                     BeaconID = beacons.ContainsKey(s.SubnetID) ? (int?)beacons[s.SubnetID] : null
                 });
+            });
+            // The subnets' key to their site cascades: a site's subnets are deleted with it.
+            XpoSession.RegisterDeleteRule<Site>((session, site) =>
+            {
+                foreach (SiteSubnet subnet in session.Query<SiteSubnet>().Where(s => s.SiteID == site.SiteID).ToList())
+                {
+                    session.Delete(subnet);
+                }
             });
             // Each site, and under it its subnets ("address/bits"); the stand-in keeps no state of the grid's opened
             // nodes, so the tree holds every row.

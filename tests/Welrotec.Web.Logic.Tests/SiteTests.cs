@@ -36,6 +36,9 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Null(sites.GetSubnets().Single(s => s.SubnetID == office.SubnetID).BeaconID);
                 Assert.DoesNotContain(sites.GetSubnets(), s => s.SubnetID == lab.SubnetID);
                 Assert.DoesNotContain(sites.GetSites(), s => s.SiteID == york.SiteID);
+                // The subnets' key to their site takes a deleted site's subnets with it.
+                sites.DeleteSite(leeds.SiteID);
+                Assert.DoesNotContain(sites.GetSubnets(), s => s.SubnetID == office.SubnetID);
             }
         }
 
