@@ -120,6 +120,7 @@ namespace Welrotec.Web.Logic.Tests
                 string file = Encoding.UTF8.GetString(settings.GetInventorySettingsFile(9001));
                 Assert.StartsWith("<InventorySettings Revision=\"9001\">", file);
                 Assert.Contains("<Setting Name=\"BBeaconDownloadInterval\" Value=\"" + saved.BeaconDownloadInterval + "\" />", file);
+                Assert.Equal(new[] { "1 Latest revision", "2 Selected revision" }, settings.GetMasterConfigurationFileOptionStates().Select(o => o.MasterConfigurationFileOptionStateID + " " + o.DefaultValue));
             }
         }
 
