@@ -15,5 +15,10 @@ namespace GalveTix.Compliance.Database.API
         public int Revision { get; set; }
 
         public DateTime DateCreated { get; set; }
+
+        /// <summary>
+        /// The inventory settings file of the revision, as the agents download it.
+        /// </summary>
+        public byte[] FileContent { get; set; }
     }
 }

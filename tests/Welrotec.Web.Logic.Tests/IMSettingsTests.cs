@@ -105,8 +105,8 @@ namespace Welrotec.Web.Logic.Tests
             {
                 var settings = WebHost.Resolve<ILogic>().IMSettings;
                 var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
-                session.Save(new MasterConfigurationFile { Revision = 9001, DateCreated = DateTime.Today.AddDays(-1) });
-                session.Save(new MasterConfigurationFile { Revision = 9002, DateCreated = DateTime.Today });
+                session.Save(new MasterConfigurationFile { Revision = 9001, DateCreated = DateTime.Today.AddDays(-1), FileContent = Encoding.UTF8.GetBytes("<InventorySettings Revision=\"9001\" />") });
+                session.Save(new MasterConfigurationFile { Revision = 9002, DateCreated = DateTime.Today, FileContent = Encoding.UTF8.GetBytes("<InventorySettings Revision=\"9002\" />") });
 
                 IMSettingsModel model = settings.GetIMSettings();
                 model.EnableIBMPVUScanning = model.EnableIBMPVUVMWareScanning = false;
@@ -117,9 +117,9 @@ namespace Welrotec.Web.Logic.Tests
                 IMSettingsModel saved = settings.GetIMSettings();
                 Assert.Equal(new object[] { 9001, 9002 }, new object[] { saved.CurrentInventoryARLVersion, settings.GetLatestMasterConfigrationFileVersion() });
                 Assert.Contains(saved.Notifications, n => n.Name == AlertTypeEnum.NewClientARLAvailable.ToString());
-                string file = Encoding.UTF8.GetString(settings.GetInventorySettingsFile(9001));
-                Assert.StartsWith("<InventorySettings Revision=\"9001\">", file);
-                Assert.Contains("<Setting Name=\"BBeaconDownloadInterval\" Value=\"" + saved.BeaconDownloadInterval + "\" />", file);
+                Assert.Equal(new[] { "<InventorySettings Revision=\"9001\" />", "<InventorySettings Revision=\"9002\" />" },
+                    new[] { 9001, 9002 }.Select(r => Encoding.UTF8.GetString(settings.GetInventorySettingsFile(r))));
+                Assert.Null(settings.GetInventorySettingsFile(987654));
                 Assert.Equal(new[] { "1 Latest revision", "2 Selected revision" }, settings.GetMasterConfigurationFileOptionStates().Select(o => o.MasterConfigurationFileOptionStateID + " " + o.DefaultValue));
             }
         }

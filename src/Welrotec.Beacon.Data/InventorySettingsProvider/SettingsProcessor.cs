@@ -1,12 +1,10 @@
 using System.Linq;
-using System.Text;
-using System.Xml.Linq;
 using GalveTix.Compliance.Database.API;
 
 namespace Welrotec.Beacon.Data.InventorySettingsProvider
 {
     /// <summary>
-    /// Gives the inventory settings that the agents download: the beacon policy's global property values under a revision.
+    /// Gives the inventory settings that the agents download: the stored revisions of the master configuration file.
     /// </summary>
     public class SettingsProcessor
     {
@@ -18,14 +16,13 @@ namespace Welrotec.Beacon.Data.InventorySettingsProvider
         }
 
         /// <summary>
-        /// The inventory settings of the revision as an XML file.
+        /// The inventory settings of the revision in the form asked for (the stored file), or null where no such
+        /// revision is stored.
         /// </summary>
         public byte[] GetInventorySettingsFile(int revision, InventorySettingType settingType)
         {
-            var root = new XElement("InventorySettings", new XAttribute("Revision", revision),
-                m_DatabaseLayer.BeaconPolicyPropertyValue.GetAll().OrderBy(p => p.KeyName)
-                    .Select(p => new XElement("Setting", new XAttribute("Name", p.KeyName), new XAttribute("Value", p.Value ?? string.Empty))));
-            return Encoding.UTF8.GetBytes(root.ToString());
+            MasterConfigurationFile file = m_DatabaseLayer.Session.Query<MasterConfigurationFile>().FirstOrDefault(f => f.Revision == revision);
+            return file == null ? null : file.FileContent;
         }
     }
 }
