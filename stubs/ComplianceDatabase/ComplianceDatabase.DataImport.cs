@@ -16,6 +16,7 @@ using System.Xml.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using GalveTix.Implementation.Configuring.ConfApi;
+using Galvetix.Compliance.Common.Spreadsheet;
 using Kent.Boogaart.KBCsv;
 using Welrotec.BatchProcessing.Data;
 using Welrotec.MessageQueue;
@@ -150,16 +151,14 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// Runs the import that mgsbi.xml configures over its CSV source; answers the execution's output.
+        /// Runs the import that mgsbi.xml configures over its source (a CSV file, or a sheet of an Excel workbook);
+        /// answers the execution's output.
         /// </summary>
         private static string RunBusinessImport(XpoSession session, string workingDirectory, string operatorLogin)
         {
             XElement import = XDocument.Load(Path.Combine(workingDirectory, "mgsbi.xml")).Root.Element("Imports").Element("Import");
-            if ((string)import.Attribute("Type") != "CSV")
-            {
-                throw new NotSupportedException("Business import of type " + (string)import.Attribute("Type"));
-            }
-            string fileName = Regex.Match((string)import.Attribute("Query"), @"\[(?<file>[^\]]+)\]").Groups["file"].Value;
+            string type = (string)import.Attribute("Type");
+            string query = (string)import.Attribute("Query");
             string schemaPath = Path.Combine(workingDirectory, "schema.ini");
             string dateFormat = (File.Exists(schemaPath) ? File.ReadAllLines(schemaPath) : new string[0])
                                     .Where(l => l.StartsWith("DateTimeFormat=", StringComparison.Ordinal))
@@ -168,33 +167,34 @@ namespace GalveTix.Compliance.Database.Impl.API
             string[] required = import.Elements("Object").Where(o => (string)o.Attribute("Type") == "Required")
                                       .SelectMany(o => ((string)o.Attribute("Columns")).Split(';')).ToArray();
 
+            IList<Dictionary<string, string>> source;
+            switch (type)
+            {
+                case "CSV":
+                    source = ReadCsvRows(Path.Combine(workingDirectory, Regex.Match(query, @"\[(?<file>[^\]]+)\]").Groups["file"].Value));
+                    break;
+                case "EXCEL":
+                    source = ReadExcelRows(Path.Combine(workingDirectory, Regex.Match((string)import.Attribute("ConnectionString"), @"Data Source=(?<file>[^;]+)").Groups["file"].Value), query, ref dateFormat);
+                    break;
+                default:
+                    throw new NotSupportedException("Business import of type " + type);
+            }
             var rows = new List<Dictionary<string, string>>();
             var rejections = new List<string>();
-            using (var reader = new CsvReader(Path.Combine(workingDirectory, fileName)))
+            for (int index = 0; index < source.Count; index++)
             {
-                HeaderRecord header = reader.ReadHeaderRecord();
-                int rowNumber = 1;
-                while (reader.HasMoreRecords)
+                Dictionary<string, string> row = source[index];
+                if (row.Values.All(String.IsNullOrEmpty))
                 {
-                    DataRecord record = reader.ReadDataRecord();
-                    rowNumber++;
-                    var row = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                    for (int i = 0; i < header.Count; i++)
-                    {
-                        row[header[i].Trim()] = i < record.Count ? record[i].Trim() : String.Empty;
-                    }
-                    if (row.Values.All(String.IsNullOrEmpty))
-                    {
-                        continue;
-                    }
-                    string missing = required.FirstOrDefault(c => !row.ContainsKey(c) || String.IsNullOrEmpty(row[c]));
-                    if (missing != null)
-                    {
-                        rejections.Add(String.Format("Row {0} rejected: the required field '{1}' is empty.", rowNumber, missing));
-                        continue;
-                    }
-                    rows.Add(row);
+                    continue;
                 }
+                string missing = required.FirstOrDefault(c => !row.ContainsKey(c) || String.IsNullOrEmpty(row[c]));
+                if (missing != null)
+                {
+                    rejections.Add(String.Format("Row {0} rejected: the required field '{1}' is empty.", index + 2, missing));
+                    continue;
+                }
+                rows.Add(row);
             }
 
             string target = (string)import.Attribute("Target");
@@ -214,6 +214,51 @@ namespace GalveTix.Compliance.Database.Impl.API
                     throw new NotSupportedException("Business import target " + target);
             }
             return String.Join(Environment.NewLine, new[] { String.Format("{0} rows imported, {1} rows rejected.", rows.Count, rejections.Count) }.Concat(rejections));
+        }
+
+        /// <summary>
+        /// The data records of a CSV file below its header, each as its fields (trimmed) by their header.
+        /// </summary>
+        private static IList<Dictionary<string, string>> ReadCsvRows(string path)
+        {
+            var rows = new List<Dictionary<string, string>>();
+            using (var reader = new CsvReader(path))
+            {
+                HeaderRecord header = reader.ReadHeaderRecord();
+                while (reader.HasMoreRecords)
+                {
+                    DataRecord record = reader.ReadDataRecord();
+                    rows.Add(Enumerable.Range(0, header.Count).ToDictionary(i => header[i].Trim(), i => i < record.Count ? record[i].Trim() : String.Empty, StringComparer.OrdinalIgnoreCase));
+                }
+            }
+            return rows;
+        }
+
+        /// <summary>
+        /// The rows of the sheet that the query selects from ("select * from [Sheet$]"), below its header row, each as
+        /// its cells' text (trimmed) by their header. A column that the query formats as a date
+        /// ("FORMAT([Date], 'yyyy/MM/dd')") is read from its date serial, as Excel keeps it, in that format.
+        /// </summary>
+        private static IList<Dictionary<string, string>> ReadExcelRows(string path, string query, ref string dateFormat)
+        {
+            var dateColumns = Regex.Matches(query, @"FORMAT\(\[(?<column>[^\]]+)\], '(?<format>[^']+)'\)").Cast<Match>().ToList();
+            dateFormat = dateColumns.Select(m => m.Groups["format"].Value).FirstOrDefault() ?? dateFormat;
+            using (var reader = new SpreadsheetReader(path))
+            {
+                IList<Dictionary<string, string>> rows = reader.ReadSheetRows(Regex.Match(query, @"from \[(?<sheet>[^\]]+)\$\]").Groups["sheet"].Value, 1);
+                foreach (Dictionary<string, string> row in rows)
+                {
+                    foreach (string column in row.Keys.ToList())
+                    {
+                        double serial;
+                        Match date = dateColumns.FirstOrDefault(m => String.Equals(m.Groups["column"].Value, column, StringComparison.OrdinalIgnoreCase));
+                        row[column] = date != null && Double.TryParse(row[column], NumberStyles.Float, CultureInfo.InvariantCulture, out serial)
+                            ? DateTime.FromOADate(serial).ToString(date.Groups["format"].Value, CultureInfo.InvariantCulture)
+                            : (row[column] ?? String.Empty).Trim();
+                    }
+                }
+                return rows;
+            }
         }
 
         /// <summary>

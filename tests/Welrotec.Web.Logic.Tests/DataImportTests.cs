@@ -38,6 +38,16 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "Office Maintenance", "Office Professional", "Visio Standard" }, lines.Select(p => p.ItemDescription));
                 Assert.Equal(new[] { 10, 10, 3 }, lines.Select(p => p.Quantity));
                 Assert.Equal(new DateTime(2026, 2, 28), lines.Single(p => p.PurchaseOrderNo == "PO-IMPORT-2").PurchaseOrderDate);
+
+                logic.DataImport.ImportPurchaseOrders(Workbook("Purchase Orders", 1,
+                    new object[] { "PO Number", "PO Line Number", "Description", "Date", "Qty", "Unit Price", "SKU", "Maintenance" },
+                    new object[] { "PO-XLSX-1", 1, "Office Professional", new DateTime(2026, 1, 31).ToOADate(), 10, 120.5, "SKU-OFF-1", "No" },
+                    new object[] { "PO-XLSX-1", 2, "Office Maintenance", new DateTime(2026, 1, 31).ToOADate(), 10, 20, "SKU-OFF-M", "Yes" },
+                    new object[] { "PO-XLSX-2", 1, "Visio Standard", new DateTime(2026, 2, 28).ToOADate(), 3, 80, "SKU-VIS-1", "No" }), "orders.xlsx");
+                RunQueuedImports();
+                Func<string, string[]> imported = prefix => logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo.StartsWith(prefix)).OrderBy(p => p.ItemDescription)
+                    .Select(p => String.Join(" ", p.PurchaseOrderNo.Substring(prefix.Length), p.ItemDescription, p.SKU, p.Quantity, p.TypeID, p.PurchaseOrderDate)).ToArray();
+                Assert.Equal(imported("PO-IMPORT-"), imported("PO-XLSX-"));
             }
         }
 
@@ -231,10 +241,21 @@ namespace Welrotec.Web.Logic.Tests
         /// </summary>
         private static MemoryStream LicenseStatement(DateTime baselineDate, params object[][] rows)
         {
+            object[] headers = { "Product Pool", "License Product Family", "License Version", "Effective License Quantity", "Upgrade License Quantity", "Upgrade License Quantity (w/ Maintenance)", "Active SA Quantity", "Country of Usage" };
+            object[] date = new object[11];
+            date[10] = baselineDate.ToOADate();
+            return Workbook("Pivot Data", 3, new[] { date }.Concat(Enumerable.Repeat(new object[0], 6)).Concat(new[] { headers }).Concat(rows).ToArray());
+        }
+
+        /// <summary>
+        /// An Excel workbook of one sheet whose rows, from the first row given, hold the values given (a string as
+        /// text, a number as a number; null leaves the cell empty).
+        /// </summary>
+        private static MemoryStream Workbook(string sheetName, int firstRow, params object[][] rows)
+        {
             XNamespace main = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
             XNamespace relationships = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
             XNamespace packageRelationships = "http://schemas.openxmlformats.org/package/2006/relationships";
-            string[] headers = { "Product Pool", "License Product Family", "License Version", "Effective License Quantity", "Upgrade License Quantity", "Upgrade License Quantity (w/ Maintenance)", "Active SA Quantity", "Country of Usage" };
             Func<int, object, int, XElement> cell = (column, value, row) =>
             {
                 string reference = (char)('A' + column) + row.ToString(CultureInfo.InvariantCulture);
@@ -242,14 +263,12 @@ namespace Welrotec.Web.Logic.Tests
                     ? new XElement(main + "c", new XAttribute("r", reference), new XAttribute("t", "inlineStr"), new XElement(main + "is", new XElement(main + "t", value)))
                     : new XElement(main + "c", new XAttribute("r", reference), new XElement(main + "v", Convert.ToString(value, CultureInfo.InvariantCulture)));
             };
-            var sheetRows = new[] { new XElement(main + "row", new XAttribute("r", 3), cell(10, baselineDate.ToOADate(), 3)),
-                                    new XElement(main + "row", new XAttribute("r", 10), headers.Select((h, i) => cell(i, h, 10))) }
-                .Concat(rows.Select((r, n) => new XElement(main + "row", new XAttribute("r", 11 + n), r.Select((v, i) => cell(i, v, 11 + n)))));
+            var sheetRows = rows.Select((r, n) => new XElement(main + "row", new XAttribute("r", firstRow + n), r.Select((v, i) => v == null ? null : cell(i, v, firstRow + n))));
             var parts = new[]
             {
                 Tuple.Create("[Content_Types].xml", new XElement(XNamespace.Get("http://schemas.openxmlformats.org/package/2006/content-types") + "Types")),
                 Tuple.Create("xl/workbook.xml", new XElement(main + "workbook", new XAttribute(XNamespace.Xmlns + "r", relationships),
-                    new XElement(main + "sheets", new XElement(main + "sheet", new XAttribute("name", "Pivot Data"), new XAttribute("sheetId", 1), new XAttribute(relationships + "id", "rId1"))))),
+                    new XElement(main + "sheets", new XElement(main + "sheet", new XAttribute("name", sheetName), new XAttribute("sheetId", 1), new XAttribute(relationships + "id", "rId1"))))),
                 Tuple.Create("xl/_rels/workbook.xml.rels", new XElement(packageRelationships + "Relationships",
                     new XElement(packageRelationships + "Relationship", new XAttribute("Id", "rId1"), new XAttribute("Target", "worksheets/sheet1.xml"),
                         new XAttribute("Type", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet")))),

@@ -58,22 +58,13 @@ namespace Galvetix.Compliance.Common.Spreadsheet
         public IEnumerable<T> ReadSheetData<T>(string sheetName, int headerRow) where T : new()
         {
             var rows = new List<T>();
-            Dictionary<string, string> cells = GetSheet(sheetName);
-            if (cells == null)
-            {
-                return rows;
-            }
-            var columnsByHeader = cells.Where(c => RowOf(c.Key) == headerRow)
-                                       .GroupBy(c => c.Value.Trim(), StringComparer.OrdinalIgnoreCase)
-                                       .ToDictionary(g => g.Key, g => ColumnOf(g.First().Key), StringComparer.OrdinalIgnoreCase);
             var properties = typeof(T).GetProperties()
                                       .Select(p => new { Property = p, Header = p.GetCustomAttributes(typeof(ColumnHeaderAttribute), true).Cast<ColumnHeaderAttribute>().FirstOrDefault() })
-                                      .Where(p => p.Header != null && columnsByHeader.ContainsKey(p.Header.Name))
+                                      .Where(p => p.Header != null)
                                       .ToList();
-            int lastRow = cells.Keys.Select(RowOf).DefaultIfEmpty(0).Max();
-            for (int row = headerRow + 1; row <= lastRow; row++)
+            foreach (Dictionary<string, string> cells in ReadSheetRows(sheetName, headerRow))
             {
-                var values = properties.Select(p => new { p.Property, Value = FindCell(cells, columnsByHeader[p.Header.Name] + row) }).ToList();
+                var values = properties.Where(p => cells.ContainsKey(p.Header.Name)).Select(p => new { p.Property, Value = cells[p.Header.Name] }).ToList();
                 if (values.All(v => String.IsNullOrWhiteSpace(v.Value)))
                 {
                     break;
@@ -84,6 +75,34 @@ namespace Galvetix.Compliance.Common.Spreadsheet
                     value.Property.SetValue(item, ConvertCell(value.Value, value.Property.PropertyType));
                 }
                 rows.Add(item);
+            }
+            return rows;
+        }
+
+        /// <summary>
+        /// The rows of a sheet below its header row (1-based), each as the text of its cells (null where a cell is
+        /// empty) by their column's header. A row without any value ends the data.
+        /// </summary>
+        public IList<Dictionary<string, string>> ReadSheetRows(string sheetName, int headerRow)
+        {
+            var rows = new List<Dictionary<string, string>>();
+            Dictionary<string, string> cells = GetSheet(sheetName);
+            if (cells == null)
+            {
+                return rows;
+            }
+            var columnsByHeader = cells.Where(c => RowOf(c.Key) == headerRow)
+                                       .GroupBy(c => c.Value.Trim(), StringComparer.OrdinalIgnoreCase)
+                                       .ToDictionary(g => g.Key, g => ColumnOf(g.First().Key), StringComparer.OrdinalIgnoreCase);
+            int lastRow = cells.Keys.Select(RowOf).DefaultIfEmpty(0).Max();
+            for (int row = headerRow + 1; row <= lastRow; row++)
+            {
+                var values = columnsByHeader.ToDictionary(c => c.Key, c => FindCell(cells, c.Value + row), StringComparer.OrdinalIgnoreCase);
+                if (values.Values.All(String.IsNullOrWhiteSpace))
+                {
+                    break;
+                }
+                rows.Add(values);
             }
             return rows;
         }
