@@ -28,10 +28,22 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private const string c_BatchProcessIncomingQueue = "fnmsBatchProcessIncoming";
 
+        /// <summary>
+        /// The purchase order line columns that an IBM Passport Advantage report's columns are imported into.
+        /// </summary>
+        private static readonly Dictionary<string, string> s_IBMPurchaseOrderColumns = new Dictionary<string, string>
+        {
+            { "PO Number", "Sales order number" },
+            { "Date", "Sales order date" },
+            { "Description", "Part description" },
+            { "SKU", "Part number" },
+            { "Qty", "Quantity" }
+        };
+
         private static readonly string[] s_MessageFieldNames = { "FileName", "ExecuteProcessing", "DeploymentTest", "GroupTypeID", "Spreadsheet" };
 
         /// <summary>
-        /// Runs the business imports (purchase order lines, enterprise groups, user assignments) and one-off
+        /// Runs the business imports (purchase order lines, IBM Passport Advantage purchases, enterprise groups, user assignments) and one-off
         /// inventory spreadsheet imports that are queued and not yet run, as the batch process engine would: each gets a BatchProcessExecution keyed by its
         /// task, completed with the count of rows imported and the reason of each row rejected, or failed with
         /// the error that stopped it.
@@ -41,6 +53,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             var importTypes = new[]
             {
                 (int)BatchProcessExecutionType.PurchaseOrderLineImport,
+                (int)BatchProcessExecutionType.IBMPassportAdvantageImport,
                 (int)BatchProcessExecutionType.EnterpriseGroupImport,
                 (int)BatchProcessExecutionType.UserAssignmentImport,
                 (int)BatchProcessExecutionType.InventoryImportSpreadsheet
@@ -160,18 +173,19 @@ namespace GalveTix.Compliance.Database.Impl.API
             string type = (string)import.Attribute("Type");
             string query = (string)import.Attribute("Query");
             string schemaPath = Path.Combine(workingDirectory, "schema.ini");
-            string dateFormat = (File.Exists(schemaPath) ? File.ReadAllLines(schemaPath) : new string[0])
-                                    .Where(l => l.StartsWith("DateTimeFormat=", StringComparison.Ordinal))
+            string[] schema = File.Exists(schemaPath) ? File.ReadAllLines(schemaPath) : new string[0];
+            string dateFormat = schema.Where(l => l.StartsWith("DateTimeFormat=", StringComparison.Ordinal))
                                     .Select(l => l.Substring("DateTimeFormat=".Length))
                                     .FirstOrDefault();
             string[] required = import.Elements("Object").Where(o => (string)o.Attribute("Type") == "Required")
                                       .SelectMany(o => ((string)o.Attribute("Columns")).Split(';')).ToArray();
 
             IList<Dictionary<string, string>> source;
+            int headerRow = 1;
             switch (type)
             {
                 case "CSV":
-                    source = ReadCsvRows(Path.Combine(workingDirectory, Regex.Match(query, @"\[(?<file>[^\]]+)\]").Groups["file"].Value));
+                    source = ReadCsvRows(Path.Combine(workingDirectory, Regex.Match(query, @"\[(?<file>[^\]]+)\]").Groups["file"].Value), schema, out headerRow);
                     break;
                 case "EXCEL":
                     source = ReadExcelRows(Path.Combine(workingDirectory, Regex.Match((string)import.Attribute("ConnectionString"), @"Data Source=(?<file>[^;]+)").Groups["file"].Value), query, ref dateFormat);
@@ -191,7 +205,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 string missing = required.FirstOrDefault(c => !row.ContainsKey(c) || String.IsNullOrEmpty(row[c]));
                 if (missing != null)
                 {
-                    rejections.Add(String.Format("Row {0} rejected: the required field '{1}' is empty.", index + 2, missing));
+                    rejections.Add(String.Format("Row {0} rejected: the required field '{1}' is empty.", headerRow + 1 + index, missing));
                     continue;
                 }
                 rows.Add(row);
@@ -202,6 +216,9 @@ namespace GalveTix.Compliance.Database.Impl.API
             {
                 case "PurchaseOrderLine":
                     ImportPurchaseOrderLines(session, rows, dateFormat, operatorLogin);
+                    break;
+                case "IBMPurchaseOrderLine":
+                    ImportPurchaseOrderLines(session, rows.Select(r => s_IBMPurchaseOrderColumns.ToDictionary(c => c.Key, c => r.ContainsKey(c.Value) ? r[c.Value] : String.Empty)).ToList(), dateFormat, operatorLogin);
                     break;
                 case "EnterpriseGroup":
                     string groupTypeQuery = import.Elements("Object").Where(o => (string)o.Attribute("Name") == "Set GroupType").Select(o => (string)o.Attribute("Query")).Single();
@@ -217,14 +234,21 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// The data records of a CSV file below its header, each as its fields (trimmed) by their header.
+        /// The data records of a CSV file below its header, each as its fields (trimmed) by their header. The header
+        /// is the first record that begins with the first column that the schema.ini names (Col1="..."), else the
+        /// first record; its row number is given.
         /// </summary>
-        private static IList<Dictionary<string, string>> ReadCsvRows(string path)
+        private static IList<Dictionary<string, string>> ReadCsvRows(string path, string[] schema, out int headerRow)
         {
+            string firstColumn = schema.Select(l => Regex.Match(l, "^Col1=\"(?<name>[^\"]*)\"")).Where(m => m.Success).Select(m => m.Groups["name"].Value).FirstOrDefault();
             var rows = new List<Dictionary<string, string>>();
             using (var reader = new CsvReader(path))
             {
-                HeaderRecord header = reader.ReadHeaderRecord();
+                RecordBase header = reader.ReadHeaderRecord();
+                for (headerRow = 1; firstColumn != null && reader.HasMoreRecords && !String.Equals((header.GetValueOrNull(0) ?? String.Empty).Trim(), firstColumn, StringComparison.OrdinalIgnoreCase); headerRow++)
+                {
+                    header = reader.ReadDataRecord();
+                }
                 while (reader.HasMoreRecords)
                 {
                     DataRecord record = reader.ReadDataRecord();

@@ -48,6 +48,13 @@ namespace Welrotec.Web.Logic.Tests
                 Func<string, string[]> imported = prefix => logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo.StartsWith(prefix)).OrderBy(p => p.ItemDescription)
                     .Select(p => String.Join(" ", p.PurchaseOrderNo.Substring(prefix.Length), p.ItemDescription, p.SKU, p.Quantity, p.TypeID, p.PurchaseOrderDate)).ToArray();
                 Assert.Equal(imported("PO-IMPORT-"), imported("PO-XLSX-"));
+
+                logic.DataImport.ImportPurchaseOrders(Csv("Passport Advantage Software Purchase History", "Customer,Example Corp", "Site number,4711", "", "Report date,2026-03-01", "", "",
+                    "Sales order date,Part number,Part description,Coverage dates,PID,Quantity,Points,Renewal,Price level,Sales order number",
+                    "01/15/2026,D55W8LL,DB2 Enterprise Server Edition PVU License,,5724-E49,100,,N,D,PA-ORDER-1",
+                    "01/15/2026,E0256LL,DB2 Enterprise Server Edition PVU Annual SW Subscription,,5724-E49,100,,Y,D,PA-ORDER-1"), "pa.csv", PurchaseOrderFormatType.IBMPassportAdvantage);
+                RunQueuedImports();
+                Assert.Equal(new[] { "D55W8LL 100", "E0256LL 100" }, logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo == "PA-ORDER-1").Select(p => p.SKU + " " + p.Quantity).OrderBy(l => l));
             }
         }
 
