@@ -103,50 +103,95 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// Imports a one-off inventory upload (the task is its connection's ConnectionExID) from the CSV files of
-        /// the connection's folder: each row of Computer.csv is an active computer of the upload, found by name and
-        /// domain or made. The other inventory files of the upload are not read by this stand-in.
+        /// Imports a one-off inventory upload (the task is its connection's ConnectionExID) from the spreadsheets
+        /// (CSV files, or Excel workbooks whose sheet is named after the file) of the connection's folder: each row
+        /// of Computer is an active computer of the upload, found by name and domain or made; each row of
+        /// InstallerEvidence, FileEvidence and AccessEvidence is the evidence (found by its values, or made) found
+        /// on the computer of the upload that the row names. The other inventory spreadsheets are not read by this
+        /// stand-in.
         /// </summary>
         private static string RunInventorySpreadsheetImport(XpoSession session, Guid connectionExID)
         {
             ComplianceConnection connection = session.Query<ComplianceConnection>().Single(c => c.ConnectionExID == connectionExID);
-            string computerFile = Path.Combine(BusinessImportDirectory(connectionExID) + ".oneoff", "Computer.csv");
-            int count = 0;
-            if (File.Exists(computerFile))
+            string folder = BusinessImportDirectory(connectionExID) + ".oneoff";
+            Func<string, IEnumerable<Dictionary<string, string>>> read = name =>
             {
-                using (var reader = new CsvReader(computerFile))
-                {
-                    HeaderRecord header = reader.ReadHeaderRecord();
-                    while (reader.HasMoreRecords)
-                    {
-                        DataRecord record = reader.ReadDataRecord();
-                        var row = Enumerable.Range(0, header.Count).ToDictionary(i => header[i].Trim(), i => i < record.Count ? record[i].Trim() : String.Empty, StringComparer.OrdinalIgnoreCase);
-                        Func<string, string> field = column =>
-                        {
-                            string text;
-                            return row.TryGetValue(column, out text) && text.Length > 0 ? text : null;
-                        };
-                        string name = field("Computer Name");
-                        if (name == null)
-                        {
-                            continue;
-                        }
-                        string domain = field("Domain");
-                        ComplianceComputer computer = session.Query<ComplianceComputer>().FirstOrDefault(c => c.ComputerName == name && c.DomainName == domain)
-                                                      ?? new ComplianceComputer { ComputerName = name, DomainName = domain, ComplianceComputerTypeID = 1 };
-                        computer.ComplianceComputerStatusID = (int)ComplianceComputerStatus.Active;
-                        computer.OperatingSystem = field("Operating System") ?? computer.OperatingSystem;
-                        computer.SerialNoNullable = field("Serial Number") ?? computer.SerialNoNullable;
-                        computer.ManufacturerNullable = field("Manufacturer") ?? computer.ManufacturerNullable;
-                        computer.ModelNo = field("Model") ?? computer.ModelNo;
-                        computer.InventorySource = connection.ConnectionNameDisplayName;
-                        computer.InventoryDate = DateTime.UtcNow;
-                        session.Save(computer);
-                        count++;
-                    }
-                }
+                int headerRow;
+                string csv = Path.Combine(folder, name + ".csv"), workbook = Path.Combine(folder, name + ".xlsx"), dateFormat = null;
+                return File.Exists(csv) ? ReadCsvRows(csv, new string[0], out headerRow)
+                     : File.Exists(workbook) ? ReadExcelRows(workbook, "select * from [" + name + "$]", ref dateFormat)
+                     : new List<Dictionary<string, string>>();
+            };
+            Func<Dictionary<string, string>, string, string> field = (row, column) =>
+            {
+                string text;
+                return row.TryGetValue(column, out text) && text.Length > 0 ? text : null;
+            };
+            Func<Dictionary<string, string>, ComplianceComputer> computerOf = row => session.Query<ComplianceComputer>()
+                .FirstOrDefault(c => c.ComputerName == field(row, "Computer Name") && c.DomainName == field(row, "Domain") && c.InventorySource == connection.ConnectionNameDisplayName);
+            int count = 0;
+            foreach (Dictionary<string, string> row in read("Computer").Where(r => field(r, "Computer Name") != null))
+            {
+                string name = field(row, "Computer Name"), domain = field(row, "Domain");
+                ComplianceComputer computer = session.Query<ComplianceComputer>().FirstOrDefault(c => c.ComputerName == name && c.DomainName == domain)
+                                              ?? new ComplianceComputer { ComputerName = name, DomainName = domain, ComplianceComputerTypeID = 1 };
+                computer.ComplianceComputerStatusID = (int)ComplianceComputerStatus.Active;
+                computer.OperatingSystem = field(row, "Operating System") ?? computer.OperatingSystem;
+                computer.SerialNoNullable = field(row, "Serial Number") ?? computer.SerialNoNullable;
+                computer.ManufacturerNullable = field(row, "Manufacturer") ?? computer.ManufacturerNullable;
+                computer.ModelNo = field(row, "Model") ?? computer.ModelNo;
+                computer.InventorySource = connection.ConnectionNameDisplayName;
+                computer.InventoryDate = DateTime.UtcNow;
+                session.Save(computer);
+                count++;
             }
-            return String.Format("{0} computers imported from {1}.", count, connection.ConnectionNameDisplayName);
+            int evidence = ImportEvidence(session, read("InstallerEvidence"), computerOf,
+                    row => new InstallerEvidence { DisplayName = field(row, "Display Name"), Publisher = field(row, "Publisher"), Version = field(row, "Version"), InstallerEvidenceTypeID = 1 },
+                    e => new object[] { e.DisplayName, e.Publisher, e.Version }, e => e.InstallerEvidenceID,
+                    (computerID, evidenceID) => new InstalledInstallerEvidence { ComplianceComputerID = computerID, InstallerEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.InstallerEvidenceID })
+                + ImportEvidence(session, read("FileEvidence"), computerOf,
+                    row => new FileEvidence { FileName = field(row, "File Name"), FilePath = field(row, "File Path"), FileVersion = field(row, "File Version"), Company = field(row, "Company"), ProductName = field(row, "Product Name") },
+                    e => new object[] { e.FileName, e.FilePath, e.FileVersion, e.Company, e.ProductName }, e => e.FileEvidenceID,
+                    (computerID, evidenceID) => new InstalledFileEvidence { ComplianceComputerID = computerID, FileEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.FileEvidenceID })
+                + ImportEvidence(session, read("AccessEvidence"), computerOf,
+                    row => new AccessEvidence { Name = field(row, "Application Name"), Publisher = field(row, "Publisher"), Version = field(row, "Version") },
+                    e => new object[] { e.Name, e.Publisher, e.Version }, e => e.AccessEvidenceID,
+                    (computerID, evidenceID) => new InstalledAccessEvidence { ComplianceComputerID = computerID, AccessEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.AccessEvidenceID });
+            return String.Format("{0} computers and {1} evidence records imported from {2}.", count, evidence, connection.ConnectionNameDisplayName);
+        }
+
+        /// <summary>
+        /// Imports the evidence rows of a one-off upload: the evidence that each row describes (the one stored with the
+        /// same values, else the row's) is recorded as found on the row's computer, where that is a computer of the
+        /// upload and the evidence is not recorded there yet. Answers the number of rows imported.
+        /// </summary>
+        private static int ImportEvidence<TEvidence, TInstalled>(XpoSession session, IEnumerable<Dictionary<string, string>> rows,
+            Func<Dictionary<string, string>, ComplianceComputer> computerOf, Func<Dictionary<string, string>, TEvidence> evidenceOf,
+            Func<TEvidence, object[]> values, Func<TEvidence, int> keyOf, Func<int, int, TInstalled> install, Func<TInstalled, int[]> installedKeys)
+        {
+            int count = 0;
+            foreach (Dictionary<string, string> row in rows)
+            {
+                ComplianceComputer computer = computerOf(row);
+                if (computer == null)
+                {
+                    continue;
+                }
+                TEvidence read = evidenceOf(row);
+                TEvidence evidence = session.Query<TEvidence>().AsEnumerable().FirstOrDefault(e => values(e).SequenceEqual(values(read)));
+                if (evidence == null)
+                {
+                    session.Save(read);
+                    evidence = read;
+                }
+                int[] keys = { computer.ComplianceComputerID, keyOf(evidence) };
+                if (!session.Query<TInstalled>().AsEnumerable().Any(i => installedKeys(i).SequenceEqual(keys)))
+                {
+                    session.Save(install(keys[0], keys[1]));
+                }
+                count++;
+            }
+            return count;
         }
 
         /// <summary>

@@ -131,7 +131,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.True(dataImport.SaveUploadConnection(model));
                 string extension = dataImport.GetFileExtensionFromType(model);
                 dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain", "PC-1,CORP", "PC-2,CORP"), extension, model.ConnectionExID, InventoryOneOffUploadType.Computer);
-                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,Display Name", "PC-1,CORP,Visio"), extension, model.ConnectionExID, InventoryOneOffUploadType.InstallerEvidence);
+                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,Display Name,Publisher", "PC-1,CORP,Audit Visio,Microsoft"), extension, model.ConnectionExID, InventoryOneOffUploadType.InstallerEvidence);
                 dataImport.StartOneOffInventoryBatchProcess(model.ConnectionExID, model.ConnectionName);
                 RunQueuedImports();
                 dataImport.ActivityCompletedInventoryOneOffFiles(model.ConnectionName, model.ConnectionExID);
@@ -142,6 +142,8 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "Computer.csv", "InstallerEvidence.csv" }, Directory.GetFiles(model.ConnectionFolder).Select(Path.GetFileName).OrderBy(f => f));
                 Assert.Contains(model.ConnectionFolder, connection.ConnectionString);
                 Assert.Equal(new[] { "PC-1", "PC-2" }, WebHost.Resolve<ILogic>().Computers.GetAllComputers().Where(c => c.InventorySource == "Audit upload").Select(c => c.ComputerName).OrderBy(n => n));
+                var evidence = WebHost.Resolve<ILogic>().InstallerEvidence;
+                Assert.Equal(new[] { "PC-1" }, evidence.GetComputers(evidence.GetDiscoveredInstallerEvidence().Single(e => e.Name == "Audit Visio").InstallerEvidenceId).Select(c => c.ComputerName));
             }
         }
 
