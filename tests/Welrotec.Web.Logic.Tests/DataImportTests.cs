@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Database.Impl.API;
+using Galvetix.Compliance.Common.Spreadsheet;
 using Ionic.Zip;
 using Welrotec.BatchProcessing.Data;
 using Welrotec.Web.Data.ViewModels;
@@ -164,6 +165,12 @@ namespace Welrotec.Web.Logic.Tests
                 dataImport.CopyEmptyTemplateToDisk(templatesID, "csv");
                 Assert.Equal(11, Directory.GetFiles(directory, "*.csv").Length);
                 Assert.StartsWith("Computer Name,Domain,Display Name", File.ReadAllLines(Path.Combine(directory, "InstallerEvidence.csv"))[0]);
+                dataImport.CopyEmptyTemplateToDisk(templatesID, "xlsx");
+                Assert.Equal(11, Directory.GetFiles(directory, "*.xlsx").Length);
+                using (var template = new SpreadsheetReader(Path.Combine(directory, "InstallerEvidence.xlsx")))
+                {
+                    Assert.Equal("Display Name", template.FindCellValueByReference("InstallerEvidence", "C1"));
+                }
             }
         }
 
