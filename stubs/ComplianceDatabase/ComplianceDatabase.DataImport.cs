@@ -4,7 +4,7 @@
 // files: RunQueuedBusinessImports stands in for them. It reads the files that an upload left in its working
 // directory (the source file, the schema.ini that types its columns and the mgsbi.xml that configures the
 // import), writes the rows to the store as the importer's SQL does, and records the execution with what it
-// imported and rejected.
+// imported and rejected, and the name of the file it imported.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -85,6 +85,10 @@ namespace GalveTix.Compliance.Database.Impl.API
                 }
                 execution.EndDate = DateTime.Now;
                 session.Save(execution);
+                if (message["FileName"] != null)
+                {
+                    session.Save(new BatchProcessExecutionData { BatchProcessExecutionID = execution.BatchProcessExecutionID, BatchProcessExecutionDataNameID = 1, DataValue = Convert.ToString(message["FileName"]) });
+                }
             }
         }
 
@@ -332,7 +336,7 @@ namespace GalveTix.Compliance.Database.Impl.API
 
         /// <summary>
         /// A purchase order for each PO Number (the one stored, else a new one dated at its first line's date),
-        /// and a purchase order line for each row.
+        /// and a purchase order line for each row; each made is recorded in the history as created by the operator.
         /// </summary>
         private static void ImportPurchaseOrderLines(XpoSession session, List<Dictionary<string, string>> rows, string dateFormat, string operatorLogin)
         {
@@ -360,6 +364,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                         CreationDate = DateTime.UtcNow
                     };
                     session.Save(purchaseOrder);
+                    session.Save(new ComplianceHistory { ObjectType = "PurchaseOrder", ObjectID = purchaseOrder.PurchaseOrderID, Action = "Created", HistoryDate = DateTime.Now, OperatorLogin = operatorLogin });
                 }
                 int sequenceNumber = session.Query<PurchaseOrderDetail>().Where(d => d.PurchaseOrderID == purchaseOrder.PurchaseOrderID)
                                             .Select(d => d.SequenceNumber).DefaultIfEmpty(0).Max();
@@ -369,7 +374,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                     string lineNumber = field(row, "PO Line Number");
                     string unitPrice = field(row, "Unit Price");
                     string quantityPerUnit = field(row, "Qty Per Unit");
-                    session.Save(new PurchaseOrderDetail
+                    var detail = new PurchaseOrderDetail
                     {
                         PurchaseOrderID = purchaseOrder.PurchaseOrderID,
                         SequenceNumber = lineNumber != null ? Int32.Parse(lineNumber, CultureInfo.InvariantCulture) : ++sequenceNumber,
@@ -387,7 +392,9 @@ namespace GalveTix.Compliance.Database.Impl.API
                         ExpiryDateNullable = date(row, "Expiry Date"),
                         CreationUser = operatorLogin,
                         CreationDate = DateTime.UtcNow
-                    });
+                    };
+                    session.Save(detail);
+                    session.Save(new ComplianceHistory { ObjectType = "PurchaseOrderDetail", ObjectID = detail.PurchaseOrderDetailID, Action = "Created", HistoryDate = DateTime.Now, OperatorLogin = operatorLogin });
                 }
             }
         }

@@ -39,6 +39,8 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "Office Maintenance", "Office Professional", "Visio Standard" }, lines.Select(p => p.ItemDescription));
                 Assert.Equal(new[] { 10, 10, 3 }, lines.Select(p => p.Quantity));
                 Assert.Equal(new DateTime(2026, 2, 28), lines.Single(p => p.PurchaseOrderNo == "PO-IMPORT-2").PurchaseOrderDate);
+                var summary = logic.DataInputs.LoadMostRecentPurchaseOrderImportSummary();
+                Assert.Equal(new object[] { "orders.csv", 3 }, new object[] { summary.FileName, summary.PurchaseOrderModifiedCount });
 
                 logic.DataImport.ImportPurchaseOrders(Workbook("Purchase Orders", 1,
                     new object[] { "PO Number", "PO Line Number", "Description", "Date", "Qty", "Unit Price", "SKU", "Maintenance" },
@@ -76,6 +78,7 @@ namespace Welrotec.Web.Logic.Tests
                 var paris = groups.Single(g => g.TreeName == "Import Paris");
                 Assert.Equal(europe.GroupID, paris.ParentGroupID);
                 Assert.Equal("Head office", paris.Description);
+                Assert.Equal("groups.csv", logic.DataInputs.LoadMostRecentEnterpriseGroupImportSummary().FileName);
             }
         }
 
@@ -97,6 +100,7 @@ namespace Welrotec.Web.Logic.Tests
                                    .Where(u => u.UserName.StartsWith("assign.")).OrderBy(u => u.UserName).ToList();
                 Assert.Equal(new[] { "E100", "E200" }, users.Select(u => u.EmployeeNumber));
                 Assert.All(users, u => Assert.Equal(leeds.TreeKey, u.LocationIDNullable));
+                Assert.Equal("users.csv", logic.DataInputs.LoadMostRecentUserAssignmentImportSummary().FileName);
             }
         }
 
