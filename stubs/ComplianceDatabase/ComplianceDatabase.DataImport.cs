@@ -4,7 +4,7 @@
 // files: RunQueuedBusinessImports stands in for them. It reads the files that an upload left in its working
 // directory (the source file, the schema.ini that types its columns and the mgsbi.xml that configures the
 // import), writes the rows to the store as the importer's SQL does, and records the execution with what it
-// imported and rejected.
+// imported and rejected, and the name of the file it imported.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,6 +16,7 @@ using System.Xml.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using GalveTix.Implementation.Configuring.ConfApi;
+using Galvetix.Compliance.Common.Spreadsheet;
 using Kent.Boogaart.KBCsv;
 using Welrotec.BatchProcessing.Data;
 using Welrotec.MessageQueue;
@@ -27,10 +28,22 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private const string c_BatchProcessIncomingQueue = "fnmsBatchProcessIncoming";
 
+        /// <summary>
+        /// The purchase order line columns that an IBM Passport Advantage report's columns are imported into.
+        /// </summary>
+        private static readonly Dictionary<string, string> s_IBMPurchaseOrderColumns = new Dictionary<string, string>
+        {
+            { "PO Number", "Sales order number" },
+            { "Date", "Sales order date" },
+            { "Description", "Part description" },
+            { "SKU", "Part number" },
+            { "Qty", "Quantity" }
+        };
+
         private static readonly string[] s_MessageFieldNames = { "FileName", "ExecuteProcessing", "DeploymentTest", "GroupTypeID", "Spreadsheet" };
 
         /// <summary>
-        /// Runs the business imports (purchase order lines, enterprise groups, user assignments) and one-off
+        /// Runs the business imports (purchase order lines, IBM Passport Advantage purchases, enterprise groups, user assignments) and one-off
         /// inventory spreadsheet imports that are queued and not yet run, as the batch process engine would: each gets a BatchProcessExecution keyed by its
         /// task, completed with the count of rows imported and the reason of each row rejected, or failed with
         /// the error that stopped it.
@@ -40,6 +53,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             var importTypes = new[]
             {
                 (int)BatchProcessExecutionType.PurchaseOrderLineImport,
+                (int)BatchProcessExecutionType.IBMPassportAdvantageImport,
                 (int)BatchProcessExecutionType.EnterpriseGroupImport,
                 (int)BatchProcessExecutionType.UserAssignmentImport,
                 (int)BatchProcessExecutionType.InventoryImportSpreadsheet
@@ -71,6 +85,10 @@ namespace GalveTix.Compliance.Database.Impl.API
                 }
                 execution.EndDate = DateTime.Now;
                 session.Save(execution);
+                if (message["FileName"] != null)
+                {
+                    session.Save(new BatchProcessExecutionData { BatchProcessExecutionID = execution.BatchProcessExecutionID, BatchProcessExecutionDataNameID = 1, DataValue = Convert.ToString(message["FileName"]) });
+                }
             }
         }
 
@@ -89,50 +107,95 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// Imports a one-off inventory upload (the task is its connection's ConnectionExID) from the CSV files of
-        /// the connection's folder: each row of Computer.csv is an active computer of the upload, found by name and
-        /// domain or made. The other inventory files of the upload are not read by this stand-in.
+        /// Imports a one-off inventory upload (the task is its connection's ConnectionExID) from the spreadsheets
+        /// (CSV files, or Excel workbooks whose sheet is named after the file) of the connection's folder: each row
+        /// of Computer is an active computer of the upload, found by name and domain or made; each row of
+        /// InstallerEvidence, FileEvidence and AccessEvidence is the evidence (found by its values, or made) found
+        /// on the computer of the upload that the row names. The other inventory spreadsheets are not read by this
+        /// stand-in.
         /// </summary>
         private static string RunInventorySpreadsheetImport(XpoSession session, Guid connectionExID)
         {
             ComplianceConnection connection = session.Query<ComplianceConnection>().Single(c => c.ConnectionExID == connectionExID);
-            string computerFile = Path.Combine(BusinessImportDirectory(connectionExID) + ".oneoff", "Computer.csv");
-            int count = 0;
-            if (File.Exists(computerFile))
+            string folder = BusinessImportDirectory(connectionExID) + ".oneoff";
+            Func<string, IEnumerable<Dictionary<string, string>>> read = name =>
             {
-                using (var reader = new CsvReader(computerFile))
-                {
-                    HeaderRecord header = reader.ReadHeaderRecord();
-                    while (reader.HasMoreRecords)
-                    {
-                        DataRecord record = reader.ReadDataRecord();
-                        var row = Enumerable.Range(0, header.Count).ToDictionary(i => header[i].Trim(), i => i < record.Count ? record[i].Trim() : String.Empty, StringComparer.OrdinalIgnoreCase);
-                        Func<string, string> field = column =>
-                        {
-                            string text;
-                            return row.TryGetValue(column, out text) && text.Length > 0 ? text : null;
-                        };
-                        string name = field("Computer Name");
-                        if (name == null)
-                        {
-                            continue;
-                        }
-                        string domain = field("Domain");
-                        ComplianceComputer computer = session.Query<ComplianceComputer>().FirstOrDefault(c => c.ComputerName == name && c.DomainName == domain)
-                                                      ?? new ComplianceComputer { ComputerName = name, DomainName = domain, ComplianceComputerTypeID = 1 };
-                        computer.ComplianceComputerStatusID = (int)ComplianceComputerStatus.Active;
-                        computer.OperatingSystem = field("Operating System") ?? computer.OperatingSystem;
-                        computer.SerialNoNullable = field("Serial Number") ?? computer.SerialNoNullable;
-                        computer.ManufacturerNullable = field("Manufacturer") ?? computer.ManufacturerNullable;
-                        computer.ModelNo = field("Model") ?? computer.ModelNo;
-                        computer.InventorySource = connection.ConnectionNameDisplayName;
-                        computer.InventoryDate = DateTime.UtcNow;
-                        session.Save(computer);
-                        count++;
-                    }
-                }
+                int headerRow;
+                string csv = Path.Combine(folder, name + ".csv"), workbook = Path.Combine(folder, name + ".xlsx"), dateFormat = null;
+                return File.Exists(csv) ? ReadCsvRows(csv, new string[0], out headerRow)
+                     : File.Exists(workbook) ? ReadExcelRows(workbook, "select * from [" + name + "$]", ref dateFormat)
+                     : new List<Dictionary<string, string>>();
+            };
+            Func<Dictionary<string, string>, string, string> field = (row, column) =>
+            {
+                string text;
+                return row.TryGetValue(column, out text) && text.Length > 0 ? text : null;
+            };
+            Func<Dictionary<string, string>, ComplianceComputer> computerOf = row => session.Query<ComplianceComputer>()
+                .FirstOrDefault(c => c.ComputerName == field(row, "Computer Name") && c.DomainName == field(row, "Domain") && c.InventorySource == connection.ConnectionNameDisplayName);
+            int count = 0;
+            foreach (Dictionary<string, string> row in read("Computer").Where(r => field(r, "Computer Name") != null))
+            {
+                string name = field(row, "Computer Name"), domain = field(row, "Domain");
+                ComplianceComputer computer = session.Query<ComplianceComputer>().FirstOrDefault(c => c.ComputerName == name && c.DomainName == domain)
+                                              ?? new ComplianceComputer { ComputerName = name, DomainName = domain, ComplianceComputerTypeID = 1 };
+                computer.ComplianceComputerStatusID = (int)ComplianceComputerStatus.Active;
+                computer.OperatingSystem = field(row, "Operating System") ?? computer.OperatingSystem;
+                computer.SerialNoNullable = field(row, "Serial Number") ?? computer.SerialNoNullable;
+                computer.ManufacturerNullable = field(row, "Manufacturer") ?? computer.ManufacturerNullable;
+                computer.ModelNo = field(row, "Model") ?? computer.ModelNo;
+                computer.InventorySource = connection.ConnectionNameDisplayName;
+                computer.InventoryDate = DateTime.UtcNow;
+                session.Save(computer);
+                count++;
             }
-            return String.Format("{0} computers imported from {1}.", count, connection.ConnectionNameDisplayName);
+            int evidence = ImportEvidence(session, read("InstallerEvidence"), computerOf,
+                    row => new InstallerEvidence { DisplayName = field(row, "Display Name"), Publisher = field(row, "Publisher"), Version = field(row, "Version"), InstallerEvidenceTypeID = 1 },
+                    e => new object[] { e.DisplayName, e.Publisher, e.Version }, e => e.InstallerEvidenceID,
+                    (computerID, evidenceID) => new InstalledInstallerEvidence { ComplianceComputerID = computerID, InstallerEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.InstallerEvidenceID })
+                + ImportEvidence(session, read("FileEvidence"), computerOf,
+                    row => new FileEvidence { FileName = field(row, "File Name"), FilePath = field(row, "File Path"), FileVersion = field(row, "File Version"), Company = field(row, "Company"), ProductName = field(row, "Product Name") },
+                    e => new object[] { e.FileName, e.FilePath, e.FileVersion, e.Company, e.ProductName }, e => e.FileEvidenceID,
+                    (computerID, evidenceID) => new InstalledFileEvidence { ComplianceComputerID = computerID, FileEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.FileEvidenceID })
+                + ImportEvidence(session, read("AccessEvidence"), computerOf,
+                    row => new AccessEvidence { Name = field(row, "Application Name"), Publisher = field(row, "Publisher"), Version = field(row, "Version") },
+                    e => new object[] { e.Name, e.Publisher, e.Version }, e => e.AccessEvidenceID,
+                    (computerID, evidenceID) => new InstalledAccessEvidence { ComplianceComputerID = computerID, AccessEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.AccessEvidenceID });
+            return String.Format("{0} computers and {1} evidence records imported from {2}.", count, evidence, connection.ConnectionNameDisplayName);
+        }
+
+        /// <summary>
+        /// Imports the evidence rows of a one-off upload: the evidence that each row describes (the one stored with the
+        /// same values, else the row's) is recorded as found on the row's computer, where that is a computer of the
+        /// upload and the evidence is not recorded there yet. Answers the number of rows imported.
+        /// </summary>
+        private static int ImportEvidence<TEvidence, TInstalled>(XpoSession session, IEnumerable<Dictionary<string, string>> rows,
+            Func<Dictionary<string, string>, ComplianceComputer> computerOf, Func<Dictionary<string, string>, TEvidence> evidenceOf,
+            Func<TEvidence, object[]> values, Func<TEvidence, int> keyOf, Func<int, int, TInstalled> install, Func<TInstalled, int[]> installedKeys)
+        {
+            int count = 0;
+            foreach (Dictionary<string, string> row in rows)
+            {
+                ComplianceComputer computer = computerOf(row);
+                if (computer == null)
+                {
+                    continue;
+                }
+                TEvidence read = evidenceOf(row);
+                TEvidence evidence = session.Query<TEvidence>().AsEnumerable().FirstOrDefault(e => values(e).SequenceEqual(values(read)));
+                if (evidence == null)
+                {
+                    session.Save(read);
+                    evidence = read;
+                }
+                int[] keys = { computer.ComplianceComputerID, keyOf(evidence) };
+                if (!session.Query<TInstalled>().AsEnumerable().Any(i => installedKeys(i).SequenceEqual(keys)))
+                {
+                    session.Save(install(keys[0], keys[1]));
+                }
+                count++;
+            }
+            return count;
         }
 
         /// <summary>
@@ -150,51 +213,51 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// Runs the import that mgsbi.xml configures over its CSV source; answers the execution's output.
+        /// Runs the import that mgsbi.xml configures over its source (a CSV file, or a sheet of an Excel workbook);
+        /// answers the execution's output.
         /// </summary>
         private static string RunBusinessImport(XpoSession session, string workingDirectory, string operatorLogin)
         {
             XElement import = XDocument.Load(Path.Combine(workingDirectory, "mgsbi.xml")).Root.Element("Imports").Element("Import");
-            if ((string)import.Attribute("Type") != "CSV")
-            {
-                throw new NotSupportedException("Business import of type " + (string)import.Attribute("Type"));
-            }
-            string fileName = Regex.Match((string)import.Attribute("Query"), @"\[(?<file>[^\]]+)\]").Groups["file"].Value;
+            string type = (string)import.Attribute("Type");
+            string query = (string)import.Attribute("Query");
             string schemaPath = Path.Combine(workingDirectory, "schema.ini");
-            string dateFormat = (File.Exists(schemaPath) ? File.ReadAllLines(schemaPath) : new string[0])
-                                    .Where(l => l.StartsWith("DateTimeFormat=", StringComparison.Ordinal))
+            string[] schema = File.Exists(schemaPath) ? File.ReadAllLines(schemaPath) : new string[0];
+            string dateFormat = schema.Where(l => l.StartsWith("DateTimeFormat=", StringComparison.Ordinal))
                                     .Select(l => l.Substring("DateTimeFormat=".Length))
                                     .FirstOrDefault();
             string[] required = import.Elements("Object").Where(o => (string)o.Attribute("Type") == "Required")
                                       .SelectMany(o => ((string)o.Attribute("Columns")).Split(';')).ToArray();
 
+            IList<Dictionary<string, string>> source;
+            int headerRow = 1;
+            switch (type)
+            {
+                case "CSV":
+                    source = ReadCsvRows(Path.Combine(workingDirectory, Regex.Match(query, @"\[(?<file>[^\]]+)\]").Groups["file"].Value), schema, out headerRow);
+                    break;
+                case "EXCEL":
+                    source = ReadExcelRows(Path.Combine(workingDirectory, Regex.Match((string)import.Attribute("ConnectionString"), @"Data Source=(?<file>[^;]+)").Groups["file"].Value), query, ref dateFormat);
+                    break;
+                default:
+                    throw new NotSupportedException("Business import of type " + type);
+            }
             var rows = new List<Dictionary<string, string>>();
             var rejections = new List<string>();
-            using (var reader = new CsvReader(Path.Combine(workingDirectory, fileName)))
+            for (int index = 0; index < source.Count; index++)
             {
-                HeaderRecord header = reader.ReadHeaderRecord();
-                int rowNumber = 1;
-                while (reader.HasMoreRecords)
+                Dictionary<string, string> row = source[index];
+                if (row.Values.All(String.IsNullOrEmpty))
                 {
-                    DataRecord record = reader.ReadDataRecord();
-                    rowNumber++;
-                    var row = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                    for (int i = 0; i < header.Count; i++)
-                    {
-                        row[header[i].Trim()] = i < record.Count ? record[i].Trim() : String.Empty;
-                    }
-                    if (row.Values.All(String.IsNullOrEmpty))
-                    {
-                        continue;
-                    }
-                    string missing = required.FirstOrDefault(c => !row.ContainsKey(c) || String.IsNullOrEmpty(row[c]));
-                    if (missing != null)
-                    {
-                        rejections.Add(String.Format("Row {0} rejected: the required field '{1}' is empty.", rowNumber, missing));
-                        continue;
-                    }
-                    rows.Add(row);
+                    continue;
                 }
+                string missing = required.FirstOrDefault(c => !row.ContainsKey(c) || String.IsNullOrEmpty(row[c]));
+                if (missing != null)
+                {
+                    rejections.Add(String.Format("Row {0} rejected: the required field '{1}' is empty.", headerRow + 1 + index, missing));
+                    continue;
+                }
+                rows.Add(row);
             }
 
             string target = (string)import.Attribute("Target");
@@ -202,6 +265,9 @@ namespace GalveTix.Compliance.Database.Impl.API
             {
                 case "PurchaseOrderLine":
                     ImportPurchaseOrderLines(session, rows, dateFormat, operatorLogin);
+                    break;
+                case "IBMPurchaseOrderLine":
+                    ImportPurchaseOrderLines(session, rows.Select(r => s_IBMPurchaseOrderColumns.ToDictionary(c => c.Key, c => r.ContainsKey(c.Value) ? r[c.Value] : String.Empty)).ToList(), dateFormat, operatorLogin);
                     break;
                 case "EnterpriseGroup":
                     string groupTypeQuery = import.Elements("Object").Where(o => (string)o.Attribute("Name") == "Set GroupType").Select(o => (string)o.Attribute("Query")).Single();
@@ -217,8 +283,60 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
+        /// The data records of a CSV file below its header, each as its fields (trimmed) by their header. The header
+        /// is the first record that begins with the first column that the schema.ini names (Col1="..."), else the
+        /// first record; its row number is given.
+        /// </summary>
+        private static IList<Dictionary<string, string>> ReadCsvRows(string path, string[] schema, out int headerRow)
+        {
+            string firstColumn = schema.Select(l => Regex.Match(l, "^Col1=\"(?<name>[^\"]*)\"")).Where(m => m.Success).Select(m => m.Groups["name"].Value).FirstOrDefault();
+            var rows = new List<Dictionary<string, string>>();
+            using (var reader = new CsvReader(path))
+            {
+                RecordBase header = reader.ReadHeaderRecord();
+                for (headerRow = 1; firstColumn != null && reader.HasMoreRecords && !String.Equals((header.GetValueOrNull(0) ?? String.Empty).Trim(), firstColumn, StringComparison.OrdinalIgnoreCase); headerRow++)
+                {
+                    header = reader.ReadDataRecord();
+                }
+                while (reader.HasMoreRecords)
+                {
+                    DataRecord record = reader.ReadDataRecord();
+                    rows.Add(Enumerable.Range(0, header.Count).ToDictionary(i => header[i].Trim(), i => i < record.Count ? record[i].Trim() : String.Empty, StringComparer.OrdinalIgnoreCase));
+                }
+            }
+            return rows;
+        }
+
+        /// <summary>
+        /// The rows of the sheet that the query selects from ("select * from [Sheet$]"), below its header row, each as
+        /// its cells' text (trimmed) by their header. A column that the query formats as a date
+        /// ("FORMAT([Date], 'yyyy/MM/dd')") is read from its date serial, as Excel keeps it, in that format.
+        /// </summary>
+        private static IList<Dictionary<string, string>> ReadExcelRows(string path, string query, ref string dateFormat)
+        {
+            var dateColumns = Regex.Matches(query, @"FORMAT\(\[(?<column>[^\]]+)\], '(?<format>[^']+)'\)").Cast<Match>().ToList();
+            dateFormat = dateColumns.Select(m => m.Groups["format"].Value).FirstOrDefault() ?? dateFormat;
+            using (var reader = new SpreadsheetReader(path))
+            {
+                IList<Dictionary<string, string>> rows = reader.ReadSheetRows(Regex.Match(query, @"from \[(?<sheet>[^\]]+)\$\]").Groups["sheet"].Value, 1);
+                foreach (Dictionary<string, string> row in rows)
+                {
+                    foreach (string column in row.Keys.ToList())
+                    {
+                        double serial;
+                        Match date = dateColumns.FirstOrDefault(m => String.Equals(m.Groups["column"].Value, column, StringComparison.OrdinalIgnoreCase));
+                        row[column] = date != null && Double.TryParse(row[column], NumberStyles.Float, CultureInfo.InvariantCulture, out serial)
+                            ? DateTime.FromOADate(serial).ToString(date.Groups["format"].Value, CultureInfo.InvariantCulture)
+                            : (row[column] ?? String.Empty).Trim();
+                    }
+                }
+                return rows;
+            }
+        }
+
+        /// <summary>
         /// A purchase order for each PO Number (the one stored, else a new one dated at its first line's date),
-        /// and a purchase order line for each row.
+        /// and a purchase order line for each row; each made is recorded in the history as created by the operator.
         /// </summary>
         private static void ImportPurchaseOrderLines(XpoSession session, List<Dictionary<string, string>> rows, string dateFormat, string operatorLogin)
         {
@@ -246,6 +364,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                         CreationDate = DateTime.UtcNow
                     };
                     session.Save(purchaseOrder);
+                    session.Save(new ComplianceHistory { ObjectType = "PurchaseOrder", ObjectID = purchaseOrder.PurchaseOrderID, Action = "Created", HistoryDate = DateTime.Now, OperatorLogin = operatorLogin });
                 }
                 int sequenceNumber = session.Query<PurchaseOrderDetail>().Where(d => d.PurchaseOrderID == purchaseOrder.PurchaseOrderID)
                                             .Select(d => d.SequenceNumber).DefaultIfEmpty(0).Max();
@@ -255,7 +374,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                     string lineNumber = field(row, "PO Line Number");
                     string unitPrice = field(row, "Unit Price");
                     string quantityPerUnit = field(row, "Qty Per Unit");
-                    session.Save(new PurchaseOrderDetail
+                    var detail = new PurchaseOrderDetail
                     {
                         PurchaseOrderID = purchaseOrder.PurchaseOrderID,
                         SequenceNumber = lineNumber != null ? Int32.Parse(lineNumber, CultureInfo.InvariantCulture) : ++sequenceNumber,
@@ -273,7 +392,9 @@ namespace GalveTix.Compliance.Database.Impl.API
                         ExpiryDateNullable = date(row, "Expiry Date"),
                         CreationUser = operatorLogin,
                         CreationDate = DateTime.UtcNow
-                    });
+                    };
+                    session.Save(detail);
+                    session.Save(new ComplianceHistory { ObjectType = "PurchaseOrderDetail", ObjectID = detail.PurchaseOrderDetailID, Action = "Created", HistoryDate = DateTime.Now, OperatorLogin = operatorLogin });
                 }
             }
         }

@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Database.Impl.API;
+using Galvetix.Compliance.Common.Spreadsheet;
 using Ionic.Zip;
 using Welrotec.BatchProcessing.Data;
 using Welrotec.Web.Data.ViewModels;
@@ -38,6 +39,25 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "Office Maintenance", "Office Professional", "Visio Standard" }, lines.Select(p => p.ItemDescription));
                 Assert.Equal(new[] { 10, 10, 3 }, lines.Select(p => p.Quantity));
                 Assert.Equal(new DateTime(2026, 2, 28), lines.Single(p => p.PurchaseOrderNo == "PO-IMPORT-2").PurchaseOrderDate);
+                var summary = logic.DataInputs.LoadMostRecentPurchaseOrderImportSummary();
+                Assert.Equal(new object[] { "orders.csv", 3 }, new object[] { summary.FileName, summary.PurchaseOrderModifiedCount });
+
+                logic.DataImport.ImportPurchaseOrders(Workbook("Purchase Orders", 1,
+                    new object[] { "PO Number", "PO Line Number", "Description", "Date", "Qty", "Unit Price", "SKU", "Maintenance" },
+                    new object[] { "PO-XLSX-1", 1, "Office Professional", new DateTime(2026, 1, 31).ToOADate(), 10, 120.5, "SKU-OFF-1", "No" },
+                    new object[] { "PO-XLSX-1", 2, "Office Maintenance", new DateTime(2026, 1, 31).ToOADate(), 10, 20, "SKU-OFF-M", "Yes" },
+                    new object[] { "PO-XLSX-2", 1, "Visio Standard", new DateTime(2026, 2, 28).ToOADate(), 3, 80, "SKU-VIS-1", "No" }), "orders.xlsx");
+                RunQueuedImports();
+                Func<string, string[]> imported = prefix => logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo.StartsWith(prefix)).OrderBy(p => p.ItemDescription)
+                    .Select(p => String.Join(" ", p.PurchaseOrderNo.Substring(prefix.Length), p.ItemDescription, p.SKU, p.Quantity, p.TypeID, p.PurchaseOrderDate)).ToArray();
+                Assert.Equal(imported("PO-IMPORT-"), imported("PO-XLSX-"));
+
+                logic.DataImport.ImportPurchaseOrders(Csv("Passport Advantage Software Purchase History", "Customer,Example Corp", "Site number,4711", "", "Report date,2026-03-01", "", "",
+                    "Sales order date,Part number,Part description,Coverage dates,PID,Quantity,Points,Renewal,Price level,Sales order number",
+                    "01/15/2026,D55W8LL,DB2 Enterprise Server Edition PVU License,,5724-E49,100,,N,D,PA-ORDER-1",
+                    "01/15/2026,E0256LL,DB2 Enterprise Server Edition PVU Annual SW Subscription,,5724-E49,100,,Y,D,PA-ORDER-1"), "pa.csv", PurchaseOrderFormatType.IBMPassportAdvantage);
+                RunQueuedImports();
+                Assert.Equal(new[] { "D55W8LL 100", "E0256LL 100" }, logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo == "PA-ORDER-1").Select(p => p.SKU + " " + p.Quantity).OrderBy(l => l));
             }
         }
 
@@ -58,6 +78,7 @@ namespace Welrotec.Web.Logic.Tests
                 var paris = groups.Single(g => g.TreeName == "Import Paris");
                 Assert.Equal(europe.GroupID, paris.ParentGroupID);
                 Assert.Equal("Head office", paris.Description);
+                Assert.Equal("groups.csv", logic.DataInputs.LoadMostRecentEnterpriseGroupImportSummary().FileName);
             }
         }
 
@@ -79,6 +100,7 @@ namespace Welrotec.Web.Logic.Tests
                                    .Where(u => u.UserName.StartsWith("assign.")).OrderBy(u => u.UserName).ToList();
                 Assert.Equal(new[] { "E100", "E200" }, users.Select(u => u.EmployeeNumber));
                 Assert.All(users, u => Assert.Equal(leeds.TreeKey, u.LocationIDNullable));
+                Assert.Equal("users.csv", logic.DataInputs.LoadMostRecentUserAssignmentImportSummary().FileName);
             }
         }
 
@@ -114,7 +136,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.True(dataImport.SaveUploadConnection(model));
                 string extension = dataImport.GetFileExtensionFromType(model);
                 dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain", "PC-1,CORP", "PC-2,CORP"), extension, model.ConnectionExID, InventoryOneOffUploadType.Computer);
-                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,Display Name", "PC-1,CORP,Visio"), extension, model.ConnectionExID, InventoryOneOffUploadType.InstallerEvidence);
+                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,Display Name,Publisher", "PC-1,CORP,Audit Visio,Microsoft"), extension, model.ConnectionExID, InventoryOneOffUploadType.InstallerEvidence);
                 dataImport.StartOneOffInventoryBatchProcess(model.ConnectionExID, model.ConnectionName);
                 RunQueuedImports();
                 dataImport.ActivityCompletedInventoryOneOffFiles(model.ConnectionName, model.ConnectionExID);
@@ -125,6 +147,8 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "Computer.csv", "InstallerEvidence.csv" }, Directory.GetFiles(model.ConnectionFolder).Select(Path.GetFileName).OrderBy(f => f));
                 Assert.Contains(model.ConnectionFolder, connection.ConnectionString);
                 Assert.Equal(new[] { "PC-1", "PC-2" }, WebHost.Resolve<ILogic>().Computers.GetAllComputers().Where(c => c.InventorySource == "Audit upload").Select(c => c.ComputerName).OrderBy(n => n));
+                var evidence = WebHost.Resolve<ILogic>().InstallerEvidence;
+                Assert.Equal(new[] { "PC-1" }, evidence.GetComputers(evidence.GetDiscoveredInstallerEvidence().Single(e => e.Name == "Audit Visio").InstallerEvidenceId).Select(c => c.ComputerName));
             }
         }
 
@@ -145,6 +169,12 @@ namespace Welrotec.Web.Logic.Tests
                 dataImport.CopyEmptyTemplateToDisk(templatesID, "csv");
                 Assert.Equal(11, Directory.GetFiles(directory, "*.csv").Length);
                 Assert.StartsWith("Computer Name,Domain,Display Name", File.ReadAllLines(Path.Combine(directory, "InstallerEvidence.csv"))[0]);
+                dataImport.CopyEmptyTemplateToDisk(templatesID, "xlsx");
+                Assert.Equal(11, Directory.GetFiles(directory, "*.xlsx").Length);
+                using (var template = new SpreadsheetReader(Path.Combine(directory, "InstallerEvidence.xlsx")))
+                {
+                    Assert.Equal("Display Name", template.FindCellValueByReference("InstallerEvidence", "C1"));
+                }
             }
         }
 
@@ -231,10 +261,21 @@ namespace Welrotec.Web.Logic.Tests
         /// </summary>
         private static MemoryStream LicenseStatement(DateTime baselineDate, params object[][] rows)
         {
+            object[] headers = { "Product Pool", "License Product Family", "License Version", "Effective License Quantity", "Upgrade License Quantity", "Upgrade License Quantity (w/ Maintenance)", "Active SA Quantity", "Country of Usage" };
+            object[] date = new object[11];
+            date[10] = baselineDate.ToOADate();
+            return Workbook("Pivot Data", 3, new[] { date }.Concat(Enumerable.Repeat(new object[0], 6)).Concat(new[] { headers }).Concat(rows).ToArray());
+        }
+
+        /// <summary>
+        /// An Excel workbook of one sheet whose rows, from the first row given, hold the values given (a string as
+        /// text, a number as a number; null leaves the cell empty).
+        /// </summary>
+        private static MemoryStream Workbook(string sheetName, int firstRow, params object[][] rows)
+        {
             XNamespace main = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
             XNamespace relationships = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
             XNamespace packageRelationships = "http://schemas.openxmlformats.org/package/2006/relationships";
-            string[] headers = { "Product Pool", "License Product Family", "License Version", "Effective License Quantity", "Upgrade License Quantity", "Upgrade License Quantity (w/ Maintenance)", "Active SA Quantity", "Country of Usage" };
             Func<int, object, int, XElement> cell = (column, value, row) =>
             {
                 string reference = (char)('A' + column) + row.ToString(CultureInfo.InvariantCulture);
@@ -242,14 +283,12 @@ namespace Welrotec.Web.Logic.Tests
                     ? new XElement(main + "c", new XAttribute("r", reference), new XAttribute("t", "inlineStr"), new XElement(main + "is", new XElement(main + "t", value)))
                     : new XElement(main + "c", new XAttribute("r", reference), new XElement(main + "v", Convert.ToString(value, CultureInfo.InvariantCulture)));
             };
-            var sheetRows = new[] { new XElement(main + "row", new XAttribute("r", 3), cell(10, baselineDate.ToOADate(), 3)),
-                                    new XElement(main + "row", new XAttribute("r", 10), headers.Select((h, i) => cell(i, h, 10))) }
-                .Concat(rows.Select((r, n) => new XElement(main + "row", new XAttribute("r", 11 + n), r.Select((v, i) => cell(i, v, 11 + n)))));
+            var sheetRows = rows.Select((r, n) => new XElement(main + "row", new XAttribute("r", firstRow + n), r.Select((v, i) => v == null ? null : cell(i, v, firstRow + n))));
             var parts = new[]
             {
                 Tuple.Create("[Content_Types].xml", new XElement(XNamespace.Get("http://schemas.openxmlformats.org/package/2006/content-types") + "Types")),
                 Tuple.Create("xl/workbook.xml", new XElement(main + "workbook", new XAttribute(XNamespace.Xmlns + "r", relationships),
-                    new XElement(main + "sheets", new XElement(main + "sheet", new XAttribute("name", "Pivot Data"), new XAttribute("sheetId", 1), new XAttribute(relationships + "id", "rId1"))))),
+                    new XElement(main + "sheets", new XElement(main + "sheet", new XAttribute("name", sheetName), new XAttribute("sheetId", 1), new XAttribute(relationships + "id", "rId1"))))),
                 Tuple.Create("xl/_rels/workbook.xml.rels", new XElement(packageRelationships + "Relationships",
                     new XElement(packageRelationships + "Relationship", new XAttribute("Id", "rId1"), new XAttribute("Target", "worksheets/sheet1.xml"),
                         new XAttribute("Type", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet")))),
