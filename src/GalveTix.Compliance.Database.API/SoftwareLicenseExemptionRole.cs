@@ -19,7 +19,7 @@ namespace GalveTix.Compliance.Database.API
             ExemptionRoleID = exemptionRoleID;
         }
 
-        [Key]
+        [Key(true)]
         public int SoftwareLicenseExemptionRoleID { get; set; }
 
         public int SoftwareLicenseID { get; set; }

@@ -45,10 +45,12 @@ namespace Welrotec.Web.Logic.Tests
                 SoftwareTitle office2016 = Title(session, 7001, "Create Office", "2016", 16);
                 var pc1 = new ComplianceComputer { ComputerName = "CREATE-PC1" };
                 var pc2 = new ComplianceComputer { ComputerName = "CREATE-PC2" };
-                var role = new ComplianceComputerRole { DefaultValue = "Test server" };
+                var role = new ComplianceComputerRole { ComplianceComputerRoleID = 7001, DefaultValue = "Test server" };
+                var drRole = new ComplianceComputerRole { ComplianceComputerRoleID = 7002, DefaultValue = "DR server" };
                 session.Save(pc1);
                 session.Save(pc2);
                 session.Save(role);
+                session.Save(drRole);
                 var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
 
                 LicenseEditModel license = strategy.LoadEmpty(1);
@@ -58,13 +60,21 @@ namespace Welrotec.Web.Logic.Tests
                 license.ComputerConsumption.Consumption_Computers.Added.Add(new LicenseComputerConsumptionEditModel { TreeKey = pc1.ComplianceComputerID.ToString(), Assigned = true, NumberAllocated = 1 });
                 license.ComputerConsumption.Consumption_Computers.Added.Add(new LicenseComputerConsumptionEditModel { TreeKey = pc2.ComplianceComputerID.ToString(), Assigned = true, NumberAllocated = 2 });
                 license.UseRights.ExemptionRoles.Add(new LicenseExemptionByDeviceRole { ComplianceComputerRoleID = role.ComplianceComputerRoleID, Selected = true, ExemptionLimitOptions = ExemptionLimitOption.Custom, ExemptionLimit = 3 });
+                license.UseRights.ExemptionRoles.Add(new LicenseExemptionByDeviceRole { ComplianceComputerRoleID = drRole.ComplianceComputerRoleID, Selected = true, ExemptionLimitOptions = ExemptionLimitOption.Unlimited });
                 strategy.Save(license);
 
                 var licenses = WebHost.Resolve<ILogic>().Licenses;
                 int id = license.SoftwareLicenseID;
                 Assert.Equal(new[] { office2019.SoftwareTitleID, office2016.SoftwareTitleID }, session.Query<SoftwareTitleLicense>().Where(t => t.SoftwareLicenseID == id).Select(t => t.SoftwareTitleID).ToArray());
                 Assert.Equal(new[] { 1, 2 }, session.Query<SoftwareLicenseAllocation>().Where(a => a.SoftwareLicenseID == id).Select(a => a.NumberAllocated).ToArray());
-                Assert.Equal(3, session.Query<SoftwareLicenseExemptionRole>().Single(r => r.SoftwareLicenseID == id).ExemptionLimitNullable);
+                Assert.Equal(new int?[] { 3, null }, session.Query<SoftwareLicenseExemptionRole>().Where(r => r.SoftwareLicenseID == id).Select(r => r.ExemptionLimitNullable).ToArray());
+                LicenseEditModel edited = licenses.GetLicenseForEdit(id);
+                edited.UseRights.ExemptionRoles.Single(r => r.ComplianceComputerRoleID == role.ComplianceComputerRoleID).Selected = false;
+                LicenseExemptionByDeviceRole dr = edited.UseRights.ExemptionRoles.Single(r => r.ComplianceComputerRoleID == drRole.ComplianceComputerRoleID);
+                dr.ExemptionLimitOptions = ExemptionLimitOption.Custom;
+                dr.ExemptionLimit = 2;
+                licenses.SaveLicense(edited);
+                Assert.Equal(2, session.Query<SoftwareLicenseExemptionRole>().Single(r => r.SoftwareLicenseID == id).ExemptionLimitNullable);
                 Assert.Equal(1, licenses.GetLicenseForEdit(id).UseRights.DowngradeRights);
 
                 var fromTemplate = new LicenseCreateFromTemplateModel { SelectedSoftwareTitleID = office2016.SoftwareTitleID };
