@@ -131,7 +131,8 @@ namespace GalveTix.Compliance.Database.Impl.API
 
         /// <summary>
         /// The products of the licence with the unsaved changes applied: an updated product takes the
-        /// changed use rights, an added one is among them.
+        /// changed use rights, an added one is among them. A product's current application is the licence's
+        /// application of that product that it covers by name.
         /// </summary>
         private static IEnumerable<SoftwareLicenseProductEditModel> LicenseProducts(XpoSession session, int? licenseID, ListChanges<int, SoftwareLicenseProductChangesModel> changes)
         {
@@ -166,6 +167,10 @@ namespace GalveTix.Compliance.Database.Impl.API
                 product.InheritUpgradeFromContract = change.InheritUpgradeFromContract;
                 product.InheritDowngradeFromContract = change.InheritDowngradeFromContract;
             }
+            var titleIDs = new HashSet<int>(session.Query<SoftwareTitleLicense>()
+                .Where(l => licenseID.HasValue && l.SoftwareLicenseID == licenseID.Value && !l.AddedByUpDownGradeRights).Select(l => l.SoftwareTitleID));
+            List<SoftwareTitle> titles = session.Query<SoftwareTitle>().Where(t => titleIDs.Contains(t.SoftwareTitleID)).ToList();
+            products.ForEach(p => p.CurrentSoftwareTitleID = titles.Where(t => t.SoftwareTitleProductID == p.SoftwareTitleProductID).Select(t => t.SoftwareTitleID).FirstOrDefault());
             var removed = new HashSet<int>(changes.Removed.Select(c => c.SoftwareTitleProductID));
             return products.Where(p => !removed.Contains(p.SoftwareTitleProductID)).ToList();
         }

@@ -43,6 +43,7 @@ namespace Welrotec.Web.Logic.Tests
                 XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
                 SoftwareTitle office2019 = Title(session, 7001, "Create Office", "2019", 19);
                 SoftwareTitle office2016 = Title(session, 7001, "Create Office", "2016", 16);
+                Title(session, 7001, "Create Office", "2024", 24);
                 var pc1 = new ComplianceComputer { ComputerName = "CREATE-PC1" };
                 var pc2 = new ComplianceComputer { ComputerName = "CREATE-PC2" };
                 var role = new ComplianceComputerRole { ComplianceComputerRoleID = 7001, DefaultValue = "Test server" };
@@ -76,6 +77,8 @@ namespace Welrotec.Web.Logic.Tests
                 licenses.SaveLicense(edited);
                 Assert.Equal(2, session.Query<SoftwareLicenseExemptionRole>().Single(r => r.SoftwareLicenseID == id).ExemptionLimitNullable);
                 Assert.Equal(1, licenses.GetLicenseForEdit(id).UseRights.DowngradeRights);
+                Assert.Equal(new[] { "2024" }, licenses.GetLicenseForEdit(id).UseRights.UpgradeToVersion.ValueRange.Select(v => v.Value));
+                Assert.Equal(new[] { "2016" }, licenses.GetSoftwareLicenseProductByID(id, 7001, null).DowngradeToVersionList.ValueRange.Select(v => v.Value));
 
                 var fromTemplate = new LicenseCreateFromTemplateModel { SelectedSoftwareTitleID = office2016.SoftwareTitleID };
                 licenses.SetupCreateLicenseModel(fromTemplate, null);
