@@ -101,13 +101,20 @@ namespace Welrotec.Web.Logic.Tests
                 LicenseEditModel loaded = licenses.GetLicenseForEdit(id);
                 loaded.Notes = "Bought in bulk";
                 loaded.SerialNumber = "SN-42";
+                loaded.Version = "2021";
                 licenses.SaveLicense(loaded);
 
                 LicenseEditModel saved = licenses.GetLicenseForEdit(id);
                 Assert.Equal("Bought in bulk", saved.Notes);
                 Assert.Equal("SN-42", saved.SerialNumber);
-                Assert.Equal(new[] { "Created", "Updated", "Updated" }, licenses.GetHistory(id).Select(h => h.Action));
+                Assert.Equal(new[] { "Created", "Updated", "Updated", "Updated" }, licenses.GetHistory(id).Select(h => h.Action));
                 Assert.Contains(licenses.GetHistory(id), h => h.PropertyName == "SerialNumber" && h.NewValue == "SN-42" && h.OperatorLogin == "admin");
+
+                LicenseEditModel retyped = licenses.GetLicenseForEdit(id);
+                retyped.LicenseType = 4;
+                licenses.SaveLicense(retyped);
+                saved = licenses.GetLicenseForEdit(id);
+                Assert.Equal(new object[] { 4, "History licence", "Bought in bulk", "SN-42", "2021" }, new object[] { saved.LicenseType, saved.Name, saved.Notes, saved.SerialNumber, saved.Version });
             }
         }
 

@@ -79,9 +79,9 @@ namespace Welrotec.Web.Logic.Persistence
         }
 
         /// <summary>
-        /// Resets the properties of the new model that the edit left as they were in the old model to
-        /// their value in the empty model (a new object of the kind the edit changed the object to),
-        /// descending into the models' parts; the keys stay.
+        /// Gives the properties of the new model that the edit left as they were in the old model, and that
+        /// held no value there, their value in the empty model (a new object of the kind the edit changed
+        /// the object to), descending into the models' parts; the values that the object holds and the keys stay.
         /// </summary>
         /// <param name="path">The path of the parts from the root models, null at the roots.</param>
         protected void ResetModelProperties(object oldModel, object newModel, object emptyModel, string path, object newRoot, object oldRoot, int depth)
@@ -101,7 +101,7 @@ namespace Welrotec.Web.Logic.Persistence
                 object emptyValue = property.GetValue(emptyModel);
                 if (Conversion.IsPrimitiveType(property.PropertyType))
                 {
-                    if (Equals(oldValue, newValue))
+                    if (Equals(oldValue, newValue) && Equals(oldValue, EmptyValue(property.PropertyType)))
                     {
                         property.SetValue(newModel, emptyValue);
                     }
@@ -111,6 +111,14 @@ namespace Welrotec.Web.Logic.Persistence
                     ResetModelProperties(oldValue, newValue, emptyValue, path == null ? property.Name : path + "." + property.Name, newRoot, oldRoot, depth + 1);
                 }
             }
+        }
+
+        /// <summary>
+        /// The value that a property of the type holds where it holds none: null, or a value type's default.
+        /// </summary>
+        private static object EmptyValue(Type type)
+        {
+            return type.IsValueType && Nullable.GetUnderlyingType(type) == null ? Activator.CreateInstance(type) : null;
         }
 
         /// <summary>
@@ -145,7 +153,7 @@ namespace Welrotec.Web.Logic.Persistence
                         {
                             editModel.SetPropertyMultiValued(property.Name);
                         }
-                        property.SetValue(model, property.PropertyType.IsValueType && Nullable.GetUnderlyingType(property.PropertyType) == null ? Activator.CreateInstance(property.PropertyType) : null);
+                        property.SetValue(model, EmptyValue(property.PropertyType));
                     }
                 }
                 else if (property.PropertyType.Namespace == model.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
