@@ -198,6 +198,30 @@ namespace Welrotec.Web.Logic.Tests
         }
 
         [Fact]
+        public void AMultiEditChangesOnlyWhatItChanged()
+        {
+            using (WebHost.BeginRequest("admin", s_Rights))
+            {
+                var licenses = WebHost.Resolve<ILogic>().Licenses;
+                int[] ids = { NewLicense("Multi 1"), NewLicense("Multi 2") };
+                foreach (int id in ids)
+                {
+                    LicenseEditModel single = licenses.GetLicenseForEdit(id);
+                    single.SerialNumber = "SN-" + id;
+                    single.ExpiryDate = new DateTime(2030, 1, id % 28 + 1);
+                    licenses.SaveLicense(single);
+                }
+
+                LicenseEditModel both = licenses.GetLicensesForEdit(ids);
+                both.Notes = "Both";
+                licenses.SaveLicense(both);
+
+                Assert.Equal(new[] { "Multi 1 SN-" + ids[0] + " Both", "Multi 2 SN-" + ids[1] + " Both" }, ids.Select(id => licenses.GetLicenseForEdit(id)).Select(l => l.Name + " " + l.SerialNumber + " " + l.Notes));
+                Assert.Equal(ids.Select(id => (DateTime?)new DateTime(2030, 1, id % 28 + 1)), ids.Select(id => licenses.GetLicenseForEdit(id).ExpiryDate));
+            }
+        }
+
+        [Fact]
         public void EachCheckOnSaveRefusesItsBadInput()
         {
             int id;

@@ -12,6 +12,12 @@ namespace Welrotec.Web.Core.Models
     /// </summary>
     public abstract class EditModelBase : IEditModel, ICustomProperties
     {
+        /// <summary>
+        /// The flag that tells a model for several objects from one for a single object: it is set by the model,
+        /// not loaded from the objects, so consolidating and merging the models leave it alone.
+        /// </summary>
+        internal const string c_MultiEditFlag = "IsMultiEdit";
+
         private readonly Dictionary<string, object> m_CustomProperties = new Dictionary<string, object>();
         private readonly Dictionary<string, Type> m_CustomPropertyTypes = new Dictionary<string, Type>();
         private readonly Dictionary<string, string> m_CustomPropertyDisplayNames = new Dictionary<string, string>();

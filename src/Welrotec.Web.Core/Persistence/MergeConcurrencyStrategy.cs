@@ -23,7 +23,8 @@ namespace Welrotec.Web.Core.Persistence
                 object editedValue = property.GetValue(edited);
                 object currentValue = property.GetValue(current);
                 object original;
-                if (editModel == null || !editModel.TryGetOriginalValue(property.Name, out original) || Equals(editedValue, currentValue) || editModel.IsPropertyMultiValued(property.Name))
+                if (editModel == null || !editModel.TryGetOriginalValue(property.Name, out original) || Equals(editedValue, currentValue) || editModel.IsPropertyMultiValued(property.Name)
+                    || property.Name == EditModelBase.c_MultiEditFlag)
                 {
                     property.SetValue(target, editedValue);
                 }

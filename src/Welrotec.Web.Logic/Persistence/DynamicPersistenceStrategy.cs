@@ -19,12 +19,6 @@ namespace Welrotec.Web.Logic.Persistence
     {
         private const int c_MaxPartDepth = 4;
 
-        /// <summary>
-        /// The flag that tells a model for several objects from one for a single object: it is set by the model,
-        /// not loaded from the objects, so consolidating the models leaves it alone.
-        /// </summary>
-        private const string c_MultiEditFlag = "IsMultiEdit";
-
         protected DynamicPersistenceStrategy(IComplianceDatabaseLayer databaseLayer)
             : base(databaseLayer)
         {
@@ -138,7 +132,7 @@ namespace Welrotec.Web.Logic.Persistence
             }
             foreach (PropertyInfo property in model.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0 || property.IsDefined(typeof(KeyAttribute), true) || property.Name == c_MultiEditFlag)
+                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0 || property.IsDefined(typeof(KeyAttribute), true) || property.Name == EditModelBase.c_MultiEditFlag)
                 {
                     continue;
                 }

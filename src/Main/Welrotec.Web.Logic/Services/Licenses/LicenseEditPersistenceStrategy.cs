@@ -256,7 +256,13 @@ namespace Welrotec.Web.Logic.Persistence
             }
             else
             {
-                model.SoftwareLicenseID = legacyPersistence.SaveUnsafe(pa => { }, ref adapter, keys);
+                model.SoftwareLicenseID = legacyPersistence.SaveUnsafe(pa =>
+                {
+                    var single = new LicenseEditModel();
+                    MapToModel(pa, single);
+                    UpdateFromConsolidatedModel(model, single);
+                    MapToAdapter(single, pa);
+                }, ref adapter, keys);
             }
         }
 
