@@ -35,6 +35,21 @@ namespace GalveTix.Compliance.Database.API
             NumberOfVersionsDifferent = other.NumberOfVersionsDifferent;
         }
 
+        /// <summary>
+        /// A new transaction that processes entitlements of the purchase order line into the licence: accepted, so the
+        /// line counts as processed to the licence.
+        /// </summary>
+        public static EntitlementTransaction Accepted(int purchaseOrderDetailID, int softwareLicenseID)
+        {
+            return new EntitlementTransaction
+            {
+                PurchaseOrderDetailID = purchaseOrderDetailID,
+                SoftwareLicenseID = softwareLicenseID,
+                EntitlementTransactionTypeID = (int)EntitlementTransactionType.Recommended,
+                EntitlementRecommendationStateID = (int)EntitlementRecommendationState.Accepted
+            };
+        }
+
         [Key(true)]
         public int EntitlementTransactionID { get; set; }
 

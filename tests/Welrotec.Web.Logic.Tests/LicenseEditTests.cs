@@ -165,6 +165,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("Renewal licence (renewed)", licenses.GetLicenseForEdit(renewal.TransferToLicenseId).Name);
                 Assert.Equal(new[] { 6, 6 }, session.Query<EntitlementTransaction>().Where(t => t.SoftwareLicenseID == id).Select(t => t.Quantity).ToArray());
                 Assert.Equal(new[] { 4, 4 }, session.Query<EntitlementTransaction>().Where(t => t.SoftwareLicenseID == renewal.TransferToLicenseId).Select(t => t.Quantity).ToArray());
+                Assert.Equal(new[] { 4, 4 }, WebHost.Resolve<ILogic>().Purchases.GetProcessedPurchases().Where(p => p.SoftwareLicenseID == renewal.TransferToLicenseId).Select(p => p.Quantity));
             }
         }
 

@@ -103,6 +103,9 @@ namespace Welrotec.Web.Logic.Tests
                 int licenseID = library.CreateLicense(licenses, 1, string.Join(" ", detailIDs));
 
                 Assert.Equal(new[] { 10, 5 }, licenses.GetPurchases(licenseID, null).Select(p => p.AdjustmentCountNonMaintenance.Value));
+                var purchases = WebHost.Resolve<ILogic>().Purchases;
+                Assert.Equal(new[] { 10, 5 }, purchases.GetProcessedPurchases().Where(p => p.SoftwareLicenseID == licenseID).Select(p => p.Quantity));
+                Assert.DoesNotContain(purchases.GetAllPendingPurchases(), p => detailIDs.Contains(p.PurchaseOrderDetailID));
                 Assert.Equal(new[] { library.Title.SoftwareTitleID }, licenses.GetApplications(licenseID, null).Select(a => a.SoftwareTitleID));
                 Assert.Equal(new[] { library.Title.SoftwareTitleID }, licenses.GetManualApplications(licenseID, null).Select(a => a.SoftwareTitleID));
                 Assert.Equal(new[] { other }, licenses.GetAdditionalApplications(licenseID, null).Select(a => a.SoftwareLicenseID));

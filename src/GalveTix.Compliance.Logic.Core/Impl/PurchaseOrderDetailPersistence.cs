@@ -230,13 +230,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                     continue;
                 }
                 int quantity = license.EntitlementCount != 0 ? license.EntitlementCount : license.EntitlementDefaultNullable ?? detail.Quantity;
-                transaction = transaction ?? new EntitlementTransaction
-                {
-                    PurchaseOrderDetailID = detail.PurchaseOrderDetailID,
-                    SoftwareLicenseID = license.SoftwareLicenseID,
-                    EntitlementTransactionTypeID = (int)EntitlementTransactionType.Recommended,
-                    EntitlementRecommendationStateID = (int)EntitlementRecommendationState.Accepted
-                };
+                transaction = transaction ?? EntitlementTransaction.Accepted(detail.PurchaseOrderDetailID, license.SoftwareLicenseID);
                 int oldQuantity = transaction.Quantity;
                 transaction.Quantity = quantity;
                 transaction.Adjustment = quantity;

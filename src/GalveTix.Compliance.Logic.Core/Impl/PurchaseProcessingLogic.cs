@@ -47,7 +47,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 }
                 EntitlementTransaction target = m_Session.Query<EntitlementTransaction>()
                     .FirstOrDefault(t => t.SoftwareLicenseID == toLicenseID && t.PurchaseOrderDetailID == transfer.PurchaseOrderDetailID)
-                    ?? new EntitlementTransaction { SoftwareLicenseID = toLicenseID, PurchaseOrderDetailID = transfer.PurchaseOrderDetailID };
+                    ?? EntitlementTransaction.Accepted(transfer.PurchaseOrderDetailID, toLicenseID);
 
                 source.Quantity -= transfer.TransferQuantity;
                 target.Quantity += transfer.TransferQuantity;

@@ -62,7 +62,9 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Licensing
 
             foreach (var entitlement in creation.PurchaseOrderDetailsIDWithEntitlements.Where(e => e.Key != 0))
             {
-                m_Session.Save(new EntitlementTransaction { SoftwareLicenseID = licenseID, PurchaseOrderDetailID = entitlement.Key, Quantity = entitlement.Value });
+                EntitlementTransaction transaction = EntitlementTransaction.Accepted(entitlement.Key, licenseID);
+                transaction.Quantity = entitlement.Value;
+                m_Session.Save(transaction);
             }
             new LicenseUpdateEngine(m_DatabaseLayer).ExecuteForLicense(licenseID);
             return m_Session.GetObjectByKey<SoftwareLicense>(licenseID);
