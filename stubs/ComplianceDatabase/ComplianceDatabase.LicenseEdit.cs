@@ -28,6 +28,7 @@ namespace GalveTix.Compliance.Database.Impl.API
             XpoSession.RegisterTableFunction("dbo.ContractUseRightsGetByLicenseID", (session, args) => ContractUseRights(session, Convert.ToInt32(args[0])));
             XpoSession.RegisterView(session => HistoryRows<LicenseHistoryListModel>(session, h => h.ObjectType == "SoftwareLicense", (row, h) => row.SoftwareLicenseID = h.ObjectID));
             XpoSession.RegisterView(PartialRenewalPurchases);
+            XpoSession.RegisterDeleteCascade<SoftwareLicense, EntitlementTransaction>((license, transaction) => transaction.SoftwareLicenseID == license.SoftwareLicenseID);
             XpoSession.RegisterProcedure("dbo.UpdateLicenseWithInheritanceRulesBySoftwareLicenseID", (session, args) =>
             {
                 UpdateLicenseInheritance(session, Convert.ToInt32(args[0]));

@@ -121,18 +121,24 @@ namespace Welrotec.Web.Logic.Tests
         [Fact]
         public void LicencesAreDeleted()
         {
-            using (WebHost.BeginRequest("admin", s_Rights))
+            using (WebHost.BeginRequest("admin", s_Rights.Concat(new[] { "CMPurchaseOrders_create", "CMPurchaseOrders_modify" }).ToArray()))
             {
                 var licenses = WebHost.Resolve<ILogic>().Licenses;
+                var purchases = WebHost.Resolve<ILogic>().Purchases;
                 int first = NewLicense("Delete me 1");
                 int second = NewLicense("Delete me 2");
                 int kept = NewLicense("Keep me");
+                PurchaseEditModel purchase = purchases.GetPurchaseForEdit(NewPurchase("PO-DELETE", "Deleted licence's purchase", 3).PurchaseOrderDetailID);
+                purchase.Licenses.Added.Add(new PurchaseLicenseEditModel { LicenseID = first, Entitlement = 3 });
+                purchases.SavePurchase(purchase);
 
                 Assert.Equal(2, licenses.DeleteLicenses(new[] { first, second }));
 
                 XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
                 Assert.Null(session.GetObjectByKey<SoftwareLicense>(first));
                 Assert.Null(session.GetObjectByKey<SoftwareLicense>(second));
+                Assert.DoesNotContain(session.Query<EntitlementTransaction>(), t => t.SoftwareLicenseID == first);
+                Assert.DoesNotContain(purchases.GetProcessedPurchases(), p => p.PurchaseOrderDetailID == purchase.PurchaseOrderDetailID);
                 Assert.Equal("Keep me", licenses.GetLicenseForEdit(kept).Name);
             }
         }
