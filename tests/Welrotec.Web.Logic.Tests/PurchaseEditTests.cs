@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using Welrotec.Web.Core.Models;
@@ -33,6 +34,8 @@ namespace Welrotec.Web.Logic.Tests
 
                 PurchaseEditModel reloaded = purchases.GetPurchaseForEdit(first.PurchaseOrderDetailID);
                 Assert.Equal("Checked", reloaded.Comments);
+                Assert.Equal(new DateTime?[3], new[] { reloaded.AgreementDate, reloaded.ExpiryDate, reloaded.InvoiceDate });
+                Assert.Null(session.GetObjectByKey<PurchaseOrderDetail>(first.PurchaseOrderDetailID).ExpiryDateNullable);
                 Assert.Equal(2, reloaded.PurchaseOrder.LineItemCount);
                 Assert.Equal(reloaded.PurchaseOrder.PurchaseOrderID, purchases.GetPurchaseForEdit(second.PurchaseOrderDetailID).PurchaseOrder.PurchaseOrderID);
                 Assert.Equal(5, purchases.GetRelatedLicenses(first.PurchaseOrderDetailID, null).Single(l => l.LicenseID == licenseId).Entitlement);

@@ -419,7 +419,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         /// </summary>
         private static Contract Copy(Contract contract)
         {
-            return RowCopy.Of(contract, p => typeof(Contract).GetProperty(p.Name + "Nullable") == null && !(p.Name.StartsWith("Is", StringComparison.Ordinal) && p.Name.EndsWith("Null", StringComparison.Ordinal)));
+            return RowCopy.Of(contract);
         }
     }
 }

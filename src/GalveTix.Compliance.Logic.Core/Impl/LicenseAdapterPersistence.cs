@@ -548,12 +548,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         /// </summary>
         private static void CopyEditedColumns(SoftwareLicense source, SoftwareLicense target)
         {
-            // the typed-dataset views of a nullable column (X, IsXNull) follow its XNullable column
-            string[] derived = typeof(SoftwareLicense).GetProperties()
-                .Where(p => p.Name.EndsWith("Nullable", StringComparison.Ordinal))
-                .SelectMany(p => new[] { p.Name.Substring(0, p.Name.Length - "Nullable".Length), "Is" + p.Name.Substring(0, p.Name.Length - "Nullable".Length) + "Null" })
-                .ToArray();
-            CopyValues(source, target, derived.Concat(new[] { "SoftwareLicenseID", "CreationUser", "CreationDate" }).ToArray());
+            CopyValues(source, target, "SoftwareLicenseID", "CreationUser", "CreationDate");
         }
 
         private static void CopyValues<T>(T source, T target, params string[] except)

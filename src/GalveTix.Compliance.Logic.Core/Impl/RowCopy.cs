@@ -21,14 +21,22 @@ namespace GalveTix.Compliance.Logic.Core.Impl
 
         /// <summary>
         /// Copies the row's readable and writable properties onto the target, those that the filter takes where one is given.
+        /// The typed-dataset views of a nullable column (X and IsXNull beside XNullable) follow that column and are not
+        /// copied, so that a null stays null.
         /// </summary>
         public static void Into<T>(T row, T target, Func<PropertyInfo, bool> include = null)
         {
             foreach (PropertyInfo property in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && (include == null || include(p))))
+                .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && !IsViewOfNullableColumn(typeof(T), p.Name) && (include == null || include(p))))
             {
                 property.SetValue(target, property.GetValue(row));
             }
+        }
+
+        private static bool IsViewOfNullableColumn(Type type, string name)
+        {
+            bool isNull = name.Length > 6 && name.StartsWith("Is", StringComparison.Ordinal) && name.EndsWith("Null", StringComparison.Ordinal);
+            return type.GetProperty((isNull ? name.Substring(2, name.Length - 6) : name) + "Nullable") != null;
         }
     }
 }
