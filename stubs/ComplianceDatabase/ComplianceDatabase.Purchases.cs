@@ -18,6 +18,7 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private static void RegisterPurchases()
         {
+            XpoSession.RegisterAccessRight<PurchaseOrderDetail>("CMPurchaseOrders");
             XpoSession.RegisterTableFunction("dbo.Grid_PurchaseListModel", (session, args) => PurchaseRows(session));
             XpoSession.RegisterTableFunction("dbo.Grid_UnidentifiedPurchaseListModel", (session, args) =>
             {

@@ -50,6 +50,26 @@ namespace Welrotec.Web.Logic.Tests
         }
 
         [Fact]
+        public void AnOperatorWhoMayOnlyReadPurchasesCanNotChangeOrDeleteThem()
+        {
+            int id;
+            using (WebHost.BeginRequest("admin", "CMPurchaseOrders_create"))
+            {
+                id = PurchaseTestData.NewPurchase("PO-READ-1", "Read Only Item", 1).PurchaseOrderDetailID;
+            }
+            using (WebHost.BeginRequest("reader", "CMPurchaseOrders_read"))
+            {
+                var purchases = WebHost.Resolve<ILogic>().Purchases;
+                PurchaseEditModel purchase = purchases.GetPurchaseForEdit(id);
+                Assert.True(purchase.IsReadOnly);
+                purchase.Comments = "Not mine to change";
+                Assert.Throws<UnauthorizedAccessException>(() => purchases.SavePurchase(purchase));
+                Assert.Equal(0, purchases.DeletePurchases(new[] { id }));
+                Assert.Null(purchases.GetPurchaseForEdit(id).Comments);
+            }
+        }
+
+        [Fact]
         public void AnUpdateKeepsAnotherOperatorsChangesToPropertiesItLeftAlone()
         {
             using (WebHost.BeginRequest("admin", "CMPurchaseOrders_modify"))

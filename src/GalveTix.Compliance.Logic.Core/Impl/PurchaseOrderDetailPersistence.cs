@@ -67,6 +67,9 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 m_Session.Query<PurchaseOrderDetailProperty>().ToList(),
                 m_Session.Query<PurchaseOrderDetailPropertyValue>().Where(v => detail.PurchaseOrderDetailID != 0 && v.PurchaseOrderDetailID == detail.PurchaseOrderDetailID).ToList());
 
+            adapter.AccessAllowed = ComplianceRights.HasAccess("CMPurchaseOrders", new[] { detail.PurchaseOrderDetailID == 0 ? "create" : "modify" })
+                ? PropertyAdapterAccess.Read | PropertyAdapterAccess.Write
+                : PropertyAdapterAccess.Read;
             adapter.Vendor = order.VendorID == null ? null : m_Session.Query<Vendor>().FirstOrDefault(v => v.VendorID == order.VendorID);
             adapter.Publisher = detail.PublisherIDNullable == null ? null : m_Session.Query<Vendor>().FirstOrDefault(v => v.VendorID == detail.PublisherIDNullable);
             adapter.Contract = detail.ContractIDNullable == null ? null : m_Session.Query<Contract>().FirstOrDefault(c => c.ContractID == detail.ContractIDNullable);
