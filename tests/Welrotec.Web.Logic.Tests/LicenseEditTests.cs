@@ -216,6 +216,7 @@ namespace Welrotec.Web.Logic.Tests
                     LicenseEditModel single = licenses.GetLicenseForEdit(id);
                     single.SerialNumber = "SN-" + id;
                     single.ExpiryDate = new DateTime(2030, 1, id % 28 + 1);
+                    single.UseRights.HostedLocationOptions.OnPremises = id == ids[1];
                     licenses.SaveLicense(single);
                 }
 
@@ -225,6 +226,7 @@ namespace Welrotec.Web.Logic.Tests
 
                 Assert.Equal(new[] { "Multi 1 SN-" + ids[0] + " Both", "Multi 2 SN-" + ids[1] + " Both" }, ids.Select(id => licenses.GetLicenseForEdit(id)).Select(l => l.Name + " " + l.SerialNumber + " " + l.Notes));
                 Assert.Equal(ids.Select(id => (DateTime?)new DateTime(2030, 1, id % 28 + 1)), ids.Select(id => licenses.GetLicenseForEdit(id).ExpiryDate));
+                Assert.Equal(new[] { false, true }, ids.Select(id => licenses.GetLicenseForEdit(id).UseRights.HostedLocationOptions.OnPremises));
             }
         }
 

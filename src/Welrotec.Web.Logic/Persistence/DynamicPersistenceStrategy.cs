@@ -102,9 +102,14 @@ namespace Welrotec.Web.Logic.Persistence
                 }
                 else if (property.PropertyType.Namespace == newModel.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
                 {
-                    ResetModelProperties(oldValue, newValue, emptyValue, path == null ? property.Name : path + "." + property.Name, newRoot, oldRoot, depth + 1);
+                    ResetModelProperties(oldValue, newValue, emptyValue, PartPath(path, property.Name), newRoot, oldRoot, depth + 1);
                 }
             }
+        }
+
+        private static string PartPath(string path, string name)
+        {
+            return path == null ? name : path + "." + name;
         }
 
         /// <summary>
@@ -117,14 +122,15 @@ namespace Welrotec.Web.Logic.Persistence
 
         /// <summary>
         /// Takes another object's model into a model for editing several objects: the properties whose
-        /// values differ between them lose their value, descending into the models' parts.
+        /// values differ between them lose their value, descending into the models' parts; the model records
+        /// them by their path ("UseRights.DowngradeRights") as multi-valued.
         /// </summary>
         protected void ConsolidateModels(object model, object other)
         {
-            ConsolidateModels(model, other, 0);
+            ConsolidateModels(model, other, model as EditModelBase, null, 0);
         }
 
-        private static void ConsolidateModels(object model, object other, int depth)
+        private static void ConsolidateModels(object model, object other, EditModelBase root, string path, int depth)
         {
             if (model == null || other == null || depth > c_MaxPartDepth)
             {
@@ -142,17 +148,16 @@ namespace Welrotec.Web.Logic.Persistence
                 {
                     if (!Equals(value, otherValue))
                     {
-                        var editModel = model as EditModelBase;
-                        if (editModel != null)
+                        if (root != null)
                         {
-                            editModel.SetPropertyMultiValued(property.Name);
+                            root.SetPropertyMultiValued(PartPath(path, property.Name));
                         }
                         property.SetValue(model, EmptyValue(property.PropertyType));
                     }
                 }
                 else if (property.PropertyType.Namespace == model.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
                 {
-                    ConsolidateModels(value, otherValue, depth + 1);
+                    ConsolidateModels(value, otherValue, root, PartPath(path, property.Name), depth + 1);
                 }
             }
         }
@@ -163,16 +168,18 @@ namespace Welrotec.Web.Logic.Persistence
         /// </summary>
         protected void UpdateFromConsolidatedModel(object consolidated, object single)
         {
-            UpdateFromConsolidatedModel(consolidated, single, 0);
+            UpdateFromConsolidatedModel(consolidated, single, consolidated as EditModelBase, null, 0);
         }
 
-        private static void UpdateFromConsolidatedModel(object consolidated, object single, int depth)
+        /// <summary>
+        /// A part's property is taken unless it was multi-valued and the edit left it without a value.
+        /// </summary>
+        private static void UpdateFromConsolidatedModel(object consolidated, object single, EditModelBase root, string path, int depth)
         {
             if (consolidated == null || single == null || depth > c_MaxPartDepth)
             {
                 return;
             }
-            var editModel = consolidated as EditModelBase;
             foreach (PropertyInfo property in consolidated.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0 || property.IsDefined(typeof(KeyAttribute), true))
@@ -181,9 +188,11 @@ namespace Welrotec.Web.Logic.Persistence
                 }
                 if (Conversion.IsPrimitiveType(property.PropertyType))
                 {
-                    if (editModel == null || editModel.HasPropertyChanged(property.Name))
+                    object value = property.GetValue(consolidated);
+                    if (root == null || (path == null ? root.HasPropertyChanged(property.Name)
+                        : !root.IsPropertyMultiValued(PartPath(path, property.Name)) || !Equals(value, EmptyValue(property.PropertyType))))
                     {
-                        property.SetValue(single, property.GetValue(consolidated));
+                        property.SetValue(single, value);
                     }
                 }
                 else if (property.PropertyType.IsGenericType && (property.PropertyType.GetGenericTypeDefinition() == typeof(ListChanges<>) || property.PropertyType.GetGenericTypeDefinition() == typeof(ListChanges<,>)))
@@ -193,7 +202,7 @@ namespace Welrotec.Web.Logic.Persistence
                 }
                 else if (property.PropertyType.Namespace == consolidated.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
                 {
-                    UpdateFromConsolidatedModel(property.GetValue(consolidated), property.GetValue(single), depth + 1);
+                    UpdateFromConsolidatedModel(property.GetValue(consolidated), property.GetValue(single), root, PartPath(path, property.Name), depth + 1);
                 }
             }
         }
