@@ -43,12 +43,15 @@ namespace Welrotec.Web.Logic.Tests
                 XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
                 SoftwareTitle office2019 = Title(session, 7001, "Create Office", "2019", 19);
                 SoftwareTitle office2016 = Title(session, 7001, "Create Office", "2016", 16);
+                Title(session, 7001, "Create Office", "2024", 24);
                 var pc1 = new ComplianceComputer { ComputerName = "CREATE-PC1" };
                 var pc2 = new ComplianceComputer { ComputerName = "CREATE-PC2" };
-                var role = new ComplianceComputerRole { DefaultValue = "Test server" };
+                var role = new ComplianceComputerRole { ComplianceComputerRoleID = 7001, DefaultValue = "Test server" };
+                var drRole = new ComplianceComputerRole { ComplianceComputerRoleID = 7002, DefaultValue = "DR server" };
                 session.Save(pc1);
                 session.Save(pc2);
                 session.Save(role);
+                session.Save(drRole);
                 var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
 
                 LicenseEditModel license = strategy.LoadEmpty(1);
@@ -58,14 +61,24 @@ namespace Welrotec.Web.Logic.Tests
                 license.ComputerConsumption.Consumption_Computers.Added.Add(new LicenseComputerConsumptionEditModel { TreeKey = pc1.ComplianceComputerID.ToString(), Assigned = true, NumberAllocated = 1 });
                 license.ComputerConsumption.Consumption_Computers.Added.Add(new LicenseComputerConsumptionEditModel { TreeKey = pc2.ComplianceComputerID.ToString(), Assigned = true, NumberAllocated = 2 });
                 license.UseRights.ExemptionRoles.Add(new LicenseExemptionByDeviceRole { ComplianceComputerRoleID = role.ComplianceComputerRoleID, Selected = true, ExemptionLimitOptions = ExemptionLimitOption.Custom, ExemptionLimit = 3 });
+                license.UseRights.ExemptionRoles.Add(new LicenseExemptionByDeviceRole { ComplianceComputerRoleID = drRole.ComplianceComputerRoleID, Selected = true, ExemptionLimitOptions = ExemptionLimitOption.Unlimited });
                 strategy.Save(license);
 
                 var licenses = WebHost.Resolve<ILogic>().Licenses;
                 int id = license.SoftwareLicenseID;
                 Assert.Equal(new[] { office2019.SoftwareTitleID, office2016.SoftwareTitleID }, session.Query<SoftwareTitleLicense>().Where(t => t.SoftwareLicenseID == id).Select(t => t.SoftwareTitleID).ToArray());
                 Assert.Equal(new[] { 1, 2 }, session.Query<SoftwareLicenseAllocation>().Where(a => a.SoftwareLicenseID == id).Select(a => a.NumberAllocated).ToArray());
-                Assert.Equal(3, session.Query<SoftwareLicenseExemptionRole>().Single(r => r.SoftwareLicenseID == id).ExemptionLimitNullable);
+                Assert.Equal(new int?[] { 3, null }, session.Query<SoftwareLicenseExemptionRole>().Where(r => r.SoftwareLicenseID == id).Select(r => r.ExemptionLimitNullable).ToArray());
+                LicenseEditModel edited = licenses.GetLicenseForEdit(id);
+                edited.UseRights.ExemptionRoles.Single(r => r.ComplianceComputerRoleID == role.ComplianceComputerRoleID).Selected = false;
+                LicenseExemptionByDeviceRole dr = edited.UseRights.ExemptionRoles.Single(r => r.ComplianceComputerRoleID == drRole.ComplianceComputerRoleID);
+                dr.ExemptionLimitOptions = ExemptionLimitOption.Custom;
+                dr.ExemptionLimit = 2;
+                licenses.SaveLicense(edited);
+                Assert.Equal(2, session.Query<SoftwareLicenseExemptionRole>().Single(r => r.SoftwareLicenseID == id).ExemptionLimitNullable);
                 Assert.Equal(1, licenses.GetLicenseForEdit(id).UseRights.DowngradeRights);
+                Assert.Equal(new[] { "2024" }, licenses.GetLicenseForEdit(id).UseRights.UpgradeToVersion.ValueRange.Select(v => v.Value));
+                Assert.Equal(new[] { "2016" }, licenses.GetSoftwareLicenseProductByID(id, 7001, null).DowngradeToVersionList.ValueRange.Select(v => v.Value));
 
                 var fromTemplate = new LicenseCreateFromTemplateModel { SelectedSoftwareTitleID = office2016.SoftwareTitleID };
                 licenses.SetupCreateLicenseModel(fromTemplate, null);
@@ -88,31 +101,44 @@ namespace Welrotec.Web.Logic.Tests
                 LicenseEditModel loaded = licenses.GetLicenseForEdit(id);
                 loaded.Notes = "Bought in bulk";
                 loaded.SerialNumber = "SN-42";
+                loaded.Version = "2021";
                 licenses.SaveLicense(loaded);
 
                 LicenseEditModel saved = licenses.GetLicenseForEdit(id);
                 Assert.Equal("Bought in bulk", saved.Notes);
                 Assert.Equal("SN-42", saved.SerialNumber);
-                Assert.Equal(new[] { "Created", "Updated", "Updated" }, licenses.GetHistory(id).Select(h => h.Action));
+                Assert.Equal(new[] { "Created", "Updated", "Updated", "Updated" }, licenses.GetHistory(id).Select(h => h.Action));
                 Assert.Contains(licenses.GetHistory(id), h => h.PropertyName == "SerialNumber" && h.NewValue == "SN-42" && h.OperatorLogin == "admin");
+
+                LicenseEditModel retyped = licenses.GetLicenseForEdit(id);
+                retyped.LicenseType = 4;
+                licenses.SaveLicense(retyped);
+                saved = licenses.GetLicenseForEdit(id);
+                Assert.Equal(new object[] { 4, "History licence", "Bought in bulk", "SN-42", "2021" }, new object[] { saved.LicenseType, saved.Name, saved.Notes, saved.SerialNumber, saved.Version });
             }
         }
 
         [Fact]
         public void LicencesAreDeleted()
         {
-            using (WebHost.BeginRequest("admin", s_Rights))
+            using (WebHost.BeginRequest("admin", s_Rights.Concat(new[] { "CMPurchaseOrders_create", "CMPurchaseOrders_modify" }).ToArray()))
             {
                 var licenses = WebHost.Resolve<ILogic>().Licenses;
+                var purchases = WebHost.Resolve<ILogic>().Purchases;
                 int first = NewLicense("Delete me 1");
                 int second = NewLicense("Delete me 2");
                 int kept = NewLicense("Keep me");
+                PurchaseEditModel purchase = purchases.GetPurchaseForEdit(NewPurchase("PO-DELETE", "Deleted licence's purchase", 3).PurchaseOrderDetailID);
+                purchase.Licenses.Added.Add(new PurchaseLicenseEditModel { LicenseID = first, Entitlement = 3 });
+                purchases.SavePurchase(purchase);
 
                 Assert.Equal(2, licenses.DeleteLicenses(new[] { first, second }));
 
                 XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
                 Assert.Null(session.GetObjectByKey<SoftwareLicense>(first));
                 Assert.Null(session.GetObjectByKey<SoftwareLicense>(second));
+                Assert.DoesNotContain(session.Query<EntitlementTransaction>(), t => t.SoftwareLicenseID == first);
+                Assert.DoesNotContain(purchases.GetProcessedPurchases(), p => p.PurchaseOrderDetailID == purchase.PurchaseOrderDetailID);
                 Assert.Equal("Keep me", licenses.GetLicenseForEdit(kept).Name);
             }
         }
@@ -145,6 +171,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("Renewal licence (renewed)", licenses.GetLicenseForEdit(renewal.TransferToLicenseId).Name);
                 Assert.Equal(new[] { 6, 6 }, session.Query<EntitlementTransaction>().Where(t => t.SoftwareLicenseID == id).Select(t => t.Quantity).ToArray());
                 Assert.Equal(new[] { 4, 4 }, session.Query<EntitlementTransaction>().Where(t => t.SoftwareLicenseID == renewal.TransferToLicenseId).Select(t => t.Quantity).ToArray());
+                Assert.Equal(new[] { 4, 4 }, WebHost.Resolve<ILogic>().Purchases.GetProcessedPurchases().Where(p => p.SoftwareLicenseID == renewal.TransferToLicenseId).Select(p => p.Quantity));
             }
         }
 
@@ -174,6 +201,32 @@ namespace Welrotec.Web.Logic.Tests
                 LicenseEditModel saved = licenses.GetLicenseForEdit(id);
                 Assert.Equal("Mine", saved.Notes);
                 Assert.Equal("THEIRS-1", saved.SerialNumber);
+            }
+        }
+
+        [Fact]
+        public void AMultiEditChangesOnlyWhatItChanged()
+        {
+            using (WebHost.BeginRequest("admin", s_Rights))
+            {
+                var licenses = WebHost.Resolve<ILogic>().Licenses;
+                int[] ids = { NewLicense("Multi 1"), NewLicense("Multi 2") };
+                foreach (int id in ids)
+                {
+                    LicenseEditModel single = licenses.GetLicenseForEdit(id);
+                    single.SerialNumber = "SN-" + id;
+                    single.ExpiryDate = new DateTime(2030, 1, id % 28 + 1);
+                    single.UseRights.HostedLocationOptions.OnPremises = id == ids[1];
+                    licenses.SaveLicense(single);
+                }
+
+                LicenseEditModel both = licenses.GetLicensesForEdit(ids);
+                both.Notes = "Both";
+                licenses.SaveLicense(both);
+
+                Assert.Equal(new[] { "Multi 1 SN-" + ids[0] + " Both", "Multi 2 SN-" + ids[1] + " Both" }, ids.Select(id => licenses.GetLicenseForEdit(id)).Select(l => l.Name + " " + l.SerialNumber + " " + l.Notes));
+                Assert.Equal(ids.Select(id => (DateTime?)new DateTime(2030, 1, id % 28 + 1)), ids.Select(id => licenses.GetLicenseForEdit(id).ExpiryDate));
+                Assert.Equal(new[] { false, true }, ids.Select(id => licenses.GetLicenseForEdit(id).UseRights.HostedLocationOptions.OnPremises));
             }
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using Welrotec.Web.Core.Models;
@@ -33,6 +34,8 @@ namespace Welrotec.Web.Logic.Tests
 
                 PurchaseEditModel reloaded = purchases.GetPurchaseForEdit(first.PurchaseOrderDetailID);
                 Assert.Equal("Checked", reloaded.Comments);
+                Assert.Equal(new DateTime?[3], new[] { reloaded.AgreementDate, reloaded.ExpiryDate, reloaded.InvoiceDate });
+                Assert.Null(session.GetObjectByKey<PurchaseOrderDetail>(first.PurchaseOrderDetailID).ExpiryDateNullable);
                 Assert.Equal(2, reloaded.PurchaseOrder.LineItemCount);
                 Assert.Equal(reloaded.PurchaseOrder.PurchaseOrderID, purchases.GetPurchaseForEdit(second.PurchaseOrderDetailID).PurchaseOrder.PurchaseOrderID);
                 Assert.Equal(5, purchases.GetRelatedLicenses(first.PurchaseOrderDetailID, null).Single(l => l.LicenseID == licenseId).Entitlement);
@@ -43,6 +46,26 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(2, purchases.DeletePurchases(new[] { first.PurchaseOrderDetailID, second.PurchaseOrderDetailID }));
                 Assert.DoesNotContain(purchases.GetAllPurchases(), p => p.PurchaseOrderDetailID == first.PurchaseOrderDetailID);
                 Assert.Empty(purchases.GetRelatedLicenses(first.PurchaseOrderDetailID, null));
+            }
+        }
+
+        [Fact]
+        public void AnOperatorWhoMayOnlyReadPurchasesCanNotChangeOrDeleteThem()
+        {
+            int id;
+            using (WebHost.BeginRequest("admin", "CMPurchaseOrders_create"))
+            {
+                id = PurchaseTestData.NewPurchase("PO-READ-1", "Read Only Item", 1).PurchaseOrderDetailID;
+            }
+            using (WebHost.BeginRequest("reader", "CMPurchaseOrders_read"))
+            {
+                var purchases = WebHost.Resolve<ILogic>().Purchases;
+                PurchaseEditModel purchase = purchases.GetPurchaseForEdit(id);
+                Assert.True(purchase.IsReadOnly);
+                purchase.Comments = "Not mine to change";
+                Assert.Throws<UnauthorizedAccessException>(() => purchases.SavePurchase(purchase));
+                Assert.Equal(0, purchases.DeletePurchases(new[] { id }));
+                Assert.Null(purchases.GetPurchaseForEdit(id).Comments);
             }
         }
 

@@ -28,7 +28,8 @@ namespace Welrotec.Web.Core.Persistence
                 {
                     property.SetValue(target, property.GetValue(current));
                 }
-                else if (!loaded || Equals(editedValue, currentValue) || editModel.IsPropertyMultiValued(property.Name))
+                else if (!loaded || Equals(editedValue, currentValue) || editModel.IsPropertyMultiValued(property.Name)
+                    || property.Name == EditModelBase.c_MultiEditFlag)
                 {
                     property.SetValue(target, property.GetValue(edited));
                 }

@@ -19,12 +19,6 @@ namespace Welrotec.Web.Logic.Persistence
     {
         private const int c_MaxPartDepth = 4;
 
-        /// <summary>
-        /// The flag that tells a model for several objects from one for a single object: it is set by the model,
-        /// not loaded from the objects, so consolidating the models leaves it alone.
-        /// </summary>
-        private const string c_MultiEditFlag = "IsMultiEdit";
-
         protected DynamicPersistenceStrategy(IComplianceDatabaseLayer databaseLayer)
             : base(databaseLayer)
         {
@@ -79,9 +73,9 @@ namespace Welrotec.Web.Logic.Persistence
         }
 
         /// <summary>
-        /// Resets the properties of the new model that the edit left as they were in the old model to
-        /// their value in the empty model (a new object of the kind the edit changed the object to),
-        /// descending into the models' parts; the keys stay.
+        /// Gives the properties of the new model that the edit left as they were in the old model, and that
+        /// held no value there, their value in the empty model (a new object of the kind the edit changed
+        /// the object to), descending into the models' parts; the values that the object holds and the keys stay.
         /// </summary>
         /// <param name="path">The path of the parts from the root models, null at the roots.</param>
         protected void ResetModelProperties(object oldModel, object newModel, object emptyModel, string path, object newRoot, object oldRoot, int depth)
@@ -101,28 +95,42 @@ namespace Welrotec.Web.Logic.Persistence
                 object emptyValue = property.GetValue(emptyModel);
                 if (Conversion.IsPrimitiveType(property.PropertyType))
                 {
-                    if (Equals(oldValue, newValue))
+                    if (Equals(oldValue, newValue) && Equals(oldValue, EmptyValue(property.PropertyType)))
                     {
                         property.SetValue(newModel, emptyValue);
                     }
                 }
                 else if (property.PropertyType.Namespace == newModel.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
                 {
-                    ResetModelProperties(oldValue, newValue, emptyValue, path == null ? property.Name : path + "." + property.Name, newRoot, oldRoot, depth + 1);
+                    ResetModelProperties(oldValue, newValue, emptyValue, PartPath(path, property.Name), newRoot, oldRoot, depth + 1);
                 }
             }
         }
 
+        private static string PartPath(string path, string name)
+        {
+            return path == null ? name : path + "." + name;
+        }
+
+        /// <summary>
+        /// The value that a property of the type holds where it holds none: null, or a value type's default.
+        /// </summary>
+        private static object EmptyValue(Type type)
+        {
+            return type.IsValueType && Nullable.GetUnderlyingType(type) == null ? Activator.CreateInstance(type) : null;
+        }
+
         /// <summary>
         /// Takes another object's model into a model for editing several objects: the properties whose
-        /// values differ between them lose their value, descending into the models' parts.
+        /// values differ between them lose their value, descending into the models' parts; the model records
+        /// them by their path ("UseRights.DowngradeRights") as multi-valued.
         /// </summary>
         protected void ConsolidateModels(object model, object other)
         {
-            ConsolidateModels(model, other, 0);
+            ConsolidateModels(model, other, model as EditModelBase, null, 0);
         }
 
-        private static void ConsolidateModels(object model, object other, int depth)
+        private static void ConsolidateModels(object model, object other, EditModelBase root, string path, int depth)
         {
             if (model == null || other == null || depth > c_MaxPartDepth)
             {
@@ -130,7 +138,7 @@ namespace Welrotec.Web.Logic.Persistence
             }
             foreach (PropertyInfo property in model.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0 || property.IsDefined(typeof(KeyAttribute), true) || property.Name == c_MultiEditFlag)
+                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0 || property.IsDefined(typeof(KeyAttribute), true) || property.Name == EditModelBase.c_MultiEditFlag)
                 {
                     continue;
                 }
@@ -140,17 +148,16 @@ namespace Welrotec.Web.Logic.Persistence
                 {
                     if (!Equals(value, otherValue))
                     {
-                        var editModel = model as EditModelBase;
-                        if (editModel != null)
+                        if (root != null)
                         {
-                            editModel.SetPropertyMultiValued(property.Name);
+                            root.SetPropertyMultiValued(PartPath(path, property.Name));
                         }
-                        property.SetValue(model, property.PropertyType.IsValueType && Nullable.GetUnderlyingType(property.PropertyType) == null ? Activator.CreateInstance(property.PropertyType) : null);
+                        property.SetValue(model, EmptyValue(property.PropertyType));
                     }
                 }
                 else if (property.PropertyType.Namespace == model.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
                 {
-                    ConsolidateModels(value, otherValue, depth + 1);
+                    ConsolidateModels(value, otherValue, root, PartPath(path, property.Name), depth + 1);
                 }
             }
         }
@@ -161,16 +168,18 @@ namespace Welrotec.Web.Logic.Persistence
         /// </summary>
         protected void UpdateFromConsolidatedModel(object consolidated, object single)
         {
-            UpdateFromConsolidatedModel(consolidated, single, 0);
+            UpdateFromConsolidatedModel(consolidated, single, consolidated as EditModelBase, null, 0);
         }
 
-        private static void UpdateFromConsolidatedModel(object consolidated, object single, int depth)
+        /// <summary>
+        /// A part's property is taken unless it was multi-valued and the edit left it without a value.
+        /// </summary>
+        private static void UpdateFromConsolidatedModel(object consolidated, object single, EditModelBase root, string path, int depth)
         {
             if (consolidated == null || single == null || depth > c_MaxPartDepth)
             {
                 return;
             }
-            var editModel = consolidated as EditModelBase;
             foreach (PropertyInfo property in consolidated.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0 || property.IsDefined(typeof(KeyAttribute), true))
@@ -179,9 +188,11 @@ namespace Welrotec.Web.Logic.Persistence
                 }
                 if (Conversion.IsPrimitiveType(property.PropertyType))
                 {
-                    if (editModel == null || editModel.HasPropertyChanged(property.Name))
+                    object value = property.GetValue(consolidated);
+                    if (root == null || (path == null ? root.HasPropertyChanged(property.Name)
+                        : !root.IsPropertyMultiValued(PartPath(path, property.Name)) || !Equals(value, EmptyValue(property.PropertyType))))
                     {
-                        property.SetValue(single, property.GetValue(consolidated));
+                        property.SetValue(single, value);
                     }
                 }
                 else if (property.PropertyType.IsGenericType && (property.PropertyType.GetGenericTypeDefinition() == typeof(ListChanges<>) || property.PropertyType.GetGenericTypeDefinition() == typeof(ListChanges<,>)))
@@ -191,7 +202,7 @@ namespace Welrotec.Web.Logic.Persistence
                 }
                 else if (property.PropertyType.Namespace == consolidated.GetType().Namespace && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
                 {
-                    UpdateFromConsolidatedModel(property.GetValue(consolidated), property.GetValue(single), depth + 1);
+                    UpdateFromConsolidatedModel(property.GetValue(consolidated), property.GetValue(single), root, PartPath(path, property.Name), depth + 1);
                 }
             }
         }
