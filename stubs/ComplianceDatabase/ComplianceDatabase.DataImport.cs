@@ -110,9 +110,13 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// Imports a one-off inventory upload (the task is its connection's ConnectionExID) from the spreadsheets
         /// (CSV files, or Excel workbooks whose sheet is named after the file) of the connection's folder: each row
         /// of Computer is an active computer of the upload, found by name and domain or made; each row of
-        /// InstallerEvidence, FileEvidence and AccessEvidence is the evidence (found by its values, or made) found
-        /// on the computer of the upload that the row names. The other inventory spreadsheets are not read by this
-        /// stand-in.
+        /// InstallerEvidence, FileEvidence, AccessEvidence and WmiEvidence (its property value the evidence's name) is
+        /// the evidence (found by its values, or made) found on the computer of the upload that the row names, and so
+        /// is each row of RemoteAccessInstaller and RemoteAccessFile (the remote computer and user are held by no
+        /// stored row); each row of Cluster (found by name, or made) has the row's host in it; each row of VMPool puts
+        /// the virtual machine on its host, in its pool. Not read: OracleDatabaseUser, ClusterGroup and
+        /// ClusterHostAffinityRule, as no stored row holds a database user, a cluster's group or a host affinity
+        /// rule, and no job of the program reads one.
         /// </summary>
         private static string RunInventorySpreadsheetImport(XpoSession session, Guid connectionExID)
         {
@@ -131,8 +135,9 @@ namespace GalveTix.Compliance.Database.Impl.API
                 string text;
                 return row.TryGetValue(column, out text) && text.Length > 0 ? text : null;
             };
-            Func<Dictionary<string, string>, ComplianceComputer> computerOf = row => session.Query<ComplianceComputer>()
-                .FirstOrDefault(c => c.ComputerName == field(row, "Computer Name") && c.DomainName == field(row, "Domain") && c.InventorySource == connection.ConnectionNameDisplayName);
+            Func<Dictionary<string, string>, string, ComplianceComputer> computerIn = (row, column) => session.Query<ComplianceComputer>()
+                .FirstOrDefault(c => c.ComputerName == field(row, column) && c.DomainName == field(row, "Domain") && c.InventorySource == connection.ConnectionNameDisplayName);
+            Func<Dictionary<string, string>, ComplianceComputer> computerOf = row => computerIn(row, "Computer Name");
             int count = 0;
             foreach (Dictionary<string, string> row in read("Computer").Where(r => field(r, "Computer Name") != null))
             {
@@ -149,19 +154,45 @@ namespace GalveTix.Compliance.Database.Impl.API
                 session.Save(computer);
                 count++;
             }
-            int evidence = ImportEvidence(session, read("InstallerEvidence"), computerOf,
+            int evidence = ImportEvidence(session, read("InstallerEvidence").Concat(read("RemoteAccessInstaller")), computerOf,
                     row => new InstallerEvidence { DisplayName = field(row, "Display Name"), Publisher = field(row, "Publisher"), Version = field(row, "Version"), InstallerEvidenceTypeID = 1 },
                     e => new object[] { e.DisplayName, e.Publisher, e.Version }, e => e.InstallerEvidenceID,
                     (computerID, evidenceID) => new InstalledInstallerEvidence { ComplianceComputerID = computerID, InstallerEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.InstallerEvidenceID })
-                + ImportEvidence(session, read("FileEvidence"), computerOf,
+                + ImportEvidence(session, read("FileEvidence").Concat(read("RemoteAccessFile")), computerOf,
                     row => new FileEvidence { FileName = field(row, "File Name"), FilePath = field(row, "File Path"), FileVersion = field(row, "File Version"), Company = field(row, "Company"), ProductName = field(row, "Product Name") },
                     e => new object[] { e.FileName, e.FilePath, e.FileVersion, e.Company, e.ProductName }, e => e.FileEvidenceID,
                     (computerID, evidenceID) => new InstalledFileEvidence { ComplianceComputerID = computerID, FileEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.FileEvidenceID })
                 + ImportEvidence(session, read("AccessEvidence"), computerOf,
                     row => new AccessEvidence { Name = field(row, "Application Name"), Publisher = field(row, "Publisher"), Version = field(row, "Version") },
                     e => new object[] { e.Name, e.Publisher, e.Version }, e => e.AccessEvidenceID,
-                    (computerID, evidenceID) => new InstalledAccessEvidence { ComplianceComputerID = computerID, AccessEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.AccessEvidenceID });
-            return String.Format("{0} computers and {1} evidence records imported from {2}.", count, evidence, connection.ConnectionNameDisplayName);
+                    (computerID, evidenceID) => new InstalledAccessEvidence { ComplianceComputerID = computerID, AccessEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.AccessEvidenceID })
+                + ImportEvidence(session, read("WmiEvidence"), computerOf, row => new WMIEvidence { DisplayName = field(row, "Property Value") }, e => new object[] { e.DisplayName }, e => e.WMIEvidenceID,
+                    (computerID, evidenceID) => new InstalledWMIEvidence { ComplianceComputerID = computerID, WMIEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.WMIEvidenceID })
+                + ImportEvidence(session, read("Cluster"), row => computerIn(row, "Host Computer Name"), row =>
+                    {
+                        ClusterType type;
+                        return new Cluster
+                        {
+                            Name = field(row, "Cluster Name"), Namespace = field(row, "Domain"), InventoryAgent = connection.ConnectionNameDisplayName, InventoryDateNullable = DateTime.UtcNow,
+                            ClusterTypeID = (int)(Enum.TryParse((field(row, "Cluster Type") ?? "").Replace(" ", ""), true, out type) ? type : ClusterType.OtherCluster)
+                        };
+                    }, c => new object[] { c.Name }, c => c.ClusterID,
+                    (computerID, clusterID) => new ClusterComputer(clusterID, computerID, (int)PortStatus.Full, 0), l => new[] { l.ComplianceComputerID, l.ClusterID });
+            foreach (Dictionary<string, string> row in read("VMPool"))
+            {
+                ComplianceComputer vm = computerIn(row, "Virtual Machine Name"), host = computerIn(row, "Host Computer Name");
+                if (vm != null && host != null)
+                {
+                    VirtualMachineInfo info = session.Query<VirtualMachineInfo>().FirstOrDefault(v => v.ComplianceComputerID == vm.ComplianceComputerID)
+                                              ?? new VirtualMachineInfo { ComplianceComputerID = vm.ComplianceComputerID, ComputerName = vm.ComputerName };
+                    info.HostComplianceComputerIDNullable = host.ComplianceComputerID;
+                    info.HostName = host.ComputerName;
+                    info.PoolName = field(row, "Pool Name");
+                    session.Save(info);
+                    evidence++;
+                }
+            }
+            return String.Format("{0} computers and {1} evidence, cluster and virtual machine records imported from {2}.", count, evidence, connection.ConnectionNameDisplayName);
         }
 
         /// <summary>

@@ -9,7 +9,9 @@ using GalveTix.Compliance.Database.Impl.API;
 using Galvetix.Compliance.Common.Spreadsheet;
 using Ionic.Zip;
 using Welrotec.BatchProcessing.Data;
+using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Data.ViewModels.Computers;
 using Welrotec.Web.Data.ViewModels.DataFeeds;
 using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Services;
@@ -135,8 +137,13 @@ namespace Welrotec.Web.Logic.Tests
                 var model = new InventoryOneOffImportModel { ConnectionExID = Guid.NewGuid(), ConnectionName = "Audit upload", SpreadsheetType = SpreadsheetFileFormat.CSV };
                 Assert.True(dataImport.SaveUploadConnection(model));
                 string extension = dataImport.GetFileExtensionFromType(model);
-                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain", "PC-1,CORP", "PC-2,CORP"), extension, model.ConnectionExID, InventoryOneOffUploadType.Computer);
+                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain", "PC-1,CORP", "PC-2,CORP", "HOST-1,CORP"), extension, model.ConnectionExID, InventoryOneOffUploadType.Computer);
                 dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,Display Name,Publisher", "PC-1,CORP,Audit Visio,Microsoft"), extension, model.ConnectionExID, InventoryOneOffUploadType.InstallerEvidence);
+                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,Remote Computer Name,User Name,Display Name", "PC-2,CORP,PC-1,ann,Audit Project"), extension, model.ConnectionExID, InventoryOneOffUploadType.RemoteAccessInstaller);
+                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,Remote Computer Name,User Name,File Name", "PC-2,CORP,PC-1,ann,audit.exe"), extension, model.ConnectionExID, InventoryOneOffUploadType.RemoteAccessFile);
+                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,WMI Class,Property Name,Property Value", "PC-2,CORP,Win32_Product,Name,Audit Agent"), extension, model.ConnectionExID, InventoryOneOffUploadType.WmiEvidence);
+                dataImport.ImportInventoryOneOff(Csv("Cluster Name,Cluster Type,Host Computer Name,Domain", "Audit Cluster,VMware Cluster,HOST-1,CORP"), extension, model.ConnectionExID, InventoryOneOffUploadType.Cluster);
+                dataImport.ImportInventoryOneOff(Csv("Pool Name,Host Computer Name,Virtual Machine Name,Domain", "Audit Pool,HOST-1,PC-2,CORP"), extension, model.ConnectionExID, InventoryOneOffUploadType.VMPool);
                 dataImport.StartOneOffInventoryBatchProcess(model.ConnectionExID, model.ConnectionName);
                 RunQueuedImports();
                 dataImport.ActivityCompletedInventoryOneOffFiles(model.ConnectionName, model.ConnectionExID);
@@ -144,11 +151,21 @@ namespace Welrotec.Web.Logic.Tests
                 var connection = WebHost.Resolve<IComplianceDatabaseLayer>().ComplianceConnection.GetAllByConnectionTypeID((int)ConnectionType.CustomerDataSchedule)
                                         .Single(c => c.ConnectionExID == model.ConnectionExID);
                 Assert.Equal("Audit upload_" + model.ConnectionExID, connection.ConnectionName);
-                Assert.Equal(new[] { "Computer.csv", "InstallerEvidence.csv" }, Directory.GetFiles(model.ConnectionFolder).Select(Path.GetFileName).OrderBy(f => f));
+                Assert.Equal("Cluster Computer InstallerEvidence RemoteAccessFile RemoteAccessInstaller VMPool WmiEvidence", String.Join(" ", Directory.GetFiles(model.ConnectionFolder).Select(Path.GetFileNameWithoutExtension).OrderBy(f => f)));
                 Assert.Contains(model.ConnectionFolder, connection.ConnectionString);
-                Assert.Equal(new[] { "PC-1", "PC-2" }, WebHost.Resolve<ILogic>().Computers.GetAllComputers().Where(c => c.InventorySource == "Audit upload").Select(c => c.ComputerName).OrderBy(n => n));
+                var computers = WebHost.Resolve<ILogic>().Computers;
+                Assert.Equal(new[] { "HOST-1", "PC-1", "PC-2" }, computers.GetAllComputers().Where(c => c.InventorySource == "Audit upload").Select(c => c.ComputerName).OrderBy(n => n));
                 var evidence = WebHost.Resolve<ILogic>().InstallerEvidence;
-                Assert.Equal(new[] { "PC-1" }, evidence.GetComputers(evidence.GetDiscoveredInstallerEvidence().Single(e => e.Name == "Audit Visio").InstallerEvidenceId).Select(c => c.ComputerName));
+                Func<string, string> installedOn = name => String.Join(",", evidence.GetComputers(evidence.GetDiscoveredInstallerEvidence().Single(e => e.Name == name).InstallerEvidenceId).Select(c => c.ComputerName));
+                Assert.Equal("PC-1", installedOn("Audit Visio"));
+                Assert.Equal("PC-2", installedOn("Audit Project"));
+                int pc2 = computers.GetAllComputers().Single(c => c.ComputerName == "PC-2" && c.InventorySource == "Audit upload").ComplianceComputerID;
+                Assert.Equal(new[] { "audit.exe" }, computers.GetFileEvidence(pc2, new ListChanges<int, ComputerFileEvidenceChangesModel>()).Select(e => e.FileName));
+                Assert.Equal(new[] { "Audit Agent" }, computers.GetWMIEvidence(pc2, new ListChanges<int, ComputerWMIEvidenceChangesModel>()).Select(e => e.DisplayName));
+                var tree = WebHost.Resolve<ILogic>().Cluster.GetAllVirtualComputers(true, true, true).ToList();
+                Func<string, string> rowOf = name => tree.First(r => r.Name == name).ID;
+                Assert.Equal(rowOf("Audit Pool"), tree.Single(r => r.Name == "PC-2").ParentID);
+                Assert.StartsWith(rowOf("Audit Cluster") + "_HO", rowOf("Audit Pool"));
             }
         }
 
