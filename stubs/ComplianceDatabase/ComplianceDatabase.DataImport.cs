@@ -198,7 +198,8 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// <summary>
         /// Imports the evidence rows of a one-off upload: the evidence that each row describes (the one stored with the
         /// same values, else the row's) is recorded as found on the row's computer, where that is a computer of the
-        /// upload and the evidence is not recorded there yet. Answers the number of rows imported.
+        /// upload and the evidence is not recorded there yet (so too a cluster, found by name, and its host). Answers
+        /// the number of rows imported.
         /// </summary>
         private static int ImportEvidence<TEvidence, TInstalled>(XpoSession session, IEnumerable<Dictionary<string, string>> rows,
             Func<Dictionary<string, string>, ComplianceComputer> computerOf, Func<Dictionary<string, string>, TEvidence> evidenceOf,
