@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Logic.Core.API;
 using GalveTix.Database.API;
@@ -160,9 +159,9 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         /// edition names it is given into the adapter's rows before they are looked up, which must not rename the
         /// rows that the product's other applications share.
         /// </summary>
-        private static T Copy<T>(T row) where T : class
+        private static T Copy<T>(T row) where T : class, new()
         {
-            return row == null ? null : (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(row, null);
+            return row == null ? null : RowCopy.Of(row);
         }
 
         private int Save(SoftwareTitlePropertyAdapter adapter, SoftwareTitle title)
