@@ -38,7 +38,11 @@ namespace GalveTix.Compliance.Database.API
 
         public bool UpgradeToVersion { get; set; }
 
-        public int UpgradeToVersionID { get; set; }
+        public int UpgradeToVersionID
+        {
+            get { return UpgradeToVersionIDNullable.GetValueOrDefault(); }
+            set { UpgradeToVersionIDNullable = value; }
+        }
 
         public int? UpgradeToVersionIDNullable { get; set; }
 

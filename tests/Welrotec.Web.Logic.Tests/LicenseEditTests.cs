@@ -43,7 +43,8 @@ namespace Welrotec.Web.Logic.Tests
                 XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
                 SoftwareTitle office2019 = Title(session, 7001, "Create Office", "2019", 19);
                 SoftwareTitle office2016 = Title(session, 7001, "Create Office", "2016", 16);
-                Title(session, 7001, "Create Office", "2024", 24);
+                SoftwareTitle office2024 = Title(session, 7001, "Create Office", "2024", 24);
+                Title(session, 7001, "Create Office", "2027", 27);
                 var pc1 = new ComplianceComputer { ComputerName = "CREATE-PC1" };
                 var pc2 = new ComplianceComputer { ComputerName = "CREATE-PC2" };
                 var role = new ComplianceComputerRole { ComplianceComputerRoleID = 7001, DefaultValue = "Test server" };
@@ -74,10 +75,14 @@ namespace Welrotec.Web.Logic.Tests
                 LicenseExemptionByDeviceRole dr = edited.UseRights.ExemptionRoles.Single(r => r.ComplianceComputerRoleID == drRole.ComplianceComputerRoleID);
                 dr.ExemptionLimitOptions = ExemptionLimitOption.Custom;
                 dr.ExemptionLimit = 2;
+                edited.UseRights.UpgradeRights = 1;
+                edited.UseRights.UpgradeToVersion.Key = office2024.SoftwareTitleVersionIDNullable.Value;
                 licenses.SaveLicense(edited);
+                Assert.Equal(office2024.SoftwareTitleVersionIDNullable, licenses.GetLicenseForEdit(id).UseRights.UpgradeToVersion.Key);
+                Assert.Equal(new[] { office2019, office2016, office2024 }.Select(t => t.SoftwareTitleID), session.Query<SoftwareTitleLicense>().Where(t => t.SoftwareLicenseID == id).Select(t => t.SoftwareTitleID).OrderBy(t => t));
                 Assert.Equal(2, session.Query<SoftwareLicenseExemptionRole>().Single(r => r.SoftwareLicenseID == id).ExemptionLimitNullable);
                 Assert.Equal(1, licenses.GetLicenseForEdit(id).UseRights.DowngradeRights);
-                Assert.Equal(new[] { "2024" }, licenses.GetLicenseForEdit(id).UseRights.UpgradeToVersion.ValueRange.Select(v => v.Value));
+                Assert.Equal(new[] { "2024", "2027" }, licenses.GetLicenseForEdit(id).UseRights.UpgradeToVersion.ValueRange.Select(v => v.Value));
                 Assert.Equal(new[] { "2016" }, licenses.GetSoftwareLicenseProductByID(id, 7001, null).DowngradeToVersionList.ValueRange.Select(v => v.Value));
 
                 var fromTemplate = new LicenseCreateFromTemplateModel { SelectedSoftwareTitleID = office2016.SoftwareTitleID };
