@@ -45,6 +45,16 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(2, licenses.GetAllLicenseUpdates(false, true).Count(u => u.SoftwareLicenseID == first));
                 licenses.RecalculateUpdates(updates.Where(u => u.SoftwareLicenseID == first).Select(u => u.ID).ToArray());
                 Assert.DoesNotContain(licenses.GetAllLicenseUpdates(false, false), u => u.SoftwareLicenseID == first);
+                Assert.Equal(2, licenses.GetAllLicenseUpdates(false, true).Count(u => u.SoftwareLicenseID == first));
+
+                // a later value of the template's use right and licence type is proposed in place of the accepted one, and accepted
+                library.UseRight.NumberOfProcessorsPerOSE = 6;
+                library.Session.Save(library.UseRight);
+                licenses.SoftwareLicenseMetricRename(library.MetricID, 4, "Updates per processor");
+                licenses.RecalculateUpdates(updates.Where(u => u.SoftwareLicenseID == first).Select(u => u.ID).ToArray());
+                licenses.AcceptUpdates(licenses.GetAllLicenseUpdates(false, false).Where(u => u.SoftwareLicenseID == first).Select(u => u.ID).ToArray());
+                Assert.Equal(6, WebHost.Resolve<LicenseEditPersistenceStrategy>().Load(first).UseRights.MaximumVirtualProcessorPerLicense);
+                Assert.Equal(4, library.Session.GetObjectByKey<SoftwareLicense>(first).LicenseTypeID);
             }
         }
 

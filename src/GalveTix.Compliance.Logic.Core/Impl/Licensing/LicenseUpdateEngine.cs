@@ -64,15 +64,16 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Licensing
             {
                 return;
             }
+            // one proposal a licence (and a use right): a later value of the template takes the place of the one proposed,
+            // accepted or ignored before
+            SoftwareLicenseTypeChangeProposal typeProposal = m_Session.Query<SoftwareLicenseTypeChangeProposal>().FirstOrDefault(p => p.SoftwareLicenseID == licenseID);
             if (metric.SoftwareLicenseTypeID != 0 && metric.SoftwareLicenseTypeID != license.LicenseTypeID
-                && !m_Session.Query<SoftwareLicenseTypeChangeProposal>().Any(p => p.SoftwareLicenseID == licenseID && p.ProposedSoftwareLicenseTypeID == metric.SoftwareLicenseTypeID))
+                && (typeProposal == null || typeProposal.ProposedSoftwareLicenseTypeID != metric.SoftwareLicenseTypeID))
             {
-                m_Session.Save(new SoftwareLicenseTypeChangeProposal
-                {
-                    SoftwareLicenseID = licenseID,
-                    ProposedSoftwareLicenseTypeID = metric.SoftwareLicenseTypeID,
-                    SoftwareLicenseProposalStatusID = (int)SoftwareLicenseProposalType.Added
-                });
+                typeProposal = typeProposal ?? new SoftwareLicenseTypeChangeProposal { SoftwareLicenseID = licenseID };
+                typeProposal.ProposedSoftwareLicenseTypeID = metric.SoftwareLicenseTypeID;
+                typeProposal.SoftwareLicenseProposalStatusID = (int)SoftwareLicenseProposalType.Added;
+                m_Session.Save(typeProposal);
             }
 
             SoftwareLicenseUseRight template = m_Session.Query<SoftwareLicenseUseRight>()
@@ -86,28 +87,25 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Licensing
             {
                 PropertyInfo property = typeof(SoftwareLicenseUseRight).GetProperty(s_UseRightNames[nameID - 1]);
                 string proposedValue = Format(property.GetValue(template));
-                string currentValue = useRight == null ? null : Format(property.GetValue(useRight));
                 int useRightNameID = nameID;
-                if (proposedValue == currentValue
-                    || m_Session.Query<SoftwareLicenseUseRightProposal>().Any(p => p.SoftwareLicenseID == licenseID && p.SoftwareLicenseUseRightNameID == useRightNameID && p.ProposedValue == proposedValue))
+                SoftwareLicenseUseRightProposal proposal = m_Session.Query<SoftwareLicenseUseRightProposal>()
+                    .FirstOrDefault(p => p.SoftwareLicenseID == licenseID && p.SoftwareLicenseUseRightNameID == useRightNameID && p.IsSoftwareTitleProductIDNull);
+                if (proposedValue == Value(useRight, nameID) || (proposal != null && proposal.ProposedValue == proposedValue))
                 {
                     continue;
                 }
-                m_Session.Save(new SoftwareLicenseUseRightProposal
-                {
-                    SoftwareLicenseID = licenseID,
-                    SoftwareLicenseUseRightNameID = nameID,
-                    IsSoftwareTitleProductIDNull = true,
-                    ProposedValue = proposedValue,
-                    // the operator has set the licence's use rights since they were last updated from the template
-                    Conflicted = !license.UseRightsAutoUpdated,
-                    SoftwareLicenseProposalStatusID = (int)SoftwareLicenseProposalType.Added
-                });
+                proposal = proposal ?? new SoftwareLicenseUseRightProposal { SoftwareLicenseID = licenseID, SoftwareLicenseUseRightNameID = nameID, IsSoftwareTitleProductIDNull = true };
+                proposal.ProposedValue = proposedValue;
+                // the operator has set the licence's use rights since they were last updated from the template
+                proposal.Conflicted = !license.UseRightsAutoUpdated;
+                proposal.SoftwareLicenseProposalStatusID = (int)SoftwareLicenseProposalType.Added;
+                m_Session.Save(proposal);
             }
         }
 
         /// <summary>
-        /// Drops the licences' open proposals (ignored ones stay) and proposes afresh.
+        /// Drops the licences' open proposals (ignored ones stay, and accepted ones, whose values the licence holds) and
+        /// proposes afresh.
         /// </summary>
         public void Recalculate(int[] licenseIDs)
         {
@@ -115,9 +113,14 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Licensing
             {
                 int id = licenseID;
                 int ignored = (int)SoftwareLicenseProposalType.Ignored;
-                m_Session.Query<SoftwareTitleLicenseProposal>().Where(p => p.SoftwareLicenseID == id && p.SoftwareLicenseProposalStatusID != ignored).ToList().ForEach(m_Session.Delete);
-                m_Session.Query<SoftwareLicenseTypeChangeProposal>().Where(p => p.SoftwareLicenseID == id && p.SoftwareLicenseProposalStatusID != ignored).ToList().ForEach(m_Session.Delete);
-                m_Session.Query<SoftwareLicenseUseRightProposal>().Where(p => p.SoftwareLicenseID == id && p.SoftwareLicenseProposalStatusID != ignored).ToList().ForEach(m_Session.Delete);
+                SoftwareLicense license = m_Session.GetObjectByKey<SoftwareLicense>(id);
+                SoftwareLicenseUseRight useRight = m_Session.Query<SoftwareLicenseUseRight>().FirstOrDefault(r => r.SoftwareLicenseID == id);
+                m_Session.Query<SoftwareTitleLicenseProposal>().Where(p => p.SoftwareLicenseID == id && p.SoftwareLicenseProposalStatusID != ignored).ToList()
+                    .Where(p => !m_Session.Query<SoftwareTitleLicense>().Any(t => t.SoftwareLicenseID == id && t.SoftwareTitleID == p.SoftwareTitleID)).ToList().ForEach(m_Session.Delete);
+                m_Session.Query<SoftwareLicenseTypeChangeProposal>().Where(p => p.SoftwareLicenseID == id && p.SoftwareLicenseProposalStatusID != ignored).ToList()
+                    .Where(p => p.ProposedSoftwareLicenseTypeID != license.LicenseTypeID).ToList().ForEach(m_Session.Delete);
+                m_Session.Query<SoftwareLicenseUseRightProposal>().Where(p => p.SoftwareLicenseID == id && p.SoftwareLicenseProposalStatusID != ignored).ToList()
+                    .Where(p => p.ProposedValue != Value(useRight, p.SoftwareLicenseUseRightNameID)).ToList().ForEach(m_Session.Delete);
                 ExecuteForLicense(id);
             }
         }
@@ -163,6 +166,14 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Licensing
                     m_Session.Save(license);
                 }
             }
+        }
+
+        /// <summary>
+        /// The licence's value of the use right, as a proposal holds it.
+        /// </summary>
+        private static string Value(SoftwareLicenseUseRight useRight, int useRightNameID)
+        {
+            return useRight == null ? null : Format(typeof(SoftwareLicenseUseRight).GetProperty(s_UseRightNames[useRightNameID - 1]).GetValue(useRight));
         }
 
         private static string Format(object value)
