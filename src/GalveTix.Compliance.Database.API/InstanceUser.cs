@@ -1,3 +1,4 @@
+using System;
 using DevExpress.Xpo;
 using GalveTix.Database.API;
 
@@ -11,15 +12,15 @@ namespace GalveTix.Compliance.Database.API
         [Key(true)]
         public int InstanceUserID { get; set; }
 
-        public int? AccountStatusNullable { get; set; }
+        public string AccountStatusNullable { get; set; }
 
-        public int? CreationDateNullable { get; set; }
+        public DateTime? CreationDateNullable { get; set; }
 
         public int InstanceID { get; set; }
 
         public bool IsManualUser { get; set; }
 
-        public int? LastLogonDateNullable { get; set; }
+        public DateTime? LastLogonDateNullable { get; set; }
 
         public int LicenseUserID { get; set; }
 

@@ -110,13 +110,15 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// Imports a one-off inventory upload (the task is its connection's ConnectionExID) from the spreadsheets
         /// (CSV files, or Excel workbooks whose sheet is named after the file) of the connection's folder: each row
         /// of Computer is an active computer of the upload, found by name and domain or made; each row of
-        /// InstallerEvidence, FileEvidence, AccessEvidence and WmiEvidence (its property value the evidence's name) is
-        /// the evidence (found by its values, or made) found on the computer of the upload that the row names, and so
-        /// is each row of RemoteAccessInstaller and RemoteAccessFile (the remote computer and user are held by no
-        /// stored row); each row of Cluster (found by name, or made) has the row's host in it; each row of VMPool puts
-        /// the virtual machine on its host, in its pool. Not read: OracleDatabaseUser, ClusterGroup and
-        /// ClusterHostAffinityRule, as no stored row holds a database user, a cluster's group or a host affinity
-        /// rule, and no job of the program reads one.
+        /// InstallerEvidence, FileEvidence, AccessEvidence (accessed by the user it names, where that is known by
+        /// name or account name) and WmiEvidence (its property value the evidence's name) is the evidence (found by its
+        /// values, or made) found on the computer of the upload that the row names, and so is each row of
+        /// RemoteAccessInstaller and RemoteAccessFile (the remote computer and user are held by no stored row); each
+        /// row of Cluster (found by name, or made) has the row's host in it; each row of VMPool puts the virtual
+        /// machine on its host, in its pool; each row of OracleDatabaseUser puts the database user (found by name, or
+        /// made) on the instance of that name on the row's computer, as an inventoried user with its account status
+        /// and dates. Not read: ClusterGroup and ClusterHostAffinityRule, as no stored row holds a cluster's group or
+        /// a host affinity rule, and no job of the program reads one.
         /// </summary>
         private static string RunInventorySpreadsheetImport(XpoSession session, Guid connectionExID)
         {
@@ -138,6 +140,10 @@ namespace GalveTix.Compliance.Database.Impl.API
             Func<Dictionary<string, string>, string, ComplianceComputer> computerIn = (row, column) => session.Query<ComplianceComputer>()
                 .FirstOrDefault(c => c.ComputerName == field(row, column) && c.DomainName == field(row, "Domain") && c.InventorySource == connection.ConnectionNameDisplayName);
             Func<Dictionary<string, string>, ComplianceComputer> computerOf = row => computerIn(row, "Computer Name");
+            Func<Dictionary<string, string>, int?> userOf = row => session.Query<ComplianceUser>()
+                .Where(u => field(row, "User Name") != null && new[] { u.UserName, u.SAMAccountName }.Contains(field(row, "User Name"), StringComparer.OrdinalIgnoreCase)).Select(u => (int?)u.ComplianceUserID).FirstOrDefault();
+            Func<Dictionary<string, string>, Instance> instanceOf = row => session.Query<Instance>()
+                .FirstOrDefault(i => i.InstanceName == field(row, "Instance Name") && computerOf(row) != null && i.ComplianceComputerID == computerOf(row).ComplianceComputerID);
             int count = 0;
             foreach (Dictionary<string, string> row in read("Computer").Where(r => field(r, "Computer Name") != null))
             {
@@ -157,17 +163,18 @@ namespace GalveTix.Compliance.Database.Impl.API
             int evidence = ImportEvidence(session, read("InstallerEvidence").Concat(read("RemoteAccessInstaller")), computerOf,
                     row => new InstallerEvidence { DisplayName = field(row, "Display Name"), Publisher = field(row, "Publisher"), Version = field(row, "Version"), InstallerEvidenceTypeID = 1 },
                     e => new object[] { e.DisplayName, e.Publisher, e.Version }, e => e.InstallerEvidenceID,
-                    (computerID, evidenceID) => new InstalledInstallerEvidence { ComplianceComputerID = computerID, InstallerEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.InstallerEvidenceID })
+                    (row, computerID, evidenceID) => new InstalledInstallerEvidence { ComplianceComputerID = computerID, InstallerEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.InstallerEvidenceID })
                 + ImportEvidence(session, read("FileEvidence").Concat(read("RemoteAccessFile")), computerOf,
                     row => new FileEvidence { FileName = field(row, "File Name"), FilePath = field(row, "File Path"), FileVersion = field(row, "File Version"), Company = field(row, "Company"), ProductName = field(row, "Product Name") },
                     e => new object[] { e.FileName, e.FilePath, e.FileVersion, e.Company, e.ProductName }, e => e.FileEvidenceID,
-                    (computerID, evidenceID) => new InstalledFileEvidence { ComplianceComputerID = computerID, FileEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.FileEvidenceID })
+                    (row, computerID, evidenceID) => new InstalledFileEvidence { ComplianceComputerID = computerID, FileEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.FileEvidenceID })
                 + ImportEvidence(session, read("AccessEvidence"), computerOf,
                     row => new AccessEvidence { Name = field(row, "Application Name"), Publisher = field(row, "Publisher"), Version = field(row, "Version") },
                     e => new object[] { e.Name, e.Publisher, e.Version }, e => e.AccessEvidenceID,
-                    (computerID, evidenceID) => new InstalledAccessEvidence { ComplianceComputerID = computerID, AccessEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.AccessEvidenceID })
+                    (row, computerID, evidenceID) => new InstalledAccessEvidence { ComplianceComputerID = computerID, AccessEvidenceID = evidenceID, ComplianceUserID = userOf(row) },
+                    i => new[] { i.ComplianceComputerID, i.AccessEvidenceID, i.ComplianceUserID ?? 0 })
                 + ImportEvidence(session, read("WmiEvidence"), computerOf, row => new WMIEvidence { DisplayName = field(row, "Property Value") }, e => new object[] { e.DisplayName }, e => e.WMIEvidenceID,
-                    (computerID, evidenceID) => new InstalledWMIEvidence { ComplianceComputerID = computerID, WMIEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.WMIEvidenceID })
+                    (row, computerID, evidenceID) => new InstalledWMIEvidence { ComplianceComputerID = computerID, WMIEvidenceID = evidenceID }, i => new[] { i.ComplianceComputerID, i.WMIEvidenceID })
                 + ImportEvidence(session, read("Cluster"), row => computerIn(row, "Host Computer Name"), row =>
                     {
                         ClusterType type;
@@ -177,7 +184,13 @@ namespace GalveTix.Compliance.Database.Impl.API
                             ClusterTypeID = (int)(Enum.TryParse((field(row, "Cluster Type") ?? "").Replace(" ", ""), true, out type) ? type : ClusterType.OtherCluster)
                         };
                     }, c => new object[] { c.Name }, c => c.ClusterID,
-                    (computerID, clusterID) => new ClusterComputer(clusterID, computerID, (int)PortStatus.Full, 0), l => new[] { l.ComplianceComputerID, l.ClusterID });
+                    (row, computerID, clusterID) => new ClusterComputer(clusterID, computerID, (int)PortStatus.Full, 0), l => new[] { l.ComplianceComputerID, l.ClusterID })
+                + ImportEvidence(session, read("OracleDatabaseUser"), row => instanceOf(row) == null ? null : computerOf(row), row => new LicenseUser { UserName = field(row, "Database User Name") },
+                    u => new object[] { u.Description ?? u.UserName }, u => u.LicenseUserID, (row, computerID, userID) => new InstanceUser
+                    {
+                        InstanceID = instanceOf(row).InstanceID, LicenseUserID = userID, AccountStatusNullable = field(row, "Account Status"),
+                        CreationDateNullable = TextDate(field(row, "Created Date")), LastLogonDateNullable = TextDate(field(row, "Last Login Date"))
+                    }, u => new[] { u.InstanceID, u.LicenseUserID });
             foreach (Dictionary<string, string> row in read("VMPool"))
             {
                 ComplianceComputer vm = computerIn(row, "Virtual Machine Name"), host = computerIn(row, "Host Computer Name");
@@ -192,18 +205,18 @@ namespace GalveTix.Compliance.Database.Impl.API
                     evidence++;
                 }
             }
-            return String.Format("{0} computers and {1} evidence, cluster and virtual machine records imported from {2}.", count, evidence, connection.ConnectionNameDisplayName);
+            return String.Format("{0} computers and {1} evidence, cluster, virtual machine and database user records imported from {2}.", count, evidence, connection.ConnectionNameDisplayName);
         }
 
         /// <summary>
         /// Imports the evidence rows of a one-off upload: the evidence that each row describes (the one stored with the
         /// same values, else the row's) is recorded as found on the row's computer, where that is a computer of the
-        /// upload and the evidence is not recorded there yet (so too a cluster, found by name, and its host). Answers
-        /// the number of rows imported.
+        /// upload and the evidence is not recorded there yet (so too a cluster, found by name, and its host, and an
+        /// instance's database user). Answers the number of rows imported.
         /// </summary>
         private static int ImportEvidence<TEvidence, TInstalled>(XpoSession session, IEnumerable<Dictionary<string, string>> rows,
             Func<Dictionary<string, string>, ComplianceComputer> computerOf, Func<Dictionary<string, string>, TEvidence> evidenceOf,
-            Func<TEvidence, object[]> values, Func<TEvidence, int> keyOf, Func<int, int, TInstalled> install, Func<TInstalled, int[]> installedKeys)
+            Func<TEvidence, object[]> values, Func<TEvidence, int> keyOf, Func<Dictionary<string, string>, int, int, TInstalled> install, Func<TInstalled, int[]> installedKeys)
         {
             int count = 0;
             foreach (Dictionary<string, string> row in rows)
@@ -220,10 +233,10 @@ namespace GalveTix.Compliance.Database.Impl.API
                     session.Save(read);
                     evidence = read;
                 }
-                int[] keys = { computer.ComplianceComputerID, keyOf(evidence) };
-                if (!session.Query<TInstalled>().AsEnumerable().Any(i => installedKeys(i).SequenceEqual(keys)))
+                TInstalled installed = install(row, computer.ComplianceComputerID, keyOf(evidence));
+                if (!session.Query<TInstalled>().AsEnumerable().Any(i => installedKeys(i).SequenceEqual(installedKeys(installed))))
                 {
-                    session.Save(install(keys[0], keys[1]));
+                    session.Save(installed);
                 }
                 count++;
             }
@@ -299,7 +312,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                     ImportPurchaseOrderLines(session, rows, dateFormat, operatorLogin);
                     break;
                 case "IBMPurchaseOrderLine":
-                    ImportPurchaseOrderLines(session, rows.Select(r => s_IBMPurchaseOrderColumns.ToDictionary(c => c.Key, c => r.ContainsKey(c.Value) ? r[c.Value] : String.Empty)).ToList(), dateFormat, operatorLogin);
+                    ImportPurchaseOrderLines(session, rows.Select(r => s_IBMPurchaseOrderColumns.ToDictionary(c => c.Key, c => r.ContainsKey(c.Value) ? r[c.Value] : String.Empty)).ToList(), null, operatorLogin);
                     break;
                 case "EnterpriseGroup":
                     string groupTypeQuery = import.Elements("Object").Where(o => (string)o.Attribute("Name") == "Set GroupType").Select(o => (string)o.Attribute("Query")).Single();
@@ -369,6 +382,8 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// <summary>
         /// A purchase order for each PO Number (the one stored, else a new one dated at its first line's date),
         /// and a purchase order line for each row; each made is recorded in the history as created by the operator.
+        /// The dates are read in the format of the columns that the schema types DateTime; without one (the IBM
+        /// report's schema types its dates Text) they are text, converted as SQL Server converts it.
         /// </summary>
         private static void ImportPurchaseOrderLines(XpoSession session, List<Dictionary<string, string>> rows, string dateFormat, string operatorLogin)
         {
@@ -376,7 +391,9 @@ namespace GalveTix.Compliance.Database.Impl.API
             {
                 DateTime value;
                 string text;
-                return row.TryGetValue(column, out text) && DateTime.TryParseExact(text, dateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out value) ? value : (DateTime?)null;
+                return !row.TryGetValue(column, out text) ? null
+                     : dateFormat == null ? TextDate(text)
+                     : DateTime.TryParseExact(text, dateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out value) ? value : (DateTime?)null;
             };
             Func<Dictionary<string, string>, string, string> field = (row, column) =>
             {
@@ -429,6 +446,16 @@ namespace GalveTix.Compliance.Database.Impl.API
                     session.Save(new ComplianceHistory { ObjectType = "PurchaseOrderDetail", ObjectID = detail.PurchaseOrderDetailID, Action = "Created", HistoryDate = DateTime.Now, OperatorLogin = operatorLogin });
                 }
             }
+        }
+
+        /// <summary>
+        /// The date that a text value is when SQL Server converts it (month before day, or ISO year-month-day);
+        /// null where it is none.
+        /// </summary>
+        private static DateTime? TextDate(string text)
+        {
+            DateTime value;
+            return DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out value) ? value : (DateTime?)null;
         }
 
         /// <summary>

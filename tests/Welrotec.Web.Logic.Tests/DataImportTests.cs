@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Compliance.Database.Impl.API;
+using GalveTix.Database.Xpo;
 using Galvetix.Compliance.Common.Spreadsheet;
 using Ionic.Zip;
 using Welrotec.BatchProcessing.Data;
@@ -13,6 +14,7 @@ using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
 using Welrotec.Web.Data.ViewModels.Computers;
 using Welrotec.Web.Data.ViewModels.DataFeeds;
+using Welrotec.Web.Data.ViewModels.Users;
 using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Services;
 using Welrotec.Web.Logic.Services.BatchProcesses;
@@ -57,9 +59,12 @@ namespace Welrotec.Web.Logic.Tests
                 logic.DataImport.ImportPurchaseOrders(Csv("Passport Advantage Software Purchase History", "Customer,Example Corp", "Site number,4711", "", "Report date,2026-03-01", "", "",
                     "Sales order date,Part number,Part description,Coverage dates,PID,Quantity,Points,Renewal,Price level,Sales order number",
                     "01/15/2026,D55W8LL,DB2 Enterprise Server Edition PVU License,,5724-E49,100,,N,D,PA-ORDER-1",
-                    "01/15/2026,E0256LL,DB2 Enterprise Server Edition PVU Annual SW Subscription,,5724-E49,100,,Y,D,PA-ORDER-1"), "pa.csv", PurchaseOrderFormatType.IBMPassportAdvantage);
+                    "01/15/2026,E0256LL,DB2 Enterprise Server Edition PVU Annual SW Subscription,,5724-E49,100,,Y,D,PA-ORDER-1",
+                    "2026-02-01,D55W8LL,DB2 Enterprise Server Edition PVU License,,5724-E49,20,,N,D,PA-ORDER-2"), "pa.csv", PurchaseOrderFormatType.IBMPassportAdvantage);
                 RunQueuedImports();
                 Assert.Equal(new[] { "D55W8LL 100", "E0256LL 100" }, logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo == "PA-ORDER-1").Select(p => p.SKU + " " + p.Quantity).OrderBy(l => l));
+                Assert.Equal(new[] { "PA-ORDER-1 2026-01-15", "PA-ORDER-1 2026-01-15", "PA-ORDER-2 2026-02-01" }, logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo.StartsWith("PA-ORDER-"))
+                    .Select(p => String.Format("{0} {1:yyyy-MM-dd}", p.PurchaseOrderNo, p.PurchaseOrderDate)).OrderBy(l => l));
             }
         }
 
@@ -134,14 +139,26 @@ namespace Welrotec.Web.Logic.Tests
             using (WebHost.BeginRequest("admin"))
             {
                 var dataImport = WebHost.Resolve<ILogic>().DataImport;
+                UserEditModel kim = WebHost.Resolve<ILogic>().Users.GetEmptyUserForEdit();
+                kim.FullName = "Jobua Kim";
+                kim.AccountName = "jobua.kim";
+                WebHost.Resolve<ILogic>().Users.SaveUser(kim);
+                XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                var database = new ComplianceComputer { ComputerName = "JOB-DB1", DomainName = "CORP" };
+                session.Save(database);
+                var instance = new Instance { InstanceName = "JOBORCL", ComplianceComputerID = database.ComplianceComputerID, IsLicensable = true };
+                session.Save(instance);
                 var model = new InventoryOneOffImportModel { ConnectionExID = Guid.NewGuid(), ConnectionName = "Audit upload", SpreadsheetType = SpreadsheetFileFormat.CSV };
                 Assert.True(dataImport.SaveUploadConnection(model));
                 string extension = dataImport.GetFileExtensionFromType(model);
-                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain", "PC-1,CORP", "PC-2,CORP", "HOST-1,CORP"), extension, model.ConnectionExID, InventoryOneOffUploadType.Computer);
+                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain", "PC-1,CORP", "PC-2,CORP", "HOST-1,CORP", "JOB-DB1,CORP"), extension, model.ConnectionExID, InventoryOneOffUploadType.Computer);
                 dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,Display Name,Publisher", "PC-1,CORP,Audit Visio,Microsoft"), extension, model.ConnectionExID, InventoryOneOffUploadType.InstallerEvidence);
                 dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,Remote Computer Name,User Name,Display Name", "PC-2,CORP,PC-1,ann,Audit Project"), extension, model.ConnectionExID, InventoryOneOffUploadType.RemoteAccessInstaller);
                 dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,Remote Computer Name,User Name,File Name", "PC-2,CORP,PC-1,ann,audit.exe"), extension, model.ConnectionExID, InventoryOneOffUploadType.RemoteAccessFile);
                 dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,WMI Class,Property Name,Property Value", "PC-2,CORP,Win32_Product,Name,Audit Agent"), extension, model.ConnectionExID, InventoryOneOffUploadType.WmiEvidence);
+                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,User Name,Application Name", "PC-1,CORP,jobua.kim,Audit Citrix"), extension, model.ConnectionExID, InventoryOneOffUploadType.AccessEvidence);
+                dataImport.ImportInventoryOneOff(Csv("Computer Name,Domain,Instance Name,Database User Name,Account Status,Created Date,Last Login Date", "JOB-DB1,CORP,JOBORCL,JOB_SCOTT,OPEN,2025-03-01,11/30/2026"),
+                    extension, model.ConnectionExID, InventoryOneOffUploadType.Oracle);
                 dataImport.ImportInventoryOneOff(Csv("Cluster Name,Cluster Type,Host Computer Name,Domain", "Audit Cluster,VMware Cluster,HOST-1,CORP"), extension, model.ConnectionExID, InventoryOneOffUploadType.Cluster);
                 dataImport.ImportInventoryOneOff(Csv("Pool Name,Host Computer Name,Virtual Machine Name,Domain", "Audit Pool,HOST-1,PC-2,CORP"), extension, model.ConnectionExID, InventoryOneOffUploadType.VMPool);
                 dataImport.StartOneOffInventoryBatchProcess(model.ConnectionExID, model.ConnectionName);
@@ -151,10 +168,10 @@ namespace Welrotec.Web.Logic.Tests
                 var connection = WebHost.Resolve<IComplianceDatabaseLayer>().ComplianceConnection.GetAllByConnectionTypeID((int)ConnectionType.CustomerDataSchedule)
                                         .Single(c => c.ConnectionExID == model.ConnectionExID);
                 Assert.Equal("Audit upload_" + model.ConnectionExID, connection.ConnectionName);
-                Assert.Equal("Cluster Computer InstallerEvidence RemoteAccessFile RemoteAccessInstaller VMPool WmiEvidence", String.Join(" ", Directory.GetFiles(model.ConnectionFolder).Select(Path.GetFileNameWithoutExtension).OrderBy(f => f)));
+                Assert.Equal("AccessEvidence Cluster Computer InstallerEvidence OracleDatabaseUser RemoteAccessFile RemoteAccessInstaller VMPool WmiEvidence", String.Join(" ", Directory.GetFiles(model.ConnectionFolder).Select(Path.GetFileNameWithoutExtension).OrderBy(f => f)));
                 Assert.Contains(model.ConnectionFolder, connection.ConnectionString);
                 var computers = WebHost.Resolve<ILogic>().Computers;
-                Assert.Equal(new[] { "HOST-1", "PC-1", "PC-2" }, computers.GetAllComputers().Where(c => c.InventorySource == "Audit upload").Select(c => c.ComputerName).OrderBy(n => n));
+                Assert.Equal(new[] { "HOST-1", "JOB-DB1", "PC-1", "PC-2" }, computers.GetAllComputers().Where(c => c.InventorySource == "Audit upload").Select(c => c.ComputerName).OrderBy(n => n));
                 var evidence = WebHost.Resolve<ILogic>().InstallerEvidence;
                 Func<string, string> installedOn = name => String.Join(",", evidence.GetComputers(evidence.GetDiscoveredInstallerEvidence().Single(e => e.Name == name).InstallerEvidenceId).Select(c => c.ComputerName));
                 Assert.Equal("PC-1", installedOn("Audit Visio"));
@@ -166,6 +183,13 @@ namespace Welrotec.Web.Logic.Tests
                 Func<string, string> rowOf = name => tree.First(r => r.Name == name).ID;
                 Assert.Equal(rowOf("Audit Pool"), tree.Single(r => r.Name == "PC-2").ParentID);
                 Assert.StartsWith(rowOf("Audit Cluster") + "_HO", rowOf("Audit Pool"));
+                var access = WebHost.Resolve<ILogic>().AccessEvidence;
+                Assert.Equal(new[] { "PC-1 Jobua Kim" }, access.GetComputers(access.GetAllAccessEvidence().Single(e => e.Name == "Audit Citrix").AccessEvidenceId).Select(c => c.ComputerName + " " + c.UserName));
+                var oracle = WebHost.Resolve<ILogic>().OracleInstance;
+                Assert.Equal(new[] { "JOB_SCOTT" }, oracle.GetOracleInstanceUsers(instance.InstanceID, null).Select(u => u.Name));
+                Assert.Contains(oracle.GetOracleUsers(), u => u.Name == "JOB_SCOTT" && u.Instances == 1);
+                InstanceUser scott = session.Query<InstanceUser>().Single(u => u.InstanceID == instance.InstanceID);
+                Assert.Equal("OPEN False 2025-03-01 2026-11-30", String.Format("{0} {1} {2:yyyy-MM-dd} {3:yyyy-MM-dd}", scott.AccountStatusNullable, scott.IsManualUser, scott.CreationDateNullable, scott.LastLogonDateNullable));
             }
         }
 

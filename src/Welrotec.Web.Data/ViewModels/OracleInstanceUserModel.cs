@@ -9,13 +9,13 @@ namespace Welrotec.Web.Data.ViewModels
     {
         public string OracleUser { get; set; }
 
-        public int? AccountStatus { get; set; }
+        public string AccountStatus { get; set; }
 
-        public int? CreationDate { get; set; }
+        public DateTime? CreationDate { get; set; }
 
         public bool IsManualUser { get; set; }
 
-        public int? LastLogonDate { get; set; }
+        public DateTime? LastLogonDate { get; set; }
 
         public OracleInstanceUserModel_PrimaryKey PrimaryKey { get; set; } = new OracleInstanceUserModel_PrimaryKey();
 
