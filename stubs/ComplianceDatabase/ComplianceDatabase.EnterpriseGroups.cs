@@ -2,6 +2,7 @@
 // stubs/ComplianceDatabase): the table functions and stored procedures of the enterprise groups.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
@@ -176,21 +177,24 @@ namespace GalveTix.Compliance.Database.Impl.API
                 TreePath = parent.TreePath + "/" + name
             };
             session.Save(group);
-            SavePathsInCurrentCulture(session, group);
+            SavePathsInEveryCulture(session, group);
             return group;
         }
 
         /// <summary>
-        /// Keeps the group's paths in the language of the connection, as the group's paths are named.
+        /// Keeps the group's paths, as the group's paths are named, in every language that a connection has: the
+        /// database's languages, and the thread's, which a connection has where its operator saved none.
         /// </summary>
-        private static void SavePathsInCurrentCulture(XpoSession session, GroupEx group)
+        private static void SavePathsInEveryCulture(XpoSession session, GroupEx group)
         {
-            string culture = ConnectionCulture(session);
-            GroupExPathCultureType paths = session.Query<GroupExPathCultureType>().FirstOrDefault(p => p.GroupID == group.GroupID && p.CultureType == culture)
-                ?? new GroupExPathCultureType { GroupID = group.GroupID, CultureType = culture };
-            paths.Path = group.Path;
-            paths.TreePath = group.TreePath;
-            session.Save(paths);
+            foreach (string culture in session.Query<ComplianceCultureType>().Select(c => c.CultureType).ToList().Union(new[] { CultureInfo.CurrentUICulture.Name }))
+            {
+                GroupExPathCultureType paths = session.Query<GroupExPathCultureType>().FirstOrDefault(p => p.GroupID == group.GroupID && p.CultureType == culture)
+                    ?? new GroupExPathCultureType { GroupID = group.GroupID, CultureType = culture };
+                paths.Path = group.Path;
+                paths.TreePath = group.TreePath;
+                session.Save(paths);
+            }
         }
 
         /// <summary>
@@ -205,7 +209,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 changed.Path = parent == null ? changed.GroupCN : parent.Path + ":" + changed.GroupCN;
                 changed.TreePath = parent == null ? changed.GroupCN : parent.TreePath + "/" + changed.GroupCN;
                 session.Save(changed);
-                SavePathsInCurrentCulture(session, changed);
+                SavePathsInEveryCulture(session, changed);
             }
         }
 

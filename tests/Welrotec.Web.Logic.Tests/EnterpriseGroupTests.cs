@@ -71,6 +71,9 @@ namespace Welrotec.Web.Logic.Tests
             using (WebHost.BeginRequest("admin"))
             {
                 var groups = WebHost.Resolve<ILogic>().EnterpriseGroups;
+                var settings = WebHost.Resolve<ILogic>().SystemSettings;
+                string language = settings.GetUICulture();
+                settings.SaveCultureType(1, "de-DE");
                 var parent = new GroupTreeEditModel { ParentGroupID = c_LocationsRootID, TreeName = "Path Parent" };
                 groups.AddGroup(parent);
                 var child = new GroupTreeEditModel { ParentGroupID = parent.GroupID, TreeName = "Path Child" };
@@ -78,8 +81,10 @@ namespace Welrotec.Web.Logic.Tests
                 GroupTreeEditModel renamed = groups.GetGroup(parent.GroupID);
                 renamed.TreeName = "Path Elder";
                 groups.SaveGroup(renamed);
+                settings.SaveCultureType(1, language);
 
                 Assert.Equal("Locations/Path Elder/Path Child", groups.GetGroupExTreePathI18N(child.GroupID));
+                Assert.Equal("Locations:Path Elder:Path Child", groups.GetGroupExPathI18N(child.GroupID));
                 Assert.False(groups.IsGroupNameUnique(new GroupTreeEditModel { TreeParentKey = renamed.TreeParentKey, TreeName = "Path Elder" }));
                 Assert.True(groups.IsGroupNameUnique(groups.GetGroup(parent.GroupID)));
 

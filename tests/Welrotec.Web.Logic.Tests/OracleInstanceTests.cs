@@ -169,7 +169,6 @@ namespace Welrotec.Web.Logic.Tests
                 OracleEBSApplicationEditModel application = instances.GetOracleEBSApplicationModelForEdit(payables.InstanceID);
                 Assert.Equal("EBSPROD", application.EBSServerInstance);
                 application.Name = "Accounts Payable";
-                application.OracleUsers = new ListChanges<int, OracleUsersEditModel>();
                 application.OracleUsers.Added.Add(new OracleUsersEditModel { Name = "EBS_CLERK", Quantity = 1 });
                 instances.SaveOracleEBSApplication(application);
 
@@ -179,6 +178,14 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("2:Purchasing", instances.GetOracleInstance(payables.InstanceID).Role.Key + ":" + instances.GetOracleInstance(payables.InstanceID).BusinessApplication);
                 Assert.Equal(new[] { "Accounts Payable", "Receivables" }, instances.GetOracleServerInstanceApplications(server.InstanceID, null).Select(a => a.Name));
                 Assert.Equal(new[] { "EBS_CLERK" }, instances.GetOracleInstanceUsers(payables.InstanceID, null).Select(u => u.Name));
+
+                serverModel.Application = null;
+                instances.SaveOracleEBSServerInstance(serverModel);
+                application = instances.GetOracleEBSApplicationModelForEdit(payables.InstanceID);
+                application.Name = "Payables";
+                instances.SaveOracleEBSApplication(application);
+                Assert.Equal(":1", instances.GetOracleInstance(server.InstanceID).BusinessApplication + ":" + instances.GetOracleInstance(server.InstanceID).Role.Key);
+                Assert.Equal("Payables", instances.GetOracleInstance(payables.InstanceID).Name);
             }
         }
 

@@ -8,6 +8,11 @@ namespace Welrotec.Web.Data.ViewModels.OracleInstance
     /// </summary>
     public class OracleEBSApplicationEditModel
     {
+        public OracleEBSApplicationEditModel()
+        {
+            OracleUsers = new ListChanges<int, OracleUsersEditModel>();
+        }
+
         public int Id { get; set; }
 
         public string Name { get; set; }

@@ -194,7 +194,7 @@ namespace Welrotec.Web.Logic.Services.OracleInstance
 			{
 				Id = model.Id,
 				Name = model.Name,
-				BusinessApplication = model.Application,
+				BusinessApplication = model.Application ?? string.Empty,
 				Licensable = model.IsLicensable
 			};
 			oracleInstanceEditPersistenceStrategy.Save(oracleInstanceEditModelForEdit);
