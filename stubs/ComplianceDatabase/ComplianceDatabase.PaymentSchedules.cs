@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
+using GalveTix.Compliance;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Core.Models;
@@ -184,11 +185,13 @@ namespace GalveTix.Compliance.Database.Impl.API
         }
 
         /// <summary>
-        /// The payment schedule's update trigger: writes each changed column, but for the update's own user and date,
-        /// to the history table with its old and new value.
+        /// The payment schedule's update trigger: the row's last update is by the operator of the connection's context
+        /// (the one signed in to the request); each changed column, but for the update's own user and date, is written
+        /// to the history table with its old and new value, by that operator.
         /// </summary>
         private static void RecordPaymentScheduleChanges(XpoSession session, PaymentSchedule before, PaymentSchedule after)
         {
+            after.UpdatedUser = ComplianceIdentity.UserName ?? after.UpdatedUser;
             foreach (PropertyInfo column in typeof(PaymentSchedule).GetProperties().Where(p => p.DeclaringType == typeof(PaymentSchedule) && p.Name != "UpdatedUser" && p.Name != "UpdatedDate"))
             {
                 object oldValue = column.GetValue(before);

@@ -19,6 +19,7 @@ namespace Welrotec.Web.Logic.Tests
         [Fact]
         public void APaymentScheduleIsCreatedForItsContractAndEditedWithItsInstallmentsHistoryLicencesAndAssets()
         {
+            int id;
             using (WebHost.BeginRequest("admin", "CMLicenses_create", "CMLicenses_modify"))
             {
                 var schedules = WebHost.Resolve<ILogic>().PaymentSchedules;
@@ -30,7 +31,7 @@ namespace Welrotec.Web.Logic.Tests
                 create.PaymentScheduleName = "Created schedule";
                 create.NoOfInstallments = 4;
                 create.StartDate = new DateTime(2026, 1, 1);
-                int id = schedules.CreatePaymentSchedule(create);
+                id = schedules.CreatePaymentSchedule(create);
 
                 PaymentScheduleEditModel schedule = schedules.GetPaymentScheduleForEdit(id);
                 schedule.Notes = "Renewed";
@@ -46,11 +47,18 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new DateTime(2026, 9, 30), schedules.GetPaymentScheduleForEdit(id).EndDate);
                 Assert.Equal(new[] { "Created schedule licence A", "Created schedule licence B" }, schedules.GetLicensesForPaymentSchedule(id, new ListChanges<int>()).Select(l => l.LicenseName).OrderBy(n => n));
                 Assert.Equal(new[] { "Created schedule asset A", "Created schedule asset B" }, schedules.GetAssetsForPaymentSchedule(id, new ListChanges<int, PaymentScheduleAssetEditModel>()).Select(a => a.Description).OrderBy(n => n));
-                schedule = schedules.GetPaymentScheduleForEdit(id);
+            }
+            using (WebHost.BeginRequest("clerk", "CMLicenses_modify"))
+            {
+                var schedules = WebHost.Resolve<ILogic>().PaymentSchedules;
+                PaymentScheduleEditModel schedule = schedules.GetPaymentScheduleForEdit(id);
                 schedule.Notes = "Renewed twice";
+                schedule.BuyoutCost = new CurrencyModel(1500m, schedule.BuyoutCost.RateID);
                 schedules.SavePaymentSchedule(schedule);
                 Assert.Equal("Created", schedules.GetPaymentScheduleHistory(id).First().Action);
-                Assert.Equal(new[] { "Updated: Renewed", "Updated: Renewed twice" }, schedules.GetPaymentScheduleHistory(id).Where(h => h.PropertyName == "Comment").Select(h => h.Action + ": " + h.NewValue));
+                Assert.Equal(new[] { "Updated: Renewed by admin", "Updated: Renewed twice by clerk" }, schedules.GetPaymentScheduleHistory(id).Where(h => h.PropertyName == "Comment").Select(h => h.Action + ": " + h.NewValue + " by " + h.OperatorLogin));
+                Assert.Equal("clerk", schedules.GetPaymentScheduleHistory(id).Single(h => h.PropertyName == "BuyoutCost").OperatorLogin);
+                Assert.Equal("clerk", schedules.GetPaymentScheduleForEdit(id).LastUpdatedBy);
             }
         }
 
