@@ -175,6 +175,29 @@ namespace Welrotec.Web.Logic.Tests
         }
 
         [Fact]
+        public void ApplicationsEditedTogetherTakeTheChangedVersionAndKeepTheirOwnNamesAndNotes()
+        {
+            using (WebHost.BeginRequest("admin", s_Rights))
+            {
+                var strategy = WebHost.Resolve<ApplicationEditPersistenceStrategy>();
+                ApplicationEditModel a = NewApplication(strategy, "Chisel", "6.0", "Studio");
+                strategy.Save(a);
+                ApplicationEditModel c = NewApplication(strategy, "Chisel", "7.0", "Ultimate");
+                c.Notes = "C's own notes";
+                strategy.Save(c);
+
+                ApplicationEditModel both = strategy.LoadMultiple(new[] { a.SoftwareTitleID, c.SoftwareTitleID });
+                both.Version = "8.0";
+                strategy.Save(both);
+
+                ApplicationEditModel savedA = strategy.Load(a.SoftwareTitleID);
+                ApplicationEditModel savedC = strategy.Load(c.SoftwareTitleID);
+                Assert.Equal(new[] { "Chisel 6.0 Studio", "8.0", "Studio" }, new[] { savedA.Name, savedA.Version, savedA.Edition });
+                Assert.Equal(new[] { "Chisel 7.0 Ultimate", "8.0", "Ultimate", "C's own notes" }, new[] { savedC.Name, savedC.Version, savedC.Edition, savedC.Notes });
+            }
+        }
+
+        [Fact]
         public void EachCheckOnSaveRefusesItsBadInput()
         {
             using (WebHost.BeginRequest("admin", s_Rights))

@@ -47,7 +47,8 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         }
 
         /// <summary>
-        /// Creates the application where no key is given, else writes the adapter's values to each application; the
+        /// Creates the application where no key is given, else writes the adapter's values to each application (those
+        /// that the multi-edit changed, to each of several applications); the
         /// adapter comes back as the (first) application now stands, with the keys of its product, version and edition.
         /// </summary>
         /// <returns>The ID of the (first) application saved.</returns>
@@ -60,9 +61,10 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             }
             else
             {
+                SoftwareTitle shown = adapter.IsMultiEdit ? Copy(m_Session.GetObjectByKey<SoftwareTitle>(keys[0])) : null;
                 foreach (int key in keys)
                 {
-                    Save(adapter, m_Session.GetObjectByKey<SoftwareTitle>(key));
+                    Save(adapter, m_Session.GetObjectByKey<SoftwareTitle>(key), shown);
                 }
             }
             adapter = GetPropertyAdapter(keys);
@@ -77,7 +79,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 m_Session.Query<SoftwareTitlePropertyValue>().Where(v => id != 0 && v.SoftwareTitleID == id).ToList());
             adapter.SoftwareTitleID = id;
             adapter.IsNew = id == 0;
-            adapter.SoftwareTitle = title;
+            adapter.SoftwareTitle = Copy(title);
             SoftwareTitleProduct product = m_Session.GetObjectByKey<SoftwareTitleProduct>(title.SoftwareTitleProductID);
             adapter.SoftwareTitlePublisher = product == null ? null : m_Session.GetObjectByKey<SoftwareTitlePublisher>(product.SoftwareTitlePublisherID);
             adapter.SoftwareTitleProduct = product == null
@@ -164,7 +166,12 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             return row == null ? null : RowCopy.Of(row);
         }
 
-        private int Save(SoftwareTitlePropertyAdapter adapter, SoftwareTitle title)
+        /// <summary>
+        /// Writes the adapter's values to the application, or creates it where none is given. In a multi-edit
+        /// (<paramref name="shown"/>, the first application as the edit showed it), a plain value that the edit left as
+        /// shown stays the application's own; product, version and edition follow the adapter's modified properties.
+        /// </summary>
+        private int Save(SoftwareTitlePropertyAdapter adapter, SoftwareTitle title, SoftwareTitle shown = null)
         {
             bool isNew = title == null;
             Dictionary<string, object> before = isNew ? null : Values(title);
@@ -186,6 +193,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             {
                 title.SoftwareTitleEditionIDNullable = EnsureEdition(title.SoftwareTitleProductID, adapter.SoftwareTitleEdition);
             }
+            SoftwareTitle own = Copy(title);
             title.SoftwareTitleName = adapter.SoftwareTitleName;
             title.SoftwareTitleActionID = adapter.SoftwareTitleActionID;
             if (adapter.SoftwareTitle != null && adapter.SoftwareTitle.OperatorManageStateID != 0)
@@ -221,6 +229,10 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             {
                 title.UpdatedByARL = adapter.SoftwareTitleInfo != null && adapter.SoftwareTitleInfo.UpdatedByARL;
                 title.IsLocked = adapter.SoftwareTitleInfo != null && adapter.SoftwareTitleInfo.IsLocked;
+            }
+            if (shown != null)
+            {
+                RowCopy.Into(own, title, column => Equals(column.GetValue(title), column.GetValue(shown)));
             }
             title.FullName = FullName(title);
             m_Session.Save(title);
