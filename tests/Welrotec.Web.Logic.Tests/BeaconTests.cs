@@ -278,7 +278,7 @@ namespace Welrotec.Web.Logic.Tests
             }
         }
 
-        private static DynamicTargetsSection Section(ItemSelectionType type, string value, ItemSelection selection)
+        internal static DynamicTargetsSection Section(ItemSelectionType type, string value, ItemSelection selection)
         {
             var section = new DynamicTargetsSection();
             if (type == ItemSelectionType.IpAddress)
@@ -294,7 +294,7 @@ namespace Welrotec.Web.Logic.Tests
             return section;
         }
 
-        private static TargetsEditModel SaveTarget(string name, params DynamicTargetsSection[] sections)
+        internal static TargetsEditModel SaveTarget(string name, params DynamicTargetsSection[] sections)
         {
             var targets = WebHost.Resolve<ILogic>().Targets;
             TargetsEditModel target = targets.GetEmptyTargetForEdit();
@@ -306,7 +306,7 @@ namespace Welrotec.Web.Logic.Tests
             return target;
         }
 
-        private static int SaveAction(string name, string extraPort)
+        internal static int SaveAction(string name, string extraPort)
         {
             var actions = WebHost.Resolve<ILogic>().Actions;
             ActionsEditModel action = actions.GetEmptyActionForEdit();
@@ -321,7 +321,7 @@ namespace Welrotec.Web.Logic.Tests
             return actions.GetActionsList().Single(a => a.Name == name).ActionID;
         }
 
-        private static RulesEditModel SaveRule(string name, string targetName, string actionName, bool enabled)
+        internal static RulesEditModel SaveRule(string name, string targetName, string actionName, bool enabled)
         {
             var rule = new RulesEditModel { RuleName = name, TargetName = new[] { targetName }, ActionName = actionName };
             rule.StatusVal.Key = enabled ? 0 : 1;

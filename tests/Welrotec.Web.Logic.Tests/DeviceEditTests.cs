@@ -5,6 +5,7 @@ using GalveTix.Compliance.Database.Impl.Inventory;
 using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
 using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Data.ViewModels.Beacons;
 using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
@@ -17,6 +18,7 @@ namespace Welrotec.Web.Logic.Tests
         [Fact]
         public void DevicesAreListedWithTheirOracleTreeAndWhatDiscoveredThem()
         {
+            int deviceID;
             using (WebHost.BeginRequest("admin"))
             {
                 var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
@@ -55,6 +57,18 @@ namespace Welrotec.Web.Logic.Tests
                 devices.GetDeviceForEdit(inSite.DeviceID);
                 Assert.Equal("Device Tests Rule", devices.GetDiscoveredByDetails(inSite.DeviceID).Single().RuleName);
                 Assert.Equal("Device Tests Rule", WebHost.Resolve<DevicePersistenceStrategy>().GetDiscoveredByDetails(inSite.DeviceID).Single().RuleName);
+                BeaconTests.SaveTarget("DEVICE TESTS TARGET", BeaconTests.Section(ItemSelectionType.Name, "LIST-DEV1*", ItemSelection.Include));
+                BeaconTests.SaveAction("DEVICE TESTS ACTION", "5050");
+                int covering = BeaconTests.SaveRule("DEVICE TESTS COVERING RULE", "DEVICE TESTS TARGET", "DEVICE TESTS ACTION", true).RuleID;
+                session.Save(new DiscoveredDeviceTaskStatus { DeviceID = inSite.DeviceID, TaskTypeID = 3, Success = true, StartDateTime = new DateTime(2026, 3, 2), BeaconUIDNullable = beacon.BeaconUID, BeaconRuleIDNullable = covering });
+                deviceID = inSite.DeviceID;
+            }
+            // The device's edit page, as a request of its own loads it.
+            using (WebHost.BeginRequest("admin"))
+            {
+                DeviceProperties_Status status = WebHost.Resolve<ILogic>().Devices.GetDeviceForEdit(deviceID).DeviceStatus;
+                Assert.Equal(new[] { "DEVICE TESTS COVERING RULE" }, status.Rules);
+                Assert.Equal(new[] { "Device Tests Rule", "DEVICE TESTS COVERING RULE" }, new[] { status.AdoptionDetails.LastSuccessRule, status.HardwareSoftwareDetails.LastSuccessRule });
             }
         }
 

@@ -42,13 +42,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         public TargetCollection GetAllTargets()
         {
             var targets = new TargetCollection();
-            targets.AddRange(Session.Query<BeaconTarget>().OrderBy(t => t.BeaconTargetID).Select(t => new Target
-            {
-                TargetID = t.BeaconTargetID,
-                Name = t.Name,
-                DeviceNamePattern = t.DeviceNamePattern,
-                IPAddressPattern = t.IPAddressPattern
-            }));
+            targets.AddRange(Session.Query<BeaconTarget>().OrderBy(t => t.BeaconTargetID).ToList().Select(t => ToTarget(t, false)));
             return targets;
         }
 

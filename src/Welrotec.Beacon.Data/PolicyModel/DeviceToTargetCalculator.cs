@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Welrotec.Discovery.API;
 
@@ -6,7 +8,8 @@ namespace Welrotec.Beacon.Data.PolicyModel
 {
     /// <summary>
     /// Works out which targets of the beacon policy a device falls in: those whose device name or IP
-    /// address pattern (<c>*</c> standing for any characters, case ignored) matches the device.
+    /// address pattern (<c>*</c> standing for any characters, case ignored) matches the device, or one of
+    /// whose name or IP address filters takes it in, and none of whose filters leaves it out.
     /// </summary>
     public class DeviceToTargetCalculator
     {
@@ -29,7 +32,9 @@ namespace Welrotec.Beacon.Data.PolicyModel
             var set = new TargetingSet();
             foreach (Target target in m_Targets)
             {
-                if (Matches(target.DeviceNamePattern, device.DeviceName) || Matches(target.IPAddressPattern, device.IPAddress))
+                List<SimpleFilter> matching = target.Filters.OfType<SimpleFilter>().Where(f => Matches(f.FilterValue, f is SubnetFilter ? device.IPAddress : device.DeviceName)).ToList();
+                if ((Matches(target.DeviceNamePattern, device.DeviceName) || Matches(target.IPAddressPattern, device.IPAddress) || matching.Any(f => f.Include))
+                    && !matching.Any(f => !f.Include))
                 {
                     set.Targets.Add(target);
                 }

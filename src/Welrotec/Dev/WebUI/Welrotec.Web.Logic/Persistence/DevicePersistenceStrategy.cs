@@ -249,8 +249,8 @@ namespace Welrotec.Web.Logic.Persistence
             model.DeviceStatus = new DeviceProperties_Status();
 
             model.DeviceStatus.DeviceDiscoveredByDetails = GetDiscoveredByDetails(model.DeviceID);
-            model.DeviceStatus.Rules = GetBeaconRules(model);
             GetDeviceTaskStatus(model);
+            model.DeviceStatus.Rules = GetBeaconRules(model);
 
             model.IsEvidenceAccessible = IsInventoryConnectionAccessible();
 
