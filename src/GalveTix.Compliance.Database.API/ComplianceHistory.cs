@@ -43,5 +43,20 @@ namespace GalveTix.Compliance.Database.API
         /// Whether the change that an inventory made to an asset waits for an operator to accept it.
         /// </summary>
         public bool NeedsApproval { get; set; }
+
+        /// <summary>
+        /// What happened to a computer's application or licence (<see cref="ComplianceHistoryType"/>), on a row of its history that names one.
+        /// </summary>
+        public int ComplianceHistoryTypeID { get; set; }
+
+        /// <summary>
+        /// The application installed on or removed from the computer.
+        /// </summary>
+        public int? SoftwareTitleID { get; set; }
+
+        /// <summary>
+        /// The licence linked to or unlinked from the computer.
+        /// </summary>
+        public int? SoftwareLicenseID { get; set; }
     }
 }

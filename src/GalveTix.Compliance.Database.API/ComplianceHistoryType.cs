@@ -5,6 +5,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public enum ComplianceHistoryType
     {
+        CompLinkHistoryFlagLink = 0,
         CompLinkHistoryFlagUnlink = 1,
         CompLinkHistoryFlagUnknown = 2,
         CompAllocationHistoryTypeUnallocate = 3,

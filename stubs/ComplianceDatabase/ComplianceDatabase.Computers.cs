@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GalveTix.Compliance;
 using GalveTix.Compliance.Database.API;
 using GalveTix.Database.Xpo;
 using Welrotec.Web.Data.ViewModels;
@@ -15,12 +16,18 @@ namespace GalveTix.Compliance.Database.Impl.API
     {
         private static void RegisterComputers()
         {
-            // A row of the computer's own history names no application or licence: the view gives 0 there, not NULL.
             XpoSession.RegisterView(session => HistoryRows<ComputerHistoryListModel>(session, h => h.ObjectType == "ComplianceComputer", (row, h) =>
             {
                 row.ComplianceComputerID = h.ObjectID;
-                row.SoftwareTitleID = row.SoftwareLicenseID = 0;
+                row.ComplianceHistoryTypeID = h.ComplianceHistoryTypeID;
+                row.SoftwareTitleID = h.SoftwareTitleID;
+                row.SoftwareLicenseID = h.SoftwareLicenseID;
             }));
+            // The triggers of the installations and of the licences' links to computers write them to the computer's history.
+            XpoSession.RegisterInsert<InstalledSoftware>((session, i) => WriteComputerHistory(session, i.ComplianceComputerID, "Created", ComplianceHistoryType.CompInstallationHistoryTypeInstall, i.SoftwareTitleID, null));
+            XpoSession.RegisterDelete<InstalledSoftware>((session, i) => WriteComputerHistory(session, i.ComplianceComputerID, "Deleted", ComplianceHistoryType.CompInstallationHistoryTypeUninstall, i.SoftwareTitleID, null));
+            XpoSession.RegisterInsert<SoftwareLicenseAllocation>((session, a) => WriteComputerHistory(session, a.ComplianceComputerIDNullable, "Created", ComplianceHistoryType.CompLinkHistoryFlagLink, null, a.SoftwareLicenseID));
+            XpoSession.RegisterDelete<SoftwareLicenseAllocation>((session, a) => WriteComputerHistory(session, a.ComplianceComputerIDNullable, "Deleted", ComplianceHistoryType.CompLinkHistoryFlagUnlink, null, a.SoftwareLicenseID));
             XpoSession.RegisterView(session => session.Query<ComplianceComputer>().Select(c => new FNMPComplianceComputerLicense
             {
                 ComplianceComputerID = c.ComplianceComputerID,
@@ -106,6 +113,28 @@ namespace GalveTix.Compliance.Database.Impl.API
                     ServiceProvider = provider == null ? null : provider.Name
                 };
             }));
+        }
+
+        /// <summary>
+        /// Writes what happened to an application or licence of the computer (none where the row is not a computer's)
+        /// to the computer's history, by the operator of the connection's context.
+        /// </summary>
+        private static void WriteComputerHistory(XpoSession session, int? computerID, string action, ComplianceHistoryType type, int? softwareTitleID, int? softwareLicenseID)
+        {
+            if (computerID.HasValue)
+            {
+                session.Save(new ComplianceHistory
+                {
+                    ObjectType = "ComplianceComputer",
+                    ObjectID = computerID.Value,
+                    Action = action,
+                    ComplianceHistoryTypeID = (int)type,
+                    SoftwareTitleID = softwareTitleID,
+                    SoftwareLicenseID = softwareLicenseID,
+                    HistoryDate = DateTime.Now,
+                    OperatorLogin = ComplianceIdentity.UserName
+                });
+            }
         }
 
         /// <summary>

@@ -159,7 +159,7 @@ namespace Welrotec.Web.Logic.Tests
         /// <summary>
         /// Creates an application through the application edit strategy.
         /// </summary>
-        private static int NewApplication(string publisher, string product, string version)
+        internal static int NewApplication(string publisher, string product, string version)
         {
             var strategy = WebHost.Resolve<ApplicationEditPersistenceStrategy>();
             ApplicationEditModel model = strategy.LoadEmpty();
@@ -174,7 +174,7 @@ namespace Welrotec.Web.Logic.Tests
         /// <summary>
         /// Creates a licence of the type through the licence edit strategy.
         /// </summary>
-        private static int NewLicense(string name, int licenseTypeID)
+        internal static int NewLicense(string name, int licenseTypeID)
         {
             var strategy = WebHost.Resolve<LicenseEditPersistenceStrategy>();
             LicenseEditModel license = strategy.LoadEmpty(licenseTypeID);
@@ -187,7 +187,7 @@ namespace Welrotec.Web.Logic.Tests
         /// <summary>
         /// Writes rows that inventory makes (containers, installations, evidence found) to the store.
         /// </summary>
-        private static void Store<T>(params T[] rows)
+        internal static void Store<T>(params T[] rows)
         {
             XpoSession session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
             foreach (T row in rows)

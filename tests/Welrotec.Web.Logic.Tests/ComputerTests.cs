@@ -1,6 +1,7 @@
 using System.Linq;
 using GalveTix.Compliance.Database.API;
 using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Data.ViewModels.Computers;
 using Welrotec.Web.Logic.Example;
 using Welrotec.Web.Logic.Persistence;
 using Welrotec.Web.Logic.Services;
@@ -13,7 +14,7 @@ namespace Welrotec.Web.Logic.Tests
         [Fact]
         public void ComputersAreCreatedLoadedUpdatedAndDeletedWithTheirHistory()
         {
-            using (WebHost.BeginRequest("admin"))
+            using (WebHost.BeginRequest("admin", "CMApplications_create", "CMApplications_modify", "CMLicenses_create", "CMLicenses_modify"))
             {
                 var strategy = WebHost.Resolve<ComputerEditPersistenceStrategy>();
                 ComputerPropertiesModel first = strategy.LoadEmpty(1);
@@ -31,8 +32,30 @@ namespace Welrotec.Web.Logic.Tests
 
                 var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
                 Assert.Equal("Windows Server 2019", strategy.Load(first.ComplianceComputerID).OperatingSystem);
-                Assert.Equal(new[] { "Created ", "Updated OperatingSystem" }, WebHost.Resolve<ILogic>().Computers.GetComputerHistory(first.ComplianceComputerID)
-                    .Select(h => h.Action + " " + h.PropertyName));
+                // Its installations, as inventory finds and removes them, and its licences, allocated in its edit and changed there and in a licence's edit.
+                int id = first.ComplianceComputerID;
+                int[] titles = { ComputerRelationsTests.NewApplication("History Corp", "History Writer", "1"), ComputerRelationsTests.NewApplication("History Corp", "History Sheet", "1") };
+                var sheet = new InstalledSoftware { SoftwareTitleID = titles[1], ComplianceComputerID = id };
+                ComputerRelationsTests.Store(new InstalledSoftware { SoftwareTitleID = titles[0], ComplianceComputerID = id }, sheet);
+                int[] licences = { ComputerRelationsTests.NewLicense("History Licence A", 1), ComputerRelationsTests.NewLicense("History Licence B", 1) };
+                loaded = strategy.Load(id);
+                loaded.AssociatedLicenses.Added.AddRange(licences.Select(l => new ComputerLicensesConsumptionModel { SoftwareLicenseID = l, Allocated = 1 }));
+                strategy.Save(loaded);
+                loaded = strategy.Load(id);
+                loaded.AssociatedLicenses.Updated.Add(new ComputerLicensesConsumptionModel { SoftwareLicenseID = licences[0], ComplianceComputerID = id, Allocated = 2 });
+                strategy.Save(loaded);
+                var licenses = WebHost.Resolve<ILogic>().Licenses;
+                LicenseEditModel licence = licenses.GetLicenseForEdit(licences[1]);
+                licence.ComputerConsumption.Consumption_Computers.Removed.Add(new LicenseComputerConsumptionEditModel { TreeKey = id.ToString(), Assigned = false });
+                licenses.SaveLicense(licence);
+                session.Delete(sheet);
+                Assert.Equal(new[]
+                    {
+                        "Created CompInstallationHistoryTypeInstall " + titles[0], "Created CompInstallationHistoryTypeInstall " + titles[1],
+                        "Created CompLinkHistoryFlagLink " + licences[0], "Created CompLinkHistoryFlagLink " + licences[1],
+                        "Deleted CompLinkHistoryFlagUnlink " + licences[1], "Deleted CompInstallationHistoryTypeUninstall " + titles[1]
+                    },
+                    WebHost.Resolve<ILogic>().Computers.GetComputerHistory(id).Select(h => h.Action + " " + (ComplianceHistoryType)h.ComplianceHistoryTypeID + " " + (h.SoftwareTitleID ?? h.SoftwareLicenseID)));
 
                 strategy.Delete(second.ComplianceComputerID);
                 Assert.Null(session.GetObjectByKey<ComplianceComputer>(second.ComplianceComputerID));
