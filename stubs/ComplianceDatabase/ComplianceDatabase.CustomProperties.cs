@@ -18,13 +18,15 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// Where the custom properties of each kind of object are stored, by the number that the object lists ask
         /// dbo.GetAllCustomPropertiesForObject with: the property table's class, the names of the tables and columns
         /// that a list of the objects reads their values from, and the target type of the UI items that name the
-        /// properties. The lists number some kinds otherwise than the UI items do: assets 9, purchase order
-        /// details 20 (the number of users' UI items), users <see cref="ComplianceObjectType.User"/>.
+        /// properties. The lists number some kinds otherwise than the UI items do: computers
+        /// <see cref="ComplianceObject.Computer"/>, assets 9, purchase order details 20 (the number of users' UI items),
+        /// users <see cref="ComplianceObjectType.User"/>.
         /// </summary>
         private static readonly Dictionary<int, CustomPropertyTables> s_CustomPropertyTables = new Dictionary<int, CustomPropertyTables>
         {
             { (int)DatabaseTargetType.SoftwareLicense, new CustomPropertyTables(typeof(SoftwareLicenseTypeProperty), "SoftwareLicense", DatabaseTargetType.SoftwareLicense) },
             { (int)DatabaseTargetType.ComputerProperties, new CustomPropertyTables(typeof(ComplianceComputerTypeProperty), "ComplianceComputer", DatabaseTargetType.ComputerProperties) },
+            { (int)ComplianceObject.Computer, new CustomPropertyTables(typeof(ComplianceComputerTypeProperty), "ComplianceComputer", DatabaseTargetType.ComputerProperties) },
             { (int)DatabaseTargetType.SoftwareTitle, new CustomPropertyTables(typeof(SoftwareTitleProperty), "SoftwareTitle", DatabaseTargetType.SoftwareTitle) },
             { (int)DatabaseTargetType.Asset, new CustomPropertyTables(typeof(AssetTypeProperty), "Asset", DatabaseTargetType.Asset) },
             { 9, new CustomPropertyTables(typeof(AssetTypeProperty), "Asset", DatabaseTargetType.Asset) },

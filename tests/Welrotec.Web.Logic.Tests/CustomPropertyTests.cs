@@ -50,7 +50,10 @@ namespace Welrotec.Web.Logic.Tests
             using (WebHost.BeginRequest("admin"))
             {
                 ICustomPropertiesService service = WebHost.Resolve<ILogic>().CustomProperties;
+                SaveProperty(WebHost.Resolve<ILogic>(), DatabaseTargetType.Asset, "BesideAssetName", "Beside asset name", UIInsertType.After, "Name");
+                Assert.DoesNotContain(service.GetEmptyCustomPropertyForEdit((int)DatabaseTargetType.ComputerProperties).TabPropertyID.PossibleValues, p => (string)p.Key == "BesideAssetName");
                 CustomPropertyEditModel seats = service.GetEmptyCustomPropertyForEdit((int)DatabaseTargetType.SoftwareLicense);
+                Assert.DoesNotContain(seats.TabPropertyID.PossibleValues, p => (string)p.Key == "BesideAssetName");
                 Assert.Equal("General", seats.TabID.Key);
                 seats.ResourceName = "PlacedSeats";
                 seats.DisplayName = "Placed seats";
@@ -88,7 +91,7 @@ namespace Welrotec.Web.Logic.Tests
         [Fact]
         public void ADropDownCustomPropertyOffersItsItemsOnUsers()
         {
-            using (WebHost.BeginRequest("admin", "CMContracts_create", "CMContracts_modify"))
+            using (WebHost.BeginRequest("admin", "CMContracts_create", "CMContracts_modify", "CMApplications_create", "CMLicenses_create", "CMPurchaseOrders_create"))
             {
                 ILogic logic = WebHost.Resolve<ILogic>();
                 SaveProperty(logic, DatabaseTargetType.User, "UserTier", "User tier", UIInsertType.After, "LastName", UIFieldTypeEnumeration.CtrDropDown, "Gold", "Silver");
@@ -104,9 +107,13 @@ namespace Welrotec.Web.Logic.Tests
                 var listed = logic.Users.GetUsers().Where(u => u.ComplianceUserID == gold || u.ComplianceUserID == silver).OrderBy(u => u.ComplianceUserID).ToList();
                 Assert.Equal(new object[] { "Gold", "Silver" }, listed.Select(u => u.GetType().GetProperty("CustomProperty_ComplianceUserTypeProperty_UserTier").GetValue(u)));
 
+                CustomPropertyEditModel placedByDefault = logic.CustomProperties.GetEmptyCustomPropertyForEdit((int)DatabaseTargetType.Contract);
+                placedByDefault.ResourceName = placedByDefault.DisplayName = "PlacedByDefault";
+                logic.CustomProperties.SaveCustomProperty(placedByDefault);
                 SaveProperty(logic, DatabaseTargetType.Contract, "ContractRisk", "Contract risk", UIInsertType.After, "ContractNo", UIFieldTypeEnumeration.CtrDropDown, "Low", "Medium", "High");
                 var contracts = WebHost.Resolve<ContractEditPersistenceStrategy>();
                 ContractEditModel contract = contracts.LoadEmpty(ContractType.General);
+                Assert.Contains("PlacedByDefault", contract.GetCustomProperties().Keys);
                 contract.ContractNo = "RISK-1";
                 Assert.Equal("The value 'Extreme' is not valid for Contract risk.", Assert.Throws<ValidationException>(() => contract.SetCustomPropertyValue("ContractRisk", "Extreme")).Message);
                 contract.SetCustomPropertyValue("ContractRisk", "High");
@@ -121,6 +128,19 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { 1, 2 }, risk.SubTypeList.Key);
                 Assert.DoesNotContain(logic.CustomProperties.GetUIItems((int)DatabaseTargetType.Contract, 3), i => i.ItemResourceName == "ContractRisk");
                 Assert.Equal("High", ((StringWithKey<string>)contracts.Load(contract.ContractId).GetPropertyValue("ContractRisk")).Key);
+
+                SaveProperty(logic, DatabaseTargetType.Vendor, "VendorTier", "Vendor tier", UIInsertType.After, "Name", UIFieldTypeEnumeration.CtrDropDown, "Gold", "Silver");
+                SaveProperty(logic, DatabaseTargetType.SoftwareLicense, "Spend", "Spend", UIInsertType.After, "Notes", UIFieldTypeEnumeration.CtrDropDown, "Capex", "Opex");
+                SaveProperty(logic, DatabaseTargetType.PurchaseOrderDetail, "Priority", "Priority", UIInsertType.After, "Description", UIFieldTypeEnumeration.CtrDropDown, "P1", "P2");
+                SaveProperty(logic, DatabaseTargetType.SoftwareTitle, "AppRisk", "App risk", UIInsertType.After, "Name", UIFieldTypeEnumeration.CtrDropDown, "Low", "High");
+                var applications = WebHost.Resolve<ApplicationEditPersistenceStrategy>();
+                ApplicationEditModel application = applications.LoadEmpty();
+                application.Publisher = application.Product = application.Name = "Risky App";
+                applications.Save(application);
+                Assert.Throws<ValidationException>(() => logic.Vendors.GetEmptyVendorForEdit().SetCustomPropertyValue("VendorTier", "Bronze"));
+                Assert.Throws<ValidationException>(() => logic.Licenses.GetEmptyLicenseForEdit(1).SetCustomPropertyValue("Spend", "Barter"));
+                Assert.Throws<ValidationException>(() => logic.Purchases.GetEmptyPurchaseForEdit().SetCustomPropertyValue("Priority", "P9"));
+                Assert.Throws<ValidationException>(() => applications.Load(application.SoftwareTitleID).SetCustomPropertyValue("AppRisk", "Medium"));
             }
         }
 
@@ -169,10 +189,18 @@ namespace Welrotec.Web.Logic.Tests
                 var assets = WebHost.Resolve<AssetEditPersistenceStrategy>();
                 AssetsEditModel asset = assets.LoadEmpty(2);
                 asset.Name = "RACK-SRV1";
-                Assert.Throws<ValidationException>(() => asset.SetCustomPropertyValue("RackUnits", "forty-two"));
-                asset.SetCustomPropertyValue("RackUnits", "42");
+                SetNumberRefusingText(asset, "RackUnits");
                 assets.Save(asset);
                 Assert.Equal(42, assets.Load(asset.AssetId).GetPropertyValue("RackUnits"));
+
+                SaveProperty(logic, DatabaseTargetType.ComputerProperties, "RackSlot", "Rack slot", UIInsertType.After, "Name", UIFieldTypeEnumeration.CtrDecimal);
+                var computers = WebHost.Resolve<ComputerEditPersistenceStrategy>();
+                ComputerPropertiesModel computer = computers.LoadEmpty(1);
+                computer.Name = "RACK-PC1";
+                SetNumberRefusingText(computer, "RackSlot");
+                computers.Save(computer);
+                var listed = logic.Computers.GetAllComputers().Single(c => c.ComplianceComputerID == computer.ComplianceComputerID);
+                Assert.Equal(42, listed.GetType().GetProperty("CustomProperty_ComplianceComputerTypeProperty_RackSlot").GetValue(listed));
 
                 foreach (int type in new[] { 1, 2 })
                 {
@@ -207,6 +235,15 @@ namespace Welrotec.Web.Logic.Tests
                 property.DropDownList.Add(new CustomPropertyDropDownListItem { Name = item });
             }
             logic.CustomProperties.SaveCustomProperty(property);
+        }
+
+        /// <summary>
+        /// Sets the integer custom property of the model to 42, after its refusal of the text "forty-two".
+        /// </summary>
+        private static void SetNumberRefusingText(EditModelBase model, string property)
+        {
+            Assert.Throws<ValidationException>(() => model.SetCustomPropertyValue(property, "forty-two"));
+            model.SetCustomPropertyValue(property, "42");
         }
 
         private static int NewUser(ILogic logic, string firstName, string lastName, string tier)

@@ -19,6 +19,7 @@ namespace GalveTix.Compliance.Logic.Core.API
             : base(PropertyAdapterEnum.AdapterTypes.Host)
         {
             ComplianceComputer = computer;
+            SubTypeID = computer.ComplianceComputerTypeID;
             m_CustomProperties = customProperties;
             m_CustomPropertyValues = customPropertyValues;
             ComplianceComputerPropertyValueCollection = new ComplianceComputerPropertyValueCollection();

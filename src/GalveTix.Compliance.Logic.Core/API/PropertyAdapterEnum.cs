@@ -30,7 +30,8 @@ namespace GalveTix.Compliance.Logic.Core.API
             ContractRelatedUserResponsibility,
             TermAndCondition,
             Asset,
-            AssetRelatedDocuments
+            AssetRelatedDocuments,
+            PurchaseOrderDetail
         }
     }
 }

@@ -10,7 +10,6 @@ namespace GalveTix.Compliance.Logic.Core.API
     /// order, vendor, publisher, contract, groups and people, the status and type drop-downs, its custom property values
     /// and the changes to its related licences, assets and documents. The line's own properties read and write its row.
     /// </summary>
-    /// <remarks>Its kind is the one whose custom properties are those of target type 20, the purchase order lines (PurchasesService).</remarks>
     public class PurchaseOrderDetailPropertyAdapter : PropertyAdapter
     {
         private readonly IList<PurchaseOrderDetailProperty> m_CustomProperties;
@@ -18,7 +17,7 @@ namespace GalveTix.Compliance.Logic.Core.API
 
         public PurchaseOrderDetailPropertyAdapter(PurchaseOrder purchaseOrder, PurchaseOrderDetail purchaseOrderDetail,
             IList<PurchaseOrderDetailProperty> customProperties, IList<PurchaseOrderDetailPropertyValue> customPropertyValues)
-            : base(PropertyAdapterEnum.AdapterTypes.User)
+            : base(PropertyAdapterEnum.AdapterTypes.PurchaseOrderDetail)
         {
             PurchaseOrder = purchaseOrder;
             PurchaseOrderDetail = purchaseOrderDetail;

@@ -154,6 +154,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 typeof(LicensePropertyAdapter).GetProperty(column.Key).SetValue(adapter, license[column.Value]);
             }
             adapter.LicenseTypeID = licenseTypeID;
+            adapter.SubTypeID = licenseTypeID;
             adapter.SoftwareLicenseType = m_Session.Query<SoftwareLicenseType>().FirstOrDefault(t => t.SoftwareLicenseTypeID == licenseTypeID)
                 ?? new SoftwareLicenseType { SoftwareLicenseTypeID = licenseTypeID };
             adapter.TierTypeID = license.SoftwareLicenseTierTypeIDNullable.GetValueOrDefault();

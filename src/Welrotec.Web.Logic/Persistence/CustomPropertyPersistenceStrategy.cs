@@ -47,6 +47,7 @@ namespace Welrotec.Web.Logic.Persistence
             result.TabID.Key = (string)result.TabID.PossibleValues.First().Key;
 
             result.TabPropertyID = propertyList.PropertyList(result.TabID.Key, null);
+            result.TabPropertyID.Key = (string)result.TabPropertyID.PossibleValues.First().Key;
 
             return result;
         }
@@ -378,7 +379,7 @@ namespace Welrotec.Web.Logic.Persistence
                     uiItemID.HasValue ? uiItemID.Value : 0,
                     string.Join(" ", subTypes)});
                 
-            var uiItems = this.Session.Query<UIItem>().OrderBy(i => i.SequenceNumber).ToList();
+            var uiItems = this.Session.Query<UIItem>().Where(i => i.TargetTypeID == objectTypeID).OrderBy(i => i.SequenceNumber).ToList();
 
             object modelObject = null;
 
@@ -442,7 +443,7 @@ namespace Welrotec.Web.Logic.Persistence
                 this.Session.OverrideTableName<UIItem>("dbo.UIItemGetBySameTargetSubTypeIDs({0}, {1})", new object[] {
                                         model.CustomPropertyID,
                                         string.Join(" ", subTypes)});
-                uiItems = this.Session.Query<UIItem>().ToList();
+                uiItems = this.Session.Query<UIItem>().Where(i => i.TargetTypeID == model.TargetTypeID).ToList();
             }
             else
             {

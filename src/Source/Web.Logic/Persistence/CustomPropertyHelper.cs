@@ -155,6 +155,15 @@ namespace Welrotec.Web.Logic.Persistence
                 case PropertyAdapterEnum.AdapterTypes.Contract:
                     targetTypeID = 5;
                     break;
+                case PropertyAdapterEnum.AdapterTypes.License:
+                    targetTypeID = 1;
+                    break;
+                case PropertyAdapterEnum.AdapterTypes.Application:
+                    targetTypeID = 3;
+                    break;
+                case PropertyAdapterEnum.AdapterTypes.PurchaseOrderDetail:
+                    targetTypeID = 7;
+                    break;
             }
 
             return targetTypeID;
