@@ -142,8 +142,12 @@ namespace GalveTix.Compliance.Database.Impl.API
             Func<Dictionary<string, string>, ComplianceComputer> computerOf = row => computerIn(row, "Computer Name");
             Func<Dictionary<string, string>, int?> userOf = row => session.Query<ComplianceUser>()
                 .Where(u => field(row, "User Name") != null && new[] { u.UserName, u.SAMAccountName }.Contains(field(row, "User Name"), StringComparer.OrdinalIgnoreCase)).Select(u => (int?)u.ComplianceUserID).FirstOrDefault();
-            Func<Dictionary<string, string>, Instance> instanceOf = row => session.Query<Instance>()
-                .FirstOrDefault(i => i.InstanceName == field(row, "Instance Name") && computerOf(row) != null && i.ComplianceComputerID == computerOf(row).ComplianceComputerID);
+            Func<Dictionary<string, string>, Instance> instanceOf = row =>
+            {
+                ComplianceComputer computer = computerOf(row);
+                string name = field(row, "Instance Name");
+                return computer == null ? null : session.Query<Instance>().FirstOrDefault(i => i.InstanceName == name && i.ComplianceComputerID == computer.ComplianceComputerID);
+            };
             int count = 0;
             foreach (Dictionary<string, string> row in read("Computer").Where(r => field(r, "Computer Name") != null))
             {

@@ -193,7 +193,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
             {
                 title.SoftwareTitleEditionIDNullable = EnsureEdition(title.SoftwareTitleProductID, adapter.SoftwareTitleEdition);
             }
-            SoftwareTitle own = Copy(title);
+            SoftwareTitle own = shown == null ? null : Copy(title);
             title.SoftwareTitleName = adapter.SoftwareTitleName;
             title.SoftwareTitleActionID = adapter.SoftwareTitleActionID;
             if (adapter.SoftwareTitle != null && adapter.SoftwareTitle.OperatorManageStateID != 0)
