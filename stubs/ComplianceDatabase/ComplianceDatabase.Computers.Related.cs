@@ -143,12 +143,6 @@ namespace GalveTix.Compliance.Database.Impl.API
                     };
                 }).ToList();
             });
-
-            XpoSession.RegisterProcedure("dbo.UpdateLicenseAllocationBySoftwareLicenseIDComputerID", (session, args) =>
-            {
-                UpdateComputerAllocation(session, Convert.ToInt32(args[0]), Convert.ToInt32(args[1]), Convert.ToInt32(args[2]), Convert.ToInt32(args[5]), Convert.ToInt32(args[6]));
-                return null;
-            });
         }
 
         /// <summary>
@@ -207,21 +201,6 @@ namespace GalveTix.Compliance.Database.Impl.API
                 row.LicenseType = types.ContainsKey(l.LicenseTypeID) ? types[l.LicenseTypeID] : null;
                 return row;
             }).ToList();
-        }
-
-        /// <summary>
-        /// dbo.UpdateLicenseAllocationBySoftwareLicenseIDComputerID: the allocation (by its ID, else the computer's
-        /// allocation on the licence, else a new one) gets the number allocated and the allocation status.
-        /// </summary>
-        private static void UpdateComputerAllocation(XpoSession session, int allocationID, int licenseID, int computerID, int numberAllocated, int statusID)
-        {
-            SoftwareLicenseAllocation allocation = allocationID > 0
-                ? session.GetObjectByKey<SoftwareLicenseAllocation>(allocationID)
-                : session.Query<SoftwareLicenseAllocation>().FirstOrDefault(a => a.SoftwareLicenseID == licenseID && a.ComplianceComputerIDNullable == computerID);
-            allocation = allocation ?? new SoftwareLicenseAllocation(licenseID, computerID, null, null, null, null, null);
-            allocation.NumberAllocated = numberAllocated;
-            allocation.SoftwareLicenseAllocationStatusID = statusID;
-            session.Save(allocation);
         }
     }
 }

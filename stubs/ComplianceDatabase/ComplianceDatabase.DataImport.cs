@@ -358,8 +358,8 @@ namespace GalveTix.Compliance.Database.Impl.API
 
         /// <summary>
         /// The rows of the sheet that the query selects from ("select * from [Sheet$]"), below its header row, each as
-        /// its cells' text (trimmed) by their header. A column that the query formats as a date
-        /// ("FORMAT([Date], 'yyyy/MM/dd')") is read from its date serial, as Excel keeps it, in that format.
+        /// its cells' text (trimmed) by their header, a date cell as its date. A column that the query formats as a date
+        /// ("FORMAT([Date], 'yyyy/MM/dd')") is read from its date, or from a date serial as Excel keeps it, in that format.
         /// </summary>
         private static IList<Dictionary<string, string>> ReadExcelRows(string path, string query, ref string dateFormat)
         {
@@ -374,9 +374,9 @@ namespace GalveTix.Compliance.Database.Impl.API
                     {
                         double serial;
                         Match date = dateColumns.FirstOrDefault(m => String.Equals(m.Groups["column"].Value, column, StringComparison.OrdinalIgnoreCase));
-                        row[column] = date != null && Double.TryParse(row[column], NumberStyles.Float, CultureInfo.InvariantCulture, out serial)
-                            ? DateTime.FromOADate(serial).ToString(date.Groups["format"].Value, CultureInfo.InvariantCulture)
-                            : (row[column] ?? String.Empty).Trim();
+                        DateTime? value = date == null ? null
+                                        : TextDate(row[column]) ?? (Double.TryParse(row[column], NumberStyles.Float, CultureInfo.InvariantCulture, out serial) ? DateTime.FromOADate(serial) : (DateTime?)null);
+                        row[column] = value != null ? value.Value.ToString(date.Groups["format"].Value, CultureInfo.InvariantCulture) : (row[column] ?? String.Empty).Trim();
                     }
                 }
                 return rows;

@@ -50,7 +50,7 @@ namespace Welrotec.Web.Logic.Tests
                     new object[] { "PO Number", "PO Line Number", "Description", "Date", "Qty", "Unit Price", "SKU", "Maintenance" },
                     new object[] { "PO-XLSX-1", 1, "Office Professional", new DateTime(2026, 1, 31).ToOADate(), 10, 120.5, "SKU-OFF-1", "No" },
                     new object[] { "PO-XLSX-1", 2, "Office Maintenance", new DateTime(2026, 1, 31).ToOADate(), 10, 20, "SKU-OFF-M", "Yes" },
-                    new object[] { "PO-XLSX-2", 1, "Visio Standard", new DateTime(2026, 2, 28).ToOADate(), 3, 80, "SKU-VIS-1", "No" }), "orders.xlsx");
+                    new object[] { "PO-XLSX-2", 1, "Visio Standard", new DateTime(2026, 2, 28), 3, 80, "SKU-VIS-1", "No" }), "orders.xlsx");
                 RunQueuedImports();
                 Func<string, string[]> imported = prefix => logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo.StartsWith(prefix)).OrderBy(p => p.ItemDescription)
                     .Select(p => String.Join(" ", p.PurchaseOrderNo.Substring(prefix.Length), p.ItemDescription, p.SKU, p.Quantity, p.TypeID, p.PurchaseOrderDate)).ToArray();
@@ -64,6 +64,14 @@ namespace Welrotec.Web.Logic.Tests
                 RunQueuedImports();
                 Assert.Equal(new[] { "D55W8LL 100", "E0256LL 100" }, logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo == "PA-ORDER-1").Select(p => p.SKU + " " + p.Quantity).OrderBy(l => l));
                 Assert.Equal(new[] { "PA-ORDER-1 2026-01-15", "PA-ORDER-1 2026-01-15", "PA-ORDER-2 2026-02-01" }, logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo.StartsWith("PA-ORDER-"))
+                    .Select(p => String.Format("{0} {1:yyyy-MM-dd}", p.PurchaseOrderNo, p.PurchaseOrderDate)).OrderBy(l => l));
+
+                logic.DataImport.ImportPurchaseOrders(Workbook("IBMPurchase Orders", 1,
+                    new object[] { "Sales order date", "Part number", "Part description", "Quantity", "Sales order number" },
+                    new object[] { new DateTime(2026, 3, 9), "D55W8LL", "DB2 Enterprise Server Edition PVU License", 10, "PA-XLSX-1" },
+                    new object[] { "03/10/2026", "D55W8LL", "DB2 Enterprise Server Edition PVU License", 5, "PA-XLSX-2" }), "pa.xlsx", PurchaseOrderFormatType.IBMPassportAdvantage);
+                RunQueuedImports();
+                Assert.Equal(new[] { "PA-XLSX-1 2026-03-09", "PA-XLSX-2 2026-03-10" }, logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo.StartsWith("PA-XLSX-"))
                     .Select(p => String.Format("{0} {1:yyyy-MM-dd}", p.PurchaseOrderNo, p.PurchaseOrderDate)).OrderBy(l => l));
             }
         }
@@ -190,6 +198,17 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Contains(oracle.GetOracleUsers(), u => u.Name == "JOB_SCOTT" && u.Instances == 1);
                 InstanceUser scott = session.Query<InstanceUser>().Single(u => u.InstanceID == instance.InstanceID);
                 Assert.Equal("OPEN False 2025-03-01 2026-11-30", String.Format("{0} {1} {2:yyyy-MM-dd} {3:yyyy-MM-dd}", scott.AccountStatusNullable, scott.IsManualUser, scott.CreationDateNullable, scott.LastLogonDateNullable));
+
+                var workbook = new InventoryOneOffImportModel { ConnectionExID = Guid.NewGuid(), ConnectionName = "Audit workbook", SpreadsheetType = SpreadsheetFileFormat.XLSX };
+                Assert.True(dataImport.SaveUploadConnection(workbook));
+                extension = dataImport.GetFileExtensionFromType(workbook);
+                dataImport.ImportInventoryOneOff(Workbook("Computer", 1, new object[] { "Computer Name", "Domain" }, new object[] { "JOB-DB1", "CORP" }), extension, workbook.ConnectionExID, InventoryOneOffUploadType.Computer);
+                dataImport.ImportInventoryOneOff(Workbook("OracleDatabaseUser", 1, new object[] { "Computer Name", "Domain", "Instance Name", "Database User Name", "Account Status", "Created Date", "Last Login Date" },
+                    new object[] { "JOB-DB1", "CORP", "JOBORCL", "JOB_ADAMS", "OPEN", new DateTime(2025, 2, 3), new DateTime(2026, 4, 5) }), extension, workbook.ConnectionExID, InventoryOneOffUploadType.Oracle);
+                dataImport.StartOneOffInventoryBatchProcess(workbook.ConnectionExID, workbook.ConnectionName);
+                RunQueuedImports();
+                InstanceUser adams = session.Query<InstanceUser>().Single(u => u.InstanceID == instance.InstanceID && u.LicenseUserID != scott.LicenseUserID);
+                Assert.Equal("OPEN 2025-02-03 2026-04-05", String.Format("{0} {1:yyyy-MM-dd} {2:yyyy-MM-dd}", adams.AccountStatusNullable, adams.CreationDateNullable, adams.LastLogonDateNullable));
             }
         }
 
@@ -310,7 +329,7 @@ namespace Welrotec.Web.Logic.Tests
 
         /// <summary>
         /// An Excel workbook of one sheet whose rows, from the first row given, hold the values given (a string as
-        /// text, a number as a number; null leaves the cell empty).
+        /// text, a number as a number, a date as its serial in Excel's date style; null leaves the cell empty).
         /// </summary>
         private static MemoryStream Workbook(string sheetName, int firstRow, params object[][] rows)
         {
@@ -322,6 +341,7 @@ namespace Welrotec.Web.Logic.Tests
                 string reference = (char)('A' + column) + row.ToString(CultureInfo.InvariantCulture);
                 return value is string
                     ? new XElement(main + "c", new XAttribute("r", reference), new XAttribute("t", "inlineStr"), new XElement(main + "is", new XElement(main + "t", value)))
+                    : value is DateTime ? new XElement(main + "c", new XAttribute("r", reference), new XAttribute("s", 1), new XElement(main + "v", ((DateTime)value).ToOADate()))
                     : new XElement(main + "c", new XAttribute("r", reference), new XElement(main + "v", Convert.ToString(value, CultureInfo.InvariantCulture)));
             };
             var sheetRows = rows.Select((r, n) => new XElement(main + "row", new XAttribute("r", firstRow + n), r.Select((v, i) => v == null ? null : cell(i, v, firstRow + n))));
@@ -333,6 +353,7 @@ namespace Welrotec.Web.Logic.Tests
                 Tuple.Create("xl/_rels/workbook.xml.rels", new XElement(packageRelationships + "Relationships",
                     new XElement(packageRelationships + "Relationship", new XAttribute("Id", "rId1"), new XAttribute("Target", "worksheets/sheet1.xml"),
                         new XAttribute("Type", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet")))),
+                Tuple.Create("xl/styles.xml", new XElement(main + "styleSheet", new XElement(main + "cellXfs", new XElement(main + "xf", new XAttribute("numFmtId", 0)), new XElement(main + "xf", new XAttribute("numFmtId", 14))))),
                 Tuple.Create("xl/worksheets/sheet1.xml", new XElement(main + "worksheet", new XElement(main + "sheetData", sheetRows)))
             };
             var workbook = new MemoryStream();

@@ -172,7 +172,9 @@ namespace Welrotec.Web.Logic.Tests
                 application.OracleUsers.Added.Add(new OracleUsersEditModel { Name = "EBS_CLERK", Quantity = 1 });
                 instances.SaveOracleEBSApplication(application);
 
-                Assert.False(instances.GetOracleEBSServerInstanceEditModelForEdit(server.InstanceID).IsLicensable);
+                OracleEBSServerInstanceEditModel reloaded = instances.GetOracleEBSServerInstanceEditModelForEdit(server.InstanceID);
+                Assert.False(reloaded.IsLicensable);
+                instances.SaveOracleEBSServerInstance(reloaded);
                 Assert.Equal("Finance", instances.GetOracleInstance(server.InstanceID).BusinessApplication);
                 Assert.Equal(1, instances.GetOracleInstance(server.InstanceID).Role.Key);
                 Assert.Equal("2:Purchasing", instances.GetOracleInstance(payables.InstanceID).Role.Key + ":" + instances.GetOracleInstance(payables.InstanceID).BusinessApplication);

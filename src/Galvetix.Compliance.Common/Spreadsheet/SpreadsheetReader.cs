@@ -20,10 +20,14 @@ namespace Galvetix.Compliance.Common.Spreadsheet
         private static readonly XNamespace s_Main = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
         private static readonly XNamespace s_Relationships = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
         private static readonly XNamespace s_PackageRelationships = "http://schemas.openxmlformats.org/package/2006/relationships";
+        // The built-in number formats that show a date or time (m/d/yyyy, d-mmm-yy, h:mm AM/PM, m/d/yyyy h:mm, mm:ss, ...)
+        private static readonly int[] s_DateFormatIDs = { 14, 15, 16, 17, 18, 19, 20, 21, 22, 45, 46, 47 };
 
         private readonly Dictionary<string, string> m_SheetPaths = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, Dictionary<string, string>> m_Sheets = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, HashSet<string>> m_DateCells = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
         private readonly List<string> m_SharedStrings = new List<string>();
+        private readonly HashSet<int> m_DateStyles = new HashSet<int>();
         private ZipFile m_Package;
 
         public SpreadsheetReader(Stream stream)
@@ -42,7 +46,8 @@ namespace Galvetix.Compliance.Common.Spreadsheet
         public ComplianceCommonResult CommonResult { get; private set; }
 
         /// <summary>
-        /// The text of a cell (such as "K3") of a sheet; null where the sheet or cell is not there.
+        /// The text of a cell (such as "K3") of a sheet, as the workbook keeps it (a date as its serial); null where
+        /// the sheet or cell is not there.
         /// </summary>
         public string FindCellValueByReference(string sheetName, string cellReference)
         {
@@ -81,7 +86,8 @@ namespace Galvetix.Compliance.Common.Spreadsheet
 
         /// <summary>
         /// The rows of a sheet below its header row (1-based), each as the text of its cells (null where a cell is
-        /// empty) by their column's header. A row without any value ends the data.
+        /// empty) by their column's header; a cell styled as a date is the date it shows ("s": 2026-03-09T00:00:00).
+        /// A row without any value ends the data.
         /// </summary>
         public IList<Dictionary<string, string>> ReadSheetRows(string sheetName, int headerRow)
         {
@@ -97,7 +103,7 @@ namespace Galvetix.Compliance.Common.Spreadsheet
             int lastRow = cells.Keys.Select(RowOf).DefaultIfEmpty(0).Max();
             for (int row = headerRow + 1; row <= lastRow; row++)
             {
-                var values = columnsByHeader.ToDictionary(c => c.Key, c => FindCell(cells, c.Value + row), StringComparer.OrdinalIgnoreCase);
+                var values = columnsByHeader.ToDictionary(c => c.Key, c => CellText(sheetName, cells, c.Value + row), StringComparer.OrdinalIgnoreCase);
                 if (values.Values.All(String.IsNullOrWhiteSpace))
                 {
                     break;
@@ -144,6 +150,16 @@ namespace Galvetix.Compliance.Common.Spreadsheet
                     m_SharedStrings.AddRange(sharedStrings.Root.Elements(s_Main + "si")
                                                          .Select(si => String.Concat(si.Descendants(s_Main + "t").Select(t => t.Value))));
                 }
+                XDocument styles = ReadPart("xl/styles.xml");
+                if (styles != null)
+                {
+                    var dateFormats = new HashSet<int>(s_DateFormatIDs.Concat(styles.Root.Elements(s_Main + "numFmts").Elements(s_Main + "numFmt")
+                                                                                  .Where(f => IsDateFormatCode((string)f.Attribute("formatCode")))
+                                                                                  .Select(f => (int)f.Attribute("numFmtId"))));
+                    m_DateStyles.UnionWith(styles.Root.Elements(s_Main + "cellXfs").Elements(s_Main + "xf")
+                                                 .Select((xf, index) => dateFormats.Contains((int?)xf.Attribute("numFmtId") ?? 0) ? index : -1)
+                                                 .Where(index => index >= 0));
+                }
                 CommonResult = new ComplianceCommonResult(true, String.Empty, null);
             }
             catch (Exception ex)
@@ -181,6 +197,7 @@ namespace Galvetix.Compliance.Common.Spreadsheet
                 return null;
             }
             cells = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            var dates = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (XElement cell in sheet.Root.Descendants(s_Main + "c"))
             {
                 string type = (string)cell.Attribute("t");
@@ -198,8 +215,13 @@ namespace Galvetix.Compliance.Common.Spreadsheet
                     }
                 }
                 cells[(string)cell.Attribute("r")] = value;
+                if ((type == null || type == "n") && m_DateStyles.Contains((int?)cell.Attribute("s") ?? 0))
+                {
+                    dates.Add((string)cell.Attribute("r"));
+                }
             }
             m_Sheets[sheetName] = cells;
+            m_DateCells[sheetName] = dates;
             return cells;
         }
 
@@ -207,6 +229,24 @@ namespace Galvetix.Compliance.Common.Spreadsheet
         {
             string value;
             return cells.TryGetValue(reference, out value) ? value : null;
+        }
+
+        private string CellText(string sheetName, Dictionary<string, string> cells, string reference)
+        {
+            string value = FindCell(cells, reference);
+            double serial;
+            return m_DateCells[sheetName].Contains(reference) && Double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out serial)
+                ? DateTime.FromOADate(serial).ToString("s", CultureInfo.InvariantCulture)
+                : value;
+        }
+
+        /// <summary>
+        /// Whether a number format shows a date or time: it has a day, month, year, hour or second outside its quoted
+        /// text, escaped characters and bracketed colours and conditions.
+        /// </summary>
+        private static bool IsDateFormatCode(string formatCode)
+        {
+            return Regex.IsMatch(Regex.Replace(formatCode ?? String.Empty, @"""[^""]*""|\\.|\[[^\]]*\]", String.Empty), "[dmyhs]", RegexOptions.IgnoreCase);
         }
 
         private static int RowOf(string reference)

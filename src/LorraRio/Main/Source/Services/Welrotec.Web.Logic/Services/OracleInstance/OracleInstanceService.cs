@@ -161,7 +161,7 @@ namespace Welrotec.Web.Logic.Services.OracleInstance
 			Ensure.NotNull(nameof(oracleInstance), oracleInstance);
 			var oracleEbsServerInstanceEditModel = new OracleEBSServerInstanceEditModel()
 			{
-				Application = oracleInstance.Application,
+				Application = oracleInstance.BusinessApplication,
 				Computer = oracleInstance.Computer,
 				Id = oracleInstance.Id,
 				LastInventoryDate = oracleInstance.LastInventoryDate,
