@@ -386,8 +386,9 @@ namespace GalveTix.Compliance.Database.Impl.API
         /// <summary>
         /// A purchase order for each PO Number (the one stored, else a new one dated at its first line's date),
         /// and a purchase order line for each row; each made is recorded in the history as created by the operator.
-        /// The dates are read in the format of the columns that the schema types DateTime; without one (the IBM
-        /// report's schema types its dates Text) they are text, converted as SQL Server converts it.
+        /// The dates are read in the format of the columns that the schema types DateTime, or as a workbook's date cell
+        /// is handed over ("s"); without one (the IBM report's schema types its dates Text) they are text, converted as
+        /// SQL Server converts it. The line's effective date is its Effective Date, else its Agreement Date.
         /// </summary>
         private static void ImportPurchaseOrderLines(XpoSession session, List<Dictionary<string, string>> rows, string dateFormat, string operatorLogin)
         {
@@ -397,7 +398,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                 string text;
                 return !row.TryGetValue(column, out text) ? null
                      : dateFormat == null ? TextDate(text)
-                     : DateTime.TryParseExact(text, dateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out value) ? value : (DateTime?)null;
+                     : DateTime.TryParseExact(text, new[] { dateFormat, "s" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out value) ? value : (DateTime?)null;
             };
             Func<Dictionary<string, string>, string, string> field = (row, column) =>
             {
@@ -441,7 +442,7 @@ namespace GalveTix.Compliance.Database.Impl.API
                         MaintenanceOrServiceAgreement = maintenance,
                         InvoiceNo = field(row, "Invoice Number"),
                         InvoiceDateNullable = date(row, "Invoice Date"),
-                        EffectiveDateNullable = date(row, "Effective Date"),
+                        EffectiveDateNullable = date(row, "Effective Date") ?? date(row, "Agreement Date"),
                         ExpiryDateNullable = date(row, "Expiry Date"),
                         CreationUser = operatorLogin,
                         CreationDate = DateTime.UtcNow

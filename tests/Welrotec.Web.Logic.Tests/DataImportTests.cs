@@ -56,6 +56,15 @@ namespace Welrotec.Web.Logic.Tests
                     .Select(p => String.Join(" ", p.PurchaseOrderNo.Substring(prefix.Length), p.ItemDescription, p.SKU, p.Quantity, p.TypeID, p.PurchaseOrderDate)).ToArray();
                 Assert.Equal(imported("PO-IMPORT-"), imported("PO-XLSX-"));
 
+                logic.DataImport.ImportPurchaseOrders(Workbook("Purchase Orders", 1,
+                    new object[] { "PO Number", "Description", "Date", "Qty", "Invoice Date", "Agreement Date", "Effective Date", "Expiry Date" },
+                    new object[] { "PO-DATES-1", "Visio Pro", new DateTime(2026, 4, 7), 3, new DateTime(2026, 4, 8), new DateTime(2026, 4, 9), null, "2027/04/06" },
+                    new object[] { "PO-DATES-1", "Visio Pro Maintenance", new DateTime(2026, 4, 7), 3, null, null, new DateTime(2026, 4, 10), null }), "dates.xlsx");
+                RunQueuedImports();
+                Assert.Equal(new[] { "2026-04-07 2026-04-08 2026-04-09 2027-04-06", "2026-04-07  2026-04-10 " }, logic.Purchases.GetAllPurchases().Where(p => p.PurchaseOrderNo == "PO-DATES-1")
+                    .OrderBy(p => p.ItemDescription).Select(p => logic.Purchases.GetPurchaseForEdit(p.PurchaseOrderDetailID))
+                    .Select(e => String.Format("{0:yyyy-MM-dd} {1:yyyy-MM-dd} {2:yyyy-MM-dd} {3:yyyy-MM-dd}", e.PurchaseOrder.PurchaseDate, e.InvoiceDate, e.AgreementDate, e.ExpiryDate)));
+
                 logic.DataImport.ImportPurchaseOrders(Csv("Passport Advantage Software Purchase History", "Customer,Example Corp", "Site number,4711", "", "Report date,2026-03-01", "", "",
                     "Sales order date,Part number,Part description,Coverage dates,PID,Quantity,Points,Renewal,Price level,Sales order number",
                     "01/15/2026,D55W8LL,DB2 Enterprise Server Edition PVU License,,5724-E49,100,,N,D,PA-ORDER-1",
