@@ -156,7 +156,7 @@ namespace Welrotec.Web.Logic.Persistence
             var ids = new List<int>();
             Session.ExecuteProcedure("dbo.ProcessAlertsForSoftwareTitleEvidence", MultiEditHelper.FormatListOfIDs(installerEvidenceIds));
             
-            var results = Session.Query<SoftwareTitleInstallerEvidence>().Where(ie => installerEvidenceIds[0] == ie.InstallerEvidenceID).Select(ie=>ie.SoftwareTitleID).ToList();
+            var results = Session.Query<SoftwareTitleInstallerEvidence>().Where(ie => installerEvidenceIds.Contains(ie.InstallerEvidenceID)).Select(ie=>ie.SoftwareTitleID).ToList();
             ids.AddRangeIfNotNull(results);
             ids.AddRangeIfNotNull(softwareTitleIds.Where(st => results.Contains(st) == false));
             if (ids.Count() > 0)
