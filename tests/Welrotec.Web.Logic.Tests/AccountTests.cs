@@ -188,9 +188,9 @@ namespace Welrotec.Web.Logic.Tests
             {
                 bool before = WebHost.Resolve<IApplicationConfigurationFlags>().RequireEmailIdForSAMLAccountId;
                 // No job of the program writes the setting (189): it is written to the store as the database's setup would.
-                WebHost.Resolve<IComplianceDatabaseLayer>().ComplianceTenantSetting.Save(new ComplianceTenantSetting(189) { SettingValue = "1" });
+                WebHost.Resolve<IComplianceDatabaseLayer>().ComplianceTenantSetting.Save(new ComplianceTenantSetting(189) { SettingValue = "0" });
 
-                Assert.Equal(new[] { false, true }, new[] { before, WebHost.Resolve<IApplicationConfigurationFlags>().RequireEmailIdForSAMLAccountId });
+                Assert.Equal(new[] { true, false }, new[] { before, WebHost.Resolve<IApplicationConfigurationFlags>().RequireEmailIdForSAMLAccountId });
             }
         }
 

@@ -21,7 +21,10 @@ namespace Welrotec.Web.Logic.Services.Accounts
                 if (m_requireEmailIdForSaml == -1)
                 {
                     int tmpRequireEmailIdForSamlResult = 1;
-                    int.TryParse(GetComplianceTenantSetting(189), out tmpRequireEmailIdForSamlResult);
+                    if (!int.TryParse(GetComplianceTenantSetting(189), out tmpRequireEmailIdForSamlResult))
+                    {
+                        tmpRequireEmailIdForSamlResult = 1;
+                    }
                     m_requireEmailIdForSaml = tmpRequireEmailIdForSamlResult;
                 }
 
