@@ -33,14 +33,27 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(SavedViewAccess.Private, models.GetSavedViewInfo(privateView).Access);
                 Assert.Equal(-1017, WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession().GetObjectByKey<ComplianceSearchFolder>(read.FolderId.Value).ComplianceSearchFolderSystemID);
             }
-            using (WebHost.BeginRequest("savedviews.other"))
+            using (WebHost.BeginRequest("savedviews.other", "CMViews_modify"))
             using (new HttpContextWrapper(HttpContext.Current).BeginPushRequestItem(items => items.ControllerData, new ControllerData("Vendors/Index")))
             {
                 IModelsService models = WebHost.Resolve<ILogic>().Models;
 
-                Assert.Equal("Vendors A-M", models.GetSavedViewInfo(publicView).Title);
+                SavedViewInfo edited = models.GetSavedViewInfo(publicView);
+                Assert.Equal("Vendors A-M", edited.Title);
                 // The saved searches that others may see leave out another operator's private ones.
                 Assert.Throws<InvalidOperationException>(() => models.GetSavedViewInfo(privateView));
+                edited.Title = "Vendors A-Z";
+                models.SaveView(edited);
+            }
+            using (WebHost.BeginRequest("admin"))
+            using (new HttpContextWrapper(HttpContext.Current).BeginPushRequestItem(items => items.ControllerData, new ControllerData("Vendors/Index")))
+            {
+                // Another operator's edit leaves the view its owner's, who may still make it private.
+                IModelsService models = WebHost.Resolve<ILogic>().Models;
+                SavedViewInfo own = models.GetSavedViewInfo(publicView);
+                own.Access = SavedViewAccess.Private;
+                models.SaveView(own);
+                Assert.Equal(new object[] { "Vendors A-Z", SavedViewAccess.Private }, new object[] { models.GetSavedViewInfo(publicView).Title, models.GetSavedViewInfo(publicView).Access });
             }
         }
 

@@ -301,7 +301,8 @@ namespace Welrotec.Web.Logic.Services.Models
             savedView.ComplianceSearchTypeID = ((ICoreTables)DatabaseLayer).ComplianceSearchType.GetByTypeName("Custom").ComplianceSearchTypeID;
             savedView.SearchName = viewInfo.Title;
             savedView.Description = viewInfo.Description;
-            savedView.CreatedByOperatorID = HttpContext.Current.Wrapper().GetOperatorID();
+            if (viewInfo.IsNew)
+                savedView.CreatedByOperatorID = HttpContext.Current.Wrapper().GetOperatorID();
 
             savedView.RestrictedAccessTypeID = (viewInfo.Access == SavedViewAccess.Public) ? (int)RestrictedAccessType.Public : (int)RestrictedAccessType.Private;
             savedView.SavedSearchLink = Conversion.UrlAppendParameter(viewInfo.ViewUrl, "_viewId", null);
