@@ -65,7 +65,7 @@ namespace Welrotec.Web.Logic.Services.OracleLmsAuditEvidence
                     DatabaseLayer.CreateParameter("@DocumentName", GalveTix.Implementation.Configuring.ConfApi.ComplianceConf.ComplianceOracleLMSAuditEvidenceFileName.Value),
                     DatabaseLayer.CreateParameter("@ComplianceOperatorID", CurrentOperatorID)
                     );
-                var operatorName = DatabaseLayer.ComplianceOperator.GetByID(result[0].ComplianceOperatorID).OperatorName;
+                var operatorName = DatabaseLayer.ComplianceOperator.GetByID(result != null && result.Any() ? result[0].ComplianceOperatorID : CurrentOperatorID).OperatorName;
                 if (string.IsNullOrEmpty(operatorName))
                 {
                     operatorName = "";
