@@ -67,10 +67,11 @@ namespace Welrotec.Web.Logic.Tests
                 session.Save(new ComplianceOperator { OperatorLogin = "statewatcher", OperatorName = "State watcher", IsEnabled = true });
                 SaveExecution(session, "State tests task", "statewatcher", EventTypeStatus.Failed, -2, "failed");
                 SaveExecution(session, "State tests task", "statewatcher", EventTypeStatus.Succeeded, -1, "succeeded");
+                SaveExecution(session, "State tests queued task", "statewatcher", EventTypeStatus.Queued, -1, "queued");
 
                 TaskExecutionEngineStateModel state = WebHost.Resolve<ILogic>().TaskExecutionStatus.GetTaskExecutionEngineState();
 
-                Assert.Equal(TaskExecutionEngineState.Completed, state.State);
+                Assert.Equal(TaskExecutionEngineState.Completed | TaskExecutionEngineState.InProgress, state.State);
                 Assert.Equal(0, state.FailedCount);
             }
         }

@@ -43,7 +43,7 @@ namespace Welrotec.Web.Logic.Services.TaskExecutionStatus
                 InProgressCount = records.Where(x => x == (int)EventTypeStatus.Started || x == (int)EventTypeStatus.Queued).Sum(x => 1),
                 CompletedCount = records.Where(x => x == (int)EventTypeStatus.Succeeded || x == (int)EventTypeStatus.Warning).Sum(x => 1),
                 FailedCount = records.Where(x => x == (int)EventTypeStatus.Failed).Sum(x => 1),
-                ErrorsCount = records.Where(x => x == (int)EventTypeStatus.Queued || x == (int)EventTypeStatus.Warning).Sum(x => 1),
+                ErrorsCount = records.Where(x => x == (int)EventTypeStatus.Warning).Sum(x => 1),
             };
 
             result.State =  TaskExecutionEngineState.None |
