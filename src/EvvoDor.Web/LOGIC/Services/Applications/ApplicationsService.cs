@@ -235,7 +235,7 @@ namespace Welrotec.Web.Logic.Services.Applications
         public IEnumerable<CALApplicationsListModel> SearchForCALApplications(string searchText)
         {
             var query = Session.Query<CALApplicationsListModel>();
-            return query;
+            return new SearchQueryable<CALApplicationsListModel>(query, searchText);
         }
 
         /// <summary>
