@@ -485,6 +485,10 @@ namespace Welrotec.Web.Logic.Services.Computers
                         retVal = true;
                     }
                 }
+                if (!retVal)
+                {
+                    DatabaseLayer.RollbackTransaction();
+                }
             }
             catch
             {
@@ -528,6 +532,10 @@ namespace Welrotec.Web.Logic.Services.Computers
                     var cloudServiceProvider = new CloudServiceProvider(name);
                     retVal = DatabaseLayer.CloudServiceProvider.Save(cloudServiceProvider);
                     DatabaseLayer.CommitTransaction();
+                }
+                else
+                {
+                    DatabaseLayer.RollbackTransaction();
                 }
             }
             catch 
