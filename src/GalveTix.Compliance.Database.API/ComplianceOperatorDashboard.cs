@@ -19,6 +19,7 @@ namespace GalveTix.Compliance.Database.API
         /// <summary>
         /// The template the dashboard was made from (the column DashboardTemplateIDNullable; 0 where none).
         /// </summary>
+        [NonPersistent]
         public int DashboardTemplateID
         {
             get { return DashboardTemplateIDNullable ?? 0; }
