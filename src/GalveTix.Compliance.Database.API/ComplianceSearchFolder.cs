@@ -20,7 +20,7 @@ namespace GalveTix.Compliance.Database.API
         public int ParentFolderID
         {
             get { return ParentFolderIDNullable ?? 0; }
-            set { ParentFolderIDNullable = value; }
+            set { ParentFolderIDNullable = value == 0 ? (int?)null : value; }
         }
 
         public bool CanDelete { get; set; }
