@@ -157,10 +157,12 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 foreach (Asset subAsset in m_Session.Query<Asset>().Where(a => a.ParentAssetID == id).ToList())
                 {
                     subAsset.IsParentAssetIDNull = true;
+                    m_Session.Save(subAsset);
                 }
                 foreach (ComplianceComputer computer in m_Session.Query<ComplianceComputer>().Where(c => c.AssetID == id).ToList())
                 {
                     computer.AssetID = 0;
+                    m_Session.Save(computer);
                 }
                 m_Session.Delete(asset);
                 m_History.Write(id, "Deleted");
@@ -183,9 +185,11 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 foreach (ComplianceComputer old in m_Session.Query<ComplianceComputer>().Where(c => c.AssetID == match.AssetID && c.ComplianceComputerID != match.NewComputerID).ToList())
                 {
                     old.AssetID = 0;
+                    m_Session.Save(old);
                     foreach (ComplianceHistory history in m_Session.Query<ComplianceHistory>().Where(h => h.ComplianceComputerID == old.ComplianceComputerID).ToList())
                     {
                         history.ComplianceComputerID = computer.ComplianceComputerID;
+                        m_Session.Save(history);
                     }
                 }
                 computer.AssetID = match.AssetID;
