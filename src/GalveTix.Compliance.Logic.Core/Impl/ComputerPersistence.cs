@@ -168,6 +168,7 @@ namespace GalveTix.Compliance.Logic.Core.Impl
                 {
                     guest.HostComplianceComputerIDNullable = null;
                     guest.HostName = null;
+                    m_Session.Save(guest);
                 }
                 m_Session.Delete(computer);
                 m_History.Write(id, "Deleted");
