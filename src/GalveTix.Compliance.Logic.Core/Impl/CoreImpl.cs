@@ -97,10 +97,18 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         public void SoftwareTitleSetActionOnManySoftwareTitleIDs(int[] softwareTitleIDs, int softwareTitleActionID)
         {
             XpoSession session = DatabaseLayer.Session;
-            foreach (SoftwareTitle title in session.Query<SoftwareTitle>().Where(t => softwareTitleIDs.Contains(t.SoftwareTitleID)).ToList())
+            bool ownTransaction = !session.InTransaction;
+            using (ownTransaction ? session.DoTransaction() : null)
             {
-                title.SoftwareTitleActionID = softwareTitleActionID;
-                title.OperatorManageStateID = softwareTitleActionID;
+                foreach (SoftwareTitle title in session.Query<SoftwareTitle>().Where(t => softwareTitleIDs.Contains(t.SoftwareTitleID)).ToList())
+                {
+                    title.SoftwareTitleActionID = softwareTitleActionID;
+                    title.OperatorManageStateID = softwareTitleActionID;
+                }
+                if (ownTransaction)
+                {
+                    session.ExplicitCommitTransaction();
+                }
             }
         }
 
