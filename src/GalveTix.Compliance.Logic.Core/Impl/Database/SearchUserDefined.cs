@@ -211,9 +211,15 @@ namespace GalveTix.Compliance.Logic.Core.Impl.Database
                     case FilterConditionOperation.notEndsWithNC:
                         return "(" + field + " NOT LIKE " + Text(value) + " OR " + field + " IS NULL)";
                     case FilterConditionOperation.containedIn:
-                        return field + " IN (" + string.Join(", ", Values(value).Select(v => Literal(v, column.DataType))) + ")";
+                        {
+                            List<string> values = Values(value);
+                            return values.Count == 0 ? "1 = 0" : field + " IN (" + string.Join(", ", values.Select(v => Literal(v, column.DataType))) + ")";
+                        }
                     case FilterConditionOperation.notContainedIn:
-                        return "(" + field + " NOT IN (" + string.Join(", ", Values(value).Select(v => Literal(v, column.DataType))) + ") OR " + field + " IS NULL)";
+                        {
+                            List<string> values = Values(value);
+                            return values.Count == 0 ? "1 = 1" : "(" + field + " NOT IN (" + string.Join(", ", values.Select(v => Literal(v, column.DataType))) + ") OR " + field + " IS NULL)";
+                        }
                     case FilterConditionOperation.isNonTrue:
                         return column.DataType == "nvarchar" ? "(" + field + " IS NULL OR " + field + " = N'')" : field + " IS NULL";
                     case FilterConditionOperation.isNonFalse:
