@@ -1118,7 +1118,7 @@ namespace Welrotec.Web.Logic
                                                     schemaFile.WriteLine("DateTimeFormat=" + "dd.MM.yyyy");
                                                     foundDateFormat = true;
                                                 }
-                                                else if (isYearMmDd)
+                                                else if (isYearMmDd && !isMmDd && !isDdMm)
                                                 {
                                                     schemaFile.WriteLine("DateTimeFormat=" + "yyyy/MM/dd");
                                                     foundDateFormat = true;
