@@ -47,7 +47,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new object[] { "orders.csv", 3 }, new object[] { summary.FileName, summary.PurchaseOrderModifiedCount });
 
                 logic.DataImport.ImportPurchaseOrders(Workbook("Purchase Orders", 1,
-                    new object[] { "PO Number", "PO Line Number", "Description", "Date", "Qty", "Unit Price", "SKU", "Maintenance" },
+                    new object[] { "PO Number", "PO Line Number", "Description", "Date", "Qty", "Unit Price", "SKU", "Maintenance", DBNull.Value },
                     new object[] { "PO-XLSX-1", 1, "Office Professional", new DateTime(2026, 1, 31).ToOADate(), 10, 120.5, "SKU-OFF-1", "No" },
                     new object[] { "PO-XLSX-1", 2, "Office Maintenance", new DateTime(2026, 1, 31).ToOADate(), 10, 20, "SKU-OFF-M", "Yes" },
                     new object[] { "PO-XLSX-2", 1, "Visio Standard", new DateTime(2026, 2, 28), 3, 80, "SKU-VIS-1", "No" }), "orders.xlsx");
@@ -338,7 +338,8 @@ namespace Welrotec.Web.Logic.Tests
 
         /// <summary>
         /// An Excel workbook of one sheet whose rows, from the first row given, hold the values given (a string as
-        /// text, a number as a number, a date as its serial in Excel's date style; null leaves the cell empty).
+        /// text, a number as a number, a date as its serial in Excel's date style; null leaves the cell out, DBNull
+        /// gives a styled cell with no value).
         /// </summary>
         private static MemoryStream Workbook(string sheetName, int firstRow, params object[][] rows)
         {
@@ -351,6 +352,7 @@ namespace Welrotec.Web.Logic.Tests
                 return value is string
                     ? new XElement(main + "c", new XAttribute("r", reference), new XAttribute("t", "inlineStr"), new XElement(main + "is", new XElement(main + "t", value)))
                     : value is DateTime ? new XElement(main + "c", new XAttribute("r", reference), new XAttribute("s", 1), new XElement(main + "v", ((DateTime)value).ToOADate()))
+                    : value is DBNull ? new XElement(main + "c", new XAttribute("r", reference), new XAttribute("s", 1))
                     : new XElement(main + "c", new XAttribute("r", reference), new XElement(main + "v", Convert.ToString(value, CultureInfo.InvariantCulture)));
             };
             var sheetRows = rows.Select((r, n) => new XElement(main + "row", new XAttribute("r", firstRow + n), r.Select((v, i) => v == null ? null : cell(i, v, firstRow + n))));

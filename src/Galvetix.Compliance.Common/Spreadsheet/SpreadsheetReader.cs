@@ -97,7 +97,7 @@ namespace Galvetix.Compliance.Common.Spreadsheet
             {
                 return rows;
             }
-            var columnsByHeader = cells.Where(c => RowOf(c.Key) == headerRow)
+            var columnsByHeader = cells.Where(c => RowOf(c.Key) == headerRow && c.Value != null)
                                        .GroupBy(c => c.Value.Trim(), StringComparer.OrdinalIgnoreCase)
                                        .ToDictionary(g => g.Key, g => ColumnOf(g.First().Key), StringComparer.OrdinalIgnoreCase);
             int lastRow = cells.Keys.Select(RowOf).DefaultIfEmpty(0).Max();
