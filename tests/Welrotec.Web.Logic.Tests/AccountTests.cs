@@ -249,7 +249,7 @@ namespace Welrotec.Web.Logic.Tests
             }
         }
 
-        private static int NewAccount(IAccountsService accounts, string login, string name)
+        internal static int NewAccount(IAccountsService accounts, string login, string name)
         {
             AccountEditModel account = accounts.Create();
             account.OperatorLogin = login;

@@ -20,11 +20,26 @@ namespace Welrotec.Web.Logic.Tests
         [Fact]
         public void DashboardWidgetsAndTemplatesAreSavedAndRead()
         {
-            using (WebHost.BeginRequest("admin", "Management_LicenseCompliance", "Management_ContractExpire"))
+            int other;
+            using (WebHost.BeginRequest("admin"))
+            {
+                other = AccountTests.NewAccount(WebHost.Resolve<ILogic>().Accounts, "managementtests.other", "Other");
+            }
+            using (WebHost.BeginRequest("managementtests.other", "Management_ContractExpire"))
             {
                 IManagementService management = WebHost.Resolve<ILogic>().ManagementDashboard;
                 management.GetDashboardInfo();
+                management.AddComplianceOperatorWidgets(new[] { 3 });
+            }
+            using (WebHost.BeginRequest("admin", "Management_LicenseCompliance", "Management_ContractExpire"))
+            {
+                var session = WebHost.Resolve<IComplianceDatabaseLayer>().GetXpoSession();
+                int[] othersOrder = session.Query<ComplianceOperatorDashboardWidget>().Where(w => w.ComplianceOperatorID == other).Select(w => w.DisplayOrder).ToArray();
+                IManagementService management = WebHost.Resolve<ILogic>().ManagementDashboard;
+                management.GetDashboardInfo();
                 management.AddComplianceOperatorWidgets(new[] { 1, 3 });
+                // Another operator's dashboard is left as it was.
+                Assert.Equal(othersOrder, session.Query<ComplianceOperatorDashboardWidget>().Where(w => w.ComplianceOperatorID == other).Select(w => w.DisplayOrder));
 
                 DashboardModel dashboard = management.GetDashboardInfo();
                 Assert.Equal(new[] { "Management/LicenseCompliance", "Management/ContractExpire" }, dashboard.Widgets.Take(2).Select(w => w.Action));

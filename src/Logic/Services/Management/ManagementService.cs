@@ -336,7 +336,7 @@ namespace Welrotec.Web.Logic.Services.Management {
         public void AddComplianceOperatorWidgets(int[] complianceOperatorDashboardWidgetIDs)
         {
             //Adjust DisplayOrder for all widgets to make room for the new widget
-            var complianceOperatorDashboardWidgetCollection = DatabaseLayer.ComplianceOperatorDashboardWidget.GetAll();
+            var complianceOperatorDashboardWidgetCollection = DatabaseLayer.ComplianceOperatorDashboardWidget.GetAllByComplianceOperatorID(CurrentOperatorID);
             foreach (var complianceOperatorDashboardWidget in complianceOperatorDashboardWidgetCollection) {
                 complianceOperatorDashboardWidget.DisplayOrder += complianceOperatorDashboardWidgetIDs.Length;
             }
