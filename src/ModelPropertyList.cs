@@ -239,14 +239,14 @@ namespace Welrotec.Web.Logic.Persistence
                         item.TabName = item.RelativePositionTo;
                     }
 
-                    if (item.UIInsertTypeID == (int)UIInsertType.BeforeAll && m_TabPropertyList.ContainsKey(item.TabName))
+                    if (item.UIInsertTypeID == (int)UIInsertType.BeforeAll && item.TabName != null && m_TabPropertyList.ContainsKey(item.TabName))
                     {
                         // Since this is before all, using the tab name will put it before all fields in that tab.
                         item.RelativePositionTo = item.TabName;
                         item.UIInsertTypeID = (int)UIInsertType.After;
                     }
 
-                    if (m_TabPropertyList.ContainsKey(item.TabName))
+                    if (item.TabName != null && m_TabPropertyList.ContainsKey(item.TabName))
                     {
                         AddToList(m_TabPropertyList[item.TabName], modelProperty, item);
                     }
