@@ -24,6 +24,7 @@ namespace Welrotec.Web.Logic.Tests
                 var strategy = WebHost.Resolve<ContractEditPersistenceStrategy>();
                 DocumentModel terms = Upload("Terms.pdf", 1, 2, 3);
                 DocumentModel prices = Upload("Prices.xlsx", 4, 5);
+                Assert.Equal("About Prices.xlsx", documents.GetDocument(prices.DocumentID).DocumentDescription);
                 ContractEditModel contract = strategy.LoadEmpty(ContractType.General);
                 contract.ContractNo = "DOC-1";
                 contract.DocumentChanges.Added.Add(terms);
@@ -60,7 +61,7 @@ namespace Welrotec.Web.Logic.Tests
 
         private static DocumentModel Upload(string name, params byte[] file)
         {
-            var document = new DocumentModel { Name = name, DocumentTypeID = DocumentType.File, FileType = name.Split('.').Last(), DocumentSize = file.Length, DocumentFile = file };
+            var document = new DocumentModel { Name = name, DocumentDescription = "About " + name, DocumentTypeID = DocumentType.File, FileType = name.Split('.').Last(), DocumentSize = file.Length, DocumentFile = file };
             document.DocumentID = WebHost.Resolve<ILogic>().Documents.AddDocument(document, DocumentOwnerObjectType.Contract, null);
             return document;
         }

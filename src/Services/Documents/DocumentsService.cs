@@ -76,6 +76,7 @@ namespace Welrotec.Web.Logic.Services.Documents
             doc.DocumentFile = model.DocumentFile;
             doc.DocumentTypeID = model.DocumentTypeID;
             doc.DocumentName = model.Name;
+            doc.DocumentDescription = model.DocumentDescription;
             doc.FileType = model.FileType;
             doc.DocumentSize = model.DocumentSize.Value;
             doc.UserName = GalveTix.Compliance.ComplianceIdentity.UserName;
