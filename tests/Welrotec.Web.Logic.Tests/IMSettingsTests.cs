@@ -45,6 +45,14 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new object[] { 45, true, 3, 0, true }, new object[] { saved.BeaconDownloadInterval, saved.RestrictPolicyToTargetedDevicesOnly, saved.ReRunDeferDuration, saved.RerunDeferTimeUnits.Key, saved.EnableDockerScanning });
                 Assert.Equal(new[] { east, west }, saved.ManagedTargets.Select(t => t.TargetId.Value));
                 Assert.False(saved.IsIBMLicensed);
+
+                // A delay of an hour and a half reads back in minutes.
+                settings.SetupModelForEdit(saved);
+                saved.ReRunDeferDuration = 90;
+                saved.RerunDeferTimeUnits.Key = 1;
+                settings.SaveIMSettings(saved);
+                saved = settings.GetIMSettings();
+                Assert.Equal(new[] { 90, 1 }, new[] { saved.ReRunDeferDuration, saved.RerunDeferTimeUnits.Key });
             }
         }
 

@@ -175,15 +175,15 @@ namespace Welrotec.Web.Logic.Services.IMSettings
 
             var timespan = schedule.DelayRerunAfterSuccess;
 
-            if (timespan.Hours > 0)
-            {
-                model.RerunDeferTimeUnits.Key = 0;
-                model.ReRunDeferDuration = timespan.Hours;
-            }
-            else if (timespan.Minutes > 0)
+            if (timespan.Minutes > 0)
             {
                 model.RerunDeferTimeUnits.Key = 1;
-                model.ReRunDeferDuration = timespan.Minutes;
+                model.ReRunDeferDuration = (int)timespan.TotalMinutes;
+            }
+            else if (timespan.Hours > 0)
+            {
+                model.RerunDeferTimeUnits.Key = 0;
+                model.ReRunDeferDuration = (int)timespan.TotalHours;
             }
             else if (timespan.Days > 0)
             {
@@ -516,7 +516,7 @@ namespace Welrotec.Web.Logic.Services.IMSettings
                     UpdateVersionToDeployInBeaconRuleAction(agentUpgradeRuleAction.Action.ActionID, model.VersionToDeploy);
                 }
             }
-            else
+            else if (agentUpgradeRuleAction != null)
             {
                 //there are no changes so just update the RuleAction with the current version
                 var beaconRuleAction = beaconPolicyLogic.GetAction(agentUpgradeRuleAction.Action.ActionID);
