@@ -136,7 +136,7 @@ namespace Welrotec.Web.Logic.Persistence
 
         private void UpdateRelatedCloudProviders(SoftwareLicensePointsRuleCollection pointsRuleChanges)
         {
-            foreach(var pointsRule in pointsRuleChanges)
+            foreach(var pointsRule in pointsRuleChanges.Where(r => r.ModifyState != DatabaseObject.ModifyStates.Deleted))
             {
                 var cloudProviders = new SoftwareLicensePointsRuleCloudServiceProviderCollection();
                 cloudProviders.AddRange(pointsRule.CloudServiceProviders.Select(x => new SoftwareLicensePointsRuleCloudServiceProvider(pointsRule.SoftwareLicensePointsRuleID, x)));
