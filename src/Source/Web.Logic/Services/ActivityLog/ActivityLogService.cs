@@ -42,7 +42,11 @@ namespace Welrotec.Web.Logic.Services.ActivityLog
         public ActivityLogDetailedModel GetDetailedView(int? eventID)
         {
             // Get the details
-            var detailedModel = this.Session.Query<ActivityLogDetailedModel>().Where(e=> e.EventID == eventID.Value).FirstOrDefault();
+            var detailedModel = this.Session.Query<ActivityLogDetailedModel>().Where(e=> e.EventID == eventID).FirstOrDefault();
+            if (detailedModel == null)
+            {
+                return null;
+            }
             // Add the targets
             detailedModel.Targets = this.Session.Query<ActivityLogTargetsModel>().Where(t => t.EventID == eventID).ToList();
 
