@@ -45,7 +45,6 @@ namespace Welrotec.Web.Logic.Services.Applications
                 m_applicationService.GetPublishersForFilter()
                 .OrderBy(p => p.PublisherName)
                 .Select(p => new KeyValuePair<object, string>(p.PublisherId, p.PublisherName))
-                .Take(20)
                 .ToList();
         }
 
