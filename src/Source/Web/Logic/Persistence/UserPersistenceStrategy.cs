@@ -362,7 +362,7 @@ namespace Welrotec.Web.Logic.Persistence
             }
             else
             {
-                adapter.ComplianceUser.UserName = model.FirstName + model.MiddleName + model.LastName;
+                adapter.ComplianceUser.UserName = string.Join(" ", new[] { model.FirstName, model.MiddleName, model.LastName }.Where(s => !string.IsNullOrEmpty(s)));
             }
             adapter.UserStatusID = model.ComplianceUserStatus.Key;
             adapter.UserSuffixID = model.Suffix.Key;
