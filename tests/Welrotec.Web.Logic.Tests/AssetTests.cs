@@ -112,6 +112,24 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Empty(assets.ProcessChanges(third));
                 Assert.DoesNotContain(assets.GetChangedDevice(), a => a.AssetID == firstAsset);
                 Assert.Contains(assets.SearchForComputers("INVENTORY-PC"), c => c.ComplianceComputerID == first);
+
+                // While virtual machines follow their hosts, an asset made for one is not made, and no other asset takes its place.
+                ComplianceTenantSetting vmsFollowHost = WebHost.Resolve<IComplianceDatabaseLayer>().ComplianceTenantSetting.GetBySettingNameID(40);
+                vmsFollowHost.SettingValue = "1";
+                try
+                {
+                    int newest = NewAsset(1, "INVENTORY-WS2");
+                    var strategy = WebHost.Resolve<AssetEditPersistenceStrategy>();
+                    AssetsEditModel virtualMachine = strategy.LoadEmpty(1);
+                    virtualMachine.Name = "INVENTORY-VM1";
+                    virtualMachine.LinkedComputerId = NewComputer("INVENTORY-VM1", 3);
+                    strategy.Save(virtualMachine);
+                    Assert.Equal("INVENTORY-WS2", assets.GetAssetForEdit(newest).Name);
+                }
+                finally
+                {
+                    vmsFollowHost.SettingValue = "0";
+                }
             }
         }
 
@@ -255,10 +273,10 @@ namespace Welrotec.Web.Logic.Tests
         /// <summary>
         /// Makes a computer through the computer edit strategy.
         /// </summary>
-        private static int NewComputer(string name)
+        private static int NewComputer(string name, int computerTypeID = 1)
         {
             var strategy = WebHost.Resolve<ComputerEditPersistenceStrategy>();
-            ComputerPropertiesModel computer = strategy.LoadEmpty(1);
+            ComputerPropertiesModel computer = strategy.LoadEmpty(computerTypeID);
             computer.Name = name;
             strategy.Save(computer);
             return computer.ComplianceComputerID;

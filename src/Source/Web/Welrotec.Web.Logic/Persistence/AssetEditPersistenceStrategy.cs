@@ -102,15 +102,15 @@ namespace Welrotec.Web.Logic.Persistence
                 UnlinkInventory((int)model.LinkedComputerId);
                 CreateAssetFromInventory(new[] { (int)model.LinkedComputerId }, model.AssetTypeId, model);
 
-                //now we need to get the last assetId created, remember that for each inventory we create one asset, but if the inventory is linked 
+                //now we need to get the assetId created for this inventory, remember that for each inventory we create one asset, but if the inventory is linked 
                 //but not to an asset, the creatAssetFromInventory does nt save the changes, so we've got to take in mind that inventory to define the assetid;
 
-                var lastAsset = Session.Query<Asset>().OrderByDescending(at => at.AssetID).FirstOrDefault();
-                if (lastAsset != null)
+                var linkedComputer = DatabaseLayer.ComplianceComputer.GetByID((int)model.LinkedComputerId);
+                if (linkedComputer != null && linkedComputer.AssetID > 0)
                 {
                     var lastAssetPropertyAdapter = new AssetPersistence(DatabaseLayer);
-                    var assetProperty = lastAssetPropertyAdapter.GetPropertyAdapter(new[] { lastAsset.AssetID });
-                    model.AssetId = lastAsset.AssetID;
+                    var assetProperty = lastAssetPropertyAdapter.GetPropertyAdapter(new[] { linkedComputer.AssetID });
+                    model.AssetId = linkedComputer.AssetID;
                     MapToAdapter(model, assetProperty);
                     model.AssetId = DoSave(lastAssetPropertyAdapter, assetProperty, model, new[] { model.AssetId });
                 }
