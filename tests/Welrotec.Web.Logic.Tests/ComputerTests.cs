@@ -129,9 +129,10 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.True(both.IsMultiEdit);
                 Assert.Null(both.OperatingSystem);
                 both.Domain = "BRANCH";
+                both.InventoryDeviceType = 7;
                 strategy.Save(both);
 
-                Assert.Equal(new[] { "MULTI-PC0:Windows 10:BRANCH", "MULTI-PC1:Linux:BRANCH" }, ids.Select(strategy.Load).Select(c => c.Name + ":" + c.OperatingSystem + ":" + c.Domain));
+                Assert.Equal(new[] { "MULTI-PC0:Windows 10:BRANCH:7", "MULTI-PC1:Linux:BRANCH:7" }, ids.Select(strategy.Load).Select(c => c.Name + ":" + c.OperatingSystem + ":" + c.Domain + ":" + c.InventoryDeviceType));
             }
         }
     }

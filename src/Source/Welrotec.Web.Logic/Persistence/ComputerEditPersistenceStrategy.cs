@@ -141,8 +141,7 @@ namespace Welrotec.Web.Logic.Persistence {
             if (newComputerTypeId > 0)
             {
                 // change tris type if needed
-                int[] ccIds = { model.ComplianceComputerID };
-                DatabaseLayer.Procedures.ComplianceComputerChangeComputerTypeByComputerIDList(ccIds, newComputerTypeId);
+                DatabaseLayer.Procedures.ComplianceComputerChangeComputerTypeByComputerIDList(ids, newComputerTypeId);
             }
 
             SaveNotifications(ids);
