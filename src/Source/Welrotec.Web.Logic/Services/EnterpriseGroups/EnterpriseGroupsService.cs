@@ -181,9 +181,9 @@ namespace Welrotec.Web.Logic.Services.EnterpriseGroups
 						}
 						else
 						{
-							usedByRoles = roles.Where(r => r != null).Where(r => !string.IsNullOrEmpty(r.GroupCN))
+							usedByRoles = usedByRoles.Concat(roles.Where(r => r != null).Where(r => !string.IsNullOrEmpty(r.GroupCN))
 								.Select(r => new { GroupID = r.GroupID, GroupCN = r.GroupCN }).Distinct()
-								.Select(k => k.GroupCN);
+								.Select(k => k.GroupCN)).ToList();
 						}
 					}
 				}
