@@ -6,10 +6,8 @@
 // licence servers) and computes each answer from the request and those samples of the request's tenant:
 // - publisher: the publishers and vendor daemons; licenseServer: the licence servers of the vendor daemons sent;
 //   feature: the features of the licence server and vendor daemon pairs sent.
-// - featureUsage: for a feature usage request (one that carries a SummaryPeriod) the summary rows: the highest
-//   usage of each feature on each licence server in the period, by interval, organisation and the breakdown asked
-//   for, with the denials when asked; for a request without one (FNMEAService also posts its peak usage
-//   request here) the same answer as peakUsageDenial.
+// - featureUsage: the summary rows of a feature usage request: the highest usage of each feature on each licence
+//   server in the summary period, by interval, organisation and the breakdown asked for, with the denials when asked.
 // - peakUsageDenial: the feature's points over the period, one a day for a period of up to 31 days and one a
 //   month for a longer one: the highest usage in the interval, the most licences available and the denials.
 // Periods are "dd/MM/yyyy - dd/MM/yyyy" (DateRange.ToString("dd/MM/yyyy")); a named period option, a request it
@@ -122,14 +120,7 @@ namespace Welrotec.FNMEA
                             .Select(f => new FeatureUsageSummaryFeatureListModel { VendorDaemon = f.VendorDaemon, Feature = f.Feature }).ToList();
                     }
                 case "featureUsage":
-                    {
-                        var query = Read<FeatureUsageParamObject>(json);
-                        if (query.SummaryPeriod == null)
-                        {
-                            return PeakUsageDenial(Read<PeakUsageDenialParamObject>(json), samples);
-                        }
-                        return FeatureUsage(query, samples);
-                    }
+                    return FeatureUsage(Read<FeatureUsageParamObject>(json), samples);
                 case "peakUsageDenial":
                     return PeakUsageDenial(Read<PeakUsageDenialParamObject>(json), samples);
                 default:

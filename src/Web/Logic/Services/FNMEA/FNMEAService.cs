@@ -112,7 +112,7 @@ namespace Welrotec.Web.Logic.Services.FNMEA
             {
                 try
                 {
-                    var response = GetUASResponse("/uas/servlet/FeatureUsageReportServlet/api/v1/featureUsage", BuildPeakUsageDenialyReportParams(queryParams));
+                    var response = GetUASResponse("/uas/servlet/FeatureUsageReportServlet/api/v1/peakUsageDenial", BuildPeakUsageDenialyReportParams(queryParams));
                     var allDatalist = new List<PeakUsageDenialChartModel>();                    
                     allDatalist.Add(JsonConvert.DeserializeObject<PeakUsageDenialChartModel>(response));
                     return allDatalist;
