@@ -438,7 +438,7 @@ namespace Welrotec.Web.Logic.Services.Operators
 				{
 					// SAAS-3055
 					// Bypass standard behavior, to enable disabling yourself
-					ChangeStatus(new int[] { account.AccountID }, account.Enabled, true);
+					DatabaseLayer.Procedures.ComplianceOperatorUpdateEnabledStateByOperatorIDs(new int[] { account.AccountID }, account.Enabled);
 				}
 				
 				tran.Commit();
