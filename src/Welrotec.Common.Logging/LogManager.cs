@@ -46,7 +46,7 @@ namespace Welrotec.Common.Logging
 
             public void Debug(Exception exception, string format, params object[] args)
             {
-                Write(TraceEventType.Verbose, format + " " + exception, args);
+                Write(TraceEventType.Verbose, format + " " + Escape(exception), args);
             }
 
             public void Trace(string format, params object[] args)
@@ -61,7 +61,7 @@ namespace Welrotec.Common.Logging
 
             public void Warn(Exception exception, string format, params object[] args)
             {
-                Write(TraceEventType.Warning, format + " " + exception, args);
+                Write(TraceEventType.Warning, format + " " + Escape(exception), args);
             }
 
             public void Info(string format, params object[] args)
@@ -71,7 +71,7 @@ namespace Welrotec.Common.Logging
 
             public void Info(Exception exception, string format, params object[] args)
             {
-                Write(TraceEventType.Information, format + " " + exception, args);
+                Write(TraceEventType.Information, format + " " + Escape(exception), args);
             }
 
             public void Error(string format, params object[] args)
@@ -81,7 +81,15 @@ namespace Welrotec.Common.Logging
 
             public void Error(Exception exception, string format, params object[] args)
             {
-                Write(TraceEventType.Error, format + " " + exception, args);
+                Write(TraceEventType.Error, format + " " + Escape(exception), args);
+            }
+
+            /// <summary>
+            /// The exception's text, its braces doubled so that String.Format writes them as they are.
+            /// </summary>
+            private static string Escape(Exception exception)
+            {
+                return Convert.ToString(exception).Replace("{", "{{").Replace("}", "}}");
             }
 
             private void Write(TraceEventType eventType, string format, object[] args)
