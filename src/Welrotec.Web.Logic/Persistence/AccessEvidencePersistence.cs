@@ -294,7 +294,7 @@ namespace Welrotec.Web.Logic.Persistence
 			List<int> alertsToBeProcessed = new List<int>();
 
 			Session.ExecuteProcedure("dbo.ProcessAlertsForSoftwareTitleAccessEvidence", MultiEditHelper.FormatListOfIDs(AccessEvidenceIds));
-			var results = Session.Query<SoftwareTitleAccessEvidence>().Where(ie => ie.AccessEvidenceID == AccessEvidenceIds[0]).Select(ie => ie.SoftwareTitleID).ToList();
+			var results = Session.Query<SoftwareTitleAccessEvidence>().Where(ie => AccessEvidenceIds.Contains(ie.AccessEvidenceID)).Select(ie => ie.SoftwareTitleID).Distinct().ToList();
 			alertsToBeProcessed.AddRangeIfNotNull(results);
 			alertsToBeProcessed.AddRangeIfNotNull(softwareTitleIds.Where(st => !results.Contains(st)));
 			if (alertsToBeProcessed.Count() > 0)
