@@ -182,7 +182,8 @@ namespace Welrotec.Web.Logic.Persistence
                     GroupName = rightView.GroupName
                 });
             }
-            var featureTable = accessFeatures.ToDictionary(feature => feature.Name);
+            var featureTable = accessFeatures.GroupBy(feature => feature.Name)
+                .ToDictionary(grp => grp.Key, grp => grp.OrderBy(feature => feature.IsAllowed).First());
             var accountRightViewModel = new List<AccessRightView>();
             foreach (var accessRight in defaultAccessRights)
             {
