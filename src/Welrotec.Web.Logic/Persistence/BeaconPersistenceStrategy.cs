@@ -203,7 +203,11 @@ namespace Welrotec.Web.Logic.Persistence
         /// </summary>
         public string BeaconPolicyStatusGet(int beaconPolicyVersion, DateTime lastKnownActivityTime)
         {
-            var latestBeaconPolicyVersion = (from p in DatabaseLayer.BeaconPolicy.GetAll() orderby p.BeaconPolicyID descending select p).First();
+            var latestBeaconPolicyVersion = (from p in DatabaseLayer.BeaconPolicy.GetAll() orderby p.BeaconPolicyID descending select p).FirstOrDefault();
+            if (latestBeaconPolicyVersion == null)
+            {
+                return Resources.PolicyStatus_No_Policy;
+            }
             var latestPolicyVersion = latestBeaconPolicyVersion.RevisionNumber;
             string policyStatus = Resources.PolicyStatus_No_Policy;
             if (beaconPolicyVersion > 0)
