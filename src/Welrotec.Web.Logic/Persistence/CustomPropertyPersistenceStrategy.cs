@@ -43,11 +43,14 @@ namespace Welrotec.Web.Logic.Persistence
             ModelPropertyList propertyList = GetObjectModelPropertyList(result.TargetTypeID, result.SubTypeList != null ? result.SubTypeList.Key.ToArray() : new int[] { }, null);
 
             // Update the TabID and TabPropertyID to the first entry in the list
-            result.TabID = propertyList.TabList(string.Empty);
-            result.TabID.Key = (string)result.TabID.PossibleValues.First().Key;
+            if (propertyList != null)
+            {
+                result.TabID = propertyList.TabList(string.Empty);
+                result.TabID.Key = (string)result.TabID.PossibleValues.First().Key;
 
-            result.TabPropertyID = propertyList.PropertyList(result.TabID.Key, null);
-            result.TabPropertyID.Key = (string)result.TabPropertyID.PossibleValues.First().Key;
+                result.TabPropertyID = propertyList.PropertyList(result.TabID.Key, null);
+                result.TabPropertyID.Key = (string)result.TabPropertyID.PossibleValues.First().Key;
+            }
 
             return result;
         }
@@ -549,7 +552,7 @@ namespace Welrotec.Web.Logic.Persistence
                     break;
 
                 case (int)DatabaseTargetType.User:
-                    fromTable = string.Format("LEFT OUTER JOIN dbo.ComplianceUserPropertyValue AS [{0}] ON ComplianceUser.ComplianceUserID = [{0}].ComplianceUser AND [{0}].ComplianceUserTypePropertyID IN ({1})", itemName, string.Join(", ", ids));
+                    fromTable = string.Format("LEFT OUTER JOIN dbo.ComplianceUserPropertyValue AS [{0}] ON ComplianceUser.ComplianceUserID = [{0}].ComplianceUserID AND [{0}].ComplianceUserTypePropertyID IN ({1})", itemName, string.Join(", ", ids));
                     break;
 
                 default:
