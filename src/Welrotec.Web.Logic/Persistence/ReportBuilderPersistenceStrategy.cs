@@ -297,7 +297,7 @@ namespace Welrotec.Web.Logic.Persistence
                         {
                             Id = dbColumn.ComplianceSearchTypeColumnID,
                             Name = columnName,
-                            DisplayName = dbColumn.IsColumnNameResourceNameNull ? "[" + columnName + "]" : translations[dbColumn.ColumnNameResourceName],
+                            DisplayName = dbColumn.IsColumnNameResourceNameNull ? "[" + columnName + "]" : Conversion.GetValueOrDefault(translations, dbColumn.ColumnNameResourceName, "[" + columnName + "]"),
                             IsVisible = isVisible,
                             Position = position,
                             IsSearchable = columnMatch != ColumnMatchOptions.noMatch
@@ -1006,10 +1006,14 @@ namespace Welrotec.Web.Logic.Persistence
                 CustomViewColumnMapping columnMapping = null;
                 if (ColumnMap.TryGetValue(property, out columnMapping))
                 {
-                    string relation = columnMapping.RelationPath;
+                    string relation = GetRelation(columnMapping);
                     string column = columnMapping.ColumnName;
                     object paramValue = GetValueForCondition(propertyValue, columnMapping);
                     result = CreateCondition(relation, column, m_IsNot ? FilterConditionOperation.notBetween : FilterConditionOperation.between, ((IEnumerable)paramValue).ToJSON(true));
+                }
+                else
+                {
+                    m_FieldsNotFound++;
                 }
                 return result;
             }
