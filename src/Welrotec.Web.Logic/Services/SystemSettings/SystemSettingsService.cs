@@ -354,7 +354,7 @@ namespace Welrotec.Web.Logic.Services.SystemSettings
         public DateTime ConvertToServerTimeZoneFromUTC(DateTime time)
         {
             time = DateTime.SpecifyKind(time, DateTimeKind.Unspecified);
-            return ConvertToServerTimeZone(time);
+            return ConvertTime(time, DateTimeZone.Utc.Id, GetSystemTimezoneID());
         }
 
         public DateTime ConvertToServerTimeZoneFromLocal(DateTime localTime)
