@@ -50,9 +50,15 @@ namespace Welrotec.Web.Logic.Services.Rules
                     var model = new RulesListModel();
                     model.Initialize();
                     var serializer = new XmlSerializer(typeof (Schedule));
-                    var input = new StringReader(r.BeaconScheduleData ?? string.Empty);
-                    var scheduleBeaconObj = serializer.Deserialize(input) as Schedule;
-                    MapBeaconScheduleToModelSchedule(scheduleBeaconObj, model.ScheduleDetails);
+                    if (!string.IsNullOrEmpty(r.BeaconScheduleData))
+                    {
+                        var input = new StringReader(r.BeaconScheduleData);
+                        var scheduleBeaconObj = serializer.Deserialize(input) as Schedule;
+                        if (scheduleBeaconObj != null)
+                        {
+                            MapBeaconScheduleToModelSchedule(scheduleBeaconObj, model.ScheduleDetails);
+                        }
+                    }
                     model.RuleID = r.BeaconRuleID;
                     model.RuleName = r.RuleName;
                     model.Action = action;
