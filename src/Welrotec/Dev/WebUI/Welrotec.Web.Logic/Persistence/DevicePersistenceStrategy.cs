@@ -371,7 +371,7 @@ namespace Welrotec.Web.Logic.Persistence
 
                     break;
                 }
-                else
+                else if (!taskDetails.LastFailureDateTime.HasValue)
                 {
                     taskDetails.LastFailureBeacon = beaconName;
                     taskDetails.LastFailureDateTime = status.StartDateTime;
