@@ -1,397 +1,398 @@
-using Welrotec.Web.Core.Models;
-using Welrotec.Web.Data.ViewModels;
-using GalveTix.Compliance.Database.API;
-using GalveTix.Compliance.Logic.Core.API;
-using GalveTix.Compliance.Common;
-using GalveTix.Database.API;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Welrotec.Common.Logging;
+using Welrotec.Web.Core;
+using Welrotec.Web.Core.Configuration;
+using Welrotec.Web.Core.Models;
+using Welrotec.Web.Core.Persistence;
+using Welrotec.Web.Data.ViewModels;
+using Welrotec.Web.Logic.Services.EnterpriseGroups;
+using Welrotec.Web.Logic.Services.Licenses.ConsumptionByRegion;
+using Welrotec.Web.Logic.Services.Licenses.ConsumptionBySources;
+using Welrotec.Web.Logic.Services.Operators;
+using Welrotec.Web.Logic.Services.SystemSettings;
+using GalveTix.Compliance.Database.API;
+using GalveTix.Compliance.Logic.Core.API;
+using GalveTix.Compliance.Logic.Core.Impl;
+using GalveTix.Database.API;
 
 namespace Welrotec.Web.Logic.Persistence
 {
     public partial class LicenseEditPersistenceStrategy : DynamicPersistenceStrategy<LicenseEditModel>
     {
-        protected virtual void MapToAdapter(LicenseEditModel model, LicensePropertyAdapter adapter)
+        private const int m_minimumCoresPerHost = 16;
+        private const int m_minimumCoresPerProcessor = 8;
+        private readonly ISystemSettingsService m_systemSettings;
+        private readonly IStaticValueRangeLookupStrategy m_staticLookup;
+        private readonly IEnterpriseGroupsService m_enterpriseGroupsService;
+        private readonly IAccountsService m_accountService;
+
+        public LicenseEditPersistenceStrategy(IComplianceDatabaseLayer databaseLayer, 
+			ISystemSettingsService systemSettings, 
+			IStaticValueRangeLookupStrategy staticLookup,
+			IEnterpriseGroupsService enterpriseGroupsService,
+			IAccountsService accountService) : base(databaseLayer)
         {
-            var currencyRateThunk = m_systemSettings.GetDefaultCurrencyRateThunk();
+            Ensure.ArgumentNotNull("system settings", systemSettings);
+            Ensure.ArgumentNotNull("static lookup", staticLookup);
+            Ensure.ArgumentNotNull("enterpriseGroupsService", enterpriseGroupsService);
 
-            adapter.CopyEditionAndVersion = model.CopyVersionEdition;
-
-            adapter.LicenseName = (model.Name ?? "");
-
-            adapter.LicenseVersion = model.Version;
-            adapter.LicenseEdition = model.Edition;
-            adapter.DurationID = model.Duration.Key;
-            adapter.License.PublisherIDNullable = model.PublisherID;
-            adapter.LicensePurchaseTypeID = model.PurchasedAs.Key;
-
-            //ALAT-5804 fix - the expiry date is not required and it should be save if provided.
-            adapter.ExpiryDate = model.ExpiryDate;
-            adapter.LicenseStatusID = model.LifeCycle.Key;
-            adapter.Comments = model.Notes;
-            adapter.TrueUp = model.Compliance.EntitlementConsumptionSection.SubjectToTrueUp;
-            adapter.UnlimitedConsumption = model.Compliance.EntitlementConsumptionSection.UnlimitedConsumption;
-            adapter.ManuallySetComplianceStatus = model.ManuallySetComplianceStatus;
-            adapter.SerialNumber = model.SerialNumber;
-            adapter.LicenseKeyTypeID = model.RuleTypeID != 0 ? model.RuleTypeID : (int)LicensingKeys.SoftwareLicenseKeyType.UnknownProvider;
-            if (model.RuleTypeID == (int)LicensingKeys.SoftwareLicenseKeyType.Activation)
+            m_systemSettings = systemSettings;
+            m_staticLookup = staticLookup;
+            m_enterpriseGroupsService = enterpriseGroupsService;
+            m_accountService = accountService;
+        }
+        
+        private void FillLicenseDocuments(LicensePropertyAdapter adapter, LicenseEditModel model)
+        {
+            if (model.DocumentChanges.HasChanges())
             {
-                adapter.LicenseKey = model.LicenseKey;
+                var commonHelper = new DocumentCommonHelper(this.DatabaseLayer);
+                var relatedDocsPersistence = new LicenseRelatedDocumentsPersistence(this.DatabaseLayer);
+                var docsPropertyAdapter = relatedDocsPersistence.GetRelatedDocuments(new int[] { adapter.LicenseID });
+                docsPropertyAdapter.RelatedDocuments = commonHelper.RelatedDocuments(model.DocumentChanges, DocumentOwnerObjectType.License,  adapter.LicenseID);
+                adapter.ModifiedChildPropertyAdapters.Add(docsPropertyAdapter);
             }
-
-            if (model.LicenseTypeID == 29 ||
-                model.LicenseType == 23 ||
-                model.LicenseType == 27 ||
-                model.LicenseType == 28)
-                adapter.AdjustedConsumption = model.Compliance.EntitlementConsumptionSection.AdjustedConsumption;
-
-            adapter.SoftwareLicenseMetric = model.SoftwareLicenseMetricID.HasValue
-                ? Session.GetObjectByKey<SoftwareLicenseMetricInfo>(model.SoftwareLicenseMetricID.Value) ??
-                  new SoftwareLicenseMetricInfo()
-                : new SoftwareLicenseMetricInfo();
-
-            adapter.AutoSynchronized = model.AutoSynchronized;
-
-            if (model.LicenseTypeID == 31)
-                adapter.ResourceUnitsConsumed = model.ResourcesConsumed;
-
-            adapter.License.SoftwareLicenseTierTypeIDNullable = GetProperty(model.TierType, (int?)null); //Hardware Entitlement properties at processor rule set level.
-            adapter.TierCode = model.TierCode; //Hardware Entitlement properties at processor rule set level.
-            adapter.Processors = model.ProcessorsLimit; //Hardware Entitlement properties at processor rule set level.
-            adapter.Cores = model.CoresLimit; //Hardware Entitlement properties at processor rule set level.
-            adapter.License.OracleLegacyLicenseTypeIDNullable = GetProperty(model.LegacyType, (int?)null); //Hardware Entitlement properties at processor rule set level.
-            adapter.License.NumberOfSockets = model.MaximumSockets; //Hardware Entitlement properties at processor rule set level.
-            adapter.License.MinimumNumberOfUsers = model.MinimumUsers; //Hardware Entitlement properties at processor rule set level.
-            adapter.License.MinimumNumberOfUsersMultipliedByProcessors = model.ApplyUserLimitPerCore; //Hardware Entitlement properties at processor rule set level.
-            adapter.License.MinimumNumberOfProcessors = model.MinimumProcessors; //Hardware Entitlement properties at processor rule set level.
-            adapter.LicenseTypeID = model.LicenseTypeID;
-
-            adapter.RetirementDate = model.RetirementDate;
-            if (model.RetirementReason != 0) //protects when the user does not set any value in the combo box which will break the foreign key.
-            {
-                adapter.EndOfLifeReasonID = model.RetirementReason;
-            }
-
-            adapter.LicensesPurchased = model.Compliance.EntitlementConsumptionSection.ExtraEntitlements;
-            if (model.Compliance.ComplianceSection.ComplianceStatus != null && model.Compliance.ComplianceSection.ComplianceStatus.Key > 0)
-                adapter.SoftwareLicenseComplianceStatusID = model.Compliance.ComplianceSection.ComplianceStatus.Key;
-            adapter.PeakConsumed = model.Compliance.ConsumptionDetailSection.PeakConsumption ?? 0;
-
-            if (model.ShowAllowMaintenanceToExpire)
-            {
-                adapter.AllowMaintenanceToExpire = model.Compliance.ConsumptionDetailSection.AllowMaintenanceToExpire;
-            }
-
-            adapter.SoftwareLicensePointsRuleSet = model.PointsRuleSetID.HasValue
-                ? new SoftwareLicensePointsRuleSet
-                {
-                    Description = model.PointsRuleSet,
-                    SoftwareLicensePointsRuleSetID = model.PointsRuleSetID.Value
-                }
-                : null;
-
-
-            adapter.SecondUsageWorkLaptop = model.UseRights.RightOfSecondUse == 1;
-            adapter.SecondUsageAtHome = model.UseRights.RightOfSecondUse == 2;
-            adapter.InheritRightsOfSecondUseFromContract = new InheritFromContract(model.UseRights.SecondUsageInheritFromContract, model.UseRights.SecondUsageInheritFromContractID);
-            adapter.ExemptCALs = model.UseRights.ExemptCALs;
-
-
-            adapter.InheritRightsOfMultipleUseFromContract = new InheritFromContract(model.UseRights.MultiUseInheritFromContract, model.UseRights.MultiUseInheritFromContractID);
-            var numericManyUsage = new CheckboxNumeric
-            {
-                CheckedValue = model.UseRights.RightOfMultipleUse != 1,
-                NumericValue = model.UseRights.RightOfMultipleUse == 0 ? 1 : (model.UseRights.RightOfMultipleUse == 1 ? (int?)null : model.UseRights.MaximumInstallations)
-            };
-
-            if (IsUserLicenseType(model.LicenseTypeID))
-            {
-                adapter.LimitUserInstallation = numericManyUsage;
-            }
-            else
-            {
-                adapter.LimitDeviceInstallation = numericManyUsage;
-            }
-
-            adapter.InheritLicenseConsumptionFromContract = new InheritFromContract(model.UseRights.InheritLicenseConsumptionFromContract, model.UseRights.InheritLicenseConsumptionFromContractID);
-
-            MapLicenseConsumptionRules(adapter, model);
-
-            adapter.InheritLicensingOnVMHostsFromContract = new InheritFromContract(model.UseRights.CoverInstallsOnVMInheritFromContract, model.UseRights.CoverInstallsOnVMInheritFromContractID);
-
-            adapter.AllowIBMPVUSubCapacityFromNonILMT = model.LicenseTypeID == 25 &&
-                                                      model.UseRights.RightsOnVirtualMachinesAndHosts == (int)LicensingKeys.LicenseLocationOption.HostOs &&
-                                                      model.UseRights.AllowIBMPVUSubCapacityFromNonILMT;
-
-            adapter.License.CoverInstallsOnVirtualMachines = model.UseRights.RightsOnVirtualMachinesAndHosts.HasValue &&
-                                                             model.UseRights.RightsOnVirtualMachinesAndHosts != (int)LicensingKeys.LicenseLocationOption.PhysicalOnly;
-
-            if (model.LicenseTypeID == 22 &&
-                model.UseRights.RightsOnVirtualMachinesAndHosts == (int)LicensingKeys.LicenseLocationOption.VM)
-            {
-                adapter.LimitVirtualizationInstallation = new CheckboxNumeric
-                {
-                    CheckedValue = model.UseRights.LimitNumberOfVirtualInstalls,
-                    NumericValue = model.UseRights.VmPerLicense ?? 2
-                };
-            }
-            else
-            {
-                adapter.LimitVirtualizationInstallation = new CheckboxNumeric
-                {
-                    CheckedValue = model.UseRights.RightsOnVirtualMachinesAndHosts == (int)LicensingKeys.LicenseLocationOption.LimitedVirtualMachines,
-                    NumericValue = model.UseRights.RightsOnVirtualMachinesAndHosts == (int)LicensingKeys.LicenseLocationOption.LimitedVirtualMachines
-                        ? model.UseRights.MaximumVmPerLicense
-                        : null
-                };
-            }
-
-            if (model.LicenseTypeID == 41)
-            {
-                adapter.License.UseHostProcessorInformation = true;
-            }
-            else
-            {
-                adapter.License.UseHostProcessorInformation = model.UseRights.RightsOnVirtualMachinesAndHosts ==
-                                                          (int)LicensingKeys.LicenseLocationOption.Host;
-            }
-
-            adapter.License.LimitVirtualInstallsIncludesHost = model.UseRights.CountIncludeInstallationOnHostOs;
-
-            //Default to 0
-            adapter.MinimumNumberOfLicensesPerVM = model.UseRights.MinimumCoreLicensePerVm ?? 0;
-
-            adapter.UseRightIBM.PVULimitApplies = model.UseRights.PVULimitApplies;
-            adapter.UseRightIBM.PVULimit = model.UseRights.PVUEntitlementLimit.GetValueOrDefault(); //Default back to 0 when the PVU entitlement limit has no value.
-            adapter.InheritProcessorLimitsFromContract = new InheritFromContract(model.UseRights.InheritProcessorLimitsFromContract, model.UseRights.InheritProcessorLimitsFromContractID);
-            adapter.License.NumberOfAllowedProcessorsPerHostNullable = (model.UseRights.NumberOfProcessors ?? 0) > 0 ? model.UseRights.NumberOfProcessors : null;
-            adapter.License.MinimumNumberOfProcessors = model.UseRights.MinimumProcessors.GetValueOrDefault();
-
-            adapter.InheritLicenseMobilityFromContract = new InheritFromContract(model.UseRights.InheritLicenseMobilityFromContract, model.UseRights.InheritLicenseMobilityFromContractID);
-            adapter.UseRight.ReassignmentTimeLimitApplies = model.UseRights.ReassignedToAnotherDevice || model.UseRights.ReassignedToEndUser;
-            adapter.UseRight.ReassignmentTimeLimit = model.UseRights.MinimumDaysBeforeReassignment.GetValueOrDefault();
-            adapter.UseRight.LicenseMobilityApplies = model.UseRights.EligibleForUseWithCloudServiceProvider;
-            adapter.UseRight.NumberOfProcessorsPerOSE = model.UseRights.MaximumVirtualProcessorPerLicense.GetValueOrDefault();
-            adapter.UseRight.TotalNumberOfCoresPerVMPerLicense = model.UseRights.MaximumVirtualCoresPerInstance.GetValueOrDefault();
-            adapter.UseRight.NumberOfCoresPerSocket = model.UseRights.NumberOfCoresPerSocketLicense.GetValueOrDefault();
-            adapter.UseRight.ThirdPartyAccessAllowed = model.UseRights.ThirdPartyUsersMayUseLinkedApplications;
-            adapter.UseRightsAutoUpdated = model.UseRights.UseRightsAutoUpdated;
-
-            adapter.UseRight.CoverOnPremise = model.UseRights.HostedLocationOptions.OnPremises;
-            adapter.UseRight.CoverAllCloudProviders = model.UseRights.HostedLocationOptions.AnyCloudServiceProviders;
-
-            //set these values only for Tranfer full licesne type. Passed from client each time
-            if (model.LicenseType == 41)
-            {
-                adapter.UseRight.MinimumCoresPerHost = !model.UseRights.MinimumCoresPerHost.HasValue ? m_minimumCoresPerHost : model.UseRights.MinimumCoresPerHost.GetValueOrDefault();
-                //temporary fix for ALAT-5120. For some reason this is not set in the model
-                adapter.UseRight.MinimumCoresPerProcessor = !model.UseRights.MinimumCoresPerProcessor.HasValue ? 8 : model.UseRights.MinimumCoresPerProcessor.GetValueOrDefault();
-            }
-
-            model.ResalePrice.SetCurrencyValue(adapter.ResalePrice, currencyRateThunk);
-
-            adapter.EndOfLifeRecipient = model.Recipient;
-
-            model.Amount.SetCurrencyValue(adapter.ChargeBackPrice, currencyRateThunk);
-
-            if (model.Frequency != 0) //protects when the user does not set any value in the combo box which will break the foreign key.
-            {
-                adapter.ChargeBackPeriodTypeID = model.Frequency;
-            }
-
-            model.PurchasePrice.SetCurrencyValue(adapter.PurchasePrice, m_systemSettings.GetDefaultCurrencyRateThunk());
-
-            if (adapter.IsMultiEdit)
-            {
-                // When dealing with multiedit Lics, user and devices, the settings should be assigned depending on consumption
-                // This is a temporary solution
-                adapter.AlwaysInstalled = (model.HasTag("UserConsumption") && model.UseRights.AlwaysInstalled_User) || (model.HasTag("DeviceConsumption") && model.UseRights.AlwaysInstalled_Computer);
-            }
-            else
-            {
-                adapter.AlwaysInstalled = model.UseRights.AlwaysInstalled_User || model.UseRights.AlwaysInstalled_Computer;
-            }
-
-            adapter.UserMultiplierInfrequent = model.InfrequentUser ?? 1;
-            adapter.UserMultiplierExternal = model.ExternalUser ?? 1;
-            adapter.AdditionalBulkUsersInfrequent = model.AdditionalInfrequentUsers ?? 0;
-            adapter.AdditionalBulkUsersExternal = model.AdditionalExternalUsers ?? 0;
-            adapter.AdditionalBulkUsersRegular = model.AdditionalNormalUsers ?? 0;
-
-            adapter.AlternateNonInventoriedUsers = model.AlternateNonInventoriedUsers;
-
-            if (model.Restrict_OS != null)
-            {
-                adapter.TargetOperatingSystemTypeID = model.Restrict_OS.Key;
-            }
-
-            if (model.Restrictions.HasChanges())
-            {
-                adapter.ScopeGroups = new GroupExtendedCollection();
-                var ids = model.Restrictions.GetAll();
-                //pulling the list locally
-                var groups = Session.Query<GroupEx>().Where(g => ids.Contains(g.GroupExID)).ToList();
-                var removed = new HashSet<string>(model.Restrictions.Removed);
-
-                foreach (var grp in groups)
-                {
-                    var groupEx = new GroupExtended {GroupExID = grp.GroupExID};
-                    if (removed.Contains(grp.GroupExID))
-                        groupEx.Remove = true;
-                    if (!groupEx.IsBusinessView)
-                        adapter.ScopeGroups.Add(groupEx);
-                }
-            }
-            else
-            {
-                adapter.ScopeGroups = null;
-            }
-
-            adapter.Location = !string.IsNullOrEmpty(model.Ownership.LocationGroupExID) ? new GroupEx {GroupExID = model.Ownership.LocationGroupExID} : new GroupEx(-1);
-            adapter.Department = !string.IsNullOrEmpty(model.Ownership.CorporateUnitGroupExID) ? new GroupEx {GroupExID = model.Ownership.CorporateUnitGroupExID} : new GroupEx(-1);
-            adapter.CostCenter = !string.IsNullOrEmpty(model.Ownership.CostCenterGroupExID) ? new GroupEx {GroupExID = model.Ownership.CostCenterGroupExID} : new GroupEx(-1);
-            adapter.Category = !string.IsNullOrEmpty(model.CategoryGroupExID) ? new GroupEx {GroupExID = model.CategoryGroupExID} : new GroupEx(-1);
-
-            #region New solution
-            //ALAT-6132 Setting the parent directly to avoid unwanted coalescing
-            adapter.License.LocationID = string.IsNullOrEmpty(model.Ownership.LocationGroupExID) ? null : model.Ownership.LocationGroupExID;
-            adapter.License.BusinessUnitID = string.IsNullOrEmpty(model.Ownership.CorporateUnitGroupExID) ? null : model.Ownership.CorporateUnitGroupExID;
-            adapter.License.CostCenterID = string.IsNullOrEmpty(model.Ownership.CostCenterGroupExID) ? null : model.Ownership.CostCenterGroupExID;
-            adapter.License.CategoryID = string.IsNullOrEmpty(model.CategoryGroupExID) ? null : model.CategoryGroupExID;
-            #endregion
-
-            adapter.Manager = model.Ownership.ManagerUserID.HasValue ? new UserInfo(model.Ownership.ManagerUserID.Value) : new UserInfo();
-
-            MapToAdapterCustomProperties(model, adapter);
-
-            FillLicenseDocuments(adapter, model);
-
-            MapToAdapter_GroupAssignments(model, adapter);
+        }
+        
+        protected override void RefreshModelCore(LicenseEditModel model)
+        {
+            var persistence = new LicenseAdapterPersistence(this.DatabaseLayer);
+            var pa = persistence.GetPropertyAdapter(0, model.SoftwareLicenseID); // Refreshing always needs to get the latest by using type = 0
+            var product = GetOnlyProduct(pa);
+            MapToModel_Volatile(pa, model, product);
         }
 
-        private void UpdateExemptionByDeviceRole(LicenseEditModel model)
+        protected override LicenseEditModel LoadEmptyCore(int? type)
         {
-            var existingExemptionRoles = DatabaseLayer.SoftwareLicenseExemptionRole.GetAllBySoftwareLicenseID(model.SoftwareLicenseID);
-            var modifiedRoles = new SoftwareLicenseExemptionRoleCollection();
+            var persistence = new LicenseAdapterPersistence(this.DatabaseLayer);
+            var pa = persistence.GetPropertyAdapter(type ?? (int)SoftwareLicenseModeEnum.Standard);
+            var model = new LicenseEditModel();
+            MapToModel(pa, model);
 
-            if (existingExemptionRoles.Any())
-            {
-                foreach (var exemption in model.UseRights.ExemptionRoles)
-                {
-                    var role = existingExemptionRoles.Where(er => er.SoftwareLicenseExemptionRoleID == exemption.LicenseExemptionRoleID).FirstOrDefault();
-                    role = SetExemptionRole(exemption, role, model.SoftwareLicenseID);
-                    if (role != null)
-                        modifiedRoles.Add(role);
-                }
-            }
-            else 
-            {
-                modifiedRoles.AddRange(model.UseRights.ExemptionRoles.Where(r => r.Selected).Select(r => SetExemptionRole(r, null, model.SoftwareLicenseID)).ToList());
-            }
-            DatabaseLayer.SoftwareLicenseExemptionRole.SaveAll(modifiedRoles);
+            return model;
+        }
+        
+        protected override LicenseEditModel LoadCore(int key)
+        {
+            var persistence = new LicenseAdapterPersistence(this.DatabaseLayer);
+            var pa = persistence.GetPropertyAdapter(0, key);
+            var model = new LicenseEditModel();
+
+            MapToModel(pa, model);
+
+            LoadNotifications(model);
+
+            return model;
         }
 
-        private SoftwareLicenseExemptionRole SetExemptionRole(LicenseExemptionByDeviceRole newExemptionRole,
-            SoftwareLicenseExemptionRole existingExemptionRole, int softwareLicenseID)
+        private void UpdateModel_ConsumptionByGrouping(LicenseEditModel model)
         {
-            SoftwareLicenseExemptionRole modifiedExemptionRole = null;
-            var exemptionLimit = (newExemptionRole.ExemptionLimitOptions != ExemptionLimitOption.Unlimited) ? (int?)newExemptionRole.ExemptionLimit : null;
-
-            if (existingExemptionRole == null && newExemptionRole.Selected)
+            model.ConsumptionBySource = GetConsumptionBySource(model.SoftwareLicenseID);
+            SetUpShouldRenderConsumptionBreakdownFlags(model);
+            
+            if (model.Compliance.EntitlementConsumptionSection.ShouldRenderConsumptionByRegion)
             {
-                modifiedExemptionRole = new SoftwareLicenseExemptionRole(softwareLicenseID,
-                    newExemptionRole.ComplianceComputerRoleID) 
-                    {
-                        ExemptionLimitNullable = exemptionLimit
-                    };
+                new PvuPeakConsumption(DatabaseLayer, model).Build();
+                new PvuCurrentConsumption(DatabaseLayer, model).Build();
+            }
+
+            if (model.Compliance.EntitlementConsumptionSection.ShouldRenderConsumptionBySources)
+            {
+                new IlmtPeakConsumptionService(DatabaseLayer, model).Build();
+            }
+        }
+
+        private void SetUpShouldRenderConsumptionBreakdownFlags(LicenseEditModel model)
+        {
+            var shouldRenderConsumptionByRegion = model.IsPvuModeEnabled &&
+                                             (model.UseRights.RightsOnVirtualMachinesAndHosts != 1 || // VMs only
+                                              model.UseRights.RightsOnVirtualMachinesAndHosts == null); // null means VMs only
+            model.Compliance.EntitlementConsumptionSection.ShouldRenderConsumptionByRegion = shouldRenderConsumptionByRegion;
+            model.Compliance.EntitlementConsumptionSection.ShouldRenderConsumptionBySources = !shouldRenderConsumptionByRegion &&
+                                                                                              model.ConsumptionBySource?.ConsumedFromILMT > 0;
+        }
+
+        protected override LicenseEditModel LoadMultipleCore(int[] keys)
+        {
+            var persistence = new LicenseAdapterPersistence(this.DatabaseLayer);
+            LicenseEditModel model = null;
+
+            persistence.GetPropertyAdapter(pa =>
+            {
+                if (model == null)
+                {
+                    model = new LicenseEditModel(keys);
+                    MapToModel(pa, model);
+                }
+                else
+                {
+                    var temp = new LicenseEditModel();
+                    MapToModel(pa, temp);
+                    base.ConsolidateModels(model, temp);
+                }
+            }, 0, keys);
+
+            return model;
+        }
+
+        protected override void CreateCore(LicenseEditModel model)
+        {
+            var persistence = new LicenseAdapterPersistence(this.DatabaseLayer);
+            var adapter = persistence.GetPropertyAdapter(model.SoftwareLicenseTypeID);
+
+            MapToAdapter(model, adapter);
+
+            DoSave(persistence, model, adapter);
+        }
+
+		private void UpdateDocuments(int LicenseId, LicenseEditModel model)
+		{
+            var commonHelper = new DocumentCommonHelper(this.DatabaseLayer);
+            commonHelper.UpdateDocuments(model.DocumentChanges, DocumentOwnerObjectType.License, LicenseId);
+        }
+                
+        protected override void UpdateCore(int key, LicenseEditModel model)
+        {
+            var persistence = new LicenseAdapterPersistence(this.DatabaseLayer);
+
+            int[] keys = model.IsMultiEdit == true ? model.Ids : new int[] {key};
+
+            var adapter = persistence.GetPropertyAdapter(0, keys); // for update, always get the latest
+
+            var stored = new LicenseEditModel();
+            MapToModel(adapter, stored);
+
+            bool hasAllocRights = stored.IsReadOnly && ComplianceRights.HasAccess("CMLicenseAlloc", new string[] { "modify" });
+
+            EnsureAllowed(!stored.IsReadOnly ? true : hasAllocRights);
+
+            if (hasAllocRights)
+            {
+                this.SaveOnlyAllocations(model);
+                return;
+            }
+
+            ProcessModelForUpdate(model, stored);
+
+            if (model.LicenseType != stored.LicenseType && model.IsMultiEdit == false)
+            {
+                ChangeLicenseType(stored, model);
+            }
+
+            List<ConcurrencyConflict> conflicts;
+
+            if (this.Concurrency.TryMerge(model, model, stored, out conflicts))
+            {
+                DoSave(persistence, model, adapter, keys);
             }
             else
             {
-                modifiedExemptionRole = existingExemptionRole;
+                throw new NotSupportedException("Handling of concurrency conflicts is not supported."); // batch import uses concurrency to show a message, hence this
             }
-            if (existingExemptionRole != null)
-            {
-                if (!newExemptionRole.Selected)
-                {
-                    modifiedExemptionRole.ModifyState = DatabaseObject.ModifyStates.Delete;
-                }
-                else if ((existingExemptionRole.ExemptionLimitNullable != exemptionLimit) ||
-                         (existingExemptionRole.ExemptionRoleID != newExemptionRole.ComplianceComputerRoleID))
-                {
-                    modifiedExemptionRole.ModifyState = DatabaseObject.ModifyStates.Modified;
-                    modifiedExemptionRole.ExemptionRoleID = newExemptionRole.ComplianceComputerRoleID;
-                    modifiedExemptionRole.ExemptionLimitNullable = exemptionLimit;
-                }
-            }
-            return modifiedExemptionRole;
-        }
 
+        }
+        
         /// <summary>
-        /// Do the updates for extra data added for ALAT-2804 application license terms
+        /// Make sure we initialize right properties and keys
+        /// The ones derived from the grid's property initialization and overrides are persisted as null
         /// </summary>
-        protected virtual void MapLicenseConsumptionRules(LicensePropertyAdapter adapter, LicenseEditModel model)
+        private void ChangeLicenseType(LicenseEditModel oldModel, LicenseEditModel newModel)
         {
-            if (!model.ShowUserLicenseDetailReport() && !model.ShowDeviceLicenseReport())
+            // reset all appropriate properties to new state
+            var emptyModel = this.LoadEmpty(newModel.LicenseType);
+
+            newModel.LicenseTypeID = newModel.LicenseType;
+
+            this.ResetModelProperties(oldModel, newModel, emptyModel, null, newModel, oldModel, 0); // this removes the old properties and merges new
+
+            this.DatabaseLayer.Procedures.SoftwareLicensePropertiesSynchronizeOnLicenseTypeChange(newModel.SoftwareLicenseID, newModel.LicenseType); // clear old props from database
+        }
+
+        private static void ProcessModelForUpdate(LicenseEditModel newModel, LicenseEditModel oldModel)
+        {
+            if (newModel.CopyVersionEdition)
             {
-                adapter.VirtualApplicationAccessMaximumUsagePeriod = null;
-                adapter.AllowExternalRoamingUse = false;
-                return;
+                // If it's a copy license, retain old version and edition
+                newModel.Version = oldModel.Version;
+                newModel.Edition = oldModel.Edition;
             }
 
-            if (model.UseRights.IncludeUsersWith == 1)
+            if (newModel.LicenseTypeID != (int)SoftwareLicenseModeEnum.UserProvided)
             {
-                adapter.VirtualApplicationAccessMaximumUsagePeriod = model.UseRights.ReportedUsagePeriod;
+                // manual override is manually editable only by user-provided licenses
+                newModel.ManuallySetComplianceStatus = oldModel.ManuallySetComplianceStatus;
+            }
+        }
+
+        protected virtual void DoSave(LicenseAdapterPersistence legacyPersistence, LicenseEditModel model, LicensePropertyAdapter adapter, params int[] keys)
+        {
+            if (model.IsMultiEdit == false)
+            {
+                MapToAdapter(model, adapter);
+                UpdateApplicationsPre(model, adapter);
+                UpdateLicenseKeys(model, adapter);
+                
+                model.SoftwareLicenseID = legacyPersistence.SaveUnsafe(ref adapter, keys);
+
+                UpdateSoftwareProducts(model, adapter);
+
+                UpdateApplicationsPost(model, adapter);
+                UpdatePurchases(model);
+                UpdateUserConsumption(model);
+                UpdateComputerConsumption(model);
+                UpdateOracleInstanceConsumption(model);
+                UpdateOracleUserConsumption(model);
+                UpdateContracts(model);
+                UpdateNotifications(model);
+                UpdateDocuments(model.SoftwareLicenseID, model);
+                UpdateEnterpriseGroupAssignments(model);
+                UpdateInheritanceRules(model);
+                UpdateExemptionByDeviceRole(model);
+                UpdateCALUserConsumption(model);
+                UpdateCALDeviceConsumption(model);
+                UpdateSoftwareLicenseCloudProviders(model);
             }
             else
             {
-                adapter.VirtualApplicationAccessMaximumUsagePeriod = null;
-            }
-
-            if (model.LicenseTypeID == 39 || model.LicenseTypeID == 40)
-            {
-                if (model.UseRights.IncludeUsersWith == 1)
+                model.SoftwareLicenseID = legacyPersistence.SaveUnsafe(pa =>
                 {
-                    adapter.VirtualApplicationAccessMaximumUsagePeriod = model.UseRights.ReportedUsagePeriod;
-                    return;
-                }
-                adapter.VirtualApplicationAccessMaximumUsagePeriod = null;
-                return;
+                    var single = new LicenseEditModel();
+                    MapToModel(pa, single);
+                    UpdateFromConsolidatedModel(model, single);
+                    MapToAdapter(single, pa);
+                }, ref adapter, keys);
             }
+        }
 
-            if (model.LicenseTypeID == 42)
+        private void UpdateSoftwareLicenseCloudProviders(LicenseEditModel model)
+        {
+            if (model.UseRights.HostedLocationOptions.AnyCloudServiceProviders)
             {
-                adapter.VirtualApplicationAccessMaximumUsagePeriod = model.UseRights.ReportedUsagePeriod;
-                return;
+                this.DatabaseLayer.SoftwareLicenseCloudServiceProvider.RemoveAllBySoftwareLicenseID(model.SoftwareLicenseID);
             }
-
-            // General rule for all other combinations
-            if (!model.UseRights.AccessToComputerLicenseConsumesEntitlements && !model.UseRights.AccessToUserLicenseConsumesEntitlements)
+            else if (model.UseRights.HostedLocationOptions.CloudHostingProviders != null)
             {
-                adapter.AllowExternalRoamingUse = null;
-                adapter.VirtualApplicationAccessMaximumUsagePeriod = null;
-                return;
-            }
+                var cloudServiceProviders = model.UseRights.HostedLocationOptions.CloudHostingProviders;
+                var dbCloudServiceProviders = new SoftwareLicenseCloudServiceProviderCollection();
 
-            if (model.UseRights.AccessToComputerLicenseConsumesEntitlements && model.ShowDeviceLicenseReport())
-            {
-                if (model.UseRights.RuleForVirtualApplications == 1)
+                foreach (var item in cloudServiceProviders)
                 {
-                    adapter.AllowExternalRoamingUse = true;
-                    return;
+                    if (item.Selected)
+                    {
+                        dbCloudServiceProviders.Add(new SoftwareLicenseCloudServiceProvider
+                        {
+                            SoftwareLicenseID = model.SoftwareLicenseID,
+                            CloudServiceProviderID = item.CloudServiceProviderID,
+                        });
+                    }
                 }
-                adapter.AllowExternalRoamingUse = false;
-                return;
-            }
 
-            if (model.UseRights.AccessToUserLicenseConsumesEntitlements && model.ShowUserLicenseDetailReport())
+                this.DatabaseLayer.SoftwareLicenseCloudServiceProvider.ReplaceSubsetBySoftwareLicenseID(model.SoftwareLicenseID, dbCloudServiceProviders);
+            }
+        }
+
+        private void UpdateInheritanceRules(LicenseEditModel model)
+        {
+            this.Session.ExecuteProcedure("UpdateLicenseWithInheritanceRulesBySoftwareLicenseID", new object[]{ model.SoftwareLicenseID });
+        }
+        
+        private void UpdateLicenseKeys(LicenseEditModel model, LicensePropertyAdapter adapter)
+        {
+            if (model.RuleType == model.RuleTypeID)
             {
-                adapter.AllowExternalRoamingUse = false;
                 return;
             }
+                
+            if (model.RuleTypeID != (int) LicenseRuleTypeEnum.SingleKey)
+            {
+                adapter.LicenseKey = null;
+            }
+            if (model.RuleTypeID != (int)LicenseRuleTypeEnum.MatchingKeys)
+            {
+                var stCol = this.DatabaseLayer.SoftwareTitleLicense.GetAllBySoftwareLicenseID(model.SoftwareLicenseID);
+                foreach (var item in stCol)
+                {
+                    item.LicenseKeyValueNullable = null;
+                }
+                this.DatabaseLayer.SoftwareTitleLicense.SaveAll(stCol);
+            }
+            if (model.RuleTypeID != (int)LicenseRuleTypeEnum.MultipleKeys) // no license key in PAs, just remove stuff here
+            {
+                var saCol = this.DatabaseLayer.SoftwareLicenseAllocation.GetAllBySoftwareLicenseID(model.SoftwareLicenseID);
+                foreach (var item in saCol)
+                {
+                    item.SoftwareLicenseKeyIDNullable = null;
+                }
+                this.DatabaseLayer.SoftwareLicenseAllocation.SaveAll(saCol);
 
-            adapter.VirtualApplicationAccessMaximumUsagePeriod = null;
-            adapter.AllowExternalRoamingUse = false;
+                this.DatabaseLayer.SoftwareLicenseKey.RemoveAllBySoftwareLicenseID(model.SoftwareLicenseID);
+            }
+        }
+
+        private void SaveOnlyAllocations(LicenseEditModel model)
+        {
+            // note that this *always generates* allocs - no choice here
+            UpdateUserConsumption(model);
+            UpdateComputerConsumption(model);
+            UpdateOracleInstanceConsumption(model);
+            UpdateOracleUserConsumption(model);
+            UpdateCALUserConsumption(model);
+            UpdateCALDeviceConsumption(model);
+        }
+
+        protected void UpdateOracleUserConsumption(LicenseEditModel model)
+        {
+            if (model.OracleUserConsumption.HasChanges())
+            {
+                using (var transaction = this.Session.DoTransaction())
+                {
+                    var tableName = "dbo.OracleInstanceUserByLicenseID({0})";
+
+                    if (model.SoftwareLicenseTypeID == (int)SoftwareLicenseModeEnum.OAUDU)
+                    {
+                        tableName = "dbo.OracleApplicationUserByLicenseID({0})";
+                    }
+
+                    // Update OracleInstanceUserModel
+                    var consumedCount = model.OracleUserConsumption.GetAll()
+                        .ToDictionary(o => o.OracleUser.ToLower(), o => o.CountConsumed);
+
+                    this.Session.OverrideTableName<OracleInstanceUserModel>(tableName, model.SoftwareLicenseID);
+
+                    var lookupOracleUsers = (from iu
+                        in this.Session.Query<OracleInstanceUserModel>()
+                        where consumedCount.Keys.Contains(iu.OracleUser.ToLower())
+                        select iu).ToLookup(l => l.OracleUser.ToLower());
+
+                    var dbInstanceUsers = new InstanceUserCollection();
+
+                    foreach (var oracleUser in consumedCount.Keys)
+                    {
+                        lookupOracleUsers[oracleUser].ToList()
+                            .ForEach(u =>
+                            {
+                                dbInstanceUsers.Add(new InstanceUser
+                                {
+                                    LicenseUserID = u.PrimaryKey.LicenseUserID,
+                                    InstanceID = u.PrimaryKey.InstanceID,
+                                    Quantity = consumedCount[oracleUser] ?? 0,
+                                    AccountStatusNullable = u.AccountStatus,
+                                    CreationDateNullable = u.CreationDate,
+                                    LastLogonDateNullable = u.LastLogonDate,
+                                    TempTablespaceNullable = u.TempTablespace,
+                                    IsManualUser = u.IsManualUser,
+                                    ModifyState = DatabaseObject.ModifyStates.ModifiedNotProcessed
+                                });
+                            });
+                    }
+
+                    this.DatabaseLayer.InstanceUser.SaveAll(dbInstanceUsers);
+
+                    this.Session.ExplicitCommitTransaction();
+                }
+            }
         }
     }
 }

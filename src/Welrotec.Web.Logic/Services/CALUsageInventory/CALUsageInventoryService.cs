@@ -1,25 +1,42 @@
-using System.Globalization;
-using System.Linq;
-using GalveTix.Compliance.Database.API;
+using Welrotec.Web.Core;
 using Welrotec.Web.Core.Models;
+using Welrotec.Web.Data.ViewModels;
+using GalveTix.Compliance.Database.API;
+using System.Collections.Generic;
+using Welrotec.Web.Data.ViewModels.Reports;
 
 namespace Welrotec.Web.Logic.Services.CALUsageInventory
 {
-    /// <summary>
-    /// The part of the CAL usage inventory service that its interface declares and the first commit's class does not hold.
-    /// </summary>
-    public partial class CALUsageInventoryService
+    public partial class CALUsageInventoryService : LogicServiceBase<ICALUsageInventoryService>, ICALUsageInventoryService
     {
-        /// <summary>
-        /// The access evidence linked to the application: each evidence's ID as the key, its name as the value.
-        /// </summary>
-        public StringKeyValueSetCollection GetAccessEvindecesLinkedToSoftwareTitle(int softwareTitleId)
+        public CALUsageInventoryService(IComplianceDatabaseLayer databaseLayer) : base(databaseLayer) { }
+
+        public IEnumerable<CALAccessingUserList> GetCALUsageInventoryAccessingUserList(string searchText)
         {
-            var linked = Session.Query<SoftwareTitleAccessEvidence>().Where(l => l.SoftwareTitleID == softwareTitleId).Select(l => l.AccessEvidenceID).ToList();
-            var result = new StringKeyValueSetCollection();
-            result.AddRange(Session.Query<GalveTix.Compliance.Database.API.AccessEvidence>().Where(e => linked.Contains(e.AccessEvidenceID)).OrderBy(e => e.Name).ToList()
-                .Select(e => new StringKeyValueSet(e.AccessEvidenceID.ToString(CultureInfo.InvariantCulture), e.Name)));
-            return result;
+            return new SearchQueryable<CALAccessingUserList>(
+                Session.Query<CALAccessingUserList>(),
+                searchText);
+        }
+
+        public IEnumerable<CALAccessingDeviceList> GetCALUsageInventoryAccessingDeviceList(string searchText)
+        {
+            return new SearchQueryable<CALAccessingDeviceList>(
+                Session.Query<CALAccessingDeviceList>(), 
+                searchText);
+        }
+
+        public IEnumerable<CALServerList> GetCALUsageInventoryServerList(string searchText)
+        {
+            return new SearchQueryable <CALServerList>(
+                Session.Query<CALServerList>(),
+                searchText);
+        }
+
+        public IEnumerable<CALAccessEvidenceList> GetCALUsageInventoryAccessingEvidenceList(string searchText)
+        {
+            return new SearchQueryable<CALAccessEvidenceList>(
+                Session.Query<CALAccessEvidenceList>(),
+                searchText);
         }
     }
 }
