@@ -170,7 +170,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "RELATED-C1", "RELATED-C2" }, assets.GetContractsAndRelatedPaymentSchedules(first, null).Select(c => c.ContractNo));
                 Assert.Equal(new[] { "RELATED-MON2" }, assets.GetSubAssets(first, new ListChanges<int>()).Select(a => a.ShortDescription));
 
-                // The licences of an asset are a fixed placeholder row in the first commit's service.
+                // The licences of an asset are a fixed placeholder row in the asset service.
                 Assert.Equal(new[] { "Test" }, assets.GetLicences(first, new ListChanges<int>()).Select(l => l.Name));
             }
         }

@@ -173,7 +173,7 @@ namespace Welrotec.Web.Logic.Persistence {
         private void DoSave(ComputerPersistence legacyPersistence,ComputerPropertyAdapter adapter, ComputerPropertiesModel model,int[] ids) {
             if (!model.IsMultiEdit)
             {
-                // In order to trigger the soft logic when editing fields through the web ui (fixes HP-7415)
+                // In order to trigger the soft logic when editing fields through the web ui
                 MapToAdapter(model, adapter);
                 model.ComplianceComputerID = legacyPersistence.Save(ref adapter, ids);
                 ids[0] = model.ComplianceComputerID;

@@ -26,7 +26,7 @@ namespace Welrotec.Web.Logic.Persistence
             adapter.License.PublisherIDNullable = model.PublisherID;
             adapter.LicensePurchaseTypeID = model.PurchasedAs.Key;
 
-            //ALAT-5804 fix - the expiry date is not required and it should be save if provided.
+            //the expiry date is not required and it should be save if provided.
             adapter.ExpiryDate = model.ExpiryDate;
             adapter.LicenseStatusID = model.LifeCycle.Key;
             adapter.Comments = model.Notes;
@@ -185,7 +185,7 @@ namespace Welrotec.Web.Logic.Persistence
             if (model.LicenseType == 41)
             {
                 adapter.UseRight.MinimumCoresPerHost = !model.UseRights.MinimumCoresPerHost.HasValue ? m_minimumCoresPerHost : model.UseRights.MinimumCoresPerHost.GetValueOrDefault();
-                //temporary fix for ALAT-5120. For some reason this is not set in the model
+                //For some reason this is not set in the model
                 adapter.UseRight.MinimumCoresPerProcessor = !model.UseRights.MinimumCoresPerProcessor.HasValue ? 8 : model.UseRights.MinimumCoresPerProcessor.GetValueOrDefault();
             }
 
@@ -254,7 +254,7 @@ namespace Welrotec.Web.Logic.Persistence
             adapter.Category = !string.IsNullOrEmpty(model.CategoryGroupExID) ? new GroupEx {GroupExID = model.CategoryGroupExID} : new GroupEx(-1);
 
             #region New solution
-            //ALAT-6132 Setting the parent directly to avoid unwanted coalescing
+            //Setting the parent directly to avoid unwanted coalescing
             adapter.License.LocationID = string.IsNullOrEmpty(model.Ownership.LocationGroupExID) ? null : model.Ownership.LocationGroupExID;
             adapter.License.BusinessUnitID = string.IsNullOrEmpty(model.Ownership.CorporateUnitGroupExID) ? null : model.Ownership.CorporateUnitGroupExID;
             adapter.License.CostCenterID = string.IsNullOrEmpty(model.Ownership.CostCenterGroupExID) ? null : model.Ownership.CostCenterGroupExID;
@@ -328,7 +328,7 @@ namespace Welrotec.Web.Logic.Persistence
         }
 
         /// <summary>
-        /// Do the updates for extra data added for ALAT-2804 application license terms
+        /// Do the updates for extra data added for application license terms
         /// </summary>
         protected virtual void MapLicenseConsumptionRules(LicensePropertyAdapter adapter, LicenseEditModel model)
         {

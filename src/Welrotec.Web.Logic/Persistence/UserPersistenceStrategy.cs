@@ -29,7 +29,7 @@ namespace Welrotec.Web.Logic.Persistence
         private IEnterpriseGroupsService m_enterpriseGroupsService;
 
         /// <summary>
-        /// CORE-13204 - Changed to pass systemSettings in through the constructor.
+        /// Creates the user edit strategy.
         /// </summary>
         /// <param name="databaseLayer">The instance of Compliance Database Layer (Autofac) to be used when accessing the database.</param>
         /// <param name="systemSettings">The instance of SystemSettings (Autofac) to be used</param>
@@ -125,7 +125,6 @@ namespace Welrotec.Web.Logic.Persistence
             }
         }
         /// <summary>
-        /// This Function is responsible for CORE-6583
         /// This function updates/ creates the license allocation.
         /// </summary>
         /// <param name="model">User Edit model</param>

@@ -6,7 +6,7 @@ using Welrotec.Web.Core.Models;
 namespace Welrotec.Web.Logic.Services.CALUsageInventory
 {
     /// <summary>
-    /// The part of the CAL usage inventory service that its interface declares and the first commit's class does not hold.
+    /// The access evidence linked to an application, which the CAL usage inventory service's interface declares.
     /// </summary>
     public partial class CALUsageInventoryService
     {

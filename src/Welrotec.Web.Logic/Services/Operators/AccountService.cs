@@ -145,7 +145,6 @@ namespace Welrotec.Web.Logic.Services.Operators
 						
 						if (tenantID.HasValue)
 						{
-							// DASH-3281
 							if (member.TenantUID != CurrentTenantUID)
 							{
 								throw new System.Security.SecurityException(String.Format("Account member tenant {0} does not match current tenant context {1}", member.TenantUID, CurrentTenantUID));
@@ -222,7 +221,6 @@ namespace Welrotec.Web.Logic.Services.Operators
 
 		public IEnumerable<NewAccountView> GetNewAccounts()
 		{
-			// DASH-4184
 			if (GalveTix.Compliance.ComplianceIdentity.IsSaasUser)
 			{
 				try 
@@ -338,7 +336,6 @@ namespace Welrotec.Web.Logic.Services.Operators
 
 				var currentOp = GetCurrentOperator();
 
-				// SAAS-3055
 				if (!multiTenantSystem)
 				{
 					// On-Prem: can't disable yourself
@@ -436,7 +433,6 @@ namespace Welrotec.Web.Logic.Services.Operators
 
 				if (multiTenantSystem)
 				{
-					// SAAS-3055
 					// Bypass standard behavior, to enable disabling yourself
 					DatabaseLayer.Procedures.ComplianceOperatorUpdateEnabledStateByOperatorIDs(new int[] { account.AccountID }, account.Enabled);
 				}

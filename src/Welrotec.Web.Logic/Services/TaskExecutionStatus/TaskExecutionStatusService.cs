@@ -165,7 +165,7 @@ namespace Welrotec.Web.Logic.Services.TaskExecutionStatus
             }
             else
             {
-                // check license term: ignore APP_REC_ALL_REASSIGN_SUITES for APPrec only users. FN-19862: Now we are not ignoring this and running it for APPRec only users.
+                // check license term: ignore APP_REC_ALL_REASSIGN_SUITES for APPrec only users. Now we are not ignoring this and running it for APPRec only users.
                 var fullFNMS = License.CurrentLicense.FNMSProductFull;
                 var appRat = License.CurrentLicense.FNMSProductAppRat;
                 return (!(fullFNMS.PresentInLicense && !fullFNMS.Available) ||
@@ -188,7 +188,7 @@ namespace Welrotec.Web.Logic.Services.TaskExecutionStatus
                     {
                         if (i > 0)
                         {
-                            //We need to truncate caller value because of DEDO-4613 issue description
+                            //We need to truncate caller value
                             count2 = i;
                             Array.Resize(ref records, count2);
                         }
