@@ -55,13 +55,20 @@ namespace GalveTix.Compliance.Logic.Core.Impl
 
         public void SoftwareLicenseUpdateProposalAcceptByManyIDs(int[] useRightProposalIDs, int[] titleProposalIDs, int[] typeChangeProposalIDs)
         {
+            // The accepted proposals are written into their licences.
+            InTransaction(() => new LicenseUpdateEngine(DatabaseLayer).Accept(useRightProposalIDs ?? new int[0], titleProposalIDs ?? new int[0], typeChangeProposalIDs ?? new int[0]));
+        }
+
+        /// <summary>
+        /// Makes the changes one transaction: the caller's where it has begun one, else one of its own that is committed.
+        /// </summary>
+        private void InTransaction(Action changes)
+        {
             XpoSession session = DatabaseLayer.Session;
-            // The changes are one transaction, the caller's where it has begun one.
             bool ownTransaction = !session.InTransaction;
             using (ownTransaction ? session.DoTransaction() : null)
             {
-                // The accepted proposals are written into their licences.
-                new LicenseUpdateEngine(DatabaseLayer).Accept(useRightProposalIDs ?? new int[0], titleProposalIDs ?? new int[0], typeChangeProposalIDs ?? new int[0]);
+                changes();
                 if (ownTransaction)
                 {
                     session.ExplicitCommitTransaction();
@@ -96,20 +103,14 @@ namespace GalveTix.Compliance.Logic.Core.Impl
         /// </summary>
         public void SoftwareTitleSetActionOnManySoftwareTitleIDs(int[] softwareTitleIDs, int softwareTitleActionID)
         {
-            XpoSession session = DatabaseLayer.Session;
-            bool ownTransaction = !session.InTransaction;
-            using (ownTransaction ? session.DoTransaction() : null)
+            InTransaction(() =>
             {
-                foreach (SoftwareTitle title in session.Query<SoftwareTitle>().Where(t => softwareTitleIDs.Contains(t.SoftwareTitleID)).ToList())
+                foreach (SoftwareTitle title in DatabaseLayer.Session.Query<SoftwareTitle>().Where(t => softwareTitleIDs.Contains(t.SoftwareTitleID)).ToList())
                 {
                     title.SoftwareTitleActionID = softwareTitleActionID;
                     title.OperatorManageStateID = softwareTitleActionID;
                 }
-                if (ownTransaction)
-                {
-                    session.ExplicitCommitTransaction();
-                }
-            }
+            });
         }
 
         public TemplateUsageRightList TemplateUsageRightGetAll(TemplateApplication templateApplication, string filter, bool recommendedOnly)
