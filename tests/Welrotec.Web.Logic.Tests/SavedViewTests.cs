@@ -53,7 +53,8 @@ namespace Welrotec.Web.Logic.Tests
                 SavedViewInfo own = models.GetSavedViewInfo(publicView);
                 own.Access = SavedViewAccess.Private;
                 models.SaveView(own);
-                Assert.Equal(new object[] { "Vendors A-Z", SavedViewAccess.Private }, new object[] { models.GetSavedViewInfo(publicView).Title, models.GetSavedViewInfo(publicView).Access });
+                SavedViewInfo saved = models.GetSavedViewInfo(publicView);
+                Assert.Equal(new object[] { "Vendors A-Z", SavedViewAccess.Private }, new object[] { saved.Title, saved.Access });
             }
         }
 
