@@ -122,6 +122,8 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal(new[] { "Filter Tests Alpha", "Filter Tests Beta" }, rows.Select(r => (string)r["VendorName"]).OrderBy(n => n));
                 Assert.Equal(new[] { "VendorName", "VendorCountry" }, rows.First().Keys);
                 Assert.Equal("StartsWith([VendorName], 'Filter Tests') And [VendorCountry] = 'Norway'", reports.GetReportForEdit(report.Id).FilterExpression);
+                ReportBuilderView unfinished = VendorReport(reports, c_CustomReportsFolderID, "Filter Tests Unfinished", "[VendorCountry] = 'Norway' And", "VendorName");
+                Assert.ThrowsAny<Exception>(() => reports.SaveReport(unfinished));
             }
         }
 

@@ -535,21 +535,17 @@ namespace Welrotec.Web.Logic.Persistence
         private IEnumerable<XNode> CreateXmlForFilter(string objectName, string filterExpression, IEnumerable<CustomViewColumnMapping> columnMapping, int queryDepth)
         {
             List<XNode> result = new List<XNode>();
-            try
+            var columnMap = columnMapping.ToDictionary(col => col.FieldName);
+            var filterCriteria = CriteriaOperator.Parse(filterExpression);
+            if (!ReferenceEquals(filterCriteria, null))
             {
-                var columnMap = columnMapping.ToDictionary(col => col.FieldName);
-                var filterCriteria = CriteriaOperator.Parse(filterExpression);
-                if (!ReferenceEquals(filterCriteria, null))
+                var filterXml = filterCriteria.Accept(new GenerateXmlFromCriteria(this, columnMap, queryDepth));
+                if (filterXml != null)
                 {
-                    var filterXml = filterCriteria.Accept(new GenerateXmlFromCriteria(this, columnMap, queryDepth));
-                    if (filterXml != null)
-                    {
-                        result.Add(new XComment(objectName + " filter"));
-                        result.Add(new XElement("filter", filterXml));
-                    }
+                    result.Add(new XComment(objectName + " filter"));
+                    result.Add(new XElement("filter", filterXml));
                 }
             }
-            catch { }
             return result;
         }
 
