@@ -193,6 +193,7 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.DoesNotContain("IM INTERNAL TARGET", targets);
                 int latest = WebHost.Resolve<ILogic>().IMSettings.GetLatestMasterConfigrationFileVersion();
                 Assert.Equal(new[] { 1, 2 }, WebHost.Resolve<IMSettingsMasterConfigurationFileSelectionRangeLookupStrategy>().Lookup().Select(e => (int)e.Key));
+                Assert.Equal(2, new IMSettingsMasterConfigurationFileSelectionRangeLookupStrategy(WebHost.Resolve<IIMSettingsService>()).Lookup().Count);
             }
         }
 

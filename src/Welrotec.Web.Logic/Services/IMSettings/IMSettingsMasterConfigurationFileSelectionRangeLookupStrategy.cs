@@ -19,6 +19,7 @@ namespace Welrotec.Web.Logic.Services.IMSettings
         {
             Ensure.ArgumentNotNull("imService", imService);
             this.m_imService = imService;
+            this.m_ResourceLookup = DependencyResolver.Current.GetService<IResourceValueRangeLookupStrategy>();
         }
 
         public IMSettingsMasterConfigurationFileSelectionRangeLookupStrategy(IResourceValueRangeLookupStrategy resourceLookup, IIMSettingsService imService) : this(imService)
