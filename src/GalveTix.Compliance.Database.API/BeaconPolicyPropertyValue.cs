@@ -18,7 +18,7 @@ namespace GalveTix.Compliance.Database.API
             Value = value;
         }
 
-        [Key]
+        [Key(true)]
         public int BeaconPolicyPropertyValueID { get; set; }
 
         public string KeyName { get; set; }

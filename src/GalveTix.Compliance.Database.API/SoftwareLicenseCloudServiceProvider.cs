@@ -8,7 +8,7 @@ namespace GalveTix.Compliance.Database.API
     /// </summary>
     public class SoftwareLicenseCloudServiceProvider : DatabaseObject
     {
-        [Key]
+        [Key(true)]
         public int SoftwareLicenseCloudServiceProviderID { get; set; }
 
         public int CloudServiceProviderID { get; set; }

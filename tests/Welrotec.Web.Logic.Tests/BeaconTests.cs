@@ -219,7 +219,8 @@ namespace Welrotec.Web.Logic.Tests
                 SaveTarget("POLICY KIOSKS", Section(ItemSelectionType.IpAddress, "10.80.0.*", ItemSelection.Include));
                 SaveAction("POLICY KIOSK SCAN", "6060");
                 RulesEditModel rule = SaveRule("POLICY KIOSK RULE", "POLICY KIOSKS", "POLICY KIOSK SCAN", true);
-                BeaconPolicyHelper.SetPropertyValue(layer, "BPolicyTestKioskMode", "on");
+                BeaconPolicyPropertyValue kioskMode = BeaconPolicyHelper.SetPropertyValue(layer, "BPolicyTestKioskMode", "on");
+                BeaconPolicyPropertyValue kioskTimeout = BeaconPolicyHelper.SetPropertyValue(layer, "BPolicyTestKioskTimeout", "30");
 
                 var policy = WebHost.Resolve<IBeaconPolicyLogic>().GetPolicy();
                 var inPolicy = policy.Rules.Single(r => r.RuleID == rule.RuleID);
@@ -231,6 +232,8 @@ namespace Welrotec.Web.Logic.Tests
                 Assert.Equal("on", BeaconPolicyHelper.GetPropertyValue(layer, "BPolicyTestKioskMode"));
                 BeaconPolicyHelper.RemovePropertyValue(layer, "BPolicyTestKioskMode");
                 Assert.Null(BeaconPolicyHelper.GetPropertyValue(layer, "BPolicyTestKioskMode"));
+                Assert.NotEqual(kioskMode.BeaconPolicyPropertyValueID, kioskTimeout.BeaconPolicyPropertyValueID);
+                BeaconPolicyHelper.RemovePropertyValue(layer, "BPolicyTestKioskTimeout");
             }
         }
 
