@@ -205,13 +205,13 @@ namespace Welrotec.Web.Logic.Persistence
 
                 typeBuilder.CreateAttribute(typeof(PersistentAttribute), new object[] { persistentPropertiesSql });
 
-                modelType = typeBuilder.CreateType();
-
                 var preSqlAttribute = (XpoQueryPrePostAttribute)classInfo.FindAttributeInfo(typeof(XpoQueryPrePostAttribute));
                 if(preSqlAttribute != null)
                 {
                     typeBuilder.CreateAttribute(typeof(XpoQueryPrePostAttribute), new object[] { preSqlAttribute.PreSql, preSqlAttribute.PostSql, preSqlAttribute.Parameters });
                 }
+
+                modelType = typeBuilder.CreateType();
             }
 
             return modelType;
